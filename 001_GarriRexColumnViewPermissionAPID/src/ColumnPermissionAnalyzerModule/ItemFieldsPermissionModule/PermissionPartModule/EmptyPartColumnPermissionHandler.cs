@@ -1,0 +1,16 @@
+using GarriRex.ColumnViewPermission.API.ColumnPermissionModule;
+using GarriRex.ColumnViewPermission.API.UtilityModule.Extension;
+
+namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzerModule.ItemFieldsPermissionModule.PermissionPartModule
+{
+    /// <summary>
+    /// End of the chain: always returns the empty result and never forwards to Seccessor.
+    /// </summary>
+    internal class EmptyPartColumnPermissionHandler : PartColumnPermissionHandler
+    {
+        public override TResult AnalyzeFields<TResult>(PartValidationContext partValidationContext)
+        {
+            return (TResult)GetEmptyItemFieldsPermission(partValidationContext);
+        }
+    }
+}

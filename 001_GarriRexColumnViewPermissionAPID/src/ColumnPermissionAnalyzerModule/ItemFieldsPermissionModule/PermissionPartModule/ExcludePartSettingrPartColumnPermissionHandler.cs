@@ -1,0 +1,20 @@
+using GarriRex.ColumnViewPermission.API.ColumnPermissionModule;
+using GarriRex.ColumnViewPermission.API.UtilityModule.Extension;
+
+namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzerModule.ItemFieldsPermissionModule.PermissionPartModule
+{
+    /// <summary>
+    /// A disabled permission part grants nothing; enabled parts are passed on.
+    /// </summary>
+    internal class ExcludePartSettingrPartColumnPermissionHandler : PartColumnPermissionHandler
+    {
+        public override TResult AnalyzeFields<TResult>(PartValidationContext partValidationContext)
+        {
+            if (!partValidationContext.PermissionPart.IsEnabled)
+            {
+                return (TResult)GetEmptyItemFieldsPermission(partValidationContext);
+            }
+            return Seccessor.AnalyzeFields<TResult>(partValidationContext);
+        }
+    }
+}

@@ -1,0 +1,110 @@
+using Microsoft.SharePoint;
+using ElriFen.SharePoint.Security;
+
+namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzerModule.ItemFieldsPermissionModule.PermissionPartModule
+{
+    /// <summary>
+    /// Chain link that hides all of the part's columns from the explicitly listed users, directory
+    /// groups or site group members.
+    /// </summary>
+    class ExcludeSpecifyUserPartColumnPermissionHandler : PartColumnPermissionHandler
+    {
+
+        public override TResult AnalyzeFields<TResult>(PartValidationContext partValidationContext)
+        {
+            // A null user skips every exclusion here and goes on to the successor.
+            if (partValidationContext.User != null)
+            {
+                foreach (string account in partValidationContext.PermissionPart.ExcludeUserSection.Principals)
+                {
+                    if (account != null)
+                    {
+                        SPUser user = null;
+                        try
+                        {
+                            // A failed user lookup is swallowed so the name can still be tried as
+                            // a site group.
+                            user = partValidationContext.RelateList.ParentWeb.SiteUsers[account];
+                        }
+                        catch
+                        {
+                        }
+                        if (user != null)
+                        {
+                            if (user.IsDomainGroup)
+                            {
+                                bool doesUserInGroup = false;
+                                SecurityUtility.RunWithProcessIdentity(() =>
+                                {
+                                    doesUserInGroup = DoesUserInGroup(user, partValidationContext.User);
+                                });
+                                if (doesUserInGroup)
+                                {
+                                    // Matching an exclusion returns an empty permission, so none
+                                    // of the part's columns are shown.
+                                    return GetEmptyItemFieldsPermission<TResult>(partValidationContext);
+                                }
+                            }
+                            else
+                            {
+                                if (user.ID == partValidationContext.User.ID)
+                                {
+                                    return GetEmptyItemFieldsPermission<TResult>(partValidationContext);
+                                }
+                            }
+                        }
+                        else
+                        {
+                            SPGroup group;
+                            // If the name is neither a user nor a group, this throws outside the
+                            // try and aborts the analysis.
+                            group = partValidationContext.RelateList.ParentWeb.SiteGroups[account];
+                            try
+                            {
+                                bool isEmpty = false;
+                                // Members are enumerated elevated; any error inside, including a
+                                // null group, falls into the empty catch and the exclusion does
+                                // not apply.
+                                SecurityUtility.RunWithElevatedPrivileges(delegate ()
+                                {
+                                    foreach (SPUser shadowUser in group.Users)
+                                    {
+                                        if (shadowUser.IsDomainGroup)
+                                        {
+                                            bool doesUserInGroup = false;
+                                            SecurityUtility.RunWithProcessIdentity(() =>
+                                            {
+                                                doesUserInGroup = DoesUserInGroup(shadowUser, partValidationContext.User);
+                                            });
+                                            if (doesUserInGroup)
+                                            {
+                                                isEmpty = true;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            if (shadowUser.ID == partValidationContext.User.ID)
+                                            {
+                                                isEmpty = true;
+                                            }
+                                        }
+                                    }
+                                });
+                                if (isEmpty)
+                                {
+                                    return GetEmptyItemFieldsPermission<TResult>(partValidationContext);
+                                }
+                            }
+                            catch
+                            {
+
+                            }
+                        }
+                    }
+                }
+            }
+            // No exclusion matched, so the inclusion links further down decide.
+            return Seccessor.AnalyzeFields<TResult>(partValidationContext);
+        }
+    }
+}

@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzerModule.ItemFieldsPermissionModule.PermissionPartModule.QueryModule;
+using GarriRex.ColumnViewPermission.API.DomainLayer.CofigurationSettingModule;
+using Microsoft.SharePoint;
+using Microsoft.SharePoint.Administration;
+using ElriFen.Core.Calculator.NodeParsers;
+using ElriFen.SharePoint.ConditionParser.Parsers;
+using ElriFen.SharePoint.Calculator;
+using ElriFen.Core.Calculator.DataTypes;
+
+namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzerModule.ItemFieldsPermissionModule.PermissionPartModule
+{
+    /// <summary>
+    /// Chain link that grants the part's columns when the current user appears in a user column of
+    /// some other list, optionally filtered by a per-list condition.
+    /// </summary>
+    class IncludeExternalListUserPartColumnPermissionHandler : PartColumnPermissionHandler
+    {
+
+        public override TResult AnalyzeFields<TResult>(PartValidationContext partValidationContext)
+        {
+            if (partValidationContext.User != null)
+            {
+                // Each configured list opens its own site and web in the stored zone; the using
+                // blocks release them even when a match returns early.
+                foreach (ExternalListUserField ex in partValidationContext.PermissionPart.IncludeUserSection.ExternalListsUserFieldsSection)
+                {
+                    // UrlZone must hold the exact name of an SPUrlZone member, or Enum.Parse
+                    // throws and ends the whole analysis.
+                    using (SPSite exSite = new SPSite(ex.SiteId, (SPUrlZone)Enum.Parse(typeof(SPUrlZone), ex.UrlZone)))
+                    {
+                        using (SPWeb exWeb = exSite.OpenWeb(ex.WebId))
+                        {
+                            SPList externalList = exWeb.Lists[ex.ListId];
+                            // With a condition, every matching item must be gathered first,
+                            // because the condition is evaluated per item rather than in the
+                            // query.
+                            if (!String.IsNullOrEmpty(ex.Condition))
+                            {
+                                // An item found by more than one query is added more than once;
+                                // this only costs time, since the list is used just for Contains.
+                                List<Guid> itemIds = new List<Guid>();
+                                IQueryFactory factory = new QueryFactory(partValidationContext);
+                                var query = new SPQuery();
+                                query.Query = factory.BuildIncludeExternalListColumnUserQuery(externalList);
+                                if (!String.IsNullOrEmpty(query.Query))
+                                {
+                                    SPListItemCollection items = externalList.GetItems(query);
+                                    foreach (SPListItem item in items)
+                                    {
+                                        itemIds.Add(item.UniqueId);
+                                    }
+                                }
+                                foreach (string q in factory.BuildIncludeExternalListColumnGroupQuerys(externalList))
+                                {
+                                    var qry = new SPQuery() { Query = q };
+                                    if (!String.IsNullOrEmpty(qry.Query))
+                                    {
+                                        SPListItemCollection items = externalList.GetItems(qry);
+                                        foreach (SPListItem item in items)
+                                        {
+                                            itemIds.Add(item.UniqueId);
+                                        }
+                                    }
+                                }
+                                foreach (string q in factory.BuildIncludeExternalListColumnADGroupQuerys(externalList))
+                                {
+                                    var qry = new SPQuery();
+                                    qry.Query = q;
+                                    if (!String.IsNullOrEmpty(qry.Query))
+                                    {
+                                        SPListItemCollection items = externalList.GetItems(qry);
+                                        foreach (SPListItem item in items)
+                                        {
+                                            itemIds.Add(item.UniqueId);
+                                        }
+                                    }
+                                }
+                                // This walks the entire list and looks up each id with a linear
+                                // Contains, so cost grows with list size times the number of
+                                // matches.
+                                foreach (SPListItem item in externalList.Items)
+                                {
+                                    if (itemIds.Contains(item.UniqueId))
+                                    {
+                                        bool result = false;
+                                        // Parsers are rebuilt per item because each one is bound
+                                        // to the item being evaluated.
+                                        NodeParserCollection cols = new NodeParserCollection();
+
+                                        var cccParser = new SPConstantParser(string.Empty, item);
+                                        cols.Add(cccParser);
+
+                                        // Add for field parser [This is a  Title.], with context
+                                        var lcField = new FieldParser(item, ElriFen.Core.Calculator.KeyWords.Escape(externalList.Title));
+                                        cols.Add(lcField);
+
+                                        // Add for field parser [.Modified] shorthand syntax to External list
+                                        var lcFieldShorthand = new FieldParser(item, string.Empty);
+                                        cols.Add(lcFieldShorthand);
+
+                                        CalculatorContext lcConext = new CalculatorContext() { Web = exWeb, List = externalList, Item = item };
+
+                                        // The condition is parsed against this list, web and item,
+                                        // so field references resolve to this item's values.
+                                        SharePointSyntaxAnalizer sa_format =
+                                            new SharePointSyntaxAnalizer(ex.Condition, GetConditionConfiguration(), cols, lcConext);
+                                        var lcExpTree = sa_format.Analysis();
+                                        var calcType = lcExpTree.CalculateType();
+                                        // A condition that does not evaluate to a boolean counts
+                                        // as false instead of failing.
+                                        if (calcType == typeof(TypeBoolean))
+                                        {
+                                            result = (bool)lcExpTree.Calculate().GetValue();
+                                        }
+                                        if (result)
+                                        {
+                                            return GetItemFieldsPermission<TResult>(partValidationContext);
+                                        }
+                                    }
+
+                                }
+                            }
+                            else
+                            {
+                                // Without a condition, any single returned item is enough, so each
+                                // query stops at its first non-empty result.
+                                IQueryFactory factory = new QueryFactory(partValidationContext);
+                                var query = new SPQuery();
+                                query.Query = factory.BuildIncludeExternalListColumnUserQuery(externalList);
+                                if (!String.IsNullOrEmpty(query.Query))
+                                {
+                                    SPListItemCollection items = externalList.GetItems(query);
+                                    if (items.Count > 0)
+                                    {
+                                        return GetItemFieldsPermission<TResult>(partValidationContext);
+                                    }
+                                }
+                                foreach (string q in factory.BuildIncludeExternalListColumnGroupQuerys(externalList))
+                                {
+                                    var qry = new SPQuery() { Query = q };
+                                    if (!String.IsNullOrEmpty(qry.Query))
+                                    {
+                                        SPListItemCollection items = externalList.GetItems(qry);
+                                        if (items.Count > 0)
+                                        {
+                                            return GetItemFieldsPermission<TResult>(partValidationContext);
+                                        }
+                                    }
+                                }
+                                foreach (string q in factory.BuildIncludeExternalListColumnADGroupQuerys(externalList))
+                                {
+                                    var qry = new SPQuery();
+                                    qry.Query = q;
+                                    if (!String.IsNullOrEmpty(qry.Query))
+                                    {
+                                        SPListItemCollection items = externalList.GetItems(qry);
+                                        if (items.Count > 0)
+                                        {
+                                            return GetItemFieldsPermission<TResult>(partValidationContext);
+                                        }
+                                    }
+                                }
+                            }
+
+                        }
+                    }
+
+                }
+            }
+
+            // Reached when there is no user, no configured list matched, or no condition held.
+            return Seccessor.AnalyzeFields<TResult>(partValidationContext);
+        }
+    }
+}

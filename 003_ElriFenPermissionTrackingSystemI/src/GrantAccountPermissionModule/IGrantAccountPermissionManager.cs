@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using ElriFen.PermissionTracking.SystemInterface.PrincipalModule;
+using ElriFen.PermissionTracking.SystemInterface.PermissionLevelModule;
+
+namespace ElriFen.PermissionTracking.SystemInterface.GrantAccountPermissionModule
+{
+    /// <summary>
+    /// Chooses whether accounts gain access through group membership or through a direct role
+    /// assignment.
+    /// </summary>
+    public enum GrantType
+    {
+         AddAcountToGroup,
+         GrantPermissionDirectly
+    }
+
+    public interface IGrantAccountPermissionManager
+    {
+        /// <summary>
+        /// Depending on grantType, either groupProfiles or permissionLevelInfos supplies the target
+        /// of the grant; the result is returned as a string.
+        /// </summary>
+        string GrantAccountPermission(string items,GrantType grantType,List<PrincipalProfile> grantPrincipals,    List<PermissionLevelInfo> permissionLevelInfos,List<GroupProfile> groupProfiles,string sid);
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace ElriFen.EnterpriseSolution.SystemInterface.LogModule
+{
+    public interface ISystemLog
+    {
+        IList<LogDTO> GetAllLogs();
+        void ClearLogs();
+    }
+}

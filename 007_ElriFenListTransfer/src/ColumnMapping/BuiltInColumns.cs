@@ -1,0 +1,227 @@
+using Microsoft.SharePoint;
+using System;
+using System.Collections.Generic;
+using Microsoft.SharePoint.Taxonomy;
+
+namespace ElriFen.ListTransfer.ColumnMapping
+{
+    /// <summary>
+    /// Holds the read and write rule for one built-in column, keyed by field id in a shared table
+    /// built once when the type is first used.
+    /// </summary>
+    internal class BuiltInColumns
+    {
+        string identity;
+        /// <summary>
+        /// Column type
+        /// </summary>
+        public string Identity
+        {
+            get { return identity; }
+            set { identity = value; }
+        }
+        /// <summary>
+        /// Determine if the column can be changed, eg. CheckoutUser
+        /// </summary>
+        bool isWrittable;
+        /// <summary>
+        /// Determine if the column can be displayed
+        /// </summary>
+        Func<SPField, bool> canBeDisplayed;
+
+        /// <summary>
+        /// Filled only by AddRules; every lookup below indexes it directly, so a field id missing
+        /// here makes GetSourceIdentity and GetTargetIdentity throw KeyNotFoundException.
+        /// </summary>
+        static Dictionary<Guid, BuiltInColumns> buitInRules;
+        static BuiltInColumns()
+        {
+            BuildRules();
+        }
+        public BuiltInColumns(string identity, bool writtable, Func<SPField, bool> canBeDisplayed)
+        {
+            this.identity = identity;
+            isWrittable = writtable;
+            this.canBeDisplayed = canBeDisplayed;
+        }
+
+        /// <summary>
+        /// Get the source column identity
+        /// </summary>
+        /// <param name="field"></param>
+        /// <returns></returns>
+        public static string GetSourceIdentity(SPField field)
+        {
+            // Callers should check IsBuitInColumn first, since this indexer throws for a field id
+            // that has no rule.
+            BuiltInColumns builtInColumns = buitInRules[field.Id];
+            if (builtInColumns.CanBeSource(field))
+            {
+                return builtInColumns.Identity;
+            }
+            else
+            {
+                // An empty identity means the column is not offered as a source for this field's
+                // list.
+                return string.Empty;
+            }
+        }
+        /// <summary>
+        /// Get the target column identity
+        /// </summary>
+        /// <param name="field"></param>
+        /// <returns></returns>
+        public static string GetTargetIdentity(SPField field)
+        {
+            BuiltInColumns builtInColumns = buitInRules[field.Id];
+            // Target needs both the writable flag and the display check, so a read-only column
+            // such as DocIcon yields empty here even where it can be a source.
+            if (builtInColumns.CanBeTarget(field))
+            {
+                return builtInColumns.Identity;
+            }
+            else
+            {
+                return string.Empty;
+            }
+        }
+        /// <summary>
+        /// Determine if the column is bulit in columns
+        /// </summary>
+        /// <param name="field"></param>
+        /// <returns></returns>
+        public static bool IsBuitInColumn(SPField field)
+        {
+            return buitInRules.ContainsKey(field.Id);
+        }
+
+        private static void BuildRules()
+        {
+            // The static constructor runs once, so this guard only matters if BuildRules is ever
+            // called again; without it a second AddRules would replace the shared table.
+            if (buitInRules == null)
+            {
+                AddRules();
+            }
+        }
+        private static void AddRules()
+        {
+            // Each field id may be added only once; Dictionary.Add throws on a duplicate, which
+            // would fail the static constructor and leave the type unusable.
+            buitInRules = new Dictionary<Guid, BuiltInColumns>();
+            //Icon
+            buitInRules.Add(SPBuiltInFieldId.DocIcon, new BuiltInColumns("SPFieldUrl", false, null));
+            //Title
+            buitInRules.Add(SPBuiltInFieldId.Title, new BuiltInColumns("SPFieldText", true, null));
+            //Attachments
+            buitInRules.Add(SPBuiltInFieldId.Attachments, new BuiltInColumns("Attachments", true, null));
+            //ID
+            buitInRules.Add(SPBuiltInFieldId.ID, new BuiltInColumns("ID", false, (field) =>
+            {
+                // ID is offered only where the list has attachments enabled, and it is never
+                // writable, so it never qualifies as a target.
+                return field.ParentList.EnableAttachments;
+            }));
+
+            //Version
+            buitInRules.Add(SPBuiltInFieldId._UIVersionString, new BuiltInColumns("_UIVersionString", false, null));
+
+            //Content Type
+            buitInRules.Add(SPBuiltInFieldId.ContentType, new BuiltInColumns("ContentType", true, null));
+
+            //Approval Status
+            buitInRules.Add(SPBuiltInFieldId._ModerationStatus, new BuiltInColumns("SPFieldText", false, (field) =>
+            {
+                return field.ParentList.EnableModeration;
+            }));
+
+            //Folder Child Count
+            buitInRules.Add(SPBuiltInFieldId.FolderChildCount, new BuiltInColumns("SPFieldNumber", false, null));
+            //Item Child Count
+            buitInRules.Add(SPBuiltInFieldId.ItemChildCount, new BuiltInColumns("SPFieldNumber", false, null));
+
+            //Approval Comments
+            buitInRules.Add(SPBuiltInFieldId._ModerationComments, new BuiltInColumns("_ModerationComments", true, (field) =>
+            {
+                return field.ParentList.EnableModeration;
+            }));
+
+            #region Only for Document Library
+            // One delegate is shared by every document library rule, so changing it affects all
+            // five columns below together.
+            Func<SPField, bool> onlyForDocumentLibrary = (field) => { return field.ParentList is SPDocumentLibrary; };
+            //Checked Out To
+            buitInRules.Add(SPBuiltInFieldId.CheckoutUser, new BuiltInColumns("SPFieldUser", false, onlyForDocumentLibrary));
+            //Check In Comments
+            buitInRules.Add(SPBuiltInFieldId._CheckinComment, new BuiltInColumns("SPFieldMultiLineText", false, onlyForDocumentLibrary));
+            //Document Copy Source
+            buitInRules.Add(SPBuiltInFieldId._CopySource, new BuiltInColumns("SPFieldText", true, onlyForDocumentLibrary));
+            //File Size
+            buitInRules.Add(SPBuiltInFieldId.File_x0020_Size, new BuiltInColumns("SPFieldNumber", false, onlyForDocumentLibrary));
+            //Name
+            buitInRules.Add(SPBuiltInFieldId.FileLeafRef, new BuiltInColumns("SPFieldText", true, onlyForDocumentLibrary));
+            #endregion
+
+            #region Created By
+            //Modified By
+            buitInRules.Add(SPBuiltInFieldId.Editor, new BuiltInColumns("Editor", true, null));
+            //Created By
+            buitInRules.Add(SPBuiltInFieldId.Author, new BuiltInColumns("Author", true, null));
+            #endregion
+
+            #region Created and Modified Date
+
+            //Modified Date
+            buitInRules.Add(SPBuiltInFieldId.Modified, new BuiltInColumns("Modified", true, null));
+            //Created Date
+            buitInRules.Add(SPBuiltInFieldId.Created, new BuiltInColumns("Created", true, null));
+            #endregion
+
+            #region Only for Calendar list
+            Func<SPField, bool> onlyForCalendarList = (field) => { return field.ParentList.BaseTemplate == SPListTemplateType.Events; };
+            //Repeat
+            buitInRules.Add(SPBuiltInFieldId.fRecurrence, new BuiltInColumns("SPFieldRecurrence", true, onlyForCalendarList));
+            //All Day Event
+            buitInRules.Add(SPBuiltInFieldId.fAllDayEvent, new BuiltInColumns("SPFieldAllDayEvent", true, onlyForCalendarList));
+            #endregion
+
+            #region Only for Picture Library
+            Func<SPField, bool> onlyForPictureLibrary = (field) => { return field.ParentList.BaseTemplate == SPListTemplateType.PictureLibrary; };
+            //Size
+            buitInRules.Add(SPBuiltInFieldId.ImageSize, new BuiltInColumns("SPFieldText", false, onlyForPictureLibrary));
+            //Height
+            buitInRules.Add(SPBuiltInFieldId.ImageHeight, new BuiltInColumns("SPFieldText", false, onlyForPictureLibrary));
+            //Width
+            buitInRules.Add(SPBuiltInFieldId.ImageWidth, new BuiltInColumns("SPFieldText", false, onlyForPictureLibrary));
+            #endregion
+
+            #region Only for Webpage Library
+            // Compares the raw template number rather than a named SPListTemplateType member.
+            Func<SPField, bool> onlyForWebpageLibrary = (field) => { return (int)field.ParentList.BaseTemplate == 130; };
+            //Page Purpose
+            buitInRules.Add(SPBuiltInFieldId.Purpose, new BuiltInColumns("SPFieldChoice", true, onlyForWebpageLibrary));
+            //Publish Version
+            buitInRules.Add(SPBuiltInFieldId.ConnectionType, new BuiltInColumns("SPFieldChoice", true, onlyForWebpageLibrary));
+            #endregion
+
+        }
+        /// <summary>
+        /// A null display check means the column is readable in every kind of list.
+        /// </summary>
+        private bool CanBeSource(SPField field)
+        {
+            if (canBeDisplayed != null)
+                return canBeDisplayed(field);
+            else
+                return true;
+        }
+        /// <summary>
+        /// Writability alone is not enough; a column hidden for this list kind is never a target
+        /// either.
+        /// </summary>
+        private bool CanBeTarget(SPField field)
+        {
+            return this.isWrittable && CanBeSource(field);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+using Microsoft.SharePoint;
+
+namespace ElriFen.ListTransfer.ItemCopy.Synchronizer.Exception
+{
+	/// <summary>
+	/// Carries no data of its own; only its type distinguishes it.
+	/// </summary>
+	public class ColumnSyncException : System.Exception
+	{
+	}
+}

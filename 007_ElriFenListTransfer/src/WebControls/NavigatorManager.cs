@@ -1,0 +1,83 @@
+using Microsoft.SharePoint;
+using System;
+using Microsoft.SharePoint.Administration;
+using ElriFen.ListTransfer.Common;
+using System.Web;
+
+namespace ElriFen.ListTransfer.WebControls
+{
+	/// <summary>
+	/// Builds breadcrumb nodes from the top of the site hierarchy down to a given web, reporting
+	/// each one through NodeAdding.
+	/// </summary>
+	public class NavigatorManager
+	{
+        private int index;
+        public Action<string, string> NodeAdding;
+
+        public NavigatorManager()
+		{
+            index = 0;
+		}
+
+        public void SetRoot(SPWeb web)
+        {
+            // The hierarchy is read with elevated rights so parent webs the user cannot open still
+            // produce nodes; the web is reopened inside the elevated block because objects created
+            // outside it keep the caller's rights.
+            SPSecurity.RunWithElevatedPrivileges(delegate
+            {
+                using (var site = new SPSite(web.Url) )
+                {
+                    using(var web2 = site.OpenWeb())
+                    {
+                        SetRootEx(web2);
+                    }
+                }
+            });
+        }
+
+        private void SetRootEx(SPWeb web)
+        {
+            if (NodeAdding != null)
+            {
+
+                if (!web.IsRootWeb)
+                {
+                    SPWeb parent = web.ParentWeb;
+
+                    if (parent != null)
+                    {
+                        // Recursing before adding makes the nodes come out root-first.
+                        SetRootEx(parent);
+                    }
+                    AddNode(web.Title, web.Url);
+                }
+                else
+                {
+                    // The root web is added only when the current context web is itself a root
+                    // web, so a subsite breadcrumb starts from the first subsite below the root.
+                    var webContext = SPContext.Current.Web;
+
+                    if (webContext.IsRootWeb)
+                    {
+                        AddNode(webContext.Title, webContext.Url);
+                    }
+                }
+            }
+        }
+
+        public void AddNode(string text, string link)
+        {
+            // Titles are HTML-encoded here, so NodeAdding handlers receive text ready for markup
+            // and must not encode it again.
+            text = HttpUtility.HtmlEncode(text);
+
+            if (NodeAdding != null)
+            {
+                this.index++;
+                NodeAdding(text, link);
+            }
+        }
+    }
+}

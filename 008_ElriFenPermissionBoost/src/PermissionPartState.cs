@@ -1,0 +1,11 @@
+namespace ElriFen.PermissionBoost
+{
+    /// <summary>
+    /// Whether a permission part is being added or edited.
+    /// </summary>
+    internal enum PermissionPartState
+    {
+        Adding,
+        Editing
+    }
+}

@@ -1,0 +1,14 @@
+namespace ElriFen.ListTransfer.Foundation.Log
+{
+    /// <summary>
+    /// Values are fixed explicitly, so Warning is 4 and comes after Report.
+    /// </summary>
+    public enum LogSeverity
+    {
+        Status = 0,
+        Info = 1,
+        Error = 2,
+        Report = 3,
+        Warning = 4
+    }
+}

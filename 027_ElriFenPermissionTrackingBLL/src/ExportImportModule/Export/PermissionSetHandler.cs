@@ -1,0 +1,133 @@
+namespace ElriFen.PermissionTracking.BLL.ExportImportModule.Export
+{
+    using System;
+    using System.Collections.ObjectModel;
+    using System.Runtime.CompilerServices;
+    using System.Web.Script.Serialization;
+    using ElriFen.PermissionTracking.SystemInterface.ExportImportModule;
+    using Microsoft.SharePoint;
+    using ElriFen.PermissionTracking.SystemInterface.ScopeModule;
+
+    internal abstract class PermissionSetHandler : IPermissionSetHandler
+    {
+        protected PermissionSetHandler()
+        {
+            // Limits are raised so that large grids of rows serialised to JSON can be
+            // deserialised; the defaults would reject big exports.
+            JavaScriptSerializer = new JavaScriptSerializer { MaxJsonLength = int.MaxValue, RecursionLimit = 100 };
+        }
+
+        /// <summary>
+        /// Covert the the SPRoleAssignment collection
+        /// to ScopePermission class instance.
+        /// </summary>
+        /// <param name="roleAssigns">The SPRoleAssignment collection.</param>
+        /// <param name="siteId">The site id.</param>
+        /// <param name="web">The web.</param>
+        /// <param name="scopeType">Scope type.</param>
+        /// <returns>
+        /// The ScopePermission instance.
+        /// </returns>
+        protected ScopePermissionPersistance GetScopePermissionPersistance(SPRoleAssignmentCollection roleAssigns, Guid siteId, SPWeb web, ScopeType scopeType)
+        {
+            // Returns a persistance object with an empty ACL collection, never null, even when
+            // there are no assignments.
+            ScopePermissionPersistance scopePermissionPersistance = new ScopePermissionPersistance();
+            Collection<ACLPersistance> collection = new Collection<ACLPersistance>();
+            scopePermissionPersistance.ACLs = collection;
+            scopePermissionPersistance.ScopeType = scopeType;
+            scopePermissionPersistance.SiteId = siteId;
+            if (roleAssigns.Count > 0)
+            {
+                foreach (SPRoleAssignment assignment in roleAssigns)
+                {
+                    ACLPersistance item = new ACLPersistance();
+                    UserTokenPersistance persistance2 = new UserTokenPersistance();
+                    Collection<PermissionLevelPersistance> collection3 = new Collection<PermissionLevelPersistance>();
+                    SPUser user = null;
+                    int id = -1;
+                    string str = string.Empty;
+                    bool flag = false;
+                    SPRoleDefinitionBindingCollection roleDefinitionBindings = assignment.RoleDefinitionBindings;
+                    foreach (SPRoleDefinition definition in roleDefinitionBindings)
+                    {
+                        PermissionLevelPersistance p = new PermissionLevelPersistance();
+                        p.Id = definition.Id;
+                        p.Name = definition.Name;
+                        p.Permissions = definition.BasePermissions;
+                        collection3.Add(p);
+                    }
+                    // The member's string form is its group name or login name, and it is used
+                    // both for group matching and for EnsureUser.
+                    str = assignment.Member.ToString();
+                    // Members that match a web group are stored by group id with no Sid; every
+                    // other member is resolved to a user.
+                    flag = this.IsGroupOrUser(str, web, out id);
+                    if (flag)
+                    {
+                        persistance2.GroupId = id;
+                        persistance2.Sid = string.Empty;
+                        persistance2.LoginName = str;
+                        persistance2.Type = UserType.SPGroup;
+                    }
+                    else
+                    {
+                        // EnsureUser can add the principal to the web's user list if it is not
+                        // there yet, and throws if the login cannot be resolved.
+                        user = web.EnsureUser(str);
+                        // For users and domain groups the id stays -1, because IsGroupOrUser sets
+                        // it only for a match.
+                        persistance2.GroupId = id;
+                        persistance2.Sid = user.Sid;
+                        persistance2.LoginName = user.LoginName;
+                        if (user.IsDomainGroup)
+                        {
+                            persistance2.Type = UserType.DomainGroup;
+                        }
+                        else
+                        {
+                            persistance2.Type = UserType.DomainUser;
+                        }
+                    }
+                    item.UserToken = persistance2;
+                    item.PermissionLevels = collection3;
+                    collection.Add(item);
+                }
+            }
+            return scopePermissionPersistance;
+        }
+
+        /// <summary>
+        /// Determines whether [is group or user] [the specified member name].
+        /// </summary>
+        /// <param name="memberName">Name of the member.</param>
+        /// <param name="web">The web.</param>
+        /// <param name="groupId">The group id.</param>
+        /// <returns>
+        /// <c>true</c> if [is group or user] [the specified member name]; otherwise, <c>false</c>.
+        /// </returns>
+        private bool IsGroupOrUser(string memberName, SPWeb web, out int groupId)
+        {
+            bool flag = false;
+            groupId = -1;
+            foreach (SPGroup group in web.Groups)
+            {
+                // This is a substring match, not an equality check. A member named "Team" matches
+                // a group named "Team Owners", and the first such group in the collection wins.
+                if (group.Name.Contains(memberName))
+                {
+                    flag = true;
+                    groupId = group.ID;
+                    break;
+                }
+            }
+            return flag;
+        }
+
+        public abstract ScopePermissionPersistance HandleRequest(PermissionSetHandlerContext permissionSetHandlerContext);
+
+        public IPermissionSetHandler Successor { get; set; }
+
+        protected JavaScriptSerializer JavaScriptSerializer { get; set; }
+    }
+}

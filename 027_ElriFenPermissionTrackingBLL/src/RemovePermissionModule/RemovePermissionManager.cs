@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web.Script.Serialization;
+using Microsoft.SharePoint.Administration;
+using ElriFen.Core.Aop.WrapAttribute;
+using ElriFen.EnterpriseSolution.DAL.Entities.OperationLogModule;
+using ElriFen.EnterpriseSolution.DAL.Entities.PermissionModule;
+using ElriFen.EnterpriseSolution.DAL.Policies;
+using ElriFen.PermissionTracking.BLL.ChangeInheritanceModule;
+using ElriFen.PermissionTracking.BLL.ItemRowAdapterModule;
+using ElriFen.PermissionTracking.BLL.Resources;
+using ElriFen.PermissionTracking.SystemInterface.ChangeInheritanceModule;
+using ElriFen.PermissionTracking.SystemInterface.PrincipalModule;
+using ElriFen.PermissionTracking.SystemInterface.RemovePermissionModule;
+using ElriFen.SharePoint.Aop.WrapAttribute;
+
+namespace ElriFen.PermissionTracking.BLL.RemovePermissionModule
+{
+    /// <summary>
+    /// Removes permissions for the selected items and records them under one operation log entry.
+    /// </summary>
+    public class RemovePermissionManager : IRemovePermissionManager
+    {
+        private JavaScriptSerializer Serializer { get; set; }
+
+        public RemovePermissionManager()
+        {
+            Serializer = new JavaScriptSerializer();
+        }
+
+        [ElevatePrivilege]
+        [LogExceptionAttribute]
+        [NotThrowExceptionAttribute]
+        [SPDoesNotCatchAccessDeniedException]
+        public int RemoveUserPermission(string selectedItemJson, bool removeGroup, bool removeDirectly, List<PrincipalProfile> principalProfiles, string sid)
+        {
+            // The JSON must be an array of objects; each element becomes a dictionary for
+            // ItemRowAdapter.
+            var selectedItems = Serializer.Deserialize<List<object>>(selectedItemJson);
+
+            var user = UserProfile.GetUserProfileBySid(sid);
+
+            // Inheritance is changed first so that later removals act on each scope's own
+            // permissions.
+            if (removeDirectly)
+            {
+                var changeInheritanceManager = new ChangeInheritanceManager();
+                changeInheritanceManager.ChangeInheritance(selectedItems, true, sid);
+
+            }
+
+            var logInfo = new OperationLogInfo
+            {
+                OperationLogType = OperationLogType.DeletePermission,
+                ActionName = DomainResource.Log_RemovePermission_ActionName,
+                Created = DateTime.UtcNow,
+                Operator = user == null ? string.Empty : user.Name
+            };
+
+            // The log is saved before the handlers run, so its Id exists for entries they write.
+            logInfo.Save();
+            // Group removal is requested only for the first item; groups live at site level, so
+            // one removal covers every item.
+            var groupRemoved = removeGroup;
+            foreach (var removePermissionContext in selectedItems.Select(item => new RemovePermissionContext(new ItemRowAdapter(item as Dictionary<string, object>).ItemRow, groupRemoved, removeDirectly, principalProfiles, logInfo)))
+            {
+                RemovePermissionHandlerGenerator.GenerateRemovePermissionHandler().HandleRequest(removePermissionContext);
+                groupRemoved = false;
+            }
+            // The returned log id lets the caller fetch the results of this run.
+            return logInfo.Id;
+        }
+
+
+    }
+}

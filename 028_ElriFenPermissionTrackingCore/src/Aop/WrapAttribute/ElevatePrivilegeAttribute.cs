@@ -1,0 +1,10 @@
+using System;
+
+namespace ElriFen.PermissionTracking.Core.Aop.WrapAttribute
+{
+    //no use now and the attribute support selectivly wrap proxy.
+    [AttributeUsage(AttributeTargets.Method)]
+    public class ElevatePrivilegeAttribute : Attribute
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using ElriFen.Common;
+using ElriFen.Common.Util;
+using ElriFen.SharePoint.Util;
+
+namespace ElriFen.SharePoint
+{
+    public static class TryCatch2
+    {
+        public static void Run(TryCatch.CodeToRun codeToRun)
+        {
+            TryCatch.Run(codeToRun, ex => { try { TraceUtil.GetTraceUtility().WriteTrace(ex); } catch (Exception) { } });
+        }
+        public static void Run(TryCatch.CodeToRun codeToRun, TryCatch.CatchCode catchCode)
+        {
+            TryCatch.Run(codeToRun, ex => { try { TraceUtil.GetTraceUtility().WriteTrace(ex); } catch (Exception) { } catchCode(ex); });
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using Microsoft.SharePoint.WorkflowActions;
+using System.Workflow.ComponentModel;
+using ElriFen.Workflow.Model.ActivitiesData;
+using ElriFen.SharePoint.WebControls;
+using Microsoft.SharePoint.Workflow;
+using Microsoft.SharePoint;
+using ElriFen.SharePoint;
+using ElriFen.Workflow.Model.Actions;
+using ElriFen.Workflow.Common;
+using ElriFen.Workflow.Designer;
+using ElriFen.SharePoint.ExpressionParser;
+using ElriFen.Common.Caching;
+using ElriFen.Workflow.Runtime;
+using ElriFen.Workflow.Model.Runtime;
+using System.Workflow.Activities;
+using Microsoft.SharePoint.Taxonomy;
+
+namespace ElriFen.Workflow.Model.Activities
+{
+    /// <summary>
+    /// Editor mode: Basic or Advanced.
+    /// </summary>
+    public enum EditorType
+    {
+        Basic,
+        Advanced
+    }
+}
