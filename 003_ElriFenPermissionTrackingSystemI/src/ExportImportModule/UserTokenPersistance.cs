@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using System.Xml.Schema;
 using ElriFen.PermissionTracking.SystemInterface.PrincipalModule;
 using ElriFen.PermissionTracking.SystemInterface.ScopeModule;
-using ElriFen.PermissionTracking.SystemInterface.ImportExportModule;
 
 namespace ElriFen.PermissionTracking.SystemInterface.ExportImportModule
 {

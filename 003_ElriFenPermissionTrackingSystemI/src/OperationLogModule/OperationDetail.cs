@@ -1,4 +1,3 @@
-using ElriFen.PermissionTracking.SystemInterface.Common;
 
 namespace ElriFen.PermissionTracking.SystemInterface.OperationLogModule
 {

@@ -1,7 +1,6 @@
 using System;
 using ElriFen.PermissionTracking.SystemInterface.PermissionLevelModule;
 using Microsoft.SharePoint;
-using ElriFen.PermissionTracking.SystemInterface.ActionStatusModule;
 using ElriFen.PermissionTracking.SystemInterface.SearchModule;
 using ElriFen.PermissionTracking.SystemInterface.PrincipalModule;
 using ElriFen.PermissionTracking.SystemInterface.ScopeModule;

@@ -38,6 +38,7 @@ namespace ElriFen.PermissionTracking.SystemInterface.SearchModule
     public enum GrantPermissionType
     { 
         Directly,
-        Group
+        Group,
+        User = Directly
     }
 }
