@@ -1,3 +1,5 @@
+using ElriFen.Core.Aop.DependencyInjection;
+
 namespace ElriFen.PermissionTracking.Core.Log
 {
     /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using Microsoft.SharePoint.Administration;
+using ElriFen.Core.Aop.DependencyInjection;
 using ElriFen.SharePoint;
 using ElriFen.SharePoint.Logging;
 

@@ -1,4 +1,5 @@
 using Microsoft.SharePoint.Administration;
+using ElriFen.Core.Aop.DependencyInjection;
 
 namespace ElriFen.PermissionTracking.Core.Log
 {

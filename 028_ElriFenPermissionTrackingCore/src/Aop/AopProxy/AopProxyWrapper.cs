@@ -4,7 +4,7 @@ using Spring.Aop;
 using Spring.Aop.Framework;
 using ElriFen.PermissionTracking.Core.Aop.Interceptor;
 using ElriFen.PermissionTracking.Core.Exceptions;
-using ElriFen.PermissionTracking.Core.Log;
+using ElriFen.Core.Aop.DependencyInjection;
 
 namespace ElriFen.PermissionTracking.Core.Aop.AopProxy
 {

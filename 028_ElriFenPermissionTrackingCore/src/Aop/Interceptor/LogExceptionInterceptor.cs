@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using AopAlliance.Intercept;
 using ElriFen.PermissionTracking.Core.Exceptions;
-using ElriFen.PermissionTracking.Core.Log;
+using ElriFen.Core.Aop.DependencyInjection;
 
 namespace ElriFen.PermissionTracking.Core.Aop.Interceptor
 {
