@@ -1,6 +1,6 @@
 namespace ElriFen.PermissionTracking.BLL.OperationLogModule
 {
-    using Core.Aop.WrapAttribute;
+    using ElriFen.Core.Aop.WrapAttribute;
     
     using SharePoint.Aop.WrapAttribute;
     using ElriFen.EnterpriseSolution.DAL.Entities.OperationLogModule;

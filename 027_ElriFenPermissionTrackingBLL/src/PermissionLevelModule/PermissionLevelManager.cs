@@ -1,6 +1,6 @@
 namespace ElriFen.PermissionTracking.BLL.PermissionLevelModule
 {
-    using Core.Aop.WrapAttribute;
+    using ElriFen.Core.Aop.WrapAttribute;
     
     using SharePoint.Aop.WrapAttribute;
     using ElriFen.PermissionTracking.SystemInterface.PermissionLevelModule;
