@@ -1,0 +1,186 @@
+// Stand-in for Microsoft.SharePoint.Administration.SPFarm, which no registry serves: the in-memory farm and its file.
+//
+// The farm file (XML). Element and attribute names; every Id/ID is a GUID unless said otherwise.
+// <Farm Id DefaultUser BuildVersion>                     DefaultUser: login name used when no request user is known
+//   <Properties><Property Key Value/>...</Properties>     property bag (also on WebApplication, Site, Web, List, Item)
+//   <WebApplication Id Name Url>                         Url: "http://host:port/"
+//     <AlternateUrl Url Zone/>...                        other URLs of the same web application (Zone: SPUrlZone name)
+//     <Site Id Url>                                      site collection; Url: server-relative ("/", "/sites/x")
+//       <Web Id Url Title Description Language Locale TimeZone CalendarType Time24 UIVersion WebTemplate Created>
+//                                                        root web (Url: server-relative); sub webs nest as <Web> children
+//         <Properties>, <Fields>, <ContentTypes>         site columns and content types of the web
+//         <Folder Name> <Folder>... <File .../> </Folder> folders of the web that are not lists
+//         <List Id Title Url BaseTemplate BaseType Description Hidden EnableVersioning EnableMinorVersions
+//               EnableModeration EnableAttachments ForceCheckout ContentTypesEnabled NextId Created>
+//                                                        Url: web-relative ("Lists/Tasks", "Shared Documents")
+//           <Fields><Field ID Name StaticName DisplayName Type Required Hidden ReadOnly Group Description
+//                   List ShowField Mult Format UserSelectionMode ...>  SharePoint field schema, with children
+//                   <CHOICES><CHOICE/></CHOICES>, <Default>, <Formula> as in SchemaXml
+//           <ContentTypes><ContentType ID Name Group Description Hidden ReadOnly>
+//                            <FieldRefs><FieldRef ID Name/></FieldRefs></ContentType></ContentTypes>
+//           <Views><View ID DisplayName Url DefaultView Hidden PersonalView Type>
+//                    <ViewFields><FieldRef Name/></ViewFields><Query>CAML</Query><RowLimit>n</RowLimit></View></Views>
+//           <Items><Item ID UniqueId FSObjType Folder Name>  ID: integer; FSObjType 0 item/file, 1 folder;
+//                                                        Folder: list-relative folder holding it ("" = root); Name: leaf
+//               <Value Name>text</Value>...              field values by internal name, in SharePoint's string forms:
+//                                                        lookups "1;#Title", multi ";#a;#b;#", dates ISO 8601 (UTC),
+//                                                        numbers invariant, booleans "1"/"0", URLs "url, text"
+//               <Version Label Created CreatedBy><Value Name/>...</Version>   earlier versions of the values
+//               <Attachment Name>base64</Attachment>
+//               <File Name CheckedOutBy CheckOutType Level MajorVersion MinorVersion>
+//                 <Content>base64</Content>
+//                 <FileVersion Label Created CreatedBy CheckInComment><Content>base64</Content></FileVersion>
+//               </File></Item></Items></List>
+// Other areas add their own child elements on these elements (users, groups, role definitions and assignments,
+// features, event receivers), through the internal Xml property of each object.
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace Microsoft.SharePoint.Administration
+{
+    public partial class SPFarm
+    {
+        private static SPFarm local;
+        private static readonly object sync = new object();
+
+        internal XDocument Document { get; private set; }
+        internal XElement Xml { get { return Document.Root; } }
+        internal string FilePath { get; private set; }
+
+        private SPFarm(XDocument document, string path)
+        {
+            Document = document;
+            FilePath = path;
+        }
+
+        /// <summary>Loads the farm file at path (an empty farm if it does not exist) and makes it the local farm.</summary>
+        public static SPFarm Open(string path)
+        {
+            XDocument document;
+            if (!string.IsNullOrEmpty(path) && File.Exists(path))
+                document = XDocument.Load(path);
+            else
+                document = new XDocument(new XElement("Farm", new XAttribute("Id", Guid.NewGuid())));
+            if (document.Root.Attribute("Id") == null)
+                document.Root.SetAttributeValue("Id", Guid.NewGuid());
+            var farm = new SPFarm(document, path);
+            lock (sync)
+                local = farm;
+            return farm;
+        }
+
+        public static SPFarm Local
+        {
+            get
+            {
+                lock (sync)
+                {
+                    if (local == null)
+                    {
+                        string path = Environment.GetEnvironmentVariable("SHAREPOINT_FARM");
+                        XDocument document = !string.IsNullOrEmpty(path) && File.Exists(path)
+                            ? XDocument.Load(path)
+                            : new XDocument(new XElement("Farm", new XAttribute("Id", Guid.NewGuid())));
+                        local = new SPFarm(document, path);
+                    }
+                    return local;
+                }
+            }
+        }
+
+        public Guid Id { get { return SPXml.GetGuid(Xml, "Id"); } }
+
+        public string DefaultUser
+        {
+            get { return (string)Xml.Attribute("DefaultUser"); }
+            set { Xml.SetAttributeValue("DefaultUser", value); }
+        }
+
+        public Version BuildVersion
+        {
+            get { return new Version((string)Xml.Attribute("BuildVersion") ?? "14.0.0.0"); }
+        }
+
+        public SPWebApplicationCollection WebApplications
+        {
+            get { return new SPWebApplicationCollection(this); }
+        }
+
+        public Hashtable Properties
+        {
+            get { return new SPXmlHashtable(Xml); }
+        }
+
+        public void SetProperty(object key, object value)
+        {
+            SPXml.SetProperty(Xml, Convert.ToString(key), value == null ? null : Convert.ToString(value));
+        }
+
+        public object GetProperty(object key)
+        {
+            return SPXml.GetProperty(Xml, Convert.ToString(key));
+        }
+
+        public string GetPropertyString(object key)
+        {
+            return SPXml.GetProperty(Xml, Convert.ToString(key));
+        }
+
+        public bool ExistProperty(object key)
+        {
+            return SPXml.GetProperty(Xml, Convert.ToString(key)) != null;
+        }
+
+        public void RemoveProperty(object key)
+        {
+            SPXml.SetProperty(Xml, Convert.ToString(key), null);
+        }
+
+        public void Update()
+        {
+            Save();
+        }
+
+        /// <summary>Writes the farm back to its file (nothing to write for a farm without a file).</summary>
+        public void Save()
+        {
+            if (string.IsNullOrEmpty(FilePath))
+                return;
+            lock (Document)
+            {
+                string temp = FilePath + ".tmp";
+                Document.Save(temp);
+                if (File.Exists(FilePath))
+                    File.Delete(FilePath);
+                File.Move(temp, FilePath);
+            }
+        }
+
+        internal SPWebApplication FindWebApplication(Uri uri)
+        {
+            foreach (XElement app in Xml.Elements("WebApplication"))
+            {
+                var urls = new[] { (string)app.Attribute("Url") }
+                    .Concat(app.Elements("AlternateUrl").Select(a => (string)a.Attribute("Url")));
+                foreach (string url in urls)
+                {
+                    Uri candidate;
+                    if (Uri.TryCreate(url, UriKind.Absolute, out candidate)
+                        && string.Equals(candidate.Scheme, uri.Scheme, StringComparison.OrdinalIgnoreCase)
+                        && string.Equals(candidate.Host, uri.Host, StringComparison.OrdinalIgnoreCase)
+                        && candidate.Port == uri.Port)
+                        return new SPWebApplication(this, app, url);
+                }
+            }
+            return null;
+        }
+
+        internal XElement FindSiteElement(Guid id)
+        {
+            return Xml.Elements("WebApplication").Elements("Site").FirstOrDefault(s => SPXml.GetGuid(s, "Id") == id);
+        }
+    }
+}

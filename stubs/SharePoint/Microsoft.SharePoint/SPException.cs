@@ -1,0 +1,26 @@
+// Stand-in for Microsoft.SharePoint.SPException, which no registry serves.
+using System;
+using System.Runtime.Serialization;
+
+namespace Microsoft.SharePoint
+{
+    [Serializable]
+    public partial class SPException : Exception
+    {
+        public SPException()
+        {
+        }
+
+        public SPException(string message) : base(message)
+        {
+        }
+
+        public SPException(string message, Exception innerException) : base(message, innerException)
+        {
+        }
+
+        protected SPException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+}

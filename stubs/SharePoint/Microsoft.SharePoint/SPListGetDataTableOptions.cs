@@ -1,0 +1,8 @@
+// Stand-in for Microsoft.SharePoint.SPListGetDataTableOptions, which no registry serves.
+using System;
+
+namespace Microsoft.SharePoint
+{
+    [Flags]
+    public enum SPListGetDataTableOptions { None = 0, UseBooleanDataType = 1, UseCalculatedDataType = 2, RetrieveLookupIdsOnly = 4 }
+}

@@ -1,0 +1,8 @@
+// Stand-in for Microsoft.SharePoint.SPOpenBinaryOptions, which no registry serves.
+using System;
+
+namespace Microsoft.SharePoint
+{
+    [Flags]
+    public enum SPOpenBinaryOptions { None = 0, SkipVirusScan = 1 }
+}
