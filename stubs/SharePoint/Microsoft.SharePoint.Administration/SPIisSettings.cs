@@ -17,7 +17,7 @@ namespace Microsoft.SharePoint.Administration
 
         public List<SPServerBinding> ServerBindings
         {
-            get { return new List<SPServerBinding> { new SPServerBinding(url.Uri.Host, url.Uri.Port) }; }
+            get { return new List<SPServerBinding> { new SPServerBinding(url.Uri.Port) }; }
         }
     }
 }

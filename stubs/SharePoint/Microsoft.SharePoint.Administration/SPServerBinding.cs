@@ -3,13 +3,10 @@ namespace Microsoft.SharePoint.Administration
 {
     public partial class SPServerBinding
     {
-        internal SPServerBinding(string hostHeader, int port)
+        internal SPServerBinding(int port)
         {
-            HostHeader = hostHeader;
             Port = port;
         }
-
-        public string HostHeader { get; private set; }
 
         public int Port { get; private set; }
     }

@@ -49,11 +49,6 @@ namespace Microsoft.SharePoint
                 SPFarm.Local.Save();
         }
 
-        public void Recycle(string leafName)
-        {
-            Delete(leafName);
-        }
-
         internal XElement Find(string leafName)
         {
             return item.Element.Elements("Attachment").FirstOrDefault(a => string.Equals(SPXml.Get(a, "Name"), leafName, StringComparison.OrdinalIgnoreCase));

@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.SharePoint.SPBaseType, which no registry serves.
 namespace Microsoft.SharePoint
 {
-    public enum SPBaseType { UnspecifiedBaseType = -1, GenericList = 0, DocumentLibrary = 1, Unused = 2, DiscussionBoard = 3, Survey = 4, Issue = 5 }
+    public enum SPBaseType { GenericList = 0, DocumentLibrary = 1, Survey = 4, Issue = 5 }
 }

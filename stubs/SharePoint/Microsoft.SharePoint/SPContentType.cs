@@ -81,18 +81,6 @@ namespace Microsoft.SharePoint
             set { Xml.SetAttributeValue("DisplayFormUrl", value); }
         }
 
-        public string EditFormUrl
-        {
-            get { return SPXml.Get(Xml, "EditFormUrl", string.Empty); }
-            set { Xml.SetAttributeValue("EditFormUrl", value); }
-        }
-
-        public string NewFormUrl
-        {
-            get { return SPXml.Get(Xml, "NewFormUrl", string.Empty); }
-            set { Xml.SetAttributeValue("NewFormUrl", value); }
-        }
-
         public SPContentType Parent
         {
             get

@@ -74,13 +74,6 @@ namespace Microsoft.SharePoint
             return Wrap(xml);
         }
 
-        public void Delete(SPContentTypeId id)
-        {
-            SPContentType type = this[id];
-            if (type != null)
-                type.Delete();
-        }
-
         public override IEnumerator GetEnumerator()
         {
             return Elements.Select(Wrap).ToList().GetEnumerator();

@@ -33,11 +33,6 @@ namespace Microsoft.SharePoint
             return id != null && parent.id != null && id.StartsWith(parent.id, StringComparison.OrdinalIgnoreCase);
         }
 
-        public bool IsParentOf(SPContentTypeId child)
-        {
-            return child.IsChildOf(this);
-        }
-
         public int CompareTo(object obj)
         {
             return string.Compare(id, obj is SPContentTypeId ? ((SPContentTypeId)obj).id : null, StringComparison.OrdinalIgnoreCase);

@@ -9,9 +9,5 @@ namespace Microsoft.SharePoint
         {
         }
 
-        public string DocumentTemplateUrl
-        {
-            get { return SPXml.Get(Xml, "DocumentTemplateUrl", string.Empty); }
-        }
     }
 }

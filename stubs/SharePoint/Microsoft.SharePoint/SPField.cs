@@ -201,12 +201,6 @@ namespace Microsoft.SharePoint
             set { SPXml.SetBool(Xml, "EnforceUniqueValues", value); }
         }
 
-        public bool Indexed
-        {
-            get { return SPXml.GetBool(Xml, "Indexed"); }
-            set { SPXml.SetBool(Xml, "Indexed", value); }
-        }
-
         public bool Sealed
         {
             get { return SPXml.GetBool(Xml, "Sealed"); }
@@ -313,16 +307,6 @@ namespace Microsoft.SharePoint
             return property == null ? null : (string)property.Element("Value");
         }
 
-        public void SetCustomProperty(string propertyName, object propertyValue)
-        {
-            XElement properties = SPXml.Child(SPXml.Child(Xml, "Customization"), "ArrayOfProperty");
-            XElement property = properties.Elements("Property").FirstOrDefault(p => (string)p.Element("Name") == propertyName);
-            if (property != null)
-                property.Remove();
-            properties.Add(new XElement("Property", new XElement("Name", propertyName),
-                new XElement("Value", Convert.ToString(propertyValue, CultureInfo.InvariantCulture))));
-        }
-
         /// <summary>The value object of a stored text (lookup, user, URL and multi-choice columns make value classes).</summary>
         public virtual object GetFieldValue(string value)
         {
@@ -342,11 +326,6 @@ namespace Microsoft.SharePoint
         public virtual string GetFieldValueAsHtml(object value)
         {
             return HttpUtility.HtmlEncode(GetFieldValueAsText(value));
-        }
-
-        public virtual string GetValidatedString(object value)
-        {
-            return ToStored(value);
         }
 
         /// <summary>Turns the stored text of the column into the value the item's indexer gives.</summary>

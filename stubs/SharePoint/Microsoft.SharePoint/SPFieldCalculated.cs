@@ -13,12 +13,6 @@ namespace Microsoft.SharePoint
 
         internal SPFieldCalculated(SPFieldCollection fields, XElement xml) : base(fields, xml) { }
 
-        public string Formula
-        {
-            get { XElement formula = Xml.Element("Formula"); return formula == null ? string.Empty : formula.Value; }
-            set { SPXml.Child(Xml, "Formula").Value = value ?? string.Empty; }
-        }
-
         /// <summary>The type of the result (attribute ResultType).</summary>
         public SPFieldType OutputType
         {

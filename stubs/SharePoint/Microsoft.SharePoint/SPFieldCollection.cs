@@ -176,17 +176,6 @@ namespace Microsoft.SharePoint
             return AddElement(field.Xml, SPAddFieldOptions.Default);
         }
 
-        public string AddDependentLookup(string displayName, Guid primaryLookupFieldId)
-        {
-            var primary = (SPFieldLookup)this[primaryLookupFieldId];
-            var field = new SPFieldLookup(this, displayName);
-            field.LookupList = primary.LookupList;
-            field.LookupWebId = primary.LookupWebId;
-            field.PrimaryFieldId = primaryLookupFieldId.ToString("B");
-            field.ReadOnlyField = true;
-            return AddElement(field.Xml, SPAddFieldOptions.Default);
-        }
-
         /// <summary>A new column of the type, not added yet (SPFieldCollection.Add stores it).</summary>
         public SPField CreateNewField(string typeName, string displayName)
         {

@@ -30,12 +30,6 @@ namespace Microsoft.SharePoint
             set { Xml.SetAttributeValue("RichTextMode", value.ToString()); }
         }
 
-        public int NumberOfLines
-        {
-            get { return SPXml.GetInt(Xml, "NumLines", 6); }
-            set { Xml.SetAttributeValue("NumLines", value); }
-        }
-
         public bool AppendOnly
         {
             get { return SPXml.GetBool(Xml, "AppendOnly"); }

@@ -15,18 +15,6 @@ namespace Microsoft.SharePoint
 
         public override Type FieldValueType { get { return typeof(double); } }
 
-        public double MinimumValue
-        {
-            get { return ParseNumber(SPXml.Get(Xml, "Min")) ?? double.MinValue; }
-            set { Xml.SetAttributeValue("Min", value.ToString(CultureInfo.InvariantCulture)); }
-        }
-
-        public double MaximumValue
-        {
-            get { return ParseNumber(SPXml.Get(Xml, "Max")) ?? double.MaxValue; }
-            set { Xml.SetAttributeValue("Max", value.ToString(CultureInfo.InvariantCulture)); }
-        }
-
         public bool ShowAsPercentage
         {
             get { return SPXml.GetBool(Xml, "Percentage"); }

@@ -24,12 +24,6 @@ namespace Microsoft.SharePoint
             set { Xml.SetAttributeValue("UserSelectionScope", value); }
         }
 
-        public bool Presence
-        {
-            get { return SPXml.GetBool(Xml, "Presence"); }
-            set { SPXml.SetBool(Xml, "Presence", value); }
-        }
-
         public override object GetFieldValue(string value)
         {
             if (string.IsNullOrEmpty(value))

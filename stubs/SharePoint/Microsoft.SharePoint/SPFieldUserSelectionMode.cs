@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.SharePoint.SPFieldUserSelectionMode, which no registry serves.
 namespace Microsoft.SharePoint
 {
-    public enum SPFieldUserSelectionMode { PeopleOnly = 0, PeopleAndGroups = 1, GroupsOnly = 2 }
+    public enum SPFieldUserSelectionMode { PeopleOnly = 0, PeopleAndGroups = 1 }
 }

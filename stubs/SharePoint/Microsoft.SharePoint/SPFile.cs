@@ -15,7 +15,7 @@ namespace Microsoft.SharePoint
     {
         public enum SPCheckOutType { Online = 0, Offline = 1, None = 2 }
 
-        public enum SPCheckOutStatus { None = 0, ShortTerm = 1, LongTerm = 2, LongTermOffline = 3, Exclusive = 4 }
+        public enum SPCheckOutStatus { None = 0, Exclusive = 4 }
 
         private readonly XElement item;
         private readonly XElement attachment;
@@ -148,10 +148,6 @@ namespace Microsoft.SharePoint
             get { return item != null && attachment == null ? new SPListItem(List, item) : null; }
         }
 
-        public SPListItem ListItemAllFields { get { return Item; } }
-
-        public bool InDocumentLibrary { get { return Item != null; } }
-
         public SPFolder ParentFolder
         {
             get
@@ -173,16 +169,6 @@ namespace Microsoft.SharePoint
                 string extension = Path.GetExtension(Name).TrimStart('.').ToLowerInvariant();
                 return "/_layouts/images/ic" + (extension.Length == 0 ? "gen" : extension) + ".gif";
             }
-        }
-
-        public DateTime TimeCreated
-        {
-            get { return (item != null ? SPFieldDateTime.ParseDate(SPListItem.Stored(item, "Created")) : null) ?? DateTime.MinValue; }
-        }
-
-        public DateTime TimeLastModified
-        {
-            get { return (item != null ? SPFieldDateTime.ParseDate(SPListItem.Stored(item, "Modified")) : null) ?? TimeCreated; }
         }
 
         public Hashtable Properties
@@ -227,13 +213,6 @@ namespace Microsoft.SharePoint
             else
                 SPXml.Child(Xml, "Content").Value = Convert.ToBase64String(file);
             SPFarm.Local.Save();
-        }
-
-        public void SaveBinary(Stream file)
-        {
-            var buffer = new MemoryStream();
-            file.CopyTo(buffer);
-            SaveBinary(buffer.ToArray());
         }
 
         public int MajorVersion
@@ -410,31 +389,6 @@ namespace Microsoft.SharePoint
             else
                 Xml.Remove();
             SPFarm.Local.Save();
-        }
-
-        /// <summary>Copies the file to a URL (server-relative or relative to the web) in a library or web folder.</summary>
-        public void CopyTo(string strNewUrl, bool bOverwrite)
-        {
-            string target = Web.ToServerRelative(strNewUrl);
-            int slash = target.LastIndexOf('/');
-            SPFolder folder = SPFolder.Find(Web, slash <= 0 ? "/" : target.Substring(0, slash));
-            folder.Files.Add(target.Substring(slash + 1), OpenBinary(), bOverwrite);
-        }
-
-        public void CopyTo(string strNewUrl)
-        {
-            CopyTo(strNewUrl, false);
-        }
-
-        public void MoveTo(string newUrl, bool bOverwrite)
-        {
-            CopyTo(newUrl, bOverwrite);
-            Delete();
-        }
-
-        public void MoveTo(string newUrl)
-        {
-            MoveTo(newUrl, false);
         }
 
         public override string ToString()

@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.SharePoint.SPFileSystemObjectType, which no registry serves.
 namespace Microsoft.SharePoint
 {
-    public enum SPFileSystemObjectType { Invalid = -1, File = 0, Folder = 1, Web = 2 }
+    public enum SPFileSystemObjectType { File = 0, Folder = 1 }
 }

@@ -29,8 +29,6 @@ namespace Microsoft.SharePoint
             }
         }
 
-        public bool IsCurrentVersion { get { return false; } }
-
         public string CheckInComment { get { return SPXml.Get(xml, "CheckInComment", string.Empty); } }
 
         public DateTime Created { get { return SPFieldDateTime.ParseDate(SPXml.Get(xml, "Created")) ?? DateTime.MinValue; } }
@@ -50,10 +48,5 @@ namespace Microsoft.SharePoint
             return new System.IO.MemoryStream(OpenBinary(), false);
         }
 
-        public void Delete()
-        {
-            xml.Remove();
-            Administration.SPFarm.Local.Save();
-        }
     }
 }

@@ -24,17 +24,6 @@ namespace Microsoft.SharePoint
 
         public SPFileVersion this[int index] { get { return All()[index]; } }
 
-        public SPFileVersion GetVersionFromLabel(string versionLabel)
-        {
-            return All().FirstOrDefault(v => v.VersionLabel == versionLabel);
-        }
-
-        public void DeleteAll()
-        {
-            foreach (SPFileVersion version in All())
-                version.Delete();
-        }
-
         public override IEnumerator GetEnumerator()
         {
             return All().GetEnumerator();

@@ -65,11 +65,6 @@ namespace Microsoft.SharePoint
             return SPFolder.ForWeb(folder.ParentWeb, created);
         }
 
-        public void Delete(string strUrl)
-        {
-            this[strUrl].Delete();
-        }
-
         public override IEnumerator GetEnumerator()
         {
             return All().GetEnumerator();

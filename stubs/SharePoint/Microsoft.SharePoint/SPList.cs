@@ -219,11 +219,6 @@ namespace Microsoft.SharePoint
             get { return Forms[PAGETYPE.PAGE_DISPLAYFORM].ServerRelativeUrl; }
         }
 
-        public string DefaultNewFormUrl
-        {
-            get { return Forms[PAGETYPE.PAGE_NEWFORM].ServerRelativeUrl; }
-        }
-
         public SPFormCollection Forms
         {
             get { return new SPFormCollection(this); }

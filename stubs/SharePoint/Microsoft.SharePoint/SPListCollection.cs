@@ -95,11 +95,6 @@ namespace Microsoft.SharePoint
             return id;
         }
 
-        public void Delete(Guid uniqueID)
-        {
-            GetList(uniqueID, false).Delete();
-        }
-
         public override IEnumerator GetEnumerator()
         {
             return All().GetEnumerator();

@@ -4,5 +4,5 @@ using System;
 namespace Microsoft.SharePoint
 {
     [Flags]
-    public enum SPListGetDataTableOptions { None = 0, UseBooleanDataType = 1, UseCalculatedDataType = 2, RetrieveLookupIdsOnly = 4 }
+    public enum SPListGetDataTableOptions { None = 0 }
 }

@@ -227,12 +227,6 @@ namespace Microsoft.SharePoint
             set { SetValue(Fields[index], value); }
         }
 
-        public object GetFormattedValue(string fieldName)
-        {
-            SPField field = FieldOf(fieldName);
-            return field.GetFieldValueAsText(GetValue(fieldName));
-        }
-
         private SPField FieldOf(string fieldName)
         {
             SPField field = Fields.Find(fieldName);

@@ -33,8 +33,6 @@ namespace Microsoft.SharePoint
             }
         }
 
-        public bool IsCurrentVersion { get { return version == null; } }
-
         public DateTime Created
         {
             get

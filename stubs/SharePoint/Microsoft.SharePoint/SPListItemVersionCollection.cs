@@ -32,11 +32,6 @@ namespace Microsoft.SharePoint
             return All().FirstOrDefault(v => v.VersionId == versionId);
         }
 
-        public SPListItemVersion GetVersionFromLabel(string versionLabel)
-        {
-            return All().FirstOrDefault(v => v.VersionLabel == versionLabel);
-        }
-
         public override IEnumerator GetEnumerator()
         {
             return All().GetEnumerator();

@@ -4,5 +4,5 @@ using System;
 namespace Microsoft.SharePoint
 {
     [Flags]
-    public enum SPOpenBinaryOptions { None = 0, SkipVirusScan = 1 }
+    public enum SPOpenBinaryOptions { None = 0 }
 }

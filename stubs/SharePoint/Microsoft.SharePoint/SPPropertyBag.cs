@@ -1,5 +1,9 @@
-// Stand-in for Microsoft.SharePoint.SPPropertyBag, which no registry serves: a web's property bag over the farm file.
+// Stand-in for Microsoft.SharePoint.SPPropertyBag, which no registry serves: a web's property bag over the farm file
+// (keys are case-insensitive, as in SharePoint); Update() writes the changes.
+using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Linq;
 using System.Xml.Linq;
 
 namespace Microsoft.SharePoint
@@ -7,6 +11,7 @@ namespace Microsoft.SharePoint
     public partial class SPPropertyBag : StringDictionary
     {
         private readonly XElement owner;
+        private readonly List<string> removed = new List<string>();
 
         internal SPPropertyBag(XElement owner)
         {
@@ -17,21 +22,32 @@ namespace Microsoft.SharePoint
                     base[(string)property.Attribute("Key")] = (string)property.Attribute("Value");
         }
 
-        public override string this[string key]
+        public override void Remove(string key)
         {
-            get { return base[key]; }
-            set { base[key] = value; }
+            base.Remove(key);
+            removed.Add(key);
         }
 
         /// <summary>Writes the bag's entries to the farm file and saves it.</summary>
         public void Update()
         {
             XElement bag = SPXml.Child(owner, "Properties");
-            foreach (XElement property in new System.Collections.Generic.List<XElement>(bag.Elements("Property")))
-                if (!ContainsKey((string)property.Attribute("Key")))
-                    property.Remove();
+            foreach (string key in removed)
+                bag.Elements("Property").Where(p => string.Equals((string)p.Attribute("Key"), key, StringComparison.OrdinalIgnoreCase)).Remove();
+            removed.Clear();
             foreach (string key in Keys)
-                SPXml.SetProperty(owner, key, base[key]);
+            {
+                XElement property = bag.Elements("Property").FirstOrDefault(p => string.Equals((string)p.Attribute("Key"), key, StringComparison.OrdinalIgnoreCase));
+                if (base[key] == null)
+                {
+                    if (property != null)
+                        property.Remove();
+                }
+                else if (property == null)
+                    bag.Add(new XElement("Property", new XAttribute("Key", key), new XAttribute("Value", base[key])));
+                else
+                    property.SetAttributeValue("Value", base[key]);
+            }
             Administration.SPFarm.Local.Save();
         }
     }

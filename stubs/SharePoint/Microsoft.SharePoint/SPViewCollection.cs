@@ -38,32 +38,6 @@ namespace Microsoft.SharePoint
             }
         }
 
-        /// <summary>Adds a view showing the columns, with the query's CAML (Where/OrderBy).</summary>
-        public SPView Add(string strViewName, StringCollection strCollViewFields, string strQuery, uint iRowLimit,
-            bool bPaged, bool bMakeViewDefault)
-        {
-            var view = new XElement("View",
-                new XAttribute("ID", Guid.NewGuid()),
-                new XAttribute("DisplayName", strViewName),
-                new XAttribute("Url", (list.BaseType == SPBaseType.DocumentLibrary ? "Forms/" : string.Empty) + strViewName + ".aspx"),
-                new XAttribute("Type", "HTML"),
-                new XElement("ViewFields", (strCollViewFields ?? new StringCollection()).Cast<string>().Select(f => new XElement("FieldRef", new XAttribute("Name", f)))),
-                XElement.Parse("<Query>" + (strQuery ?? string.Empty) + "</Query>"),
-                new XElement("RowLimit", new XAttribute("Paged", bPaged ? "TRUE" : "FALSE"), iRowLimit));
-            Owner.Add(view);
-            var created = new SPView(list, view);
-            if (bMakeViewDefault)
-                created.DefaultView = true;
-            SPFarm.Local.Save();
-            return created;
-        }
-
-        public void Delete(Guid viewId)
-        {
-            list.GetView(viewId).Xml.Remove();
-            SPFarm.Local.Save();
-        }
-
         public override IEnumerator GetEnumerator()
         {
             return Owner.Elements("View").Select(v => new SPView(list, v)).ToList().GetEnumerator();

@@ -54,13 +54,6 @@ namespace Microsoft.SharePoint
             Owner.RemoveNodes();
         }
 
-        public StringCollection ToStringCollection()
-        {
-            var names = new StringCollection();
-            names.AddRange(Owner.Elements("FieldRef").Select(f => SPXml.Get(f, "Name")).ToArray());
-            return names;
-        }
-
         public override IEnumerator GetEnumerator()
         {
             return Owner.Elements("FieldRef").Select(f => SPXml.Get(f, "Name")).ToList().GetEnumerator();

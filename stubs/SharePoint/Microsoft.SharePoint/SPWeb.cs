@@ -64,11 +64,6 @@ namespace Microsoft.SharePoint
             }
         }
 
-        public string WebTemplate
-        {
-            get { return SPXml.Get(Xml, "WebTemplate", "STS"); }
-        }
-
         public DateTime Created
         {
             get { return SPFieldDateTime.ParseDate(SPXml.Get(Xml, "Created")) ?? DateTime.MinValue; }
@@ -82,11 +77,6 @@ namespace Microsoft.SharePoint
         public SPWeb ParentWeb
         {
             get { return IsRootWeb ? null : new SPWeb(Site, Xml.Parent); }
-        }
-
-        public Guid ParentWebId
-        {
-            get { return IsRootWeb ? Guid.Empty : SPXml.GetGuid(Xml.Parent, "Id"); }
         }
 
         public SPWebCollection Webs
@@ -167,11 +157,6 @@ namespace Microsoft.SharePoint
         public object GetProperty(object key)
         {
             return SPXml.GetProperty(Xml, Convert.ToString(key));
-        }
-
-        public void DeleteProperty(object key)
-        {
-            SPXml.SetProperty(Xml, Convert.ToString(key), null);
         }
 
         public bool AllowUnsafeUpdates { get; set; }

@@ -55,35 +55,6 @@ namespace Microsoft.SharePoint
             get { return webs.Select(w => new SPWeb(site, w).Name).ToArray(); }
         }
 
-        /// <summary>Creates a sub web of the parent web (or of the root web).</summary>
-        public SPWeb Add(string strWebUrl, string strTitle, string strDescription, uint nLCID, string strWebTemplate,
-            bool useUniquePermissions, bool bConvertIfThere)
-        {
-            SPWeb owner = parent ?? site.RootWeb;
-            string url = SPXml.CombineUrl(owner.ServerRelativeUrl, strWebUrl);
-            var web = new XElement("Web",
-                new XAttribute("Id", Guid.NewGuid()),
-                new XAttribute("Url", url),
-                new XAttribute("Title", strTitle ?? string.Empty),
-                new XAttribute("Description", strDescription ?? string.Empty),
-                new XAttribute("Language", nLCID),
-                new XAttribute("WebTemplate", strWebTemplate ?? "STS"),
-                new XAttribute("Created", SPFieldDateTime.FormatStored(DateTime.Now)));
-            owner.Xml.Add(web);
-            SPFarm.Local.Save();
-            return new SPWeb(site, web);
-        }
-
-        public SPWeb Add(string strWebUrl)
-        {
-            return Add(strWebUrl, strWebUrl, string.Empty, 1033, "STS", false, false);
-        }
-
-        public void Delete(string strWebUrl)
-        {
-            this[strWebUrl].Delete();
-        }
-
         public override IEnumerator GetEnumerator()
         {
             return webs.Select(w => new SPWeb(site, w)).ToList().GetEnumerator();
