@@ -53,28 +53,9 @@ namespace Microsoft.SharePoint.Administration
             set { SPXml.SetBool(Xml, "RecycleBinEnabled", value); }
         }
 
-        public bool UseClaimsAuthentication
-        {
-            get { return SPXml.GetBool(Xml, "UseClaimsAuthentication"); }
-            set { SPXml.SetBool(Xml, "UseClaimsAuthentication", value); }
-        }
-
         public bool CurrentUserIgnoreThrottle()
         {
             return true;
-        }
-
-        /// <summary>The IIS settings of each zone of the web application, from its URLs.</summary>
-        public System.Collections.Generic.Dictionary<SPUrlZone, SPIisSettings> IisSettings
-        {
-            get
-            {
-                var settings = new System.Collections.Generic.Dictionary<SPUrlZone, SPIisSettings>();
-                foreach (SPAlternateUrl url in AlternateUrls)
-                    if (!settings.ContainsKey(url.UrlZone))
-                        settings[url.UrlZone] = new SPIisSettings(this, url);
-                return settings;
-            }
         }
 
         public SPSiteCollection Sites

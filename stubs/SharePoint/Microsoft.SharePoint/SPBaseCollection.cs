@@ -1,5 +1,4 @@
-// Stand-in for Microsoft.SharePoint.SPBaseCollection, which no registry serves: the base of the object model's
-// collections.
+// Stand-in for Microsoft.SharePoint.SPBaseCollection, which no registry serves: the base of the object model's collections.
 using System;
 using System.Collections;
 
@@ -17,8 +16,7 @@ namespace Microsoft.SharePoint
 
         public void CopyTo(Array array, int index)
         {
-            foreach (object item in this)
-                array.SetValue(item, index++);
+            foreach (object o in this) array.SetValue(o, index++);
         }
     }
 }

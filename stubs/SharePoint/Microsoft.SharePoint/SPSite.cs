@@ -157,12 +157,6 @@ namespace Microsoft.SharePoint
             set { Xml.SetAttributeValue("PortalName", value); }
         }
 
-        /// <summary>The content database the site collection is in (attribute ContentDatabase of the Site element).</summary>
-        public SPContentDatabase ContentDatabase
-        {
-            get { return new SPContentDatabase(this); }
-        }
-
         /// <summary>The custom list templates of the site collection (ListTemplate elements of the Site element).</summary>
         public SPListTemplateCollection GetCustomListTemplates(SPWeb web)
         {
