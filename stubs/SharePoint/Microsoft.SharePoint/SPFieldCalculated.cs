@@ -13,6 +13,13 @@ namespace Microsoft.SharePoint
 
         internal SPFieldCalculated(SPFieldCollection fields, XElement xml) : base(fields, xml) { }
 
+        /// <summary>The formula (see SPFormula for what is understood).</summary>
+        public string Formula
+        {
+            get { XElement formula = Xml.Element("Formula"); return formula == null ? string.Empty : formula.Value; }
+            set { SPXml.Child(Xml, "Formula").Value = value ?? string.Empty; }
+        }
+
         /// <summary>The type of the result (attribute ResultType).</summary>
         public SPFieldType OutputType
         {

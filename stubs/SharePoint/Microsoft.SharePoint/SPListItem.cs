@@ -349,6 +349,10 @@ namespace Microsoft.SharePoint
                         return file == null ? null : SPXml.Get(file, "CheckedOutBy");
                     }
             }
+            XElement calculated = ParentList.Xml.Elements("Fields").Elements("Field")
+                .FirstOrDefault(f => SPXml.Get(f, "Name") == name && SPXml.Get(f, "Type") == "Calculated" && f.Element("Formula") != null);
+            if (calculated != null)
+                return SPFormula.Evaluate(this, new SPFieldCalculated(Fields, calculated));
             string stored = Stored(Element, name);
             if (stored == null && name == "_ModerationStatus")
                 return "0";
