@@ -2,37 +2,54 @@
 //
 // The farm file (XML). Element and attribute names; every Id/ID is a GUID unless said otherwise.
 // <Farm Id DefaultUser BuildVersion>                     DefaultUser: login name used when no request user is known
-//   <Properties><Property Key Value/>...</Properties>     property bag (also on WebApplication, Site, Web, List, Item)
-//   <WebApplication Id Name Url>                         Url: "http://host:port/"
+//   <Properties><Property Key Value/>...</Properties>     property bag (also on WebApplication, Web, Folder, Item
+//                                                        and File: SPFarm.Properties, SPWeb.Properties/AllProperties,
+//                                                        SPListItem.Properties, SPFolder/SPFile.Properties)
+//   <WebApplication Id Name Url Administration RecycleBinEnabled>   Url: "http://host:port/"; Administration="TRUE"
+//                                                        for the central administration web application
 //     <AlternateUrl Url Zone/>...                        other URLs of the same web application (Zone: SPUrlZone name)
-//     <Site Id Url>                                      site collection; Url: server-relative ("/", "/sites/x")
-//       <Web Id Url Title Description Language Locale TimeZone CalendarType Time24 UIVersion WebTemplate Created>
-//                                                        root web (Url: server-relative); sub webs nest as <Web> children
-//         <Properties>, <Fields>, <ContentTypes>         site columns and content types of the web
-//         <Folder Name> <Folder>... <File .../> </Folder> folders of the web that are not lists
+//     <Site Id Url PortalName>                           site collection; Url: server-relative ("/", "/sites/x")
+//       <ListTemplate Name Type BaseType Hidden/>...     custom list templates (SPSite.GetCustomListTemplates)
+//       <Web Id Url Title Description Language Locale CurrencyLocale UIVersion Created
+//            TimeZone CalendarType AlternateCalendarType Time24 FirstDayOfWeek FirstWeekOfYear ShowWeeks
+//            WorkDays WorkDayStartHour WorkDayEndHour AdjustHijriDays>
+//                                                        root web (Url: server-relative); sub webs nest as <Web>
+//                                                        children; TimeZone: a .NET time zone id; Language/Locale: LCIDs
+//         <Properties>, <Fields>, <ContentTypes>         the web's property bag, site columns and content types
+//         <Folder Name UniqueId> <Folder>... <File Name UniqueId><Content>base64</Content></File> </Folder>
+//                                                        folders and files of the web that are not in lists
 //         <List Id Title Url BaseTemplate BaseType Description Hidden EnableVersioning EnableMinorVersions
-//               EnableModeration EnableAttachments ForceCheckout ContentTypesEnabled NextId Created>
-//                                                        Url: web-relative ("Lists/Tasks", "Shared Documents")
+//               EnableModeration EnableAttachments ForceCheckout ContentTypesEnabled DefaultItemOpen NextId Created
+//               LastItemDeletedDate RootFolderId>        Url: web-relative ("Lists/Tasks", "Shared Documents");
+//                                                        BaseTemplate: SPListTemplateType number; BaseType: SPBaseType
 //           <Fields><Field ID Name StaticName DisplayName Type Required Hidden ReadOnly Group Description
-//                   List ShowField Mult Format UserSelectionMode ...>  SharePoint field schema, with children
-//                   <CHOICES><CHOICE/></CHOICES>, <Default>, <Formula> as in SchemaXml
-//           <ContentTypes><ContentType ID Name Group Description Hidden ReadOnly>
+//                   EnforceUniqueValues List WebId ShowField Mult FieldRef Format UserSelectionMode ResultType
+//                   RichText RichTextMode Percentage Decimals ...>  SharePoint's field schema (SPField.SchemaXml),
+//                   children <CHOICES><CHOICE/></CHOICES>, <Default>, <Formula> (calculated columns are computed
+//                   from the formula when read), <Customization> (custom properties); custom field types are
+//                   classes named in the setup folder's TEMPLATE\XML\fldtypes*.xml, as in SharePoint
+//           <ContentTypes><ContentType ID Name Group Description Hidden ReadOnly Sealed DisplayFormUrl>
 //                            <FieldRefs><FieldRef ID Name/></FieldRefs></ContentType></ContentTypes>
-//           <Views><View ID DisplayName Url DefaultView Hidden PersonalView Type>
-//                    <ViewFields><FieldRef Name/></ViewFields><Query>CAML</Query><RowLimit>n</RowLimit></View></Views>
-//           <Items><Item ID UniqueId FSObjType Folder Name>  ID: integer; FSObjType 0 item/file, 1 folder;
-//                                                        Folder: list-relative folder holding it ("" = root); Name: leaf
+//           <Views><View ID DisplayName Url DefaultView Hidden PersonalView Type InlineEdit ToolbarTemplate>
+//                    <ViewFields><FieldRef Name/></ViewFields><Query>CAML</Query><RowLimit Paged>n</RowLimit></View>
+//           <Items><Item ID UniqueId FSObjType Folder Name ProgId>  ID: integer; FSObjType 0 item/file, 1 folder;
+//                                                        Folder: list-relative folder holding it ("" = root);
+//                                                        Name: leaf name (files, folders); ProgId: a folder's kind
 //               <Value Name>text</Value>...              field values by internal name, in SharePoint's string forms:
-//                                                        lookups "1;#Title", multi ";#a;#b;#", dates ISO 8601 (UTC),
-//                                                        numbers invariant, booleans "1"/"0", URLs "url, text"
+//                                                        lookups and users "1;#Title", multi ";#a;#b;#", dates ISO 8601
+//                                                        UTC ("2020-01-31T08:00:00Z"), numbers invariant, booleans
+//                                                        "1"/"0", URLs "url, text"; Created, Modified, Author, Editor,
+//                                                        ContentTypeId, _UIVersionString, _ModerationStatus (0 approved,
+//                                                        1 denied, 2 pending), _ModerationComments, _CheckinComment
 //               <Version Label Created CreatedBy><Value Name/>...</Version>   earlier versions of the values
 //               <Attachment Name>base64</Attachment>
-//               <File Name CheckedOutBy CheckOutType Level MajorVersion MinorVersion>
+//               <File CheckedOutBy CheckOutType ProgId>  a library item's file; CheckedOutBy: a user value "id;#name"
 //                 <Content>base64</Content>
 //                 <FileVersion Label Created CreatedBy CheckInComment><Content>base64</Content></FileVersion>
 //               </File></Item></Items></List>
-// Other areas add their own child elements on these elements (users, groups, role definitions and assignments,
-// features, event receivers), through the internal Xml property of each object.
+// Other areas add their own children and attributes to these elements (users, groups, role definitions and
+// assignments, features, event receivers, timer jobs ...), through the internal Xml property of each object
+// (SPListItem: the internal Element property, since its public Xml is SharePoint's rowset text).
 using System;
 using System.Collections;
 using System.IO;
