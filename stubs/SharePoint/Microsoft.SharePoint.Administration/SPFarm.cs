@@ -11,10 +11,11 @@
 //     <Site Id Url PortalName>                           site collection; Url: server-relative ("/", "/sites/x")
 //       <ListTemplate Name Type BaseType Hidden/>...     custom list templates (SPSite.GetCustomListTemplates)
 //       <Web Id Url Title Description Language Locale CurrencyLocale UIVersion Created
-//            TimeZone CalendarType AlternateCalendarType Time24 FirstDayOfWeek FirstWeekOfYear ShowWeeks
+//            TimeZone TimeZoneId CalendarType AlternateCalendarType Time24 FirstDayOfWeek FirstWeekOfYear ShowWeeks
 //            WorkDays WorkDayStartHour WorkDayEndHour AdjustHijriDays>
 //                                                        root web (Url: server-relative); sub webs nest as <Web>
-//                                                        children; TimeZone: a .NET time zone id; Language/Locale: LCIDs
+//                                                        children; TimeZone: SharePoint's zone number, TimeZoneId:
+//                                                        the .NET zone used for conversions; Language/Locale: LCIDs
 //         <Properties>, <Fields>, <ContentTypes>         the web's property bag, site columns and content types
 //         <Folder Name UniqueId> <Folder>... <File Name UniqueId><Content>base64</Content></File> </Folder>
 //                                                        folders and files of the web that are not in lists

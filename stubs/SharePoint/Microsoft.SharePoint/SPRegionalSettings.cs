@@ -19,10 +19,10 @@ namespace Microsoft.SharePoint
             set { web.Xml.SetAttributeValue("Locale", value); }
         }
 
-        /// <summary>The web's time zone (attribute TimeZone: a .NET time zone id; the machine's zone when absent).</summary>
+        /// <summary>The web's time zone (attributes TimeZone: SharePoint's zone number, TimeZoneId: a .NET zone id).</summary>
         public SPTimeZone TimeZone
         {
-            get { return new SPTimeZone(SPXml.Get(web.Xml, "TimeZone")); }
+            get { return new SPTimeZone((ushort)SPXml.GetInt(web.Xml, "TimeZone"), SPXml.Get(web.Xml, "TimeZoneId")); }
         }
 
         public short CalendarType

@@ -1,5 +1,6 @@
-// Stand-in for Microsoft.SharePoint.SPTimeZone, which no registry serves: a web's time zone, over .NET's
-// TimeZoneInfo (the machine's zone when the web names none or an unknown one).
+// Stand-in for Microsoft.SharePoint.SPTimeZone, which no registry serves: a web's time zone: SharePoint's zone
+// number (attribute TimeZone of the Web element) and the zone used for conversions (attribute TimeZoneId: a .NET
+// time zone id; the machine's zone when absent or unknown).
 using System;
 
 namespace Microsoft.SharePoint
@@ -8,14 +9,15 @@ namespace Microsoft.SharePoint
     {
         private readonly TimeZoneInfo zone;
 
-        internal SPTimeZone(string id)
+        internal SPTimeZone(ushort id, string zoneId)
         {
+            ID = id;
             zone = TimeZoneInfo.Local;
-            if (!string.IsNullOrEmpty(id))
+            if (!string.IsNullOrEmpty(zoneId))
             {
                 try
                 {
-                    zone = TimeZoneInfo.FindSystemTimeZoneById(id);
+                    zone = TimeZoneInfo.FindSystemTimeZoneById(zoneId);
                 }
                 catch (TimeZoneNotFoundException)
                 {
@@ -23,11 +25,8 @@ namespace Microsoft.SharePoint
             }
         }
 
-        /// <summary>The zone's number: its offset from UTC in minutes.</summary>
-        public ushort ID
-        {
-            get { return (ushort)(zone.BaseUtcOffset.TotalMinutes + 720); }
-        }
+        /// <summary>SharePoint's number of the zone.</summary>
+        public ushort ID { get; private set; }
 
         public string DisplayName
         {
