@@ -278,6 +278,8 @@ namespace Microsoft.SharePoint
                 case SPFieldType.ModStat:
                     int number;
                     return int.TryParse(raw, NumberStyles.Integer, CultureInfo.InvariantCulture, out number) ? (object)number : raw;
+                case SPFieldType.ContentTypeId:
+                    return new SPContentTypeId(raw);
                 default:
                     return field.ParseStored(raw);
             }
