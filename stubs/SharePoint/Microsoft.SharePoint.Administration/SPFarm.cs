@@ -132,31 +132,6 @@ namespace Microsoft.SharePoint.Administration
             get { return new SPXmlHashtable(Xml); }
         }
 
-        public void SetProperty(object key, object value)
-        {
-            SPXml.SetProperty(Xml, Convert.ToString(key), value == null ? null : Convert.ToString(value));
-        }
-
-        public object GetProperty(object key)
-        {
-            return SPXml.GetProperty(Xml, Convert.ToString(key));
-        }
-
-        public string GetPropertyString(object key)
-        {
-            return SPXml.GetProperty(Xml, Convert.ToString(key));
-        }
-
-        public bool ExistProperty(object key)
-        {
-            return SPXml.GetProperty(Xml, Convert.ToString(key)) != null;
-        }
-
-        public void RemoveProperty(object key)
-        {
-            SPXml.SetProperty(Xml, Convert.ToString(key), null);
-        }
-
         public void Update()
         {
             Save();
