@@ -77,7 +77,7 @@ namespace Microsoft.SharePoint
         private static SPField CreateCustom(SPFieldCollection fields, XElement xml)
         {
             string typeName = SPXml.Get(xml, "Type", "Text");
-            string className = CustomFieldClass(typeName);
+            string className = CustomFieldTypeProperty(typeName, "FieldTypeClass");
             System.Type type = className == null ? null : System.Type.GetType(className, false);
             if (type == null || !typeof(SPField).IsAssignableFrom(type))
                 return new SPField(fields, xml);
@@ -86,7 +86,9 @@ namespace Microsoft.SharePoint
             return field;
         }
 
-        private static string CustomFieldClass(string typeName)
+        /// <summary>A property (TypeName, ParentType, FieldTypeClass ...) of a custom field type registered in the setup
+        /// folder's fldtypes*.xml; null when the type or the property is not there.</summary>
+        internal static string CustomFieldTypeProperty(string typeName, string property)
         {
             string folder = Microsoft.SharePoint.Utilities.SPUtility.GetGenericSetupPath(@"TEMPLATE\XML");
             if (!System.IO.Directory.Exists(folder))
@@ -95,10 +97,10 @@ namespace Microsoft.SharePoint
             {
                 foreach (XElement fieldType in XDocument.Load(file).Root.Elements("FieldType"))
                 {
-                    var properties = fieldType.Elements("Field").ToDictionary(f => SPXml.Get(f, "Name", string.Empty), f => f.Value);
-                    string name, className;
-                    if (properties.TryGetValue("TypeName", out name) && name == typeName && properties.TryGetValue("FieldTypeClass", out className))
-                        return className;
+                    var properties = fieldType.Elements("Field").GroupBy(f => SPXml.Get(f, "Name", string.Empty)).ToDictionary(g => g.Key, g => g.First().Value);
+                    string name, value;
+                    if (properties.TryGetValue("TypeName", out name) && name == typeName)
+                        return properties.TryGetValue(property, out value) ? value : null;
                 }
             }
             return null;
@@ -157,7 +159,10 @@ namespace Microsoft.SharePoint
                 if (type == "LookupMulti") return SPFieldType.Lookup;
                 if (type == "UserMulti") return SPFieldType.User;
                 SPFieldType value;
-                return Enum.TryParse(type, out value) ? value : SPFieldType.Invalid;
+                if (Enum.TryParse(type, out value))
+                    return value;
+                string parent = CustomFieldTypeProperty(type, "ParentType");
+                return parent != null && Enum.TryParse(parent, out value) ? value : SPFieldType.Invalid;
             }
             set { Xml.SetAttributeValue("Type", value.ToString()); }
         }
