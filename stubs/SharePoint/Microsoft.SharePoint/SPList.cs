@@ -358,7 +358,7 @@ namespace Microsoft.SharePoint
             if (string.IsNullOrEmpty(folderUrl))
                 return string.Empty;
             string path = folderUrl;
-            if (path.StartsWith("/") || Uri.IsWellFormedUriString(path, UriKind.Absolute))
+            if (path.StartsWith("/") || SPXml.HttpUri(path) != null)
             {
                 path = ParentWeb.ToServerRelative(path);
                 string root = RootFolderUrl;

@@ -122,8 +122,8 @@ namespace Microsoft.SharePoint
         public SPWeb OpenWeb(string strUrl, bool requireExactUrl)
         {
             string path = strUrl ?? string.Empty;
-            if (Uri.IsWellFormedUriString(path, UriKind.Absolute))
-                path = Uri.UnescapeDataString(new Uri(path).AbsolutePath);
+            if (SPXml.HttpUri(path) != null)
+                path = Uri.UnescapeDataString(SPXml.HttpUri(path).AbsolutePath);
             else if (!path.StartsWith("/"))
                 path = SPXml.CombineUrl(ServerRelativeUrl, path);
             path = path.TrimEnd('/');
@@ -167,7 +167,7 @@ namespace Microsoft.SharePoint
         {
             if (strUrl == null)
                 return null;
-            if (Uri.IsWellFormedUriString(strUrl, UriKind.Absolute))
+            if (SPXml.HttpUri(strUrl) != null)
                 return strUrl;
             return WebApplication.RequestUrl.TrimEnd('/') + "/" + strUrl.TrimStart('/');
         }
@@ -187,8 +187,8 @@ namespace Microsoft.SharePoint
 
         internal static Uri AbsoluteUri(string url)
         {
-            Uri uri;
-            if (Uri.TryCreate(url, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
+            Uri uri = SPXml.HttpUri(url);
+            if (uri != null)
                 return uri;
             if (HttpContext.Current != null)
                 return new Uri(HttpContext.Current.Request.Url, url);
@@ -200,8 +200,8 @@ namespace Microsoft.SharePoint
 
         internal static string ServerRelativePath(string url)
         {
-            Uri uri;
-            if (Uri.TryCreate(url, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
+            Uri uri = SPXml.HttpUri(url);
+            if (uri != null)
                 return Uri.UnescapeDataString(uri.AbsolutePath);
             return url.StartsWith("/") ? url : "/" + url;
         }

@@ -313,8 +313,8 @@ namespace Microsoft.SharePoint
         {
             if (string.IsNullOrEmpty(url))
                 return ServerRelativeUrl;
-            Uri uri;
-            if (Uri.TryCreate(url, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
+            Uri uri = SPXml.HttpUri(url);
+            if (uri != null)
                 url = Uri.UnescapeDataString(uri.AbsolutePath);
             int query = url.IndexOf('?');
             if (query >= 0)

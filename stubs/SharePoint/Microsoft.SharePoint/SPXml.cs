@@ -76,6 +76,15 @@ namespace Microsoft.SharePoint
                 property.SetAttributeValue("Value", value);
         }
 
+        /// <summary>The URL as an absolute http(s) URI, or null (a path like "/x" is not one, whatever the platform).</summary>
+        public static Uri HttpUri(string url)
+        {
+            Uri uri;
+            if (url != null && Uri.TryCreate(url, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
+                return uri;
+            return null;
+        }
+
         public static string CombineUrl(string left, string right)
         {
             if (string.IsNullOrEmpty(right))
