@@ -413,7 +413,8 @@ namespace Microsoft.SharePoint
                 SPXml.Child(ParentList.Xml, "Items").Add(Element);
                 isNew = false;
             }
-            else if (newVersion && ParentList.EnableVersioning)
+            else if (newVersion && ParentList.EnableVersioning
+                && !changes.Keys.All(k => k == "_ModerationStatus" || k == "_ModerationComments"))
             {
                 KeepVersion();
                 string label = RawValue("_UIVersionString");
