@@ -1,0 +1,38 @@
+// Stand-in for SharePoint (Microsoft.SharePoint.Workflow): what a workflow instance is started with;
+// SPWorkflowManager fills it and delivers it with the OnWorkflowActivated event.
+using System;
+
+namespace Microsoft.SharePoint.Workflow
+{
+    [Serializable]
+    public class SPWorkflowActivationProperties
+    {
+        public SPWorkflowActivationProperties()
+        {
+        }
+
+        public Guid WorkflowId { get; internal set; }
+
+        public SPWorkflow Workflow { get; internal set; }
+
+        public SPWeb Web { get; internal set; }
+
+        public SPList List { get; internal set; }
+
+        public SPListItem Item { get; internal set; }
+
+        public Guid ListId { get; internal set; }
+
+        public int ItemId { get; internal set; }
+
+        public SPList TaskList { get; internal set; }
+
+        public SPList HistoryList { get; internal set; }
+
+        public string AssociationData { get; internal set; }
+
+        public string InitiationData { get; internal set; }
+
+        public SPUser OriginatorUser { get; internal set; }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for SharePoint (Microsoft.SharePoint.Workflow): how StartWorkflow runs an instance; the
+// stand-in always runs it on the calling thread until it waits or ends.
+using System;
+
+namespace Microsoft.SharePoint.Workflow
+{
+    [Flags]
+    public enum SPWorkflowRunOptions
+    {
+        Synchronous = 0,
+        Asynchronous = 1,
+        SynchronousAllowPostpone = 2,
+        AsynchronousIfHasDelay = 4,
+    }
+}

@@ -1,0 +1,128 @@
+// Stand-in for SharePoint (Microsoft.SharePoint.Workflow): a workflow template, installed by a feature
+// in SharePoint. In the farm file each template is an element
+//   <WorkflowTemplate Id="{guid}" Name="..." Description="..." CodeBesideClass="Namespace.Class" CodeBesideAssembly="Assembly" />
+// under <WorkflowTemplates> of the farm root; CodeBesideClass names the workflow's root activity class.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Xml.Linq;
+
+namespace Microsoft.SharePoint.Workflow
+{
+    public class SPWorkflowTemplate
+    {
+        internal SPWorkflowTemplate(XElement xml)
+        {
+            Xml = xml;
+        }
+
+        internal XElement Xml { get; private set; }
+
+        public Guid Id
+        {
+            get { return new Guid((string)Xml.Attribute("Id")); }
+        }
+
+        public Guid BaseId
+        {
+            get { return Id; }
+        }
+
+        public string Name
+        {
+            get { return (string)Xml.Attribute("Name") ?? string.Empty; }
+        }
+
+        public string Description
+        {
+            get { return (string)Xml.Attribute("Description") ?? string.Empty; }
+        }
+
+        // The class of the workflow's root activity.
+        internal Type WorkflowType
+        {
+            get
+            {
+                string className = (string)Xml.Attribute("CodeBesideClass");
+                string assemblyName = (string)Xml.Attribute("CodeBesideAssembly");
+                if (string.IsNullOrEmpty(className))
+                {
+                    throw new InvalidOperationException("Workflow template " + Name + " names no CodeBesideClass.");
+                }
+                Type type = null;
+                if (!string.IsNullOrEmpty(assemblyName))
+                {
+                    type = Type.GetType(className + ", " + assemblyName);
+                }
+                if (type == null)
+                {
+                    foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+                    {
+                        type = assembly.GetType(className);
+                        if (type != null)
+                        {
+                            break;
+                        }
+                    }
+                }
+                if (type == null)
+                {
+                    throw new InvalidOperationException("Workflow class " + className + " cannot be loaded.");
+                }
+                return type;
+            }
+        }
+    }
+
+    public class SPWorkflowTemplateCollection : IEnumerable<SPWorkflowTemplate>
+    {
+        private readonly List<SPWorkflowTemplate> templates = new List<SPWorkflowTemplate>();
+
+        internal SPWorkflowTemplateCollection(XElement container)
+        {
+            if (container != null)
+            {
+                foreach (XElement element in container.Elements("WorkflowTemplate"))
+                {
+                    templates.Add(new SPWorkflowTemplate(element));
+                }
+            }
+        }
+
+        public int Count
+        {
+            get { return templates.Count; }
+        }
+
+        public SPWorkflowTemplate this[int index]
+        {
+            get { return templates[index]; }
+        }
+
+        public SPWorkflowTemplate this[Guid id]
+        {
+            get
+            {
+                foreach (SPWorkflowTemplate template in templates)
+                {
+                    if (template.Id == id)
+                    {
+                        return template;
+                    }
+                }
+                return null;
+            }
+        }
+
+        public IEnumerator<SPWorkflowTemplate> GetEnumerator()
+        {
+            return templates.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+}

@@ -1,0 +1,255 @@
+// Stand-in for WF3 (System.Workflow.ComponentModel.Serialization): writes an activity tree as workflow
+// markup (XOML). Activities are elements named after their types; names, set property values and
+// bindings are attributes; objects and lists that are not simple values are property elements.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Xml;
+
+namespace System.Workflow.ComponentModel.Serialization
+{
+    public class WorkflowMarkupSerializer
+    {
+        public static readonly DependencyProperty XClassProperty = DependencyProperty.Register("Class", typeof(string), typeof(WorkflowMarkupSerializer));
+
+        internal const string WorkflowNamespace = "http://schemas.microsoft.com/winfx/2006/xaml/workflow";
+        internal const string XamlNamespace = "http://schemas.microsoft.com/winfx/2006/xaml";
+
+        private Dictionary<string, string> prefixes;
+
+        public void Serialize(XmlWriter writer, object obj)
+        {
+            if (writer == null)
+            {
+                throw new ArgumentNullException("writer");
+            }
+            if (obj == null)
+            {
+                throw new ArgumentNullException("obj");
+            }
+            prefixes = new Dictionary<string, string>();
+            CollectNamespaces(obj, 0);
+            WriteObject(writer, obj, true, 0);
+            writer.Flush();
+        }
+
+        private void CollectNamespaces(object obj, int depth)
+        {
+            if (obj == null || depth > 20)
+            {
+                return;
+            }
+            NamespaceOf(obj.GetType());
+            CompositeActivity composite = obj as CompositeActivity;
+            if (composite != null)
+            {
+                foreach (Activity child in composite.Activities)
+                {
+                    CollectNamespaces(child, depth + 1);
+                }
+            }
+            foreach (KeyValuePair<string, object> member in Members(obj))
+            {
+                IEnumerable list = member.Value as IEnumerable;
+                if (list != null && !(member.Value is string))
+                {
+                    foreach (object item in list)
+                    {
+                        if (item != null && !IsSimple(item.GetType()))
+                        {
+                            CollectNamespaces(item, depth + 1);
+                        }
+                    }
+                }
+                else if (member.Value != null && !IsSimple(member.Value.GetType()) && !(member.Value is ActivityBind))
+                {
+                    CollectNamespaces(member.Value, depth + 1);
+                }
+            }
+        }
+
+        private string NamespaceOf(Type type)
+        {
+            if (type.Namespace != null && type.Namespace.StartsWith("System.Workflow.", StringComparison.Ordinal))
+            {
+                return WorkflowNamespace;
+            }
+            string uri = "clr-namespace:" + type.Namespace + ";Assembly=" + type.Assembly.FullName;
+            if (!prefixes.ContainsKey(uri))
+            {
+                prefixes[uri] = "ns" + prefixes.Count.ToString(CultureInfo.InvariantCulture);
+            }
+            return uri;
+        }
+
+        private void WriteObject(XmlWriter writer, object obj, bool isRoot, int depth)
+        {
+            Type type = obj.GetType();
+            string uri = NamespaceOf(type);
+            writer.WriteStartElement(uri == WorkflowNamespace ? null : prefixes[uri], type.Name, uri);
+            if (isRoot)
+            {
+                writer.WriteAttributeString("xmlns", "x", null, XamlNamespace);
+                if (uri != WorkflowNamespace)
+                {
+                    writer.WriteAttributeString("xmlns", null, null, WorkflowNamespace);
+                }
+                foreach (KeyValuePair<string, string> prefix in prefixes)
+                {
+                    writer.WriteAttributeString("xmlns", prefix.Value, null, prefix.Key);
+                }
+            }
+            Activity activity = obj as Activity;
+            if (activity != null)
+            {
+                if (isRoot)
+                {
+                    string className = activity.GetValue(XClassProperty) as string;
+                    if (!string.IsNullOrEmpty(className))
+                    {
+                        writer.WriteAttributeString("x", "Class", XamlNamespace, className);
+                    }
+                }
+                if (!string.IsNullOrEmpty(activity.Name))
+                {
+                    writer.WriteAttributeString("x", "Name", XamlNamespace, activity.Name);
+                }
+            }
+            List<KeyValuePair<string, object>> complex = new List<KeyValuePair<string, object>>();
+            foreach (KeyValuePair<string, object> member in Members(obj))
+            {
+                if (member.Value is ActivityBind)
+                {
+                    ActivityBind bind = (ActivityBind)member.Value;
+                    writer.WriteAttributeString(member.Key, "{ActivityBind " + bind.Name + ",Path=" + bind.Path + "}");
+                }
+                else if (IsSimple(member.Value.GetType()))
+                {
+                    string text = ToText(member.Value);
+                    writer.WriteAttributeString(member.Key, text.StartsWith("{", StringComparison.Ordinal) ? "{}" + text : text);
+                }
+                else
+                {
+                    complex.Add(member);
+                }
+            }
+            if (depth < 20)
+            {
+                foreach (KeyValuePair<string, object> member in complex)
+                {
+                    writer.WriteStartElement(uri == WorkflowNamespace ? null : prefixes[uri], type.Name + "." + member.Key, uri);
+                    IEnumerable list = member.Value as IEnumerable;
+                    if (list != null)
+                    {
+                        foreach (object item in list)
+                        {
+                            if (item != null && !IsSimple(item.GetType()))
+                            {
+                                WriteObject(writer, item, false, depth + 1);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        WriteObject(writer, member.Value, false, depth + 1);
+                    }
+                    writer.WriteEndElement();
+                }
+                CompositeActivity composite = obj as CompositeActivity;
+                if (composite != null)
+                {
+                    foreach (Activity child in composite.Activities)
+                    {
+                        WriteObject(writer, child, false, depth + 1);
+                    }
+                }
+            }
+            writer.WriteEndElement();
+        }
+
+        // The values to write: bindings, then readable properties holding something other than their default.
+        private static IEnumerable<KeyValuePair<string, object>> Members(object obj)
+        {
+            List<KeyValuePair<string, object>> result = new List<KeyValuePair<string, object>>();
+            HashSet<string> done = new HashSet<string>();
+            DependencyObject dependencyObject = obj as DependencyObject;
+            if (dependencyObject != null)
+            {
+                foreach (KeyValuePair<DependencyProperty, ActivityBind> bind in dependencyObject.binds)
+                {
+                    result.Add(new KeyValuePair<string, object>(bind.Key.Name, bind.Value));
+                    done.Add(bind.Key.Name);
+                }
+            }
+            foreach (PropertyInfo property in obj.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (done.Contains(property.Name) || property.GetIndexParameters().Length > 0 || !property.CanRead || IsBaseMember(property))
+                {
+                    continue;
+                }
+                bool isList = typeof(IList).IsAssignableFrom(property.PropertyType);
+                if (!property.CanWrite && !isList)
+                {
+                    continue;
+                }
+                object value;
+                try
+                {
+                    value = property.GetValue(obj, null);
+                }
+                catch (Exception)
+                {
+                    continue;
+                }
+                if (value == null || value is Activity || value is IDictionary || value is Delegate)
+                {
+                    continue;
+                }
+                if (isList && ((IList)value).Count == 0)
+                {
+                    continue;
+                }
+                if (property.PropertyType.IsValueType && value.Equals(Activator.CreateInstance(property.PropertyType)))
+                {
+                    continue;
+                }
+                result.Add(new KeyValuePair<string, object>(property.Name, value));
+                done.Add(property.Name);
+            }
+            return result;
+        }
+
+        private static bool IsBaseMember(PropertyInfo property)
+        {
+            Type declaring = property.DeclaringType;
+            return declaring == typeof(Activity) || declaring == typeof(CompositeActivity) || declaring == typeof(DependencyObject);
+        }
+
+        private static bool IsSimple(Type type)
+        {
+            return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(Guid) || type == typeof(TimeSpan)
+                || type == typeof(DateTime) || type == typeof(decimal) || typeof(Type).IsAssignableFrom(type);
+        }
+
+        private static string ToText(object value)
+        {
+            Type type = value as Type;
+            if (type != null)
+            {
+                return type.AssemblyQualifiedName;
+            }
+            if (value is bool)
+            {
+                return (bool)value ? "True" : "False";
+            }
+            if (value is DateTime)
+            {
+                return ((DateTime)value).ToString("o", CultureInfo.InvariantCulture);
+            }
+            IFormattable formattable = value as IFormattable;
+            return formattable != null ? formattable.ToString(null, CultureInfo.InvariantCulture) : value.ToString();
+        }
+    }
+}
