@@ -5,7 +5,7 @@ using System;
 namespace Microsoft.SharePoint.Workflow
 {
     [Serializable]
-    public class SPWorkflowActivationProperties
+    public partial class SPWorkflowActivationProperties
     {
         public SPWorkflowActivationProperties()
         {

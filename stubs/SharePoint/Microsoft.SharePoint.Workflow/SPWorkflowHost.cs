@@ -15,6 +15,7 @@ namespace Microsoft.SharePoint.Workflow
     internal static partial class SPWorkflowHost
     {
         private static readonly Dictionary<Guid, WorkflowInstance> running = new Dictionary<Guid, WorkflowInstance>();
+        private static readonly Dictionary<Guid, SPWorkflow> records = new Dictionary<Guid, SPWorkflow>();
         private static readonly HashSet<Guid> canceled = new HashSet<Guid>();
         private static readonly List<ItemSubscription> itemSubscriptions = new List<ItemSubscription>();
 
@@ -41,6 +42,7 @@ namespace Microsoft.SharePoint.Workflow
             lock (running)
             {
                 running[workflow.InstanceId] = instance;
+                records[workflow.InstanceId] = workflow;
             }
             workflow.SetState(SPWorkflowState.Running, null);
             instance.Start();
@@ -72,18 +74,30 @@ namespace Microsoft.SharePoint.Workflow
             return true;
         }
 
-        internal static void Cancel(Guid instanceId)
+        // Ends a running instance as canceled; false when it is not running in this process.
+        internal static bool Cancel(Guid instanceId)
         {
             WorkflowInstance instance;
             lock (running)
             {
                 if (!running.TryGetValue(instanceId, out instance))
                 {
-                    return;
+                    return false;
                 }
                 canceled.Add(instanceId);
             }
             instance.Terminate("Canceled");
+            return true;
+        }
+
+        // The record of a workflow running in this process, or null.
+        internal static SPWorkflow Find(Guid instanceId)
+        {
+            SPWorkflow workflow;
+            lock (running)
+            {
+                return records.TryGetValue(instanceId, out workflow) ? workflow : null;
+            }
         }
 
         private static void Forget(Guid instanceId)
@@ -91,6 +105,7 @@ namespace Microsoft.SharePoint.Workflow
             lock (running)
             {
                 running.Remove(instanceId);
+                records.Remove(instanceId);
                 itemSubscriptions.RemoveAll(subscription => subscription.InstanceId == instanceId);
             }
         }

@@ -1,5 +1,5 @@
 // Stand-in for WF3 (System.Workflow.ComponentModel.Serialization): writes an activity tree as workflow
-// markup (XOML). Activities are elements named after their types; names, set property values and
+// markup (XOML) and reads it back. Activities are elements named after their types; names, set property values and
 // bindings are attributes; objects and lists that are not simple values are property elements.
 using System;
 using System.Collections;
@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using System.Xml;
+using System.Xml.Linq;
 
 namespace System.Workflow.ComponentModel.Serialization
 {
@@ -33,6 +34,211 @@ namespace System.Workflow.ComponentModel.Serialization
             CollectNamespaces(obj, 0);
             WriteObject(writer, obj, true, 0);
             writer.Flush();
+        }
+
+        // Reads markup written as above (or by hand in the same form) back into an activity tree.
+        public object Deserialize(XmlReader reader)
+        {
+            if (reader == null)
+            {
+                throw new ArgumentNullException("reader");
+            }
+            XDocument document = XDocument.Load(reader);
+            return ReadObject(document.Root);
+        }
+
+        private static object ReadObject(XElement element)
+        {
+            Type type = ResolveType(element.Name);
+            object obj = Activator.CreateInstance(type);
+            Activity activity = obj as Activity;
+            foreach (XAttribute attribute in element.Attributes())
+            {
+                if (attribute.IsNamespaceDeclaration)
+                {
+                    continue;
+                }
+                if (attribute.Name.Namespace == XamlNamespace)
+                {
+                    if (activity != null && attribute.Name.LocalName == "Name")
+                    {
+                        activity.Name = attribute.Value;
+                    }
+                    else if (activity != null && attribute.Name.LocalName == "Class")
+                    {
+                        activity.SetValue(XClassProperty, attribute.Value);
+                    }
+                    continue;
+                }
+                SetMember(obj, attribute.Name.LocalName, attribute.Value);
+            }
+            foreach (XElement child in element.Elements())
+            {
+                int dot = child.Name.LocalName.IndexOf('.');
+                if (dot > 0)
+                {
+                    ReadPropertyElement(obj, child.Name.LocalName.Substring(dot + 1), child);
+                }
+                else if (obj is CompositeActivity)
+                {
+                    ((CompositeActivity)obj).Activities.Add((Activity)ReadObject(child));
+                }
+                else
+                {
+                    throw new XmlException("Element " + child.Name + " is not allowed inside " + element.Name + ".");
+                }
+            }
+            return obj;
+        }
+
+        private static void ReadPropertyElement(object obj, string name, XElement element)
+        {
+            PropertyInfo property = obj.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public);
+            if (property == null)
+            {
+                throw new XmlException(obj.GetType().FullName + " has no property " + name + ".");
+            }
+            if (typeof(IList).IsAssignableFrom(property.PropertyType) && !property.PropertyType.IsArray)
+            {
+                IList list = property.CanRead ? (IList)property.GetValue(obj, null) : null;
+                if (list == null)
+                {
+                    list = (IList)Activator.CreateInstance(property.PropertyType);
+                    property.SetValue(obj, list, null);
+                }
+                foreach (XElement item in element.Elements())
+                {
+                    list.Add(ReadObject(item));
+                }
+                return;
+            }
+            XElement single = null;
+            foreach (XElement item in element.Elements())
+            {
+                single = item;
+            }
+            if (single != null)
+            {
+                property.SetValue(obj, ReadObject(single), null);
+            }
+        }
+
+        // An attribute is a binding ("{ActivityBind name,Path=path}"), a dependency property value or a property value.
+        private static void SetMember(object obj, string name, string text)
+        {
+            DependencyObject dependencyObject = obj as DependencyObject;
+            DependencyProperty dependencyProperty = dependencyObject == null ? null : DependencyProperty.Find(obj.GetType(), name);
+            if (text.StartsWith("{ActivityBind ", StringComparison.Ordinal) && text.EndsWith("}", StringComparison.Ordinal))
+            {
+                string[] parts = text.Substring(14, text.Length - 15).Split(',');
+                ActivityBind bind = new ActivityBind(parts[0].Trim());
+                foreach (string part in parts)
+                {
+                    string trimmed = part.Trim();
+                    if (trimmed.StartsWith("Path=", StringComparison.Ordinal))
+                    {
+                        bind.Path = trimmed.Substring(5);
+                    }
+                }
+                if (dependencyProperty == null)
+                {
+                    throw new XmlException(obj.GetType().FullName + " has no dependency property " + name + " to bind.");
+                }
+                dependencyObject.SetBinding(dependencyProperty, bind);
+                return;
+            }
+            if (text.StartsWith("{}", StringComparison.Ordinal))
+            {
+                text = text.Substring(2);
+            }
+            PropertyInfo property = obj.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public);
+            if (property != null && property.CanWrite)
+            {
+                property.SetValue(obj, FromText(property.PropertyType, text), null);
+            }
+            else if (dependencyProperty != null)
+            {
+                dependencyObject.SetValue(dependencyProperty, FromText(dependencyProperty.PropertyType, text));
+            }
+            else
+            {
+                throw new XmlException(obj.GetType().FullName + " has no property " + name + ".");
+            }
+        }
+
+        private static object FromText(Type type, string text)
+        {
+            if (type == typeof(string) || type == typeof(object))
+            {
+                return text;
+            }
+            if (typeof(Type).IsAssignableFrom(type))
+            {
+                return ResolveTypeName(text);
+            }
+            if (type.IsEnum)
+            {
+                return Enum.Parse(type, text);
+            }
+            if (type == typeof(Guid))
+            {
+                return new Guid(text);
+            }
+            if (type == typeof(TimeSpan))
+            {
+                return TimeSpan.Parse(text, CultureInfo.InvariantCulture);
+            }
+            if (type == typeof(DateTime))
+            {
+                return DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+            }
+            return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        }
+
+        private static Type ResolveType(XName name)
+        {
+            string uri = name.NamespaceName;
+            if (uri == WorkflowNamespace)
+            {
+                foreach (Type candidate in typeof(Activity).Assembly.GetTypes())
+                {
+                    if (candidate.IsPublic && candidate.Name == name.LocalName && candidate.Namespace.StartsWith("System.Workflow.", StringComparison.Ordinal))
+                    {
+                        return candidate;
+                    }
+                }
+            }
+            else if (uri.StartsWith("clr-namespace:", StringComparison.Ordinal))
+            {
+                string[] parts = uri.Substring(14).Split(new[] { ';' }, 2);
+                string assembly = parts.Length > 1 && parts[1].StartsWith("Assembly=", StringComparison.Ordinal) ? parts[1].Substring(9) : null;
+                string fullName = parts[0] + "." + name.LocalName;
+                Type type = ResolveTypeName(assembly == null ? fullName : fullName + ", " + assembly);
+                if (type != null)
+                {
+                    return type;
+                }
+            }
+            throw new XmlException("Unknown type " + name + ".");
+        }
+
+        private static Type ResolveTypeName(string name)
+        {
+            Type type = Type.GetType(name);
+            if (type != null)
+            {
+                return type;
+            }
+            string shortName = name.Split(',')[0].Trim();
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                type = assembly.GetType(shortName);
+                if (type != null)
+                {
+                    return type;
+                }
+            }
+            return null;
         }
 
         private void CollectNamespaces(object obj, int depth)
