@@ -2,6 +2,8 @@
 // in SharePoint. In the farm file each template is an element
 //   <WorkflowTemplate Id="{guid}" Name="..." Description="..." CodeBesideClass="Namespace.Class" CodeBesideAssembly="Assembly" />
 // under <WorkflowTemplates> of the farm root; CodeBesideClass names the workflow's root activity class.
+// A declarative workflow (published as markup) has instead XomlUrl="web-relative url of the .xoml file"
+// SiteId="{guid}" WebId="{guid}" naming the web that holds the file.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,7 +12,7 @@ using System.Xml.Linq;
 
 namespace Microsoft.SharePoint.Workflow
 {
-    public class SPWorkflowTemplate
+    public partial class SPWorkflowTemplate
     {
         internal SPWorkflowTemplate(XElement xml)
         {

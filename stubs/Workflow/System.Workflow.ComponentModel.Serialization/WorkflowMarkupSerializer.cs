@@ -212,7 +212,7 @@ namespace System.Workflow.ComponentModel.Serialization
             {
                 string[] parts = uri.Substring(14).Split(new[] { ';' }, 2);
                 string assembly = parts.Length > 1 && parts[1].StartsWith("Assembly=", StringComparison.Ordinal) ? parts[1].Substring(9) : null;
-                string fullName = parts[0] + "." + name.LocalName;
+                string fullName = parts[0].Length == 0 ? name.LocalName : parts[0] + "." + name.LocalName;
                 Type type = ResolveTypeName(assembly == null ? fullName : fullName + ", " + assembly);
                 if (type != null)
                 {
