@@ -77,12 +77,12 @@ namespace Microsoft.SharePoint.Workflow
             }
         }
 
-        public bool IsCompleted
+        internal bool IsCompleted
         {
             get { return (InternalState & (SPWorkflowState.Completed | SPWorkflowState.Cancelled | SPWorkflowState.Terminated)) != 0; }
         }
 
-        public string ErrorMessage
+        internal string ErrorMessage
         {
             get { return (string)Xml.Attribute("Error"); }
         }
@@ -134,11 +134,6 @@ namespace Microsoft.SharePoint.Workflow
         public SPWorkflow this[int index]
         {
             get { return workflows[index]; }
-        }
-
-        public SPWorkflow this[Guid instanceId]
-        {
-            get { return workflows.Find(workflow => workflow.InstanceId == instanceId); }
         }
 
         public IEnumerator<SPWorkflow> GetEnumerator()

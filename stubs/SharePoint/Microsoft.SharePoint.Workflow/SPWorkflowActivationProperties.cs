@@ -21,17 +21,17 @@ namespace Microsoft.SharePoint.Workflow
 
         public SPListItem Item { get; internal set; }
 
-        public Guid ListId { get; internal set; }
+        internal Guid ListId { get; set; }
 
         public int ItemId { get; internal set; }
 
         public SPList TaskList { get; internal set; }
 
-        public SPList HistoryList { get; internal set; }
+        internal SPList HistoryList { get; set; }
 
         public string AssociationData { get; internal set; }
 
-        public string InitiationData { get; internal set; }
+        internal string InitiationData { get; set; }
 
         public SPUser OriginatorUser { get; internal set; }
     }

@@ -74,12 +74,12 @@ namespace Microsoft.SharePoint.Workflow
             set { Xml.SetAttributeValue("HistoryListTitle", value); }
         }
 
-        public Guid TaskListId
+        internal Guid TaskListId
         {
             get { return GetGuid("TaskListId"); }
         }
 
-        public Guid HistoryListId
+        internal Guid HistoryListId
         {
             get { return GetGuid("HistoryListId"); }
         }

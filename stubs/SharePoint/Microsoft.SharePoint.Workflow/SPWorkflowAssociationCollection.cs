@@ -88,18 +88,6 @@ namespace Microsoft.SharePoint.Workflow
             return null;
         }
 
-        public SPWorkflowAssociation GetAssociationByName(string associationName, System.Globalization.CultureInfo culture)
-        {
-            foreach (SPWorkflowAssociation association in Items)
-            {
-                if (string.Equals(association.Name, associationName, StringComparison.OrdinalIgnoreCase))
-                {
-                    return association;
-                }
-            }
-            return null;
-        }
-
         public SPWorkflowAssociation Add(SPWorkflowAssociation association)
         {
             if (association == null)
@@ -144,7 +132,7 @@ namespace Microsoft.SharePoint.Workflow
             Remove(association.Id);
         }
 
-        public void Remove(Guid associationId)
+        internal void Remove(Guid associationId)
         {
             XElement existing = Find(associationId);
             if (existing != null)

@@ -8,8 +8,6 @@ namespace Microsoft.SharePoint.Workflow
     public enum SPWorkflowRunOptions
     {
         Synchronous = 0,
-        Asynchronous = 1,
-        SynchronousAllowPostpone = 2,
-        AsynchronousIfHasDelay = 4,
+        AsynchronousIfHasErrors = 4,
     }
 }

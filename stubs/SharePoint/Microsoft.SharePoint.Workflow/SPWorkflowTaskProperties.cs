@@ -16,10 +16,6 @@ namespace Microsoft.SharePoint.Workflow
 
         public string AssignedTo { get; set; }
 
-        public string Description { get; set; }
-
-        public DateTime DueDate { get; set; }
-
         public bool SendEmailNotification { get; set; }
 
         public Hashtable ExtendedProperties { get; private set; }

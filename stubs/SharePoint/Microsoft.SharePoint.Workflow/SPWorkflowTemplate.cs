@@ -26,19 +26,9 @@ namespace Microsoft.SharePoint.Workflow
             get { return new Guid((string)Xml.Attribute("Id")); }
         }
 
-        public Guid BaseId
-        {
-            get { return Id; }
-        }
-
         public string Name
         {
             get { return (string)Xml.Attribute("Name") ?? string.Empty; }
-        }
-
-        public string Description
-        {
-            get { return (string)Xml.Attribute("Description") ?? string.Empty; }
         }
 
         // The class of the workflow's root activity.
@@ -90,16 +80,6 @@ namespace Microsoft.SharePoint.Workflow
                     templates.Add(new SPWorkflowTemplate(element));
                 }
             }
-        }
-
-        public int Count
-        {
-            get { return templates.Count; }
-        }
-
-        public SPWorkflowTemplate this[int index]
-        {
-            get { return templates[index]; }
         }
 
         public SPWorkflowTemplate this[Guid id]

@@ -25,15 +25,12 @@ namespace Microsoft.SharePoint.WorkflowActions
 
         public Guid WorkflowInstanceId { get; private set; }
 
-        public SPWorkflowActivationProperties ActivationProperties { get; private set; }
-
         internal void Initialize(SPWorkflowActivationProperties properties)
         {
             if (properties == null)
             {
                 throw new ArgumentNullException("properties");
             }
-            ActivationProperties = properties;
             Web = properties.Web;
             ListId = properties.ListId == Guid.Empty ? string.Empty : properties.ListId.ToString("B");
             ItemId = properties.ItemId;

@@ -27,11 +27,6 @@ namespace System.Workflow.Activities
 
         public string MethodName { get; private set; }
 
-        public System.Workflow.Runtime.CorrelationProperty[] GetCorrelationValues()
-        {
-            return correlationValues.ToArray();
-        }
-
         public int CompareTo(object toCompare)
         {
             EventQueueName other = toCompare as EventQueueName;
@@ -83,9 +78,9 @@ namespace System.Workflow.Activities
             CorrelationProperties = new List<System.Workflow.Runtime.CorrelationProperty>();
         }
 
-        public IComparable QueueName { get; private set; }
+        internal IComparable QueueName { get; private set; }
 
-        public Guid WorkflowInstanceId { get; private set; }
+        internal Guid WorkflowInstanceId { get; private set; }
 
         public Guid SubscriptionId { get; private set; }
 

@@ -38,11 +38,6 @@ namespace System.Workflow.Activities
 
         public ActivityCondition DynamicUpdateCondition { get; set; }
 
-        public string CurrentStateName
-        {
-            get { return currentState == null ? null : currentState.Name; }
-        }
-
         internal string NextStateName { get; set; }
 
         protected internal override ActivityExecutionStatus Execute(ActivityExecutionContext executionContext)

@@ -87,7 +87,7 @@ namespace System.Workflow.ComponentModel
             this.owner = owner;
         }
 
-        public Activity this[string key]
+        internal Activity this[string key]
         {
             get
             {

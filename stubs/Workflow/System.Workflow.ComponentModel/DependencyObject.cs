@@ -65,11 +65,5 @@ namespace System.Workflow.ComponentModel
                 binds[dependencyProperty] = bind;
             }
         }
-
-        public ActivityBind GetBinding(DependencyProperty dependencyProperty)
-        {
-            ActivityBind bind;
-            return binds.TryGetValue(dependencyProperty, out bind) ? bind : null;
-        }
     }
 }

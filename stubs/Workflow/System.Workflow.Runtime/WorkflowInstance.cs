@@ -8,7 +8,7 @@ using System.Workflow.ComponentModel;
 
 namespace System.Workflow.Runtime
 {
-    public sealed class WorkflowInstance
+    internal sealed class WorkflowInstance
     {
         private readonly object sync = new object();
         private readonly Queue<Action> work = new Queue<Action>();
@@ -31,9 +31,9 @@ namespace System.Workflow.Runtime
             root.SetValue(TimerEventSubscriptionCollection.TimerCollectionProperty, new TimerEventSubscriptionCollection(this));
         }
 
-        public Guid InstanceId { get; private set; }
+        internal Guid InstanceId { get; private set; }
 
-        public WorkflowRuntime WorkflowRuntime { get; private set; }
+        internal WorkflowRuntime WorkflowRuntime { get; private set; }
 
         internal bool IsCompleted { get; private set; }
 
@@ -41,12 +41,7 @@ namespace System.Workflow.Runtime
 
         internal Exception TerminationException { get; private set; }
 
-        public Activity GetWorkflowDefinition()
-        {
-            return root;
-        }
-
-        public void Start()
+        internal void Start()
         {
             lock (sync)
             {
@@ -56,7 +51,7 @@ namespace System.Workflow.Runtime
         }
 
         // Delivers an item to a queue the workflow created, and runs the workflow until it waits again.
-        public void EnqueueItem(IComparable queueName, object item)
+        internal void EnqueueItem(IComparable queueName, object item)
         {
             lock (sync)
             {
@@ -69,7 +64,7 @@ namespace System.Workflow.Runtime
             }
         }
 
-        public void Terminate(string error)
+        internal void Terminate(string error)
         {
             lock (sync)
             {

@@ -91,15 +91,6 @@ namespace System.Workflow.Runtime
             return items.Dequeue();
         }
 
-        public object Peek()
-        {
-            if (items.Count == 0)
-            {
-                throw new InvalidOperationException("Workflow queue " + QueueName + " is empty.");
-            }
-            return items.Peek();
-        }
-
         public void RegisterForQueueItemAvailable(IActivityEventListener<QueueEventArgs> eventListener)
         {
             RegisterForQueueItemAvailable(eventListener, null);

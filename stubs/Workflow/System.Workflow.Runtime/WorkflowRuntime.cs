@@ -1,20 +1,20 @@
-// Stand-in for WF3 (System.Workflow.Runtime): creates workflow instances and holds the services their
-// activities ask for (the SharePoint stand-in adds its task, e-mail and item services here).
+// Stand-in for WF3 (System.Workflow.Runtime), not used by the product itself: creates workflow instances and
+// holds the services their activities ask for (the SharePoint stand-in adds its task, e-mail and item services here).
 using System;
 using System.Collections.Generic;
 using System.Workflow.ComponentModel;
 
 namespace System.Workflow.Runtime
 {
-    public class WorkflowRuntime : IDisposable
+    internal sealed class WorkflowRuntime
     {
         private readonly List<object> services = new List<object>();
 
-        public event EventHandler<WorkflowCompletedEventArgs> WorkflowCompleted;
+        internal event EventHandler<WorkflowCompletedEventArgs> WorkflowCompleted;
 
-        public event EventHandler<WorkflowTerminatedEventArgs> WorkflowTerminated;
+        internal event EventHandler<WorkflowTerminatedEventArgs> WorkflowTerminated;
 
-        public void AddService(object service)
+        internal void AddService(object service)
         {
             if (service == null)
             {
@@ -26,12 +26,7 @@ namespace System.Workflow.Runtime
             }
         }
 
-        public T GetService<T>()
-        {
-            return (T)GetService(typeof(T));
-        }
-
-        public object GetService(Type serviceType)
+        internal object GetService(Type serviceType)
         {
             lock (services)
             {
@@ -44,15 +39,6 @@ namespace System.Workflow.Runtime
                 }
             }
             return null;
-        }
-
-        public WorkflowInstance CreateWorkflow(Type workflowType)
-        {
-            if (workflowType == null)
-            {
-                throw new ArgumentNullException("workflowType");
-            }
-            return CreateWorkflow((Activity)Activator.CreateInstance(workflowType));
         }
 
         internal WorkflowInstance CreateWorkflow(Activity rootActivity)
@@ -82,23 +68,19 @@ namespace System.Workflow.Runtime
                 handler(this, new WorkflowTerminatedEventArgs(instance, exception));
             }
         }
-
-        public void Dispose()
-        {
-        }
     }
 
-    public class WorkflowEventArgs : EventArgs
+    internal class WorkflowEventArgs : EventArgs
     {
         internal WorkflowEventArgs(WorkflowInstance instance)
         {
             WorkflowInstance = instance;
         }
 
-        public WorkflowInstance WorkflowInstance { get; private set; }
+        internal WorkflowInstance WorkflowInstance { get; private set; }
     }
 
-    public class WorkflowCompletedEventArgs : WorkflowEventArgs
+    internal sealed class WorkflowCompletedEventArgs : WorkflowEventArgs
     {
         internal WorkflowCompletedEventArgs(WorkflowInstance instance)
             : base(instance)
@@ -106,7 +88,7 @@ namespace System.Workflow.Runtime
         }
     }
 
-    public class WorkflowTerminatedEventArgs : WorkflowEventArgs
+    internal sealed class WorkflowTerminatedEventArgs : WorkflowEventArgs
     {
         internal WorkflowTerminatedEventArgs(WorkflowInstance instance, Exception exception)
             : base(instance)
@@ -114,6 +96,6 @@ namespace System.Workflow.Runtime
             Exception = exception;
         }
 
-        public Exception Exception { get; private set; }
+        internal Exception Exception { get; private set; }
     }
 }
