@@ -1,0 +1,98 @@
+// Stand-in for Microsoft.SharePoint.Administration.SPFeatureDefinition, which no registry serves: an installed feature, read from
+// a feature.xml under the setup path's TEMPLATE\FEATURES\<Name>\ or from the farm's <FeatureDefinition> elements.
+using System;
+using System.Globalization;
+using System.Xml.Linq;
+
+namespace Microsoft.SharePoint.Administration
+{
+    public partial class SPFeatureDefinition
+    {
+        internal SPFeatureDefinition(XElement xml, string displayName, string rootDirectory)
+        {
+            Xml = xml;
+            DisplayName = displayName;
+            RootDirectory = rootDirectory;
+        }
+
+        internal XElement Xml { get; }
+
+        string Attr(string name)
+        {
+            foreach (XAttribute a in Xml.Attributes())
+                if (string.Equals(a.Name.LocalName, name, StringComparison.OrdinalIgnoreCase)) return a.Value;
+            return null;
+        }
+
+        public Guid Id
+        {
+            get
+            {
+                Guid id;
+                return Guid.TryParse(Attr("Id"), out id) ? id : Guid.Empty;
+            }
+        }
+
+        /// <summary>The feature's folder name.</summary>
+        public string DisplayName { get; }
+
+        public string RootDirectory { get; }
+
+        public SPFeatureScope Scope
+        {
+            get
+            {
+                SPFeatureScope scope;
+                return Enum.TryParse(Attr("Scope"), true, out scope) ? scope : SPFeatureScope.ScopeInvalid;
+            }
+        }
+
+        public string ReceiverAssembly { get { return Attr("ReceiverAssembly"); } }
+
+        public string ReceiverClass { get { return Attr("ReceiverClass"); } }
+
+        public Version Version
+        {
+            get
+            {
+                Version v;
+                return Version.TryParse(Attr("Version"), out v) ? v : new Version(0, 0, 0, 0);
+            }
+        }
+
+        public bool Hidden { get { return string.Equals(Attr("Hidden"), "true", StringComparison.OrdinalIgnoreCase); } }
+
+        public SPFeaturePropertyCollection Properties
+        {
+            get
+            {
+                var props = new SPFeaturePropertyCollection(null);
+                foreach (XElement container in Xml.Elements())
+                {
+                    if (container.Name.LocalName != "Properties") continue;
+                    foreach (XElement p in container.Elements())
+                        if (p.Name.LocalName == "Property")
+                            props.Add(new SPFeatureProperty((string)p.Attribute("Key"), (string)p.Attribute("Value")));
+                }
+                return props;
+            }
+        }
+
+        public string GetTitle(CultureInfo culture) { return Attr("Title") ?? DisplayName; }
+
+        public string GetDescription(CultureInfo culture) { return Attr("Description") ?? string.Empty; }
+
+        /// <summary>The feature's image under _layouts/images (its ImageUrl attribute, else SharePoint's generic feature icon).</summary>
+        public string GetImageUrl(CultureInfo culture)
+        {
+            string image = Attr("ImageUrl");
+            return "/_layouts/images/" + (string.IsNullOrEmpty(image) ? "GenericFeature.gif" : image);
+        }
+
+        internal SPFeatureReceiver CreateReceiver()
+        {
+            if (string.IsNullOrEmpty(ReceiverClass)) return null;
+            return (SPFeatureReceiver)SPTypeLoader.Create(ReceiverAssembly, ReceiverClass);
+        }
+    }
+}

@@ -1,0 +1,53 @@
+// Stand-in for Microsoft.SharePoint.Administration.SPWebApplication, which no registry serves: the web
+// application's features, timer jobs, web.config modifications, IIS settings and content database, in the area of
+// sp-security.
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace Microsoft.SharePoint.Administration
+{
+    public partial class SPWebApplication
+    {
+        SPWebConfigModificationCollection webConfigModifications;
+
+        public SPFeatureCollection Features { get { return new SPFeatureCollection(Xml, this); } }
+
+        public SPJobDefinitionCollection JobDefinitions { get { return new SPJobDefinitionCollection(Xml, this, null); } }
+
+        public Collection<SPWebConfigModification> WebConfigModifications
+        {
+            get
+            {
+                if (webConfigModifications == null) webConfigModifications = new SPWebConfigModificationCollection(Xml);
+                return webConfigModifications;
+            }
+        }
+
+        public SPWebService WebService
+        {
+            get { return SecurityXml.GetBool(Xml, "Administration") ? SPWebService.AdministrationService : SPWebService.ContentService; }
+        }
+
+        /// <summary>The IIS settings of each zone, from the &lt;IisSettings Zone&gt; children.</summary>
+        public Dictionary<SPUrlZone, SPIisSettings> IisSettings
+        {
+            get
+            {
+                var settings = new Dictionary<SPUrlZone, SPIisSettings>();
+                foreach (XElement e in Xml.Elements("IisSettings"))
+                    settings[SecurityXml.GetEnum(e, "Zone", SPUrlZone.Default)] = new SPIisSettings(e, SecurityXml.Get(Xml, "Url"));
+                return settings;
+            }
+        }
+
+        public bool UseClaimsAuthentication
+        {
+            get { return SecurityXml.GetBool(Xml, "UseClaimsAuthentication"); }
+            set { SecurityXml.Set(Xml, "UseClaimsAuthentication", value); }
+        }
+
+        public SPContentDatabase ContentDatabase { get { return new SPContentDatabase(this); } }
+    }
+}

@@ -1,0 +1,19 @@
+// Stand-in for Microsoft.SharePoint.SPFeatureReceiverProperties, which no registry serves: what a feature receiver
+// is given.
+using Microsoft.SharePoint.Administration;
+
+namespace Microsoft.SharePoint
+{
+    public partial class SPFeatureReceiverProperties
+    {
+        internal SPFeatureReceiverProperties(SPFeature feature, SPFeatureDefinition definition)
+        {
+            Feature = feature;
+            Definition = definition;
+        }
+
+        public SPFeature Feature { get; }
+
+        public SPFeatureDefinition Definition { get; }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for Microsoft.SharePoint.SPListItem, which no registry serves: the item as a securable object, in the
+// area of sp-security.
+using System.Xml.Linq;
+
+namespace Microsoft.SharePoint
+{
+    public partial class SPListItem : SPSecurableObject
+    {
+        internal override XElement SecurableXml { get { return Xml; } }
+
+        internal override SPSecurableObject SecurableParent { get { return ParentList; } }
+
+        internal override SPWeb SecurableWeb { get { return ParentList.ParentWeb; } }
+    }
+}

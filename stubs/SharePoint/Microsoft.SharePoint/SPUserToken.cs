@@ -1,0 +1,25 @@
+// Stand-in for Microsoft.SharePoint.SPUserToken, which no registry serves: the identity a site is opened for
+// (new SPSite(url, token)); its binary form is the login name in UTF-8.
+using System;
+using System.Text;
+
+namespace Microsoft.SharePoint
+{
+    public sealed partial class SPUserToken
+    {
+        internal SPUserToken(string loginName) { LoginName = loginName; }
+
+        public SPUserToken(byte[] token) { LoginName = Encoding.UTF8.GetString(token); }
+
+        internal string LoginName { get; }
+
+        public byte[] BinaryToken { get { return Encoding.UTF8.GetBytes(LoginName); } }
+
+        public static SPUserToken SystemAccount { get { return new SPUserToken(SPPrincipalStore.SystemAccountLogin); } }
+
+        public bool CompareUser(SPUserToken userTokenCheck)
+        {
+            return userTokenCheck != null && string.Equals(SPPrincipalStore.PlainLogin(LoginName), SPPrincipalStore.PlainLogin(userTokenCheck.LoginName), StringComparison.OrdinalIgnoreCase);
+        }
+    }
+}
