@@ -12,9 +12,12 @@ namespace Microsoft.SharePoint.Administration
         protected SPAllSitesJobDefinition(string name, SPWebApplication webApplication)
             : base(name, webApplication, null, SPJobLockType.ContentDatabase) { }
 
+        /// <summary>Runs over the content database of that id (each database of the web application for Guid.Empty).</summary>
         public override void Execute(Guid targetInstanceId)
         {
-            Execute(new SPContentDatabase(WebApplication), new SPJobState());
+            foreach (SPContentDatabase database in SPContentDatabase.Of(WebApplication))
+                if (targetInstanceId == Guid.Empty || database.Id == targetInstanceId)
+                    Execute(database, new SPJobState());
         }
 
         /// <summary>Calls ProcessSite for each site collection of the content database.</summary>

@@ -35,7 +35,7 @@ namespace Microsoft.SharePoint.Administration
                 }
                 foreach (XElement e in SecurityXml.Children(farm.Xml, "FeatureDefinitions", "FeatureDefinition"))
                 {
-                    var definition = new SPFeatureDefinition(e, SecurityXml.Get(e, "Name", SecurityXml.Get(e, "ID")), null);
+                    var definition = new SPFeatureDefinition(e, SecurityXml.Get(e, "Name", SecurityXml.Get(e, "Id")), null);
                     if (!items.Any(d => d.Id == definition.Id)) items.Add(definition);
                 }
                 return items;

@@ -114,9 +114,14 @@ namespace Microsoft.SharePoint.Administration
             try
             {
                 if (LockType == SPJobLockType.ContentDatabase && webApplication != null)
-                    Execute(new SPContentDatabase(webApplication).Id);
+                {
+                    foreach (SPContentDatabase database in SPContentDatabase.Of(webApplication))
+                        Execute(database.Id);
+                }
                 else
+                {
                     Execute(Guid.Empty);
+                }
             }
             finally
             {

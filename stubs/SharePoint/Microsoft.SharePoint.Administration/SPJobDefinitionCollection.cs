@@ -57,7 +57,7 @@ namespace Microsoft.SharePoint.Administration
                 .FirstOrDefault(e => e != xml && string.Equals(SecurityXml.Get(e, "Name"), job.Name, StringComparison.OrdinalIgnoreCase));
             if (existing != null)
             {
-                xml.SetAttributeValue("ID", SecurityXml.Get(existing, "ID"));
+                xml.SetAttributeValue("Id", SecurityXml.Get(existing, "Id"));
                 existing.Remove();
             }
             if (xml.Parent != null && xml.Parent.Parent != owner) xml.Remove();

@@ -28,12 +28,12 @@ namespace Microsoft.SharePoint.Administration
 
         internal XElement EnsureXml()
         {
-            if (Xml == null) Xml = new XElement(ElementName, new XAttribute("ID", Guid.NewGuid()));
-            if (SecurityXml.Get(Xml, "ID") == null) Xml.SetAttributeValue("ID", Guid.NewGuid());
+            if (Xml == null) Xml = new XElement(ElementName, new XAttribute("Id", Guid.NewGuid()));
+            if (SecurityXml.Get(Xml, "Id") == null) Xml.SetAttributeValue("Id", Guid.NewGuid());
             return Xml;
         }
 
-        public Guid Id { get { return SecurityXml.GetGuid(EnsureXml(), "ID"); } }
+        public Guid Id { get { return SecurityXml.GetGuid(EnsureXml(), "Id"); } }
 
         public string Name
         {

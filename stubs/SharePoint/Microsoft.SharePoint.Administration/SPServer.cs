@@ -27,7 +27,7 @@ namespace Microsoft.SharePoint.Administration
                 SPServer server = farm.Servers[Environment.MachineName];
                 if (server == null)
                 {
-                    var xml = new XElement("Server", new XAttribute("ID", Guid.NewGuid()), new XAttribute("Name", Environment.MachineName), new XAttribute("Role", SPServerRole.SingleServer));
+                    var xml = new XElement("Server", new XAttribute("Id", Guid.NewGuid()), new XAttribute("Name", Environment.MachineName), new XAttribute("Role", SPServerRole.SingleServer));
                     SecurityXml.Child(farm.Xml, "Servers").Add(xml);
                     server = new SPServer(xml);
                 }

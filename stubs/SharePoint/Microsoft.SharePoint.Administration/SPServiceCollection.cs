@@ -36,7 +36,7 @@ namespace Microsoft.SharePoint.Administration
             foreach (string name in new[] { SPWebService.ContentServiceName, SPWebService.AdministrationServiceName })
             {
                 if (!services.Elements("Service").Any(s => SecurityXml.Get(s, "Name") == name && (SecurityXml.Get(s, "TypeName") ?? string.Empty).StartsWith(typeof(SPWebService).FullName, StringComparison.Ordinal)))
-                    services.Add(new XElement("Service", new XAttribute("ID", Guid.NewGuid()), new XAttribute("Name", name),
+                    services.Add(new XElement("Service", new XAttribute("Id", Guid.NewGuid()), new XAttribute("Name", name),
                         new XAttribute("TypeName", typeof(SPWebService).FullName + ", " + typeof(SPWebService).Assembly.GetName().Name)));
             }
         }

@@ -33,7 +33,7 @@ namespace Microsoft.SharePoint.Administration
         {
             string name = Path.GetFileName(solutionFilePath);
             if (this[name] != null) throw new SPException(string.Format("A solution with the same name \"{0}\" already exists.", name));
-            var xml = new XElement("Solution", new XAttribute("ID", Guid.NewGuid()), new XAttribute("Name", name), new XAttribute("Deployed", "FALSE"));
+            var xml = new XElement("Solution", new XAttribute("Id", Guid.NewGuid()), new XAttribute("Name", name), new XAttribute("Deployed", "FALSE"));
             SecurityXml.Child(farm.Xml, "Solutions").Add(xml);
             SecurityXml.Save();
             return new SPSolution(xml);

@@ -1,5 +1,6 @@
 // Stand-in for Microsoft.SharePoint.Administration.SPWebApplication, which no registry serves: the web
-// application's features, timer jobs, web.config modifications, IIS settings and content database, in the area of
+// application's features, timer jobs, web.config modifications, IIS settings, claims setting, web service and outgoing
+// mail, in the area of
 // sp-security.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -25,11 +26,6 @@ namespace Microsoft.SharePoint.Administration
             }
         }
 
-        public SPWebService WebService
-        {
-            get { return SecurityXml.GetBool(Xml, "Administration") ? SPWebService.AdministrationService : SPWebService.ContentService; }
-        }
-
         /// <summary>The IIS settings of each zone, from the &lt;IisSettings Zone&gt; children.</summary>
         public Dictionary<SPUrlZone, SPIisSettings> IisSettings
         {
@@ -48,6 +44,33 @@ namespace Microsoft.SharePoint.Administration
             set { SecurityXml.Set(Xml, "UseClaimsAuthentication", value); }
         }
 
-        public SPContentDatabase ContentDatabase { get { return new SPContentDatabase(this); } }
+        public SPWebService WebService
+        {
+            get { return SecurityXml.GetBool(Xml, "Administration") ? SPWebService.AdministrationService : SPWebService.ContentService; }
+        }
+
+
+
+        public string OutboundMailSenderAddress
+        {
+            get { return SecurityXml.Get(Xml, "OutboundMailSenderAddress", string.Empty); }
+            set { SecurityXml.Set(Xml, "OutboundMailSenderAddress", value); }
+        }
+
+        public string OutboundMailReplyToAddress
+        {
+            get { return SecurityXml.Get(Xml, "OutboundMailReplyToAddress", string.Empty); }
+            set { SecurityXml.Set(Xml, "OutboundMailReplyToAddress", value); }
+        }
+
+        /// <summary>The outgoing mail service of the web application's OutboundMailServer attribute (else the farm's), or null.</summary>
+        public SPOutboundMailServiceInstance OutboundMailServiceInstance
+        {
+            get
+            {
+                string server = SecurityXml.Get(Xml, "OutboundMailServer") ?? SecurityXml.Get(SPFarm.Local.Xml, "OutboundMailServer");
+                return string.IsNullOrEmpty(server) ? null : new SPOutboundMailServiceInstance(server);
+            }
+        }
     }
 }

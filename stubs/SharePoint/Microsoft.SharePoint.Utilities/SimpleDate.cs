@@ -24,7 +24,7 @@ namespace Microsoft.SharePoint.Utilities
 
         public static bool operator ==(SimpleDate a, SimpleDate b)
         {
-            return a.Year == b.Year && a.Month == b.Month && a.Day == b.Day && a.Era == b.Era;
+            return a.Year == b.Year && a.Month == b.Month && a.Day == b.Day && (a.Era == b.Era || a.Era == 0 || b.Era == 0);
         }
 
         public static bool operator !=(SimpleDate a, SimpleDate b) { return !(a == b); }

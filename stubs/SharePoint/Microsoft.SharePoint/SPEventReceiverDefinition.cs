@@ -17,7 +17,7 @@ namespace Microsoft.SharePoint
 
         internal XElement Xml { get; }
 
-        public Guid Id { get { return SecurityXml.GetGuid(Xml, "ID"); } }
+        public Guid Id { get { return SecurityXml.GetGuid(Xml, "Id"); } }
 
         public string Name
         {

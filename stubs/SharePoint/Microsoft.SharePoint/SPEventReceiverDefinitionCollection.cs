@@ -43,7 +43,7 @@ namespace Microsoft.SharePoint
         /// <summary>A new definition, registered when its Update is called.</summary>
         public SPEventReceiverDefinition Add()
         {
-            return new SPEventReceiverDefinition(new XElement("EventReceiver", new XAttribute("ID", Guid.NewGuid())), Container);
+            return new SPEventReceiverDefinition(new XElement("EventReceiver", new XAttribute("Id", Guid.NewGuid())), Container);
         }
 
         public void Add(SPEventReceiverType receiverType, string assembly, string className)

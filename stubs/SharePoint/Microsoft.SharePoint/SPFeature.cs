@@ -19,7 +19,7 @@ namespace Microsoft.SharePoint
         /// <summary>The SPWeb, SPSite, SPWebApplication or SPFarm the feature is activated on.</summary>
         public object Parent { get; }
 
-        public Guid DefinitionId { get { return SecurityXml.GetGuid(Xml, "ID"); } }
+        public Guid DefinitionId { get { return SecurityXml.GetGuid(Xml, "Id"); } }
 
         public SPFeatureDefinition Definition { get { return SPFarm.Local.FeatureDefinitions[DefinitionId]; } }
 

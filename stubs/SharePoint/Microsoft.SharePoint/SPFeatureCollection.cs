@@ -31,7 +31,7 @@ namespace Microsoft.SharePoint
         {
             get
             {
-                XElement e = Elements.FirstOrDefault(x => SecurityXml.GetGuid(x, "ID") == featureId);
+                XElement e = Elements.FirstOrDefault(x => SecurityXml.GetGuid(x, "Id") == featureId);
                 return e == null ? null : new SPFeature(e, parent);
             }
         }
@@ -48,7 +48,7 @@ namespace Microsoft.SharePoint
             if (feature != null && !force) throw new SPException(string.Format("Feature '{0}' is already activated.", featureId));
             if (feature == null)
             {
-                var e = new XElement("Feature", new XAttribute("ID", featureId), new XAttribute("Version", definition.Version));
+                var e = new XElement("Feature", new XAttribute("Id", featureId), new XAttribute("Version", definition.Version));
                 SecurityXml.Set(e, "TimeActivated", DateTime.UtcNow);
                 List<SPFeatureProperty> props = definition.Properties.Cast<SPFeatureProperty>().ToList();
                 if (props.Count > 0)

@@ -4,9 +4,9 @@ using System.Xml.Linq;
 
 namespace Microsoft.SharePoint
 {
-    public partial class SPListItem : SPSecurableObject
+    public partial class SPListItem
     {
-        internal override XElement SecurableXml { get { return Xml; } }
+        internal override XElement SecurableXml { get { return Element; } }
 
         internal override SPSecurableObject SecurableParent { get { return ParentList; } }
 

@@ -138,9 +138,14 @@ namespace Microsoft.SharePoint
             XElement user = SPPrincipalStore.UserElement(web, login);
             if (user == null) return principalIds;
             int userId = SecurityXml.GetInt(user, "ID");
+            string plain = SPPrincipalStore.PlainLogin(SecurityXml.Get(user, "LoginName"));
             principalIds.Add(userId);
+            Func<XElement, bool> isMember = m => SecurityXml.GetInt(m, "ID", -1) == userId
+                || string.Equals(SPPrincipalStore.PlainLogin(SecurityXml.Get(m, "LoginName")), plain, StringComparison.OrdinalIgnoreCase);
+            foreach (XElement domainGroup in SPPrincipalStore.UserElements(web).Where(u => SecurityXml.GetBool(u, "IsDomainGroup")))
+                if (domainGroup.Elements("Member").Any(isMember)) principalIds.Add(SecurityXml.GetInt(domainGroup, "ID"));
             foreach (XElement g in SPPrincipalStore.GroupElements(web))
-                if (g.Elements("Member").Any(m => SecurityXml.GetInt(m, "ID") == userId))
+                if (g.Elements("Member").Any(m => principalIds.Contains(SecurityXml.GetInt(m, "ID", -1))))
                     principalIds.Add(SecurityXml.GetInt(g, "ID"));
             return principalIds;
         }

@@ -20,6 +20,11 @@ namespace Microsoft.SharePoint
             SecurityLogin = userToken.LoginName;
         }
 
+        public SPSite(Guid id, Administration.SPUrlZone zone, SPUserToken userToken) : this(id, zone)
+        {
+            SecurityLogin = userToken.LoginName;
+        }
+
         public SPUserToken UserToken { get { return new SPUserToken(SecurityLogin); } }
 
         public SPUser SystemAccount { get { return SPPrincipalStore.EnsureUser(RootWeb, SPPrincipalStore.SystemAccountLogin); } }
@@ -42,12 +47,12 @@ namespace Microsoft.SharePoint
             return SPPermissionEvaluator.Permissions(RootWeb, acl.Scope, SecurityLogin);
         }
 
+        public Administration.SPContentDatabase ContentDatabase { get { return new Administration.SPContentDatabase(this); } }
+
         public SPFeatureCollection Features { get { return new SPFeatureCollection(Xml, this); } }
 
         public Administration.SPFeatureDefinitionCollection FeatureDefinitions { get { return Administration.SPFarm.Local.FeatureDefinitions; } }
 
         public SPEventReceiverDefinitionCollection EventReceivers { get { return new SPEventReceiverDefinitionCollection(Xml); } }
-
-        public Administration.SPContentDatabase ContentDatabase { get { return WebApplication.ContentDatabase; } }
     }
 }

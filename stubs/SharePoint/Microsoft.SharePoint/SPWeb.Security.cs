@@ -81,5 +81,7 @@ namespace Microsoft.SharePoint
         public SPFeatureCollection Features { get { return new SPFeatureCollection(Xml, this); } }
 
         public SPEventReceiverDefinitionCollection EventReceivers { get { return new SPEventReceiverDefinitionCollection(Xml); } }
+
+        public Navigation.SPNavigation Navigation { get { return new Navigation.SPNavigation(Xml); } }
     }
 }

@@ -1,44 +1,62 @@
 // Stand-in for Microsoft.SharePoint (the SharePoint server object model), which no registry serves:
 // principals, permissions and role assignments, and the enums they use.
 //
-// Farm-file elements of this area (children of the elements that sp-content's objects wrap, see SPFarm.cs):
+// Farm-file elements and attributes of this area, children of the elements sp-content's objects wrap (the format is
+// documented at the top of SPFarm.cs). Integer IDs are "ID", GUIDs "Id"; booleans TRUE/FALSE.
+//
+// Farm (<Farm>):
+//   Administrators="DOMAIN\a;DOMAIN\b"  farm administrators (SPFarm.CurrentUserIsAdministrator)
+//   CompatibilityLevel="14"             SPUtility.IsCompatibilityLevel15Up when 15 or more
+//   LogLocation=""                      folder of the ULS-format trace logs (default: setup path's LOGS)
+//   OutboundMailServer="smtp.host"      SMTP server of web applications without their own
+//   <FeatureDefinitions> <FeatureDefinition Id Name Title Description Scope ReceiverAssembly ReceiverClass Version
+//                        Hidden ImageUrl> <Properties>...</Properties> </FeatureDefinition>
+//                        (besides every TEMPLATE\FEATURES\<Name>\feature.xml under the setup path, in the same form:
+//                        <Feature Id Title Scope ReceiverAssembly ReceiverClass ...>)
+//   <Features> <Feature Id Version TimeActivated> <Properties><Property Key Value [Type]/></Properties> </Feature>
+//              (activated features; the same element on <WebApplication>, <Site> and <Web>)
+//   <Servers> <Server Id Name Address Role="WebFrontEnd|Application|SingleServer"> <Properties>...</Properties>
+//   <Solutions> <Solution Id Name="x.wsp" Deployed Version GlobalDeployed DeployedWebApplications="guid;guid"/>
+//   <Services> <Service Id Name TypeName="Namespace.Class, Assembly"> <JobDefinitions>... </Service>
+//              (the content web service Name="" and the administration one Name="WSS_Administration" are added
+//              on first use)
+//   <JobDefinitions> <JobDefinition Id Name Title Description Type="Namespace.Class, Assembly" LockType Server
+//                    Schedule="every 10 minutes between 0 and 59|hourly between 0 and 59" IsDisabled LastRunTime>
+//                    <Properties>...</Properties> </JobDefinition>   (also on <WebApplication> and <Service>)
+//   <TrustedClaimProviders> <TrustedClaimProvider Name DisplayName/>
+// Property values other than strings carry Type="System.Version" (any class name), read back by its Parse method.
+//
+// Web application (<WebApplication>):
+//   Administration="TRUE"               the Central Administration web application
+//   UseClaimsAuthentication, OutboundMailSenderAddress, OutboundMailReplyToAddress, OutboundMailServer
+//   ContentDatabase="WSS_Content" ContentDatabaseId="guid" ContentDatabaseConnectionString DatabaseServer
+//   <IisSettings Zone="Default" Path="web root folder" Port HostHeader MembershipProvider RoleProvider/>
+//   <WebConfigModifications> <WebConfigModification Name Path Owner Sequence Type="EnsureChildNode" Value Applied/>
+//   <JobDefinitions>, <Features>
 //
 // Site collection (<Site>):
-//   <Users>           <User ID="7" LoginName="DOMAIN\name" Name="Display" Email="" Sid="" Notes=""
-//                           IsSiteAdmin="TRUE" IsDomainGroup="FALSE"/> ...
-//   <Groups>          <Group ID="9" Name="Members" Description="" Owner="7" OnlyAllowMembersViewMembership="TRUE"
-//                            AllowMembersEditMembership="FALSE"> <Member ID="7"/> ... </Group> ...
+//   Owner="DOMAIN\name"
+//   <Users> <User ID="7" LoginName="DOMAIN\name" Name Email Sid Notes Department JobTitle IsSiteAdmin IsDomainGroup>
+//           [<Member ID="7"/> or <Member LoginName="DOMAIN\u"/> ... : members of a domain group] </User>
+//   <Groups> <Group ID="9" Name Description Owner="7" OnlyAllowMembersViewMembership AllowMembersEditMembership>
+//            <Member ID="7"/> ... </Group>
 //   <RoleDefinitions> <RoleDefinition ID="1073741829" Name="Full Control" Type="Administrator"
-//                                     BasePermissions="FullMask" Description="" Order="1" Hidden="FALSE"/> ...
-//                     (written with SharePoint's standard set on first use when missing)
-//   Users and groups share one ID space. "SHAREPOINT\system" is the system account (ID 1073741823).
-//   <Features>, <EventReceivers> as below.
+//                     BasePermissions="FullMask" (names or a number) Description Order Hidden/>
+//                     (SharePoint's standard set is written on first use when missing)
+//   Users and groups share one ID space; "SHAREPOINT\system" is the system account (ID 1073741823), a site
+//   administrator. A user has the permissions of its own role assignments, of the groups and domain groups it is a
+//   member of; site administrators and the system account have all.
+//   <Features>, <EventReceivers>
+//
 // Web (<Web>), list (<List>) and item (<Item>) -- the securable objects:
 //   <RoleAssignments> <RoleAssignment Principal="9"> <Binding RoleDefinition="1073741829"/> ... </RoleAssignment>
-//   </RoleAssignments>   present = unique permissions; absent = inherited from the parent (item -> list -> web ->
-//                        parent web); a root web always has unique permissions.
-//   <Features> <Feature ID="guid" Version="1.0.0.0" TimeActivated="..."> <Properties><Property Key Value/>
-//              </Properties> </Feature> </Features>   (on farm, web application, site and web)
-//   <EventReceivers> <EventReceiver ID="guid" Name="" Type="ItemAdded" Assembly="..." Class="..."
-//                    SequenceNumber="10000" Data="" Synchronization="Default"/> </EventReceivers>   (on list, web, site)
-//   <Navigation> <QuickLaunch|TopNavigationBar> <Node ID="1" Title="" Url=""> (nested <Node>s) </Node> ...
-//   (on web)
-// Farm root (<Farm>):
-//   <FeatureDefinitions> <FeatureDefinition ID="guid" Name="Folder" Title="" Scope="Site" ReceiverAssembly=""
-//                        ReceiverClass="" Version="" Hidden="FALSE"/> </FeatureDefinitions>  (besides the
-//                        feature.xml files under the setup path's TEMPLATE\FEATURES\<Name>\feature.xml)
-//   <Servers> <Server ID="guid" Name="HOST" Address="" Role="Application"> <Properties>...</Properties>
-//             </Server> </Servers>
-//   <Solutions> <Solution ID="guid" Name="x.wsp" Deployed="TRUE" Version="1.0.0.0" DeployedWebApplications="guid;guid"/>
-//   <Services> <Service Name="" TypeName=""> <Instance Server="HOST" Status="Online"/> </Service> </Services>
-//   <JobDefinitions> (farm jobs; web application jobs sit under <WebApplication>)
-//     <JobDefinition ID="guid" Name="" Title="" Type="Namespace.Class, Assembly" LockType="None" Server=""
-//                    Schedule="every 5 minutes between 0 and 59" LastRunTime="..."> <Properties>...</Properties>
-//     </JobDefinition>
-// Web application (<WebApplication>):
-//   <WebConfigModifications> <WebConfigModification Name="" Path="" Owner="" Sequence="0"
-//                            Type="EnsureChildNode" Value=""/> </WebConfigModifications>
-//   <JobDefinitions>, <Features>, <Properties> as above.
+//   </RoleAssignments>   present: unique permissions; absent: inherited from the parent (item -> list -> web ->
+//                        parent web); a root web always has unique permissions. ScopeId="guid" names the scope.
+//   <EventReceivers> <EventReceiver Id Name Type="ItemAdded" Assembly Class SequenceNumber Data Synchronization/>
+//                    (on list, web and site; the item events of a list fire the receivers of all three)
+//   Web only: AssociatedGroups="9;10" RequestAccessEmail=""  <Features>
+//             <Navigation> <QuickLaunch|TopNavigationBar> <Node ID Title Url> (nested <Node>s) </Node>
+//   List only: AnonymousPermMask64="ViewListItems, ..."
 using System;
 
 namespace Microsoft.SharePoint

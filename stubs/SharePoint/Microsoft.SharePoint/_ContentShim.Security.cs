@@ -1,6 +1,8 @@
 // Stand-in for Microsoft.SharePoint: TEMPORARY minimal declarations of sp-content's classes that the security,
-// feature and event code needs, until sp-content's classes land in main. Removed when they do.
+// feature and event code needs, mirroring sp-content's members, until sp-content's classes land in main.
+// Delete this file when they do.
 using System;
+using System.Collections.Generic;
 using System.Xml.Linq;
 using Microsoft.SharePoint.Administration;
 
@@ -8,19 +10,20 @@ namespace Microsoft.SharePoint
 {
     public partial class SPSite : IDisposable
     {
-        public SPSite(string url) { Url = url; }
-        public SPSite(Guid id) { }
+        public SPSite(string requestUrl) { Url = requestUrl; }
+        public SPSite(Guid id) : this(id, SPUrlZone.Default) { }
+        public SPSite(Guid id, SPUrlZone zone) { }
         internal XElement Xml { get; set; }
         public string Url { get; set; }
         public Guid ID { get; set; }
         public SPWeb RootWeb { get; set; }
         public SPWebApplication WebApplication { get; set; }
         public SPWeb OpenWeb() { return RootWeb; }
-        public SPWeb OpenWeb(Guid id) { return RootWeb; }
+        public SPWeb OpenWeb(Guid gWebId) { return RootWeb; }
         public void Dispose() { }
     }
 
-    public partial class SPWeb
+    public partial class SPWeb : SPSecurableObject
     {
         internal XElement Xml { get; set; }
         public SPSite Site { get; set; }
@@ -39,7 +42,7 @@ namespace Microsoft.SharePoint
 
     public enum SPCalendarType { None = 0, Gregorian = 1, Japan = 3, Taiwan = 4, Korea = 5, Hijri = 6, Thai = 7, Hebrew = 8, GregorianMEFrench = 9, GregorianArabic = 10, GregorianXLITEnglish = 11, GregorianXLITFrench = 12, KoreaJapanLunar = 14, ChineseLunar = 15, SakaEra = 16, UmAlQura = 23 }
 
-    public partial class SPList
+    public partial class SPList : SPSecurableObject
     {
         internal XElement Xml { get; set; }
         public SPWeb ParentWeb { get; set; }
@@ -47,20 +50,26 @@ namespace Microsoft.SharePoint
         public string Title { get; set; }
     }
 
-    public partial class SPListItem
+    public abstract partial class SPItem : SPSecurableObject
     {
-        internal XElement Xml { get; set; }
+        public abstract int ID { get; }
+        public abstract object this[string fieldName] { get; set; }
+    }
+
+    public partial class SPListItem : SPItem
+    {
+        internal XElement Element { get; set; }
         public SPList ParentList { get; set; }
         public SPWeb Web { get { return ParentList.ParentWeb; } }
-        public int ID { get; set; }
-        public object this[string name] { get { return Xml.Attribute(name)?.Value; } set { Xml.SetAttributeValue(name, value); } }
+        public override int ID { get { return 0; } }
+        public override object this[string fieldName] { get { return Element.Attribute(fieldName)?.Value; } set { Element.SetAttributeValue(fieldName, value); } }
         public SPFieldCollection Fields { get; set; }
         partial void RaiseItemEvent(string eventName, ref string errorMessage);
     }
 
     public partial class SPField { public string InternalName { get; set; } }
 
-    public partial class SPFieldCollection : System.Collections.Generic.List<SPField> { }
+    public partial class SPFieldCollection : List<SPField> { }
 
     public partial class SPException : Exception
     {
@@ -88,18 +97,20 @@ namespace Microsoft.SharePoint.Administration
         public string Name { get; set; }
         public SPFarm Farm { get; set; }
         public SPSiteCollection Sites { get; set; }
+        internal string Url { get; set; }
         public void Update() { }
     }
 
-    public partial class SPSiteCollection : System.Collections.Generic.List<SPSite> { }
+    public partial class SPSiteCollection : List<SPSite> { }
 
-    public partial class SPWebApplicationCollection : System.Collections.Generic.IEnumerable<SPWebApplication>
+    public partial class SPWebApplicationCollection : IEnumerable<SPWebApplication>
     {
         internal SPWebApplicationCollection(SPFarm farm) { }
         public SPWebApplication this[Guid id] { get { return null; } }
-        public System.Collections.Generic.IEnumerator<SPWebApplication> GetEnumerator() { yield break; }
+        public IEnumerator<SPWebApplication> GetEnumerator() { yield break; }
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
+
 }
 
 namespace Microsoft.SharePoint.WebControls
