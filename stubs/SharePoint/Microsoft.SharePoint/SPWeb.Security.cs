@@ -1,5 +1,7 @@
 // Stand-in for Microsoft.SharePoint.SPWeb, which no registry serves: the security members of a web (users,
-// groups, role definitions and assignments, the current user), in the area of sp-security.
+// groups, role definitions and assignments, the current user, the User Information List, features, event receivers,
+// navigation), in the area of sp-security.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -83,5 +85,62 @@ namespace Microsoft.SharePoint
         public SPEventReceiverDefinitionCollection EventReceivers { get { return new SPEventReceiverDefinitionCollection(Xml); } }
 
         public Navigation.SPNavigation Navigation { get { return new Navigation.SPNavigation(Xml); } }
+
+        public SPList SiteUserInfoList
+        {
+            get
+            {
+                SPWeb root = IsRootWeb ? this : Site.RootWeb;
+                XElement list = root.Xml.Elements("List").FirstOrDefault(l => SecurityXml.GetInt(l, "BaseTemplate") == 112);
+                if (list == null)
+                {
+                    list = new XElement("List", new XAttribute("Id", Guid.NewGuid()), new XAttribute("Title", "User Information List"),
+                        new XAttribute("Url", "_catalogs/users"), new XAttribute("BaseTemplate", 112), new XAttribute("BaseType", 0),
+                        new XAttribute("Hidden", "TRUE"),
+                        new XElement("Fields",
+                            UserInfoField(SPBuiltInFieldId.Title, "Title", "Display Name", "Text"),
+                            UserInfoField(BuiltInId("Name"), "Name", "Account", "Text"),
+                            UserInfoField(BuiltInId("EMail"), "EMail", "Work e-mail", "Text"),
+                            UserInfoField(SPBuiltInFieldId.Notes, "Notes", "About me", "Note"),
+                            UserInfoField(SPBuiltInFieldId.Department, "Department", "Department", "Text"),
+                            UserInfoField(SPBuiltInFieldId.JobTitle, "JobTitle", "Job Title", "Text")),
+                        new XElement("Items"));
+                    root.Xml.Add(list);
+                }
+                XElement items = SecurityXml.Child(list, "Items");
+                foreach (XElement principal in SPPrincipalStore.UserElements(root).Concat(SPPrincipalStore.GroupElements(root)))
+                {
+                    int id = SecurityXml.GetInt(principal, "ID");
+                    if (items.Elements("Item").Any(i => SecurityXml.GetInt(i, "ID") == id)) continue;
+                    bool group = principal.Name.LocalName == "Group";
+                    var item = new XElement("Item", new XAttribute("ID", id), new XAttribute("UniqueId", Guid.NewGuid()),
+                        new XAttribute("FSObjType", 0), new XAttribute("Name", id + "_.000"),
+                        new XElement("Value", new XAttribute("Name", "Title"), SecurityXml.Get(principal, "Name", string.Empty)),
+                        new XElement("Value", new XAttribute("Name", "Name"), group ? SecurityXml.Get(principal, "Name", string.Empty) : SecurityXml.Get(principal, "LoginName", string.Empty)));
+                    foreach (string attribute in new[] { "Email", "Notes", "Department", "JobTitle" })
+                    {
+                        string value = SecurityXml.Get(principal, attribute, group && attribute == "Notes" ? SecurityXml.Get(principal, "Description") : null);
+                        if (!string.IsNullOrEmpty(value)) item.Add(new XElement("Value", new XAttribute("Name", attribute == "Email" ? "EMail" : attribute), value));
+                    }
+                    items.Add(item);
+                }
+                int next = items.Elements("Item").Select(i => SecurityXml.GetInt(i, "ID")).Where(i => i < SPPrincipalStore.SystemAccountId).DefaultIfEmpty(0).Max() + 1;
+                list.SetAttributeValue("NextId", Math.Max(next, SecurityXml.GetInt(list, "NextId", 1)));
+                return root.Lists[SecurityXml.GetGuid(list, "Id")];
+            }
+        }
+
+        /// <summary>The id of a built-in field the object model has no constant for, made from its name as SPBuiltInFieldId makes its ids.</summary>
+        static Guid BuiltInId(string name)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+                return new Guid(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes("SPBuiltInFieldId." + name)));
+        }
+
+        static XElement UserInfoField(Guid id, string name, string title, string type)
+        {
+            return new XElement("Field", new XAttribute("ID", id.ToString("B")), new XAttribute("Name", name), new XAttribute("StaticName", name),
+                new XAttribute("DisplayName", title), new XAttribute("Type", type));
+        }
     }
 }

@@ -34,6 +34,14 @@ namespace Microsoft.SharePoint
         public string Title { get; set; }
         public SPRegionalSettings RegionalSettings { get; set; }
         public System.Globalization.CultureInfo Locale { get; set; }
+        public SPListCollection Lists { get; set; }
+    }
+
+    public partial class SPListCollection { public SPList this[Guid uniqueID] { get { return null; } } }
+
+    public static partial class SPBuiltInFieldId
+    {
+        public static readonly Guid Title = Guid.Empty, Notes = Guid.Empty, JobTitle = Guid.Empty, Department = Guid.Empty;
     }
 
     public partial class SPRegionalSettings { public SPTimeZone TimeZone { get; set; } }
@@ -65,6 +73,12 @@ namespace Microsoft.SharePoint
         public override object this[string fieldName] { get { return Element.Attribute(fieldName)?.Value; } set { Element.SetAttributeValue(fieldName, value); } }
         public SPFieldCollection Fields { get; set; }
         partial void RaiseItemEvent(string eventName, ref string errorMessage);
+    }
+
+    public partial class SPContext
+    {
+        public SPSite Site { get; set; }
+        public SPWeb Web { get; set; }
     }
 
     public partial class SPField { public string InternalName { get; set; } }
