@@ -7,22 +7,31 @@ namespace Microsoft.SharePoint
 {
     public partial class SPSite
     {
-        /// <summary>The login the site acts for, taken when the site is opened (see SPSecurity.AmbientLogin).</summary>
-        internal string SecurityLogin { get; private set; } = SPSecurity.AmbientLogin;
+        /// <summary>The system account when the site was opened inside SPSecurity.RunWithElevatedPrivileges, else null.</summary>
+        string elevatedLogin = SPSecurity.IsElevated ? SPPrincipalStore.SystemAccountLogin : null;
+
+        /// <summary>The login the site acts for: the system account when opened elevated, else the opener's token or the request's user (UserLoginName).</summary>
+        internal string SecurityLogin { get { return elevatedLogin ?? UserLoginName; } }
+
+        void OpenFor(SPUserToken userToken)
+        {
+            elevatedLogin = null;
+            UserLoginName = userToken.LoginName;
+        }
 
         public SPSite(string requestUrl, SPUserToken userToken) : this(requestUrl)
         {
-            SecurityLogin = userToken.LoginName;
+            OpenFor(userToken);
         }
 
         public SPSite(Guid id, SPUserToken userToken) : this(id)
         {
-            SecurityLogin = userToken.LoginName;
+            OpenFor(userToken);
         }
 
         public SPSite(Guid id, Administration.SPUrlZone zone, SPUserToken userToken) : this(id, zone)
         {
-            SecurityLogin = userToken.LoginName;
+            OpenFor(userToken);
         }
 
         public SPUserToken UserToken { get { return new SPUserToken(SecurityLogin); } }

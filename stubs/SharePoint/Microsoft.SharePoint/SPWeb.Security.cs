@@ -19,6 +19,12 @@ namespace Microsoft.SharePoint
         /// <summary>The user the web's site was opened for, added to the site's users on first use.</summary>
         public SPUser CurrentUser { get { return SPPrincipalStore.EnsureUser(this, Site.SecurityLogin); } }
 
+        partial void GetUserLookupValue(string loginName, ref string lookupValue)
+        {
+            SPUser user = SPPrincipalStore.EnsureUser(this, loginName);
+            lookupValue = user.ID + ";#" + user.Name;
+        }
+
         public SPUser EnsureUser(string logonName)
         {
             SPUser user = SPPrincipalStore.EnsureUser(this, logonName);
