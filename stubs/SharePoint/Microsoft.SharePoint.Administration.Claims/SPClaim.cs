@@ -4,14 +4,13 @@ namespace Microsoft.SharePoint.Administration.Claims
 {
     public partial class SPClaim
     {
-        internal SPClaim(bool identity, char claimTypeCode, char issuerCode, string issuerName, string value, string claimType)
+        internal SPClaim(bool identity, char claimTypeCode, char issuerCode, string issuerName, string value)
         {
             IsIdentity = identity;
             TypeCode = claimTypeCode;
             IssuerCode = issuerCode;
             IssuerName = issuerName;
             Value = value;
-            ClaimType = claimType;
         }
 
         internal bool IsIdentity { get; }
@@ -19,21 +18,12 @@ namespace Microsoft.SharePoint.Administration.Claims
         internal char IssuerCode { get; }
         internal string IssuerName { get; }
 
-        public string ClaimType { get; }
-
-        public string Value { get; }
-
-        public string OriginalIssuer
-        {
-            get { return IssuerCode == 'w' ? "Windows" : IssuerCode == 'f' ? "Forms:" + IssuerName : "TrustedProvider:" + IssuerName; }
-        }
+        internal string Value { get; }
 
         public string ToEncodedString()
         {
             string issuer = string.IsNullOrEmpty(IssuerName) ? string.Empty : IssuerName + "|";
             return (IsIdentity ? "i:0" : "c:0") + TypeCode + "." + IssuerCode + "|" + issuer + Value;
         }
-
-        public override string ToString() { return ToEncodedString(); }
     }
 }

@@ -16,8 +16,8 @@ namespace Microsoft.SharePoint.Administration.Claims
         public SPClaim ConvertIdentifierToClaim(string identifier, SPIdentifierTypes identifierType)
         {
             if (identifierType == SPIdentifierTypes.WindowsSecurityGroupSid)
-                return new SPClaim(false, '+', 'w', null, identifier, "http://schemas.microsoft.com/ws/2008/06/identity/claims/groupsid");
-            return new SPClaim(true, '#', 'w', null, identifier.ToLowerInvariant(), "http://schemas.microsoft.com/sharepoint/2009/08/claims/userlogonname");
+                return new SPClaim(false, '+', 'w', null, identifier);
+            return new SPClaim(true, '#', 'w', null, identifier.ToLowerInvariant());
         }
 
         /// <summary>The user's claim: its login when claims-encoded, else a Windows logon-name claim.</summary>
@@ -30,7 +30,7 @@ namespace Microsoft.SharePoint.Administration.Claims
                 char typeCode = login[3];
                 char issuer = login.Length > 5 ? login[5] : 'w';
                 string issuerName = parts.Length > 2 ? parts[1] : null;
-                return new SPClaim(login[0] == 'i', typeCode, issuer, issuerName, parts[parts.Length - 1], user.IsDomainGroup ? "SecGroup" : "User");
+                return new SPClaim(login[0] == 'i', typeCode, issuer, issuerName, parts[parts.Length - 1]);
             }
             return ConvertIdentifierToClaim(login, SPIdentifierTypes.WindowsSamAccountName);
         }

@@ -41,7 +41,7 @@ namespace Microsoft.SharePoint.Administration.Claims
 
         PickerEntity Entity(string key, string display, string entityType, bool identity, string provider)
         {
-            var claim = new SPClaim(identity, identity ? '#' : '-', 'f', provider.ToLowerInvariant(), key.ToLowerInvariant(), entityType);
+            var claim = new SPClaim(identity, identity ? '#' : '-', 'f', provider.ToLowerInvariant(), key.ToLowerInvariant());
             return new PickerEntity
             {
                 Key = claim.ToEncodedString(),

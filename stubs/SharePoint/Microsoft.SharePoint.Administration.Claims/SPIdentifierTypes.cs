@@ -13,10 +13,10 @@ namespace Microsoft.SharePoint.Administration.Claims
 
     public static partial class SPClaimEntityTypes
     {
-        public const string User = "User";
-        public const string SecurityGroup = "SecGroup";
-        public const string DistributionList = "DistributionList";
-        public const string FormsRole = "FormsRole";
+        internal const string User = "User";
+        internal const string SecurityGroup = "SecGroup";
+        internal const string DistributionList = "DistributionList";
+        internal const string FormsRole = "FormsRole";
 
         /// <summary>The entity types a people look-up of those principal types asks claim providers for.</summary>
         public static string[] ConvertFromPrincipalType(Uri context, SPPrincipalType principalType)

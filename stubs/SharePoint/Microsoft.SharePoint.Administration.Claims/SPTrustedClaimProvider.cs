@@ -15,12 +15,12 @@ namespace Microsoft.SharePoint.Administration.Claims
 
         public override string Name { get { return SecurityXml.Get(xml, "Name", string.Empty); } }
 
-        public string DisplayName { get { return SecurityXml.Get(xml, "DisplayName", Name); } }
+        internal string DisplayName { get { return SecurityXml.Get(xml, "DisplayName", Name); } }
 
         public override PickerEntity[] Resolve(Uri context, string[] entityTypes, string resolveInput)
         {
             if (string.IsNullOrEmpty(resolveInput)) return new PickerEntity[0];
-            var claim = new SPClaim(true, '5', 't', Name.ToLowerInvariant(), resolveInput, SPClaimEntityTypes.User);
+            var claim = new SPClaim(true, '5', 't', Name.ToLowerInvariant(), resolveInput);
             return new[]
             {
                 new PickerEntity

@@ -10,7 +10,7 @@ namespace Microsoft.SharePoint.Administration
         internal SPAdministrationWebApplication(SPFarm farm, XElement xml) : base(farm, xml) { }
 
         /// <summary>The farm's Central Administration web application, or null when the farm file has none.</summary>
-        public static SPAdministrationWebApplication Local
+        internal static SPAdministrationWebApplication Local
         {
             get
             {

@@ -28,7 +28,6 @@ namespace Microsoft.SharePoint.Administration
                 using (site)
                 {
                     ProcessSite(site, jobState);
-                    jobState.ProcessedSiteCount++;
                 }
             }
         }

@@ -21,7 +21,7 @@ namespace Microsoft.SharePoint.Administration
         }
 
         /// <summary>A GUID made from the database name, the same for every site collection in it.</summary>
-        public Guid Id
+        internal Guid Id
         {
             get
             {
@@ -41,7 +41,7 @@ namespace Microsoft.SharePoint.Administration
             }
         }
 
-        public SPWebApplication WebApplication { get { return site.WebApplication; } }
+        internal SPWebApplication WebApplication { get { return site.WebApplication; } }
 
         /// <summary>The site collections of the web application that are in this database (the caller disposes them).</summary>
         internal IEnumerable<SPSite> Sites

@@ -19,7 +19,7 @@ namespace Microsoft.SharePoint.Administration
             }
         }
 
-        public string Name { get; }
+        internal string Name { get; }
 
         public SPDiagnosticsCategoryCollection Categories { get; }
     }

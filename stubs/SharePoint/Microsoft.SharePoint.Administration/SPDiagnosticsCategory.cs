@@ -11,12 +11,12 @@ namespace Microsoft.SharePoint.Administration
             EventSeverity = eventSeverity;
         }
 
-        public string Name { get; }
+        internal string Name { get; }
 
-        public TraceSeverity TraceSeverity { get; set; }
+        internal TraceSeverity TraceSeverity { get; }
 
-        public EventSeverity EventSeverity { get; set; }
+        internal EventSeverity EventSeverity { get; }
 
-        public SPDiagnosticsArea Area { get; internal set; }
+        internal SPDiagnosticsArea Area { get; set; }
     }
 }

@@ -9,8 +9,6 @@ namespace Microsoft.SharePoint.Administration
     {
         public SPFeatureDefinitionCollection FeatureDefinitions { get { return new SPFeatureDefinitionCollection(this); } }
 
-        public SPFeatureCollection Features { get { return new SPFeatureCollection(Xml, this); } }
-
         public SPServerCollection Servers { get { return new SPServerCollection(this); } }
 
         public SPSolutionCollection Solutions { get { return new SPSolutionCollection(this); } }

@@ -36,7 +36,7 @@ namespace Microsoft.SharePoint.Administration
         /// <summary>The feature's folder name.</summary>
         public string DisplayName { get; }
 
-        public string RootDirectory { get; }
+        internal string RootDirectory { get; }
 
         public SPFeatureScope Scope
         {
@@ -47,11 +47,11 @@ namespace Microsoft.SharePoint.Administration
             }
         }
 
-        public string ReceiverAssembly { get { return Attr("ReceiverAssembly"); } }
+        internal string ReceiverAssembly { get { return Attr("ReceiverAssembly"); } }
 
-        public string ReceiverClass { get { return Attr("ReceiverClass"); } }
+        internal string ReceiverClass { get { return Attr("ReceiverClass"); } }
 
-        public Version Version
+        internal Version Version
         {
             get
             {
@@ -59,8 +59,6 @@ namespace Microsoft.SharePoint.Administration
                 return Version.TryParse(Attr("Version"), out v) ? v : new Version(0, 0, 0, 0);
             }
         }
-
-        public bool Hidden { get { return string.Equals(Attr("Hidden"), "true", StringComparison.OrdinalIgnoreCase); } }
 
         public SPFeaturePropertyCollection Properties
         {

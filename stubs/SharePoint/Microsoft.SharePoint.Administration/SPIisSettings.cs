@@ -17,23 +17,19 @@ namespace Microsoft.SharePoint.Administration
 
         internal XElement Xml { get; }
 
-        /// <summary>The zone's binding: its Port and HostHeader attributes, else the port and host of the zone's URL.</summary>
+        /// <summary>The zone's binding: its Port attribute, else the port of the zone's URL.</summary>
         public System.Collections.ObjectModel.Collection<SPServerBinding> ServerBindings
         {
             get
             {
                 System.Uri uri;
                 System.Uri.TryCreate(url ?? string.Empty, System.UriKind.Absolute, out uri);
-                var binding = new SPServerBinding
-                {
-                    Port = SecurityXml.GetInt(Xml, "Port", uri == null ? 80 : uri.Port),
-                    HostHeader = SecurityXml.Get(Xml, "HostHeader", uri == null ? string.Empty : uri.Host),
-                };
+                var binding = new SPServerBinding { Port = SecurityXml.GetInt(Xml, "Port", uri == null ? 80 : uri.Port) };
                 return new System.Collections.ObjectModel.Collection<SPServerBinding> { binding };
             }
         }
 
-        public DirectoryInfo Path
+        internal DirectoryInfo Path
         {
             get
             {
@@ -52,8 +48,6 @@ namespace Microsoft.SharePoint.Administration
     public partial class SPServerBinding
     {
         public int Port { get; set; }
-
-        public string HostHeader { get; set; }
     }
 
     public partial class SPFormsAuthenticationProvider
@@ -61,8 +55,6 @@ namespace Microsoft.SharePoint.Administration
         readonly XElement xml;
 
         internal SPFormsAuthenticationProvider(XElement xml) { this.xml = xml; }
-
-        public string MembershipProvider { get { return SecurityXml.Get(xml, "MembershipProvider"); } }
 
         public string RoleProvider { get { return SecurityXml.Get(xml, "RoleProvider"); } }
     }

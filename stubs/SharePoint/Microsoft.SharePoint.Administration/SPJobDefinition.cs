@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.SharePoint.Administration.SPJobDefinition, which no registry serves: a timer job kept as a
-// record (<JobDefinition ID Name Title Type LockType Server Schedule IsDisabled LastRunTime> under the
+// record (<JobDefinition Id Name Title Type LockType Server Schedule IsDisabled LastRunTime> under the
 // <JobDefinitions> of its web application, service or the farm) and run when asked (RunNow).
 using System;
 using System.Xml.Linq;
@@ -58,12 +58,6 @@ namespace Microsoft.SharePoint.Administration
 
         public override string DisplayName { get { return Title; } }
 
-        public string Description
-        {
-            get { return SecurityXml.Get(EnsureXml(), "Description", string.Empty); }
-            set { SecurityXml.Set(EnsureXml(), "Description", value); }
-        }
-
         public SPSchedule Schedule
         {
             get { return SPSchedule.FromString(SecurityXml.Get(EnsureXml(), "Schedule")); }
@@ -76,22 +70,9 @@ namespace Microsoft.SharePoint.Administration
             set { SecurityXml.Set(EnsureXml(), "IsDisabled", value); }
         }
 
-        public SPJobLockType LockType { get { return SecurityXml.GetEnum(EnsureXml(), "LockType", SPJobLockType.None); } }
+        internal SPJobLockType LockType { get { return SecurityXml.GetEnum(EnsureXml(), "LockType", SPJobLockType.None); } }
 
         public SPWebApplication WebApplication { get { return webApplication; } }
-
-        public SPService Service { get { return service; } }
-
-        public SPServer Server
-        {
-            get
-            {
-                string name = SecurityXml.Get(EnsureXml(), "Server");
-                return string.IsNullOrEmpty(name) ? null : SPFarm.Local.Servers[name];
-            }
-        }
-
-        public DateTime LastRunTime { get { return SecurityXml.GetDate(EnsureXml(), "LastRunTime"); } }
 
         public override void Update()
         {

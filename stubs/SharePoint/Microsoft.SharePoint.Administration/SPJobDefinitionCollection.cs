@@ -38,17 +38,6 @@ namespace Microsoft.SharePoint.Administration
 
         List<SPJobDefinition> Items { get { return SecurityXml.Children(owner, "JobDefinitions", "JobDefinition").Select(Create).ToList(); } }
 
-        public int Count { get { return SecurityXml.Children(owner, "JobDefinitions", "JobDefinition").Count(); } }
-
-        /// <summary>The job of that id, or null.</summary>
-        public SPJobDefinition this[Guid id] { get { return Items.FirstOrDefault(j => j.Id == id); } }
-
-        /// <summary>The job of that name, or null.</summary>
-        public SPJobDefinition this[string name]
-        {
-            get { return Items.FirstOrDefault(j => string.Equals(j.Name, name, StringComparison.OrdinalIgnoreCase)); }
-        }
-
         /// <summary>Records the job here, replacing the record of a job of the same name.</summary>
         public void Ensure(SPJobDefinition job)
         {
@@ -63,12 +52,6 @@ namespace Microsoft.SharePoint.Administration
             if (xml.Parent != null && xml.Parent.Parent != owner) xml.Remove();
             job.Bind(xml, webApplication, service);
             job.Update();
-        }
-
-        public void Remove(Guid id)
-        {
-            SPJobDefinition job = this[id];
-            if (job != null) job.Delete();
         }
 
         public IEnumerator<SPJobDefinition> GetEnumerator() { return Items.GetEnumerator(); }

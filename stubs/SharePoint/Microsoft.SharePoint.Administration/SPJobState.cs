@@ -4,7 +4,5 @@ namespace Microsoft.SharePoint.Administration
 {
     public partial class SPJobState
     {
-        /// <summary>The number of sites processed so far in this run.</summary>
-        public int ProcessedSiteCount { get; internal set; }
     }
 }

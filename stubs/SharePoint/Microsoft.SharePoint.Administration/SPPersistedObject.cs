@@ -43,8 +43,6 @@ namespace Microsoft.SharePoint.Administration
 
         public virtual string DisplayName { get { return Name; } }
 
-        public SPFarm Farm { get { return SPFarm.Local; } }
-
         public Hashtable Properties
         {
             get

@@ -13,14 +13,11 @@ namespace Microsoft.SharePoint.Administration
         {
             JobDefinitionId = job.Id;
             JobDefinitionTitle = job.Title;
-            StartTime = DateTime.UtcNow;
         }
 
-        public Guid JobDefinitionId { get; }
+        internal Guid JobDefinitionId { get; }
 
         public string JobDefinitionTitle { get; }
-
-        public DateTime StartTime { get; }
     }
 
     public partial class SPRunningJobCollection : IEnumerable<SPRunningJob>
@@ -33,8 +30,6 @@ namespace Microsoft.SharePoint.Administration
         {
             lock (Running) items = jobs.ToList();
         }
-
-        public int Count { get { return items.Count; } }
 
         public IEnumerator<SPRunningJob> GetEnumerator() { return items.GetEnumerator(); }
 

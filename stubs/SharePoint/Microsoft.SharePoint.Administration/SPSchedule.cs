@@ -9,7 +9,7 @@ namespace Microsoft.SharePoint.Administration
     public abstract partial class SPSchedule
     {
         /// <summary>The schedule a text written by ToString stands for; null for an empty text.</summary>
-        public static SPSchedule FromString(string scheduleString)
+        internal static SPSchedule FromString(string scheduleString)
         {
             if (string.IsNullOrEmpty(scheduleString)) return null;
             Match m = Regex.Match(scheduleString, @"^every (\d+) minutes? between (\d+) and (\d+)$", RegexOptions.IgnoreCase);

@@ -22,8 +22,6 @@ namespace Microsoft.SharePoint.Administration
             get { return Items.FirstOrDefault(s => string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase)); }
         }
 
-        public SPServer this[Guid id] { get { return Items.FirstOrDefault(s => s.Id == id); } }
-
         public IEnumerator<SPServer> GetEnumerator() { return Items.GetEnumerator(); }
 
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }

@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.SharePoint.Administration.SPService, which no registry serves: a farm service
-// (<Service ID Name TypeName> under the farm's <Services>) with its timer jobs and the jobs running now.
+// (<Service Id Name TypeName> under the farm's <Services>) with its timer jobs and the jobs running now.
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;

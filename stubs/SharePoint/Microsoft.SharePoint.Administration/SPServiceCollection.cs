@@ -50,8 +50,6 @@ namespace Microsoft.SharePoint.Administration
             }
         }
 
-        public int Count { get { return Items.Count; } }
-
         /// <summary>The first service of that type, or null.</summary>
         public T GetValue<T>() where T : class
         {

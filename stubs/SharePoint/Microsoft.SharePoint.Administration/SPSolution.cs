@@ -1,6 +1,6 @@
 // Stand-in for Microsoft.SharePoint.Administration.SPSolution, which no registry serves: a solution package added
-// to the farm (<Solution ID Name Deployed Version DeployedWebApplications> under the farm's <Solutions>).
-// Deploying and retracting record the state; no files are copied.
+// to the farm (<Solution Id Name Deployed Version DeployedWebApplications> under the farm's <Solutions>).
+// The installers read whether it is deployed and its version.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -28,21 +28,6 @@ namespace Microsoft.SharePoint.Administration
             set { SecurityXml.Set(Xml, "Version", value); }
         }
 
-        public Collection<SPWebApplication> DeployedWebApplications
-        {
-            get
-            {
-                var ids = SecurityXml.Get(Xml, "DeployedWebApplications", string.Empty).Split(';').Where(s => s.Length > 0).Select(Guid.Parse);
-                var apps = new Collection<SPWebApplication>();
-                foreach (Guid id in ids)
-                {
-                    SPWebApplication app = SPFarm.Local.WebApplications[id];
-                    if (app != null) apps.Add(app);
-                }
-                return apps;
-            }
-        }
-
         public SPSolutionDeploymentState DeploymentState
         {
             get
@@ -53,30 +38,6 @@ namespace Microsoft.SharePoint.Administration
                 return global && apps ? SPSolutionDeploymentState.GlobalAndWebApplicationDeployed
                     : apps ? SPSolutionDeploymentState.WebApplicationDeployed : SPSolutionDeploymentState.GlobalDeployed;
             }
-        }
-
-        public void Deploy(DateTime dateToDeploy, bool globalInstallWPPackDlls, bool force)
-        {
-            SecurityXml.Set(Xml, "Deployed", true);
-            SecurityXml.Set(Xml, "GlobalDeployed", true);
-            SecurityXml.Save();
-        }
-
-        public void Deploy(DateTime dateToDeploy, bool globalInstallWPPackDlls, Collection<SPWebApplication> webApplications, bool force)
-        {
-            var ids = new HashSet<string>(SecurityXml.Get(Xml, "DeployedWebApplications", string.Empty).Split(';').Where(s => s.Length > 0));
-            foreach (SPWebApplication app in webApplications) ids.Add(app.Id.ToString());
-            SecurityXml.Set(Xml, "DeployedWebApplications", string.Join(";", ids));
-            SecurityXml.Set(Xml, "Deployed", true);
-            SecurityXml.Save();
-        }
-
-        public void Retract(DateTime dateToRetract)
-        {
-            SecurityXml.Set(Xml, "Deployed", false);
-            Xml.SetAttributeValue("GlobalDeployed", null);
-            Xml.SetAttributeValue("DeployedWebApplications", null);
-            SecurityXml.Save();
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for Microsoft.SharePoint.Security (SharePointPermission and its attribute), which no registry serves:
-// the code-access permission to use the SharePoint object model.
+// the product imports the namespace and uses none of its types; the code-access permission to use the object model
+// is the one kept.
 using System;
 using System.Security;
 using System.Security.Permissions;
@@ -15,10 +16,6 @@ namespace Microsoft.SharePoint.Security
 
         public bool ObjectModel { get; set; }
 
-        public bool Impersonate { get; set; }
-
-        public bool UnsafeSaveOnGet { get; set; }
-
         public bool IsUnrestricted() { return unrestricted; }
 
         public override IPermission Copy()
@@ -26,8 +23,6 @@ namespace Microsoft.SharePoint.Security
             return new SharePointPermission(unrestricted ? PermissionState.Unrestricted : PermissionState.None)
             {
                 ObjectModel = ObjectModel,
-                Impersonate = Impersonate,
-                UnsafeSaveOnGet = UnsafeSaveOnGet,
             };
         }
 
@@ -40,18 +35,16 @@ namespace Microsoft.SharePoint.Security
             return new SharePointPermission(PermissionState.None)
             {
                 ObjectModel = ObjectModel && other.ObjectModel,
-                Impersonate = Impersonate && other.Impersonate,
-                UnsafeSaveOnGet = UnsafeSaveOnGet && other.UnsafeSaveOnGet,
             };
         }
 
         public override bool IsSubsetOf(IPermission target)
         {
             var other = target as SharePointPermission;
-            if (other == null) return !unrestricted && !ObjectModel && !Impersonate && !UnsafeSaveOnGet;
+            if (other == null) return !unrestricted && !ObjectModel;
             if (other.unrestricted) return true;
             if (unrestricted) return false;
-            return (!ObjectModel || other.ObjectModel) && (!Impersonate || other.Impersonate) && (!UnsafeSaveOnGet || other.UnsafeSaveOnGet);
+            return !ObjectModel || other.ObjectModel;
         }
 
         public override SecurityElement ToXml()
@@ -61,8 +54,6 @@ namespace Microsoft.SharePoint.Security
             e.AddAttribute("version", "1");
             if (unrestricted) e.AddAttribute("Unrestricted", "true");
             if (ObjectModel) e.AddAttribute("ObjectModel", "True");
-            if (Impersonate) e.AddAttribute("Impersonate", "True");
-            if (UnsafeSaveOnGet) e.AddAttribute("UnsafeSaveOnGet", "True");
             return e;
         }
 
@@ -70,8 +61,6 @@ namespace Microsoft.SharePoint.Security
         {
             unrestricted = string.Equals(elem.Attribute("Unrestricted"), "true", StringComparison.OrdinalIgnoreCase);
             ObjectModel = string.Equals(elem.Attribute("ObjectModel"), "true", StringComparison.OrdinalIgnoreCase);
-            Impersonate = string.Equals(elem.Attribute("Impersonate"), "true", StringComparison.OrdinalIgnoreCase);
-            UnsafeSaveOnGet = string.Equals(elem.Attribute("UnsafeSaveOnGet"), "true", StringComparison.OrdinalIgnoreCase);
         }
     }
 
@@ -83,17 +72,11 @@ namespace Microsoft.SharePoint.Security
 
         public bool ObjectModel { get; set; }
 
-        public bool Impersonate { get; set; }
-
-        public bool UnsafeSaveOnGet { get; set; }
-
         public override IPermission CreatePermission()
         {
             return new SharePointPermission(Unrestricted ? PermissionState.Unrestricted : PermissionState.None)
             {
                 ObjectModel = ObjectModel,
-                Impersonate = Impersonate,
-                UnsafeSaveOnGet = UnsafeSaveOnGet,
             };
         }
     }

@@ -13,14 +13,14 @@ namespace Microsoft.SharePoint.Utilities
 
         readonly Stopwatch watch = Stopwatch.StartNew();
 
-        public SPMonitoredScope(string name) { Name = name; }
+        readonly string name;
 
-        public string Name { get; }
+        public SPMonitoredScope(string name) { this.name = name; }
 
         public void Dispose()
         {
             watch.Stop();
-            SPDiagnosticsService.Local.WriteTrace(0, category, TraceSeverity.Verbose, "Leaving Monitored Scope ({0}). Execution Time={1}", Name, watch.Elapsed.TotalMilliseconds);
+            SPDiagnosticsService.Local.WriteTrace(0, category, TraceSeverity.Verbose, "Leaving Monitored Scope ({0}). Execution Time={1}", name, watch.Elapsed.TotalMilliseconds);
         }
     }
 }

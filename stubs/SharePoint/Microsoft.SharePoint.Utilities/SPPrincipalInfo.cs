@@ -11,20 +11,16 @@ namespace Microsoft.SharePoint.Utilities
             bool isGroup = principal.Name.LocalName == "Group";
             LoginName = isGroup ? SecurityXml.Get(principal, "Name") : SecurityXml.Get(principal, "LoginName", string.Empty);
             DisplayName = SecurityXml.Get(principal, "Name", LoginName);
-            Email = SecurityXml.Get(principal, "Email", string.Empty);
-            Department = SecurityXml.Get(principal, "Department", string.Empty);
-            JobTitle = SecurityXml.Get(principal, "JobTitle", string.Empty);
-            SIPAddress = SecurityXml.Get(principal, "SIPAddress", string.Empty);
+            SID = SecurityXml.Get(principal, "Sid");
             PrincipalId = inSite ? SecurityXml.GetInt(principal, "ID", -1) : -1;
             PrincipalType = isGroup ? SPPrincipalType.SharePointGroup
                 : SecurityXml.GetBool(principal, "IsDomainGroup") ? SPPrincipalType.SecurityGroup : SPPrincipalType.User;
         }
 
-        internal SPPrincipalInfo(string loginName, string displayName, string email, int principalId, SPPrincipalType principalType)
+        internal SPPrincipalInfo(string loginName, string displayName, int principalId, SPPrincipalType principalType)
         {
             LoginName = loginName;
             DisplayName = displayName;
-            Email = email;
             PrincipalId = principalId;
             PrincipalType = principalType;
         }
@@ -33,15 +29,10 @@ namespace Microsoft.SharePoint.Utilities
 
         public string DisplayName { get; }
 
-        public string Email { get; }
-
-        public string Department { get; }
-
-        public string JobTitle { get; }
-
-        public string SIPAddress { get; }
-
         public int PrincipalId { get; }
+
+        /// <summary>The Windows SID of the principal (its Sid attribute), or null; internal as in SharePoint, read by reflection.</summary>
+        internal string SID { get; }
 
         public SPPrincipalType PrincipalType { get; }
 

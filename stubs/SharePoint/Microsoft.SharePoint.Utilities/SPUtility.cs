@@ -248,7 +248,7 @@ namespace Microsoft.SharePoint.Utilities
                     string login = SecurityXml.Get(m, "LoginName");
                     XElement member = login != null ? SPPrincipalStore.UserElement(web, login) : SPPrincipalStore.UserElement(web, SecurityXml.GetInt(m, "ID"));
                     if (member != null) members.Add(new SPPrincipalInfo(member, true));
-                    else if (login != null) members.Add(new SPPrincipalInfo(login, login.Substring(login.IndexOf('\\') + 1), string.Empty, -1, SPPrincipalType.User));
+                    else if (login != null) members.Add(new SPPrincipalInfo(login, login.Substring(login.IndexOf('\\') + 1), -1, SPPrincipalType.User));
                 }
             }
             reachedMaxCount = members.Count > maxCount;

@@ -6,12 +6,9 @@ namespace Microsoft.SharePoint
     {
         SPRoleAssignmentCollection RoleAssignments { get; }
         bool HasUniqueRoleAssignments { get; }
-        ISecurableObject FirstUniqueAncestorSecurableObject { get; }
-        SPReusableAcl ReusableAcl { get; }
-        SPBasePermissions EffectiveBasePermissions { get; }
-        bool DoesUserHavePermissions(SPBasePermissions permissionMask);
-        void CheckPermissions(SPBasePermissions permissionMask);
         void BreakRoleInheritance(bool copyRoleAssignments);
         void ResetRoleInheritance();
+        SPReusableAcl ReusableAcl { get; }
+        bool DoesUserHavePermissions(SPBasePermissions permissionMask);
     }
 }

@@ -5,7 +5,5 @@ namespace Microsoft.SharePoint
     public partial class SPContext
     {
         public SPFeatureCollection SiteFeatures { get { return Site.Features; } }
-
-        public SPFeatureCollection WebFeatures { get { return Web.Features; } }
     }
 }

@@ -17,8 +17,6 @@ namespace Microsoft.SharePoint
 
         internal XElement Xml { get; }
 
-        public Guid Id { get { return SecurityXml.GetGuid(Xml, "Id"); } }
-
         public string Name
         {
             get { return SecurityXml.Get(Xml, "Name", string.Empty); }
@@ -47,18 +45,6 @@ namespace Microsoft.SharePoint
         {
             get { return SecurityXml.GetInt(Xml, "SequenceNumber", 10000); }
             set { SecurityXml.Set(Xml, "SequenceNumber", value); }
-        }
-
-        public string Data
-        {
-            get { return SecurityXml.Get(Xml, "Data", string.Empty); }
-            set { SecurityXml.Set(Xml, "Data", value); }
-        }
-
-        public SPEventReceiverSynchronization Synchronization
-        {
-            get { return SecurityXml.GetEnum(Xml, "Synchronization", SPEventReceiverSynchronization.Default); }
-            set { SecurityXml.Set(Xml, "Synchronization", value.ToString()); }
         }
 
         /// <summary>Registers the definition (when it is new) and saves the farm.</summary>

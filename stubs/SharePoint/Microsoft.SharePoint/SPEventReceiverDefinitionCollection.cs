@@ -30,16 +30,6 @@ namespace Microsoft.SharePoint
 
         public SPEventReceiverDefinition this[int index] { get { return Items[index]; } }
 
-        public SPEventReceiverDefinition this[Guid eventReceiverId]
-        {
-            get
-            {
-                SPEventReceiverDefinition found = Items.FirstOrDefault(d => d.Id == eventReceiverId);
-                if (found == null) throw new ArgumentOutOfRangeException("eventReceiverId");
-                return found;
-            }
-        }
-
         /// <summary>A new definition, registered when its Update is called.</summary>
         public SPEventReceiverDefinition Add()
         {

@@ -7,16 +7,12 @@ namespace Microsoft.SharePoint
         InvalidReceiver = -1,
         ItemAdding = 1,
         ItemUpdating = 2,
-        ItemDeleting = 3,
         ItemAttachmentAdding = 7,
         ItemAttachmentDeleting = 8,
         ItemAdded = 10001,
         ItemUpdated = 10002,
-        ItemDeleted = 10003,
         ItemCheckedIn = 10004,
     }
 
-    public enum SPEventReceiverStatus { Continue = 0, CancelNoError = 1, CancelWithError = 2, CancelWithRedirectUrl = 3 }
-
-    public enum SPEventReceiverSynchronization { Default = 0, Synchronous = 1, Asynchronous = 2 }
+    internal enum SPEventReceiverStatus { Continue = 0, CancelNoError = 1 }
 }

@@ -24,16 +24,5 @@ namespace Microsoft.SharePoint
         public SPFeatureDefinition Definition { get { return SPFarm.Local.FeatureDefinitions[DefinitionId]; } }
 
         public SPFeaturePropertyCollection Properties { get { return new SPFeaturePropertyCollection(Xml); } }
-
-        public Version Version
-        {
-            get
-            {
-                Version v;
-                return Version.TryParse(SecurityXml.Get(Xml, "Version"), out v) ? v : new Version(0, 0, 0, 0);
-            }
-        }
-
-        public DateTime TimeActivated { get { return SecurityXml.GetDate(Xml, "TimeActivated"); } }
     }
 }

@@ -57,7 +57,7 @@ namespace Microsoft.SharePoint
                 feature = new SPFeature(e, parent);
             }
             SPFeatureReceiver receiver = definition.CreateReceiver();
-            if (receiver != null) receiver.FeatureActivated(new SPFeatureReceiverProperties(feature, definition));
+            if (receiver != null) receiver.FeatureActivated(new SPFeatureReceiverProperties(feature));
             SecurityXml.Save();
             return feature;
         }
@@ -76,7 +76,7 @@ namespace Microsoft.SharePoint
             if (definition != null)
             {
                 SPFeatureReceiver receiver = definition.CreateReceiver();
-                if (receiver != null) receiver.FeatureDeactivating(new SPFeatureReceiverProperties(feature, definition));
+                if (receiver != null) receiver.FeatureDeactivating(new SPFeatureReceiverProperties(feature));
             }
             feature.Xml.Remove();
             SecurityXml.Save();

@@ -29,25 +29,10 @@ namespace Microsoft.SharePoint
             get { return items.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase)); }
         }
 
-        public SPFeatureProperty this[int index] { get { return items[index]; } }
-
-        public void Add(SPFeatureProperty property)
+        internal void Add(SPFeatureProperty property)
         {
             items.RemoveAll(p => string.Equals(p.Name, property.Name, StringComparison.OrdinalIgnoreCase));
             items.Add(property);
-        }
-
-        public void Remove(string name)
-        {
-            items.RemoveAll(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
-        }
-
-        public void Update()
-        {
-            if (owner == null) throw new InvalidOperationException("The properties of a feature definition are read-only.");
-            owner.Elements("Properties").Remove();
-            owner.Add(new XElement("Properties", items.Select(p => new XElement("Property", new XAttribute("Key", p.Name ?? string.Empty), new XAttribute("Value", p.Value ?? string.Empty)))));
-            SecurityXml.Save();
         }
 
         public override IEnumerator GetEnumerator() { return items.GetEnumerator(); }

@@ -6,14 +6,11 @@ namespace Microsoft.SharePoint
 {
     public partial class SPFeatureReceiverProperties
     {
-        internal SPFeatureReceiverProperties(SPFeature feature, SPFeatureDefinition definition)
+        internal SPFeatureReceiverProperties(SPFeature feature)
         {
             Feature = feature;
-            Definition = definition;
         }
 
         public SPFeature Feature { get; }
-
-        public SPFeatureDefinition Definition { get; }
     }
 }

@@ -17,16 +17,14 @@ namespace Microsoft.SharePoint
             set { SecurityXml.Set(Xml, "Description", value); }
         }
 
-        public bool OnlyAllowMembersViewMembership
+        bool OnlyAllowMembersViewMembership
         {
             get { return SecurityXml.GetBool(Xml, "OnlyAllowMembersViewMembership"); }
-            set { SecurityXml.Set(Xml, "OnlyAllowMembersViewMembership", value); }
         }
 
-        public bool AllowMembersEditMembership
+        bool AllowMembersEditMembership
         {
             get { return SecurityXml.GetBool(Xml, "AllowMembersEditMembership"); }
-            set { SecurityXml.Set(Xml, "AllowMembersEditMembership", value); }
         }
 
         public SPMember Owner

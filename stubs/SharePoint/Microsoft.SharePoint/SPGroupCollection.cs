@@ -42,11 +42,12 @@ namespace Microsoft.SharePoint
             return group;
         }
 
-        public SPGroup GetByName(string name) { return this[name]; }
-
-        public string Xml
+        public void RemoveByID(int id)
         {
-            get { return new XElement("Groups", source().Select(e => new XElement("Group", e.Attributes()))).ToString(SaveOptions.DisableFormatting); }
+            XElement e = SPPrincipalStore.GroupElements(web).FirstOrDefault(g => SecurityXml.GetInt(g, "ID") == id);
+            if (e == null) throw new SPException("Group cannot be found.");
+            e.Remove();
+            SecurityXml.Save();
         }
 
         /// <summary>Adds a group to the site collection (the collection of a web or user still lists the site's groups).</summary>
@@ -59,18 +60,6 @@ namespace Microsoft.SharePoint
             if (owner != null) e.Add(new XAttribute("Owner", owner.ID));
             if (defaultUser != null) e.Add(new XElement("Member", new XAttribute("ID", defaultUser.ID)));
             SecurityXml.Child(web.Site.Xml, "Groups").Add(e);
-            SecurityXml.Save();
-        }
-
-        public void Remove(string name) { RemoveByID(this[name].ID); }
-
-        public void Remove(int index) { RemoveByID(this[index].ID); }
-
-        public void RemoveByID(int id)
-        {
-            XElement e = SPPrincipalStore.GroupElements(web).FirstOrDefault(g => SecurityXml.GetInt(g, "ID") == id);
-            if (e == null) throw new SPException("Group cannot be found.");
-            e.Remove();
             SecurityXml.Save();
         }
 

@@ -36,7 +36,7 @@ namespace Microsoft.SharePoint
             bool before = eventName.EndsWith("ing", StringComparison.Ordinal);
             MethodInfo method = typeof(SPItemEventReceiver).GetMethod(eventName, new[] { typeof(SPItemEventProperties) });
             if (method == null) return;
-            var properties = new SPItemEventProperties(this, type, null);
+            var properties = new SPItemEventProperties(this, type);
             var original = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
             foreach (SPField field in Fields)
             {
@@ -44,14 +44,12 @@ namespace Microsoft.SharePoint
                 if (value == null) continue;
                 original[field.InternalName] = value;
                 properties.AfterProperties[field.InternalName] = value;
-                if (type != SPEventReceiverType.ItemAdding) properties.BeforeProperties[field.InternalName] = value;
             }
 
             foreach (SPEventReceiverDefinition definition in definitions)
             {
                 SPItemEventReceiver receiver = definition.CreateReceiver() as SPItemEventReceiver;
                 if (receiver == null) continue;
-                properties.ReceiverData = definition.Data;
                 try
                 {
                     method.Invoke(receiver, new object[] { properties });
@@ -69,7 +67,7 @@ namespace Microsoft.SharePoint
                 }
             }
 
-            if (before && type != SPEventReceiverType.ItemDeleting)
+            if (before)
             {
                 foreach (KeyValuePair<string, object> pair in properties.AfterProperties.Pairs)
                 {

@@ -9,7 +9,5 @@ namespace Microsoft.SharePoint
         internal SPReusableAcl(SPSecurableObject scope) { Scope = scope; }
 
         internal SPSecurableObject Scope { get; }
-
-        public Guid ScopeId { get { return Scope.ScopeId; } }
     }
 }

@@ -35,7 +35,7 @@ namespace Microsoft.SharePoint
 
         internal XElement Xml { get; private set; }
 
-        public SPSecurableObject Parent { get; private set; }
+        internal SPSecurableObject Parent { get; private set; }
 
         internal int PrincipalId { get { return Xml != null ? SecurityXml.GetInt(Xml, "Principal") : member.ID; } }
 

@@ -14,8 +14,6 @@ namespace Microsoft.SharePoint
 
         internal SPRoleAssignmentCollection(SPSecurableObject owner) { this.owner = owner; }
 
-        public SPSecurableObject Parent { get { return owner; } }
-
         SPSecurableObject Scope { get { return owner.FirstUniqueAncestor; } }
 
         IEnumerable<XElement> Elements
@@ -88,7 +86,7 @@ namespace Microsoft.SharePoint
             RemoveById(principal.ID);
         }
 
-        public void RemoveById(int id)
+        internal void RemoveById(int id)
         {
             OwnContainer().Elements("RoleAssignment").Where(x => SecurityXml.GetInt(x, "Principal") == id).Remove();
             SecurityXml.Save();

@@ -6,13 +6,7 @@ namespace Microsoft.SharePoint
 {
     public partial class SPRoleDefinition
     {
-        SPWeb web;
-
-        /// <summary>A new role definition, added to a web's RoleDefinitions with Add.</summary>
-        public SPRoleDefinition()
-        {
-            Xml = new XElement("RoleDefinition", new XAttribute("Type", SPRoleType.None), new XAttribute("BasePermissions", SPBasePermissions.EmptyMask));
-        }
+        readonly SPWeb web;
 
         internal SPRoleDefinition(XElement xml, SPWeb web)
         {
@@ -20,13 +14,7 @@ namespace Microsoft.SharePoint
             this.web = web;
         }
 
-        internal XElement Xml { get; private set; }
-
-        internal void Attach(XElement xml, SPWeb parent)
-        {
-            Xml = xml;
-            web = parent;
-        }
+        internal XElement Xml { get; }
 
         public int Id { get { return SecurityXml.GetInt(Xml, "ID"); } }
 
@@ -50,17 +38,7 @@ namespace Microsoft.SharePoint
             set { SecurityXml.Set(Xml, "BasePermissions", value.ToString()); }
         }
 
-        public int Order
-        {
-            get { return SecurityXml.GetInt(Xml, "Order"); }
-            set { SecurityXml.Set(Xml, "Order", value); }
-        }
-
         public bool Hidden { get { return SecurityXml.GetBool(Xml, "Hidden") || Type == SPRoleType.Guest; } }
-
-        public SPWeb ParentWeb { get { return web; } }
-
-        public void Update() { SecurityXml.Save(); }
 
         public override bool Equals(object obj)
         {

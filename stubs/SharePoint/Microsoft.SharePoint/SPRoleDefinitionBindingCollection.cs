@@ -37,8 +37,6 @@ namespace Microsoft.SharePoint
 
         public void Remove(int index) { items.RemoveAt(index); }
 
-        public void RemoveAll() { items.Clear(); }
-
         public override IEnumerator GetEnumerator() { return items.GetEnumerator(); }
 
         IEnumerator<SPRoleDefinition> IEnumerable<SPRoleDefinition>.GetEnumerator() { return items.GetEnumerator(); }

@@ -40,32 +40,6 @@ namespace Microsoft.SharePoint
             return def;
         }
 
-        public SPRoleDefinition GetByType(SPRoleType roleType)
-        {
-            SPRoleDefinition def = Items.FirstOrDefault(d => d.Type == roleType);
-            if (def == null) throw new SPException("Permission level cannot be found.");
-            return def;
-        }
-
-        public void Add(SPRoleDefinition role)
-        {
-            List<SPRoleDefinition> items = Items;
-            if (items.Any(d => string.Equals(d.Name, role.Name, StringComparison.OrdinalIgnoreCase)))
-                throw new SPException("The permission level name is already in use.");
-            XElement container = web.Site.Xml.Element("RoleDefinitions");
-            XElement e = new XElement(role.Xml);
-            e.SetAttributeValue("ID", Math.Max(1073741924, items.Select(d => d.Id).DefaultIfEmpty(0).Max() + 1));
-            container.Add(e);
-            role.Attach(e, web);
-            SecurityXml.Save();
-        }
-
-        public void Delete(int id)
-        {
-            GetById(id).Xml.Remove();
-            SecurityXml.Save();
-        }
-
         public override IEnumerator GetEnumerator() { return Items.GetEnumerator(); }
 
         IEnumerator<SPRoleDefinition> IEnumerable<SPRoleDefinition>.GetEnumerator() { return Items.GetEnumerator(); }

@@ -19,21 +19,6 @@ namespace Microsoft.SharePoint
         /// <summary>The web whose site collection holds the principals and role definitions.</summary>
         internal abstract SPWeb SecurableWeb { get; }
 
-        internal Guid ScopeId
-        {
-            get
-            {
-                XElement e = FirstUniqueAncestor.SecurableXml;
-                Guid id = SecurityXml.GetGuid(e, "ScopeId");
-                if (id == Guid.Empty)
-                {
-                    id = Guid.NewGuid();
-                    e.SetAttributeValue("ScopeId", id);
-                }
-                return id;
-            }
-        }
-
         public virtual bool HasUniqueRoleAssignments
         {
             get { return SecurableParent == null || SecurableXml.Element("RoleAssignments") != null; }
@@ -48,8 +33,6 @@ namespace Microsoft.SharePoint
                 return o;
             }
         }
-
-        public ISecurableObject FirstUniqueAncestorSecurableObject { get { return FirstUniqueAncestor; } }
 
         public virtual SPRoleAssignmentCollection RoleAssignments { get { return new SPRoleAssignmentCollection(this); } }
 
@@ -86,11 +69,6 @@ namespace Microsoft.SharePoint
 
         public virtual SPBasePermissions EffectiveBasePermissions { get { return GetUserEffectivePermissions(CurrentLogin); } }
 
-        public SPRoleDefinitionBindingCollection AllRolesForCurrentUser
-        {
-            get { return new SPRoleDefinitionBindingCollection(SPPermissionEvaluator.RolesFor(SecurableWeb, FirstUniqueAncestor, CurrentLogin)); }
-        }
-
         public SPBasePermissions GetUserEffectivePermissions(string userName)
         {
             return SPPermissionEvaluator.Permissions(SecurableWeb, FirstUniqueAncestor, userName);
@@ -119,12 +97,6 @@ namespace Microsoft.SharePoint
         public bool DoesUserHavePermissions(SPUser user, SPBasePermissions permissionMask)
         {
             return DoesUserHavePermissions(user.LoginName, permissionMask);
-        }
-
-        public virtual void CheckPermissions(SPBasePermissions permissionMask)
-        {
-            if (!DoesUserHavePermissions(permissionMask))
-                throw new UnauthorizedAccessException("Access denied.");
         }
     }
 

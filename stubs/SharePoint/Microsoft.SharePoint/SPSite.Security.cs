@@ -59,9 +59,5 @@ namespace Microsoft.SharePoint
         public Administration.SPContentDatabase ContentDatabase { get { return new Administration.SPContentDatabase(this); } }
 
         public SPFeatureCollection Features { get { return new SPFeatureCollection(Xml, this); } }
-
-        public Administration.SPFeatureDefinitionCollection FeatureDefinitions { get { return Administration.SPFarm.Local.FeatureDefinitions; } }
-
-        public SPEventReceiverDefinitionCollection EventReceivers { get { return new SPEventReceiverDefinitionCollection(Xml); } }
     }
 }

@@ -17,12 +17,6 @@ namespace Microsoft.SharePoint
             set { SecurityXml.Set(Xml, "Email", value); }
         }
 
-        public string Notes
-        {
-            get { return SecurityXml.Get(Xml, "Notes", string.Empty); }
-            set { SecurityXml.Set(Xml, "Notes", value); }
-        }
-
         public string Sid { get { return SecurityXml.Get(Xml, "Sid", string.Empty); } }
 
         public bool IsSiteAdmin
@@ -76,7 +70,5 @@ namespace Microsoft.SharePoint
             if (!login.Contains("|")) login = "i:0#.w|" + login;
             return Encoding.ASCII.GetBytes(login);
         }
-
-        public void Update() { SecurityXml.Save(); }
     }
 }

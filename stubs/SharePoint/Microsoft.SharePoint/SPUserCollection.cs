@@ -45,13 +45,6 @@ namespace Microsoft.SharePoint
             return user;
         }
 
-        public SPUser GetByEmail(string emailAddress)
-        {
-            SPUser user = Items.FirstOrDefault(u => string.Equals(u.Email, emailAddress, StringComparison.OrdinalIgnoreCase));
-            if (user == null) throw new SPException("User cannot be found.");
-            return user;
-        }
-
         /// <summary>The collection as SharePoint's XML: &lt;Users&gt;&lt;User .../&gt;...&lt;/Users&gt;.</summary>
         public string Xml
         {

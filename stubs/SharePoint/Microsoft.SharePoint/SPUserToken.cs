@@ -9,13 +9,7 @@ namespace Microsoft.SharePoint
     {
         internal SPUserToken(string loginName) { LoginName = loginName; }
 
-        public SPUserToken(byte[] token) { LoginName = Encoding.UTF8.GetString(token); }
-
         internal string LoginName { get; }
-
-        public byte[] BinaryToken { get { return Encoding.UTF8.GetBytes(LoginName); } }
-
-        public static SPUserToken SystemAccount { get { return new SPUserToken(SPPrincipalStore.SystemAccountLogin); } }
 
         public bool CompareUser(SPUserToken userTokenCheck)
         {

@@ -42,11 +42,6 @@ namespace Microsoft.SharePoint
             get { return new SPUserCollection(this, () => SPPrincipalStore.UserElements(this).Where(u => AssignedPrincipals.Contains(SecurityXml.GetInt(u, "ID")))); }
         }
 
-        public SPUserCollection SiteAdministrators
-        {
-            get { return new SPUserCollection(this, () => SPPrincipalStore.UserElements(this).Where(u => SecurityXml.GetBool(u, "IsSiteAdmin"))); }
-        }
-
         public SPGroupCollection SiteGroups { get { return new SPGroupCollection(this, () => SPPrincipalStore.GroupElements(this)); } }
 
         /// <summary>The groups given permissions on this web.</summary>
@@ -85,12 +80,6 @@ namespace Microsoft.SharePoint
                 return web;
             }
         }
-
-        public SPFeatureCollection Features { get { return new SPFeatureCollection(Xml, this); } }
-
-        public SPEventReceiverDefinitionCollection EventReceivers { get { return new SPEventReceiverDefinitionCollection(Xml); } }
-
-        public Navigation.SPNavigation Navigation { get { return new Navigation.SPNavigation(Xml); } }
 
         public SPList SiteUserInfoList
         {
