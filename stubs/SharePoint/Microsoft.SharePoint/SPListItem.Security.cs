@@ -13,7 +13,22 @@ namespace Microsoft.SharePoint
     {
         internal override XElement SecurableXml { get { return Element; } }
 
-        internal override SPSecurableObject SecurableParent { get { return ParentList; } }
+        /// <summary>The folder the item is in (its Folder attribute names it, list-relative), else the list.</summary>
+        internal override SPSecurableObject SecurableParent
+        {
+            get
+            {
+                string folder = SecurityXml.Get(Element, "Folder", string.Empty).Trim('/');
+                if (folder.Length == 0) return ParentList;
+                int slash = folder.LastIndexOf('/');
+                string parent = slash < 0 ? string.Empty : folder.Substring(0, slash);
+                string name = folder.Substring(slash + 1);
+                XElement folderItem = ParentList.ItemElements().FirstOrDefault(i => SecurityXml.GetInt(i, "FSObjType") == 1
+                    && SecurityXml.Get(i, "Folder", string.Empty).Trim('/') == parent
+                    && string.Equals(SecurityXml.Get(i, "Name"), name, StringComparison.OrdinalIgnoreCase));
+                return folderItem == null ? (SPSecurableObject)ParentList : new SPListItem(ParentList, folderItem);
+            }
+        }
 
         internal override SPWeb SecurableWeb { get { return ParentList.ParentWeb; } }
 

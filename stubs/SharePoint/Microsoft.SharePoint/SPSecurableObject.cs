@@ -38,12 +38,8 @@ namespace Microsoft.SharePoint
 
         public SPReusableAcl ReusableAcl { get { return new SPReusableAcl(FirstUniqueAncestor); } }
 
+        /// <summary>Gives the object its own role assignments: a copy of the inherited ones, or none.</summary>
         public virtual void BreakRoleInheritance(bool copyRoleAssignments)
-        {
-            BreakRoleInheritance(copyRoleAssignments, true);
-        }
-
-        public virtual void BreakRoleInheritance(bool copyRoleAssignments, bool clearSubscopes)
         {
             if (HasUniqueRoleAssignments) return;
             XElement container = new XElement("RoleAssignments");
@@ -60,7 +56,6 @@ namespace Microsoft.SharePoint
         {
             if (SecurableParent == null) return;
             SecurableXml.Elements("RoleAssignments").Remove();
-            SecurableXml.SetAttributeValue("ScopeId", null);
             SecurityXml.Save();
         }
 

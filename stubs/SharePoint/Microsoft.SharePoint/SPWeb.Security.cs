@@ -25,9 +25,37 @@ namespace Microsoft.SharePoint
             lookupValue = user.ID + ";#" + user.Name;
         }
 
+        /// <summary>
+        /// The site collection's user of that login, name or e-mail; else a qualified account ("DOMAIN\name" or a claims
+        /// login), or an account known to another site collection of the farm, is added; else SPException, as for an
+        /// account the directory does not know.
+        /// </summary>
         public SPUser EnsureUser(string logonName)
         {
-            SPUser user = SPPrincipalStore.EnsureUser(this, logonName);
+            if (string.IsNullOrEmpty(logonName)) throw new ArgumentNullException("logonName");
+            Func<XElement, bool> matches = u => string.Equals(SPPrincipalStore.PlainLogin(SecurityXml.Get(u, "LoginName")), SPPrincipalStore.PlainLogin(logonName), StringComparison.OrdinalIgnoreCase)
+                || string.Equals(SecurityXml.Get(u, "Name"), logonName, StringComparison.OrdinalIgnoreCase)
+                || string.Equals(SecurityXml.Get(u, "Email"), logonName, StringComparison.OrdinalIgnoreCase);
+            XElement known = SPPrincipalStore.UserElements(this).FirstOrDefault(matches);
+            if (known != null) return new SPUser(known, this);
+            XElement elsewhere = Administration.SPFarm.Local.Xml.Descendants("User").FirstOrDefault(matches);
+            SPUser user;
+            if (elsewhere != null)
+            {
+                var copy = new XElement(elsewhere);
+                copy.SetAttributeValue("ID", SPPrincipalStore.NextPrincipalId(this));
+                copy.SetAttributeValue("IsSiteAdmin", null);
+                SecurityXml.Child(Site.Xml, "Users").Add(copy);
+                user = new SPUser(copy, this);
+            }
+            else if (logonName.Contains("\\") || logonName.Contains("|"))
+            {
+                user = SPPrincipalStore.EnsureUser(this, logonName);
+            }
+            else
+            {
+                throw new SPException("The user does not exist or is not unique.");
+            }
             SecurityXml.Save();
             return user;
         }
