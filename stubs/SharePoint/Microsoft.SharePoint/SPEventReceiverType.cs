@@ -7,10 +7,12 @@ namespace Microsoft.SharePoint
         InvalidReceiver = -1,
         ItemAdding = 1,
         ItemUpdating = 2,
+        ItemDeleting = 3,
         ItemAttachmentAdding = 7,
         ItemAttachmentDeleting = 8,
         ItemAdded = 10001,
         ItemUpdated = 10002,
+        ItemDeleted = 10003,
         ItemCheckedIn = 10004,
     }
 

@@ -18,10 +18,10 @@ namespace Microsoft.SharePoint
 
         internal SPEventReceiverType EventType { get; }
 
-        /// <summary>The item; null in ItemAdding (not added yet).</summary>
+        /// <summary>The item; null in ItemAdding (not added yet) and ItemDeleted (gone).</summary>
         public SPListItem ListItem
         {
-            get { return EventType == SPEventReceiverType.ItemAdding ? null : item; }
+            get { return EventType == SPEventReceiverType.ItemAdding || EventType == SPEventReceiverType.ItemDeleted ? null : item; }
         }
 
         public string ListTitle { get { return item.ParentList.Title; } }

@@ -7,6 +7,8 @@ namespace Microsoft.SharePoint
         public virtual void ItemAdded(SPItemEventProperties properties) { }
         public virtual void ItemUpdating(SPItemEventProperties properties) { }
         public virtual void ItemUpdated(SPItemEventProperties properties) { }
+        public virtual void ItemDeleting(SPItemEventProperties properties) { }
+        public virtual void ItemDeleted(SPItemEventProperties properties) { }
         public virtual void ItemAttachmentAdding(SPItemEventProperties properties) { }
         public virtual void ItemAttachmentDeleting(SPItemEventProperties properties) { }
         public virtual void ItemCheckedIn(SPItemEventProperties properties) { }

@@ -82,7 +82,7 @@ namespace Microsoft.SharePoint
                 }
             }
 
-            if (before)
+            if (before && type != SPEventReceiverType.ItemDeleting)
             {
                 foreach (KeyValuePair<string, object> pair in properties.AfterProperties.Pairs)
                 {
