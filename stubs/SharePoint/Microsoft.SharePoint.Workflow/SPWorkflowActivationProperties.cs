@@ -34,5 +34,6 @@ namespace Microsoft.SharePoint.Workflow
         internal string InitiationData { get; set; }
 
         public SPUser OriginatorUser { get; internal set; }
+        public SPSite Site { get; internal set; }
     }
 }

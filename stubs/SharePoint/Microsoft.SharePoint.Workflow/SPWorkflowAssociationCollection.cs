@@ -176,5 +176,11 @@ namespace Microsoft.SharePoint.Workflow
                 Save();
             }
         }
+
+        internal SPWeb ParentWeb { get; set; }
+
+        internal SPList ParentList { get; set; }
+
+        internal SPContentType ParentContentType { get; set; }
     }
 }

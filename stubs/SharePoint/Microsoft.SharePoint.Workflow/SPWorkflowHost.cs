@@ -3,6 +3,8 @@
 // started, the activation event (OnWorkflowActivated) is delivered with the activation properties, and
 // the instance runs until it closes or waits for an event (a timer, an item change), which later
 // delivers into its queue and runs it on. Completion and termination are written to the SPWorkflow.
+// Item events (OnItemEvent, called by the item event code after an item is added, updated or deleted)
+// start the associations set to start on create or change and wake the instances waiting on the item.
 using System;
 using System.Collections.Generic;
 using System.Workflow.Activities;
@@ -151,6 +153,65 @@ namespace Microsoft.SharePoint.Workflow
             public Guid CorrelationId;
             public Guid ListId;
             public int ItemId;
+        }
+
+        [ThreadStatic]
+        private static int runningHere;
+
+        internal static void OnItemEvent(SPListItem item, string eventName)
+        {
+            if (item == null)
+            {
+                return;
+            }
+            switch (eventName)
+            {
+                case "ItemAdded":
+                    AutoStart(item, false);
+                    break;
+                case "ItemUpdated":
+                    ItemEvent(item.ParentList.ID, item.ID, "OnItemChanged");
+                    AutoStart(item, true);
+                    break;
+                case "ItemDeleted":
+                    ItemEvent(item.ParentList.ID, item.ID, "OnItemDeleted");
+                    break;
+            }
+        }
+
+        // Changes a workflow makes to items while it runs start no further workflows.
+        private static void AutoStart(SPListItem item, bool onChange)
+        {
+            if (runningHere > 0)
+            {
+                return;
+            }
+            runningHere++;
+            try
+            {
+                SPWorkflowManager manager = item.Web.Site.WorkflowManager;
+                SPWorkflowCollection active = manager.GetItemActiveWorkflows(item);
+                foreach (SPWorkflowAssociation association in item.ParentList.WorkflowAssociations)
+                {
+                    if (!association.Enabled || !(onChange ? association.AutoStartChange : association.AutoStartCreate))
+                    {
+                        continue;
+                    }
+                    bool started = false;
+                    foreach (SPWorkflow workflow in active)
+                    {
+                        started |= workflow.AssociationId == association.Id;
+                    }
+                    if (!started)
+                    {
+                        manager.StartWorkflow(item, association, association.AssociationData, true);
+                    }
+                }
+            }
+            finally
+            {
+                runningHere--;
+            }
         }
     }
 }

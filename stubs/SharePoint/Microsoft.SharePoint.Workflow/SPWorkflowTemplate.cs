@@ -7,7 +7,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
+using System.Workflow.ComponentModel;
+using System.Workflow.ComponentModel.Serialization;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace Microsoft.SharePoint.Workflow
@@ -63,6 +67,26 @@ namespace Microsoft.SharePoint.Workflow
                     throw new InvalidOperationException("Workflow class " + className + " cannot be loaded.");
                 }
                 return type;
+            }
+        }
+
+        internal Activity CreateRootActivity(SPWeb web)
+        {
+            string xomlUrl = (string)Xml.Attribute("XomlUrl");
+            if (string.IsNullOrEmpty(xomlUrl))
+            {
+                return (Activity)Activator.CreateInstance(WorkflowType);
+            }
+            string webId = (string)Xml.Attribute("WebId");
+            SPWeb markupWeb = string.IsNullOrEmpty(webId) || new Guid(webId) == web.ID ? web : web.Site.OpenWeb(new Guid(webId));
+            SPFile file = markupWeb.GetFile(xomlUrl);
+            if (!file.Exists)
+            {
+                throw new FileNotFoundException("The workflow markup " + xomlUrl + " does not exist.");
+            }
+            using (XmlReader reader = XmlReader.Create(new MemoryStream(file.OpenBinary())))
+            {
+                return (Activity)new WorkflowMarkupSerializer().Deserialize(reader);
             }
         }
     }

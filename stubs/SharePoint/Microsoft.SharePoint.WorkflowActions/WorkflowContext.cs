@@ -36,6 +36,15 @@ namespace Microsoft.SharePoint.WorkflowActions
             ItemId = properties.ItemId;
             WorkflowInstanceId = properties.WorkflowId;
         }
+
+        public SPListItem GetListItem(SPList list, int id)
+        {
+            if (list == null)
+            {
+                throw new ArgumentNullException("list");
+            }
+            return list.GetItemById(id);
+        }
     }
 
     // Builds the workflow context from the activation properties (both usually bound to root fields).
