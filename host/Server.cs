@@ -1,0 +1,111 @@
+// IIS's part: an HttpListener on 127.0.0.1 whose requests are served by the web application's domain; when ASP.NET
+// unloads that domain (web.config or bin changed), a new one is made.
+using System;
+using System.IO;
+using System.Net;
+using System.Web.Hosting;
+
+namespace ElriFen.Host
+{
+    public class Server
+    {
+        private readonly string webRoot;
+        private readonly string farmPath;
+        private readonly string setupPath;
+        private AppHost host;
+
+        public Server(string webRoot, string farmPath, string setupPath)
+        {
+            this.webRoot = webRoot;
+            this.farmPath = farmPath;
+            this.setupPath = setupPath;
+        }
+
+        public void Serve(int port)
+        {
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            Console.WriteLine("Serving " + webRoot + " on http://127.0.0.1:" + port + "/");
+            while (true)
+            {
+                HttpListenerContext context = listener.GetContext();
+                try
+                {
+                    Respond(context.Response, Process(Read(context.Request)));
+                }
+                catch (Exception ex)
+                {
+                    Console.Error.WriteLine(ex);
+                    context.Response.Abort();
+                }
+            }
+        }
+
+        private ResponseData Process(RequestData request)
+        {
+            try
+            {
+                return Host().Process(request);
+            }
+            catch (AppDomainUnloadedException)
+            {
+                host = null;
+                return Host().Process(request);
+            }
+        }
+
+        private AppHost Host()
+        {
+            if (host == null)
+            {
+                host = (AppHost)ApplicationHost.CreateApplicationHost(typeof(AppHost), "/", webRoot);
+                host.Start(farmPath, setupPath);
+            }
+            return host;
+        }
+
+        private static RequestData Read(HttpListenerRequest request)
+        {
+            RequestData data = new RequestData
+            {
+                Verb = request.HttpMethod,
+                Path = Uri.UnescapeDataString(request.Url.AbsolutePath),
+                Query = request.Url.Query.TrimStart('?'),
+                RawUrl = request.RawUrl,
+                RemoteAddress = request.RemoteEndPoint.Address.ToString(),
+                RemotePort = request.RemoteEndPoint.Port,
+                LocalAddress = request.LocalEndPoint.Address.ToString(),
+                LocalPort = request.LocalEndPoint.Port,
+                ServerName = request.Url.Host,
+            };
+            foreach (string name in request.Headers.AllKeys)
+                data.Headers.Add(new[] { name, request.Headers[name] });
+            using (MemoryStream body = new MemoryStream())
+            {
+                if (request.HasEntityBody)
+                    request.InputStream.CopyTo(body);
+                data.Body = body.ToArray();
+            }
+            return data;
+        }
+
+        private static void Respond(HttpListenerResponse response, ResponseData data)
+        {
+            response.StatusCode = data.Status;
+            if (!string.IsNullOrEmpty(data.StatusDescription))
+                response.StatusDescription = data.StatusDescription;
+            foreach (string[] header in data.Headers)
+            {
+                string name = header[0].ToLowerInvariant();
+                if (name == "content-type")
+                    response.ContentType = header[1];
+                else if (name != "content-length" && name != "transfer-encoding" && name != "connection" && name != "keep-alive")
+                    response.Headers.Add(header[0], header[1]);
+            }
+            response.ContentLength64 = data.Body.Length;
+            response.OutputStream.Write(data.Body, 0, data.Body.Length);
+            response.Close();
+        }
+    }
+}
