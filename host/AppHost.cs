@@ -3,6 +3,7 @@
 using System;
 using System.Web;
 using System.Web.Hosting;
+using Microsoft.SharePoint.Administration;
 
 namespace ElriFen.Host
 {
@@ -19,6 +20,7 @@ namespace ElriFen.Host
             Environment.SetEnvironmentVariable("SHAREPOINT_SETUP_PATH", setupPath);
             HostingEnvironment.RegisterVirtualPathProvider(new SharedFolderPathProvider());
             HttpApplication.RegisterModule(typeof(UserModule));
+            SPFarm.Open(farmPath);
         }
 
         public ResponseData Process(RequestData request)

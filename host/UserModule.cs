@@ -4,13 +4,12 @@ using System;
 using System.Security.Principal;
 using System.Text;
 using System.Web;
+using Microsoft.SharePoint.Administration;
 
 namespace ElriFen.Host
 {
     public class UserModule : IHttpModule
     {
-        public static string DefaultUser;
-
         public void Init(HttpApplication application)
         {
             application.AuthenticateRequest += delegate { Authenticate(application.Context); };
@@ -20,7 +19,7 @@ namespace ElriFen.Host
 
         private static void Authenticate(HttpContext context)
         {
-            string name = BasicUserName(context.Request.Headers["Authorization"]) ?? DefaultUser;
+            string name = BasicUserName(context.Request.Headers["Authorization"]) ?? SPFarm.Local.DefaultUser;
             if (!string.IsNullOrEmpty(name))
                 context.User = new GenericPrincipal(new GenericIdentity(name, "Basic"), new string[0]);
         }
