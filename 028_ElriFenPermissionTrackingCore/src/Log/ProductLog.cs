@@ -21,7 +21,7 @@ namespace ElriFen.PermissionTracking.Core.Log
             // FeatureId must be a Guid string. A null or malformed value throws here, on every
             // write.
             var productLogConfigurationKey = FeatureUtility.GetProductLogConfigurationKey(new System.Guid(this.FeatureId));
-            var traceSeverity = TraceUtility.GetDefaultTraceSeverity(productLogConfigurationKey);
+            var traceSeverity = TraceProvider.GetDefaultTraceSeverity(productLogConfigurationKey);
             var instance = TraceUtility.GetInstance(LogCategory, traceSeverity);
             instance.WriteTrace(message);
         }
