@@ -1,7 +1,5 @@
 // Stand-in for Microsoft.SharePoint.Administration.SPServer, which no registry serves: a server of the farm
 // (<Server Id Name Address> under the farm's <Servers>), with its property bag.
-using System;
-using System.Linq;
 using System.Xml.Linq;
 
 namespace Microsoft.SharePoint.Administration

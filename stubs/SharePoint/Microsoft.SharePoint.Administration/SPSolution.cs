@@ -2,9 +2,6 @@
 // to the farm (<Solution Id Name Deployed Version DeployedWebApplications> under the farm's <Solutions>).
 // The installers read whether it is deployed and its version.
 using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Linq;
 using System.Xml.Linq;
 
 namespace Microsoft.SharePoint.Administration

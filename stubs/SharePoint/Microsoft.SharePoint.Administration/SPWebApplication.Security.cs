@@ -4,7 +4,6 @@
 // sp-security.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Linq;
 using System.Xml.Linq;
 
 namespace Microsoft.SharePoint.Administration

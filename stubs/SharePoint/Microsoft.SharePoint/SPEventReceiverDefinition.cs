@@ -1,6 +1,5 @@
 // Stand-in for Microsoft.SharePoint.SPEventReceiverDefinition, which no registry serves: a receiver registered
 // on a list, web or site by assembly and class name (<EventReceiver> element).
-using System;
 using System.Xml.Linq;
 
 namespace Microsoft.SharePoint

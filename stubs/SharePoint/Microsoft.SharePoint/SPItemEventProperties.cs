@@ -1,6 +1,5 @@
 // Stand-in for Microsoft.SharePoint.SPItemEventProperties, which no registry serves: what an item event receiver
 // is given. AfterProperties changed in an "-ing" event are written back to the item.
-using System;
 
 namespace Microsoft.SharePoint
 {

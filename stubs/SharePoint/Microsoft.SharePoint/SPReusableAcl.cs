@@ -1,6 +1,5 @@
 // Stand-in for Microsoft.SharePoint.SPReusableAcl, which no registry serves: the permission scope (first unique
 // ancestor) of a securable object, which a site can evaluate for its own user (SPSite.GetEffectiveRightsForAcl).
-using System;
 
 namespace Microsoft.SharePoint
 {

@@ -1,7 +1,6 @@
 // Stand-in for Microsoft.SharePoint.SPUserToken, which no registry serves: the identity a site is opened for
 // (new SPSite(url, token)); its binary form is the login name in UTF-8.
 using System;
-using System.Text;
 
 namespace Microsoft.SharePoint
 {
