@@ -1,6 +1,8 @@
 using System;
 using System.Windows.Forms;
 
+using ElriFen.CommonResources;
+
 namespace ElriFen.PermissionBoost.WebServicesSetup
 {
     /// <summary>

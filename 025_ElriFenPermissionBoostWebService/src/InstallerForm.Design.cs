@@ -1,3 +1,4 @@
+using ElriFen.CommonResources;
 using ElriFen.PermissionBoost.WebServicesSetup.Properties;
 using System;
 using System.Drawing;

@@ -198,9 +198,9 @@ namespace ElriFen.PackageInstaller
                     }
 
                     string fileName = GetSetupFullName(this.selectedItem.SetupFileName);
-                    // The working directory is the text before the last backslash.
+                    // The working directory is the text before the last directory separator.
                     // GetSetupFullName always inserts one.
-                    string workingDirectory = fileName.Substring(0, fileName.LastIndexOf("\\"));
+                    string workingDirectory = fileName.Substring(0, fileName.LastIndexOf(Path.DirectorySeparatorChar));
 
                     RunSetup(fileName, workingDirectory);
                 }
@@ -278,8 +278,8 @@ namespace ElriFen.PackageInstaller
 
         private string GetSetupFullName(string setup)
         {
-            string fullName = string.Format("{0}\\{1}"
-                , Application.StartupPath, setup);
+            string fullName = string.Format("{0}{1}{2}"
+                , Application.StartupPath, Path.DirectorySeparatorChar, setup);
 
             return fullName;
         }
