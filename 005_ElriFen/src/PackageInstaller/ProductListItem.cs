@@ -80,7 +80,7 @@ namespace ElriFen.PackageInstaller
         /// <summary>
         /// Marks this item as the selected one and clears the mark from the other items of the list.
         /// </summary>
-        public void Select()
+        public new void Select()
         {
             if (this.Parent != null)
             {
