@@ -177,6 +177,7 @@ namespace Microsoft.SharePoint.Workflow
             Set(history, item, "Item", workflow.ItemId.ToString(System.Globalization.CultureInfo.InvariantCulture));
             Set(history, item, "Occurred", DateTime.Now.ToString("o", System.Globalization.CultureInfo.InvariantCulture));
             Set(history, item, "Event", eventId.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            Set(history, item, "User", user == null ? null : user.LoginName);
             Set(history, item, "Duration", duration.ToString());
             Set(history, item, "Outcome", outcome);
             Set(history, item, "Description", description);

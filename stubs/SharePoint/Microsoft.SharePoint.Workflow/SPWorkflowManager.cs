@@ -122,6 +122,7 @@ namespace Microsoft.SharePoint.Workflow
                 HistoryList = association.FindList(web, association.HistoryListId, association.HistoryListTitle),
                 AssociationData = association.AssociationData,
                 InitiationData = eventData,
+                OriginatorUser = web.CurrentUser,
             };
             SPWorkflowHost.Run(workflow, root, properties);
             return workflow;
