@@ -4,6 +4,8 @@
 using System;
 using System.Collections;
 using System.Collections.Specialized;
+using System.Configuration;
+using System.Net.Configuration;
 using System.Net.Mail;
 
 namespace Microsoft.SharePoint.Workflow
@@ -17,17 +19,23 @@ namespace Microsoft.SharePoint.Workflow
             this.properties = properties;
         }
 
-        // Sent with System.Net.Mail, which takes the server or pickup folder from the application's
-        // <system.net><mailSettings> configuration.
+        // Sent with System.Net.Mail, as the application's <system.net><mailSettings><smtp> configuration says
+        // (a server, or a pickup folder: Mono's SmtpClient does not apply that setting itself).
         public void SendEmail(Guid workflowId, bool includeStatus, StringDictionary headers, string body)
         {
             if (headers == null || string.IsNullOrEmpty(headers["to"]))
             {
                 throw new ArgumentException("The e-mail has no recipient.", "headers");
             }
+            SmtpSection settings = ConfigurationManager.GetSection("system.net/mailSettings/smtp") as SmtpSection;
             using (MailMessage message = new MailMessage())
             {
-                message.From = new MailAddress(string.IsNullOrEmpty(headers["from"]) ? "workflow@localhost" : headers["from"]);
+                string from = headers["from"];
+                if (string.IsNullOrEmpty(from))
+                {
+                    from = settings != null && !string.IsNullOrEmpty(settings.From) ? settings.From : "workflow@localhost";
+                }
+                message.From = new MailAddress(from);
                 AddAddresses(message.To, headers["to"]);
                 AddAddresses(message.CC, headers["cc"]);
                 AddAddresses(message.Bcc, headers["bcc"]);
@@ -36,6 +44,11 @@ namespace Microsoft.SharePoint.Workflow
                 message.IsBodyHtml = true;
                 using (SmtpClient client = new SmtpClient())
                 {
+                    if (settings != null && settings.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
+                    {
+                        client.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
+                        client.PickupDirectoryLocation = settings.SpecifiedPickupDirectory.PickupDirectoryLocation;
+                    }
                     client.Send(message);
                 }
             }
