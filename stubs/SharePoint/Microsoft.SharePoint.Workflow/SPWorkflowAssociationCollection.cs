@@ -96,7 +96,7 @@ namespace Microsoft.SharePoint.Workflow
             }
             if (this[association.Id] != null)
             {
-                throw new InvalidOperationException("The workflow association " + association.Name + " already exists.");
+                throw new SPException("The workflow association " + association.Name + " already exists.");
             }
             XElement element = new XElement(association.Xml);
             Container.Add(element);
@@ -114,7 +114,7 @@ namespace Microsoft.SharePoint.Workflow
             XElement existing = Find(association.Id);
             if (existing == null)
             {
-                throw new InvalidOperationException("The workflow association " + association.Name + " does not exist.");
+                throw new SPException("The workflow association " + association.Name + " does not exist.");
             }
             if (existing != association.Xml)
             {
