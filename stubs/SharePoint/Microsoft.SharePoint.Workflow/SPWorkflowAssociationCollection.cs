@@ -96,7 +96,7 @@ namespace Microsoft.SharePoint.Workflow
             }
             if (this[association.Id] != null)
             {
-                throw new InvalidOperationException("The workflow association " + association.Name + " already exists.");
+                throw new SPException("The workflow association " + association.Name + " already exists.");
             }
             XElement element = new XElement(association.Xml);
             Container.Add(element);
@@ -114,7 +114,7 @@ namespace Microsoft.SharePoint.Workflow
             XElement existing = Find(association.Id);
             if (existing == null)
             {
-                throw new InvalidOperationException("The workflow association " + association.Name + " does not exist.");
+                throw new SPException("The workflow association " + association.Name + " does not exist.");
             }
             if (existing != association.Xml)
             {
@@ -176,5 +176,11 @@ namespace Microsoft.SharePoint.Workflow
                 Save();
             }
         }
+
+        internal SPWeb ParentWeb { get; set; }
+
+        internal SPList ParentList { get; set; }
+
+        internal SPContentType ParentContentType { get; set; }
     }
 }
