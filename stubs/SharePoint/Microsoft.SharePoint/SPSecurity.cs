@@ -32,8 +32,8 @@ namespace Microsoft.SharePoint
         internal static bool IsElevated { get { return elevation > 0; } }
 
         /// <summary>
-        /// The login a site opened now acts for: the system account when elevated, else the request's user, else the
-        /// farm's DefaultUser, else the process's Windows user.
+        /// The login the code acts for now: the system account when elevated, else (as a site's UserLoginName) the
+        /// request's user, else the farm's DefaultUser, else the process's user.
         /// </summary>
         internal static string AmbientLogin
         {
@@ -43,10 +43,7 @@ namespace Microsoft.SharePoint
                 HttpContext http = HttpContext.Current;
                 if (http != null && http.User != null && http.User.Identity != null && !string.IsNullOrEmpty(http.User.Identity.Name))
                     return http.User.Identity.Name;
-                SPFarm farm = SPFarm.Local;
-                string defaultUser = farm == null ? null : SecurityXml.Get(farm.Xml, "DefaultUser");
-                if (!string.IsNullOrEmpty(defaultUser)) return defaultUser;
-                return Environment.UserDomainName + "\\" + Environment.UserName;
+                return SPFarm.Local.DefaultUser ?? Environment.UserName;
             }
         }
     }
