@@ -1,0 +1,8 @@
+// Stand-in for the namespace Microsoft.SharePoint.Publishing.WebControls, which no registry serves. The product's files import this
+// namespace but use none of its types; the namespace has to exist for their using directives to compile.
+namespace Microsoft.SharePoint.Publishing.WebControls
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

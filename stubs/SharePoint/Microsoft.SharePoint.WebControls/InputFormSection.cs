@@ -1,0 +1,69 @@
+// Stand-in for Microsoft.SharePoint.WebControls.InputFormSection, which no registry serves:
+// one section of a settings page: title and description on the left, the input controls on the right.
+using System.Web;
+using System.Web.UI;
+
+namespace Microsoft.SharePoint.WebControls
+{
+    [ParseChildren(true)]
+    public partial class InputFormSection : UserControl
+    {
+        public string Title { get; set; }
+        public string Description { get; set; }
+
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        [TemplateContainer(typeof(TemplateContainer))]
+        public ITemplate Template_Title { get; set; }
+
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        [TemplateContainer(typeof(TemplateContainer))]
+        public ITemplate Template_Description { get; set; }
+
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        [TemplateContainer(typeof(TemplateContainer))]
+        public ITemplate Template_InputFormControls { get; set; }
+
+        private TemplateContainer titleContainer;
+        private TemplateContainer descriptionContainer;
+        private TemplateContainer controlsContainer;
+
+        protected override void CreateChildControls()
+        {
+            Controls.Clear();
+            titleContainer = Instantiate(Template_Title, "title");
+            descriptionContainer = Instantiate(Template_Description, "description");
+            controlsContainer = Instantiate(Template_InputFormControls, "controls");
+        }
+
+        private TemplateContainer Instantiate(ITemplate template, string id)
+        {
+            if (template == null)
+                return null;
+            TemplateContainer container = new TemplateContainer();
+            container.ID = id;
+            template.InstantiateIn(container);
+            Controls.Add(container);
+            return container;
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            EnsureChildControls();
+            writer.Write("<tr id=\"" + ClientID + "\"><td class=\"ms-descriptiontext ms-inputformdescription\" valign=\"top\">");
+            writer.Write("<h3 class=\"ms-standardheader\">");
+            if (titleContainer != null)
+                titleContainer.RenderControl(writer);
+            else
+                writer.Write(HttpUtility.HtmlEncode(Title ?? string.Empty));
+            writer.Write("</h3>");
+            if (descriptionContainer != null)
+                descriptionContainer.RenderControl(writer);
+            else
+                writer.Write(HttpUtility.HtmlEncode(Description ?? string.Empty));
+            writer.Write("</td><td class=\"ms-authoringcontrols ms-inputformcontrols\" valign=\"top\"><table width=\"100%\">");
+            if (controlsContainer != null)
+                controlsContainer.RenderControl(writer);
+            writer.Write("</table></td></tr>");
+        }
+    }
+}

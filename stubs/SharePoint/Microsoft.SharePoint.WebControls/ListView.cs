@@ -1,0 +1,49 @@
+// Stand-in for Microsoft.SharePoint.WebControls.ListView, which no registry serves:
+// renders the items of a list view (ListId, ViewId) as a table of the view's fields.
+using System;
+using System.Web;
+using System.Web.UI;
+
+namespace Microsoft.SharePoint.WebControls
+{
+    public partial class ListView : SPControl
+    {
+        private SPList m_list;
+        private SPView m_view;
+
+        public string ListId { get; set; }
+        public string ViewId { get; set; }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            SPWeb web = GetContextWeb(Context);
+            if (web == null || string.IsNullOrEmpty(ListId))
+                return;
+            m_list = web.Lists[new Guid(ListId)];
+            m_view = string.IsNullOrEmpty(ViewId) ? m_list.DefaultView : m_list.GetView(new Guid(ViewId));
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            if (m_list == null || m_view == null)
+                return;
+            writer.Write("<table class=\"ms-listviewtable\" id=\"" + ClientID + "\"><tr class=\"ms-viewheadertr\">");
+            foreach (string fieldName in m_view.ViewFields)
+                writer.Write("<th class=\"ms-vh2\">" + HttpUtility.HtmlEncode(m_list.Fields.GetFieldByInternalName(fieldName).Title) + "</th>");
+            writer.Write("</tr>");
+            foreach (SPListItem item in m_list.GetItems(m_view))
+            {
+                writer.Write("<tr>");
+                foreach (string fieldName in m_view.ViewFields)
+                {
+                    SPField field = m_list.Fields.GetFieldByInternalName(fieldName);
+                    object value = item[field.InternalName];
+                    writer.Write("<td class=\"ms-vb2\">" + (value == null ? string.Empty : field.GetFieldValueAsHtml(value)) + "</td>");
+                }
+                writer.Write("</tr>");
+            }
+            writer.Write("</table>");
+        }
+    }
+}

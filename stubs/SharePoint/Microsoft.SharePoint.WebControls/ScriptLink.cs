@@ -1,0 +1,58 @@
+// Stand-in for Microsoft.SharePoint.WebControls.ScriptLink, which no registry serves:
+// adds a script include to the page; bare names are SharePoint's scripts under /_layouts.
+using System;
+using System.Web.UI;
+
+namespace Microsoft.SharePoint.WebControls
+{
+    public partial class ScriptLink : Control
+    {
+        public string Name { get; set; }
+        public bool Localizable { get; set; }
+        public bool LoadAfterUI { get; set; }
+
+        public static void Register(Page page, string name, bool localizable)
+        {
+            Register(page, name, localizable, false);
+        }
+
+        public static void Register(Page page, string name, bool localizable, bool defer)
+        {
+            if (page == null || string.IsNullOrEmpty(name))
+                return;
+            string url = GetUrl(name, localizable);
+            page.ClientScript.RegisterClientScriptInclude(typeof(ScriptLink), url, url);
+        }
+
+        public static void RegisterScriptAfterUI(Page page, string name, bool defer)
+        {
+            RegisterScriptAfterUI(page, name, false, defer);
+        }
+
+        public static void RegisterScriptAfterUI(Page page, string name, bool localizable, bool defer)
+        {
+            if (page == null || string.IsNullOrEmpty(name))
+                return;
+            string url = GetUrl(name, localizable);
+            page.ClientScript.RegisterStartupScript(typeof(ScriptLink), url,
+                "<script type=\"text/javascript\" src=\"" + System.Web.HttpUtility.HtmlAttributeEncode(url) + "\"></script>", false);
+        }
+
+        internal static string GetUrl(string name, bool localizable)
+        {
+            if (name.StartsWith("/", StringComparison.Ordinal) || name.StartsWith("~", StringComparison.Ordinal)
+                || name.IndexOf("://", StringComparison.Ordinal) >= 0)
+                return name;
+            return localizable ? "/_layouts/1033/" + name : "/_layouts/" + name;
+        }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            if (LoadAfterUI)
+                RegisterScriptAfterUI(Page, Name, Localizable, false);
+            else
+                Register(Page, Name, Localizable, false);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+// Stand-in for Microsoft.SharePoint.SPField (part of the web controls area): the control that
+// renders and edits the field on list forms.
+using Microsoft.SharePoint.WebControls;
+
+namespace Microsoft.SharePoint
+{
+    public partial class SPField
+    {
+        public virtual BaseFieldControl FieldRenderingControl
+        {
+            get
+            {
+                BaseFieldControl control = Type == SPFieldType.User ? new UserField() : new BaseFieldControl();
+                control.FieldName = InternalName;
+                return control;
+            }
+        }
+    }
+}
