@@ -90,8 +90,7 @@ namespace Microsoft.SharePoint.WebControls
 
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
-            if (string.IsNullOrEmpty(ID))
-                writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID);
+            EnsureID();
             base.AddAttributesToRender(writer);
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.SharePoint.WebControls.MenuTemplate, which no registry serves:
-// the list of a menu's entries (MenuItemTemplate children), rendered as a list.
+// the entries (MenuItemTemplate children) of the menus that name it; the menus render them, it renders nothing itself.
 using System.Web.UI;
 
 namespace Microsoft.SharePoint.WebControls
@@ -9,9 +9,6 @@ namespace Microsoft.SharePoint.WebControls
     {
         protected override void Render(HtmlTextWriter writer)
         {
-            writer.Write("<ul class=\"ms-menu\" id=\"" + ClientID + "\">");
-            RenderChildren(writer);
-            writer.Write("</ul>");
         }
     }
 }
