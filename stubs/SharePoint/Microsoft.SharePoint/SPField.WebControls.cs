@@ -10,7 +10,7 @@ namespace Microsoft.SharePoint
         {
             get
             {
-                BaseFieldControl control = Type == SPFieldType.User ? new UserField() : new BaseFieldControl();
+                BaseFieldControl control = this is SPFieldUser ? new UserField() : new BaseFieldControl();
                 control.FieldName = InternalName;
                 return control;
             }
