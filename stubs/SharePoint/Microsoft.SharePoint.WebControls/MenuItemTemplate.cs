@@ -90,7 +90,8 @@ namespace Microsoft.SharePoint.WebControls
 
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
-            EnsureID();
+            if (!string.IsNullOrEmpty(HiddenScript))
+                EnsureID();
             base.AddAttributesToRender(writer);
         }
 
