@@ -9,8 +9,8 @@ namespace Microsoft.BusinessData.Infrastructure
             this.Second = second;
         }
 
-        public TFirst First { get; set; }
+        public TFirst First { get; }
 
-        public TSecond Second { get; set; }
+        public TSecond Second { get; }
     }
 }

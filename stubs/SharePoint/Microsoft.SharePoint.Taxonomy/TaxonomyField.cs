@@ -8,11 +8,6 @@ namespace Microsoft.SharePoint.Taxonomy
 {
     public partial class TaxonomyField : SPFieldLookup
     {
-        public TaxonomyField(SPFieldCollection fields, string fieldName)
-            : base(fields, "TaxonomyFieldType", fieldName)
-        {
-        }
-
         public TaxonomyField(SPFieldCollection fields, string typeName, string displayName)
             : base(fields, typeName, displayName)
         {

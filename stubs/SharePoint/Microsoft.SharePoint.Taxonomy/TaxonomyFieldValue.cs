@@ -1,5 +1,6 @@
 // Stand-in for Microsoft.SharePoint.Taxonomy.TaxonomyFieldValue, which no registry serves: one term of a managed
-// metadata column, written as "Label|TermGuid" (or "WssId;#Label|TermGuid").
+// metadata column, written as "Label|TermGuid" (read also as "WssId;#Label|TermGuid", the id in the site's list of used
+// terms, which the stand-in does not keep).
 using System;
 
 namespace Microsoft.SharePoint.Taxonomy
@@ -8,7 +9,6 @@ namespace Microsoft.SharePoint.Taxonomy
     {
         public TaxonomyFieldValue(string fieldValue)
         {
-            this.WssId = -1;
             this.Label = string.Empty;
             this.TermGuid = string.Empty;
             if (string.IsNullOrEmpty(fieldValue))
@@ -19,11 +19,6 @@ namespace Microsoft.SharePoint.Taxonomy
             int hash = text.IndexOf(";#", StringComparison.Ordinal);
             if (hash > 0)
             {
-                int wssId;
-                if (int.TryParse(text.Substring(0, hash), out wssId))
-                {
-                    this.WssId = wssId;
-                }
                 text = text.Substring(hash + 2);
             }
             int bar = text.LastIndexOf('|');
@@ -39,13 +34,10 @@ namespace Microsoft.SharePoint.Taxonomy
             }
         }
 
-        /// <summary>The id of the term in the site's hidden list of used terms; -1 when the value has none.</summary>
-        public int WssId { get; set; }
-
-        public string Label { get; set; }
+        public string Label { get; private set; }
 
         /// <summary>The term's id as text; empty when the value names no term.</summary>
-        public string TermGuid { get; set; }
+        public string TermGuid { get; private set; }
 
         public override string ToString()
         {

@@ -13,11 +13,11 @@ namespace Microsoft.SharePoint.Taxonomy
             this.Xml = xml;
         }
 
-        public TermStore TermStore { get; }
+        internal TermStore TermStore { get; }
 
         internal XElement Xml { get; }
 
-        public Guid Id
+        internal Guid Id
         {
             get { return TaxonomyXml.GetGuid(this.Xml, "Id"); }
         }

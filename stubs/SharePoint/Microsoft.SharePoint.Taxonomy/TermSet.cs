@@ -13,7 +13,7 @@ namespace Microsoft.SharePoint.Taxonomy
             this.Xml = xml;
         }
 
-        public TermStore TermStore { get; }
+        internal TermStore TermStore { get; }
 
         internal XElement Xml { get; }
 

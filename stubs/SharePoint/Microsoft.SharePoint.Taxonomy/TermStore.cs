@@ -15,7 +15,7 @@ namespace Microsoft.SharePoint.Taxonomy
 
         internal XElement Xml { get; }
 
-        public Guid Id
+        internal Guid Id
         {
             get { return TaxonomyXml.GetGuid(this.Xml, "Id"); }
         }

@@ -11,11 +11,6 @@ namespace Microsoft.SharePoint
 {
     public partial class SPBusinessDataField : SPField
     {
-        public SPBusinessDataField(SPFieldCollection fields, string fieldName)
-            : base(fields, "BusinessData", fieldName)
-        {
-        }
-
         public SPBusinessDataField(SPFieldCollection fields, string typeName, string displayName)
             : base(fields, typeName, displayName)
         {

@@ -19,11 +19,6 @@ namespace Microsoft.SharePoint.Taxonomy.Generic
             get { return this.items.Count; }
         }
 
-        public T this[int index]
-        {
-            get { return this.items[index]; }
-        }
-
         public IEnumerator<T> GetEnumerator()
         {
             return this.items.GetEnumerator();
