@@ -3,6 +3,7 @@
 // Its store, term set and anchor term are the attributes SspId, TermSetId and AnchorId of the field's element; see
 // TaxonomySession.cs for the value text.
 using System;
+using System.Linq;
 
 namespace Microsoft.SharePoint.Taxonomy
 {
@@ -48,6 +49,22 @@ namespace Microsoft.SharePoint.Taxonomy
                 return new TaxonomyFieldValueCollection(value);
             }
             return new TaxonomyFieldValue(value);
+        }
+
+        /// <summary>The labels of the terms, separated by ";".</summary>
+        public override string GetFieldValueAsText(object value)
+        {
+            if (value == null)
+            {
+                return string.Empty;
+            }
+            TaxonomyFieldValueCollection values = value as TaxonomyFieldValueCollection;
+            if (values == null)
+            {
+                TaxonomyFieldValue single = value as TaxonomyFieldValue;
+                values = single == null ? new TaxonomyFieldValueCollection(value.ToString()) : new TaxonomyFieldValueCollection(this) { single };
+            }
+            return string.Join(";", values.Where(v => v != null).Select(v => v.Label));
         }
 
         internal override object ParseStored(string stored)
