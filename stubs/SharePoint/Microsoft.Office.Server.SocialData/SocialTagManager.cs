@@ -47,7 +47,7 @@ namespace Microsoft.Office.Server.SocialData
             string user = SocialDataStore.CurrentUser();
             XElement data = SocialDataStore.Element(true);
             XElement tag = data.Elements("Tag").FirstOrDefault(x => SocialDataStore.SameUrl(x, url)
-                && (string)x.Attribute("User") == user && TaxonomyXmlId(x) == term.Id);
+                && (string)x.Attribute("User") == user && TagTermId(x) == term.Id);
             if (tag == null)
             {
                 tag = new XElement("Tag", new XAttribute("Url", url.AbsoluteUri), new XAttribute("TermId", term.Id.ToString("B")),
@@ -85,7 +85,7 @@ namespace Microsoft.Office.Server.SocialData
             }
         }
 
-        private static Guid TaxonomyXmlId(XElement tag)
+        private static Guid TagTermId(XElement tag)
         {
             Guid id;
             return Guid.TryParse((string)tag.Attribute("TermId"), out id) ? id : Guid.Empty;
