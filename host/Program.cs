@@ -3,6 +3,7 @@
 // SHAREPOINT_SETUP_PATH, else sites/hive (the web root's folders in the "14 hive" layout).
 using System;
 using System.IO;
+using Microsoft.SharePoint.Administration;
 
 namespace ElriFen.Host
 {
@@ -20,12 +21,32 @@ namespace ElriFen.Host
             setupPath = Path.GetFullPath(string.IsNullOrEmpty(setupPath) ? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../sites/hive") : setupPath);
             Environment.SetEnvironmentVariable("SHAREPOINT_FARM", farmPath);
             Environment.SetEnvironmentVariable("SHAREPOINT_SETUP_PATH", setupPath);
+            SPFarm farm = FarmTasks.Open(farmPath);
             if (args[1] == "run-job")
-                return 0;
+                return RunJob(farm, args[2]);
 
             string webRoot = Path.GetFullPath(args[1]);
             CopyAssemblies(Path.Combine(webRoot, "bin"));
             new Server(webRoot, farmPath, setupPath).Serve(int.Parse(args[2]));
+            return 0;
+        }
+
+        private static int RunJob(SPFarm farm, string name)
+        {
+            SPJobDefinition job = FarmTasks.FindJob(farm, name);
+            if (job == null)
+            {
+                Console.Error.WriteLine("No timer job named " + name);
+                return 1;
+            }
+            if (job.GetType() == typeof(SPJobDefinition))
+            {
+                Console.Error.WriteLine("The class of the timer job " + name + " could not be loaded (its part is not in the build)");
+                return 1;
+            }
+            Console.WriteLine("Running " + job.Title + " (" + job.GetType().FullName + ")");
+            job.RunNow();
+            Console.WriteLine("Done");
             return 0;
         }
 

@@ -12,7 +12,7 @@
   <dt>Web</dt><dd id="web"><%= context.Web.Title %></dd>
   <dt>List</dt><dd id="list"><%= context.List == null ? "" : context.List.Title %></dd>
   <dt>Item</dt><dd id="item"><%= context.ListItem == null ? "" : context.ListItem.Title %></dd>
-  <dt>User</dt><dd id="user"><%= User.Identity.Name %></dd>
+  <dt>User</dt><dd id="user"><%= context.Web.CurrentUser == null ? "" : context.Web.CurrentUser.LoginName %></dd>
 </dl>
 </body>
 </html>
