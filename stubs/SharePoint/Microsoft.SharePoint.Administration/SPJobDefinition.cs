@@ -81,6 +81,9 @@ namespace Microsoft.SharePoint.Administration
             base.Update();
         }
 
+        /// <summary>The recorded class name when that class could not be loaded (the record is still listed and can be deleted).</summary>
+        internal string UnloadedType { get; set; }
+
         /// <summary>The job's work; a job class overrides it.</summary>
         public virtual void Execute(Guid targetInstanceId) { }
 
@@ -90,6 +93,7 @@ namespace Microsoft.SharePoint.Administration
         /// </summary>
         public void RunNow()
         {
+            if (UnloadedType != null) throw new SPException(string.Format("The timer job class '{0}' could not be loaded.", UnloadedType));
             var running = new SPRunningJob(this);
             lock (SPRunningJobCollection.Running) SPRunningJobCollection.Running.Add(running);
             try

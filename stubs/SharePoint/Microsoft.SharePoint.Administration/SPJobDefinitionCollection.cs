@@ -30,9 +30,10 @@ namespace Microsoft.SharePoint.Administration
                 int comma = typeName.IndexOf(',');
                 type = comma < 0 ? SPTypeLoader.Find(null, typeName) : SPTypeLoader.Find(typeName.Substring(comma + 1).Trim(), typeName.Substring(0, comma).Trim());
             }
-            if (type == null || !typeof(SPJobDefinition).IsAssignableFrom(type)) type = typeof(SPJobDefinition);
-            var job = (SPJobDefinition)Activator.CreateInstance(type, true);
+            bool loaded = type != null && typeof(SPJobDefinition).IsAssignableFrom(type);
+            var job = (SPJobDefinition)Activator.CreateInstance(loaded ? type : typeof(SPJobDefinition), true);
             job.Bind(xml, webApplication, service);
+            if (!loaded) job.UnloadedType = typeName;
             return job;
         }
 
