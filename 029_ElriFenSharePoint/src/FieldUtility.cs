@@ -1,5 +1,6 @@
 namespace ElriFen.SharePoint
 {
+	using ElriFen.SharePoint.Security;
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;
@@ -22,10 +23,25 @@ namespace ElriFen.SharePoint
 	public static class FieldUtility
 	{
 		public static QuotationParser QuotationParser = new QuotationParser('\"', '\\');
-        public static SentenceParser SentenceParser = new SentenceParser(new char[] { '\"' }, '\\', '[', ']');
+        public static SentenceParser SentenceParser = new SentenceParser(new char[] { '\"' }, '\\', new char[] { '[', ']' });
 
 		// The seperator used for spec2007 related content query
 		private static readonly char RelatedSeperator = '.';
+
+		/// <summary>
+		/// The field whose title, as shown in the current language, is the given title; null when none is.
+		/// </summary>
+		public static SPField GetFieldByCurrentCultureTitle(SPFieldCollection fields, string title)
+		{
+			foreach (SPField field in fields)
+			{
+				if (string.Equals(field.Title, title, StringComparison.CurrentCulture))
+				{
+					return field;
+				}
+			}
+			return null;
+		}
 
 		#region Plain Value
 		/// <summary>
@@ -920,7 +936,7 @@ namespace ElriFen.SharePoint
 			return escapedFieldName.ToString();
 		}
 
-		private static List<string> ParseFieldName(string fieldName)
+		public static List<string> ParseFieldName(string fieldName)
 		{
             // Splits on '.' outside quotes and brackets, then unquotes quoted segments. Empty
             // segments and quoted segments with no closing quote are dropped.
@@ -1524,7 +1540,7 @@ namespace ElriFen.SharePoint
 		/// <summary>
 		/// An empty or null description falls back to the URL itself as link text.
 		/// </summary>
-		static string ConvertUrlToLink(string url, string description)
+		public static string ConvertUrlToLink(string url, string description)
 		{
 			if (string.IsNullOrEmpty(description))
 			{

@@ -1,3 +1,4 @@
+using ElriFen.SharePoint.Security;
 using System;
 using System.Collections.Generic;
 using Microsoft.SharePoint;

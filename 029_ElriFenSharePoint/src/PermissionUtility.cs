@@ -4,7 +4,6 @@ using System.Web;
 using System.Reflection;
 
 using Microsoft.SharePoint;
-using Microsoft.SharePoint.Client;
 using Microsoft.SharePoint.Security;
 using Microsoft.SharePoint.Utilities;
 using SPPermission = Microsoft.SharePoint.SPRights;

@@ -3,9 +3,9 @@ using Microsoft.SharePoint;
 using System.Security.Principal;
 using System.Security;
 
-namespace ElriFen.SharePoint
+namespace ElriFen.SharePoint.Security
 {
-    public class SecurityUtility
+    public partial class SecurityUtility
     {
         public static void RunWithoutAccessDenied(SPSecurity.CodeToRunElevated secureCode)
         {

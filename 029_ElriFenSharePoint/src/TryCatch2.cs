@@ -1,6 +1,5 @@
 using System;
 using ElriFen.Common;
-using ElriFen.Common.Util;
 using ElriFen.SharePoint.Util;
 
 namespace ElriFen.SharePoint

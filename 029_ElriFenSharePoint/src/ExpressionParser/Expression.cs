@@ -38,6 +38,55 @@ namespace ElriFen.SharePoint.ExpressionParser
 
         private IWorkflowVariable workflowVariableHandler;
 
+        private NodeParserCollection nodeParsers;
+
+        /// <summary>
+        /// Parses the text with node parsers: a bracketed name becomes the node of the first parser that
+        /// claims it ([Now], [Today] and [Me] stay built in). Values come from the parsers' items; the list
+        /// and item of the first column parser that has them are the expression's own.
+        /// </summary>
+        public Expression(string text, NodeParserCollection nodeParsers)
+        {
+            this.nodeParsers = nodeParsers;
+            this.text = text.Trim();
+            foreach (INodeParser parser in nodeParsers)
+            {
+                FieldNodeParser fieldParser = parser as FieldNodeParser;
+                if (fieldParser != null && fieldParser.List != null && this.list == null)
+                {
+                    this.list = fieldParser.List;
+                }
+                if (fieldParser != null && fieldParser.Item != null && this.Item == null)
+                {
+                    this.Item = fieldParser.Item;
+                }
+            }
+
+            Parse();
+
+            if (root == null)
+            {
+                throw new CalculationException("Expression is empty");
+            }
+        }
+
+        /// <summary>
+        /// The item that the parameterless Calculate works on.
+        /// </summary>
+        public SPListItem Item { get; set; }
+
+        private SPWeb CurrentWeb
+        {
+            get
+            {
+                if (nodeParsers != null && nodeParsers.CurrentWeb != null)
+                {
+                    return nodeParsers.CurrentWeb;
+                }
+                return list != null ? list.ParentWeb : null;
+            }
+        }
+
         /// <summary>
         /// Throws CalculationException when the trimmed text holds no nodes, e.g. "" or "( )". A
         /// null text throws on Trim before any parsing.
@@ -356,7 +405,7 @@ namespace ElriFen.SharePoint.ExpressionParser
                     {
                         result = new MeNode();
                     }
-                    else if (FieldUtility.GetRelatedField(list, field) != null)
+                    else if (list != null && FieldUtility.GetRelatedField(list, field) != null)
                     {
                         result = new FieldNode(field);
                     }
@@ -414,7 +463,7 @@ namespace ElriFen.SharePoint.ExpressionParser
                 }
                 else if (FunctionNode.IsFunctionName(symbol))
                 {
-                    result = FunctionNode.CreateFunctionNode(symbol);
+                    result = FunctionNode.CreateFunctionNode(symbol, CurrentWeb);
                     // The function's bracketed argument list is read right here. Each argument is
                     // parsed as its own Expression, so it never enters this tree.
                     SetParameters((FunctionNode)result);
@@ -676,8 +725,13 @@ namespace ElriFen.SharePoint.ExpressionParser
                     char nextch = p < length ? text[p] : '\0';
 
                     string field = ScanFieldName();
+                    Node parsed = nodeParsers != null ? nodeParsers.CreateNode(field) : null;
 
-                    if (nextch == '(')
+                    if (parsed != null)
+                    {
+                        result = parsed;
+                    }
+                    else if (nextch == '(')
                     {
                         result = new ExternalFieldNode(field);
                     }
@@ -693,7 +747,7 @@ namespace ElriFen.SharePoint.ExpressionParser
                     {
                         result = new MeNode();
                     }
-                    else if (FieldUtility.GetRelatedField(list, field) != null)
+                    else if (list != null && FieldUtility.GetRelatedField(list, field) != null)
                     {
                         result = new FieldNode(field);
                     }
@@ -738,7 +792,7 @@ namespace ElriFen.SharePoint.ExpressionParser
                 }
                 else if (FunctionNode.IsFunctionName(symbol))
                 {
-                    result = FunctionNode.CreateFunctionNode(symbol);
+                    result = FunctionNode.CreateFunctionNode(symbol, CurrentWeb);
                     SetParameters((FunctionNode)result);
                 }
                 else
@@ -843,7 +897,11 @@ namespace ElriFen.SharePoint.ExpressionParser
                                 throw new ParameterEmptyException(functionNode.Name);
                             }
                             Expression expression = null;
-                            if(workflowVariableHandler != null)
+                            if(nodeParsers != null)
+                            {
+                                expression = new Expression(s, nodeParsers);
+                            }
+                            else if(workflowVariableHandler != null)
                             {
                                 expression = new Expression(list, s, workflowVariableHandler);
                             }
@@ -875,6 +933,14 @@ namespace ElriFen.SharePoint.ExpressionParser
         public object Calculate(SPListItem item)
         {
             return root.Calculate(item);
+        }
+
+        /// <summary>
+        /// Value on the expression's own item (the node parsers' item, or the one its function was given).
+        /// </summary>
+        public object Calculate()
+        {
+            return root.Calculate(Item);
         }
 
         /// <summary>

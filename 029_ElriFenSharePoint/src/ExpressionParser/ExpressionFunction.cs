@@ -31,6 +31,7 @@ namespace ElriFen.SharePoint.ExpressionParser
         ToUpper,
         ToPeople,
         Weekday,
-        Year
+        Year,
+        IsNull
     }
 }

@@ -21,7 +21,20 @@ namespace ElriFen.SharePoint.ExpressionParser
         public FieldNode(string fieldName)
         {
             this.fieldName = fieldName;
+            NodeName = fieldName;
         }
+
+        /// <summary>
+        /// A column made by a node parser, which then gives its type and value.
+        /// </summary>
+        public FieldNode(string fieldName, INodeParser parser, SPWeb currentWeb)
+            : this(fieldName)
+        {
+            Parser = parser;
+            CurrentWeb = currentWeb;
+        }
+
+        public INodeParser Parser { get; set; }
 
         public override string ToString()
         {
@@ -213,6 +226,10 @@ namespace ElriFen.SharePoint.ExpressionParser
         public override SPFieldType CalculateType(SPList list)
         {
             CheckNode();
+            if (Parser != null)
+            {
+                return Parser.CalculateType(this);
+            }
             SPField field = FieldUtility.GetRelatedField(list, fieldName);
             if (field == null)
             {
@@ -225,6 +242,10 @@ namespace ElriFen.SharePoint.ExpressionParser
         public override object Calculate(SPListItem item)
         {
             CheckNode();
+            if (Parser != null)
+            {
+                return Parser.CalculateValue(this);
+            }
             SPField field = FieldUtility.GetRelatedField(item.ParentList, fieldName);
             object value = FieldUtility.GetRelatedValue(item, fieldName);
 
@@ -268,7 +289,7 @@ namespace ElriFen.SharePoint.ExpressionParser
             return value;
         }
 
-        private static object GetCalculatedValue(SPFieldCalculated field, object value)
+        public static object GetCalculatedValue(SPFieldCalculated field, object value)
         {
             string result = Convert.ToString(value);
             // Splits at the first ";#" only; for "float;#12.5" the type is "float" and the content

@@ -47,6 +47,7 @@ namespace ElriFen.SharePoint.ExpressionParser
             functionTypes[ExpressionFunction.ToPeople.ToString()] = typeof(ElriFen.SharePoint.ExpressionParser.Function.ToPeopleFunction);
             functionTypes[ExpressionFunction.Weekday.ToString()] = typeof(ElriFen.SharePoint.ExpressionParser.Function.WeekdayFunction);
             functionTypes[ExpressionFunction.Year.ToString()] = typeof(ElriFen.SharePoint.ExpressionParser.Function.YearFunction);
+            functionTypes[ExpressionFunction.IsNull.ToString()] = typeof(ElriFen.SharePoint.ExpressionParser.Function.IsNullFunction);
         }
 
         public static IEnumerable<string> AllFunctionNames
@@ -71,6 +72,58 @@ namespace ElriFen.SharePoint.ExpressionParser
             }
 
             return false;
+        }
+
+        protected FunctionNode()
+        {
+        }
+
+        /// <summary>
+        /// A function of the newer kind, which evaluates its parameters through their own expressions.
+        /// </summary>
+        protected FunctionNode(Microsoft.SharePoint.SPWeb currentWeb)
+        {
+            CurrentWeb = currentWeb;
+        }
+
+        /// <summary>
+        /// As CreateFunctionNode(name); a function type with a constructor taking the web gets the web.
+        /// </summary>
+        public static FunctionNode CreateFunctionNode(string functionName, Microsoft.SharePoint.SPWeb currentWeb)
+        {
+            foreach (string key in functionTypes.Keys)
+            {
+                if (key.Equals(functionName, StringComparison.OrdinalIgnoreCase))
+                {
+                    var withWeb = functionTypes[key].GetConstructor(new[] { typeof(Microsoft.SharePoint.SPWeb) });
+                    if (withWeb == null)
+                    {
+                        return CreateFunctionNode(functionName);
+                    }
+                    FunctionNode node = (FunctionNode)withWeb.Invoke(new object[] { currentWeb });
+                    node.Name = functionName;
+                    return node;
+                }
+            }
+            throw new ArgumentException();
+        }
+
+        /// <summary>
+        /// The list and item given here are handed to the parameters, so that a function of the newer kind
+        /// (which overrides the parameterless CalculateType and Calculate) works in any expression.
+        /// </summary>
+        public override Microsoft.SharePoint.SPFieldType CalculateType(Microsoft.SharePoint.SPList list)
+        {
+            return CalculateType();
+        }
+
+        public override object Calculate(Microsoft.SharePoint.SPListItem item)
+        {
+            foreach (Expression parameter in parameters)
+            {
+                parameter.Item = item;
+            }
+            return Calculate();
         }
 
         public static FunctionNode CreateFunctionNode(string functionName)

@@ -11,6 +11,14 @@ namespace ElriFen.SharePoint.ExpressionParser
         public Node LeftNode { get; set; }
         public Node RightNode { get; set; }
         public int Precedence { get; set; }
+        /// <summary>
+        /// The name the node was created from (a column, variable or function name).
+        /// </summary>
+        public string NodeName { get; set; }
+        /// <summary>
+        /// The web of the expression, for nodes made by a node parser.
+        /// </summary>
+        public SPWeb CurrentWeb { get; set; }
         public static readonly int MaxPrecedence = 20;
         public Node()
         {
@@ -18,6 +26,17 @@ namespace ElriFen.SharePoint.ExpressionParser
         }
         public abstract SPFieldType CalculateType(SPList list);
         public abstract object Calculate(SPListItem item);
+        /// <summary>
+        /// Type and value of a node whose values come from its node parser rather than from a list and item.
+        /// </summary>
+        public virtual SPFieldType CalculateType()
+        {
+            return CalculateType((SPList)null);
+        }
+        public virtual object Calculate()
+        {
+            return Calculate((SPListItem)null);
+        }
         /// <summary>
         /// Default yields no filter text; OperatorNode overrides it to build a CAML comparison.
         /// </summary>

@@ -5,7 +5,6 @@ using System.Linq;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
 
-using ElriFen.Common.Utilities;
 using ElriFen.SharePoint.WebControls;
 using ElriFen.SharePoint.ExpressionParser.ExpressionException;
 

@@ -13,6 +13,11 @@ namespace ElriFen.SharePoint.ExpressionParser
         public static readonly string NodeName = "Now";
 
         /// <summary>
+        /// The name of the constant in a formula, [Now].
+        /// </summary>
+        public static readonly string ConstantNodeName = NodeName;
+
+        /// <summary>
         /// Inilitialize a instance.
         /// </summary>
         public NowNode()

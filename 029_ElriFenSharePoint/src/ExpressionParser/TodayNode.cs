@@ -12,6 +12,11 @@ namespace ElriFen.SharePoint.ExpressionParser
         public static readonly string NodeName = "Today";
 
         /// <summary>
+        /// The name of the constant in a formula, [Today].
+        /// </summary>
+        public static readonly string ConstantNodeName = NodeName;
+
+        /// <summary>
         /// Today takes no operands; any child node throws MoreNodeException.
         /// </summary>
         protected void CheckNode()

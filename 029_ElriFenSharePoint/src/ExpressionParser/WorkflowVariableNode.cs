@@ -13,8 +13,12 @@ namespace ElriFen.SharePoint.ExpressionParser
         private static readonly string Separator = ".";
         private static readonly string NodeEnd = "]";
 
-        public string NodeName { get; set; }
         public string VariableName { get; set; }
+
+        /// <summary>
+        /// Set when the node was made by a node parser, which then gives its type and value.
+        /// </summary>
+        public INodeParser Parser { get; set; }
 
         public IWorkflowVariable WorkflowVariableHandler { get; set; }
 
@@ -27,9 +31,22 @@ namespace ElriFen.SharePoint.ExpressionParser
             WorkflowVariableHandler = workflowVariableHandler;
         }
 
+        /// <summary>
+        /// A variable made by a node parser: the name is the variable's own name.
+        /// </summary>
+        public WorkflowVariableNode(string variableName, INodeParser parser, SPWeb currentWeb)
+        {
+            NodeName = variableName;
+            VariableName = variableName;
+            Parser = parser;
+            CurrentWeb = currentWeb;
+        }
+
         public override SPFieldType CalculateType(SPList list)
         {
             CheckNode();
+            if (Parser != null)
+                return Parser.CalculateType(this);
 
             return WorkflowVariableHandler.GetVariableType(VariableName);
         }
@@ -37,6 +54,8 @@ namespace ElriFen.SharePoint.ExpressionParser
         public override object Calculate(SPListItem item)
         {
             CheckNode();
+            if (Parser != null)
+                return Parser.CalculateValue(this);
             // User variables are returned as "id;#name", the lookup format for user fields.
             if (WorkflowVariableHandler.GetVariableType(VariableName) == SPFieldType.User)
             {

@@ -6,7 +6,7 @@ namespace ElriFen.SharePoint.WebControls
     using System.Web.UI;
     using System.Web.UI.WebControls;
     using System.Web.UI.HtmlControls;
-    using ElriFen.Web.Extensions;
+    using ElriFen.SharePoint.ResourceKeys;
     using Microsoft.SharePoint;
     using ElriFen.SharePoint.ExpressionParser;
 

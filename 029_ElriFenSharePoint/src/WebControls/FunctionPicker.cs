@@ -4,12 +4,10 @@ using System.Web.UI;
 using System.Web;
 
 using Microsoft.SharePoint;
-using Microsoft.SharePoint.Client;
 using Microsoft.SharePoint.Security;
 using Microsoft.SharePoint.WebControls;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.WebPartPages;
-using Microsoft.SharePoint.WebControls.AclEditor;
 using SharePoint = Microsoft.SharePoint;
 
 namespace ElriFen.SharePoint.WebControls

@@ -19,5 +19,10 @@ namespace ElriFen.SharePoint.WebControls
 		/// The value for this item.
 		/// </summary>
 		public string Value { get; set; }
+
+		/// <summary>
+		/// The prefix of the list the item's column belongs to, when a picker offers several lists.
+		/// </summary>
+		public string Prefix { get; set; }
 	}
 }

@@ -7,7 +7,6 @@ using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.WebControls;
 
-using ElriFen.Common.Utilities;
 
 namespace ElriFen.SharePoint.WebControls
 {

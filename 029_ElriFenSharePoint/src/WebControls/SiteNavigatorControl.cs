@@ -1,3 +1,4 @@
+using ElriFen.SharePoint.Security;
 using System;
 using System.Web.UI.WebControls;
 using Microsoft.SharePoint;
@@ -20,6 +21,16 @@ namespace ElriFen.SharePoint.WebControls
         }
 
         /// <summary>
+        /// The separator put between two items.
+        /// </summary>
+        protected virtual Label CreateArrow()
+        {
+            Label splitter = new Label(); // leave space around '>'
+            splitter.Text = " &gt; ";
+            return splitter;
+        }
+
+        /// <summary>
         /// Append HyperLink item to navigator.
         /// </summary>
         public void AppendNavigatorItem(HyperLink link)
@@ -28,9 +39,7 @@ namespace ElriFen.SharePoint.WebControls
             {
                 // A separator is added only once an item already exists, so the first item never
                 // gets a leading " > ".
-                Label splitter = new Label(); // leave space around '>'
-                splitter.Text = " &gt; ";
-                this.Controls.Add(splitter);
+                this.Controls.Add(CreateArrow());
             }
 
             // An item with no URL is shown as plain text. Only its Text is copied; the link's
@@ -55,9 +64,7 @@ namespace ElriFen.SharePoint.WebControls
         {
             if (this.Controls.Count > 0)
             {
-                Label splitter = new Label(); // leave space around '>'
-                splitter.Text = " &gt; ";
-                this.Controls.Add(splitter);
+                this.Controls.Add(CreateArrow());
             }
 
             linkButton.CssClass = "ms-sitemapdirectional"; // SharePoint classes

@@ -1,3 +1,4 @@
+using ElriFen.SharePoint.Security;
 using ElriFen.SharePoint;
 using ElriFen.Workflow.Activities;
 using ElriFen.Workflow.Model;

@@ -1025,7 +1025,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         private ReturnValue checkPermission(Guid listGuid)
         {
             ReturnValue returnValue = new ReturnValue();
-            ElriFen.SharePoint.SecurityUtility.CodeToRunElevatedWithWeb elevatedWithWeb = delegate(SPWeb elevatedWeb)
+            ElriFen.SharePoint.Security.SecurityUtility.CodeToRunElevatedWithWeb elevatedWithWeb = delegate(SPWeb elevatedWeb)
                                                            {
                                                                SPList list = elevatedWeb.Lists[listGuid];
                                                                if (list != null)
@@ -1048,7 +1048,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                                                                }
                                                            };
 
-            ElriFen.SharePoint.SecurityUtility.RunWithElevatedPrivileges(SPContext.Current.Site.ID, SPContext.Current.Web.ID, elevatedWithWeb);
+            ElriFen.SharePoint.Security.SecurityUtility.RunWithElevatedPrivileges(SPContext.Current.Site.ID, SPContext.Current.Web.ID, elevatedWithWeb);
             return returnValue;
         }
     }

@@ -1,3 +1,4 @@
+using ElriFen.SharePoint.Security;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
 using ProjectGlobal.ResourceManager;
