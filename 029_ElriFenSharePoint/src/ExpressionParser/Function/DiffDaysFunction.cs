@@ -23,7 +23,7 @@ namespace ElriFen.SharePoint.ExpressionParser.Function
                 //两个日期相减
                 if (param1.CalculateType() == SPFieldType.DateTime && param2.CalculateType() == SPFieldType.DateTime)
                 {
-                    return SPFieldType.Double;
+                    return SPFieldType.Number;
                 }
                 else
                 {

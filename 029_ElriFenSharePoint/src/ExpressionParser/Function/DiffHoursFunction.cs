@@ -3,7 +3,6 @@ using System;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.WebControls;
-using Microsoft.SharePoint.WebPartPages;
 using ElriFen.SharePoint.ExpressionParser.ExpressionException;
 
 namespace ElriFen.SharePoint.ExpressionParser.Function

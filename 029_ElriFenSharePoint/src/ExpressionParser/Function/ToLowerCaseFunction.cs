@@ -6,7 +6,6 @@ using ElriFen.SharePoint.ExpressionParser.ExpressionException;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.WebControls;
-using Microsoft.SharePoint.WebPartPages;
 
 namespace ElriFen.SharePoint.ExpressionParser.Function
 {

@@ -26,9 +26,9 @@ namespace ElriFen.SharePoint.ExpressionParser.Operator
                 SPFieldType leftType = LeftNode.CalculateType(list);
                 SPFieldType rightType = RightNode.CalculateType(list);
                 //< > <= >= : (Integer|Double)-(Integer|Double)
-                if (leftType == SPFieldType.Integer || leftType == SPFieldType.Double)
+                if (leftType == SPFieldType.Integer || leftType == SPFieldType.Number)
                 {
-                    if (rightType == SPFieldType.Integer || rightType == SPFieldType.Double)
+                    if (rightType == SPFieldType.Integer || rightType == SPFieldType.Number)
                     {
                         return SPFieldType.Boolean;
                     }
@@ -64,9 +64,9 @@ namespace ElriFen.SharePoint.ExpressionParser.Operator
                 object right = RightNode.Calculate(item);
 
                 //< > <= >= : (Integer|Double)-(Integer|Double)
-                if (leftType == SPFieldType.Integer || leftType == SPFieldType.Double)
+                if (leftType == SPFieldType.Integer || leftType == SPFieldType.Number)
                 {
-                    if (rightType == SPFieldType.Integer || rightType == SPFieldType.Double)
+                    if (rightType == SPFieldType.Integer || rightType == SPFieldType.Number)
                     {
                         // Only an Integer compared with an Integer uses Int32. Any Double widens
                         // both sides to Double, so 2 against 2.5 compares as 2.0 < 2.5.

@@ -28,17 +28,17 @@ namespace ElriFen.SharePoint.ExpressionParser.Operator
                     switch (leftType)
                     {
                         case SPFieldType.Integer:
-                            if (rightType == SPFieldType.Integer || rightType == SPFieldType.Double)
+                            if (rightType == SPFieldType.Integer || rightType == SPFieldType.Number)
                             {
                                 // An Integer left side takes the right side's type, so Integer -
                                 // Double is Double.
                                 return rightType;
                             }
                             else { throw new TypeNotMatchException(this); }
-                        case SPFieldType.Double:
-                            if (rightType == SPFieldType.Integer || rightType == SPFieldType.Double)
+                        case SPFieldType.Number:
+                            if (rightType == SPFieldType.Integer || rightType == SPFieldType.Number)
                             {
-                                return SPFieldType.Double;
+                                return SPFieldType.Number;
                             }
                             else { throw new TypeNotMatchException(this); }
                         default:
@@ -58,7 +58,7 @@ namespace ElriFen.SharePoint.ExpressionParser.Operator
                     // With no left operand the node negates the right operand, which must be
                     // Integer or Double.
                     SPFieldType type = RightNode.CalculateType(list);
-                    if (type == SPFieldType.Integer || type == SPFieldType.Double)
+                    if (type == SPFieldType.Integer || type == SPFieldType.Number)
                     {
                         return type;
                     }
@@ -95,13 +95,13 @@ namespace ElriFen.SharePoint.ExpressionParser.Operator
                                 // the Int32 range wrap around.
                                 return Convert.ToInt32(LeftNode.Calculate(item)) - Convert.ToInt32(RightNode.Calculate(item));
                             }
-                            else if (rightType == SPFieldType.Double)
+                            else if (rightType == SPFieldType.Number)
                             {
                                 return Convert.ToDouble(LeftNode.Calculate(item)) - Convert.ToDouble(RightNode.Calculate(item));
                             }
                             else { throw new TypeNotMatchException(this); }
-                        case SPFieldType.Double:
-                            if (rightType == SPFieldType.Integer || rightType == SPFieldType.Double)
+                        case SPFieldType.Number:
+                            if (rightType == SPFieldType.Integer || rightType == SPFieldType.Number)
                             {
                                 return Convert.ToDouble(LeftNode.Calculate(item)) - Convert.ToDouble(RightNode.Calculate(item));
                             }
@@ -127,7 +127,7 @@ namespace ElriFen.SharePoint.ExpressionParser.Operator
                         // Int32.MinValue.
                         return -Convert.ToInt32(RightNode.Calculate(item));
                     }
-                    else if (type == SPFieldType.Double)
+                    else if (type == SPFieldType.Number)
                     {
                         return -Convert.ToDouble(RightNode.Calculate(item));
                     }
