@@ -2,6 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using ElriFen.Core.Calculator;
+using ElriFen.Core.Calculator.DataTypes;
+using ElriFen.SharePoint.Calculator;
+using ElriFen.SharePoint.Calculator.Type;
+using ElriFen.SharePoint.ConditionParser.Parsers;
 using ElriFen.SharePoint.ExpressionParser;
 using ElriFen.SharePoint.ExpressionParser.ExpressionException;
 using ElriFen.SharePoint.WebControls;
@@ -92,7 +97,7 @@ namespace ElriFen.Tests
         public void NodeParsersGiveTheColumnsOfTheirItem()
         {
             var parsers = new NodeParserCollection(web);
-            parsers.Add(new FieldNodeParser(Order("Alpha"), new ColumnPickerItemFormater("", new KeyWords(new[] { "Workflow" }, new[] { "Me", "Now", "Today" }))));
+            parsers.Add(new FieldNodeParser(Order("Alpha"), new ColumnPickerItemFormater("", new ElriFen.SharePoint.ExpressionParser.KeyWords(new[] { "Workflow" }, new[] { "Me", "Now", "Today" }))));
 
             var missingNote = new Expression("IsNull([Note]) && [Amount] >= 10", parsers);
             Assert.Equal(SPFieldType.Boolean, missingNote.CalculateType());
@@ -100,6 +105,34 @@ namespace ElriFen.Tests
 
             parsers.SetQueryFieldParserItem(Order("Beta"));
             Assert.False((bool)new Expression("IsNull([Note])", parsers).Calculate());
+        }
+
+        [Fact]
+        public void CalculatorApiComputesAConditionOnAnItemAsColumnViewPermissionCallsIt()
+        {
+            SPListItem alpha = Order("Alpha");
+            AnalizerConfiguration configuration = ElriFen.Core.Calculator.ConfigurationManager.CreateDefaultConfiguration();
+            configuration.RegistKeyWords(new[] { "Me" });
+            configuration.RegistKeyWords(SPConstantParser.GetDefaultNodeNames().ToArray());
+
+            ExpressionTree Analyse(string condition, SPListItem item)
+            {
+                var parsers = new ElriFen.Core.Calculator.NodeParsers.NodeParserCollection();
+                parsers.Add(new SPConstantParser(string.Empty, item));
+                parsers.Add(new FieldParser(item, ElriFen.Core.Calculator.KeyWords.Escape(Orders.Title)));
+                parsers.Add(new FieldParser(item, string.Empty));
+                var context = new CalculatorContext { Web = web, List = Orders, Item = item };
+                return new SharePointSyntaxAnalizer(condition, configuration, parsers, context).Analysis();
+            }
+
+            ExpressionTree tree = Analyse("[(Orders).Amount] >= 10 && [Due] < [Today]", alpha);
+            Assert.Equal(typeof(TypeBoolean), tree.CalculateType());
+            Assert.True((bool)tree.Calculate().GetValue());
+            Assert.False((bool)Analyse("[Amount] >= 10", Order("Beta")).Calculate().GetValue());
+
+            Assert.Throws<UnknownSymbolException>(() => Analyse("ToPeople([Title]) == [Me]", alpha));
+            TypeUser.RegistRelatedFunction(configuration);
+            Assert.Equal(typeof(TypeBoolean), Analyse("ToPeople([Title]) == [Me]", alpha).CalculateType());
         }
 
         [Fact]
