@@ -1,6 +1,7 @@
 using System;
 using System.Text.RegularExpressions;
 using Microsoft.SharePoint;
+using ElriFen.SharePoint.ExpressionParser;
 
 namespace ElriFen.SharePoint
 {
@@ -21,6 +22,38 @@ namespace ElriFen.SharePoint
         public FieldRegex(SPListItem item)
         {
             this.item = item;
+        }
+
+        private NodeParserCollection nodeParsers;
+
+        /// <summary>
+        /// Replaces the tokens through node parsers (see ReplaceFieldsByParsers).
+        /// </summary>
+        public FieldRegex(SPListItem item, NodeParserCollection nodeParsers)
+            : this(item)
+        {
+            this.nodeParsers = nodeParsers;
+        }
+
+        /// <summary>
+        /// Each [token] that one of the node parsers claims becomes the text of its value; other tokens stay
+        /// as they are.
+        /// </summary>
+        public string ReplaceFieldsByParsers(string content)
+        {
+            Regex regex = new Regex(Pattern);
+            string result = regex.Replace(content, delegate(Match match)
+            {
+                Node node = this.nodeParsers.CreateNode(GetFieldName(match.Value));
+                if (node == null)
+                {
+                    return match.Value;
+                }
+                return Convert.ToString(node.Calculate(this.item));
+            });
+            result = result.Replace("\\[", "[");
+            result = result.Replace("\\]", "]");
+            return result;
         }
 
         public ConvertRichText RichTextConverter

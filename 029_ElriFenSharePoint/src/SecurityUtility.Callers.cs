@@ -6,7 +6,7 @@ using Microsoft.SharePoint.Administration;
 namespace ElriFen.SharePoint.Security
 {
     /// <summary>
-    /// The overloads that the products call with a list, a web, or a site id in a zone.
+    /// The overloads that the products (001, 021, 023, 024) call with a list, a web, or a site id in a zone.
     /// </summary>
     public partial class SecurityUtility
     {
@@ -93,6 +93,30 @@ namespace ElriFen.SharePoint.Security
                 {
                     secureCode(chainWeb);
                 }
+            });
+        }
+
+        /// <summary>
+        /// Runs the code on the same web opened as a site administrator (see RunWithSiteAdminPrivilege).
+        /// </summary>
+        public static void RunWithSiteAdminPrivileges(SPWeb web, CodeToRunElevatedWithWeb secureCode)
+        {
+            Guid webId = web.ID;
+            RunWithSiteAdminPrivilege(web.Site, delegate(SPSite adminSite)
+            {
+                using (SPWeb adminWeb = adminSite.OpenWeb(webId))
+                {
+                    secureCode(adminWeb);
+                }
+            });
+        }
+
+        public static void RunWithSiteAdminPrivileges(SPList list, CodeToRunElevatedWithList secureCode)
+        {
+            Guid listId = list.ID;
+            RunWithSiteAdminPrivileges(list.ParentWeb, delegate(SPWeb adminWeb)
+            {
+                secureCode(adminWeb.Lists[listId]);
             });
         }
 

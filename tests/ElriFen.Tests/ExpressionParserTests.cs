@@ -136,6 +136,18 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void FieldTokensInATextAreReplacedByTheItemsValues()
+        {
+            SPListItem beta = Order("Beta");
+            Assert.Equal("Order Beta is late, [Price] unknown",
+                new ElriFen.SharePoint.FieldRegex(beta).ReplaceFields("Order [Title] is [Note], \\[Price\\] unknown"));
+
+            var parsers = new NodeParserCollection(web);
+            parsers.Add(new FieldNodeParser(beta, new ColumnPickerItemFormater("", new ElriFen.SharePoint.ExpressionParser.KeyWords(new string[0], new[] { "Now", "Today" }))));
+            Assert.Equal("Beta: 3 [Price]", new ElriFen.SharePoint.FieldRegex(beta, parsers).ReplaceFieldsByParsers("[Title]: [Amount] [Price]"));
+        }
+
+        [Fact]
         public void TextThatIsNoExpressionRaisesTheParseErrors()
         {
             SPList orders = Orders;
