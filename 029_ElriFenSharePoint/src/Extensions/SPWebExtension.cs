@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.SharePoint;
 
 
@@ -10,9 +11,8 @@ namespace ElriFen.SharePoint.Extensions
         {
             PRIBENIXWebList list = new PRIBENIXWebList();
             var subwebs = web.GetSubwebsForCurrentUser();
-            // The cast assumes that the collection returned for the current user can be enumerated
-            // as SPWeb. Only webs that user can see are listed.
-            list.AddRange((IEnumerable<SPWeb>)subwebs);
+            // Only webs that the current user can see are listed.
+            list.AddRange(subwebs.Cast<SPWeb>());
             return list;
         }
     }
