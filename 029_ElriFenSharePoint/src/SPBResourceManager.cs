@@ -12,6 +12,7 @@ namespace ElriFen.SharePoint
 
         private readonly string product;
         private readonly uint lcid;
+        private readonly Dictionary<string, SPBResourceReader> readers = new Dictionary<string, SPBResourceReader>();
 
         private SPBResourceManager(string product, uint lcid)
         {
@@ -64,7 +65,16 @@ namespace ElriFen.SharePoint
         /// </summary>
         public SPBResourceReader GetResourceReader(string fileName)
         {
-            return new SPBResourceReader(product + "." + fileName, lcid);
+            lock (readers)
+            {
+                SPBResourceReader reader;
+                if (!readers.TryGetValue(fileName, out reader))
+                {
+                    reader = new SPBResourceReader(product + "." + fileName, lcid);
+                    readers[fileName] = reader;
+                }
+                return reader;
+            }
         }
     }
 }
