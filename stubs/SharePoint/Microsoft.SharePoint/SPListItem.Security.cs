@@ -35,6 +35,7 @@ namespace Microsoft.SharePoint
         partial void RaiseItemEvent(string eventName, ref string errorMessage)
         {
             if (!SPEventReceiverBase.FiringEnabled) return;
+            if (!eventName.EndsWith("ing", StringComparison.Ordinal)) Microsoft.SharePoint.Workflow.SPWorkflowHost.OnItemEvent(this, eventName);
             SPEventReceiverType type;
             if (!Enum.TryParse(eventName, out type)) return;
             SPWeb web = ParentList.ParentWeb;
