@@ -103,8 +103,11 @@ namespace ElriFen.Tests
             Assert.Equal(SPFieldType.Boolean, missingNote.CalculateType());
             Assert.True((bool)missingNote.Calculate());
 
+            var noted = new Expression("IsNull([Note])", parsers);
+            Assert.True((bool)noted.Calculate());
             parsers.SetQueryFieldParserItem(Order("Beta"));
-            Assert.False((bool)new Expression("IsNull([Note])", parsers).Calculate());
+            Assert.False((bool)noted.Calculate());
+            Assert.False((bool)missingNote.Calculate());
         }
 
         [Fact]

@@ -43,7 +43,7 @@ namespace ElriFen.SharePoint.ExpressionParser
         /// <summary>
         /// Parses the text with node parsers: a bracketed name becomes the node of the first parser that
         /// claims it ([Now], [Today] and [Me] stay built in). Values come from the parsers' items; the list
-        /// and item of the first column parser that has them are the expression's own.
+        /// of the first column parser that has one is the expression's own (and its item, see Item).
         /// </summary>
         public Expression(string text, NodeParserCollection nodeParsers)
         {
@@ -56,10 +56,6 @@ namespace ElriFen.SharePoint.ExpressionParser
                 {
                     this.list = fieldParser.List;
                 }
-                if (fieldParser != null && fieldParser.Item != null && this.Item == null)
-                {
-                    this.Item = fieldParser.Item;
-                }
             }
 
             Parse();
@@ -70,10 +66,31 @@ namespace ElriFen.SharePoint.ExpressionParser
             }
         }
 
+        private SPListItem item;
+
         /// <summary>
-        /// The item that the parameterless Calculate works on.
+        /// The item that the parameterless Calculate works on: the one set, else the item of the first column
+        /// parser that has one.
         /// </summary>
-        public SPListItem Item { get; set; }
+        public SPListItem Item
+        {
+            get
+            {
+                if (item == null && nodeParsers != null)
+                {
+                    foreach (INodeParser parser in nodeParsers)
+                    {
+                        FieldNodeParser fieldParser = parser as FieldNodeParser;
+                        if (fieldParser != null && fieldParser.Item != null)
+                        {
+                            return fieldParser.Item;
+                        }
+                    }
+                }
+                return item;
+            }
+            set { item = value; }
+        }
 
         private SPWeb CurrentWeb
         {
