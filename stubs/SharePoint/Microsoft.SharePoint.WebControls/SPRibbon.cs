@@ -50,7 +50,7 @@ namespace Microsoft.SharePoint.WebControls
         {
             if (!CommandUIVisible)
                 return;
-            writer.Write("<div id=\"" + ClientID + "\" class=\"ms-cui-ribbon" + (Minimized ? " ms-cui-minimized" : string.Empty) + "\">");
+            writer.Write("<div id=\"" + ClientID + "\" class=\"ms-cui-ribbon" + (Minimized ? " ms-cui-minimized" : string.Empty) + (Enabled ? string.Empty : " ms-cui-disabled") + "\">");
             writer.Write("<ul class=\"ms-cui-tts\">");
             foreach (string tab in AvailableTabs)
             {

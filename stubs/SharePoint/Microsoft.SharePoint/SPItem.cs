@@ -7,6 +7,8 @@ namespace Microsoft.SharePoint
 
         public abstract object this[string fieldName] { get; set; }
 
+        public abstract SPFieldCollection Fields { get; }
+
         public abstract void Update();
     }
 }

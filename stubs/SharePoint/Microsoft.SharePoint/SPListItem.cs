@@ -57,7 +57,7 @@ namespace Microsoft.SharePoint
             get { return SPXml.GetInt(Element, "FSObjType") == 1 ? SPFileSystemObjectType.Folder : SPFileSystemObjectType.File; }
         }
 
-        public SPFieldCollection Fields { get { return ParentList.Fields; } }
+        public override SPFieldCollection Fields { get { return ParentList.Fields; } }
 
         public string Title
         {
