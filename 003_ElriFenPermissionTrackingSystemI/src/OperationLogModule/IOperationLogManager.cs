@@ -11,16 +11,4 @@ namespace ElriFen.PermissionTracking.SystemInterface.OperationLogModule
        PageInfo GetPageItemInfo(int pageIndex, int pageItemCount);
        void ClearAllLogs();
     }
-
-    /// <summary>
-    /// Outcome recorded for each logged operation; Warning marks a completion that came with
-    /// problems.
-    /// </summary>
-    public enum OperationResultType
-    {
-        Successful,
-        Failed,
-        Unknow,
-        Warning
-    }
 }

@@ -1,7 +1,6 @@
 using System;
 using Castle.ActiveRecord;
 using NHibernate.Criterion;
-using ElriFen.EnterpriseSolution.Enums.PermissionEnum;
 
 namespace ElriFen.EnterpriseSolution.DAL.Entities.OperationLogModule
 {

@@ -1,4 +1,3 @@
-using ElriFen.EnterpriseSolution.DAL.Helpers;
 using ActiveRecord = Castle.ActiveRecord;
 using NContext = NHibernate.Context;
 using NHibernate.Criterion;
