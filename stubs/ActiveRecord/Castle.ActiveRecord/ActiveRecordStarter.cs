@@ -15,11 +15,6 @@ namespace Castle.ActiveRecord
         private static Configuration configuration;
         private static ISessionFactory sessionFactory;
 
-        public static bool IsInitialized
-        {
-            get { return sessionFactory != null; }
-        }
-
         /// <summary>Maps the types to the database of the connection string (Npgsql's form). Done once per process.</summary>
         public static void Initialize(string connectionString, params Type[] types)
         {
