@@ -35,13 +35,19 @@ namespace Microsoft.Office.DocumentManagement
             {
                 throw new ArgumentNullException("folder");
             }
+            return GetFieldDefault(folder.ServerRelativeUrl, fieldName);
+        }
+
+        /// <summary>The default of the column at the folder with this server-relative URL, inherited from the folders above it.</summary>
+        public string GetFieldDefault(string folderUrl, string fieldName)
+        {
             XElement defaults = this.list.Xml.Element("MetadataDefaults");
             if (defaults == null)
             {
                 return null;
             }
             string root = this.list.RootFolder.ServerRelativeUrl.TrimEnd('/');
-            string url = folder.ServerRelativeUrl.TrimEnd('/');
+            string url = (folderUrl ?? string.Empty).TrimEnd('/');
             while (url.Length >= root.Length)
             {
                 XElement value = defaults.Elements("Folder")
