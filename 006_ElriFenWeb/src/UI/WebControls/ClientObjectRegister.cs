@@ -8,14 +8,15 @@ namespace ElriFen.Web.UI.WebControls
 {
     /// <summary>
     /// Hands server values to a page's scripts: one client object, named by NameSpace, that holds the
-    /// added resource strings (NameSpace.Resources.key) and the client IDs of the added controls
-    /// (NameSpace.Controls.ServerID).
+    /// added resource strings (NameSpace.Resources.key), context values (NameSpace.Context.key) and the
+    /// client IDs of the added controls (NameSpace.Controls.ServerID).
     /// </summary>
     public class ClientObjectRegister : Control
     {
         private const string JQueryUrl = "/_layouts/15/ElriFen.Web/jquery.js";
 
         private readonly Dictionary<string, string> resources = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> contextValues = new Dictionary<string, string>();
         private readonly List<Control> controls = new List<Control>();
         private string nameSpace = "SPB";
 
@@ -36,6 +37,11 @@ namespace ElriFen.Web.UI.WebControls
         public void AddResource(string key, string value)
         {
             resources[key] = value;
+        }
+
+        public void AddContext(string key, string value)
+        {
+            contextValues[key] = value;
         }
 
         public void AddControl(Control control)
@@ -76,6 +82,7 @@ namespace ElriFen.Web.UI.WebControls
                 script.AppendFormat("{0} = {0} || {{}};", path);
             }
             script.AppendFormat("{0}.Resources = {1};", path, serializer.Serialize(resources));
+            script.AppendFormat("{0}.Context = {1};", path, serializer.Serialize(contextValues));
             script.AppendFormat("{0}.Controls = {1};", path, serializer.Serialize(clientIds));
             return script.ToString();
         }
