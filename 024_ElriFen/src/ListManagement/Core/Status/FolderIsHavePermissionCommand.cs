@@ -5,7 +5,6 @@ using System.Web.Script.Serialization;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Microsoft.SharePoint;
-using ElriFen.SharePoint.Utilities;
 using ElriFen.SharePoint.WebControls;
 using System.Web.UI.HtmlControls;
 
