@@ -6,6 +6,8 @@ using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
 using System.Reflection;
 using ElriFen.Common;
+using ElriFen.SharePoint;
+using ElriFen.SharePoint.Security;
 
 namespace ElriFen.PermissionBoost
 {

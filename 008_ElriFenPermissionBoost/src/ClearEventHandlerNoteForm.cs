@@ -7,6 +7,7 @@ using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
 using System.Web;
 using ElriFen.Common;
+using ElriFen.SharePoint;
 
 namespace ElriFen.PermissionBoost
 {

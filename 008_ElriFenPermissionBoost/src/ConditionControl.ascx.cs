@@ -7,7 +7,9 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using ElriFen.Common;
-using ElriFen.Common.Expression;
+using ElriFen.SharePoint;
+using ElriFen.SharePoint.ExpressionParser;
+using ElriFen.SharePoint.ExpressionParser.ExpressionException;
 using ElriFen.Web;
 using Microsoft.SharePoint;
 namespace ElriFen.PermissionBoost
@@ -345,7 +347,7 @@ namespace ElriFen.PermissionBoost
                 // test Condition has error
                 try
                 {
-                    ElriFen.Common.Expression.Expression expression = new ElriFen.Common.Expression.Expression(list, conditionString);
+                    ElriFen.SharePoint.ExpressionParser.Expression expression = new ElriFen.SharePoint.ExpressionParser.Expression(list, conditionString);
                     SPFieldType calculatedType = expression.CalculateType();
                     // A condition must evaluate to Boolean. Any other calculated type is rejected
                     // with the generic validator message, not with a typed exception message.
@@ -424,7 +426,7 @@ namespace ElriFen.PermissionBoost
             {
                 try
                 {
-                    ElriFen.Common.Expression.Expression expression = new ElriFen.Common.Expression.Expression(currentList, conditionString);
+                    ElriFen.SharePoint.ExpressionParser.Expression expression = new ElriFen.SharePoint.ExpressionParser.Expression(currentList, conditionString);
                     expression.TestMakeCamlQuery(currentList, externalList, containCurrentFields);
                 }
                 catch (CalculationException exception)

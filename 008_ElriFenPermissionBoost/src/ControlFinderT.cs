@@ -13,7 +13,7 @@ namespace ElriFen.PermissionBoost
         /// </summary>
         public static TYPE FindParentControl(Control control)
         {
-            Control target = ElriFen.Common.Form.FormUtility.FindParentControl(control, new ElriFen.Common.Form.FormUtility.ControlMatch(MatchControlType));
+            Control target = ElriFen.SharePoint.FormUtility.FindParentControl(control, new ElriFen.SharePoint.FormUtility.ControlMatch(MatchControlType));
             if (target != null && target is TYPE)
             {
                 return target as TYPE;
@@ -23,7 +23,7 @@ namespace ElriFen.PermissionBoost
 
         public static TYPE FindChildControl(Control control)
         {
-            Control target = ElriFen.Common.Form.FormUtility.FindChildControl(control, new ElriFen.Common.Form.FormUtility.ControlMatch(MatchControlType));
+            Control target = ElriFen.SharePoint.FormUtility.FindChildControl(control, new ElriFen.SharePoint.FormUtility.ControlMatch(MatchControlType));
             if (target != null && target is TYPE)
             {
                 return target as TYPE;
@@ -47,8 +47,8 @@ namespace ElriFen.PermissionBoost
         {
             List<TYPE> targets = new List<TYPE>();
 
-            List<Control> controls = ElriFen.Common.Form.FormUtility.FindChildControls(control,
-                new ElriFen.Common.Form.FormUtility.ControlMatch(MatchControlType), isContinue);
+            List<Control> controls = ElriFen.SharePoint.FormUtility.FindChildControls(control,
+                new ElriFen.SharePoint.FormUtility.ControlMatch(MatchControlType), isContinue);
             
             foreach (Control target in controls)
             {

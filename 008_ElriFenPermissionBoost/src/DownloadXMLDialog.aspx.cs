@@ -4,6 +4,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using ElriFen.Common;
+using ElriFen.SharePoint;
 using ElriFen.Web;
 using System.Text;
 using System.Reflection;

@@ -295,8 +295,8 @@ namespace ElriFen.PermissionBoost
         {
             bool show = false;
             // Avoid the attachments column added in document library and the modified and created column
-            if (ElriFen.Common.FieldUtility.ShowInEditForm(field)
-                || ElriFen.Common.FieldUtility.ShowInNewForm(field)
+            if (ElriFen.SharePoint.FieldUtility.ShowInEditForm(field)
+                || ElriFen.SharePoint.FieldUtility.ShowInNewForm(field)
                 || (field.Id == SPBuiltInFieldId.Attachments))
             {
                 if (field.Id == SPBuiltInFieldId.FileLeafRef)
@@ -321,7 +321,7 @@ namespace ElriFen.PermissionBoost
         /// </summary>
         private bool ShowInUserInforListDisplayForm(SPField field)
         {
-            if (ElriFen.Common.FieldUtility.IsNormalField(field))
+            if (ElriFen.SharePoint.FieldUtility.IsNormalField(field))
             {
                 // A null ShowInViewForms is taken as shown.
                 if ((field.ShowInViewForms ?? true)

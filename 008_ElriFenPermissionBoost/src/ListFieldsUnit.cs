@@ -10,6 +10,8 @@ using System.Xml.Serialization;
 using Microsoft.SharePoint;
 
 using ElriFen.Common;
+using ElriFen.SharePoint;
+using ElriFen.SharePoint.Security;
 
 namespace ElriFen.PermissionBoost {
 	/// <summary>

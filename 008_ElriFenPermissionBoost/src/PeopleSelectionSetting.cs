@@ -5,6 +5,7 @@ using Microsoft.SharePoint;
 using System.Web.UI.WebControls;
 using Microsoft.SharePoint.WebControls;
 using ElriFen.Common;
+using ElriFen.SharePoint;
 
 namespace ElriFen.PermissionBoost
 {

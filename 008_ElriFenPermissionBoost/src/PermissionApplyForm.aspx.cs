@@ -3,6 +3,8 @@ using Microsoft.SharePoint;
 using Microsoft.SharePoint.WebControls;
 using ElriFen.Util;
 using ElriFen.Common;
+using ElriFen.SharePoint;
+using ElriFen.SharePoint.Security;
 using System.Security.Permissions;
 using Microsoft.SharePoint.Utilities;
 using System.Web;

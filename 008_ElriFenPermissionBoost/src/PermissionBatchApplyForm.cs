@@ -4,6 +4,8 @@ using System.Web;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
 using ElriFen.Common;
+using ElriFen.SharePoint;
+using ElriFen.SharePoint.Security;
 using ElriFen.Util;
 using ElriFen.Web;
 

@@ -4,6 +4,7 @@ using System.Xml;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Workflow;
 using ElriFen.Common;
+using ElriFen.SharePoint;
 using ElriFen.License;
 
 namespace ElriFen.PermissionBoost

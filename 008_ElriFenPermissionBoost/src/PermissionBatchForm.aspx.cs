@@ -3,6 +3,8 @@ using System.Web.UI.WebControls;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.Workflow;
 using ElriFen.Common;
+using ElriFen.SharePoint;
+using ElriFen.SharePoint.Security;
 using Microsoft.SharePoint;
 using ElriFen.Common.UI;
 

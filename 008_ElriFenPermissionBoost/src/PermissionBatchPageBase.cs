@@ -6,6 +6,7 @@ using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.WebControls;
 using ElriFen.Common;
+using ElriFen.SharePoint;
 using ElriFen.License;
 using ElriFen.Util.Xml;
 using ElriFen.Web;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.SharePoint;
 using ElriFen.Common;
+using ElriFen.SharePoint;
 
 namespace ElriFen.PermissionBoost
 {

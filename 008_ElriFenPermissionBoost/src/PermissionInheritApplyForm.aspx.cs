@@ -6,6 +6,8 @@ using Microsoft.SharePoint.WebControls;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.WebPartPages;
 using ElriFen.Common;
+using ElriFen.SharePoint;
+using ElriFen.SharePoint.Security;
 using ElriFen.Util;
 
 namespace ElriFen.PermissionBoost

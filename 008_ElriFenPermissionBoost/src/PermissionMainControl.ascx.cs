@@ -8,6 +8,7 @@ using Microsoft.SharePoint.Security;
 using Microsoft.SharePoint.WebControls;
 using Microsoft.SharePoint.WebPartPages;
 using ElriFen.Common;
+using ElriFen.SharePoint;
 using ElriFen.License;
 using ElriFen.Util;
 using ElriFen.Util.Xml;

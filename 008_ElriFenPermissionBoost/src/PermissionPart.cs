@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.WebControls;
 using ElriFen.Common;
+using ElriFen.SharePoint;
+using ElriFen.SharePoint.Security;
 using ElriFen.Util;
 
 namespace ElriFen.PermissionBoost

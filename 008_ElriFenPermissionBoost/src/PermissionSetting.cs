@@ -8,6 +8,7 @@ using System.Web;
 using System.Web.UI.WebControls;
 using Microsoft.SharePoint.Administration;
 using ElriFen.Common;
+using ElriFen.SharePoint;
 
 namespace ElriFen.PermissionBoost
 {

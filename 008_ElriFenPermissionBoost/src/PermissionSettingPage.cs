@@ -10,6 +10,8 @@ using Microsoft.SharePoint.WebPartPages;
 using System.Xml.Serialization;
 using ElriFen.License;
 using ElriFen.Common;
+using ElriFen.SharePoint;
+using ElriFen.SharePoint.Security;
 using ElriFen.Util.Xml;
 
 

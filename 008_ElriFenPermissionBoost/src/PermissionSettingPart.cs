@@ -4,6 +4,8 @@ using System.Text;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.WebControls;
 using ElriFen.Common;
+using ElriFen.SharePoint;
+using ElriFen.SharePoint.Security;
 
 
 namespace ElriFen.PermissionBoost

@@ -14,6 +14,7 @@ namespace ElriFen.PermissionBoost
     using Microsoft.SharePoint.WebControls;
 
     using ElriFen.Common;
+    using ElriFen.SharePoint;
     using ElriFen.License;
     using ElriFen.Util.Xml;
     using ElriFen.Web;

@@ -27,7 +27,10 @@ using Microsoft.SharePoint.WorkflowActions;
 using Microsoft.SharePoint.WorkflowActions.WithKeyValues;
 using Microsoft.SharePoint.WebControls;
 using ElriFen.Common;
-using ElriFen.Common.Expression;
+using ElriFen.SharePoint;
+using ElriFen.SharePoint.Security;
+using ElriFen.SharePoint.ExpressionParser;
+using ElriFen.SharePoint.ExpressionParser.ExpressionException;
 using ElriFen.License;
 using ElriFen.PermissionBoost;
 using ElriFen.Util;
@@ -516,7 +519,7 @@ namespace ElriFen.PermissionBoost
            SPRoleDefinition roleDefinition;
            foreach (string roleName in roleNames)
            {
-               roleDefinition = ElriFen.Common.PermissionUtility.GetRoleDefinitionByName(web, roleName);
+               roleDefinition = ElriFen.SharePoint.PermissionUtility.GetRoleDefinitionByName(web, roleName);
                if (roleDefinition !=null)
                {
                    roleDefinitions.Add(roleDefinition);

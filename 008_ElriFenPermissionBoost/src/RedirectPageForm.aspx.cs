@@ -12,6 +12,7 @@ using Microsoft.SharePoint.Administration;
 using Microsoft.SharePoint.Workflow;
 
 using ElriFen.Common;
+using ElriFen.SharePoint;
 using ElriFen.Util;
 
 namespace ElriFen.PermissionBoost {

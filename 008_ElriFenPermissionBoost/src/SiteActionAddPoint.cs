@@ -15,6 +15,8 @@ using Microsoft.SharePoint.Administration;
 using System.Reflection;
 using Microsoft.SharePoint.ApplicationPages;
 using ElriFen.Common;
+using ElriFen.SharePoint;
+using ElriFen.SharePoint.Security;
 using ElriFen.Web;
 
 namespace ElriFen.PermissionBoost

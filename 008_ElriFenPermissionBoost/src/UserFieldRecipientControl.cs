@@ -6,6 +6,7 @@ using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
 using Microsoft.SharePoint.WebControls;
 using ElriFen.Common;
+using ElriFen.SharePoint;
 using System.Web.UI;
 using System.Reflection;
 namespace ElriFen.PermissionBoost

@@ -3,6 +3,7 @@ namespace ElriFen.PermissionBoost
     using Microsoft.SharePoint;
     using Microsoft.SharePoint.WebControls;
     using ElriFen.Common;
+    using ElriFen.SharePoint;
     using ElriFen.Util.TryCatch;
     using ElriFen.Web;
     using System;

@@ -1,6 +1,7 @@
 using System.Web.UI.WebControls;
 using Microsoft.SharePoint;
 using System.Web.UI;
+using ElriFen.SharePoint.Security;
 
 namespace ElriFen.Common.UI
 {

@@ -8,6 +8,8 @@ using Microsoft.SharePoint.WebControls;
 using ElriFen.Util;
 using System.Security.Principal;
 using ElriFen.Common;
+using ElriFen.SharePoint;
+using ElriFen.SharePoint.Security;
 
 namespace Rentanor.SharePoint.Together.Permission
 {
