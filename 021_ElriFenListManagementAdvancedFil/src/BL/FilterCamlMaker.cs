@@ -31,7 +31,7 @@ namespace ElriFen.ListManagement.AdvancedFilter.BL
             XmlElement parentNode = GetAddtionalContainer(queryNode);
 
             string type;
-            if (setting.Configuration.MatchType == Model.MatchTypes.MatchAll)
+            if (setting.Configuration.MatchType == Model.MatchTypes.All)
                 type = "And";
             else
                 type = "Or";
@@ -117,7 +117,7 @@ namespace ElriFen.ListManagement.AdvancedFilter.BL
                 }
             }
             string type = string.Empty;
-            if (setting.Configuration.MatchType == Model.MatchTypes.MatchAll)
+            if (setting.Configuration.MatchType == Model.MatchTypes.All)
                 type = "And";
             else
                 type = "Or";

@@ -14,7 +14,6 @@ using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.WebControls;
 using Microsoft.SharePoint.WebPartPages;
-using ElriFen.Core.Extention;
 using ElriFen.Integration.Permission;
 using ElriFen.ListManagement.AdvancedFilter.BL;
 using ElriFen.ListManagement.AdvancedFilter.Model;

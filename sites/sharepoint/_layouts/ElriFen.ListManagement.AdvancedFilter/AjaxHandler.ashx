@@ -1,0 +1,2 @@
+<%@ WebHandler Language="C#" Class="ElriFen.ListManagement.AdvancedFilter.LAYOUTS.AjaxHandler" %>
+<%@ Assembly Name="ElriFen" %>
