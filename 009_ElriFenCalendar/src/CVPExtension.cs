@@ -98,7 +98,7 @@ namespace ElriFen.Calendar
                 {
                     if (mode == SPControlMode.Display)
                     {
-                        if ((fieldmaybestatus.Type & ColumnViewPermissionState.HiddenInView) == ColumnViewPermissionState.HiddenInView
+                        if ((fieldmaybestatus.Type & FieldPermissionType.Hidden_Display) == FieldPermissionType.Hidden_Display
                             && fieldNames.Contains(list.Fields[fieldmaybestatus.FieldId].InternalName))
                         {
                             flag = false;
@@ -106,12 +106,12 @@ namespace ElriFen.Calendar
                     }
                     else if (mode == SPControlMode.Edit)
                     {
-                        if ((fieldmaybestatus.Type & ColumnViewPermissionState.HiddenInDisplayForm) == ColumnViewPermissionState.HiddenInDisplayForm && (fieldmaybestatus.Type & ColumnViewPermissionState.HiddenInEditForm) == ColumnViewPermissionState.HiddenInEditForm && fieldNames.Contains(list.Fields[fieldmaybestatus.FieldId].InternalName))
+                        if ((fieldmaybestatus.Type & FieldPermissionType.Hidden_Display) == FieldPermissionType.Hidden_Display && (fieldmaybestatus.Type & FieldPermissionType.Hidden_Edit) == FieldPermissionType.Hidden_Edit && fieldNames.Contains(list.Fields[fieldmaybestatus.FieldId].InternalName))
                         {
                             flag = false;
                         }
                     }
-                    else if (mode == SPControlMode.New && (fieldmaybestatus.Type & ColumnViewPermissionState.HiddenInNewItem) == ColumnViewPermissionState.HiddenInNewItem)
+                    else if (mode == SPControlMode.New && (fieldmaybestatus.Type & FieldPermissionType.Hidden_New) == FieldPermissionType.Hidden_New)
                     {
                         if (fieldNames.Contains(list.Fields[fieldmaybestatus.FieldId].InternalName))
                         {

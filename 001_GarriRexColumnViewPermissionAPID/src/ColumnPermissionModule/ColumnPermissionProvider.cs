@@ -6,6 +6,7 @@ using GarriRex.ColumnViewPermission.API.ColumnPermissionModule;
 using GarriRex.ColumnViewPermission.API.DomainLayer.CofigurationSettingModule;
 using GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzerModule.ItemFieldsPermissionModule;
 using ElriFen.SharePoint.Security;
+using FieldPermissionType = GarriRex.ColumnViewPermission.API.ColumnPermissionModule.FieldPermissionType;
 namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionModule
 {
     /// <summary>

@@ -9,9 +9,9 @@ namespace GarriRex.ColumnViewPermission.API.ColumnPermissionModule
     public enum FieldPermissionType
     {
         Unknow = 0,
-        NewItemHidden = 1,
-        EditItemHidden = 2,
-        EditItemReadonly = 4,
-        ViewItemHidden = 8,
+        Hidden_New = 1,
+        Hidden_Edit = 2,
+        ReadOnly = 4,
+        Hidden_Display = 8,
     }
 }

@@ -265,8 +265,8 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
         }
 
         /// <summary>
-        /// Flags from repeated settings are OR-ed together. For example, EditFormEditable from one
-        /// section and ViewFormEditable from another give both flags on the one field.
+        /// Flags from repeated settings are OR-ed together. For example, Hidden_Edit from one
+        /// section and Hidden_Display from another give both flags on the one field.
         /// </summary>
         private void BuildFieldPermissionDictionary(Dictionary<Guid, FieldPermission> fieldPermissionDictionary, FieldPermissionType fieldPermissionType, SPField field)
         {
@@ -319,35 +319,35 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
         }
 
         /// <summary>
-        /// Editable maps to EditFormEditable and ReadOnly to EditFormReadOnly; any other setting
+        /// Hidden maps to Hidden_Edit and ReadOnly to ReadOnly; any other setting
         /// gives 0, which adds no flag when OR-ed.
         /// </summary>
         private FieldPermissionType GetEditFieldPermissionType(FieldPermissionSetting fieldPermissionSetting)
         {
             FieldPermissionType fieldPermissionType = (FieldPermissionType)0;
 
-            if (fieldPermissionSetting.FieldPermissionType == DomainLayer.CofigurationSettingModule.FieldPermissionType.Editable)
+            if (fieldPermissionSetting.FieldPermissionType == DomainLayer.CofigurationSettingModule.FieldPermissionType.Hidden)
             {
-                fieldPermissionType |= GarriRex.ColumnViewPermission.API.ColumnPermissionModule.FieldPermissionType.EditFormEditable;
+                fieldPermissionType |= GarriRex.ColumnViewPermission.API.ColumnPermissionModule.FieldPermissionType.Hidden_Edit;
             }
             else if (fieldPermissionSetting.FieldPermissionType == DomainLayer.CofigurationSettingModule.FieldPermissionType.ReadOnly)
             {
-                fieldPermissionType |= GarriRex.ColumnViewPermission.API.ColumnPermissionModule.FieldPermissionType.EditFormReadOnly;
+                fieldPermissionType |= GarriRex.ColumnViewPermission.API.ColumnPermissionModule.FieldPermissionType.ReadOnly;
             }
 
             return fieldPermissionType;
         }
 
         /// <summary>
-        /// Only Editable adds a flag on the new and view forms; ReadOnly and other settings give 0.
+        /// Only Hidden adds a flag on the new and view forms; ReadOnly and other settings give 0.
         /// </summary>
         private FieldPermissionType GetNewFieldPermissionType(FieldPermissionSetting fieldPermissionSetting)
         {
             FieldPermissionType fieldPermissionType = (FieldPermissionType)0;
 
-            if (fieldPermissionSetting.FieldPermissionType == DomainLayer.CofigurationSettingModule.FieldPermissionType.Editable)
+            if (fieldPermissionSetting.FieldPermissionType == DomainLayer.CofigurationSettingModule.FieldPermissionType.Hidden)
             {
-                fieldPermissionType |= GarriRex.ColumnViewPermission.API.ColumnPermissionModule.FieldPermissionType.NewFormEditable;
+                fieldPermissionType |= GarriRex.ColumnViewPermission.API.ColumnPermissionModule.FieldPermissionType.Hidden_New;
             }
 
             return fieldPermissionType;
@@ -357,9 +357,9 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
         {
             FieldPermissionType fieldPermissionType = (FieldPermissionType)0;
 
-            if (fieldPermissionSetting.FieldPermissionType == DomainLayer.CofigurationSettingModule.FieldPermissionType.Editable)
+            if (fieldPermissionSetting.FieldPermissionType == DomainLayer.CofigurationSettingModule.FieldPermissionType.Hidden)
             {
-                fieldPermissionType |= GarriRex.ColumnViewPermission.API.ColumnPermissionModule.FieldPermissionType.ViewFormEditable;
+                fieldPermissionType |= GarriRex.ColumnViewPermission.API.ColumnPermissionModule.FieldPermissionType.Hidden_Display;
             }
 
             return fieldPermissionType;

@@ -77,7 +77,7 @@ namespace ElriFen.ListManagement.Core.Compatibility.Permission.CvpAPIV2
         }
 
         /// <summary>
-        /// The flags mark denied rights, so a field with either Edit or None set cannot be edited.
+        /// The flags mark denied rights, so a field hidden on the edit form or read-only cannot be edited.
         /// </summary>
         public bool CanUserEditField(SPListItem item, SPField field, SPUser user)
         {
@@ -91,8 +91,8 @@ namespace ElriFen.ListManagement.Core.Compatibility.Permission.CvpAPIV2
                 }
                 FieldPermission fieldPerm = itemPerms[field.Id];
                 return
-                    !fieldPerm.Type.HasFlag(FieldPermissionType.Edit) &&
-                    !fieldPerm.Type.HasFlag(FieldPermissionType.None);
+                    !fieldPerm.Type.HasFlag(FieldPermissionType.Hidden_Edit) &&
+                    !fieldPerm.Type.HasFlag(FieldPermissionType.ReadOnly);
             }
             catch
             {
@@ -117,11 +117,11 @@ namespace ElriFen.ListManagement.Core.Compatibility.Permission.CvpAPIV2
                 switch (model)
                 {
                     case SPControlMode.Edit:
-                        return !fieldPerm.Type.HasFlag(FieldPermissionType.Edit);
+                        return !fieldPerm.Type.HasFlag(FieldPermissionType.Hidden_Edit);
                     case SPControlMode.New:
-                        return !fieldPerm.Type.HasFlag(FieldPermissionType.New);
+                        return !fieldPerm.Type.HasFlag(FieldPermissionType.Hidden_New);
                     case SPControlMode.Display:
-                        return !fieldPerm.Type.HasFlag(FieldPermissionType.Read);
+                        return !fieldPerm.Type.HasFlag(FieldPermissionType.Hidden_Display);
                     default:
                         // Modes other than Edit, New and Display are never restricted.
                         return true;
