@@ -24,6 +24,11 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
         /// <summary>
         /// Shape of the empty result depends on whether an item or a whole list is checked.
         /// </summary>
+        protected TResult GetEmptyItemFieldsPermission<TResult>(ValidationContext validationContext)
+        {
+            return (TResult)GetEmptyItemFieldsPermission(validationContext);
+        }
+
         protected object GetEmptyItemFieldsPermission(ValidationContext validationContext)
         {
             if (validationContext.SecurableObjectType == SecurableObjectType.SPListItem)

@@ -11,7 +11,6 @@ using ElriFen.Core.Xml;
 using ElriFen.SharePoint.Security;
 
 
-using ElriFen.SharePoint.CrossRuntimeAccess;
 
 namespace GarriRex.ColumnViewPermission.API.DomainLayer.CofigurationSettingModule
 {

@@ -11,7 +11,6 @@ using ElriFen.Core.Xml;
 using ElriFen.SharePoint.Security;
 
 using Microsoft.SharePoint.WebPartPages;
-using ElriFen.SharePoint.CrossRuntimeAccess;
 
 namespace GarriRex.ColumnViewPermission.API.DomainLayer.CofigurationSettingModule
 {

@@ -11,7 +11,6 @@ using ElriFen.Core.Calculator.NodeParsers;
 using ElriFen.SharePoint.ConditionParser.Parsers;
 using ElriFen.SharePoint.Calculator;
 using ElriFen.Core.Calculator.DataTypes;
-using GarriRex.ColumnViewPermission.API.UtilityModule.Exceptions;
 
 namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzerModule.ItemFieldsPermissionModule.PermissionPartModule
 {

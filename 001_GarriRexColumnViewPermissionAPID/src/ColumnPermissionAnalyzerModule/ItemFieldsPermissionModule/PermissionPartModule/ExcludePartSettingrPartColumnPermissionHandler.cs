@@ -1,5 +1,4 @@
 using GarriRex.ColumnViewPermission.API.ColumnPermissionModule;
-using GarriRex.ColumnViewPermission.API.UtilityModule.Extension;
 
 namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzerModule.ItemFieldsPermissionModule.PermissionPartModule
 {

@@ -42,6 +42,11 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
         /// Used for "no rights": an empty list of fields rather than null, so callers can iterate
         /// it. Any other SecurableObjectType yields null.
         /// </summary>
+        protected TResult GetEmptyItemFieldsPermission<TResult>(PartValidationContext partValidationContext)
+        {
+            return (TResult)GetEmptyItemFieldsPermission(partValidationContext);
+        }
+
         protected object GetEmptyItemFieldsPermission(PartValidationContext partValidationContext)
         {
             if (partValidationContext.SecurableObjectType == SecurableObjectType.SPListItem)
@@ -59,6 +64,11 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
         /// For a list item, each section's condition is evaluated against that item. For a list,
         /// there is no item to test, so every conditional section counts as a possible status.
         /// </summary>
+        protected TResult GetItemFieldsPermission<TResult>(PartValidationContext partValidationContext)
+        {
+            return (TResult)GetItemFieldsPermission(partValidationContext);
+        }
+
         protected object GetItemFieldsPermission(PartValidationContext partValidationContext)
         {
             if (partValidationContext.SecurableObjectType == SecurableObjectType.SPListItem)
