@@ -7,7 +7,6 @@ using System.Linq;
 using System.Xml.Serialization;
 
 using Microsoft.SharePoint;
-using ElriFen.Core.Xml;
 using ElriFen.SharePoint.Security;
 
 
@@ -94,7 +93,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.CofigurationSettingModul
                 if (!String.IsNullOrEmpty(serializedColumnSetting))
                 {
                     deserilizedColumnPermissionSetting = 
-                        XmlSerializerT.Deserialize<ColumnPermissionSetting>(serializedColumnSetting);
+                        ElriFen.Util.Xml.XmlSerializerT<ColumnPermissionSetting>.Deserialize(serializedColumnSetting);
                 }
             });
 

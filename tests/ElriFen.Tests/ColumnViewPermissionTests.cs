@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GarriRex.ColumnViewPermission.API.ColumnPermissionModule;
+using GarriRex.ColumnViewPermission.API.CoreModule;
+using Microsoft.SharePoint;
+using Microsoft.SharePoint.Administration;
+using Microsoft.SharePoint.WebControls;
+using Xunit;
+
+namespace ElriFen.Tests
+{
+    /// <summary>Column View Permission (002's PermissionFactory, 001's engine) on a list of a farm the test writes: the
+    /// list's stored setting hides and locks columns for the users of a part, and leaves everyone else alone.</summary>
+    public class ColumnViewPermissionTests : IDisposable
+    {
+        private const string SettingKey = "RentaNor_SharePoint_Together_Permission_";
+        private const string CvpFeature = "1D27901A-6A24-42c2-A743-BC0CD187002C";
+        private readonly string farmPath = Path.Combine(Path.GetTempPath(), "cvp-farm-" + Guid.NewGuid().ToString("N") + ".xml");
+        private readonly SPSite site;
+        private readonly SPWeb web;
+
+        public ColumnViewPermissionTests()
+        {
+            Environment.SetEnvironmentVariable("SHAREPOINT_SETUP_PATH", SetupPath());
+            File.WriteAllText(farmPath, @"<Farm Id='" + Guid.NewGuid() + @"' DefaultUser='CONTOSO\admin'>
+  <WebApplication Id='" + Guid.NewGuid() + @"' Name='SharePoint' Url='http://sp.test/'>
+    <Site Id='" + Guid.NewGuid() + @"' Url='/'>
+      <Features><Feature Id='" + CvpFeature + @"' Version='4.6.0.0'/></Features>
+      <Users>
+        <User ID='7' LoginName='CONTOSO\ann' Name='Ann'/>
+        <User ID='8' LoginName='CONTOSO\bob' Name='Bob'/>
+        <User ID='10' LoginName='CONTOSO\cid' Name='Cid'/>
+      </Users>
+      <Groups><Group ID='9' Name='Payroll' Owner='7'><Member ID='7'/></Group></Groups>
+      <Web Id='" + Guid.NewGuid() + @"' Url='/' Title='Home' Language='1033' Locale='1033' TimeZoneId='UTC'>
+        <List Id='" + Guid.NewGuid() + @"' Title='Staff' Url='Lists/Staff' BaseTemplate='100' BaseType='0' NextId='2'>
+          <Fields>
+            <Field ID='" + Guid.NewGuid() + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>
+            <Field ID='" + Guid.NewGuid() + @"' Name='Salary' StaticName='Salary' DisplayName='Salary' Type='Number'/>
+            <Field ID='" + Guid.NewGuid() + @"' Name='Grade' StaticName='Grade' DisplayName='Grade' Type='Text'/>
+          </Fields>
+          <Items>
+            <Item ID='1' UniqueId='" + Guid.NewGuid() + @"'><Value Name='Title'>Dana</Value><Value Name='Salary'>100</Value><Value Name='Grade'>B</Value></Item>
+          </Items>
+        </List>
+      </Web>
+    </Site>
+  </WebApplication>
+</Farm>");
+            SPFarm.Open(farmPath);
+            site = new SPSite("http://sp.test/");
+            web = site.OpenWeb();
+        }
+
+        public void Dispose()
+        {
+            web.Dispose();
+            site.Dispose();
+            File.Delete(farmPath);
+        }
+
+        /// <summary>The repository's SharePoint setup folder (sites/hive), where 002's Spring configuration ships.</summary>
+        private static string SetupPath()
+        {
+            var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!File.Exists(Path.Combine(folder.FullName, "ElriFen.sln")))
+                folder = folder.Parent;
+            return Path.Combine(folder.FullName, "sites", "hive");
+        }
+
+        private SPList Staff => web.Lists["Staff"];
+        private SPUser User(string login) => web.SiteUsers[login];
+        private SPListItem Dana => Staff.Items.Cast<SPListItem>().Single();
+
+        private static string People(params string[] principals) =>
+            "<Peoples>" + string.Concat(principals.Select(p => "<string>" + p + "</string>")) + "</Peoples>" +
+            "<UserFieldRecipientSetting><IsLookupedFields>false</IsLookupedFields><UserFields/></UserFieldRecipientSetting>" +
+            "<AllowAnonymous>false</AllowAnonymous><ExternalListUserFields/>";
+
+        private static string Fields(string level, params string[] names) =>
+            string.Concat(names.Select(n => "<FieldPermissionSetting><FieldName>" + n + "</FieldName><FieldPermissionLevel>" + level + "</FieldPermissionLevel></FieldPermissionSetting>"));
+
+        /// <summary>A part for the included principals, less the excluded ones: Salary hidden on every form, Grade read-only.</summary>
+        private void StoreSetting(bool enabled, string[] include, string[] exclude, string exemptUser = "None")
+        {
+            string setting = "<ColumnPermissionConf><Id>" + Guid.NewGuid() + "</Id><Enabled>" + (enabled ? "true" : "false") + "</Enabled>" +
+                "<ExemptUser>" + exemptUser + "</ExemptUser><PermissionParts><ColumnPermissionConfPart><Id>" + Guid.NewGuid() + "</Id><Enabled>true</Enabled>" +
+                "<IncludePeoples>" + People(include) + "<SelectAllPeople>false</SelectAllPeople></IncludePeoples>" +
+                "<ExcludePeoples>" + People(exclude) + "</ExcludePeoples>" +
+                "<PermissionGrants><ColumnPermissionGrantPart><EnableCondition>false</EnableCondition><IsBasicCondition>true</IsBasicCondition><FormPermission>" +
+                "<DisplayFormFieldPermissionSettings>" + Fields("Invisible", "Salary") + "</DisplayFormFieldPermissionSettings>" +
+                "<NewFormFieldPermissionSettings>" + Fields("Invisible", "Salary") + "</NewFormFieldPermissionSettings>" +
+                "<EditFormFieldPermissionSettings>" + Fields("Invisible", "Salary") + Fields("Read", "Grade") + "</EditFormFieldPermissionSettings>" +
+                "</FormPermission></ColumnPermissionGrantPart></PermissionGrants></ColumnPermissionConfPart></PermissionParts></ColumnPermissionConf>";
+            SPList list = Staff;
+            list.RootFolder.Properties[SettingKey] = setting;
+            list.RootFolder.Update();
+        }
+
+        private IColumnPermissionProvider Provider() => new PermissionFactory().CreateColumnPermission(Staff);
+
+        [Fact]
+        public void PartHidesAndLocksColumnsForItsGroupsMembers()
+        {
+            StoreSetting(true, new[] { "Payroll" }, new string[0]);
+            IColumnPermissionProvider provider = Provider();
+            SPListItem dana = Dana;
+            SPField salary = dana.Fields["Salary"], grade = dana.Fields["Grade"], title = dana.Fields["Title"];
+            SPUser ann = User(@"CONTOSO\ann");
+
+            Assert.True(provider.DoesItemFieldHiddenForUser(dana, salary, ann, SPControlMode.Display));
+            Assert.True(provider.DoesItemFieldHiddenForUser(dana, salary, ann, SPControlMode.Edit));
+            Assert.True(provider.DoesItemFieldHiddenForUser(dana, salary, ann, SPControlMode.New));
+            Assert.False(provider.DoesItemFieldHiddenForUser(dana, grade, ann, SPControlMode.Edit));
+            Assert.True(provider.DoesItemFieldReadOnlyForUser(dana, grade, ann));
+            Assert.False(provider.DoesItemFieldReadOnlyForUser(dana, title, ann));
+
+            ItemFieldsPermission all = provider.GetAllItemFieldsPermission(dana, ann);
+            Assert.Equal(FieldPermissionType.Hidden_New | FieldPermissionType.Hidden_Edit | FieldPermissionType.Hidden_Display,
+                all.FieldPermissions.Single(p => p.FieldId == salary.Id).Type);
+            Assert.Equal(FieldPermissionType.ReadOnly, all.FieldPermissions.Single(p => p.FieldId == grade.Id).Type);
+            Assert.DoesNotContain(all.FieldPermissions, p => p.FieldId == title.Id);
+
+            ListFieldsMayBeStatus mayBe = Provider().GetListFieldsMayBeStatus(ann);
+            Assert.Equal(FieldPermissionType.ReadOnly, mayBe.FieldMayBeStatuses.Single(s => s.FieldId == grade.Id).Type);
+        }
+
+        [Fact]
+        public void UsersOutsideThePartKeepEveryColumn()
+        {
+            StoreSetting(true, new[] { "Payroll" }, new string[0]);
+            IColumnPermissionProvider provider = Provider();
+            SPListItem dana = Dana;
+            SPUser bob = User(@"CONTOSO\bob");
+
+            Assert.False(provider.DoesItemFieldHiddenForUser(dana, dana.Fields["Salary"], bob, SPControlMode.Display));
+            Assert.False(provider.DoesItemFieldReadOnlyForUser(dana, dana.Fields["Grade"], bob));
+            Assert.Empty(provider.GetAllItemFieldsPermission(dana, bob).FieldPermissions);
+        }
+
+        [Fact]
+        public void NamedUsersAreIncludedAndExclusionWins()
+        {
+            StoreSetting(true, new[] { @"CONTOSO\bob", "Payroll" }, new[] { @"CONTOSO\ann" });
+            IColumnPermissionProvider provider = Provider();
+            SPListItem dana = Dana;
+            SPField salary = dana.Fields["Salary"];
+
+            Assert.True(provider.DoesItemFieldHiddenForUser(dana, salary, User(@"CONTOSO\bob"), SPControlMode.Edit));
+            Assert.False(provider.DoesItemFieldHiddenForUser(dana, salary, User(@"CONTOSO\ann"), SPControlMode.Edit));
+            Assert.False(provider.DoesItemFieldHiddenForUser(dana, salary, User(@"CONTOSO\cid"), SPControlMode.Edit));
+        }
+
+        [Fact]
+        public void DisabledSettingOrNoSettingAllowsEverything()
+        {
+            SPListItem dana = Dana;
+            SPUser ann = User(@"CONTOSO\ann");
+            Assert.False(Provider().DoesItemFieldHiddenForUser(dana, dana.Fields["Salary"], ann, SPControlMode.Display));
+
+            StoreSetting(false, new[] { "Payroll" }, new string[0]);
+            Assert.False(Provider().DoesItemFieldHiddenForUser(dana, dana.Fields["Salary"], ann, SPControlMode.Display));
+            Assert.Empty(Provider().GetAllItemFieldsPermission(dana, ann).FieldPermissions);
+        }
+
+        [Fact]
+        public void SiteAdministratorsAreExemptWhenTheSettingSaysSo()
+        {
+            StoreSetting(true, new[] { "Payroll" }, new string[0], "SiteAdministrator");
+            SPListItem dana = Dana;
+            Assert.True(Provider().DoesItemFieldHiddenForUser(dana, dana.Fields["Salary"], User(@"CONTOSO\ann"), SPControlMode.Display));
+            SPUser system = web.SiteUsers[@"SHAREPOINT\system"];
+            Assert.False(Provider().DoesItemFieldHiddenForUser(dana, dana.Fields["Salary"], system, SPControlMode.Display));
+        }
+    }
+}
