@@ -18,6 +18,7 @@ namespace ElriFen.Tests
         private const string SettingKey = "RentaNor_SharePoint_Together_Permission_";
         private const string CvpFeature = "1D27901A-6A24-42c2-A743-BC0CD187002C";
         private readonly string farmPath = Path.Combine(Path.GetTempPath(), "cvp-farm-" + Guid.NewGuid().ToString("N") + ".xml");
+        private readonly string directoryPath = Path.Combine(Path.GetTempPath(), "cvp-directory-" + Guid.NewGuid().ToString("N") + ".xml");
         private readonly SPSite site;
         private readonly SPWeb web;
 
@@ -31,7 +32,9 @@ namespace ElriFen.Tests
       <Users>
         <User ID='7' LoginName='CONTOSO\ann' Name='Ann'/>
         <User ID='8' LoginName='CONTOSO\bob' Name='Bob'/>
-        <User ID='10' LoginName='CONTOSO\cid' Name='Cid'/>
+        <User ID='10' LoginName='CONTOSO\cid' Name='Cid' Sid='S-1-5-21-9-1010'/>
+        <User ID='12' LoginName='CONTOSO\dee' Name='Dee' Sid='S-1-5-21-9-1012'/>
+        <User ID='11' LoginName='CONTOSO\payroll-staff' Name='Payroll Staff' IsDomainGroup='TRUE' Sid='S-1-5-21-9-2001'/>
       </Users>
       <Groups><Group ID='9' Name='Payroll' Owner='7'><Member ID='7'/></Group></Groups>
       <Web Id='" + Guid.NewGuid() + @"' Url='/' Title='Home' Language='1033' Locale='1033' TimeZoneId='UTC'>
@@ -49,6 +52,13 @@ namespace ElriFen.Tests
     </Site>
   </WebApplication>
 </Farm>");
+            // The directory: Cid is in the domain group Payroll Staff, Dee in none.
+            File.WriteAllText(directoryPath, @"<Directory><Domain Name='CONTOSO'>
+  <User Sid='S-1-5-21-9-1010' Name='cid'><MemberOf Sid='S-1-5-21-9-2001'/></User>
+  <User Sid='S-1-5-21-9-1012' Name='dee'/>
+  <Group Sid='S-1-5-21-9-2001' Name='payroll-staff'/>
+</Domain></Directory>");
+            Environment.SetEnvironmentVariable("ACTIVE_DIRECTORY", directoryPath);
             SPFarm.Open(farmPath);
             site = new SPSite("http://sp.test/");
             web = site.OpenWeb();
@@ -59,6 +69,8 @@ namespace ElriFen.Tests
             web.Dispose();
             site.Dispose();
             File.Delete(farmPath);
+            Environment.SetEnvironmentVariable("ACTIVE_DIRECTORY", null);
+            File.Delete(directoryPath);
         }
 
         /// <summary>The repository's SharePoint setup folder (sites/hive), where 002's Spring configuration ships.</summary>
@@ -173,6 +185,16 @@ namespace ElriFen.Tests
             Assert.True(Provider().DoesItemFieldHiddenForUser(dana, dana.Fields["Salary"], User(@"CONTOSO\ann"), SPControlMode.Display));
             SPUser system = web.SiteUsers[@"SHAREPOINT\system"];
             Assert.False(Provider().DoesItemFieldHiddenForUser(dana, dana.Fields["Salary"], system, SPControlMode.Display));
+        }
+    
+        [Fact]
+        public void DomainGroupMembersAreMatchedThroughTheDirectory()
+        {
+            StoreSetting(true, new[] { @"CONTOSO\payroll-staff" }, new string[0]);
+            SPListItem dana = Dana;
+            SPField salary = dana.Fields["Salary"];
+            Assert.True(Provider().DoesItemFieldHiddenForUser(dana, salary, User(@"CONTOSO\cid"), SPControlMode.Display));
+            Assert.False(Provider().DoesItemFieldHiddenForUser(dana, salary, User(@"CONTOSO\dee"), SPControlMode.Display));
         }
     }
 }

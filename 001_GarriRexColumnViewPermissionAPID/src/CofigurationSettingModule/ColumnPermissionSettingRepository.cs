@@ -7,6 +7,7 @@ using System.Linq;
 using System.Xml.Serialization;
 
 using Microsoft.SharePoint;
+using ElriFen.Core.Xml;
 using ElriFen.SharePoint.Security;
 
 
@@ -93,7 +94,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.CofigurationSettingModul
                 if (!String.IsNullOrEmpty(serializedColumnSetting))
                 {
                     deserilizedColumnPermissionSetting = 
-                        ElriFen.Util.Xml.XmlSerializerT<ColumnPermissionSetting>.Deserialize(serializedColumnSetting);
+                        XmlSerializerT.Deserialize<ColumnPermissionSetting>(serializedColumnSetting);
                 }
             });
 

@@ -6,6 +6,8 @@ using System.Diagnostics.CodeAnalysis;
 using System.Xml.Serialization;
 
 using Microsoft.SharePoint;
+using ElriFen.Core.Xml;
+using ElriFen.SharePoint.Security;
 
 using Microsoft.SharePoint.WebPartPages;
 

@@ -7,6 +7,8 @@ using System.Xml;
 using System.Xml.Serialization;
 
 using Microsoft.SharePoint;
+using ElriFen.Core.Xml;
+using ElriFen.SharePoint.Security;
 
 using Microsoft.SharePoint.WebPartPages;
 
