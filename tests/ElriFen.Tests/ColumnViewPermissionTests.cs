@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using GarriRex.ColumnViewPermission.API.ColumnPermissionModule;
 using GarriRex.ColumnViewPermission.API.CoreModule;
+using GarriRex.ColumnViewPermission.API.ViewPermissionModule;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
 using Microsoft.SharePoint.WebControls;
@@ -12,7 +13,7 @@ using Xunit;
 namespace ElriFen.Tests
 {
     /// <summary>Column View Permission (002's PermissionFactory, 001's engine) on a list of a farm the test writes: the
-    /// list's stored setting hides and locks columns for the users of a part, and leaves everyone else alone.</summary>
+    /// list's stored settings hide and lock columns and views for the users of a part, and leave everyone else alone.</summary>
     public class ColumnViewPermissionTests : IDisposable
     {
         private const string SettingKey = "RentaNor_SharePoint_Together_Permission_";
@@ -44,6 +45,11 @@ namespace ElriFen.Tests
             <Field ID='" + Guid.NewGuid() + @"' Name='Salary' StaticName='Salary' DisplayName='Salary' Type='Number'/>
             <Field ID='" + Guid.NewGuid() + @"' Name='Grade' StaticName='Grade' DisplayName='Grade' Type='Text'/>
           </Fields>
+          <Views>
+            <View ID='" + Guid.NewGuid() + @"' DisplayName='All Items' Url='Lists/Staff/AllItems.aspx' DefaultView='TRUE'/>
+            <View ID='" + Guid.NewGuid() + @"' DisplayName='Payroll' Url='Lists/Staff/Payroll.aspx'/>
+            <View ID='" + Guid.NewGuid() + @"' DisplayName='Archive' Url='Lists/Staff/Archive.aspx'/>
+          </Views>
           <Items>
             <Item ID='1' UniqueId='" + Guid.NewGuid() + @"'><Value Name='Title'>Dana</Value><Value Name='Salary'>100</Value><Value Name='Grade'>B</Value></Item>
           </Items>
@@ -195,6 +201,81 @@ namespace ElriFen.Tests
             SPField salary = dana.Fields["Salary"];
             Assert.True(Provider().DoesItemFieldHiddenForUser(dana, salary, User(@"CONTOSO\cid"), SPControlMode.Display));
             Assert.False(Provider().DoesItemFieldHiddenForUser(dana, salary, User(@"CONTOSO\dee"), SPControlMode.Display));
+        }
+    
+        private const string ViewSettingKey = "RentaNor_SharePoint_Together_View_Permission_";
+
+        /// <summary>A view part: its people (with exclusions when any are given), view levels by title, and whether it stops view creation.</summary>
+        private static string ViewPart(string[] include, string[] exclude, bool allPeople, bool disableCreateView, params string[] viewLevels) =>
+            "<ViewPermissionConfPart><Id>" + Guid.NewGuid() + "</Id><Name>part</Name><Enabled>true</Enabled>" +
+            "<IncludePeoples>" + People(include) + "<SelectAllPeople>" + (allPeople ? "true" : "false") + "</SelectAllPeople></IncludePeoples>" +
+            "<EnableExcludePeople>" + (exclude.Length > 0 ? "true" : "false") + "</EnableExcludePeople>" +
+            "<ExcludePeoples>" + People(exclude) + "<SelectAllPeople>false</SelectAllPeople></ExcludePeoples>" +
+            "<PermissionGrant><DisableCreateView>" + (disableCreateView ? "true" : "false") + "</DisableCreateView><Views>" +
+            string.Concat(viewLevels.Select(v => v.Split('=')).Select(v => "<View><ViewId>" + Guid.Empty + "</ViewId><ViewName>" + v[0] + "</ViewName><PermissionLevel>" + v[1] + "</PermissionLevel></View>")) +
+            "</Views></PermissionGrant></ViewPermissionConfPart>";
+
+        private void StoreViewSetting(bool enabled, string defaultType, params string[] parts)
+        {
+            SPList list = Staff;
+            list.RootFolder.Properties[ViewSettingKey] = "<ViewPermissionConf><Id>" + Guid.NewGuid() + "</Id><Enabled>" + (enabled ? "true" : "false") + "</Enabled>" +
+                "<DefaultViewPermissionType>" + defaultType + "</DefaultViewPermissionType><PermissionParts>" + string.Concat(parts) + "</PermissionParts></ViewPermissionConf>";
+            list.RootFolder.Update();
+        }
+
+        private IViewPermissionProvider ViewProvider() => new PermissionFactory().CreateViewPermission(Staff);
+
+        private SPView View(string title) => Staff.Views[title];
+
+        [Fact]
+        public void ViewPartHidesAndLocksViewsForItsPeopleOnly()
+        {
+            StoreViewSetting(true, "Visible", ViewPart(new[] { @"CONTOSO\bob" }, new string[0], false, true, "Payroll=Invisible", "Archive=Read"));
+            IViewPermissionProvider provider = ViewProvider();
+            SPUser bob = User(@"CONTOSO\bob"), ann = User(@"CONTOSO\ann");
+
+            Assert.True(provider.DoesViewHiddenForUser(View("Payroll"), bob));
+            Assert.False(provider.DoesViewHiddenForUser(View("Archive"), bob));
+            Assert.True(provider.DoesViewReadonlyForUser(View("Archive"), bob));
+            Assert.False(provider.DoesViewHiddenForUser(View("All Items"), bob));
+            Assert.False(provider.DoesUserCanCreateView(bob));
+
+            Assert.False(provider.DoesViewHiddenForUser(View("Payroll"), ann));
+            Assert.False(provider.DoesViewReadonlyForUser(View("Archive"), ann));
+            Assert.True(provider.DoesUserCanCreateView(ann));
+
+            ViewsPermission bobs = provider.GetAllViewsPermission(bob);
+            Assert.Equal(3, bobs.ViewPermissions.Count);
+            Assert.Equal(ViewPermissionType.Hidden, bobs.ViewPermissions.Single(v => v.ViewTitle == "Payroll").Type);
+            Assert.Equal(ViewPermissionType.Readonly, bobs.ViewPermissions.Single(v => v.ViewTitle == "Archive").Type);
+            Assert.Equal(ViewPermissionType.Unknow, bobs.ViewPermissions.Single(v => v.ViewTitle == "All Items").Type);
+        }
+
+        [Fact]
+        public void WithAnInvisibleDefaultOnlyGrantedViewsShow()
+        {
+            StoreViewSetting(true, "Invisible", ViewPart(new[] { "Payroll" }, new string[0], false, false, "Payroll=ReadAndWrite", "Archive=Read"));
+            IViewPermissionProvider provider = ViewProvider();
+            SPUser ann = User(@"CONTOSO\ann"), bob = User(@"CONTOSO\bob");
+
+            ViewsPermission anns = provider.GetSpecificViewsPermission(ann, new List<SPView> { View("Payroll"), View("Archive"), View("All Items") });
+            Assert.Equal(new[] { ViewPermissionType.Unknow, ViewPermissionType.Readonly, ViewPermissionType.Hidden }, anns.ViewPermissions.Select(v => v.Type).ToArray());
+            Assert.True(provider.DoesViewHiddenForUser(View("Payroll"), bob));
+            Assert.True(provider.DoesViewHiddenForUser(View("All Items"), bob));
+            Assert.True(provider.DoesUserCanCreateView(bob));
+        }
+
+        [Fact]
+        public void ExcludedPeopleAndDisabledSettingsKeepTheirViews()
+        {
+            StoreViewSetting(true, "Visible", ViewPart(new string[0], new[] { "Payroll" }, true, false, "Archive=Invisible"));
+            Assert.True(ViewProvider().DoesViewHiddenForUser(View("Archive"), User(@"CONTOSO\bob")));
+            Assert.False(ViewProvider().DoesViewHiddenForUser(View("Archive"), User(@"CONTOSO\ann")));
+
+            StoreViewSetting(false, "Invisible", ViewPart(new string[0], new string[0], true, true, "Archive=Invisible"));
+            Assert.False(ViewProvider().DoesViewHiddenForUser(View("Archive"), User(@"CONTOSO\bob")));
+            Assert.False(ViewProvider().DoesViewHiddenForUser(View("All Items"), User(@"CONTOSO\bob")));
+            Assert.True(ViewProvider().DoesUserCanCreateView(User(@"CONTOSO\bob")));
         }
     }
 }
