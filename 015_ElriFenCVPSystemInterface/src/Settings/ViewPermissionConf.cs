@@ -15,6 +15,7 @@ namespace ElriFen.PermissionBoost.Settings
         public ViewPermissionConf()
         {
             PermissionParts = new List<ViewPermissionConfPart>();
+            RedirectPageSetting = new RedirectPageSetting();
         }
 
         public Guid Id { get; set; }
@@ -22,6 +23,9 @@ namespace ElriFen.PermissionBoost.Settings
         public bool Enabled { get; set; }
 
         public DefaultViewPermissionType DefaultViewPermissionType { get; set; }
+
+        /// <summary>The page shown instead of a view the user may not see.</summary>
+        public RedirectPageSetting RedirectPageSetting { get; set; }
 
         [XmlArray("PermissionParts")]
         [XmlArrayItem("ViewPermissionConfPart")]

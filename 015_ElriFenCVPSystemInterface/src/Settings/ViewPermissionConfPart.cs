@@ -21,5 +21,10 @@ namespace ElriFen.PermissionBoost.Settings
         public PeopleSelectionSetting ExcludePeoples { get; set; }
 
         public ViewPermissionGrantPart PermissionGrant { get; set; }
+
+        /// <summary>The view its people land on, when EnableDefaultView is set.</summary>
+        public bool EnableDefaultView { get; set; }
+
+        public string DefaultViewTitle { get; set; }
     }
 }
