@@ -277,5 +277,22 @@ namespace ElriFen.Tests
             Assert.False(ViewProvider().DoesViewHiddenForUser(View("All Items"), User(@"CONTOSO\bob")));
             Assert.True(ViewProvider().DoesUserCanCreateView(User(@"CONTOSO\bob")));
         }
+    
+        [Fact]
+        public void ListManagementsAdapterReadsTheSameFlags()
+        {
+            StoreSetting(true, new[] { "Payroll" }, new string[0]);
+            var adapter = new ElriFen.ListManagement.Core.Compatibility.Permission.CvpAPIV2.ColumnAPIV2Adapter(Staff);
+            SPListItem dana = Dana;
+            SPUser ann = User(@"CONTOSO\ann"), bob = User(@"CONTOSO\bob");
+
+            Assert.False(adapter.CanUserAccessField(dana, dana.Fields["Salary"], ann, SPControlMode.Display));
+            Assert.False(adapter.CanUserAccessField(dana, dana.Fields["Salary"], ann, SPControlMode.New));
+            Assert.True(adapter.CanUserAccessField(dana, dana.Fields["Grade"], ann, SPControlMode.Edit));
+            Assert.False(adapter.CanUserEditField(dana, dana.Fields["Grade"], ann));
+            Assert.True(adapter.CanUserEditField(dana, dana.Fields["Title"], ann));
+            Assert.True(adapter.CanUserEditField(dana, dana.Fields["Grade"], bob));
+            Assert.True(adapter.CanUserAccessField(dana, dana.Fields["Salary"], bob, SPControlMode.Display));
+        }
     }
 }

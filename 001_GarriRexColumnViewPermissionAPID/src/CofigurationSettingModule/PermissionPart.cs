@@ -22,6 +22,12 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.CofigurationSettingModul
         public Guid Id { get; set; }
 
         /// <summary>
+        /// The name the settings pages show; the engine does not read it.
+        /// </summary>
+        [XmlElement("Name")]
+        public string Name { get; set; }
+
+        /// <summary>
         /// Disabled parts still count for FindAllPartIds and FindPermissionPart.
         /// </summary>
         [XmlElement("Enabled")]

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using ElriFen.PermissionBoost.Settings;
@@ -5,14 +6,30 @@ using Microsoft.SharePoint;
 
 namespace ElriFen.ColumnViewPermission.Controllers
 {
-    /// <summary>The view permission settings overview of a web: its lists that the user may manage, a page at a time.</summary>
+    /// <summary>The permission settings overview of a web: its lists that the user may manage, a page at a time.</summary>
     public static class SiteViewPermissionController
     {
+        /// <summary>The view permission overview.</summary>
+        public static List<ViewPermissionManageModel> GetWebPermissionConfigurations(SPWeb web, SPUser user, int pageCount, ref int pageIndex, ListQueryType queryType, ref int totalCount)
+        {
+            return GetListConfigurations(web, user, pageCount, ref pageIndex, queryType, ref totalCount, list =>
+            {
+                ViewPermissionConf conf = ViewPermissionMainController.LoadViewPermissionConf(list);
+                return new ViewPermissionManageModel
+                {
+                    Configured = ViewPermissionMainController.HasViewPermissionConf(list),
+                    Enabled = conf.Enabled,
+                    PartCount = conf.PermissionParts.Count
+                };
+            });
+        }
+
         /// <summary>
         /// The page pageIndex (from 1; moved back to the last page when past it) of pageCount rows of the web's
-        /// visible lists that the user may manage, filtered by queryType; totalCount is the number of rows in all pages.
+        /// visible lists that the user may manage, each described by describe and filtered by queryType;
+        /// totalCount is the number of rows in all pages.
         /// </summary>
-        public static List<ViewPermissionManageModel> GetWebPermissionConfigurations(SPWeb web, SPUser user, int pageCount, ref int pageIndex, ListQueryType queryType, ref int totalCount)
+        internal static List<ViewPermissionManageModel> GetListConfigurations(SPWeb web, SPUser user, int pageCount, ref int pageIndex, ListQueryType queryType, ref int totalCount, Func<SPList, ViewPermissionManageModel> describe)
         {
             List<ViewPermissionManageModel> rows = new List<ViewPermissionManageModel>();
             foreach (SPList list in web.Lists.Cast<SPList>().Where(list => !list.Hidden))
@@ -21,21 +38,15 @@ namespace ElriFen.ColumnViewPermission.Controllers
                 {
                     continue;
                 }
-                bool configured = ViewPermissionMainController.HasViewPermissionConf(list);
-                if ((queryType == ListQueryType.Configured && !configured) || (queryType == ListQueryType.NotConfigured && configured))
+                ViewPermissionManageModel row = describe(list);
+                if ((queryType == ListQueryType.Configured && !row.Configured) || (queryType == ListQueryType.NotConfigured && row.Configured))
                 {
                     continue;
                 }
-                ViewPermissionConf conf = ViewPermissionMainController.LoadViewPermissionConf(list);
-                rows.Add(new ViewPermissionManageModel
-                {
-                    ListId = list.ID,
-                    ListTitle = list.Title,
-                    ListUrl = list.DefaultViewUrl,
-                    Configured = configured,
-                    Enabled = conf.Enabled,
-                    PartCount = conf.PermissionParts.Count
-                });
+                row.ListId = list.ID;
+                row.ListTitle = list.Title;
+                row.ListUrl = list.DefaultViewUrl;
+                rows.Add(row);
             }
             totalCount = rows.Count;
             if (pageCount <= 0)
@@ -43,8 +54,8 @@ namespace ElriFen.ColumnViewPermission.Controllers
                 pageIndex = 1;
                 return rows;
             }
-            int lastPage = System.Math.Max(1, (totalCount + pageCount - 1) / pageCount);
-            pageIndex = System.Math.Min(System.Math.Max(1, pageIndex), lastPage);
+            int lastPage = Math.Max(1, (totalCount + pageCount - 1) / pageCount);
+            pageIndex = Math.Min(Math.Max(1, pageIndex), lastPage);
             return rows.Skip((pageIndex - 1) * pageCount).Take(pageCount).ToList();
         }
     }
