@@ -17,7 +17,6 @@ using System.Workflow.Activities;
 using ElriFen.Properties;
 using ElriFen.Util.Xml;
 using ElriFen.Web;
-using ElriFen.Common.Tracing;
 
 namespace ElriFen.PermissionBoost
 {

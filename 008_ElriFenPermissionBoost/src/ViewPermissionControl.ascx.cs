@@ -9,7 +9,6 @@ using Microsoft.SharePoint.WebControls;
 
 using ElriFen.License;
 using ElriFen.Util;
-using ElriFen.Common.Util;
 using ElriFen.Web;
 using System.Reflection;
 using System.Web.UI.HtmlControls;

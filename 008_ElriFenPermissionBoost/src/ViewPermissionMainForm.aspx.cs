@@ -11,7 +11,6 @@ using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.Workflow;
 using Microsoft.SharePoint.WebPartPages;
 
-using ElriFen.Common.Util;
 
 using ElriFen.License;
 using ElriFen.Common.UI;

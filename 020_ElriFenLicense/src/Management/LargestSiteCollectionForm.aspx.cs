@@ -5,7 +5,7 @@ using Microsoft.SharePoint.Administration;
 using Microsoft.SharePoint.Utilities;
 using ElriFen.Common;
 using ElriFen.Common.Extensions;
-using ElriFen.Common.TryCatch;
+using static ElriFen.Common.TryCatch;
 using ElriFen.License.Resources;
 using ElriFen.SharePoint;
 using ElriFen.Web;

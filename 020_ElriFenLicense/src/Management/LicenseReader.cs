@@ -9,7 +9,6 @@ using ElriFen.SharePoint;
 using Microsoft.SharePoint.Administration;
 using System.Collections;
 using ElriFen.SharePoint.UserProfileService;
-using ElriFen.Common.Logger;
 using ElriFen.License.Management.Service;
 using ElriFen.Web;
 using ElriFen.SharePoint.Management;

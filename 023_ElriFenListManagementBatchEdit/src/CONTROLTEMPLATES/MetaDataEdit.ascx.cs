@@ -12,7 +12,6 @@ using ElriFen.ListManagement.Core.License;
 using System.Linq;
 using ElriFen.ListManagement.Core.Utils;
 using ElriFen.License;
-using ElriFen.Web.Utils;
 using System.Security.Principal;
 using ElriFen.SharePoint.Security;
 

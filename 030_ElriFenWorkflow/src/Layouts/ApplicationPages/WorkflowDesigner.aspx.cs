@@ -25,7 +25,6 @@ using ElriFen.Workflow.Activities.Localization;
 using ElriFen.License;
 using ElriFen.Workflow.Stuff.Data.Fields;
 using ElriFen.Workflow.Designer;
-using ElriFen.Common.Logging;
 
 namespace ElriFen.Workflow.Layouts.ApplicationPages
 {

@@ -9,7 +9,6 @@ using ElriFen.Workflow.Model.Actions;
 using ElriFen.Workflow.Common;
 using ElriFen.Workflow.Designer;
 using ElriFen.SharePoint.ExpressionParser;
-using ElriFen.Common.Caching;
 using ElriFen.Workflow.Runtime;
 using ElriFen.Workflow.Model.Runtime;
 using System.Workflow.Activities;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using Microsoft.SharePoint.Workflow;
 using Microsoft.SharePoint.WorkflowActions;
-using ElriFen.Common.Constants.SPB;
 using ElriFen.SharePoint;
 using ElriFen.SharePoint.ExpressionParser;
 using ElriFen.SharePoint.WebControls;
