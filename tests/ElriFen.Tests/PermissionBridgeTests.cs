@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using ElriFen.Integration.Permission;
+using ElriFen.ListManagement.Core.Compatibility.Permission.CvpAPIV1;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
 using Microsoft.SharePoint.WebControls;
@@ -67,6 +68,11 @@ namespace ElriFen.Tests
             Assert.True(views.DoesUserHavePermissionToAccessView(user, list.DefaultView));
 
             Assert.Throws<NotSupportedException>(() => PermissionFactory.Create<IDisposable>(list));
+
+            // The List Management products' column API over the bridge (the adapter for the older product API).
+            var columnApi = new ColumnAPIV1Adapter(list);
+            Assert.True(columnApi.CanUserEditField(item, salary, user));
+            Assert.True(columnApi.CanUserAccessField(item, salary, user, SPControlMode.Display));
         }
     }
 }
