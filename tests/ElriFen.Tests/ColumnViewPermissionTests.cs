@@ -44,6 +44,7 @@ namespace ElriFen.Tests
             <Field ID='" + Guid.NewGuid() + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>
             <Field ID='" + Guid.NewGuid() + @"' Name='Salary' StaticName='Salary' DisplayName='Salary' Type='Number'/>
             <Field ID='" + Guid.NewGuid() + @"' Name='Grade' StaticName='Grade' DisplayName='Grade' Type='Text'/>
+            <Field ID='" + Guid.NewGuid() + @"' Name='Owner' StaticName='Owner' DisplayName='Owner' Type='User'/>
           </Fields>
           <Views>
             <View ID='" + Guid.NewGuid() + @"' DisplayName='All Items' Url='Lists/Staff/AllItems.aspx' DefaultView='TRUE'/>
@@ -51,7 +52,7 @@ namespace ElriFen.Tests
             <View ID='" + Guid.NewGuid() + @"' DisplayName='Archive' Url='Lists/Staff/Archive.aspx'/>
           </Views>
           <Items>
-            <Item ID='1' UniqueId='" + Guid.NewGuid() + @"'><Value Name='Title'>Dana</Value><Value Name='Salary'>100</Value><Value Name='Grade'>B</Value></Item>
+            <Item ID='1' UniqueId='" + Guid.NewGuid() + @"'><Value Name='Title'>Dana</Value><Value Name='Salary'>100</Value><Value Name='Grade'>B</Value><Value Name='Owner'>8;#Bob</Value></Item>
           </Items>
         </List>
       </Web>
@@ -92,22 +93,23 @@ namespace ElriFen.Tests
         private SPUser User(string login) => web.SiteUsers[login];
         private SPListItem Dana => Staff.Items.Cast<SPListItem>().Single();
 
-        private static string People(params string[] principals) =>
+        private static string People(string[] principals, params string[] userFields) =>
             "<Peoples>" + string.Concat(principals.Select(p => "<string>" + p + "</string>")) + "</Peoples>" +
-            "<UserFieldRecipientSetting><IsLookupedFields>false</IsLookupedFields><UserFields/></UserFieldRecipientSetting>" +
+            "<UserFieldRecipientSetting><IsLookupedFields>false</IsLookupedFields><UserFields>" + string.Concat(userFields.Select(f => "<string>" + f + "</string>")) + "</UserFields></UserFieldRecipientSetting>" +
             "<AllowAnonymous>false</AllowAnonymous><ExternalListUserFields/>";
 
         private static string Fields(string level, params string[] names) =>
             string.Concat(names.Select(n => "<FieldPermissionSetting><FieldName>" + n + "</FieldName><FieldPermissionLevel>" + level + "</FieldPermissionLevel></FieldPermissionSetting>"));
 
         /// <summary>A part for the included principals, less the excluded ones: Salary hidden on every form, Grade read-only.</summary>
-        private void StoreSetting(bool enabled, string[] include, string[] exclude, string exemptUser = "None")
+        private void StoreSetting(bool enabled, string[] include, string[] exclude, string exemptUser = "None", string[] includeUserFields = null, string condition = null)
         {
             string setting = "<ColumnPermissionConf><Id>" + Guid.NewGuid() + "</Id><Enabled>" + (enabled ? "true" : "false") + "</Enabled>" +
                 "<ExemptUser>" + exemptUser + "</ExemptUser><PermissionParts><ColumnPermissionConfPart><Id>" + Guid.NewGuid() + "</Id><Enabled>true</Enabled>" +
-                "<IncludePeoples>" + People(include) + "<SelectAllPeople>false</SelectAllPeople></IncludePeoples>" +
+                "<IncludePeoples>" + People(include, includeUserFields ?? new string[0]) + "<SelectAllPeople>false</SelectAllPeople></IncludePeoples>" +
                 "<ExcludePeoples>" + People(exclude) + "</ExcludePeoples>" +
-                "<PermissionGrants><ColumnPermissionGrantPart><EnableCondition>false</EnableCondition><IsBasicCondition>true</IsBasicCondition><FormPermission>" +
+                "<PermissionGrants><ColumnPermissionGrantPart><EnableCondition>" + (condition != null ? "true" : "false") + "</EnableCondition><IsBasicCondition>false</IsBasicCondition>" +
+                (condition != null ? "<ConditionText>" + System.Security.SecurityElement.Escape(condition) + "</ConditionText>" : "") + "<FormPermission>" +
                 "<DisplayFormFieldPermissionSettings>" + Fields("Invisible", "Salary") + "</DisplayFormFieldPermissionSettings>" +
                 "<NewFormFieldPermissionSettings>" + Fields("Invisible", "Salary") + "</NewFormFieldPermissionSettings>" +
                 "<EditFormFieldPermissionSettings>" + Fields("Invisible", "Salary") + Fields("Read", "Grade") + "</EditFormFieldPermissionSettings>" +
@@ -293,6 +295,35 @@ namespace ElriFen.Tests
             Assert.True(adapter.CanUserEditField(dana, dana.Fields["Title"], ann));
             Assert.True(adapter.CanUserEditField(dana, dana.Fields["Grade"], bob));
             Assert.True(adapter.CanUserAccessField(dana, dana.Fields["Salary"], bob, SPControlMode.Display));
+        }
+    
+        [Fact]
+        public void PeopleNamedInTheItemsPersonColumnAreIncluded()
+        {
+            StoreSetting(true, new string[0], new string[0], includeUserFields: new[] { "Owner" });
+            SPListItem dana = Dana;
+            Assert.True(Provider().DoesItemFieldHiddenForUser(dana, dana.Fields["Salary"], User(@"CONTOSO\bob"), SPControlMode.Display));
+            Assert.False(Provider().DoesItemFieldHiddenForUser(dana, dana.Fields["Salary"], User(@"CONTOSO\cid"), SPControlMode.Display));
+        }
+    
+        [Fact]
+        public void ConditionalGrantsApplyToTheItemsThatMeetThem()
+        {
+            StoreSetting(true, new[] { "Payroll" }, new string[0], condition: "[Salary] > 50");
+            SPUser ann = User(@"CONTOSO\ann");
+            SPListItem dana = Dana;
+            Assert.True(Provider().DoesItemFieldHiddenForUser(dana, dana.Fields["Salary"], ann, SPControlMode.Display));
+            Assert.True(Provider().DoesItemFieldReadOnlyForUser(dana, dana.Fields["Grade"], ann));
+
+            dana["Salary"] = 20;
+            dana.Update();
+            dana = Dana;
+            Assert.False(Provider().DoesItemFieldHiddenForUser(dana, dana.Fields["Salary"], ann, SPControlMode.Display));
+            Assert.False(Provider().DoesItemFieldReadOnlyForUser(dana, dana.Fields["Grade"], ann));
+            Assert.True(Provider().DoesItemFieldHiddenForUser(dana, dana.Fields["Salary"], ann, SPControlMode.New));
+
+            StoreSetting(true, new[] { "Payroll" }, new string[0], condition: "[Salary] >");
+            Assert.False(Provider().DoesItemFieldHiddenForUser(dana, dana.Fields["Salary"], ann, SPControlMode.Display));
         }
     }
 }
