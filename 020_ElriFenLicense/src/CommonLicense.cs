@@ -137,5 +137,10 @@ namespace ElriFen.License
         /// Change License Type = 7.
         /// </summary>
         ChangeLicenseType,
+
+        /// <summary>
+        /// Default = 8: a code that names no operation replaces the stored ones.
+        /// </summary>
+        Default,
     }
 }

@@ -327,6 +327,28 @@ namespace ElriFen.License
             set { storedInSite = value; }
         }
 
+        /// <summary>
+        /// The licence type as the licence centre names it ("no registration" with no licence).
+        /// </summary>
+        public string LicenseTypeDisplayName
+        {
+            get
+            {
+                switch (this.LicenseType)
+                {
+                    case FeatureLicenseType.CAL:
+                    case FeatureLicenseType.Farm:
+                    case FeatureLicenseType.Server:
+                    case FeatureLicenseType.SiteCollection:
+                        return FeatureLicenseManager.GetLicenseTypeDisplayName(this.LicenseType);
+                    case FeatureLicenseType.Invalid:
+                        return ElriFen.License.Resources.LicenseCenterMainFormRes.LicenseType_NoRegistration;
+                    default:
+                        return this.LicenseType.ToString();
+                }
+            }
+        }
+
         internal bool IsInitialTrailValid()
         {
             return ProductInstallationDate.AddDays(30) > DateTime.Today;

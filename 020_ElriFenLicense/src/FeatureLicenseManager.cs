@@ -23,7 +23,7 @@ namespace ElriFen.License
 	/// Reads, validates and stores feature licence codes at farm level (farm property bag) or site
 	/// level (root web property bag of a site collection).
 	/// </summary>
-	internal static class FeatureLicenseManager
+	internal static partial class FeatureLicenseManager
 	{
 		#region Fields definition
 
