@@ -12,7 +12,6 @@ using Microsoft.SharePoint.Administration;
 using ElriFen.Common.Xml;
 using ElriFen.License.Management;
 using ElriFen.SharePoint;
-using ElriFen.Feature.Constants;
 using ElriFen.SharePoint.Extensions;
 using ElriFen.License.Resources;
 using ElriFen.Common.Encrypt;

@@ -3,7 +3,6 @@ using System.Security;
 using System.Web.UI.WebControls;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
-using ElriFen.Common.TryCatch;
 using ElriFen.License;
 using ElriFen.SharePoint;
 

@@ -4,7 +4,6 @@ using Microsoft.SharePoint.Administration;
 using Microsoft.SharePoint.Utilities;
 using ElriFen.Common;
 using ElriFen.Common.Extensions;
-using ElriFen.Common.TryCatch;
 using ElriFen.License.Resources;
 using ElriFen.SharePoint;
 using ElriFen.Web;

@@ -12,7 +12,6 @@ using ElriFen.Web.UI.WebControls;
 using System.Text;
 using System.Drawing.Drawing2D;
 using System.Threading;
-using ElriFen.Utility;
 using System.Web;
 using System.Web.UI;
 using System.Xml.Serialization;

@@ -7,11 +7,7 @@ using Microsoft.SharePoint;
 using ElriFen.SharePoint;
 using Microsoft.SharePoint.Administration;
 using System.Collections;
-using ElriFen.SharePoint.UserProfileService;
-using ElriFen.Common.Logger;
-using ElriFen.License.Management.Service;
 using ElriFen.Web;
-using ElriFen.SharePoint.Management;
 
 namespace ElriFen.License.Management
 {
