@@ -203,9 +203,10 @@ namespace ElriFen.License
                 }
                 licenseValid = Decide(license, out message);
             }
-            catch (InvalidLicenseException)
+            catch (Exception ex) when (ex is InvalidLicenseException || ex is FormatException)
             {
-                // Licence data that cannot be read counts as no valid licence (not as a fresh installation).
+                // Licence data that cannot be read, or that holds a code whose signature does not verify, counts as
+                // no valid licence (not as a fresh installation).
                 license = new FeatureLicense { LicenseCount = 1 };
                 licenseValid = false;
                 message = LicenseUtilityRes.LICENSE_INVALID;
