@@ -1,7 +1,1 @@
-<%@ Page Language="C#" Inherits="ElriFen.License.Management.LicenseCodeDownloadForm, ElriFen" MasterPageFile="~/_layouts/application.master" %>
-<%@ Register TagPrefix="SharePoint" Namespace="Microsoft.SharePoint.WebControls" Assembly="Microsoft.SharePoint" %>
-<%@ Register TagPrefix="ElriFen" Namespace="ElriFen.SharePoint.WebControls" Assembly="ElriFen" %>
-<%@ Register TagPrefix="License" Namespace="ElriFen.License" Assembly="ElriFen" %>
-<%@ Register TagPrefix="LicenseManagement" Namespace="ElriFen.License.Management" Assembly="ElriFen" %>
-<%@ Register TagPrefix="Web" Namespace="ElriFen.Web.UI.WebControls" Assembly="ElriFen" %>
-<%-- The licence request as an XML download (?LicenseType=...&LicenseCode=...). --%>
+<%@ Page Language="C#" Inherits="ElriFen.License.Management.LicenseCodeDownloadForm, ElriFen" %><%-- The licence request as an XML download (?LicenseType=...&LicenseCode=...). The page writes the file itself: no markup. --%>
