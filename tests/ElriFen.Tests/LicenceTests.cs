@@ -1,10 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Web;
 using System.Xml.Linq;
 using ElriFen.Common.Encrypt;
 using ElriFen.Common.Xml;
 using ElriFen.License;
+using ElriFen.License.Management;
 using ExceptionMessageRes = ElriFen.License.Resources.ExceptionMessageRes;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
@@ -17,6 +19,7 @@ namespace ElriFen.Tests
     {
         private static readonly Guid FeatureId = new Guid("5c0de7a1-0000-4000-8000-000000000020");
         private const string ProductName = "Licence Test Product";
+        private static readonly Guid SmallSiteId = new Guid("5c0de7a1-0000-4000-8000-0000000005e1");
         private readonly Guid farmId = Guid.NewGuid();
         private readonly string folder = Path.Combine(Path.GetTempPath(), "licence-" + Guid.NewGuid().ToString("N"));
         private readonly string farmFile;
@@ -36,12 +39,19 @@ namespace ElriFen.Tests
                 "<User ID=\"2\" LoginName=\"ELRIFEN\\alice\" Name=\"alice\" />" +
                 "<User ID=\"3\" LoginName=\"ELRIFEN\\bob\" Name=\"bob\" />" +
                 "<User ID=\"4\" LoginName=\"ELRIFEN\\staff\" Name=\"staff\" IsDomainGroup=\"TRUE\" />" +
-                "</Users></Site></WebApplication></Farm>");
+                "</Users></Site>" +
+                "<Site Id=\"" + SmallSiteId + "\" Url=\"/sites/small\" Owner=\"ELRIFEN\\alice\">" +
+                "<Web Id=\"" + Guid.NewGuid() + "\" Url=\"/sites/small\" Title=\"Small\" />" +
+                "<Users><User ID=\"1\" LoginName=\"ELRIFEN\\alice\" Name=\"alice\" IsSiteAdmin=\"TRUE\" /></Users></Site>" +
+                "</WebApplication></Farm>");
             SPFarm.Open(farmFile);
+            GlobalEnvironment.ClearCache();
         }
 
         public void Dispose()
         {
+            HttpContext.Current = null;
+            GlobalEnvironment.ClearCache();
             Directory.Delete(folder, true);
         }
 
@@ -211,6 +221,37 @@ namespace ElriFen.Tests
                 Assert.Equal(4, LicenseUtilityEx.CalculateUserCount(site));
                 Assert.False(threeUsers.IsUserLicenseAmountValid(site.RootWeb));
             }
+        }
+
+        [Fact]
+        public void TheLicenceCentresRegisterDialogRefusesAForgedCodeAndAnUnknownProduct()
+        {
+            string forged = ForgedFarmCode();
+            HttpContext.Current = new HttpContext(
+                new HttpRequest("VerifyLicenseForm.aspx", "http://127.0.0.1:8080/_admin/elrifen.foundation/licensemanagement/VerifyLicenseForm.aspx", "FeatureId=" + FeatureId),
+                new HttpResponse(new StringWriter()));
+
+            FormatException refused = Assert.Throws<FormatException>(() => new FeatureLicenseVerifier(FeatureId.ToString()).Verify(forged));
+            Assert.Equal(ExceptionMessageRes.InvalidFormat, refused.Message);
+            Assert.Equal(ExceptionMessageRes.FailedToVerifySignature, refused.InnerException.Message);
+            Assert.Null(FarmProperty("ElriFen_Farm_" + FeatureId));
+
+            Exception unknown = Assert.Throws<Exception>(() => new FeatureLicenseVerifier(Guid.NewGuid().ToString()).Verify(forged));
+            Assert.Equal(ExceptionMessageRes.FeatureCanNotFound, unknown.Message);
+        }
+
+        [Fact]
+        public void TheLargestSiteCollectionIsTheOneWithTheMostLicenceUsersAndIsKeptWithTheFarm()
+        {
+            Guid largest = LicenseUtilityEx.GetLargestSiteCollectionId();
+
+            using (SPSite root = new SPSite("http://127.0.0.1:8080/"))
+            {
+                Assert.Equal(root.ID, largest);
+                Assert.Equal(3, GlobalEnvironment.GreatestSiteUserAmount);
+            }
+            Assert.Equal(1, LicenseUtilityEx.CalculateUserCount(SmallSiteId));
+            Assert.NotNull(FarmProperty("ElriFenLicenseGlobalEnvironmentConfiguration"));
         }
     }
 }
