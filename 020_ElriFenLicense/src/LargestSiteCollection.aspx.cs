@@ -4,6 +4,7 @@ using System.Security;
 using System.Web.UI.WebControls;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
+using static ElriFen.Common.TryCatch;
 using ElriFen.License;
 using ElriFen.SharePoint;
 
