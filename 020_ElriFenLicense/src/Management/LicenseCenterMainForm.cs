@@ -985,12 +985,19 @@ namespace ElriFen.License.Management
                 // The id must belong to the listed features. Find returns null otherwise.
                 var definition = ElriFenFeatures.Find(definition1 => definition1.Id == featureId);
                 ElriFenFeature feature = new ElriFenFeature(definition);
-                GridControl licenseTable = CreateLicenseTable(feature, licenseList[0]);
+                FeatureLicenseList featureLicenses = licenseList.Count > 0 ? licenseList[0] : new FeatureLicenseList { FeatureID = featureId };
+                GridControl licenseTable = CreateLicenseTable(feature, featureLicenses);
+                // A product with no licence on the farm or in any site collection (and no beta) has no details.
+                if (licenseTable == null)
+                {
+                    callBackReturnValue = "";
+                    return;
+                }
                 // The table is added to the page's control tree before it is serialized.
                 Page.Controls.Add(licenseTable);
                 Label errorStatus = GetLazyErrorStatus(licenseTable);
-                if (feature.IsBetaVersion() || (licenseList.Count > 0 && licenseList[0] != null 
-                && licenseList[0][0] != null && licenseList[0][0].LicenseCategory == FeatureLicenseCategory.Trial))
+                if (feature.IsBetaVersion() || (featureLicenses.Count > 0 && featureLicenses[0] != null
+                && featureLicenses[0].LicenseCategory == FeatureLicenseCategory.Trial))
                 {
                     errorStatus.ForeColor = Color.Red;
                 }
