@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="ElriFen.License.Management.LicenseCodeDownloadForm, ElriFen" %><%-- The licence request as an XML download (?LicenseType=...&LicenseCode=...). The page writes the file itself: no markup. --%>
