@@ -14,7 +14,7 @@
 </asp:Content>
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
   <table id="AdvancedFilterConfiguration">
-    <SharePoint:InputFormSection ID="CriteriaSettingSection" runat="server" />
+    <SharePoint:InputFormSection ID="CriteriaSettingSection" runat="server" Title="Filter columns" Description="Choose the columns that the filter panel offers, their names and their order." />
     <tr><td colspan="2">
       <asp:Repeater ID="ColumnSettingRpt" runat="server">
         <HeaderTemplate><table id="ColumnSettings"><tr><th></th><th>Column</th><th>Display name</th><th>Position</th></tr></HeaderTemplate>
