@@ -60,7 +60,7 @@ namespace ElriFen.Tests
         }
 
         /// <summary>The repository's setup folder (sites/hive), found above the test assembly's folder.</summary>
-        private static string RepositoryHive()
+        internal static string RepositoryHive()
         {
             for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
             {
@@ -102,6 +102,76 @@ namespace ElriFen.Tests
                 Assert.All(ChildFeatureIds, id => Assert.Null(site.Features[id]));
                 Assert.NotNull(site.Features[OtherFeatureId]);
             }
+        }
+    }
+}
+
+namespace ElriFen.Tests
+{
+    /// <summary>022's settings entry (CustomSetting, a control of the list pages' settings menu) in a request on a list
+    /// of a farm that the test writes: users who may manage the list get the List Management settings entry, readers
+    /// none.</summary>
+    public class ListManagementSettingsEntryTests : IDisposable
+    {
+        private static readonly Guid ListId = Guid.NewGuid();
+        private readonly string farmPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "lm-settings-farm-" + Guid.NewGuid().ToString("N") + ".xml");
+        private readonly string previousSetup = Environment.GetEnvironmentVariable("SHAREPOINT_SETUP_PATH");
+
+        public ListManagementSettingsEntryTests()
+        {
+            Environment.SetEnvironmentVariable("SHAREPOINT_SETUP_PATH", ListManagementBasicTests.RepositoryHive());
+            System.IO.File.WriteAllText(farmPath, @"<Farm Id='" + Guid.NewGuid() + @"' DefaultUser='CONTOSO\ann'>
+  <WebApplication Id='" + Guid.NewGuid() + @"' Name='SharePoint' Url='http://sp.test/'>
+    <Site Id='" + Guid.NewGuid() + @"' Url='/'>
+      <Users><User ID='7' LoginName='CONTOSO\ann' Name='Ann'/><User ID='8' LoginName='CONTOSO\bob' Name='Bob'/></Users>
+      <Web Id='" + Guid.NewGuid() + @"' Url='/' Title='Home' Language='1033' Locale='1033' TimeZoneId='UTC'>
+        <RoleAssignments>
+          <RoleAssignment Principal='7'><Binding RoleDefinition='1073741829'/></RoleAssignment>
+          <RoleAssignment Principal='8'><Binding RoleDefinition='1073741826'/></RoleAssignment>
+        </RoleAssignments>
+        <List Id='" + ListId + @"' Title='Projects' Url='Lists/Projects' BaseTemplate='100' BaseType='0' NextId='1'>
+          <Fields><Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/></Fields>
+        </List>
+      </Web>
+    </Site>
+  </WebApplication>
+</Farm>");
+            SPFarm.Open(farmPath);
+        }
+
+        public void Dispose()
+        {
+            System.Web.HttpContext.Current = null;
+            Environment.SetEnvironmentVariable("SHAREPOINT_SETUP_PATH", previousSetup);
+            System.IO.File.Delete(farmPath);
+        }
+
+        private class SettingsMenu : ElriFen.ListManagement.Ribbon.CustomSetting
+        {
+            public System.Web.UI.ControlCollection Entries
+            {
+                get { EnsureChildControls(); return Controls; }
+            }
+        }
+
+        private static System.Web.UI.ControlCollection EntriesFor(string loginName)
+        {
+            System.Web.HttpContext.Current = new System.Web.HttpContext(
+                new System.Web.HttpRequest("AllItems.aspx", "http://sp.test/Lists/Projects/AllItems.aspx", "List=" + ListId.ToString("B")),
+                new System.Web.HttpResponse(new System.IO.StringWriter()));
+            System.Web.HttpContext.Current.User = new System.Security.Principal.GenericPrincipal(new System.Security.Principal.GenericIdentity(loginName), new string[0]);
+            return new SettingsMenu().Entries;
+        }
+
+        [Fact]
+        public void ListManagersGetTheSettingsEntryAndReadersNone()
+        {
+            var entry = (Microsoft.SharePoint.WebControls.MenuItemTemplate)Assert.Single(EntriesFor(@"CONTOSO\ann").Cast<System.Web.UI.Control>());
+            Assert.Equal("List Management settings", entry.Text);
+            Assert.Equal("Settings of the list management features for this list", entry.Description);
+            Assert.Equal("ElriFen.ListManagement.SettingHandler()", entry.ClientOnClickScript);
+
+            Assert.Empty(EntriesFor(@"CONTOSO\bob"));
         }
     }
 }
