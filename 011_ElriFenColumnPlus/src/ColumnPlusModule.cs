@@ -12,7 +12,8 @@ namespace ElriFen.ColumnPlus
   internal class ColumnPlusModule : IHttpModule
   {
     /// <summary>
-    /// Request header name used to carry the handler key from BeginRequest to EndRequest.
+    /// Name of the request item that carries the handler key from BeginRequest to EndRequest (kept in
+    /// HttpContext.Items: request headers can only be changed under IIS's integrated pipeline).
     /// </summary>
     static readonly string handlerMark = "disDA";
 
@@ -36,10 +37,10 @@ namespace ElriFen.ColumnPlus
     void context_EndRequest(object sender, EventArgs e)
     {
       HttpApplication context = sender as HttpApplication;
-      string str = context.Request.Headers[handlerMark];
+      string str = context.Context.Items[handlerMark] as string;
       // Removed right away so that a later pass over the same request cannot pick up the key
       // again.
-      context.Request.Headers.Remove(handlerMark);
+      context.Context.Items.Remove(handlerMark);
 
       if (!string.IsNullOrEmpty(str))
       {
@@ -71,9 +72,9 @@ namespace ElriFen.ColumnPlus
 
       if (CheckNeedHandle(context))
       {
-        string str = context.Request.Headers[handlerMark];
+        string str = context.Context.Items[handlerMark] as string;
 
-        // A header that is already present means a handler is registered for this request, so a
+        // A key that is already present means a handler is registered for this request, so a
         // second one is not created.
         if (!string.IsNullOrEmpty(str))
           return;
@@ -87,7 +88,7 @@ namespace ElriFen.ColumnPlus
           Guid id = Guid.NewGuid();
           // The key is added only after OnBeginRequest succeeds, so no entry exists for a handler
           // that failed to start.
-          context.Request.Headers.Add(handlerMark, id.ToString());
+          context.Context.Items[handlerMark] = id.ToString();
           handlerCollection.Add(id, handler);
         }
         catch (Exception)
