@@ -15,7 +15,6 @@ using Microsoft.SharePoint.Taxonomy;
 
 using ElriFen.SharePoint;
 using ElriFen.SharePoint.WebControls;
-using ElriFen.SharePoint.SPSecure;
 using ElriFen.CrossSiteLookup.Resource;
 
 namespace ElriFen.CrossSiteLookup.Pages

@@ -3,7 +3,7 @@ using System.Web;
 using ElriFen.CrossSiteLookup.Service;
 using ElriFen.SharePoint;
 using Microsoft.SharePoint;
-using ProjectGlobal;
+using static ElriFen.CrossSiteLookup.ProjectGlobal;
 
 namespace ElriFen.CrossSiteLookup.Pages
 {

@@ -1,5 +1,4 @@
 using ElriFen.SharePoint;
-using ElriFen.SharePoint.Xml;
 using System.Collections.Generic;
 
 

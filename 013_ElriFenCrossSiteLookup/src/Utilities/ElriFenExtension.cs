@@ -3,10 +3,8 @@ using System.Web.UI;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
 using System.Collections.Generic;
-using ElriFen.CrossSiteLookup.Classes;
 using ElriFen.CrossSiteLookup;
 using Microsoft.SharePoint.Utilities;
-using ElriFen.CrossSiteLookup.Classes.SerializableClasses;
 
 namespace ElriFen.CrossSiteLookup.Utilities
 {

@@ -6,7 +6,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI;
 using System.Web;
 using Microsoft.SharePoint;
-using ElriFen.CrossSiteLookup.Classes.SerializableClasses;
 using ElriFen.CrossSiteLookup.Resource;
 using ElriFen.CrossSiteLookup.Utilities;
 
