@@ -24,7 +24,10 @@ namespace ElriFen.Host
             SplitPathInfo(request.Path, out filePath, out pathInfo);
         }
 
-        /// <summary>"/a/b.asmx/Method" is the file "/a/b.asmx" with the path info "/Method".</summary>
+        private static readonly string[] HandlerExtensions = { ".aspx", ".asmx", ".ashx", ".svc", ".axd" };
+
+        /// <summary>"/a/b.asmx/Method" is the file "/a/b.asmx" with the path info "/Method"; a folder with a dot in its
+        /// name ("/_layouts/ElriFen.CrossSiteLookup/x.ashx") is not a file.</summary>
         private static void SplitPathInfo(string path, out string file, out string info)
         {
             string[] segments = path.Split('/');
@@ -32,7 +35,7 @@ namespace ElriFen.Host
             for (int i = 0; i < segments.Length - 1; i++)
             {
                 length += segments[i].Length + (i > 0 ? 1 : 0);
-                if (segments[i].Contains("."))
+                if (Array.IndexOf(HandlerExtensions, Path.GetExtension(segments[i]).ToLowerInvariant()) >= 0)
                 {
                     file = path.Substring(0, length);
                     info = path.Substring(length);

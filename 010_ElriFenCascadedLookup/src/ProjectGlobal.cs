@@ -3,7 +3,7 @@ using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
 using ElriFen.CascadedLookup.Service;
 using ElriFen.License;
-using ElriFen.SharePoint.Logging;
+using ElriFen.ListTransfer.Logging;
 using CrossSite = ElriFen.CrossSiteLookup.ProjectGlobal;
 
 namespace ElriFen.CascadedLookup

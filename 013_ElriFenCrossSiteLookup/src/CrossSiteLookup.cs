@@ -12,7 +12,7 @@ using ElriFen.CrossSiteLookup.Utilities;
 using ElriFen.CrossSiteLookup.WebControls;
 using ElriFen.SharePoint;
 using System.Collections.Generic;
-using ElriFen.SharePoint.Logging;
+using ElriFen.ListTransfer.Logging;
 namespace ElriFen.CrossSiteLookup
 {
     [Serializable]

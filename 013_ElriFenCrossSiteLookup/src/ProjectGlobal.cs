@@ -6,7 +6,7 @@ using System.Web;
 using System.Web.UI;
 using Microsoft.SharePoint.Administration;
 using ElriFen.SharePoint;
-using ElriFen.SharePoint.Logging;
+using ElriFen.ListTransfer.Logging;
 using ElriFen.License;
 using System.IO;
 using System.Globalization;

@@ -2,11 +2,6 @@
 // _vti_bin/Lists.asmx for Office clients (a discussion column is given to them as a Note column) and leaves them
 // alone for browsers. The requests go through the host program, on a farm that the test writes.
 using System;
-using System.Diagnostics;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using Xunit;
 
 namespace ElriFen.Tests
@@ -17,42 +12,11 @@ namespace ElriFen.Tests
         const string Excel = "Microsoft Office Excel 2010 (14.0.4760) Windows NT 6.1";
         const string Browser = "Mozilla/5.0 (Windows NT 6.1) Firefox/40.0";
 
-        readonly string folder;
-        readonly int port;
-        readonly Process host;
-
-        public ColumnPlusModuleTests()
-        {
-            folder = Path.Combine(Path.GetTempPath(), "columnplus-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            port = FreePort();
-            string farm = Path.Combine(folder, "farm.xml");
-            File.WriteAllText(farm, Farm(port));
-            string root = RepositoryRoot();
-            var start = new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\" \"{2}\" {3}",
-                Path.Combine(root, "host", "bin", "Debug", "Host.exe"), farm, Path.Combine(root, "sites", "sharepoint"), port))
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            start.EnvironmentVariables["MONO_IOMAP"] = "all";
-            host = Process.Start(start);
-            string line;
-            while ((line = host.StandardOutput.ReadLine()) != null && !line.StartsWith("Serving"))
-            {
-            }
-            Assert.NotNull(line);
-            host.BeginErrorReadLine();
-            new System.Threading.Thread(() => host.StandardOutput.ReadToEnd()) { IsBackground = true }.Start();
-        }
+        readonly RunningHost host = new RunningHost(Farm);
 
         public void Dispose()
         {
-            if (!host.HasExited)
-                host.Kill();
-            host.WaitForExit();
-            Directory.Delete(folder, true);
+            host.Dispose();
         }
 
         [Fact]
@@ -72,32 +36,24 @@ namespace ElriFen.Tests
 
         string GetList(string userAgent)
         {
-            var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/_vti_bin/Lists.asmx");
-            request.Method = "POST";
-            request.UserAgent = userAgent;
-            request.ContentType = "text/xml; charset=utf-8";
-            request.Headers["SOAPAction"] = "http://schemas.microsoft.com/sharepoint/soap/GetList";
-            request.Timeout = 120000;
-            byte[] body = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\">"
-                + "<soap:Body><GetList xmlns=\"http://schemas.microsoft.com/sharepoint/soap/\"><listName>Topics</listName></GetList></soap:Body></soap:Envelope>");
-            using (Stream stream = request.GetRequestStream())
-                stream.Write(body, 0, body.Length);
-            using (var response = (HttpWebResponse)request.GetResponse())
-            using (var reader = new StreamReader(response.GetResponseStream()))
-            {
-                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-                return reader.ReadToEnd();
-            }
+            return host.Post("_vti_bin/Lists.asmx", "text/xml; charset=utf-8",
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\">"
+                + "<soap:Body><GetList xmlns=\"http://schemas.microsoft.com/sharepoint/soap/\"><listName>Topics</listName></GetList></soap:Body></soap:Envelope>",
+                request =>
+                {
+                    request.UserAgent = userAgent;
+                    request.Headers["SOAPAction"] = "http://schemas.microsoft.com/sharepoint/soap/GetList";
+                });
         }
 
-        static string Farm(int port)
+        static string Farm(string url)
         {
             return @"<?xml version=""1.0"" encoding=""utf-8""?>
 <Farm Id=""" + Guid.NewGuid() + @""" DefaultUser=""ELRIFEN\administrator"">
   <FeatureDefinitions>
     <FeatureDefinition Id=""fb6a7b6e-44bf-4601-99f7-f2061bf256c0"" Name=""DiscussionDataAdapter"" Title=""Discussion data adapter"" Scope=""WebApplication"" Version=""1.0.0.0"" />
   </FeatureDefinitions>
-  <WebApplication Id=""" + Guid.NewGuid() + @""" Name=""SharePoint"" Url=""http://127.0.0.1:" + port + @"/"">
+  <WebApplication Id=""" + Guid.NewGuid() + @""" Name=""SharePoint"" Url=""" + url + @""">
     <Features><Feature Id=""fb6a7b6e-44bf-4601-99f7-f2061bf256c0"" Version=""1.0.0.0"" TimeActivated=""2020-01-01T00:00:00Z"" /></Features>
     <Site Id=""" + Guid.NewGuid() + @""" Url=""/"" Owner=""ELRIFEN\administrator"">
       <Web Id=""" + Guid.NewGuid() + @""" Url=""/"" Title=""Root"" Language=""1033"" Locale=""1033"" UIVersion=""4"">
@@ -111,23 +67,6 @@ namespace ElriFen.Tests
     </Site>
   </WebApplication>
 </Farm>";
-        }
-
-        static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int free = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return free;
-        }
-
-        static string RepositoryRoot()
-        {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "ElriFen.sln")))
-                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-            return dir;
         }
     }
 }

@@ -25,7 +25,7 @@ namespace ElriFen.CrossSiteLookup.Utilities
             var items = new List<SPListItem>();
             try
             {
-                items = item.GetLookupItems(field);
+                items = FieldUtility.GetLookupItems(item, field);
             }
             catch { }
             var displayColumns = new List<string>();
@@ -69,7 +69,7 @@ namespace ElriFen.CrossSiteLookup.Utilities
                 if(folders.Count>0 && items.Count==0)
                 {
                     folderStringBuilder.Remove(folderStringBuilder.Length-sepArator.Length,sepArator.Length);
-                    grid.SetHtml(0,0,string.Format(ElriFen_CrossSiteLookup.NoItemInFolderMessage,folderStringBuilder.ToString()));
+                    grid.SetText(0,0,string.Format(ElriFen_CrossSiteLookup.NoItemInFolderMessage,folderStringBuilder.ToString()));
                     var cell=grid.GetCell(0,0);
                     cell.ForeColor=Color.Gray;
                 }
@@ -97,7 +97,7 @@ namespace ElriFen.CrossSiteLookup.Utilities
                     }
                     catch
                     {
-                        grid.SetHtml(j, i, "&nbsp;");
+                        grid.SetText(j, i, "&nbsp;");
                         continue;
                     }
 
@@ -105,18 +105,18 @@ namespace ElriFen.CrossSiteLookup.Utilities
                     {
                         var plain = FieldUtility.GetPlainValue(list.ParentWeb, spField, fieldValue);
                         var listFormUrl = string.Format("{0}/DispForm.aspx?ID={1}&isdlg=4", listUrl, __item.ID);
-                        grid.SetHtml(j, i, string.Format("<A HREF='{0}'>{1}</A>", SPHttpUtility.HtmlEncode(listFormUrl), SPHttpUtility.HtmlEncode(plain)));
+                        grid.SetText(j, i, string.Format("<A HREF='{0}'>{1}</A>", SPHttpUtility.HtmlEncode(listFormUrl), SPHttpUtility.HtmlEncode(plain)));
                     }
                     else
                     {
                         try
                         {
                             var value = FieldUtility.GetDisplayValue(list.ParentWeb, spField, fieldValue);
-                            grid.SetHtml(j, i, value);
+                            grid.SetText(j, i, value);
                         }
                         catch
                         {
-                            grid.SetHtml(j, i, "&nbsp;");
+                            grid.SetText(j, i, "&nbsp;");
                         }
                         var cellTable = grid.GetCell(j, i);
                         cellTable.ToolTip = spField.Title;
