@@ -19,6 +19,14 @@
         return choices;
     }
 
+    // Lets other scripts (a cascaded column's filters) follow the choice.
+    function changed(element) {
+        if (!document.createEvent) return;
+        var event = document.createEvent('HTMLEvents');
+        event.initEvent('change', true, false);
+        element.dispatchEvent(event);
+    }
+
     function setup(control) {
         var hidden = document.getElementById(control.getAttribute('SelectValue'));
         var input = document.getElementById(control.getAttribute('SelectText'));
@@ -26,11 +34,12 @@
         var options = document.getElementById(control.getAttribute('DropdownOptions'));
         if (!hidden || !input || !options || control.spbDropdown) return;
         control.spbDropdown = true;
-        var choices = parseChoices(input.getAttribute('choices'));
+        var choices = [];
         options.style.display = 'none';
         options.style.position = 'absolute';
 
         function show(filter) {
+            choices = parseChoices(input.getAttribute('choices'));
             var list = document.createElement('ul'), shown = 0;
             list.className = 'spb-dropdown-options';
             for (var i = 0; i < choices.length; i++) {
@@ -57,11 +66,13 @@
             hidden.value = choice.id;
             input.value = choice.text;
             options.style.display = 'none';
+            changed(hidden);
         }
 
         input.onkeyup = function () { show(input.value); };
         input.onblur = function () {
             options.style.display = 'none';
+            choices = parseChoices(input.getAttribute('choices'));
             for (var i = 0; i < choices.length; i++) if (choices[i].id === hidden.value) input.value = choices[i].text;
         };
         if (image) {
@@ -70,6 +81,8 @@
             image.onclick = function () { if (options.style.display === 'block') options.style.display = 'none'; else show(''); };
         }
     }
+
+    window.SPBDropdownControl = { setup: setup };
 
     function init() {
         var all = document.getElementsByTagName('*');

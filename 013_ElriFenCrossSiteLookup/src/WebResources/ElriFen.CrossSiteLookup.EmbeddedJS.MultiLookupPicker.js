@@ -2,6 +2,7 @@
 // Add and Remove between them, and a search box over the possible values. The container names its parts in
 // attributes; DataControl holds the choices "text|id|text|id" ("||" is a "|" in a text) and InitialControl the
 // chosen values in SharePoint's form "id;#text;#id;#text" (";;" is a ";" in a text), which the server reads back.
+// SPBMultiLookupPicker.setup(container) binds a picker, again after a form script changed its choices.
 (function () {
     function split(text, separator) {
         var parts = [], current = '', i;
@@ -25,8 +26,7 @@
         var part = function (name) { return document.getElementById(container.getAttribute(name)); };
         var candidates = part('CandidateControl'), results = part('ResultControl'), data = part('DataControl');
         var initial = part('InitialControl'), search = part('SearchControl'), add = part('AddControl'), remove = part('RemoveControl');
-        if (!candidates || !results || !data || !initial || container.spbPicker) return;
-        container.spbPicker = true;
+        if (!candidates || !results || !data || !initial) return;
         var all = [], chosen = [], i, p = split(data.value, '|');
         for (i = 0; i + 1 < p.length; i += 2) all.push({ text: p[i], id: p[i + 1] });
         p = split(initial.value, ';#');
@@ -59,7 +59,14 @@
             fill(results, chosen);
             var text = [];
             for (j = 0; j < chosen.length; j++) text.push(chosen[j].id + ';#' + chosen[j].text.replace(/;/g, ';;'));
-            initial.value = text.join(';#');
+            if (initial.value !== text.join(';#')) {
+                initial.value = text.join(';#');
+                if (document.createEvent) {
+                    var event = document.createEvent('HTMLEvents');
+                    event.initEvent('change', true, false);
+                    initial.dispatchEvent(event);
+                }
+            }
         }
 
         function selected(target) {
@@ -84,6 +91,8 @@
         if (search) search.onkeyup = render;
         render();
     }
+
+    window.SPBMultiLookupPicker = { setup: setup };
 
     function init() {
         var all = document.getElementsByTagName('*');
