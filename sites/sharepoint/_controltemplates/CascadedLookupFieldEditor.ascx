@@ -70,7 +70,10 @@
     </td></tr>
     <tr><td>
       <SharePoint:InputFormControl ID="InputFormControlDefaultValue" runat="server" />
-      <asp:RadioButtonList ID="RadioButtonListDefaultValue" runat="server" />
+      <asp:RadioButtonList ID="RadioButtonListDefaultValue" runat="server">
+        <asp:ListItem Value="None" Selected="True" />
+        <asp:ListItem Value="First" />
+      </asp:RadioButtonList>
     </td></tr>
     <tr><td>
       <SharePoint:InputFormControl ID="InputForm_Convert" runat="server" />
