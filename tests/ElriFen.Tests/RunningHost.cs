@@ -11,6 +11,7 @@ using Xunit;
 
 namespace ElriFen.Tests
 {
+    /// <summary>Get and Post return the reply's body (a redirect's location when the request does not follow it).</summary>
     public sealed class RunningHost : IDisposable
     {
         readonly string folder;
@@ -98,7 +99,10 @@ namespace ElriFen.Tests
             using (var reader = new StreamReader(response.GetResponseStream()))
             {
                 string body = reader.ReadToEnd();
-                Assert.True(response.StatusCode == HttpStatusCode.OK, (int)response.StatusCode + " " + request.RequestUri + "\n" + body);
+                bool redirect = !request.AllowAutoRedirect && (int)response.StatusCode / 100 == 3;
+                Assert.True(response.StatusCode == HttpStatusCode.OK || redirect, (int)response.StatusCode + " " + request.RequestUri + "\n" + body);
+                if (redirect)
+                    return response.Headers["Location"];
                 return body;
             }
         }
