@@ -1,11 +1,9 @@
 using System;
 using Microsoft.SharePoint;
-using ElriFen.License;
 using ElriFen.ListTransfer.Logging;
 using Microsoft.SharePoint.Administration;
 using System.Collections.Generic;
 using ElriFen.ListTransfer.Resource;
-using ElriFen.Core.Util;
 
 namespace ElriFen.ListTransfer
 {
@@ -13,7 +11,7 @@ namespace ElriFen.ListTransfer
     /// Product constants, supported list templates, logging and licence setup shared by the whole
     /// feature.
     /// </summary>
-    internal class ProjectGlobal
+    internal partial class ProjectGlobal
     {
 
 
@@ -93,21 +91,6 @@ namespace ElriFen.ListTransfer
                 }
                 return productLogger;
             }
-        }
-
-        public static LicenseUtilityEx GetLicenseUtil(SPWeb web)
-        {
-            return new LicenseUtilityEx(web)
-            {
-                FeatureId = FeatureId,
-                ProjectName = ProjectName,
-                ProductKey = ProductKey,
-                BuyNowUrl = BuyNowUrl,
-                ProductName = Resource.ElriFenListTransferRes.FeatureTitle,
-                RelatedToUserAmount = true,
-                ProductVersion = new Version(BuildVersion),
-                MajorVersionReleaseDate = new DateTime(2011, 9, 23)
-            };
         }
 
         /// <summary>

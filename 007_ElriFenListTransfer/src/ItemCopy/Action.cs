@@ -92,6 +92,14 @@ namespace ElriFen.ListTransfer.ItemCopy
         /// <summary>
         /// Require the permission of source list, and target list
         /// </summary>
-        SourceAndUnion = 4
+        SourceAndUnion = 4,
+        /// <summary>
+        /// Keep the source's permissions (the paste and duplicate commands' name for Source)
+        /// </summary>
+        Sync = Source,
+        /// <summary>
+        /// Keep the source's permissions (the copy dialog's name for Source)
+        /// </summary>
+        CopyPermission = Source
     }
 }

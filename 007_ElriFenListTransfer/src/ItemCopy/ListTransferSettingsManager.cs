@@ -9,7 +9,7 @@ using ElriFen.Core.Xml;
 
 namespace ElriFen.ListTransfer.ItemCopy
 {
-    public class ListTransferSettingsManager
+    public class ListTransferSettingsManager : GenericSingleton<ListTransferSettingsManager>
     {
         /// <summary>
         /// Returns default settings when the web property is missing or empty; both ids must be

@@ -2,15 +2,12 @@ using System;
 using System.Collections.Generic;
 using Microsoft.SharePoint;
 using ElriFen.ListTransfer.Service;
-using ElriFen.ListTransfer.Util;
 using ElriFen.ListTransfer.Data;
 using Microsoft.SharePoint.Taxonomy;
 using System.Web;
 using System.Web.UI.WebControls;
 using Microsoft.SharePoint.WebControls;
 using ElriFen.ListTransfer.Resource;
-using ElriFen.ListTransfer.Core;
-using ElriFen.ListTransfer.Web;
 
 namespace ElriFen.ListTransfer.Layouts
 {

@@ -235,7 +235,7 @@ namespace ElriFen.ListTransfer.Layouts
                 navigatorManager.SetRoot(this.Web);
                 // Clears existing nodes first so the version 3 title navigator shows only the
                 // nodes added below.
-                this.NavigatorTitleV3.SiteNodes.Clear();
+                this.NavigatorTitleV3.Controls.Clear();
                 navigatorManager.NodeAdding += new Action<string, string>(this.NavigatorTitleV3.AppendNavigatorItem);
             }
 

@@ -16,7 +16,6 @@ namespace ElriFen.ListTransfer.Pages
     using ElriFen.ListTransfer.Progress;
     using ElriFen.ListTransfer.Service;
     using ElriFen.ListTransfer.Resource;
-    using ElriFen.ListTransfer.ItemCopy.Log;
     using Microsoft.SharePoint.Taxonomy;
     using ElriFen.ListTransfer.Foundation.Log;
 

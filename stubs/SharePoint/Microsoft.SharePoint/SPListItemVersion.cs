@@ -42,12 +42,12 @@ namespace Microsoft.SharePoint
             }
         }
 
-        public SPUser CreatedBy
+        public SPFieldUserValue CreatedBy
         {
             get
             {
                 string by = version == null ? item.RawValue("Editor") : SPXml.Get(version, "CreatedBy");
-                return new SPFieldUserValue(item.Web, by).User;
+                return new SPFieldUserValue(item.Web, by);
             }
         }
 

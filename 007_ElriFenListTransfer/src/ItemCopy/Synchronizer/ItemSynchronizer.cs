@@ -70,7 +70,7 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
                 // is left alone.
                 if(targetItem.ParentList.AllowContentTypes && sourceItem.ContentType != null)
                 {
-                    SPContentType contentType = targetItem.ParentList.ContentTypes.FindFirstOrDefault(p => p.Name.Equals(sourceItem.ContentType.Name));
+                    SPContentType contentType = targetItem.ParentList.ContentTypes.FindFirstOrDefault<SPContentType>(p => p.Name.Equals(sourceItem.ContentType.Name));
                     if (contentType != null)
                         targetItem["ContentTypeId"] = contentType.Id;
                 }

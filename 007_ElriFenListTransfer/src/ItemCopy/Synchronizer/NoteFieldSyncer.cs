@@ -1,6 +1,5 @@
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
-using ElriFen.ListTransfer.ItemCopy.Synchronizer.PropertySyncer;
 
 namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
 {

@@ -2,7 +2,7 @@ using System;
 
 using Microsoft.SharePoint;
 
-namespace ElriFen.ListTransfer.ItemCopy.Synchronizer.Exception
+namespace ElriFen.ListTransfer.ItemCopy.Synchronizer.Exceptions
 {
 	/// <summary>
 	/// Carries no data of its own; only its type distinguishes it.

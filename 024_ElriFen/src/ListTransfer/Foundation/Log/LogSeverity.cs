@@ -9,6 +9,10 @@ namespace ElriFen.ListTransfer.Foundation.Log
         Info = 1,
         Error = 2,
         Report = 3,
-        Warning = 4
+        Warning = 4,
+        /// <summary>007's names: Information is Info and ERROR is Error; SKIP marks an item passed over.</summary>
+        Information = Info,
+        ERROR = Error,
+        SKIP = 5
     }
 }
