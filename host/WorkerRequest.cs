@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Threading;
+using System.Web;
 using System.Web.Hosting;
 
 namespace ElriFen.Host
@@ -24,7 +25,8 @@ namespace ElriFen.Host
             SplitPathInfo(request.Path, out filePath, out pathInfo);
         }
 
-        /// <summary>"/a/b.asmx/Method" is the file "/a/b.asmx" with the path info "/Method".</summary>
+        /// <summary>"/a/b.asmx/Method" is the file "/a/b.asmx" with the path info "/Method"; a folder whose name has a
+        /// dot ("/_layouts/ElriFen.ListTransfer/x.ashx") is no file.</summary>
         private static void SplitPathInfo(string path, out string file, out string info)
         {
             string[] segments = path.Split('/');
@@ -32,7 +34,7 @@ namespace ElriFen.Host
             for (int i = 0; i < segments.Length - 1; i++)
             {
                 length += segments[i].Length + (i > 0 ? 1 : 0);
-                if (segments[i].Contains("."))
+                if (segments[i].Contains(".") && !IsFolder(path.Substring(0, length)))
                 {
                     file = path.Substring(0, length);
                     info = path.Substring(length);
@@ -41,6 +43,12 @@ namespace ElriFen.Host
             }
             file = path;
             info = string.Empty;
+        }
+
+        private static bool IsFolder(string virtualPath)
+        {
+            string root = HttpRuntime.AppDomainAppPath;
+            return root != null && Directory.Exists(Path.Combine(root, SharedFolderPathProvider.Map(virtualPath).TrimStart('/')));
         }
 
         public ResponseData WaitForResponse()

@@ -139,9 +139,13 @@ namespace Microsoft.SharePoint
             get { return RootFolder.SubFolders; }
         }
 
+        private SPPropertyBag properties;
+
+        /// <summary>The web's property bag; one bag per SPWeb object, so that values set on it are the ones that
+        /// Properties.Update() writes.</summary>
         public SPPropertyBag Properties
         {
-            get { return new SPPropertyBag(Xml); }
+            get { return properties ?? (properties = new SPPropertyBag(Xml)); }
         }
 
         public Hashtable AllProperties

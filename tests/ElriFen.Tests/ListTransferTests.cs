@@ -1,0 +1,420 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Web;
+using System.Web.Script.Serialization;
+using ElriFen.ListTransfer.ItemCopy;
+using ElriFen.ListTransfer.ItemCopy.Model;
+using ElriFen.Host;
+using Microsoft.SharePoint;
+using Microsoft.SharePoint.Administration;
+using Xunit;
+
+namespace ElriFen.Tests
+{
+    /// <summary>007 List Transfer through its handler (_layouts/15/ElriFen.ListTransfer/ListTransferHandler.ashx), as
+    /// the ribbon's paste and duplicate commands call it, on a farm that the test writes: items with attachments, a
+    /// column mapped by title onto another internal name, unique permissions and versions.</summary>
+    public class ListTransferTests : IDisposable, IClassFixture<ListTransferTests.Web>
+    {
+        private const string ContributeId = "1073741827";
+        private const string HandlerUrl = "http://lt.test/_layouts/15/ElriFen.ListTransfer/ListTransferHandler.ashx";
+
+        private readonly string farmPath = Path.Combine(Path.GetTempPath(), "lt-farm-" + Guid.NewGuid().ToString("N") + ".xml");
+        private readonly string setupPathBefore = Environment.GetEnvironmentVariable("SHAREPOINT_SETUP_PATH");
+        private readonly Guid tasksId = Guid.NewGuid();
+        private readonly Guid archiveId = Guid.NewGuid();
+        private readonly Guid docsId = Guid.NewGuid();
+        private readonly Guid oldDocsId = Guid.NewGuid();
+
+        private readonly Web web;
+
+        public ListTransferTests(Web web)
+        {
+            this.web = web;
+            Environment.SetEnvironmentVariable("SHAREPOINT_SETUP_PATH", HiveFolder());
+            string title = SPBuiltInFieldId.Title.ToString("B");
+            string contentType = "<Field ID='" + SPBuiltInFieldId.ContentTypeId.ToString("B") + "' Name='ContentTypeId' StaticName='ContentTypeId' DisplayName='Content Type ID' Type='ContentTypeId' Hidden='TRUE' ReadOnly='TRUE'/>"
+                + "<Field ID='" + SPBuiltInFieldId.FileLeafRef.ToString("B") + "' Name='FileLeafRef' StaticName='FileLeafRef' DisplayName='Name' Type='File' Hidden='TRUE'/>";
+            string library = Field(SPBuiltInFieldId.Created, "Created", "DateTime", "Created") + Field(SPBuiltInFieldId.Modified, "Modified", "DateTime", "Modified")
+                + Field(SPBuiltInFieldId.Author, "Author", "User", "Created By") + Field(SPBuiltInFieldId.Editor, "Editor", "User", "Modified By")
+                + Field(SPBuiltInFieldId.Created_x0020_By, "Created_x0020_By", "Text", "Document Created By")
+                + Field(SPBuiltInFieldId.Modified_x0020_By, "Modified_x0020_By", "Text", "Document Modified By")
+                + Field(SPBuiltInFieldId._CheckinComment, "_CheckinComment", "Lookup", "Check In Comment");
+            File.WriteAllText(farmPath, @"<Farm Id='" + Guid.NewGuid() + @"' DefaultUser='CONTOSO\admin'>
+  <WebApplication Id='" + Guid.NewGuid() + @"' Name='SharePoint' Url='http://lt.test/'>
+    <Site Id='" + Guid.NewGuid() + @"' Url='/'>
+      <Users>
+        <User ID='1' LoginName='CONTOSO\admin' Name='Admin' IsSiteAdmin='TRUE'/>
+        <User ID='7' LoginName='CONTOSO\ann' Name='Ann'/>
+        <User ID='8' LoginName='CONTOSO\bob' Name='Bob'/>
+      </Users>
+      <Web Id='" + Guid.NewGuid() + @"' Url='/' Title='Home' Language='1033' Locale='1033' TimeZoneId='UTC'>
+        <RoleAssignments><RoleAssignment Principal='1'><Binding RoleDefinition='1073741829'/></RoleAssignment></RoleAssignments>
+        <List Id='" + tasksId + @"' Title='Tasks' Url='Lists/Tasks' BaseTemplate='100' BaseType='0' EnableAttachments='TRUE' EnableVersioning='TRUE' NextId='5'>
+          <Fields>
+            <Field ID='" + title + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>" + contentType + @"
+            <Field ID='" + Guid.NewGuid() + @"' Name='Amount' StaticName='Amount' DisplayName='Amount' Type='Number'/>
+            <Field ID='" + Guid.NewGuid() + @"' Name='Code' StaticName='Code' DisplayName='Code' Type='Text'/>
+          </Fields>
+          <Items>
+            <Item ID='1' UniqueId='" + Guid.NewGuid() + @"'>
+              <Value Name='Title'>Alpha</Value><Value Name='Amount'>10</Value><Value Name='Code'>A1</Value><Value Name='_UIVersionString'>2.0</Value>
+              <Version Label='1.0' Created='2024-01-01T08:00:00Z' CreatedBy='1;#Admin'><Value Name='Title'>Alpha draft</Value></Version>
+              <Attachment Name='alpha.txt'>" + B64("alpha notes") + @"</Attachment>
+              <RoleAssignments><RoleAssignment Principal='7'><Binding RoleDefinition='" + ContributeId + @"'/></RoleAssignment></RoleAssignments>
+            </Item>
+            <Item ID='2' UniqueId='" + Guid.NewGuid() + @"'>
+              <Value Name='Title'>Beta</Value><Value Name='Amount'>3.5</Value><Value Name='Code'>B2</Value>
+              <Attachment Name='beta.txt'>" + B64("beta notes") + @"</Attachment>
+            </Item>
+            <Item ID='3' UniqueId='" + Guid.NewGuid() + @"'>
+              <Value Name='Title'>Gamma</Value><Value Name='Amount'>7</Value><Value Name='Code'>TAKEN</Value>
+            </Item>
+            <Item ID='4' UniqueId='" + Guid.NewGuid() + @"'>
+              <Value Name='Title'>Delta</Value><Value Name='Amount'>1</Value><Value Name='Code'>D4</Value>
+              <Attachment Name='delta.txt'>" + B64("delta notes") + @"</Attachment>
+            </Item>
+          </Items>
+        </List>
+        <List Id='" + archiveId + @"' Title='Archive' Url='Lists/Archive' BaseTemplate='100' BaseType='0' EnableAttachments='TRUE' NextId='2'>
+          <Fields>
+            <Field ID='" + title + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>" + contentType + @"
+            <Field ID='" + Guid.NewGuid() + @"' Name='Amount0' StaticName='Amount0' DisplayName='Amount' Type='Number'/>
+            <Field ID='" + Guid.NewGuid() + @"' Name='Code' StaticName='Code' DisplayName='Code' Type='Text' EnforceUniqueValues='TRUE'/>
+          </Fields>
+          <Items>
+            <Item ID='1' UniqueId='" + Guid.NewGuid() + @"'><Value Name='Title'>Kept</Value><Value Name='Code'>TAKEN</Value></Item>
+          </Items>
+        </List>
+        <List Id='" + docsId + @"' Title='Docs' Url='Docs' BaseTemplate='101' BaseType='1' EnableVersioning='TRUE' NextId='2'>
+          <Fields>
+            <Field ID='" + title + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>" + contentType + library + @"
+          </Fields>
+          <Items>
+            <Item ID='1' UniqueId='" + Guid.NewGuid() + @"' FSObjType='0' Name='plan.txt'>
+              <Value Name='Title'>Plan</Value><Value Name='_UIVersionString'>3.0</Value>
+              <Version Label='1.0' Created='2024-01-01T08:00:00Z' CreatedBy='1;#Admin'><Value Name='Title'>Plan</Value></Version>
+              <Version Label='2.0' Created='2024-01-02T08:00:00Z' CreatedBy='1;#Admin'><Value Name='Title'>Plan</Value></Version>
+              <File>
+                <Content>" + B64("plan v3") + @"</Content>
+                <FileVersion Label='1.0' Created='2024-01-01T08:00:00Z' CreatedBy='1;#Admin' CheckInComment='first'><Content>" + B64("plan v1") + @"</Content></FileVersion>
+                <FileVersion Label='2.0' Created='2024-01-02T08:00:00Z' CreatedBy='1;#Admin' CheckInComment='second'><Content>" + B64("plan v2") + @"</Content></FileVersion>
+              </File>
+            </Item>
+          </Items>
+        </List>
+        <List Id='" + oldDocsId + @"' Title='Old Docs' Url='OldDocs' BaseTemplate='101' BaseType='1' EnableVersioning='TRUE' NextId='1'>
+          <Fields>
+            <Field ID='" + title + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>" + contentType + library + @"
+          </Fields>
+          <Items/>
+        </List>
+      </Web>
+    </Site>
+  </WebApplication>
+</Farm>");
+            SPFarm.Open(farmPath);
+            web.Domain.Open(farmPath, HiveFolder());
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("SHAREPOINT_SETUP_PATH", setupPathBefore);
+            File.Delete(farmPath);
+        }
+
+        private static string Field(Guid id, string name, string type, string title)
+        {
+            return "<Field ID='" + id.ToString("B") + "' Name='" + name + "' StaticName='" + name + "' DisplayName='" + title + "' Type='" + type + "'/>";
+        }
+
+        private static string B64(string text)
+        {
+            return Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
+        }
+
+        /// <summary>The repository's setup folder (sites/hive), which holds 007's resource files.</summary>
+        private static string HiveFolder()
+        {
+            for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
+            {
+                string hive = Path.Combine(dir.FullName, "sites", "hive");
+                if (Directory.Exists(Path.Combine(hive, "Resources")))
+                {
+                    return hive;
+                }
+            }
+            throw new DirectoryNotFoundException("sites/hive");
+        }
+
+        /// <summary>Runs one request through the host's web application, and returns what the handler wrote; then the
+        /// farm that the request saved is read again here.</summary>
+        private string Request(string query, string cookie = null)
+        {
+            var request = new RequestData
+            {
+                Verb = "GET",
+                Path = new Uri(HandlerUrl).AbsolutePath,
+                Query = query,
+                RawUrl = new Uri(HandlerUrl).AbsolutePath + "?" + query,
+                RemoteAddress = "127.0.0.1",
+                LocalAddress = "127.0.0.1",
+                LocalPort = 80,
+                ServerName = "lt.test",
+                Body = new byte[0],
+            };
+            request.Headers.Add(new[] { "Host", "lt.test" });
+            if (cookie != null)
+            {
+                request.Headers.Add(new[] { "Cookie", cookie });
+            }
+            ResponseData response = web.Domain.Process(request);
+            SPFarm.Open(farmPath);
+            Assert.True(response.Status == 200, Encoding.UTF8.GetString(response.Body));
+            return Encoding.UTF8.GetString(response.Body);
+        }
+
+        /// <summary>The ribbon's paste: the clipboard cookie names the source site, list, operation and items; the
+        /// request's List is the list pasted into.</summary>
+        private Dictionary<string, object> Paste(Guid sourceList, string operation, string ids, Guid targetList)
+        {
+            string clipboard = "http://lt.test/||" + sourceList + "||" + operation + "||" + ids;
+            string answer = Request("Type=CopyToClipBoard&List=" + targetList, "copyToClipBoardCookie=" + HttpUtility.UrlEncode(clipboard));
+            return new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(answer);
+        }
+
+        /// <summary>The progress page's poll: the run's state and its log.</summary>
+        private Dictionary<string, object> Progress(object progressId)
+        {
+            return new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(Request("Type=Progress&ProgressId=" + progressId));
+        }
+
+        private static SPList List(SPWeb web, Guid id)
+        {
+            return web.Lists[id];
+        }
+
+        private static SPListItem ByTitle(SPList list, string title)
+        {
+            return list.Items.Cast<SPListItem>().SingleOrDefault(i => (string)i["Title"] == title);
+        }
+
+        private static string Attachment(SPListItem item, string name)
+        {
+            SPFile file = item.Web.GetFile(item.Attachments.UrlPrefix + name);
+            return Encoding.UTF8.GetString(file.OpenBinary());
+        }
+
+        private static string[] Members(SPListItem item)
+        {
+            return item.RoleAssignments.Cast<SPRoleAssignment>().Select(a => a.Member.Name).OrderBy(n => n).ToArray();
+        }
+
+        [Fact]
+        public void PastedCopyKeepsValuesAttachmentsAndPermissionsAndLogsTheItemThatFails()
+        {
+            Dictionary<string, object> answer = Paste(tasksId, "Copy", "1|2|3|4", archiveId);
+
+            Assert.Equal("'3' item(s) pasted successfully and '1' item(s) failed.", answer["ResultMsg"]);
+            using (var site = new SPSite("http://lt.test/"))
+            using (SPWeb web = site.OpenWeb())
+            {
+                SPList archive = List(web, archiveId);
+                Assert.Equal(4, archive.ItemCount);
+
+                SPListItem alpha = ByTitle(archive, "Alpha");
+                Assert.Equal(10.0, Convert.ToDouble(alpha["Amount0"]));
+                Assert.Equal("A1", alpha["Code"]);
+                Assert.Equal("alpha notes", Attachment(alpha, "alpha.txt"));
+                Assert.True(alpha.HasUniqueRoleAssignments);
+                Assert.Equal(new[] { "Ann" }, Members(alpha));
+                Assert.Equal("1.0", alpha["_UIVersionString"]);
+                Assert.Equal(0, alpha.Versions.Cast<SPListItemVersion>().Count(v => v.VersionLabel != "1.0"));
+
+                SPListItem beta = ByTitle(archive, "Beta");
+                Assert.Equal(3.5, Convert.ToDouble(beta["Amount0"]));
+                Assert.Equal("beta notes", Attachment(beta, "beta.txt"));
+                Assert.False(beta.HasUniqueRoleAssignments);
+                Assert.Equal("delta notes", Attachment(ByTitle(archive, "Delta"), "delta.txt"));
+
+                // Gamma's code is taken in the archive: it fails, is logged, and the others go on.
+                Assert.Null(ByTitle(archive, "Gamma"));
+                Assert.Equal("Kept", ByTitle(archive, "Kept")["Title"]);
+
+                // A copy leaves the source as it was.
+                Assert.Equal(4, List(web, tasksId).ItemCount);
+            }
+
+            Dictionary<string, object> progress = Progress(answer["Id"]);
+            Assert.True((bool)progress["Complete"]);
+            var messages = ((ArrayList)progress["Messages"]).Cast<Dictionary<string, object>>().ToList();
+            Dictionary<string, object> failure = Assert.Single(messages);
+            Assert.Equal(3, failure["ItemId"]);
+            Assert.Equal(2, failure["Level"]);
+            Assert.EndsWith("3_.000", (string)failure["Message"]);
+        }
+
+        [Fact]
+        public void PastedMoveRemovesTheMovedSourceItemsAndKeepsTheOneThatFailed()
+        {
+            Dictionary<string, object> answer = Paste(tasksId, "Move", "1|2|3", archiveId);
+
+            Assert.Equal("'2' item(s) moved successfully and '1' item(s) failed.", answer["ResultMsg"]);
+            using (var site = new SPSite("http://lt.test/"))
+            using (SPWeb web = site.OpenWeb())
+            {
+                SPList tasks = List(web, tasksId);
+                Assert.Null(ByTitle(tasks, "Alpha"));
+                Assert.Null(ByTitle(tasks, "Beta"));
+                Assert.NotNull(ByTitle(tasks, "Gamma"));
+                Assert.NotNull(ByTitle(tasks, "Delta"));
+
+                SPList archive = List(web, archiveId);
+                SPListItem alpha = ByTitle(archive, "Alpha");
+                Assert.Equal(10.0, Convert.ToDouble(alpha["Amount0"]));
+                Assert.Equal("alpha notes", Attachment(alpha, "alpha.txt"));
+                Assert.Equal(new[] { "Ann" }, Members(alpha));
+                Assert.Equal("beta notes", Attachment(ByTitle(archive, "Beta"), "beta.txt"));
+                Assert.Null(ByTitle(archive, "Gamma"));
+            }
+        }
+
+        [Fact]
+        public void PastedMoveOfADocumentReplaysItsVersionsInTheTargetLibrary()
+        {
+            Dictionary<string, object> answer = Paste(docsId, "Move", "1", oldDocsId);
+
+            Assert.Equal("The item(s) were moved successfully.", answer["ResultMsg"]);
+            using (var site = new SPSite("http://lt.test/"))
+            using (SPWeb web = site.OpenWeb())
+            {
+                Assert.Equal(0, List(web, docsId).ItemCount);
+                SPFile moved = web.GetFile("/OldDocs/plan.txt");
+                Assert.True(moved.Exists);
+                Assert.Equal("plan v3", Encoding.UTF8.GetString(moved.OpenBinary()));
+                Assert.Equal("3.0", moved.UIVersionLabel);
+                SPFileVersion[] versions = moved.Versions.Cast<SPFileVersion>().ToArray();
+                Assert.Equal(new[] { "1.0", "2.0" }, versions.Select(v => v.VersionLabel).ToArray());
+                Assert.Equal(new[] { "plan v1", "plan v2" }, versions.Select(v => Encoding.UTF8.GetString(v.OpenBinary())).ToArray());
+                Assert.Equal(new[] { "first", "second" }, versions.Select(v => v.CheckInComment).ToArray());
+            }
+        }
+
+        [Fact]
+        public void DuplicateMakesASuffixedCopyInTheSameListAndOpensItsEditForm()
+        {
+            string answer = Request("Type=duplicateitem&list=" + tasksId + "&id=1");
+
+            var result = new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(answer);
+            Assert.Equal("OK", result["result"]);
+            using (var site = new SPSite("http://lt.test/"))
+            using (SPWeb web = site.OpenWeb())
+            {
+                SPList tasks = List(web, tasksId);
+                SPListItem copy = ByTitle(tasks, "Alpha-Duplicated");
+                Assert.NotNull(copy);
+                Assert.EndsWith("?ID=" + copy.ID, (string)result["message"]);
+                Assert.Equal(10.0, Convert.ToDouble(copy["Amount"]));
+                Assert.Equal("alpha notes", Attachment(copy, "alpha.txt"));
+                Assert.Equal(new[] { "Ann" }, Members(copy));
+                Assert.NotNull(ByTitle(tasks, "Alpha"));
+                Assert.Equal(5, tasks.ItemCount);
+            }
+        }
+
+        [Fact]
+        public void SettingsOfTheWebDecideWhetherAPasteKeepsAttachmentsAndPermissions()
+        {
+            using (var site = new SPSite("http://lt.test/"))
+            using (SPWeb web = site.OpenWeb())
+            {
+                var settings = new ListTransferSettings { SyncAttachmentsCopy = false, SyncPermissionCopy = false };
+                ListTransferSettingsManager.Current.Save(settings, web.ID, site.ID);
+            }
+            this.web.Domain.Open(farmPath, HiveFolder());
+
+            Paste(tasksId, "Copy", "1", archiveId);
+
+            using (var site = new SPSite("http://lt.test/"))
+            using (SPWeb web = site.OpenWeb())
+            {
+                SPListItem alpha = ByTitle(List(web, archiveId), "Alpha");
+                Assert.Equal(10.0, Convert.ToDouble(alpha["Amount0"]));
+                Assert.Equal(0, alpha.Attachments.Count);
+                Assert.False(alpha.HasUniqueRoleAssignments);
+            }
+        }
+
+        /// <summary>The host's web application (ApplicationHost) on a copy of sites/sharepoint, made once for these
+        /// tests; each test opens its own farm file in it.</summary>
+        public sealed class Web : IDisposable
+        {
+            private readonly string root = Path.Combine(Path.GetTempPath(), "lt-web-" + Guid.NewGuid().ToString("N"));
+
+            public Web()
+            {
+                Copy(Path.Combine(Path.GetDirectoryName(HiveFolder()), "sharepoint"), root);
+                string bin = Path.Combine(root, "bin");
+                Directory.CreateDirectory(bin);
+                foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
+                {
+                    string extension = Path.GetExtension(file).ToLowerInvariant();
+                    if (extension == ".dll" || extension == ".exe")
+                        File.Copy(file, Path.Combine(bin, Path.GetFileName(file)), true);
+                }
+                Domain = (WebDomain)System.Web.Hosting.ApplicationHost.CreateApplicationHost(typeof(WebDomain), "/", root);
+            }
+
+            public WebDomain Domain { get; private set; }
+
+            private static void Copy(string from, string to)
+            {
+                Directory.CreateDirectory(to);
+                foreach (string file in Directory.GetFiles(from))
+                    File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+                foreach (string dir in Directory.GetDirectories(from))
+                    if (Path.GetFileName(dir) != "bin")
+                        Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
+            }
+
+            public void Dispose()
+            {
+                try { Directory.Delete(root, true); } catch (IOException) { }
+            }
+        }
+
+        /// <summary>The host's AppHost in the web application's domain, with a farm file opened anew per test.</summary>
+        public class WebDomain : MarshalByRefObject
+        {
+            private readonly AppHost host = new AppHost();
+            private bool started;
+
+            public override object InitializeLifetimeService()
+            {
+                return null;
+            }
+
+            public void Open(string farmPath, string setupPath)
+            {
+                if (!started)
+                {
+                    host.Start(farmPath, setupPath);
+                    started = true;
+                    return;
+                }
+                Environment.SetEnvironmentVariable("SHAREPOINT_FARM", farmPath);
+                Environment.SetEnvironmentVariable("SHAREPOINT_SETUP_PATH", setupPath);
+                SPFarm.Open(farmPath);
+            }
+
+            public ResponseData Process(RequestData request)
+            {
+                return host.Process(request);
+            }
+        }
+    }
+}
