@@ -85,6 +85,7 @@ namespace ElriFen.Tests
             <Field ID='" + title + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>" + contentType + @"
             <Field ID='" + Guid.NewGuid() + @"' Name='Amount0' StaticName='Amount0' DisplayName='Amount' Type='Number'/>
             <Field ID='" + Guid.NewGuid() + @"' Name='Code' StaticName='Code' DisplayName='Code' Type='Text' EnforceUniqueValues='TRUE'/>
+            <Field ID='" + Guid.NewGuid() + @"' Name='Remark' StaticName='Remark' DisplayName='Remark' Type='Note'/>
           </Fields>
           <Items>
             <Item ID='1' UniqueId='" + Guid.NewGuid() + @"'><Value Name='Title'>Kept</Value><Value Name='Code'>TAKEN</Value></Item>
@@ -151,31 +152,77 @@ namespace ElriFen.Tests
             throw new DirectoryNotFoundException("sites/hive");
         }
 
-        /// <summary>Runs one request through the host's web application, and returns what the handler wrote; then the
-        /// farm that the request saved is read again here.</summary>
+        /// <summary>Runs one request of the handler through the host's web application, and returns what it wrote.</summary>
         private string Request(string query, string cookie = null)
         {
+            ResponseData response = Send("GET", HandlerUrl, query, cookie, null);
+            Assert.True(response.Status == 200, Encoding.UTF8.GetString(response.Body));
+            return Encoding.UTF8.GetString(response.Body);
+        }
+
+        /// <summary>One request through the host's web application (ASP.NET in its own domain, as the host serves
+        /// it); the farm that the request saved is then read again here.</summary>
+        private ResponseData Send(string verb, string url, string query, string cookie, string form)
+        {
+            string path = new Uri(url).AbsolutePath;
             var request = new RequestData
             {
-                Verb = "GET",
-                Path = new Uri(HandlerUrl).AbsolutePath,
+                Verb = verb,
+                Path = path,
                 Query = query,
-                RawUrl = new Uri(HandlerUrl).AbsolutePath + "?" + query,
+                RawUrl = path + (string.IsNullOrEmpty(query) ? string.Empty : "?" + query),
                 RemoteAddress = "127.0.0.1",
                 LocalAddress = "127.0.0.1",
                 LocalPort = 80,
                 ServerName = "lt.test",
-                Body = new byte[0],
+                Body = form == null ? new byte[0] : Encoding.UTF8.GetBytes(form),
             };
             request.Headers.Add(new[] { "Host", "lt.test" });
             if (cookie != null)
             {
                 request.Headers.Add(new[] { "Cookie", cookie });
             }
+            if (form != null)
+            {
+                request.Headers.Add(new[] { "Content-Type", "application/x-www-form-urlencoded" });
+                request.Headers.Add(new[] { "Content-Length", request.Body.Length.ToString() });
+            }
             ResponseData response = web.Domain.Process(request);
             SPFarm.Open(farmPath);
-            Assert.True(response.Status == 200, Encoding.UTF8.GetString(response.Body));
-            return Encoding.UTF8.GetString(response.Body);
+            return response;
+        }
+
+        private static string Header(ResponseData response, string name)
+        {
+            string[] header = response.Headers.FirstOrDefault(h => string.Equals(h[0], name, StringComparison.OrdinalIgnoreCase));
+            return header == null ? null : header[1];
+        }
+
+        /// <summary>The name and value of each input of a page's form, by the id that the code-behind gives it.</summary>
+        private static Dictionary<string, string> Inputs(string html)
+        {
+            var inputs = new Dictionary<string, string>();
+            foreach (System.Text.RegularExpressions.Match match in System.Text.RegularExpressions.Regex.Matches(html, "<input[^>]*>"))
+            {
+                string tag = match.Value;
+                string name = Attribute(tag, "name");
+                if (name != null)
+                {
+                    inputs[name] = HttpUtility.HtmlDecode(Attribute(tag, "value") ?? string.Empty);
+                }
+            }
+            return inputs;
+        }
+
+        private static string Attribute(string tag, string name)
+        {
+            System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(tag, "\\b" + name + "=\"([^\"]*)\"");
+            return match.Success ? match.Groups[1].Value : null;
+        }
+
+        private static string NameOf(Dictionary<string, string> inputs, string id)
+        {
+            return inputs.Keys.Single(k => k == id || k.EndsWith("$" + id, StringComparison.Ordinal));
         }
 
         /// <summary>The ribbon's paste: the clipboard cookie names the source site, list, operation and items; the
@@ -323,6 +370,73 @@ namespace ElriFen.Tests
                 Assert.Equal(new[] { "Ann" }, Members(copy));
                 Assert.NotNull(ByTitle(tasks, "Alpha"));
                 Assert.Equal(5, tasks.ItemCount);
+            }
+        }
+
+        [Fact]
+        public void CopyDialogMovesInTheBackgroundWithAManualColumnMappingAndShowsTheProgress()
+        {
+            string dialog = "http://lt.test/_layouts/15/ElriFen.ListTransfer/CopyItem.aspx";
+            string query = "List=" + tasksId + "&RootFolder=&ids=1|3&op=move&IsDlg=1";
+            ResponseData page = Send("GET", dialog, query, null, null);
+            string html = Encoding.UTF8.GetString(page.Body);
+            Assert.True(page.Status == 200, html);
+            Dictionary<string, string> inputs = Inputs(html);
+
+            var form = new Dictionary<string, string>
+            {
+                { "__VIEWSTATE", inputs["__VIEWSTATE"] },
+                { NameOf(inputs, "ProgressIdControl"), inputs[NameOf(inputs, "ProgressIdControl")] },
+                { NameOf(inputs, "SelectTargetType"), "Dropdown" },
+                { NameOf(inputs, "CopyTargetUrl"), "http://lt.test/Lists/Archive" },
+                { NameOf(inputs, "PreserveInfoItemPermission"), "on" },
+                { NameOf(inputs, "PreserveInfoAttach"), "on" },
+                { NameOf(inputs, "ColumnMap"), "ColumnMapManually" },
+                { "columnmappingresult", "Title Title Amount Amount0 Code Remark" },
+                { NameOf(inputs, "ButtonCopy"), inputs[NameOf(inputs, "ButtonCopy")] },
+            };
+            if (inputs.ContainsKey("__VIEWSTATEGENERATOR"))
+                form["__VIEWSTATEGENERATOR"] = inputs["__VIEWSTATEGENERATOR"];
+            string body = string.Join("&", form.Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value)));
+            ResponseData posted = Send("POST", dialog, query, null, body);
+
+            Assert.True(posted.Status == 302, Encoding.UTF8.GetString(posted.Body));
+            Uri progressPage = new Uri(new Uri(dialog), Header(posted, "Location"));
+            Assert.EndsWith("/_layouts/ElriFen.ListTransfer/Progress.aspx", progressPage.AbsolutePath);
+            string progressId = HttpUtility.ParseQueryString(progressPage.Query)["ProgressId"];
+            Assert.Equal(inputs[NameOf(inputs, "ProgressIdControl")], progressId);
+
+            ResponseData progressHtml = Send("GET", progressPage.GetLeftPart(UriPartial.Path), progressPage.Query.TrimStart('?'), null, null);
+            Assert.True(progressHtml.Status == 200, Encoding.UTF8.GetString(progressHtml.Body));
+            Assert.Contains(progressId, Encoding.UTF8.GetString(progressHtml.Body));
+
+            Dictionary<string, object> progress = null;
+            for (int i = 0; i < 100 && (progress == null || !(bool)progress["Complete"]); i++)
+            {
+                System.Threading.Thread.Sleep(100);
+                string answer = Request("Type=Progress&ProgressId=" + progressId);
+                progress = new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(answer);
+            }
+            Assert.True((bool)progress["Complete"]);
+            Assert.Equal(2, progress["TotalUploadFile"]);
+            Assert.Empty((ArrayList)progress["Messages"]);
+
+            using (var site = new SPSite("http://lt.test/"))
+            using (SPWeb spWeb = site.OpenWeb())
+            {
+                SPList archive = List(spWeb, archiveId);
+                SPListItem alpha = ByTitle(archive, "Alpha");
+                Assert.Equal(10.0, Convert.ToDouble(alpha["Amount0"]));
+                Assert.Equal("A1", alpha["Remark"]);
+                Assert.Null(alpha["Code"]);
+                Assert.Equal("alpha notes", Attachment(alpha, "alpha.txt"));
+                Assert.Equal(new[] { "Ann" }, Members(alpha));
+                Assert.Equal("TAKEN", ByTitle(archive, "Gamma")["Remark"]);
+
+                SPList tasks = List(spWeb, tasksId);
+                Assert.Null(ByTitle(tasks, "Alpha"));
+                Assert.Null(ByTitle(tasks, "Gamma"));
+                Assert.NotNull(ByTitle(tasks, "Beta"));
             }
         }
 

@@ -121,9 +121,16 @@ namespace Microsoft.SharePoint
         }
 
         /// <summary>The folder being browsed: the query string's "RootFolder" (server-relative URL).</summary>
+        /// <summary>The folder of the request's RootFolder, else the root folder of the context's list.</summary>
         public string RootFolderUrl
         {
-            get { return http == null ? null : http.Request.QueryString["RootFolder"]; }
+            get
+            {
+                if (http == null)
+                    return null;
+                string folder = http.Request.QueryString["RootFolder"];
+                return string.IsNullOrEmpty(folder) && List != null ? List.RootFolder.ServerRelativeUrl : folder;
+            }
         }
 
         /// <summary>The columns of the context's list.</summary>
