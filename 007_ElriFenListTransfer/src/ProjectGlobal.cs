@@ -1,6 +1,6 @@
 using System;
 using Microsoft.SharePoint;
-using ElriFen.ListTransfer.Logging;
+using ElriFen.SharePoint.Logging;
 using Microsoft.SharePoint.Administration;
 using System.Collections.Generic;
 using ElriFen.ListTransfer.Resource;
@@ -87,7 +87,7 @@ namespace ElriFen.ListTransfer
             {
                 if (productLogger == null)
                 {
-                    productLogger = TraceUtility.GetInstance("List Transfer", TraceSeverity.Verbose);
+                    productLogger = TraceUtility.GetInstance("List Transfer", TraceProvider.TraceSeverity.Verbose);
                 }
                 return productLogger;
             }

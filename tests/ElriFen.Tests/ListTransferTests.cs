@@ -25,6 +25,7 @@ namespace ElriFen.Tests
 
         private readonly string farmPath = Path.Combine(Path.GetTempPath(), "lt-farm-" + Guid.NewGuid().ToString("N") + ".xml");
         private readonly string setupPathBefore = Environment.GetEnvironmentVariable("SHAREPOINT_SETUP_PATH");
+        private readonly string logFolder = Path.Combine(Path.GetTempPath(), "lt-logs-" + Guid.NewGuid().ToString("N"));
         private readonly Guid tasksId = Guid.NewGuid();
         private readonly Guid archiveId = Guid.NewGuid();
         private readonly Guid docsId = Guid.NewGuid();
@@ -44,7 +45,7 @@ namespace ElriFen.Tests
                 + Field(SPBuiltInFieldId.Created_x0020_By, "Created_x0020_By", "Text", "Document Created By")
                 + Field(SPBuiltInFieldId.Modified_x0020_By, "Modified_x0020_By", "Text", "Document Modified By")
                 + Field(SPBuiltInFieldId._CheckinComment, "_CheckinComment", "Lookup", "Check In Comment");
-            File.WriteAllText(farmPath, @"<Farm Id='" + Guid.NewGuid() + @"' DefaultUser='CONTOSO\admin'>
+            File.WriteAllText(farmPath, @"<Farm Id='" + Guid.NewGuid() + @"' DefaultUser='CONTOSO\admin' LogLocation='" + logFolder + @"'>
   <WebApplication Id='" + Guid.NewGuid() + @"' Name='SharePoint' Url='http://lt.test/'>
     <Site Id='" + Guid.NewGuid() + @"' Url='/'>
       <Users>
@@ -126,6 +127,8 @@ namespace ElriFen.Tests
         {
             Environment.SetEnvironmentVariable("SHAREPOINT_SETUP_PATH", setupPathBefore);
             File.Delete(farmPath);
+            if (Directory.Exists(logFolder))
+                Directory.Delete(logFolder, true);
         }
 
         private static string Field(Guid id, string name, string type, string title)
@@ -438,6 +441,30 @@ namespace ElriFen.Tests
                 Assert.Null(ByTitle(tasks, "Gamma"));
                 Assert.NotNull(ByTitle(tasks, "Beta"));
             }
+        }
+
+        [Fact]
+        public void WithTheLogOnATransferIsTracedToTheFarmLog()
+        {
+            using (var site = new SPSite("http://lt.test/"))
+            using (SPWeb spWeb = site.OpenWeb())
+            {
+                ListTransferSettingsManager.Current.Save(new ListTransferSettings { EnableLog = true }, spWeb.ID, site.ID);
+            }
+            web.Domain.Open(farmPath, HiveFolder());
+
+            Paste(tasksId, "Move", "2|4", archiveId);
+
+            string[] lines = Directory.GetFiles(logFolder, "*.log").SelectMany(File.ReadAllLines).ToArray();
+            Assert.Contains(lines, l => l.Contains("moved 2 item(s) from 'http://lt.test/Lists/Tasks' to '/Lists/Archive'."));
+        }
+
+        [Fact]
+        public void WithoutTheLogNothingIsTraced()
+        {
+            Paste(tasksId, "Copy", "2", archiveId);
+
+            Assert.False(Directory.Exists(logFolder) && Directory.GetFiles(logFolder, "*.log").SelectMany(File.ReadAllLines).Any(l => l.Contains("copied")));
         }
 
         [Fact]
