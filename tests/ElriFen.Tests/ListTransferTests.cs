@@ -468,6 +468,43 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void ColumnMappingServiceOffersTheTargetColumnsEachSourceColumnCanFillAndMapsByTitle()
+        {
+            string answer = Request("Type=ColumnMapping&SourceList=" + tasksId + "&targetList=" + HttpUtility.UrlEncode("http://lt.test/Lists/Archive"));
+
+            var result = new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(answer);
+            var targets = (Dictionary<string, object>)result["TargetFields"];
+            Func<string, string[]> offered = source => ((ArrayList)targets[source]).Cast<Dictionary<string, object>>()
+                .Select(c => (string)c["InternalName"]).Where(n => n != Guid.Empty.ToString()).OrderBy(n => n).ToArray();
+            // A number goes into numbers and text; text into text and notes; hidden and read-only columns are offered for none.
+            Assert.Equal(new[] { "Amount0", "Code", "Remark", "Title" }, offered("Amount"));
+            Assert.Equal(new[] { "Code", "Remark", "Title" }, offered("Code"));
+            Assert.False(targets.ContainsKey("ContentTypeId"));
+
+            var defaults = ((ArrayList)result["DefaultColumnMapping"]).Cast<Dictionary<string, object>>()
+                .ToDictionary(m => (string)m["SourceInternalName"], m => (string)m["TargetInternalName"]);
+            Assert.Equal("Amount0", defaults["Amount"]);
+            Assert.Equal("Code", defaults["Code"]);
+            Assert.Equal("Title", defaults["Title"]);
+            Assert.Equal(true, result["InSameSite"]);
+        }
+
+        [Fact]
+        public void UrlCheckAcceptsAnotherListAndRefusesTheSourceFolderItself()
+        {
+            string source = "&SourceList=" + tasksId + "&RootFolder=";
+            var other = new JavaScriptSerializer().Deserialize<Dictionary<string, string>>(
+                Request("Type=CheckUrl&url=" + HttpUtility.UrlEncode("http://lt.test/Lists/Archive") + source));
+            Assert.Equal("success", other["status"]);
+            Assert.Equal("true", other["samesite"]);
+
+            var same = new JavaScriptSerializer().Deserialize<Dictionary<string, string>>(
+                Request("Type=CheckUrl&url=" + HttpUtility.UrlEncode("http://lt.test/Lists/Tasks") + source));
+            Assert.Equal("error", same["status"]);
+            Assert.Equal("Target folder can not be current folder.", same["message"]);
+        }
+
+        [Fact]
         public void SettingsOfTheWebDecideWhetherAPasteKeepsAttachmentsAndPermissions()
         {
             using (var site = new SPSite("http://lt.test/"))
