@@ -1,5 +1,6 @@
 using System;
 using Microsoft.SharePoint;
+using ElriFen.License;
 using ElriFen.SharePoint.Logging;
 using Microsoft.SharePoint.Administration;
 using System.Collections.Generic;
@@ -11,7 +12,7 @@ namespace ElriFen.ListTransfer
     /// Product constants, supported list templates, logging and licence setup shared by the whole
     /// feature.
     /// </summary>
-    internal partial class ProjectGlobal
+    internal class ProjectGlobal
     {
 
 
@@ -91,6 +92,21 @@ namespace ElriFen.ListTransfer
                 }
                 return productLogger;
             }
+        }
+
+        public static LicenseUtilityEx GetLicenseUtil(SPWeb web)
+        {
+            return new LicenseUtilityEx(web)
+            {
+                FeatureId = FeatureId,
+                ProjectName = ProjectName,
+                ProductKey = ProductKey,
+                BuyNowUrl = BuyNowUrl,
+                ProductName = Resource.ElriFenListTransferRes.FeatureTitle,
+                RelatedToUserAmount = true,
+                ProductVersion = new Version(BuildVersion),
+                MajorVersionReleaseDate = new DateTime(2011, 9, 23)
+            };
         }
 
         /// <summary>
