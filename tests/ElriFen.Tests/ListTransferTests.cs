@@ -27,6 +27,7 @@ namespace ElriFen.Tests
         private readonly string setupPathBefore = Environment.GetEnvironmentVariable("SHAREPOINT_SETUP_PATH");
         private readonly string logFolder = Path.Combine(Path.GetTempPath(), "lt-logs-" + Guid.NewGuid().ToString("N"));
         private readonly Guid tasksId = Guid.NewGuid();
+        private readonly Guid tasksViewId = Guid.NewGuid();
         private readonly Guid archiveId = Guid.NewGuid();
         private readonly Guid docsId = Guid.NewGuid();
         private readonly Guid oldDocsId = Guid.NewGuid();
@@ -59,8 +60,14 @@ namespace ElriFen.Tests
           <Fields>
             <Field ID='" + title + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>" + contentType + @"
             <Field ID='" + Guid.NewGuid() + @"' Name='Amount' StaticName='Amount' DisplayName='Amount' Type='Number'/>
-            <Field ID='" + Guid.NewGuid() + @"' Name='Code' StaticName='Code' DisplayName='Code' Type='Text'/>
+            <Field ID='" + Guid.NewGuid() + @"' Name='Code' StaticName='Code' DisplayName='Code' Type='Text'/>" + Field(SPBuiltInFieldId.ID, "ID", "Counter", "ID")
+                + Field(SPBuiltInFieldId.DocIcon, "DocIcon", "Computed", "Type") + Field(new Guid("105f76ce-724a-4bba-aece-f81f2fce58f5"), "ServerUrl", "Computed", "URL Path") + @"
           </Fields>
+          <Views>
+            <View ID='" + tasksViewId.ToString("B") + @"' DisplayName='All Items' Url='Lists/Tasks/AllItems.aspx' DefaultView='TRUE' Type='HTML'>
+              <ViewFields><FieldRef Name='Title'/><FieldRef Name='Amount'/></ViewFields><Query></Query><RowLimit Paged='TRUE'>3</RowLimit>
+            </View>
+          </Views>
           <Items>
             <Item ID='1' UniqueId='" + Guid.NewGuid() + @"'>
               <Value Name='Title'>Alpha</Value><Value Name='Amount'>10</Value><Value Name='Code'>A1</Value><Value Name='_UIVersionString'>2.0</Value>
@@ -502,6 +509,39 @@ namespace ElriFen.Tests
                 Request("Type=CheckUrl&url=" + HttpUtility.UrlEncode("http://lt.test/Lists/Tasks") + source));
             Assert.Equal("error", same["status"]);
             Assert.Equal("Target folder can not be current folder.", same["message"]);
+        }
+
+        [Fact]
+        public void ItemPickerPagesThroughTheViewAndPassesTheChosenItemsToTheCopyDialog()
+        {
+            string picker = "http://lt.test/_layouts/15/ElriFen.ListTransfer/SelectItem.aspx";
+            string query = "List=" + tasksId + "&View=" + tasksViewId + "&op=copy&isdlg=1";
+            ResponseData first = Send("GET", picker, query, null, null);
+            string html = Encoding.UTF8.GetString(first.Body);
+            Assert.True(first.Status == 200, html);
+            Assert.Contains("Alpha", html);
+            Assert.Contains("Gamma", html);
+            Assert.DoesNotContain("Delta", html);
+            Assert.Contains("page=1", html);
+
+            ResponseData second = Send("GET", picker, query + "&page=1", null, null);
+            Assert.Contains("Delta", Encoding.UTF8.GetString(second.Body));
+
+            Dictionary<string, string> inputs = Inputs(html);
+            var form = new Dictionary<string, string>
+            {
+                { "__VIEWSTATE", inputs["__VIEWSTATE"] },
+                { "SelectedItems", "1|3" },
+                { NameOf(inputs, "ButtonNext"), inputs[NameOf(inputs, "ButtonNext")] },
+            };
+            if (inputs.ContainsKey("__VIEWSTATEGENERATOR"))
+                form["__VIEWSTATEGENERATOR"] = inputs["__VIEWSTATEGENERATOR"];
+            ResponseData next = Send("POST", picker, query, null, string.Join("&", form.Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value))));
+
+            Assert.True(next.Status == 302, Encoding.UTF8.GetString(next.Body));
+            string location = Header(next, "Location");
+            Assert.Contains("/_layouts/ElriFen.ListTransfer/CopyItem.aspx?List=" + tasksId, location);
+            Assert.Contains("ids=1|3&op=copy", HttpUtility.UrlDecode(location));
         }
 
         [Fact]
