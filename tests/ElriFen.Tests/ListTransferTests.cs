@@ -544,6 +544,51 @@ namespace ElriFen.Tests
             Assert.Contains("ids=1|3&op=copy", HttpUtility.UrlDecode(location));
         }
 
+        /// <summary>A list page as SharePoint's master page makes it: the page's ribbon, and List Transfer's ActionControl in
+        /// the page head (the AdditionalPageHead delegate control).</summary>
+        private string ListPage(Guid list)
+        {
+            string folder = Path.Combine(web.Root, "Lists", "Tasks");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "AllItems.aspx"), @"<%@ Page Language=""C#"" %>
+<%@ Register TagPrefix=""SharePoint"" Namespace=""Microsoft.SharePoint.WebControls"" Assembly=""Microsoft.SharePoint"" %>
+<%@ Register TagPrefix=""ListTransfer"" Namespace=""ElriFen.ListTransfer.WebControls"" Assembly=""ElriFen"" %>
+<html><head runat=""server""><ListTransfer:ActionControl ID=""ListTransferActions"" runat=""server"" /></head>
+<body><form runat=""server""><SharePoint:SPRibbon ID=""Ribbon"" runat=""server"" /></form></body></html>");
+            ResponseData page = Send("GET", "http://lt.test/Lists/Tasks/AllItems.aspx", "List=" + list, null, null);
+            string html = Encoding.UTF8.GetString(page.Body);
+            Assert.True(page.Status == 200, html);
+            return html;
+        }
+
+        [Fact]
+        public void RibbonOffersCopyMoveAndDuplicateAndTellsItsScriptTheLicenceHoldsInTheTrial()
+        {
+            string html = ListPage(tasksId);
+
+            Assert.Contains("Ribbon.Items.SPBListTransfer.CopyCommand", html);
+            Assert.Contains("Ribbon.Items.SPBListTransfer.MoveCommand", html);
+            Assert.Contains("Ribbon.Items.SPBListTransfer.DuplicateCommand", html);
+            Assert.Contains("ElriFen.ListTransfer/actions.js", html);
+            Assert.Contains("\"licenseValid\":\"True\"", html);
+        }
+
+        [Fact]
+        public void AfterTheTrialTheRibbonsScriptIsToldTheLicenceNoLongerHolds()
+        {
+            Guid featureId = new Guid("6928B71F-528D-4e78-B922-00D1EBA8DA29");
+            ListPage(tasksId);
+            ElriFen.License.FeatureLicenseCollection farmData = ElriFen.License.FeatureLicenseManager.GetLicenseCollectionFromFarm(featureId);
+            farmData.ProductInstallationDate = DateTime.Today.AddDays(-31);
+            farmData.SaveToFarm();
+            web.Domain.Open(farmPath, HiveFolder());
+
+            string html = ListPage(tasksId);
+
+            Assert.Contains("\"licenseValid\":\"False\"", html);
+            Assert.Contains("Ribbon.Items.SPBListTransfer.CopyCommand", html);
+        }
+
         [Fact]
         public void SettingsOfTheWebDecideWhetherAPasteKeepsAttachmentsAndPermissions()
         {
@@ -588,6 +633,8 @@ namespace ElriFen.Tests
             }
 
             public WebDomain Domain { get; private set; }
+
+            public string Root { get { return root; } }
 
             private static void Copy(string from, string to)
             {
