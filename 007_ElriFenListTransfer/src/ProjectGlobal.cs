@@ -1,7 +1,7 @@
 using System;
 using Microsoft.SharePoint;
 using ElriFen.License;
-using ElriFen.SharePoint.Logging;
+using ElriFen.ListTransfer.Logging;
 using Microsoft.SharePoint.Administration;
 using System.Collections.Generic;
 using ElriFen.ListTransfer.Resource;
@@ -88,7 +88,7 @@ namespace ElriFen.ListTransfer
             {
                 if (productLogger == null)
                 {
-                    productLogger = TraceUtility.GetInstance("List Transfer", TraceProvider.TraceSeverity.Verbose);
+                    productLogger = TraceUtility.GetInstance("List Transfer", TraceSeverity.Verbose);
                 }
                 return productLogger;
             }
