@@ -590,6 +590,22 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void SiteTreeShowsTheWebsListsAsTargetsOnItsPageAndThroughTheService()
+        {
+            string tree = Request("Type=Web&SourceList=" + tasksId + "&url=" + HttpUtility.UrlEncode("http://lt.test/Lists/Tasks"));
+            var nodes = new JavaScriptSerializer().Deserialize<List<Dictionary<string, object>>>(tree);
+            string[] texts = nodes.Select(n => (string)n["Text"]).ToArray();
+            Assert.Contains("Archive", texts);
+            Assert.DoesNotContain("Docs", texts);
+
+            ResponseData page = Send("GET", "http://lt.test/_layouts/15/ElriFen.ListTransfer/SiteTreePage.aspx", "List=" + tasksId, null, null);
+            string html = Encoding.UTF8.GetString(page.Body);
+            Assert.True(page.Status == 200, html);
+            Assert.Contains("SPBListTransferContext_SiteTreePage_Var", html);
+            Assert.Contains("Archive", html);
+        }
+
+        [Fact]
         public void SettingsOfTheWebDecideWhetherAPasteKeepsAttachmentsAndPermissions()
         {
             using (var site = new SPSite("http://lt.test/"))
