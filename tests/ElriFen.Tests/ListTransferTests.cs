@@ -15,9 +15,11 @@ using Xunit;
 
 namespace ElriFen.Tests
 {
-    /// <summary>007 List Transfer through its handler (_layouts/15/ElriFen.ListTransfer/ListTransferHandler.ashx), as
-    /// the ribbon's paste and duplicate commands call it, on a farm that the test writes: items with attachments, a
-    /// column mapped by title onto another internal name, unique permissions and versions.</summary>
+    /// <summary>007 List Transfer served by the host's web application, as its users reach it: the handler
+    /// (_layouts/15/ElriFen.ListTransfer/ListTransferHandler.ashx) that the ribbon's paste and duplicate and the pages
+    /// call, the copy dialog, progress page, item picker and site tree, and the ribbon on a list page; on a farm that
+    /// the test writes: items with attachments, a column mapped onto another internal name, unique permissions,
+    /// a document with versions.</summary>
     public class ListTransferTests : IDisposable, IClassFixture<ListTransferTests.Web>
     {
         private const string ContributeId = "1073741827";
