@@ -573,6 +573,10 @@ namespace ElriFen.Tests
             Assert.Contains("Ribbon.Items.SPBListTransfer.DuplicateCommand", html);
             Assert.Contains("ElriFen.ListTransfer/actions.js", html);
             Assert.Contains("\"licenseValid\":\"True\"", html);
+
+            ResponseData script = Send("GET", "http://lt.test/_layouts/15/ElriFen.ListTransfer/actions.js", string.Empty, null, null);
+            Assert.Equal(200, script.Status);
+            Assert.Contains("ElriFen_ListTransfer_Ribbon", Encoding.UTF8.GetString(script.Body));
         }
 
         [Fact]
