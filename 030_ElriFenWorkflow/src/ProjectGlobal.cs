@@ -7,11 +7,9 @@ using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
 using Microsoft.SharePoint.Utilities;
 
-using ElriFen.License;
-
 namespace ElriFen.Workflow
 {
-    public class ProjectGlobal
+    public partial class ProjectGlobal
     {
         public static readonly Guid FeatureId = new Guid("DE0CAC6F-747C-4E93-9D62-BEFC8A1AABB2");
         private static readonly string ProductKey = "ElriFen_WorkflowBoost";
@@ -64,27 +62,6 @@ namespace ElriFen.Workflow
             // query string.
             string url = SPHttpUtility.UrlKeyValueEncode(SPHttpUtility.UrlKeyValueEncode(SPAlternateUrl.ContextUri.ToString()));
             SPUtility.Redirect("AccessDenied.aspx", SPRedirectFlags.CheckUrl | SPRedirectFlags.UseSource | SPRedirectFlags.RelativeToLayoutsPage, HttpContext.Current, string.Format("Source={0}", url));
-        }
-
-        /// <summary>
-        /// Returns a new license object for the current web on each call; it needs a SharePoint
-        /// context.
-        /// </summary>
-        public static LicenseUtilityEx GetProductLicense()
-        {
-            LicenseUtilityEx license = null;
-            license = new LicenseUtilityEx(SPContext.Current.Web);
-            license.FeatureId = FeatureId;
-            license.ProjectName = ProjectName;
-            license.ProductKey = ProductKey;
-            license.BuyNowUrl = BuyNowUrl;
-
-            license.ProductName = ResourceManager.Common.GetText(ResourceKey.FeatureTitle);
-            license.RelatedToUserAmount = true;
-            license.ProductVersion = new Version("1.4.1008.0");
-            license.MajorVersionReleaseDate = new DateTime(2011, 7, 7);
-
-            return license;
         }
 
         public static System.Web.UI.Control FindMainPlaceHolder(System.Web.UI.MasterPage master)

@@ -27,6 +27,65 @@ namespace ElriFen.SharePoint.WebControls
             this.ContentType = contentType;
         }
 
+        /// <summary>Column values are written through a ColumnPickerItemFormater with these key words.</summary>
+        public ColumnHandler(SPList list, SPContentType contentType, KeyWords keyWords)
+            : this(list, contentType)
+        {
+            this.KeyWords = keyWords;
+        }
+
+        public KeyWords KeyWords { get; set; }
+
+        /// <summary>The usable columns, their text and value written by the formatter.</summary>
+        public List<PickerItem> GetColumnList(PickerItemFormater formater)
+        {
+            List<PickerItem> itemList = new List<PickerItem>();
+            foreach (SPField field in GetOfferedFields())
+            {
+                PickerItem item = new PickerItem();
+                item.Text = string.Format("{0} ({1})", formater.FormatText(field.Title), FieldNode.GetFieldTypeDisplayName(field));
+                item.Value = formater.FormatValue(field.Title);
+                itemList.Add(item);
+            }
+            return itemList;
+        }
+
+        /// <summary>The usable columns whose expression type is that of filterField (all of them when it is null).</summary>
+        public List<PickerItem> GetColumnListByFilterField(SPField filterField)
+        {
+            List<PickerItem> itemList = new List<PickerItem>();
+            PickerItemFormater formater = new ColumnPickerItemFormater("", this.KeyWords);
+            foreach (SPField field in GetOfferedFields())
+            {
+                if (filterField == null || FieldNode.GetFieldType(field) == FieldNode.GetFieldType(filterField))
+                {
+                    PickerItem item = new PickerItem();
+                    item.Text = string.Format("{0} ({1})", field.Title, FieldNode.GetFieldTypeDisplayName(field));
+                    item.Value = this.KeyWords == null ? FieldNode.GetFieldNodeText(field) : formater.FormatValue(field.Title);
+                    itemList.Add(item);
+                }
+            }
+            return itemList;
+        }
+
+        private List<SPField> GetOfferedFields()
+        {
+            List<SPField> offered = new List<SPField>();
+            if (this.List == null)
+            {
+                return offered;
+            }
+            SPFieldCollection contentTypeFields = this.ContentType == null ? null : this.ContentType.Fields;
+            foreach (SPField field in this.List.Fields)
+            {
+                if ((contentTypeFields == null || contentTypeFields.ContainsField(field.InternalName) || FieldUtility.IsListCommonField(field)) && FieldUtility.IsNormalField(field))
+                {
+                    offered.Add(field);
+                }
+            }
+            return offered;
+        }
+
         #region pickers
 
         /// <summary>

@@ -6,9 +6,9 @@ using System.Workflow.ComponentModel;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Workflow;
 using ElriFen.Workflow.Model;
-using ElriFen.Workflow.Model.Actions;
 using ElriFen.Workflow.Runtime;
 using ElriFen.Workflow.Model.Activities;
+using Activity = System.Workflow.ComponentModel.Activity;
 
 namespace ElriFen.Workflow.Adapter
 {

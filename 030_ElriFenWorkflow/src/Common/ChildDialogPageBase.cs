@@ -7,7 +7,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using ElriFen.SharePoint;
 using ElriFen.License;
-using ElriFen.Common.Utility;
 using ElriFen.Workflow.Controls;
 
 namespace ElriFen.Workflow.Common

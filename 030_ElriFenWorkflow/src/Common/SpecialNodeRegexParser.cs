@@ -4,7 +4,6 @@ using ElriFen.SharePoint.WebControls;
 using Microsoft.SharePoint.Workflow;
 using ElriFen.Workflow.Model.Activities;
 using Condition = ElriFen.SharePoint.WebControls.Condition;
-using ElriFen.SharePoint.WebControls.Extension;
 
 namespace ElriFen.Workflow.Common
 {

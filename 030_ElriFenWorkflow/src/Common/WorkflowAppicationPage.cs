@@ -1,6 +1,5 @@
 using Microsoft.SharePoint;
 using ElriFen.SharePoint;
-using ElriFen.SharePoint.Extension;
 
 namespace ElriFen.Workflow.Common
 {

@@ -1,6 +1,5 @@
 using ElriFen.SharePoint.Security;
 using ElriFen.SharePoint;
-using ElriFen.Workflow.Activities;
 using ElriFen.Workflow.Model;
 using System;
 using System.Collections;

@@ -3,9 +3,9 @@ using System.Text;
 using System.Web;
 using System.Web.UI;
 using System.Collections.Generic;
-using ProjectGlobal=ElriFen.Workflow.Locale.Global;
+using ProjectGlobal = ElriFen.Workflow.ProjectGlobal;
 using System.Web.UI.WebControls;
-using ElriFen.Common.Xml;
+using ElriFen.Util.Xml;
 using ElriFen.Workflow.Controls.Data;
 
 namespace ElriFen.Workflow.Controls

@@ -9,7 +9,6 @@ using System.Workflow.Runtime;
 using Microsoft.SharePoint;
 using System.Xml.Serialization;
 using Microsoft.SharePoint.WebControls;
-using ElriFen.Common.Extension;
 using ElriFen.Web;
 using ElriFen.Workflow.Model;
 using ElriFen.Workflow.Common;

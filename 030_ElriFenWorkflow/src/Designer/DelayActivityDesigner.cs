@@ -1,4 +1,3 @@
-using ElriFen.License;
 using ElriFen.Workflow.ActivityTemplate;
 using System.Web;
 using System.Web.UI;

@@ -1,9 +1,6 @@
 using System.Web.UI;
 using ElriFen.Workflow.Model;
 using ElriFen.Workflow.Common;
-using ElriFen.Workflow.Activities.Data.Filter;
-using ElriFen.Workflow.Activities.Data;
-using ElriFen.Workflow.Activities.Data.Filter.FragmentTypeDesigners;
 
 namespace ElriFen.Workflow.Designer
 {

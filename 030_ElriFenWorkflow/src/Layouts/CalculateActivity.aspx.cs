@@ -9,8 +9,6 @@ using ElriFen.Workflow.Common;
 using ElriFen.Workflow.Controls;
 using ElriFen.Workflow.Designer;
 using ElriFen.Workflow.Model;
-using ElriFen.Workflow.Common.Utilities;
-using ElriFen.Workflow.Common.Deployment;
 
 namespace ElriFen.Workflow.Layouts
 {

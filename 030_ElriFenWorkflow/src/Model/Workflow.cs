@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Workflow.ComponentModel;
 
-using ElriFen.SharePoint.WebControls.Workflow;
 using ElriFen.SharePoint.WebControls;
 using ElriFen.Workflow.Common;
 

@@ -16,6 +16,7 @@ using ElriFen.Workflow.Model;
 using ElriFen.Workflow.Common;
 using ElriFen.Workflow.Adapter;
 using ElriFen.Workflow.Runtime.Activities;
+using Activity = System.Workflow.ComponentModel.Activity;
 
 namespace ElriFen.Workflow.Runtime
 {

@@ -5,7 +5,6 @@ using ElriFen.SharePoint.WebControls;
 using System.Web;
 using Microsoft.SharePoint;
 using ElriFen.SharePoint;
-using ElriFen.Workflow.Stuff.Data;
 
 namespace ElriFen.Workflow.Controls.Data
 {

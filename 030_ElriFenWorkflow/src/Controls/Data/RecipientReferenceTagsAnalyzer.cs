@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ElriFen.Workflow.Activities;
 using ElriFen.SharePoint;
 using Microsoft.SharePoint;
 using ElriFen.SharePoint.WebControls;

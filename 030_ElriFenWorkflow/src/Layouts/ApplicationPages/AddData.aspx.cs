@@ -13,7 +13,6 @@ using Microsoft.SharePoint;
 using ElriFen.SharePoint.WebControls;
 using ElriFen.Workflow.Designer;
 using ElriFen.Workflow.Model;
-using ElriFen.Workflow.Controls.Variables;
 
 namespace ElriFen.Workflow.Layouts.ApplicationPages
 {

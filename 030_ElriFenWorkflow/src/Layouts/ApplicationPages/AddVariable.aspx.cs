@@ -7,7 +7,6 @@ using System.Web;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.WebControls;
 using ElriFen.SharePoint;
-using ElriFen.SharePoint.Utilities;
 using ElriFen.SharePoint.WebControls;
 using ElriFen.Workflow.Designer;
 using System.Web.UI.HtmlControls;

@@ -15,7 +15,6 @@ using Microsoft.SharePoint.Administration;
 using ElriFen.Workflow.Model.Activities;
 using ElriFen.SharePoint.WebControls;
 using ElriFen.SharePoint;
-using ElriFen.SharePoint.Components;
 using ElriFen.SharePoint.ExpressionParser;
 
 

@@ -3,7 +3,6 @@ using System.Web.UI.WebControls;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.WebControls;
 using ElriFen.Workflow.Common;
-using ElriFen.Workflow.Stuff;
 using ElriFen.Workflow.Model;
 using ElriFen.License;
 using ElriFen.Workflow.Designer;

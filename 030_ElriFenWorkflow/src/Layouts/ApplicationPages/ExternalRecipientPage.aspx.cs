@@ -8,7 +8,7 @@ using ElriFen.License;
 using ElriFen.SharePoint.WebControls;
 using ElriFen.Workflow.Common;
 using ElriFen.Workflow.Controls.Data;
-using ElriFen.Common.Xml;
+using ElriFen.Util.Xml;
 using ElriFen.Workflow.Designer;
 using Microsoft.SharePoint.Workflow;
 using ElriFen.SharePoint.ExpressionParser;

@@ -5,7 +5,6 @@ using System.Text;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.WebControls;
 using Microsoft.SharePoint.Workflow;
-using ElriFen.Common.Constants.SPB;
 using ElriFen.SharePoint.ExpressionParser;
 using ElriFen.SharePoint.WebControls;
 using ElriFen.Workflow.Common;

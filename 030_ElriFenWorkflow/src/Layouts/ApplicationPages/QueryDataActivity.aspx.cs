@@ -1,7 +1,6 @@
 using ElriFen.SharePoint.Security;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
-using ProjectGlobal.ResourceManager;
 using ElriFen.License;
 using ElriFen.SharePoint;
 using ElriFen.SharePoint.WebControls;

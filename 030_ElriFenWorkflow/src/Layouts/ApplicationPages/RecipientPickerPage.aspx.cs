@@ -10,14 +10,13 @@ using Microsoft.SharePoint;
 using Microsoft.SharePoint.WebControls;
 using ElriFen.Workflow.Designer;
 using ElriFen.SharePoint.WebControls;
-using ElriFen.Common.Xml;
+using ElriFen.Util.Xml;
 using System.Text;
 using ElriFen.SharePoint;
 using System.Text.RegularExpressions;
 using ElriFen.Workflow.Controls.Data;
 using System.Collections;
 using ElriFen.Workflow.Controls;
-using ProjectGlobal.ResourceManager;
 
 namespace ElriFen.Workflow.Layouts.ApplicationPages
 {

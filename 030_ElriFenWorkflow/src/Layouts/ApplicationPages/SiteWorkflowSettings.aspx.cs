@@ -5,7 +5,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Microsoft.SharePoint;
 using ElriFen.Common;
-using ElriFen.Common.Data;
 using ElriFen.License;
 using ElriFen.SharePoint;
 using ElriFen.SharePoint.WebControls;

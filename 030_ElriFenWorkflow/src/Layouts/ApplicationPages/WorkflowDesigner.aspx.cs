@@ -17,15 +17,9 @@ using System.Text;
 using ElriFen.SharePoint;
 using System.Text.RegularExpressions;
 using ElriFen.Workflow.Common;
-using ElriFen.Workflow.Stuff;
 using ElriFen.Workflow.Model;
-using ElriFen.Workflow.Activities.Data;
-using ElriFen.Workflow.Activities.Data.Filter;
-using ElriFen.Workflow.Activities.Localization;
 using ElriFen.License;
-using ElriFen.Workflow.Stuff.Data.Fields;
 using ElriFen.Workflow.Designer;
-using ElriFen.Common.Logging;
 
 namespace ElriFen.Workflow.Layouts.ApplicationPages
 {

@@ -1,4 +1,3 @@
-using ElriFen.Workflow.Model.ActivitiesData;
 using ElriFen.SharePoint;
 
 namespace ElriFen.Workflow.Model.Activities

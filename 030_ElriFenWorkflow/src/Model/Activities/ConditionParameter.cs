@@ -8,7 +8,6 @@ using ElriFen.Workflow.Model;
 using ElriFen.Workflow.Runtime;
 using ElriFen.Workflow.Runtime.Activities;
 using ElriFen.SharePoint.WebControls;
-using ElriFen.SharePoint.Conditions;
 
 namespace ElriFen.Workflow.Model.Activities
 {

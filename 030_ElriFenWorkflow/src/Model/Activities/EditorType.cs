@@ -1,17 +1,13 @@
 using Microsoft.SharePoint.WorkflowActions;
 using System.Workflow.ComponentModel;
-using ElriFen.Workflow.Model.ActivitiesData;
 using ElriFen.SharePoint.WebControls;
 using Microsoft.SharePoint.Workflow;
 using Microsoft.SharePoint;
 using ElriFen.SharePoint;
-using ElriFen.Workflow.Model.Actions;
 using ElriFen.Workflow.Common;
 using ElriFen.Workflow.Designer;
 using ElriFen.SharePoint.ExpressionParser;
-using ElriFen.Common.Caching;
 using ElriFen.Workflow.Runtime;
-using ElriFen.Workflow.Model.Runtime;
 using System.Workflow.Activities;
 using Microsoft.SharePoint.Taxonomy;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Workflow.ComponentModel;
 using System.Workflow.ComponentModel.Design;
+using System.Workflow.ComponentModel.Compiler;
 using Microsoft.SharePoint.WorkflowActions;
 
 namespace ElriFen.Workflow.Runtime.Activities

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using ElriFen.Workflow.Controls.Activities;
 using System.Workflow.ComponentModel;
 using Microsoft.SharePoint.Workflow;
 using Microsoft.Office.Workflow.Utility;

@@ -9,7 +9,6 @@ using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.WebControls;
 using ElriFen.License;
-using ElriFen.Workflow.Common.Utilities;
 using ElriFen.Workflow.Designer;
 using System.Web.UI.HtmlControls;
 using System.Web.Caching;
