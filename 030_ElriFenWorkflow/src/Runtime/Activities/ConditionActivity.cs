@@ -7,6 +7,7 @@ using ElriFen.SharePoint.ExpressionParser;
 using ElriFen.SharePoint.WebControls;
 using ElriFen.Workflow.Common;
 using System.Workflow.ComponentModel;
+using Activity = System.Workflow.ComponentModel.Activity;
 using System.Workflow.Runtime;
 using System.Diagnostics;
 

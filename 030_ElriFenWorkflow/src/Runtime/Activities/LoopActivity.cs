@@ -1,5 +1,6 @@
 using System;
 using System.Workflow.ComponentModel;
+using Activity = System.Workflow.ComponentModel.Activity;
 using System.Workflow.ComponentModel.Design;
 using System.ComponentModel;
 using System.ComponentModel.Design;
