@@ -20,6 +20,7 @@ namespace ElriFen.Workflow.Common
             Define("Branch", "Branch", "ElriFen.Workflow.Adapter.BranchActivityAdapter", "Flow", 3, "Conditional.png", false),
             Define("Delay", "Delay", "ElriFen.Workflow.Adapter.DelayActivityAdapter", "Flow", 4, "Delay.png"),
             Define("Approval", "Approval", "ElriFen.Workflow.Adapter.ApprovalActivityAdapter", "Tasks", 1, "Approval.png"),
+            Define("SendEmail", "Send E-mail", "ElriFen.Workflow.Adapter.SendEmailActivityAdapter", "Tasks", 2, "Email.png"),
         };
 
         public static List<Activity> ActivityDefinitions

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -14,10 +14,11 @@ using ElriFen.Workflow.Common;
 using ElriFen.Workflow.Designer;
 using ElriFen.Workflow.Model;
 using ElriFen.Workflow.Runtime;
+using Activity = ElriFen.Workflow.Model.Activity;
 
 namespace ElriFen.Workflow.Layouts.ApplicationPages
 {
-    public class AjaxHandler : LayoutsPageBase
+    public partial class AjaxHandler : LayoutsPageBase
     {
         private class ResourceKey
         {
@@ -38,7 +39,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 ReturnValue validatePermissionObject = ValidatePermission(listId);
                 bool hasPermission = (bool) validatePermissionObject.result;
                 if (String.Equals(method, "GetResourceByName", StringComparison.CurrentCultureIgnoreCase) || String.Equals
-                    (method, "Check_Int32", StringComparison.CurrentCultureIgnoreCase) || hasPermission)
+                    (method, "Check_Int32", StringComparison.CurrentCultureIgnoreCase) || String.Equals(method, "FireTimerEvent", StringComparison.CurrentCultureIgnoreCase) || hasPermission)
                 {
                     excuteMethod(method);
                 }
@@ -553,7 +554,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             var returnValue = new ReturnValue();
             try
             {
-                var workflow = new ElriFen.Workflow.Model.Workflow
+                var workflow = new global::ElriFen.Workflow.Model.Workflow
                                    {
                                        WorkflowName = workflowName,
                                        WorkflowId = new Guid(workflowID).ToString("B"),
@@ -1025,7 +1026,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         private ReturnValue checkPermission(Guid listGuid)
         {
             ReturnValue returnValue = new ReturnValue();
-            ElriFen.SharePoint.Security.SecurityUtility.CodeToRunElevatedWithWeb elevatedWithWeb = delegate(SPWeb elevatedWeb)
+            global::ElriFen.SharePoint.Security.SecurityUtility.CodeToRunElevatedWithWeb elevatedWithWeb = delegate(SPWeb elevatedWeb)
                                                            {
                                                                SPList list = elevatedWeb.Lists[listGuid];
                                                                if (list != null)
@@ -1048,7 +1049,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                                                                }
                                                            };
 
-            ElriFen.SharePoint.Security.SecurityUtility.RunWithElevatedPrivileges(SPContext.Current.Site.ID, SPContext.Current.Web.ID, elevatedWithWeb);
+            global::ElriFen.SharePoint.Security.SecurityUtility.RunWithElevatedPrivileges(SPContext.Current.Site.ID, SPContext.Current.Web.ID, elevatedWithWeb);
             return returnValue;
         }
     }

@@ -52,11 +52,11 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             this.BasicConditionEditor.Width = this.AdvancedControl.Width = new Unit(550, UnitType.Pixel);
             this.BasicConditionEditor.Height = this.AdvancedControl.Height = new Unit(380, UnitType.Pixel);
 
-            ConditionEditor.PickerItemGroup columnGroup = new ElriFen.SharePoint.WebControls.PickerItemGroup(ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.ColumnTitle));
+            ConditionEditor.PickerItemGroup columnGroup = new global::ElriFen.SharePoint.WebControls.PickerItemGroup(ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.ColumnTitle));
 
-            ConditionEditor.PickerItemGroup variableGroup = new ElriFen.SharePoint.WebControls.PickerItemGroup(ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.VariableTitle));
+            ConditionEditor.PickerItemGroup variableGroup = new global::ElriFen.SharePoint.WebControls.PickerItemGroup(ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.VariableTitle));
 
-            ConditionEditor.PickerItemGroup specialGroup = new ElriFen.SharePoint.WebControls.PickerItemGroup(ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.SpecialTitle));
+            ConditionEditor.PickerItemGroup specialGroup = new global::ElriFen.SharePoint.WebControls.PickerItemGroup(ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.SpecialTitle));
 
             // The list is fetched again by its ID rather than by reusing the list loaded above; in
             // both cases a missing list throws.

@@ -22,7 +22,7 @@ using ConditionCategory = ElriFen.SharePoint.WebControls.ConditionCategory;
 
 namespace ElriFen.Workflow.Layouts.ApplicationPages
 {
-    public partial class MatchCondition : ElriFen.SharePoint.PageBase
+    public partial class MatchCondition : global::ElriFen.SharePoint.PageBase
     {
         /// <summary>
         /// Event target posted when the other list changes; both editors are cleared on that

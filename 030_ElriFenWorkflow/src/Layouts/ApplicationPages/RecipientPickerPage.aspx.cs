@@ -47,7 +47,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         protected System.Web.UI.WebControls.Label EmailAddressDescLabel;
         protected System.Web.UI.WebControls.Label EmailAddressLabel;
         protected System.Web.UI.WebControls.TextBox EmailTextBox;
-        protected ElriFen.SharePoint.WebControls.ColumnPicker FieldDropDownList;
+        protected global::ElriFen.SharePoint.WebControls.ColumnPicker FieldDropDownList;
         protected System.Web.UI.WebControls.Label ErrorMessageLabel;
         protected System.Web.UI.WebControls.Label LbWorflowVariableTitle;
         protected System.Web.UI.WebControls.Label LbVariableDesc;
@@ -59,7 +59,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 
         #endregion
 
-        private ElriFen.SharePoint.WebControls.ColumnHandler currHandler;
+        private global::ElriFen.SharePoint.WebControls.ColumnHandler currHandler;
         private ConfigPageHelper CurrentHelp;
 
         #region Properties
@@ -100,13 +100,13 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             }
         }
 
-        private ElriFen.SharePoint.WebControls.ColumnHandler CurrentHandler
+        private global::ElriFen.SharePoint.WebControls.ColumnHandler CurrentHandler
         {
             get
             {
                 if (currHandler == null)
                 {
-                    currHandler = new ElriFen.SharePoint.WebControls.ColumnHandler();
+                    currHandler = new global::ElriFen.SharePoint.WebControls.ColumnHandler();
                 }
                 if (currHandler.List == null)
                 {
@@ -211,7 +211,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 
         private void BindWorflowVariable()
         {
-            List<ElriFen.SharePoint.WebControls.Variable> variables = CurrentHelp.GetVariables().FindAll(variable => variable.VariableType == VariableType.String);
+            List<global::ElriFen.SharePoint.WebControls.Variable> variables = CurrentHelp.GetVariables().FindAll(variable => variable.VariableType == VariableType.String);
             variables.ForEach(variable => variable.Description = string.Format("[Variable.{0}]", variable.Name));
 
             CheckBoxListWorkflowVariables.DataTextField = "Name";

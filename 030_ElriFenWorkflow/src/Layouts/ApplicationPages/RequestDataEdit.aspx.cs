@@ -12,18 +12,18 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
     using Microsoft.SharePoint.WebControls;
     using Microsoft.SharePoint.Workflow;
 
-    using ElriFen.SharePoint;
-    using ElriFen.Workflow.Controls;
-    using ElriFen.Workflow.Designer;
-    using ElriFen.Workflow.Model.Activities;
-    using ElriFen.Workflow.Runtime.Activities;
-    using ElriFen.Workflow.Common;
+    using global::ElriFen.SharePoint;
+    using global::ElriFen.Workflow.Controls;
+    using global::ElriFen.Workflow.Designer;
+    using global::ElriFen.Workflow.Model.Activities;
+    using global::ElriFen.Workflow.Runtime.Activities;
+    using global::ElriFen.Workflow.Common;
     using System.Text.RegularExpressions;
 
     /// <summary>
     /// Request data form page class
     /// </summary>
-    public class RequestDataEdit : ElriFen.SharePoint.PageBase
+    public class RequestDataEdit : global::ElriFen.SharePoint.PageBase
     {
         /// <summary>
         /// The special fields collect

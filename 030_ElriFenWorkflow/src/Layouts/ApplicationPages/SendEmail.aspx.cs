@@ -147,7 +147,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 // Reference tags are worked out from the body text against the same picker groups
                 // bound in BoundColumnPicker, so only tags that match an offered column, special
                 // value or variable are recorded.
-                parame.BodyValue = new ElriFen.Workflow.Controls.Data.TextWithReferenceTags(txtBody.Text)
+                parame.BodyValue = new global::ElriFen.Workflow.Controls.Data.TextWithReferenceTags(txtBody.Text)
                     {
                         ReferenceTags = ConditionTagReferenceAnalyzer.GetInReferencedTagsBySourceData(txtBody.Text, spbColumnPicker.DataSource)
                     };

@@ -39,7 +39,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             if (!String.IsNullOrEmpty(workflowID))
             {
                 WorkflowRepository inst = new WorkflowRepository();
-                ElriFen.Workflow.Model.Workflow wf = inst.GetWorkflow(workflowID, VersionType.Draft);
+                global::ElriFen.Workflow.Model.Workflow wf = inst.GetWorkflow(workflowID, VersionType.Draft);
                 txtDescription.Text = wf.Description;
                 txtName.Text = wf.WorkflowName;
                 // The loaded name is kept in a hidden field so the page can tell whether the user

@@ -39,8 +39,8 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         private bool needRecoverWorkflow;
         private string version;
         protected LicenseControl spbLicenseControl;
-        protected ElriFen.SharePoint.WebControls.ListSiteMapPathControl SiteMapControl;
-        protected ElriFen.SharePoint.WebControls.SiteNavigatorControl NavigatorControl;
+        protected global::ElriFen.SharePoint.WebControls.ListSiteMapPathControl SiteMapControl;
+        protected global::ElriFen.SharePoint.WebControls.SiteNavigatorControl NavigatorControl;
 
         private bool isWorkflowExist = true;
         private string ribbonSaveOrPublishedEnabled = "true";
@@ -191,7 +191,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             {
                 //如果存在工作流则显示
                 WorkflowRepository rep = new WorkflowRepository();
-                ElriFen.Workflow.Model.Workflow thisWorkflow = rep.GetNotDraftWorkflow(workflowID);
+                global::ElriFen.Workflow.Model.Workflow thisWorkflow = rep.GetNotDraftWorkflow(workflowID);
                 if (thisWorkflow == null)
                 {
                     SPUtility.TransferToErrorPage(ProjectGlobal.ResourceManager.Core.GetText(WorkflowDesigner.ResourceKey.WorkflowNotExist));
@@ -274,7 +274,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         public bool CreateWorkflowDesigner(string workflowID, VersionType version)
         {
             WorkflowRepository wfRep = new WorkflowRepository();
-            ElriFen.Workflow.Model.Workflow wf = wfRep.GetWorkflow(workflowID, version);
+            global::ElriFen.Workflow.Model.Workflow wf = wfRep.GetWorkflow(workflowID, version);
             if (wf == null)
             {
                 return false;

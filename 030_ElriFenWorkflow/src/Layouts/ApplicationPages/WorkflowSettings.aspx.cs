@@ -17,7 +17,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
     /// List workflow settings page: lists unpublished, modified and released workflows and gates
     /// workflow creation on the product licence.
     /// </summary>
-    public class WorkflowSettings : ElriFen.SharePoint.PageBase
+    public class WorkflowSettings : global::ElriFen.SharePoint.PageBase
     {
         /// <summary>
         /// 预定义的资源键值
@@ -42,8 +42,8 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         protected Repeater ModifiedRepeater;
         protected Repeater ReleasedRepeater;
         protected Microsoft.SharePoint.WebControls.EncodedLiteral EncodedLiteral6;
-        protected ElriFen.SharePoint.WebControls.ListSiteMapPathControl SiteMapControl;
-        protected ElriFen.SharePoint.WebControls.SiteNavigatorControl NavigatorControl;
+        protected global::ElriFen.SharePoint.WebControls.ListSiteMapPathControl SiteMapControl;
+        protected global::ElriFen.SharePoint.WebControls.SiteNavigatorControl NavigatorControl;
 
         #endregion
 

@@ -1,0 +1,141 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Workflow.ComponentModel;
+using Microsoft.SharePoint;
+using Microsoft.SharePoint.Utilities;
+using Microsoft.SharePoint.Workflow;
+using Microsoft.SharePoint.WorkflowActions;
+using ElriFen.SharePoint.ExpressionParser;
+using ElriFen.SharePoint.WebControls;
+using ElriFen.Workflow.Common;
+using ElriFen.Workflow.Controls.Data;
+using ElriFen.Workflow.Model.Activities;
+using Activity = System.Workflow.ComponentModel.Activity;
+
+namespace ElriFen.Workflow.Runtime.Activities
+{
+    /// <summary>
+    /// The send-mail step: resolves the recipients on the workflow's item, replaces the column,
+    /// variable and special-value tokens of the subject and body, and sends the mail through the
+    /// workflow's SharePoint service.
+    /// </summary>
+    public class SendEmailActivity : Activity
+    {
+        public static DependencyProperty EmailPropertyProperty = DependencyProperty.Register("EmailProperty", typeof(SendEmailParameter), typeof(SendEmailActivity));
+        public static DependencyProperty ContextProperty = DependencyProperty.Register("Context", typeof(WorkflowContext), typeof(SendEmailActivity));
+        public static DependencyProperty WorkflowPropertiesProperty = DependencyProperty.Register("WorkflowProperties", typeof(SPWorkflowActivationProperties), typeof(SendEmailActivity));
+        public static DependencyProperty WorkflowVariablesProperty = DependencyProperty.Register("WorkflowVariables", typeof(Hashtable), typeof(SendEmailActivity));
+        public static DependencyProperty WorkflowVariablesTypeProperty = DependencyProperty.Register("WorkflowVariablesType", typeof(Hashtable), typeof(SendEmailActivity));
+
+        public SendEmailParameter EmailProperty
+        {
+            get { return (SendEmailParameter)GetValue(EmailPropertyProperty); }
+            set { SetValue(EmailPropertyProperty, value); }
+        }
+
+        public WorkflowContext Context
+        {
+            get { return (WorkflowContext)GetValue(ContextProperty); }
+            set { SetValue(ContextProperty, value); }
+        }
+
+        public SPWorkflowActivationProperties WorkflowProperties
+        {
+            get { return (SPWorkflowActivationProperties)GetValue(WorkflowPropertiesProperty); }
+            set { SetValue(WorkflowPropertiesProperty, value); }
+        }
+
+        public Hashtable WorkflowVariables
+        {
+            get { return (Hashtable)GetValue(WorkflowVariablesProperty); }
+            set { SetValue(WorkflowVariablesProperty, value); }
+        }
+
+        public Hashtable WorkflowVariablesType
+        {
+            get { return (Hashtable)GetValue(WorkflowVariablesTypeProperty); }
+            set { SetValue(WorkflowVariablesTypeProperty, value); }
+        }
+
+        protected override ActivityExecutionStatus Execute(ActivityExecutionContext executionContext)
+        {
+            SendEmailParameter parameter = EmailProperty;
+            string to = string.Join(";", Resolve(parameter.To).ToArray());
+            if (to.Length == 0)
+            {
+                return ActivityExecutionStatus.Closed;
+            }
+
+            StringDictionary headers = new StringDictionary();
+            headers["to"] = to;
+            string cc = string.Join(";", Resolve(parameter.CC).ToArray());
+            if (cc.Length > 0)
+            {
+                headers["cc"] = cc;
+            }
+            headers["subject"] = SPHttpUtility.HtmlDecode(ProjectGlobal.RemoveFullHtmlTag(ReplaceTokens(parameter.SubjectValue)));
+            string body = ReplaceTokens(parameter.BodyValue);
+
+            ISharePointService service = (ISharePointService)executionContext.GetService(typeof(ISharePointService));
+            service.SendEmail(WorkflowInstanceId, true, headers, body);
+            return ActivityExecutionStatus.Closed;
+        }
+
+        private List<string> Resolve(Recipient recipient)
+        {
+            if (recipient == null)
+            {
+                return new List<string>();
+            }
+            RecipientHandler handler = new RecipientHandler
+            {
+                Web = WorkflowProperties.Web,
+                ListItem = WorkflowProperties.Item,
+                NodeParsers = GetValueParsers(),
+                Recipient = recipient
+            };
+            return handler.GetEmailRecipient();
+        }
+
+        private string ReplaceTokens(TextWithReferenceTags text)
+        {
+            if (text == null || string.IsNullOrEmpty(text.Text))
+            {
+                return string.Empty;
+            }
+            return TokenHandler.AnalyseToken(WorkflowProperties.Item, text.Text, GetTextParsers());
+        }
+
+        /// <summary>Item columns, variables and special values as typed values (for recipients).</summary>
+        private NodeParserCollection GetValueParsers()
+        {
+            NodeParserCollection parsers = new NodeParserCollection(WorkflowProperties.Web);
+            parsers.Add(new FieldNodeParser(WorkflowProperties.Item, new ColumnPickerItemFormater("", new WorkflowKeyWords())));
+            parsers.Add(new WorkflowVariableHandler
+            {
+                Variables = WorkflowVariables,
+                VariablesType = WorkflowVariablesType,
+                NodeFormater = new VariablesPickerItemFormater(new WorkflowKeyWords())
+            });
+            parsers.Add(new SPWorkflowActivationPropertiesHandler(WorkflowProperties, new SpecialPickerItemFormater(new WorkflowKeyWords())));
+            return parsers;
+        }
+
+        /// <summary>The same three sources as display text (for the subject and body).</summary>
+        private NodeParserCollection GetTextParsers()
+        {
+            NodeParserCollection parsers = new NodeParserCollection(WorkflowProperties.Web);
+            parsers.Add(new FieldRegexParser(WorkflowProperties.Item, new ColumnPickerItemFormater("", new WorkflowKeyWords())));
+            parsers.Add(new VariableRegParser
+            {
+                Variables = WorkflowVariables,
+                VariablesType = WorkflowVariablesType,
+                NodeFormater = new VariablesPickerItemFormater(new WorkflowKeyWords())
+            });
+            parsers.Add(new SpecialNodeRegexParser(WorkflowProperties, new SpecialPickerItemFormater(new WorkflowKeyWords())));
+            return parsers;
+        }
+    }
+}
