@@ -1,4 +1,5 @@
 using System;
+using ElriFen.Workflow.Common;
 using ElriFen.Workflow.Controls.Data;
 using ElriFen.Workflow.Runtime;
 
@@ -13,7 +14,6 @@ namespace ElriFen.Workflow.Model.Activities
     [WorkflowPropertiesBinder(PropertyName = "WorkflowProperties")]
     [WorkflowVariablesBinder(PropertyName = "WorkflowVariables")]
     [WorkflowVariablesTypeBinder(PropertyName = "WorkflowVariablesType")]
-    [WorkflowParameterMapping(TargetPropertyName = "EmailProperty")]
     public class SendEmailParameter : ActivityConfigBase, IValidatable
     {
         public Recipient To { get; set; }
@@ -23,6 +23,13 @@ namespace ElriFen.Workflow.Model.Activities
         public TextWithReferenceTags SubjectValue { get; set; }
 
         public TextWithReferenceTags BodyValue { get; set; }
+
+        /// <summary>The whole setting as XML, which the runtime activity gets (markup keeps it as one attribute).</summary>
+        [WorkflowParameterMapping(TargetPropertyName = "EmailConfig")]
+        public string EmailConfig
+        {
+            get { return SerializeUtil.Seralize(this); }
+        }
 
         /// <summary>A mail needs a recipient and a subject.</summary>
         public bool Validate()

@@ -23,16 +23,17 @@ namespace ElriFen.Workflow.Runtime.Activities
     /// </summary>
     public class SendEmailActivity : Activity
     {
-        public static DependencyProperty EmailPropertyProperty = DependencyProperty.Register("EmailProperty", typeof(SendEmailParameter), typeof(SendEmailActivity));
+        public static DependencyProperty EmailConfigProperty = DependencyProperty.Register("EmailConfig", typeof(string), typeof(SendEmailActivity));
         public static DependencyProperty ContextProperty = DependencyProperty.Register("Context", typeof(WorkflowContext), typeof(SendEmailActivity));
         public static DependencyProperty WorkflowPropertiesProperty = DependencyProperty.Register("WorkflowProperties", typeof(SPWorkflowActivationProperties), typeof(SendEmailActivity));
         public static DependencyProperty WorkflowVariablesProperty = DependencyProperty.Register("WorkflowVariables", typeof(Hashtable), typeof(SendEmailActivity));
         public static DependencyProperty WorkflowVariablesTypeProperty = DependencyProperty.Register("WorkflowVariablesType", typeof(Hashtable), typeof(SendEmailActivity));
 
-        public SendEmailParameter EmailProperty
+        /// <summary>The step's SendEmailParameter as XML.</summary>
+        public string EmailConfig
         {
-            get { return (SendEmailParameter)GetValue(EmailPropertyProperty); }
-            set { SetValue(EmailPropertyProperty, value); }
+            get { return (string)GetValue(EmailConfigProperty); }
+            set { SetValue(EmailConfigProperty, value); }
         }
 
         public WorkflowContext Context
@@ -61,7 +62,7 @@ namespace ElriFen.Workflow.Runtime.Activities
 
         protected override ActivityExecutionStatus Execute(ActivityExecutionContext executionContext)
         {
-            SendEmailParameter parameter = EmailProperty;
+            SendEmailParameter parameter = (SendEmailParameter)SerializeUtil.Deserialize(typeof(SendEmailParameter), EmailConfig);
             string to = string.Join(";", Resolve(parameter.To).ToArray());
             if (to.Length == 0)
             {

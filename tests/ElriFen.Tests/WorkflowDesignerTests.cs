@@ -1,0 +1,210 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Web;
+using System.Web.Hosting;
+using ElriFen.SharePoint.WebControls;
+using ElriFen.Workflow.Ajax;
+using ElriFen.Workflow.Common;
+using ElriFen.Workflow.Controls.Data;
+using ElriFen.Workflow.Layouts.ApplicationPages;
+using ElriFen.Workflow.Model;
+using ElriFen.Workflow.Model.Activities;
+using Microsoft.SharePoint;
+using Microsoft.SharePoint.Administration;
+using Xunit;
+using WorkflowModel = ElriFen.Workflow.Model.Workflow;
+
+namespace ElriFen.Tests
+{
+    /// <summary>
+    /// 030's workflow designer and runtime on a farm the test writes. As under the host, the designer's pages run in an
+    /// ASP.NET application domain on the web root (here a temporary one whose web.config sends mail to a pickup
+    /// folder): the draft is kept in the designer's repository, published through the designer's AJAX handler, and
+    /// then runs on the list's new items.
+    /// </summary>
+    public class WorkflowDesignerTests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), "wf030-" + Guid.NewGuid().ToString("N"));
+        private readonly Guid ordersId = Guid.NewGuid();
+        private readonly Guid tasksId = Guid.NewGuid();
+        private readonly WebRoot web;
+
+        public WorkflowDesignerTests()
+        {
+            Directory.CreateDirectory(Path.Combine(root, "mail"));
+            File.WriteAllText(Path.Combine(root, "farm.xml"), @"<Farm Id='" + Guid.NewGuid() + @"' DefaultUser='CONTOSO\admin'>
+  <WebApplication Id='" + Guid.NewGuid() + @"' Name='SharePoint' Url='http://127.0.0.1/'>
+    <Site Id='" + Guid.NewGuid() + @"' Url='/'>
+      <Users>
+        <User ID='1' LoginName='CONTOSO\admin' Name='Admin' Email='admin@contoso.test' IsSiteAdmin='TRUE'/>
+      </Users>
+      <Web Id='" + Guid.NewGuid() + @"' Url='/' Title='Home' Language='1033' Locale='1033' TimeZoneId='UTC'>
+        <List Id='" + ordersId + @"' Title='Orders' Url='Lists/Orders' BaseTemplate='100' BaseType='0' NextId='1'>
+          <Fields>
+            <Field ID='" + Guid.NewGuid() + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>
+            <Field ID='" + Guid.NewGuid() + @"' Name='Amount' StaticName='Amount' DisplayName='Amount' Type='Number'/>
+          </Fields>
+        </List>
+        <List Id='" + tasksId + @"' Title='Tasks' Url='Lists/Tasks' BaseTemplate='107' BaseType='0' NextId='1'/>
+      </Web>
+    </Site>
+  </WebApplication>
+</Farm>");
+            File.WriteAllText(Path.Combine(root, "web.config"), @"<configuration>
+  <system.web><compilation debug='true'/></system.web>
+  <system.net><mailSettings><smtp deliveryMethod='SpecifiedPickupDirectory' from='workflow@contoso.test'>
+    <specifiedPickupDirectory pickupDirectoryLocation='" + Path.Combine(root, "mail") + @"'/>
+  </smtp></mailSettings></system.net>
+</configuration>");
+            // The application loads the product from the web root's bin: the tests' own output folder.
+            using (Process ln = Process.Start(new ProcessStartInfo("ln", "-s \"" + AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "\" \"" + Path.Combine(root, "bin") + "\"") { UseShellExecute = false }))
+            {
+                ln.WaitForExit();
+            }
+            web = (WebRoot)ApplicationHost.CreateApplicationHost(typeof(WebRoot), "/", root);
+            web.Open(Path.Combine(root, "farm.xml"));
+        }
+
+        public void Dispose()
+        {
+            File.Delete(Path.Combine(root, "bin"));
+            Directory.Delete(root, true);
+        }
+
+        [Fact]
+        public void APublishedConditionWorkflowMailsFromTheBranchEachItemTakes()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            WorkflowModel workflow = NewWorkflow(workflowId, "Order check",
+                Node("Conditional", new ConditionParameter
+                {
+                    WorkflowId = workflowId,
+                    IsValid = true,
+                    Condition = new Condition { Category = ConditionCategory.Advanced, AdvancedContent = "[Amount] > 100" }
+                },
+                    Node("Branch", null, Mail(workflowId, "manager@contoso.test", "Big order [Title]")),
+                    Node("Branch", null, Mail(workflowId, "clerk@contoso.test", "Small order [Title]"))));
+
+            Assert.Equal("published", web.SaveAndPublish(SerializeUtil.Seralize(workflow)));
+
+            Assert.Equal("Completed", web.AddItem(ordersId, "Big one", 500));
+            Assert.Equal("Completed", web.AddItem(ordersId, "Small one", 20));
+
+            List<string> mails = Directory.GetFiles(Path.Combine(root, "mail"), "*.eml").Select(File.ReadAllText).ToList();
+            Assert.Equal(2, mails.Count);
+            string big = mails.Single(m => m.Contains("Big order Big one"));
+            Assert.Contains("manager@contoso.test", big);
+            Assert.Contains("Order Big one of 500", big);
+            Assert.DoesNotContain("clerk@contoso.test", big);
+            string small = mails.Single(m => m.Contains("Small order Small one"));
+            Assert.Contains("clerk@contoso.test", small);
+            Assert.DoesNotContain("manager@contoso.test", small);
+        }
+
+        private WorkflowModel NewWorkflow(string workflowId, string name, params ActivityNode[] activities)
+        {
+            return new WorkflowModel
+            {
+                WorkflowId = workflowId,
+                WorkflowName = name,
+                Version = VersionType.Draft,
+                ListId = ordersId.ToString("B"),
+                TaskListID = tasksId.ToString("B"),
+                StartOnCreated = true,
+                Activities = activities.ToList(),
+                Variables = new List<Variable>()
+            };
+        }
+
+        private static ActivityNode Node(string typeId, object parameter, params ActivityNode[] children)
+        {
+            return new ActivityNode
+            {
+                ActivityID = Guid.NewGuid().ToString(),
+                ActivityTypeID = typeId,
+                ActivityParameterEntity = parameter == null ? string.Empty : SerializeUtil.Seralize(parameter),
+                Children = children.ToList()
+            };
+        }
+
+        private static ActivityNode Mail(string workflowId, string to, string subject)
+        {
+            var recipient = new Recipient();
+            recipient.Emails.Add(to);
+            return Node("SendEmail", new SendEmailParameter
+            {
+                WorkflowId = workflowId,
+                To = recipient,
+                SubjectValue = new TextWithReferenceTags(subject),
+                BodyValue = new TextWithReferenceTags("Order [Title] of [Amount]")
+            });
+        }
+    }
+
+    /// <summary>The web root's application domain: requests to the designer's pages and the list's item form.</summary>
+    public class WebRoot : MarshalByRefObject
+    {
+        private SPSite site;
+
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+
+        public void Open(string farmPath)
+        {
+            SPFarm.Open(farmPath);
+            site = new SPSite("http://127.0.0.1/");
+        }
+
+        /// <summary>The designer saves the draft, then its AJAX handler publishes it; "published" when the repository
+        /// then keeps a published version and no release.</summary>
+        public string SaveAndPublish(string workflowXml)
+        {
+            return InRequest(() =>
+            {
+                var workflow = (WorkflowModel)SerializeUtil.Deserialize(typeof(WorkflowModel), workflowXml);
+                new WorkflowRepository().SaveWorkflow(workflow);
+                ReturnValue result = new AjaxHandler().PublishWorkflow(workflow.WorkflowId);
+                if (result.hasError || !(bool)result.result)
+                {
+                    return "not published: " + result.exception;
+                }
+                var repository = new WorkflowRepository();
+                bool stored = repository.GetWorkflow(workflow.WorkflowId, VersionType.Published) != null
+                    && repository.GetWorkflow(workflow.WorkflowId, VersionType.Release) == null;
+                return stored ? "published" : "no published version in the repository";
+            });
+        }
+
+        /// <summary>Adds an item (which starts the list's workflows); gives the state of its workflows.</summary>
+        public string AddItem(Guid listId, string title, double amount)
+        {
+            using (SPWeb web = site.OpenWeb())
+            {
+                SPListItem item = web.Lists[listId].Items.Add();
+                item["Title"] = title;
+                item["Amount"] = amount;
+                item.Update();
+                SPListItem stored = web.Lists[listId].GetItemById(item.ID);
+                return string.Join(", ", stored.Workflows.Cast<Microsoft.SharePoint.Workflow.SPWorkflow>().Select(w => w.InternalState.ToString()).ToArray());
+            }
+        }
+
+        private static T InRequest<T>(Func<T> code)
+        {
+            HttpContext.Current = new HttpContext(new SimpleWorkerRequest("AjaxHandler.aspx", string.Empty, new StringWriter()));
+            try
+            {
+                return code();
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
+    }
+}
