@@ -29,7 +29,7 @@ namespace ElriFen.Tests
     {
         private readonly string root = Path.Combine(Path.GetTempPath(), "wf030-" + Guid.NewGuid().ToString("N"));
         private readonly Guid ordersId = Guid.NewGuid();
-        private readonly Guid tasksId = Guid.NewGuid();
+        private readonly Guid tasksId;
         private readonly WebRoot web;
 
         public WorkflowDesignerTests()
@@ -40,15 +40,18 @@ namespace ElriFen.Tests
     <Site Id='" + Guid.NewGuid() + @"' Url='/'>
       <Users>
         <User ID='1' LoginName='CONTOSO\admin' Name='Admin' Email='admin@contoso.test' IsSiteAdmin='TRUE'/>
+        <User ID='2' LoginName='CONTOSO\manager' Name='Manager' Email='manager@contoso.test'/>
       </Users>
       <Web Id='" + Guid.NewGuid() + @"' Url='/' Title='Home' Language='1033' Locale='1033' TimeZoneId='UTC'>
+        <ContentTypes>
+          <ContentType ID='0x010801007793a46b576c49e1bd499fa21f37f4e0' Name='Approval Task' Group='ElriFen Workflow' EditFormUrl='_layouts/ElriFen.Workflow/ApproveReject.aspx'/>
+        </ContentTypes>
         <List Id='" + ordersId + @"' Title='Orders' Url='Lists/Orders' BaseTemplate='100' BaseType='0' NextId='1'>
           <Fields>
             <Field ID='" + Guid.NewGuid() + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>
             <Field ID='" + Guid.NewGuid() + @"' Name='Amount' StaticName='Amount' DisplayName='Amount' Type='Number'/>
           </Fields>
         </List>
-        <List Id='" + tasksId + @"' Title='Tasks' Url='Lists/Tasks' BaseTemplate='107' BaseType='0' NextId='1'/>
       </Web>
     </Site>
   </WebApplication>
@@ -64,13 +67,19 @@ namespace ElriFen.Tests
             {
                 ln.WaitForExit();
             }
+            // The pages' markup: the web root's _layouts.
+            using (Process ln = Process.Start(new ProcessStartInfo("ln", "-s \"" + Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../sites/sharepoint/_layouts")) + "\" \"" + Path.Combine(root, "_layouts") + "\"") { UseShellExecute = false }))
+            {
+                ln.WaitForExit();
+            }
             web = (WebRoot)ApplicationHost.CreateApplicationHost(typeof(WebRoot), "/", root);
-            web.Open(Path.Combine(root, "farm.xml"));
+            tasksId = web.Open(Path.Combine(root, "farm.xml"));
         }
 
         public void Dispose()
         {
             File.Delete(Path.Combine(root, "bin"));
+            File.Delete(Path.Combine(root, "_layouts"));
             Directory.Delete(root, true);
         }
 
@@ -93,7 +102,7 @@ namespace ElriFen.Tests
             Assert.Equal("Completed", web.AddItem(ordersId, "Big one", 500));
             Assert.Equal("Completed", web.AddItem(ordersId, "Small one", 20));
 
-            List<string> mails = Directory.GetFiles(Path.Combine(root, "mail"), "*.eml").Select(File.ReadAllText).ToList();
+            List<string> mails = Mails();
             Assert.Equal(2, mails.Count);
             string big = mails.Single(m => m.Contains("Big order Big one"));
             Assert.Contains("manager@contoso.test", big);
@@ -102,6 +111,55 @@ namespace ElriFen.Tests
             string small = mails.Single(m => m.Contains("Small order Small one"));
             Assert.Contains("clerk@contoso.test", small);
             Assert.DoesNotContain("manager@contoso.test", small);
+        }
+
+        [Fact]
+        public void AnApprovalWaitsForTheApproversAnswerAndRunsTheApprovedOrTheRejectedBranch()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            var approvers = new Recipient();
+            approvers.Peoples.Add(@"CONTOSO\manager");
+            WorkflowModel workflow = NewWorkflow(workflowId, "Order approval",
+                Node("Approval", new ApprovalParameter
+                {
+                    WorkflowId = workflowId,
+                    Approvers = SerializeUtil.Seralize(approvers),
+                    TaskName = "Approve the order",
+                    ApprovalOption = ApprovalOptions.FirstResponseApplies,
+                    ExpectedDuration = TimeSpan.FromDays(7).Ticks,
+                    EnableSendEmail = true,
+                    Subject = SerializeUtil.Seralize(new TextWithReferenceTags("Please approve [Title]")),
+                    Body = SerializeUtil.Seralize(new TextWithReferenceTags("Order [Title] of [Amount]"))
+                },
+                    Node("Branch", null, Mail(workflowId, "shipping@contoso.test", "Approved [Title]")),
+                    Node("Branch", null, Mail(workflowId, "sales@contoso.test", "Rejected [Title]"))));
+            Assert.Equal("published", web.SaveAndPublish(SerializeUtil.Seralize(workflow)));
+
+            Assert.Equal("Running", web.AddItem(ordersId, "First", 10));
+            Assert.Equal("Running", web.AddItem(ordersId, "Second", 20));
+            List<string> requests = Mails();
+            Assert.Equal(2, requests.Count);
+            Assert.All(requests, m => Assert.Contains("To: manager@contoso.test", m));
+            Assert.Single(requests, m => m.Contains("Subject: Please approve First"));
+            Assert.Single(requests, m => m.Contains("Subject: Please approve Second"));
+
+            Assert.Equal(new[] { @"Approve the order for CONTOSO\manager", @"Approve the order for CONTOSO\manager" }, web.Tasks(tasksId));
+            web.Answer(1, ApprovalOutcome.approved);
+            Assert.Equal("Completed", web.WorkflowStates(ordersId, 1));
+            Assert.Equal("Running", web.WorkflowStates(ordersId, 2));
+            web.Answer(2, ApprovalOutcome.declined);
+
+            Assert.Equal("Completed", web.WorkflowStates(ordersId, 1));
+            Assert.Equal("Completed", web.WorkflowStates(ordersId, 2));
+            List<string> outcomes = Mails().Except(requests).ToList();
+            Assert.Equal(2, outcomes.Count);
+            Assert.Contains("To: shipping@contoso.test", outcomes.Single(m => m.Contains("Subject: Approved First")));
+            Assert.Contains("To: sales@contoso.test", outcomes.Single(m => m.Contains("Subject: Rejected Second")));
+        }
+
+        private List<string> Mails()
+        {
+            return Directory.GetFiles(Path.Combine(root, "mail"), "*.eml").Select(File.ReadAllText).ToList();
         }
 
         private WorkflowModel NewWorkflow(string workflowId, string name, params ActivityNode[] activities)
@@ -154,10 +212,15 @@ namespace ElriFen.Tests
             return null;
         }
 
-        public void Open(string farmPath)
+        /// <summary>Opens the farm and gives the id of the web's task list (made here, with the task columns).</summary>
+        public Guid Open(string farmPath)
         {
             SPFarm.Open(farmPath);
             site = new SPSite("http://127.0.0.1/");
+            using (SPWeb web = site.OpenWeb())
+            {
+                return web.Lists.Add("Tasks", string.Empty, SPListTemplateType.Tasks);
+            }
         }
 
         /// <summary>The designer saves the draft, then its AJAX handler publishes it; "published" when the repository
@@ -191,6 +254,37 @@ namespace ElriFen.Tests
                 item.Update();
                 SPListItem stored = web.Lists[listId].GetItemById(item.ID);
                 return string.Join(", ", stored.Workflows.Cast<Microsoft.SharePoint.Workflow.SPWorkflow>().Select(w => w.InternalState.ToString()).ToArray());
+            }
+        }
+
+        public string WorkflowStates(Guid listId, int itemId)
+        {
+            using (SPWeb web = site.OpenWeb())
+            {
+                return string.Join(", ", web.Lists[listId].GetItemById(itemId).Workflows.Cast<Microsoft.SharePoint.Workflow.SPWorkflow>().Select(w => w.InternalState.ToString()).ToArray());
+            }
+        }
+
+        /// <summary>The tasks of the task list: "title for assignee".</summary>
+        public string[] Tasks(Guid taskListId)
+        {
+            using (SPWeb web = site.OpenWeb())
+            {
+                return web.Lists[taskListId].Items.Cast<SPListItem>()
+                    .Select(i => i.Title + " for " + Convert.ToString(i["AssignedTo"])).ToArray();
+            }
+        }
+
+        /// <summary>The approver's answer as the approval task form records it for a first-response approval: the
+        /// approval history entry of the item is handled with the outcome.</summary>
+        public void Answer(int orderItemId, ApprovalOutcome outcome)
+        {
+            using (SPWeb web = site.OpenWeb())
+            {
+                var history = new ApprovalHistory(web);
+                SPListItem entry = history.ApprovalHistoryList.Items.Cast<SPListItem>()
+                    .Single(i => Convert.ToString(i[ApprovalHistory.FieldItemID]) == orderItemId.ToString());
+                history.SaveApprovalResult(outcome, entry.ID, true);
             }
         }
 
