@@ -170,6 +170,67 @@ namespace ElriFen.SharePoint.WebControls
             }
         }
 
+        /// <summary>The picker's items in named groups (columns, variables, special values).</summary>
+        public PickerItemGroupCollection DataSource
+        {
+            get
+            {
+                EnsureChildControls();
+                return this.ColumnPicker.DataSource;
+            }
+            set
+            {
+                EnsureChildControls();
+                this.ColumnPicker.DataSource = value;
+            }
+        }
+
+        /// <summary>The column picker offers DataSource's groups instead of Columns and SpecialColumns.</summary>
+        public bool EnableColumnGroup
+        {
+            get
+            {
+                EnsureChildControls();
+                return this.ColumnPicker.EnableGroup;
+            }
+            set
+            {
+                EnsureChildControls();
+                this.ColumnPicker.EnableGroup = value;
+            }
+        }
+
+        /// <summary>The list whose columns the condition reads (site, web and list ids), as a picker list tag.</summary>
+        public ColumnPickerListTagCollection SourceListTags
+        {
+            get
+            {
+                ColumnPickerListTagCollection tags = new ColumnPickerListTagCollection();
+                if (ListID != Guid.Empty)
+                {
+                    tags.Add(new ColumnPickerListTag { SiteID = SiteID.ToString(), WebID = WebID.ToString(), ListID = ListID.ToString() });
+                }
+                return tags;
+            }
+        }
+
+        /// <summary>
+        /// Tests the condition with the OnTestCondition handlers (a condition is required); a failure is shown in
+        /// the message label.
+        /// </summary>
+        public bool Validate()
+        {
+            EnsureChildControls();
+            string message = string.Empty;
+            bool valid = !string.IsNullOrEmpty(this.Condition);
+            if (valid && condition != null)
+            {
+                valid = condition(List, this.Condition, out message);
+            }
+            MessageLabel.Text = valid ? string.Empty : message;
+            return valid;
+        }
+
         public string ConditionTextBoxClientID
         {
             get

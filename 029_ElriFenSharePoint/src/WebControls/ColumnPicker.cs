@@ -21,6 +21,7 @@ namespace ElriFen.SharePoint.WebControls
         private List<PickerItem> columns;
         private List<PickerItem> specialColumns;
         private TextBox targetControl;
+        private PickerItemGroupCollection groups;
 
         #endregion
 
@@ -95,6 +96,16 @@ namespace ElriFen.SharePoint.WebControls
             get { return specialColumns; }
             set { specialColumns = value; }
         }
+
+        /// <summary>The picker's items in named groups; used instead of Columns when EnableGroup is set.</summary>
+        public new PickerItemGroupCollection DataSource
+        {
+            get { return groups ?? (groups = new PickerItemGroupCollection()); }
+            set { groups = value; }
+        }
+
+        /// <summary>Offer the items of DataSource, each group under a header item that cannot be chosen.</summary>
+        public bool EnableGroup { get; set; }
 
         #endregion
 
@@ -198,6 +209,23 @@ namespace ElriFen.SharePoint.WebControls
             defaultItem.Text = ColumnPickerRes.InsertColumnSelectionText;
             defaultItem.Value = string.Empty;
             Items.Add(defaultItem);
+
+            if (EnableGroup)
+            {
+                foreach (PickerItemGroup group in DataSource)
+                {
+                    ListItem header = new ListItem(group.GroupName, string.Empty);
+                    header.Attributes.Add("disabled", "disabled");
+                    Items.Add(header);
+                    foreach (PickerItem item in group)
+                    {
+                        ListItem option = new ListItem(item.Text, item.Value);
+                        option.Attributes.Add("title", item.Text);
+                        Items.Add(option);
+                    }
+                }
+                return;
+            }
 
             // Add the special item first.
             if (SpecialColumns != null)

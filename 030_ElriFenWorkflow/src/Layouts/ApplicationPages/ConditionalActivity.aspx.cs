@@ -16,6 +16,7 @@ using ElriFen.Workflow.Model.Activities;
 using ElriFen.SharePoint.WebControls;
 using ElriFen.SharePoint;
 using ElriFen.SharePoint.ExpressionParser;
+using WorkflowUtility = ElriFen.Workflow.Common.WorkflowUtility;
 
 
 

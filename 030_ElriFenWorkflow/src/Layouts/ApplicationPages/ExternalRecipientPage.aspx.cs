@@ -13,6 +13,7 @@ using ElriFen.Workflow.Designer;
 using Microsoft.SharePoint.Workflow;
 using ElriFen.SharePoint.ExpressionParser;
 using ElriFen.SharePoint.Extensions;
+using WorkflowUtility = ElriFen.Workflow.Common.WorkflowUtility;
 
 namespace ElriFen.Workflow.Layouts.ApplicationPages
 {

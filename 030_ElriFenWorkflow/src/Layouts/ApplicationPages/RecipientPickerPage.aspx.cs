@@ -17,6 +17,7 @@ using System.Text.RegularExpressions;
 using ElriFen.Workflow.Controls.Data;
 using System.Collections;
 using ElriFen.Workflow.Controls;
+using PickerItem = ElriFen.SharePoint.WebControls.PickerItem;
 
 namespace ElriFen.Workflow.Layouts.ApplicationPages
 {
@@ -552,9 +553,9 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             }
             foreach (string strEmail in emails)
             {
-                if (strEmail[0] == ExpressionParser.FieldNode.FieldNodeStart)
+                if (strEmail[0] == global::ElriFen.SharePoint.ExpressionParser.FieldNode.FieldNodeStart)
                 {
-                    if (strEmail[strEmail.Length - 1] == ExpressionParser.FieldNode.FieldNodeEnd)
+                    if (strEmail[strEmail.Length - 1] == global::ElriFen.SharePoint.ExpressionParser.FieldNode.FieldNodeEnd)
                     {
                         string strColumnName = strEmail.Substring(1, strEmail.Length - 2);
                         if (strColumnName.Length > 2 && strColumnName[0] == '"' && strColumnName[strColumnName.Length - 1] == '"')

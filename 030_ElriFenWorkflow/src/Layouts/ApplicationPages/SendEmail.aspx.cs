@@ -12,6 +12,7 @@ using ElriFen.SharePoint.WebControls;
 using Microsoft.SharePoint;
 using ElriFen.SharePoint.ExpressionParser;
 using System.Web.UI.HtmlControls;
+using ColumnPicker = ElriFen.SharePoint.WebControls.ColumnPicker;
 
 namespace ElriFen.Workflow.Layouts.ApplicationPages
 {

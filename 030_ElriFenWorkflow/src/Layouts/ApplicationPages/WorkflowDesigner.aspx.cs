@@ -20,6 +20,7 @@ using ElriFen.Workflow.Common;
 using ElriFen.Workflow.Model;
 using ElriFen.License;
 using ElriFen.Workflow.Designer;
+using WorkflowUtility = ElriFen.Workflow.Common.WorkflowUtility;
 
 namespace ElriFen.Workflow.Layouts.ApplicationPages
 {

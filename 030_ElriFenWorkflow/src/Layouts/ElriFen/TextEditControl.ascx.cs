@@ -12,6 +12,7 @@ using ElriFen.Workflow.Common;
 using System.Web.Security;
 using ElriFen.Workflow.Controls.Data;
 using ElriFen.SharePoint;
+using WorkflowUtility = ElriFen.Workflow.Common.WorkflowUtility;
 
 namespace ElriFen.Workflow.Layouts.ElriFen
 {
