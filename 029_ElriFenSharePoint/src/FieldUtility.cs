@@ -20,7 +20,7 @@ namespace ElriFen.SharePoint
 	/// such as display value, plan value, related value, field properties, 
 	/// field settings from list setting page etc.
 	/// </summary>
-	public static class FieldUtility
+	public static partial class FieldUtility
 	{
 		public static QuotationParser QuotationParser = new QuotationParser('\"', '\\');
         public static SentenceParser SentenceParser = new SentenceParser(new char[] { '\"' }, '\\', new char[] { '[', ']' });

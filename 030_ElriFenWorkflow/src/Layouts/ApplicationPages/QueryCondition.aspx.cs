@@ -19,6 +19,7 @@ using Microsoft.SharePoint.Workflow;
 using ElriFen.Workflow.Model;
 using Condition = ElriFen.SharePoint.WebControls.Condition;
 using ConditionCategory = ElriFen.SharePoint.WebControls.ConditionCategory;
+using WorkflowUtility = ElriFen.Workflow.Common.WorkflowUtility;
 
 namespace ElriFen.Workflow.Layouts.ApplicationPages
 {
@@ -159,7 +160,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         protected void Page_Load(object sender, EventArgs e)
         {
             // Must run first: List, the variable group and the parsers all read helper.
-            helper = new ConfigPageHelper(Page);
+            helper = new ConfigPageHelper(this);
 
             // The two match type items are renamed after the previous list; the second reads as
             // that list title followed by the localized "with another list" text.
