@@ -157,6 +157,25 @@ namespace ElriFen.Tests
             Assert.Contains("To: sales@contoso.test", outcomes.Single(m => m.Contains("Subject: Rejected Second")));
         }
 
+        [Fact]
+        public void TheDesignersStepDialogsRefuseToSaveOnceTheTrialIsOver()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            ActivityNode delay = Node("Delay", new DelayParameter { WorkflowId = workflowId, Days = 2, Hours = 3 });
+            web.SaveDraft(SerializeUtil.Seralize(NewWorkflow(workflowId, "Wait a little", delay)));
+            string query = "workflowID=" + HttpUtility.UrlEncode(workflowId) + "&sequenceActivityID=" + delay.ActivityID;
+
+            string inTrial = web.Get("_layouts/ElriFen.Workflow/DelayActivity.aspx", query);
+            Assert.Contains("value=\"2\"", inTrial);
+            Assert.Matches("<input[^>]*name=\"[^\"]*OkButton\"", inTrial);
+            Assert.DoesNotMatch("<input[^>]*name=\"[^\"]*OkButton\"[^>]*disabled", inTrial);
+
+            web.InstalledDaysAgo(31);
+            string afterTrial = web.Get("_layouts/ElriFen.Workflow/DelayActivity.aspx", query);
+            Assert.Matches("<input[^>]*name=\"[^\"]*OkButton\"[^>]*disabled", afterTrial);
+            Assert.Contains("expired", afterTrial);
+        }
+
         private List<string> Mails()
         {
             return Directory.GetFiles(Path.Combine(root, "mail"), "*.eml").Select(File.ReadAllText).ToList();
@@ -243,6 +262,32 @@ namespace ElriFen.Tests
             });
         }
 
+        public void SaveDraft(string workflowXml)
+        {
+            InRequest(() =>
+            {
+                new WorkflowRepository().SaveWorkflow((WorkflowModel)SerializeUtil.Deserialize(typeof(WorkflowModel), workflowXml));
+                return 0;
+            });
+        }
+
+        /// <summary>A GET of a page under the web root; gives the page's HTML.</summary>
+        public string Get(string page, string query)
+        {
+            var output = new StringWriter();
+            HttpRuntime.ProcessRequest(new PageRequest(page, query, output));
+            return output.ToString();
+        }
+
+        /// <summary>The farm's licence data of the workflow product: installed that many days ago.</summary>
+        public void InstalledDaysAgo(int days)
+        {
+            ElriFen.License.FeatureLicenseCollection farmData = ElriFen.License.FeatureLicenseManager.GetLicenseCollectionFromFarm(ElriFen.Workflow.ProjectGlobal.FeatureId);
+            farmData.FeatureId = ElriFen.Workflow.ProjectGlobal.FeatureId;
+            farmData.ProductInstallationDate = DateTime.Today.AddDays(-days);
+            farmData.SaveToFarm();
+        }
+
         /// <summary>Adds an item (which starts the list's workflows); gives the state of its workflows.</summary>
         public string AddItem(Guid listId, string title, double amount)
         {
@@ -300,5 +345,23 @@ namespace ElriFen.Tests
                 HttpContext.Current = null;
             }
         }
+    }
+
+    /// <summary>A GET of an .aspx page whose folder name has a dot (ElriFen.Workflow): the whole path is the file.</summary>
+    public class PageRequest : SimpleWorkerRequest
+    {
+        private readonly string page;
+
+        public PageRequest(string page, string query, TextWriter output)
+            : base(page, query, output)
+        {
+            this.page = "/" + page;
+        }
+
+        public override string GetFilePath() { return page; }
+
+        public override string GetPathInfo() { return string.Empty; }
+
+        public override string GetUriPath() { return page; }
     }
 }
