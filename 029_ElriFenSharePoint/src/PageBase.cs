@@ -40,6 +40,7 @@ namespace ElriFen.SharePoint
             // up.
             base.OnPreRender(e);
             BuildPageNavigator();
+            BuildSiteMap();
             RegisterScript();
             SetPageResource();
             SetControlStyle();
@@ -56,6 +57,11 @@ namespace ElriFen.SharePoint
         }
 
         protected virtual void BuildPageNavigator()
+        {
+        }
+
+        /// <summary>Hook for pages with a site map path control: they add their nodes here (before rendering).</summary>
+        protected virtual void BuildSiteMap()
         {
         }
 
