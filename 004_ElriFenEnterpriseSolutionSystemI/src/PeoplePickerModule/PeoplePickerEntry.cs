@@ -13,5 +13,7 @@ namespace ElriFen.EnterpriseSolution.SystemInterface.PeoplePickerModule
 
         public PeoplePickerPrincialType PrincialType { get; set; }
         public string Sid { get; set; }
+
+        public string Description { get; set; }
     }
 }

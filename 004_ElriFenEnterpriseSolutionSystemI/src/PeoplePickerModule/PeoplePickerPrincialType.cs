@@ -18,6 +18,17 @@ namespace ElriFen.EnterpriseSolution.SystemInterface.PeoplePickerModule
         /// <summary>
         /// Sets every bit from 1 through 32768, so it includes all the kinds above.
         /// </summary>
-        All = 65535
+        All = 65535,
+        // The names 016 and 017 use; the second spelling of a kind is an alias of the first.
+        User = WindowsUser,
+        SecurityGroup = SecGroup,
+        AdGroup = SecGroup,
+        FormsUser = FBAMember,
+        FormsRole = FBARole,
+        /// <summary>
+        /// A Windows principal with no SID (a built-in or system account).
+        /// </summary>
+        SystemUser = 64,
+        ALL = All
     }
 }
