@@ -21,6 +21,32 @@ namespace ElriFen.PermissionTracking.SystemInterface.DataGridModule
         SharePointGroup = 9,
         SharePointUser = 10,
         DomainUser = 11,
+        // Names that 016 and 027 use; a second spelling of a member is an alias of it.
+        Site = Web,
+        SubSite = Web,
+        Portal = SiteCollection,
+        RootWeb = SiteCollection,
+        RootSite = SiteCollection,
+        DocumentLibrary = Library,
+        Document_Library = Library,
+        Libary = Library,
+        Libray = Library,
+        ListFolder = Folder,
+        SPFolder = Folder,
+        ListItem = Item,
+        ListFile = Item,
+        SPListItem = Item,
+        Document = Item,
+        SharepointUser = SharePointUser,
+        SharepointGroup = SharePointGroup,
+        ImplicitFolder = 12,
+        NoImplicitFolder = 13,
+        RecycleBinFolder = 14,
+        Other = 15,
+        // Kinds that share a switch with List and Folder, so not aliases of them.
+        RootList = 16,
+        RootFolder = 17,
+        LibaryFolder = 18,
     }
 
    

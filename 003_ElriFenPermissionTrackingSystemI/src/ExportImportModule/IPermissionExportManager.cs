@@ -19,6 +19,9 @@ namespace ElriFen.PermissionTracking.SystemInterface.ExportImportModule
     {
         User,
         SharePointGroup,
-        DomainGroup
+        DomainGroup,
+        // Names that 016 and 027 use; a second spelling of a member is an alias of it.
+        DomainUser = User,
+        SPGroup = SharePointGroup,
     }
 }

@@ -18,6 +18,8 @@ namespace ElriFen.PermissionTracking.SystemInterface.ExportImportModule
     public enum ImportType
     { 
         Replace,
-        Append
+        Append,
+        // Names that 016 and 027 use; a second spelling of a member is an alias of it.
+        Repace = Replace,
     }
 }

@@ -11,7 +11,14 @@ namespace ElriFen.PermissionTracking.SystemInterface.GrantAccountPermissionModul
     public enum GrantType
     {
          AddAcountToGroup,
-         GrantPermissionDirectly
+         GrantPermissionDirectly,
+        // Names that 016 and 027 use; a second spelling of a member is an alias of it.
+        Directly = GrantPermissionDirectly,
+        DirectlyGrantType = GrantPermissionDirectly,
+        SharePointGroup = AddAcountToGroup,
+        GroupGrantType = AddAcountToGroup,
+        /// <summary>Several accounts and scopes at once (GrantAccountPermissionManager's batch path).</summary>
+        Batch = 2,
     }
 
     public interface IGrantAccountPermissionManager

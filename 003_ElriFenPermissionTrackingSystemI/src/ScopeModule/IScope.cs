@@ -29,7 +29,11 @@ namespace ElriFen.PermissionTracking.SystemInterface.ScopeModule
         Site,
         Folder,
         Documentset,
-        Item
+        Item,
+        // Names that 016 and 027 use; a second spelling of a member is an alias of it.
+        Web = Site,
+        DocumentSet = Documentset,
+        DocLib = Library,
     }
 
     /// <summary>
@@ -41,7 +45,13 @@ namespace ElriFen.PermissionTracking.SystemInterface.ScopeModule
     {
         Unique =1,
         Inherited=2,
-        UniqueAndInherited=4
+        UniqueAndInherited=4,
+        // Names that 016 and 027 use; a second spelling of a member is an alias of it.
+        All = UniqueAndInherited,
+        UniqueOnly = Unique,
+        OnlyUnique = Unique,
+        InheritedOnly = Inherited,
+        OnlyInherited = Inherited,
     }
 
     /// <summary>
@@ -50,6 +60,8 @@ namespace ElriFen.PermissionTracking.SystemInterface.ScopeModule
     public enum ScopeTreeNodeInfoZone
     { 
         Site,
-        SiteAndList
+        SiteAndList,
+        // Names that 016 and 027 use; a second spelling of a member is an alias of it.
+        AllIncludingLists = SiteAndList,
     }
 }

@@ -13,7 +13,9 @@ namespace ElriFen.PermissionTracking.SystemInterface.SearchModule
     public enum ResultType
     { 
       Successful ,
-      Failed
+      Failed,
+        // Names that 016 and 027 use; a second spelling of a member is an alias of it.
+        Succeed = Successful,
     }
 
     /// <summary>
@@ -25,14 +27,21 @@ namespace ElriFen.PermissionTracking.SystemInterface.SearchModule
         Web,
         List,
         Folder,
-        ListItem
+        ListItem,
+        // Names that 016 and 027 use; a second spelling of a member is an alias of it.
+        Site = Web,
+        Item = ListItem,
     }
 
     public enum PermissionType
     {
         All,
         Unique,
-        Inheritance
+        Inheritance,
+        // Names that 016 and 027 use; a second spelling of a member is an alias of it.
+        AllPermission = All,
+        OnlyUniquePermission = Unique,
+        InheritedPermission = Inheritance,
     }
 
     public enum GrantPermissionType

@@ -30,7 +30,41 @@ namespace ElriFen.PermissionTracking.SystemInterface.TreeModule
         AllUsers=13,
         SharePointGroups=14,
         DomainGroups=15,
-        SharePointGroup=16
+        SharePointGroup=16,
+        // Names that 016 and 027 use; a second spelling of a member is an alias of it.
+        Site = SiteCollection,
+        SubSite = Web,
+        CustomList = List,
+        DocumentLibrary = Library,
+        DocumentLib = Library,
+        DocumentSetFolder = DocumentSet,
+        SharepointGroup = SharePointGroup,
+        SharepointGroups = SharePointGroups,
+        Users = AllUsers,
+        AllSubWebs = AllSubSites,
+        All = 17,
+        MoreThanMaxCount = 18,
+        WebApplicationTitle = 19,
+        WebAppUrlZone = 20,
+        SubWebTitle = 21,
+        ListTitle = 22,
+        DocumentLibraryTitle = 23,
+        FolderTitle = 24,
+        TitleFilterListItem = 25,
+        TitleFilterFolderItem = 26,
+        AllUserTitle = 27,
+        SharePointGroupsTitle = 28,
+        SharePointGroupChildNode = 29,
+        DomainGroupChildNode = 30,
+        PAGAllUsers = 31,
+        PAGSharePointGroups = 32,
+        PAGDomainGroups = 33,
+        CVPColumn = CVPColumnSetting,
+        CVPView = CVPViewSetting,
+        SiteExportAllUsersNodeType = 34,
+        GroupExportAllGroupsNodeType = 35,
+        GroupExportAllMembersNodeType = 36,
+        DomainGroupExportNodeType = 37,
     }
 
    /// <summary>
@@ -41,6 +75,11 @@ namespace ElriFen.PermissionTracking.SystemInterface.TreeModule
        Management,
        Search,
        ColumnViewPermission,
-       PeopleAndGroups
-   }
+       PeopleAndGroups,
+        // Names that 016 and 027 use; a second spelling of a member is an alias of it.
+        Scope = Management,
+        User = Search,
+        Group = PeopleAndGroups,
+        ColumnAndViewMode = ColumnViewPermission,
+    }
 }

@@ -15,7 +15,15 @@ namespace ElriFen.EnterpriseSolution.DAL.ServiceAgents
         {
             None,
             Success,
-            Fail
+            Fail,
+            // Names that 027 uses; a second spelling of a member is an alias of it.
+            Succeed = Success,
+            Error = Fail,
+            /// <summary>The account was added to a group rather than as a user.</summary>
+            AddToGroup,
+            /// <summary>The directory search found more entries than it may return.</summary>
+            ExceedADMaxSearchLimit,
+            Yes = Success,
         }
 
         // Fields

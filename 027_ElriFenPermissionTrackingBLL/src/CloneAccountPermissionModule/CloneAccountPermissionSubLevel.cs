@@ -12,6 +12,7 @@ using ElriFen.PermissionTracking.BLL.ScopeTreeModule.SecurableOjectVisitorModule
 using ElriFen.PermissionTracking.BLL.ScopeTreeModule.SecurableObjectModule;
 
 using ElriFen.PermissionTracking.SystemInterface.WebApplicationModule;
+using ISecurableObject = ElriFen.PermissionTracking.BLL.ScopeTreeModule.SecurableObjectModule.ISecurableObject;
 namespace ElriFen.PermissionTracking.BLL.CloneAccountPermissionModule
 {
     /// <summary>

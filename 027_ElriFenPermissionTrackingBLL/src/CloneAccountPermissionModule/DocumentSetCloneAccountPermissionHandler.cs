@@ -8,5 +8,10 @@ namespace ElriFen.PermissionTracking.BLL.CloneAccountPermissionModule
     /// </summary>
     class DocumentSetCloneAccountPermissionHandler:CloneAccountPermissionHandler
     {
+        // A document set has no permissions of its own to clone here: the request goes on down the chain.
+        public override string HandleRequest(CloneAccountPermissionContext cloneAccountPermissionContext)
+        {
+            return Successor.HandleRequest(cloneAccountPermissionContext);
+        }
     }
 }

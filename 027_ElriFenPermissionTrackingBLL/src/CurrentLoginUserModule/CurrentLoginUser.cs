@@ -40,6 +40,19 @@ namespace ElriFen.PermissionTracking.BLL.CurrentLoginUserModule
             return (list.GetUserEffectivePermissions(CurrentUserLoginName) & basePermissions) == basePermissions;
         }
 
+        public bool DoesCurrentUserHasEnumeratePermissionsOnFolder(SPWeb web, Guid listId, Guid folderId)
+        {
+            var folder = web.Lists[listId].GetItemByUniqueId(folderId);
+            return (folder.GetUserEffectivePermissions(CurrentUserLoginName) & SPBasePermissions.EnumeratePermissions) == SPBasePermissions.EnumeratePermissions;
+        }
+
+        public bool DoesCurrentUserHasPermissionsToViewFolder(SPWeb web, Guid listId, Guid folderId)
+        {
+            var folder = web.Lists[listId].GetItemByUniqueId(folderId);
+            var basePermissions = SPBasePermissions.Open | SPBasePermissions.ViewPages | SPBasePermissions.ViewFormPages;
+            return (folder.GetUserEffectivePermissions(CurrentUserLoginName) & basePermissions) == basePermissions;
+        }
+
         private bool ContainsLimitedAccess(SPWeb web)
         {
             var result = false;

@@ -9,7 +9,6 @@ using ElriFen.PermissionTracking.BLL.FolderModule;
 using ElriFen.PermissionTracking.BLL.GroupModule;
 using ElriFen.PermissionTracking.BLL.CommonModule;
 using ElriFen.PermissionTracking.BLL.CommonModule.SearchModule;
-using ElriFen.SharePoint.Common;
 using ElriFen.EnterpriseSolution.DAL.Entities.OperationLogModule;
 using ElriFen.Core.Aop.WrapAttribute;
 using ElriFen.PermissionTracking.BLL.CommonModule.WebModule;

@@ -6,6 +6,8 @@ namespace ElriFen.PermissionTracking.BLL.PrincipalModule
     enum SharePointPrincipalType
     {
         SPUser = 0,
-        SPGroup = 1       
+        SPGroup = 1,
+        // The name SearchAccountPermissionRepository uses.
+        User = SPUser
     }
 }

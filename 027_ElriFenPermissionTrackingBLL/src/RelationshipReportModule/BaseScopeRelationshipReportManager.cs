@@ -46,7 +46,7 @@ namespace ElriFen.PermissionTracking.BLL.RelationshipReportModule
             {
                 using (var rootWeb = site.OpenWeb(scopeCriterias[0].WebId))
                 {
-                    ISearchSecurableObjectVisitor searchSecurableObjectVisitor = new PermissionSecurableObjectVisitor(queryCriteria);
+                    ISecurableObjectVisitor searchSecurableObjectVisitor = new PermissionSecurableObjectVisitor(queryCriteria);
                     // With no list id the walk starts at the web; otherwise it starts at that list
                     // within the same web.
                     if (scopeCriterias[0].ListId == Guid.Empty)
@@ -55,7 +55,7 @@ namespace ElriFen.PermissionTracking.BLL.RelationshipReportModule
                         // tree is built.
                         using (var searchSecurableObjectTree = new SecurableObjectTree(rootWeb, GetDeepLevel()))
                         {
-                            return searchSecurableObjectTree.TraversalSecurableObject(searchSecurableObjectTree.BuildSecurableObjectTree(rootWeb, TreeNodeType.Web), searchSecurableObjectVisitor);
+                            return searchSecurableObjectTree.TraversalSecurableObject(searchSecurableObjectTree.BuildSecurableObjectTree(rootWeb, ScopeTreeNodeCategory.Web), searchSecurableObjectVisitor);
                         }
                     }
 
@@ -63,7 +63,7 @@ namespace ElriFen.PermissionTracking.BLL.RelationshipReportModule
                     {
                         // The list is looked up by id in the web's list collection, which throws
                         // if the list is not in that web.
-                        return searchSecurableObjectTree.TraversalSecurableObject(searchSecurableObjectTree.BuildSecurableObjectTree(rootWeb.Lists[scopeCriterias[0].ListId], TreeNodeType.List), searchSecurableObjectVisitor);
+                        return searchSecurableObjectTree.TraversalSecurableObject(searchSecurableObjectTree.BuildSecurableObjectTree(rootWeb.Lists[scopeCriterias[0].ListId], ScopeTreeNodeCategory.List), searchSecurableObjectVisitor);
                     }
                 }
             }

@@ -61,11 +61,11 @@ namespace ElriFen.PermissionTracking.BLL.RelationshipReportModule
                     // traversal must not depend on it afterwards.
                     using (SecurableObjectTree tree = new SecurableObjectTree(web, MaxDeepLevel))
                     {
-                        ISearchSecurableObjectVisitor visitor = new GroupSecurableObjectVisitor();
+                        ISecurableObjectVisitor visitor = new GroupSecurableObjectVisitor();
 
                         // The tree is rooted at the opened web as a Web node, and the group
                         // visitor turns the traversal into the report table.
-                        dataSource = tree.TraversalSecurableObject(tree.BuildSecurableObjectTree(web, TreeNodeType.Web), visitor);
+                        dataSource = tree.TraversalSecurableObject(tree.BuildSecurableObjectTree(web, ScopeTreeNodeCategory.Web), visitor);
                     }
                 }
             }

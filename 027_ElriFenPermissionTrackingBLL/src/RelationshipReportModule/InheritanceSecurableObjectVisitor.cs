@@ -56,6 +56,11 @@ namespace ElriFen.PermissionTracking.BLL.RelationshipReportModule
             }
         }
 
+        // The report has rows for webs and lists only (their scopes, WebScope and ListScope); a item adds none.
+        public override void Visite(ItemSecurableObject itemSecurableObject)
+        {
+        }
+
         protected override DataTable CreateReportTable()
         {
             var reportDataTable = new DataTable();

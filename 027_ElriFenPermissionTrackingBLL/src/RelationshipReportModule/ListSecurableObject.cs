@@ -36,7 +36,7 @@ namespace ElriFen.PermissionTracking.BLL.RelationshipReportModule
             }
         }
 
-        public override void Accept(SystemInterface.RelationshipReportModule.ISecurableObjectVisitor securableObjectVisitor)
+        public override void Accept(ISecurableObjectVisitor securableObjectVisitor)
         {
             securableObjectVisitor.Visite(this);
         }
@@ -44,7 +44,7 @@ namespace ElriFen.PermissionTracking.BLL.RelationshipReportModule
         /// <summary>
         /// Lists keep children so their items can be visited below them.
         /// </summary>
-        public override void AddChild(SystemInterface.RelationshipReportModule.ISecurableObject securableObject)
+        public override void AddChild(ISecurableObject securableObject)
         {
             ChildSecurableObjects.Add(securableObject);
         }

@@ -37,11 +37,11 @@ namespace ElriFen.PermissionTracking.BLL.RelationshipReportModule
             {
                 using (var web = site.OpenWeb(scopeCriterias[0].WebId))
                 {
-                    ISearchSecurableObjectVisitor visitor = new InheritanceSecurableObjectVisitor(queryCriteria);
+                    ISecurableObjectVisitor visitor = new InheritanceSecurableObjectVisitor(queryCriteria);
                     // int.MaxValue as the second argument places no practical limit on the walk.
                     using (var tree = new SecurableObjectTree(web, int.MaxValue))
                     {
-                        var rootNode = tree.BuildSecurableObjectTree(web, TreeNodeType.Web);
+                        var rootNode = tree.BuildSecurableObjectTree(web, ScopeTreeNodeCategory.Web);
                         result = tree.TraversalSecurableObject(rootNode, visitor);    
                     }
                 }    

@@ -35,12 +35,12 @@ namespace ElriFen.PermissionTracking.BLL.RelationshipReportModule
             }
         }
 
-        public override void Accept(SystemInterface.RelationshipReportModule.ISecurableObjectVisitor securableObjectVisitor)
+        public override void Accept(ISecurableObjectVisitor securableObjectVisitor)
         {
             securableObjectVisitor.Visite(this);
         }
 
-        public override void AddChild(SystemInterface.RelationshipReportModule.ISecurableObject securableObject)
+        public override void AddChild(ISecurableObject securableObject)
         {
             ChildSecurableObjects.Add(securableObject);
         }

@@ -1,3 +1,4 @@
+using ElriFen.PermissionTracking.SystemInterface.TreeModule;
 using System;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
@@ -129,11 +130,11 @@ namespace ElriFen.PermissionTracking.BLL.ScopeModule
             using (SPSite site = new SPSite(scopeCriteria.SiteId, urlZone))
             {
                 // Any category other than List or Web leaves the result false.
-                if (scopeCriteria.NodeCategory == ScopeTreeNodeCategory.List)
+                if (scopeCriteria.NodeCategory == TreeNodeType.List)
                 {
                     isScopeExists = IsListExists(site, scopeCriteria.WebId, scopeCriteria.ListId);
                 }
-                else if (scopeCriteria.NodeCategory == ScopeTreeNodeCategory.Web)
+                else if (scopeCriteria.NodeCategory == TreeNodeType.Web)
                 {
                     isScopeExists = IsWebExists(site, scopeCriteria.WebId);
                 }
@@ -151,7 +152,7 @@ namespace ElriFen.PermissionTracking.BLL.ScopeModule
             string result = string.Empty;
             using (SPSite site = new SPSite(scopeCriteria.SiteId, urlZone))
             {
-                if (scopeCriteria.NodeCategory == ScopeTreeNodeCategory.List)
+                if (scopeCriteria.NodeCategory == TreeNodeType.List)
                 {
                     // The web check runs first so that a missing web short-circuits before the
                     // list lookup; GetListTitle indexes the list without catching a failure.
@@ -160,7 +161,7 @@ namespace ElriFen.PermissionTracking.BLL.ScopeModule
                         result = GetListTitle(site, scopeCriteria.WebId, scopeCriteria.ListId);
                     }
                 }
-                else if (scopeCriteria.NodeCategory == ScopeTreeNodeCategory.Web)
+                else if (scopeCriteria.NodeCategory == TreeNodeType.Web)
                 {
                     if (IsWebExists(site, scopeCriteria.WebId))
                     {
@@ -187,13 +188,13 @@ namespace ElriFen.PermissionTracking.BLL.ScopeModule
                 // live web.
                 using (SPWeb web = site.OpenWeb(scopeCriteria.WebId))
                 {
-                    if (scopeCriteria.NodeCategory == ScopeTreeNodeCategory.List)
+                    if (scopeCriteria.NodeCategory == TreeNodeType.List)
                     {
                         // Indexing Lists by an unknown id throws here rather than returning null,
                         // unlike IsListExists.
                         scope = AopProxyWrapper.GetProxy<IScope>(new ListScope(web, web.Lists[scopeCriteria.ListId]));
                     }
-                    else if (scopeCriteria.NodeCategory == ScopeTreeNodeCategory.Web)
+                    else if (scopeCriteria.NodeCategory == TreeNodeType.Web)
                     {
                         scope = AopProxyWrapper.GetProxy<IScope>(new WebScope(web));
                     }

@@ -32,7 +32,7 @@ namespace ElriFen.PermissionTracking.BLL.WebModule
 
         public List<SPWeb> GetNextLevelSubWebs()
         {
-            return CurrentWeb.Webs.ToList();
+            return CurrentWeb.Webs.Cast<SPWeb>().ToList();
         }
 
         public List<SPList> GetNextLevelSubLists()

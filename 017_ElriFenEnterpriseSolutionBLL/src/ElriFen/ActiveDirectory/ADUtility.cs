@@ -1,4 +1,4 @@
-namespace ElriFen.ActiveDirectory
+namespace ElriFen.ActiveDirectory.Service
 {
     /// <summary>
     /// Splits Windows account names ("DOMAIN\name").

@@ -88,6 +88,45 @@ namespace ElriFen.EnterpriseSolution.DAL.Entities.OperationLogModule
         /// <summary>
         /// 从站点集中删除域内账户
         /// </summary>
-        DeleteDomainGroupsFromSiteCollection = 17
+        DeleteDomainGroupsFromSiteCollection = 17,
+        // Names that 027 uses. The numbers are stored in the database: new members come after the existing ones,
+        // and a second spelling of a member is an alias of it.
+        ClonePermissions = ClonePermission,
+        GrantPermissions = GrantPermission,
+        RemovePermissions = RemovePermission,
+        ImportPermissions = ImportPermission,
+        ChangePermissionInheritance = ChangeInheritance,
+        CleanDeadUser = CleanDeadUsers,
+        RemoveDeadUser = CleanDeadUsers,
+        DeadUser = CleanDeadUsers,
+        EditPermissions = EditPermission,
+        DeletePermission = DeltePermission,
+        DeletePermissions = DeltePermission,
+        GroupCreate = CreateSharePointGroup,
+        GroupCreateAddingMember = AddUsersToSharePointGroup,
+        SharePointGroup_Manage_Group_Member_Add = AddUsersToSharePointGroup,
+        GroupDelete = DeleteSharePointGroup,
+        SharePointGroupDelete = DeleteSharePointGroup,
+        GroupModify = EditSharePointGroup,
+        SharePointGroupEdit = EditSharePointGroup,
+        SharePointGroupRemovedUser = RemoveUsersFromSharePointGroup,
+        SharePointGroup_Manage_Group_Member_Remove = RemoveUsersFromSharePointGroup,
+        DeleteUserFromSiteCollection = DeleteUsersFromSiteCollection,
+        SiteCollectionDeleteUser = DeleteUsersFromSiteCollection,
+        SiteCollection_DeleteUser = DeleteUsersFromSiteCollection,
+        SharePointGroupCopy = CopyUsersToSharePointGroup,
+        SharePointGroup_Manage_Group_Member_Copy = CopyUsersToSharePointGroup,
+        SharePointGroupMove = MoveUsersToSharePointGroup,
+        SharePointGroup_Manage_Group_Member_Move = MoveUsersToSharePointGroup,
+        SiteCollectionDeleteDomainGroups = DeleteDomainGroupsFromSiteCollection,
+        SiteCollection_DeleteDomainGroups = DeleteDomainGroupsFromSiteCollection,
+        /// <summary>Permission levels given to a new group as it is created.</summary>
+        GroupCreateAssigningPermission = 18,
+        /// <summary>A member's entry in a group changed (GroupMemberManager).</summary>
+        SharePointGroupUserChanged = 19,
+        /// <summary>An operation of no other type.</summary>
+        Operation = 20,
+        /// <summary>A group created with its first members (logged apart from CreateSharePointGroup).</summary>
+        CreateSharePointGroupAndAddUsers = 21,
     }
 }

@@ -23,6 +23,14 @@ namespace ElriFen.EnterpriseSolution.DAL.Entities.OperationLogModule
         /// <summary>
         /// 成功（部分权限不存在）
         /// </summary>
-        Warning = 3
+        Warning = 3,
+        // Names that 027 uses. The numbers are stored in the database: new members come after the existing ones,
+        // and a second spelling of a member is an alias of it.
+        Success = Successful,
+        Succeeded = Successful,
+        Fail = Failed,
+        Failure = Failed,
+        Error = Failed,
+        Exception = Failed,
     }
 }

@@ -9,5 +9,9 @@ namespace ElriFen.EnterpriseSolution.DAL.Entities.TaskModule
         /// 克隆账户权限
         /// </summary>
         CloneAccountPermission,
+        // Names that 027 uses. The numbers are stored in the database: new members come after the existing ones,
+        // and a second spelling of a member is an alias of it.
+        CloneAccountPermissionTsak = CloneAccountPermission,
+        ModifyPermisison,
     }
 }

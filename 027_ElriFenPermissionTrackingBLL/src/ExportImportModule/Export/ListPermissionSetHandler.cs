@@ -6,6 +6,7 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule.Export
     using ElriFen.PermissionTracking.SystemInterface.DataGridModule;
     using Microsoft.SharePoint;
     using ElriFen.PermissionTracking.SystemInterface.ScopeModule;
+    using ElriFen.PermissionTracking.SystemInterface.ExportImportModule;
     using ElriFen.Core.Aop.WrapAttribute;
     using ElriFen.SharePoint.Aop.WrapAttribute;
 

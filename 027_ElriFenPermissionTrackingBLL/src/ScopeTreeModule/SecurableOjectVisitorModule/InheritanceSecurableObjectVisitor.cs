@@ -50,6 +50,16 @@ namespace ElriFen.PermissionTracking.BLL.ScopeTreeModule.SecurableOjectVisitorMo
         /// <summary>
         /// Column names must match the keys used in both AddRow overloads.
         /// </summary>
+        // The report has rows for webs and lists only (their scopes, WebScope and ListScope); a folder adds none.
+        public override void Visite(FolderSecurableObject folderSecurableObject)
+        {
+        }
+
+        // The report has rows for webs and lists only (their scopes, WebScope and ListScope); a item adds none.
+        public override void Visite(ItemSecurableObject itemSecurableObject)
+        {
+        }
+
         protected override DataTable CreateReportTable()
         {
             var table = new DataTable();

@@ -110,6 +110,16 @@ namespace ElriFen.PermissionTracking.BLL.ScopeTreeModule.SecurableOjectVisitorMo
         /// Column names here are the keys AddRow writes to; renaming one means changing both
         /// places.
         /// </summary>
+        // The report has rows for webs and lists only (their scopes, WebScope and ListScope); a folder adds none.
+        public override void Visite(FolderSecurableObject folderSecurableObject)
+        {
+        }
+
+        // The report has rows for webs and lists only (their scopes, WebScope and ListScope); a item adds none.
+        public override void Visite(ItemSecurableObject itemSecurableObject)
+        {
+        }
+
         protected override DataTable CreateReportTable()
         {
             DataTable reportDataTable = new DataTable();
