@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="ElriFen.License.Management.DownLoadUserDetail, ElriFen" %><%-- A site collection's licence users as a tab-separated UTF-16 file (?GetUserDetail=true&SiteId=...), or the site's users as XML (GetUserDetail=siteusersxml, usersxml or allusersxml). The page writes the file itself: no markup. --%>
