@@ -22,7 +22,6 @@ namespace ElriFen.PermissionTracking.SystemInterface.DataGridModule
         SharePointUser = 10,
         DomainUser = 11,
         // Names that 016 and 027 use; a second spelling of a member is an alias of it.
-        Site = Web,
         SubSite = Web,
         Portal = SiteCollection,
         RootWeb = SiteCollection,
@@ -47,6 +46,8 @@ namespace ElriFen.PermissionTracking.SystemInterface.DataGridModule
         RootList = 16,
         RootFolder = 17,
         LibaryFolder = 18,
+        // ChangeInheritanceManager refuses a "Site" row and handles a "Web" row, so Site is not an alias of Web.
+        Site = 19,
     }
 
    

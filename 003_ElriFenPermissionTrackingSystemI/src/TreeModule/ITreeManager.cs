@@ -42,7 +42,8 @@ namespace ElriFen.PermissionTracking.SystemInterface.TreeModule
         SharepointGroups = SharePointGroups,
         Users = AllUsers,
         AllSubWebs = AllSubSites,
-        All = 17,
+        // The node of all sub-sites (NodeChildTreeNodeBuilder writes AllSubWebs, AllSubWebGetChildTreeNodeHandler reads All).
+        All = AllSubSites,
         MoreThanMaxCount = 18,
         WebApplicationTitle = 19,
         WebAppUrlZone = 20,

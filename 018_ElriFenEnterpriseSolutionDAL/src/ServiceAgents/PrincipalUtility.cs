@@ -169,12 +169,13 @@ namespace ElriFen.EnterpriseSolution.DAL.ServiceAgents
 
         /// <summary>
         /// Only forms users and roles are added, through the claims service; for any other name the
-        /// group comes back untouched and addUserType stays None.
+        /// group comes back untouched and addUserType is Success: 027's callers (grant, clone, groups and
+        /// members) then add the user to the group themselves.
         /// </summary>
         public static SPGroup AddUser(SPWeb web, SPGroup group, string name, out AddUserType addUserType)
         {
             SPGroup returnGroup = group;
-            addUserType = AddUserType.None;
+            addUserType = AddUserType.Success;
             if (IsFormUser(name))
             {
                 FBAUserRepository autoCompleteUserAgent = new FBAUserRepository(string.Format("{0}/_vti_bin/ElriFen.FormsClaimServices/FormsClaimServices.svc", web.Url));

@@ -11,16 +11,33 @@ namespace Castle.ActiveRecord
         /// <summary>Inserts a new entity or updates a stored one.</summary>
         public virtual void Save()
         {
-            ActiveRecordStarter.Run(session => session.SaveOrUpdate(this));
+            ActiveRecordStarter.Run(session => SaveOrUpdate(session));
         }
 
         public virtual void SaveAndFlush()
         {
             ActiveRecordStarter.Run(session =>
             {
-                session.SaveOrUpdate(this);
+                SaveOrUpdate(session);
                 session.Flush();
             });
+        }
+
+        /// <summary>
+        /// A versioned entity that was never saved (version 0) is inserted even when the product set its key first
+        /// (InheritanceOperationLogDetailInfo { Id = Guid.NewGuid() }); others are inserted or updated by their key.
+        /// </summary>
+        private void SaveOrUpdate(ISession session)
+        {
+            var metadata = session.SessionFactory.GetClassMetadata(GetType());
+            if (metadata != null && metadata.IsVersioned && Equals(metadata.GetVersion(this), 0) && !session.Contains(this))
+            {
+                session.Save(this);
+            }
+            else
+            {
+                session.SaveOrUpdate(this);
+            }
         }
 
         public virtual void UpdateAndFlush()
