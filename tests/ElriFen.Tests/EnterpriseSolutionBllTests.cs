@@ -6,6 +6,8 @@ using ElriFen.EnterpriseSolution.BLL.LogModule;
 using ElriFen.EnterpriseSolution.BLL.PeoplePickerModule;
 using ElriFen.EnterpriseSolution.SystemInterface.LogModule;
 using ElriFen.EnterpriseSolution.SystemInterface.PeoplePickerModule;
+using ElriFen.EnterpriseSolution.Services.Contracts;
+using ElriFen.EnterpriseSolution.Services.Services;
 using ElriFen.PermissionTracking.Core.Aop.AopProxy;
 using Xunit;
 
@@ -74,6 +76,19 @@ namespace ElriFen.Tests
 
             Assert.Empty(picker.ResolvePrincipal(farm.SiteId, "PM\\nobody", PeoplePickerPrincialType.All).Entries);
 
+        }
+
+        [Fact]
+        public void TheFormsClaimServiceGivesAUsersSharePointGroupsAndEnsuresUsers()
+        {
+            IFormsClaimProvider service = new FormsClaimProviderServices();
+
+            IList<PrincipalInfo> groups = service.GetGroupsFromUser(farm.SiteId, farm.RootWebId, "PM\\alice");
+            Assert.Contains(groups, g => g.LoginName == "Root Members" && g.PrincipalId == 5);
+            Assert.DoesNotContain(groups, g => g.LoginName == "Root Visitors");
+
+            PrincipalInfo carol = service.EnsureUser(farm.SiteId, farm.RootWebId, "PM\\carol");
+            Assert.Equal("PM\\carol", carol.LoginName);
         }
     }
 }
