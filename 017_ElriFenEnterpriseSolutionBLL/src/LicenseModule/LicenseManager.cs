@@ -5,6 +5,7 @@ using Microsoft.SharePoint.Administration;
 using Microsoft.SharePoint;
 using ElriFen.SharePoint.Aop.WrapAttribute;
 using ElriFen.License;
+using LicenseInfo = ElriFen.EnterpriseSolution.SystemInterface.LicenseModule.LicenseInfo;
 using ElriFen.EnterpriseSolution.SystemInterface.Common;
 using ElriFen.EnterpriseSolution.SystemInterface.LicenseModule;
 using ElriFen.EnterpriseSolution.BLL.Resources;
