@@ -5,7 +5,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using ElriFen.Ceo;
 using ElriFen.Common;
 using ElriFen.Common.UI;
 using ElriFen.Web;

@@ -614,7 +614,7 @@ namespace ElriFen.PermissionBoost
             // breaks the generated script.
             StringBuilder sbHelpContent = new StringBuilder("GetFunctionHelpContent({'None':' ', '");
             sbHelpContent.AppendFormat("defaultValue': '{0}', '", ConditionControlRes.DefaultHelp);
-            string[] functionNames = FunctionNode.AllFunctionNames;
+            IEnumerable<string> functionNames = FunctionNode.AllFunctionNames;
             foreach (string functionName in functionNames)
             {
                 // Keys are lower-cased here, so the client-side lookup must lower-case the token

@@ -6,6 +6,7 @@ namespace ElriFen.PermissionBoost
     public enum DefaultViewPermissionType
     {
         Visible,
+        AllUserCanSeeAllViews = Visible,
         Invisible
     }
 }

@@ -14,7 +14,6 @@ using Microsoft.SharePoint.WebPartPages;
 using System.Workflow.Activities.Rules;
 using System.Workflow.Activities;
 
-using ElriFen.Properties;
 using ElriFen.Util.Xml;
 using ElriFen.Web;
 

@@ -10,7 +10,6 @@ using ElriFen.Web;
 using Microsoft.SharePoint;
 using System.Reflection;
 using ElriFen.Web.UI;
-using ElriFen.Util.Web;
 using Microsoft.SharePoint.WebPartPages;
 using System.Drawing;
 using System.Web.UI.HtmlControls;

@@ -9,6 +9,7 @@ using ElriFen.Common;
 using ElriFen.SharePoint;
 using ElriFen.SharePoint.Security;
 using ElriFen.Util;
+using PermissionProductLicenseUtility2 = ElriFen.License.LicenseUtilityEx;
 
 namespace ElriFen.PermissionBoost
 {

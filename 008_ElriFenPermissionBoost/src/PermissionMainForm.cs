@@ -25,9 +25,6 @@ using System.Web.UI.HtmlControls;
 
 using ElriFen.Util.Xml;
 using ElriFen.Web.UI;
-using ElriFen.WindowsSharePointServices.Search;
-using ElriFen.Util.Queue;
-using ElriFen.Server.License;
 using ElriFen.Common.UI;
 
 

@@ -6,6 +6,8 @@ namespace ElriFen.PermissionBoost
     internal enum PermissionPartState
     {
         Adding,
+        New = Adding,
+        Creating = Adding,
         Editing
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Web.UI.WebControls;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
-using ElriFen.Util.Linq;
 
 namespace ElriFen.PermissionBoost
 {

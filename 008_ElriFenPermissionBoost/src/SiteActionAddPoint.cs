@@ -937,7 +937,7 @@ namespace ElriFen.PermissionBoost
 
         private void ImplementPeoplePageViewPermission()
         {
-            ListView userListView = ProjectGlobal.GetField(Page, "UserListView") as ListView;
+            Microsoft.SharePoint.WebControls.ListView userListView = ProjectGlobal.GetField(Page, "UserListView") as Microsoft.SharePoint.WebControls.ListView;
             if (userListView != null)
             {
                 SPList spList = ProjectGlobal.GetField(userListView, "m_list") as SPList;

@@ -169,7 +169,7 @@ namespace ElriFen.PermissionBoost
             string scriptKey = PermissionMainControlJS;
             if (!this.Page.ClientScript.IsClientScriptIncludeRegistered(classType, scriptKey))
             {
-                string UrlValue = Web.UrlUtility.MakeSuffixedJavascriptUrl(
+                string UrlValue = ElriFen.Web.UrlUtility.MakeSuffixedJavascriptUrl(
                     PermissionMainControlJS,
                     System.Reflection.Assembly.GetExecutingAssembly());
                 this.Page.ClientScript.RegisterClientScriptInclude(classType, scriptKey, UrlValue);

@@ -4,7 +4,6 @@ namespace ElriFen.PermissionBoost
     using Microsoft.SharePoint.WebControls;
     using ElriFen.Common;
     using ElriFen.SharePoint;
-    using ElriFen.Util.TryCatch;
     using ElriFen.Web;
     using System;
     using System.Collections.Generic;

@@ -11,7 +11,7 @@ namespace ElriFen.Util.Xml
     /// Generic XML Serializer/Deserializer class
     /// </summary>
     /// <typeparam name="TYPE">Type to serialize/deserialize</typeparam>
-    public static class XmlSerializerT<TYPE>
+    public static partial class XmlSerializerT<TYPE>
     {
         /// <summary>
         /// Serialize a supplied object to an XML formatted string
