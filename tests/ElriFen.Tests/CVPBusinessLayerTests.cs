@@ -18,6 +18,8 @@ using GarriRex.ColumnViewPermission.API.CoreModule;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
 using Xunit;
+using PeopleSelectionSetting = ElriFen.PermissionBoost.Settings.PeopleSelectionSetting;
+using FieldPermissionSetting = GarriRex.ColumnViewPermission.API.DomainLayer.CofigurationSettingModule.FieldPermissionSetting;
 
 namespace ElriFen.Tests
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using ElriFen.Core.Xml;
 using ElriFen.PermissionBoost;
 using ElriFen.PermissionBoost.Settings;
+using PeopleSelectionSetting = ElriFen.PermissionBoost.Settings.PeopleSelectionSetting;
 using ElriFen.SharePoint.Security;
 using GarriRex.ActiveDirectory.Core;
 using GarriRex.ActiveDirectory.Entity.Object;
