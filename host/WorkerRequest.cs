@@ -24,6 +24,10 @@ namespace ElriFen.Host
             SplitPathInfo(request.Path, out filePath, out pathInfo);
         }
 
+        // Only a handler's file takes path info after it: folders may have dots in their names too
+        // (_layouts/ElriFen.PermissionBoost.ColumnViewPermission/...).
+        private static readonly string[] HandlerExtensions = { ".asmx", ".svc", ".aspx", ".ashx", ".axd" };
+
         /// <summary>"/a/b.asmx/Method" is the file "/a/b.asmx" with the path info "/Method".</summary>
         private static void SplitPathInfo(string path, out string file, out string info)
         {
@@ -32,7 +36,7 @@ namespace ElriFen.Host
             for (int i = 0; i < segments.Length - 1; i++)
             {
                 length += segments[i].Length + (i > 0 ? 1 : 0);
-                if (segments[i].Contains("."))
+                if (Array.IndexOf(HandlerExtensions, Path.GetExtension(segments[i]).ToLowerInvariant()) >= 0)
                 {
                     file = path.Substring(0, length);
                     info = path.Substring(length);

@@ -82,7 +82,8 @@ namespace Microsoft.SharePoint.Utilities
                 target = RequestWebUrl(context) + "/_layouts/" + target;
             if (!string.IsNullOrEmpty(queryString))
                 target += (target.Contains("?") ? "&" : "?") + queryString.TrimStart('?', '&');
-            if ((flags & SPRedirectFlags.CheckUrl) != 0 && !(target.StartsWith("/", StringComparison.Ordinal) || IsLocalUrl(target, context)) && (flags & SPRedirectFlags.Trusted) == 0)
+            bool relative = !target.Contains("://") && !target.StartsWith("//", StringComparison.Ordinal);
+            if ((flags & SPRedirectFlags.CheckUrl) != 0 && !(relative || IsLocalUrl(target, context)) && (flags & SPRedirectFlags.Trusted) == 0)
                 throw new ArgumentException("The redirect URL is not in this farm.", "url");
             context.Response.Redirect(target, (flags & SPRedirectFlags.DoNotEndResponse) == 0);
             return true;

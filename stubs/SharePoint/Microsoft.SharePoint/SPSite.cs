@@ -91,9 +91,11 @@ namespace Microsoft.SharePoint
             get { return MakeFullUrl(ServerRelativeUrl).TrimEnd('/'); }
         }
 
+        private SPWeb rootWeb;
+
         public SPWeb RootWeb
         {
-            get { return new SPWeb(this, Xml.Element("Web")); }
+            get { return rootWeb ?? (rootWeb = new SPWeb(this, Xml.Element("Web"))); }
         }
 
         public SPWebCollection AllWebs

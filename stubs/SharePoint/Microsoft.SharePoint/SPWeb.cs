@@ -139,9 +139,11 @@ namespace Microsoft.SharePoint
             get { return RootFolder.SubFolders; }
         }
 
+        private SPPropertyBag properties;
+
         public SPPropertyBag Properties
         {
-            get { return new SPPropertyBag(Xml); }
+            get { return properties ?? (properties = new SPPropertyBag(Xml)); }
         }
 
         public Hashtable AllProperties
