@@ -13,7 +13,6 @@ using Microsoft.SharePoint.Administration;
 using ElriFen.Common.Xml;
 using ElriFen.License.Management;
 using ElriFen.SharePoint;
-using ElriFen.Feature.Constants;
 using ElriFen.SharePoint.Extensions;
 using ElriFen.License.Resources;
 using ElriFen.Common.Encrypt;
@@ -24,7 +23,7 @@ namespace ElriFen.License
 	/// Reads, validates and stores feature licence codes at farm level (farm property bag) or site
 	/// level (root web property bag of a site collection).
 	/// </summary>
-	internal static class FeatureLicenseManager
+	internal static partial class FeatureLicenseManager
 	{
 		#region Fields definition
 
