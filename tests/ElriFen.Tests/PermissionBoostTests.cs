@@ -12,7 +12,8 @@ using Xunit;
 namespace ElriFen.Tests
 {
     /// <summary>Permission Boost (008) on a list of a farm the test writes: the permission workflow sets an added item's
-    /// permissions from the list's rule, and the column settings hide a column from the people a rule names.</summary>
+    /// permissions from the list's rule; the column and view settings hide a column and a view from the people a rule
+    /// names (as the form and view-selector delegate controls ask them) and from no one else.</summary>
     public class PermissionBoostTests : IDisposable
     {
         private const string PermissionWorkflowId = "3B20B9A3-1998-447a-BC9E-A578530DB05D";
@@ -155,7 +156,30 @@ namespace ElriFen.Tests
             Assert.True(PermissionAssigner.CanReadFieldInForm(setting, item, "Title", ann, SPControlMode.Display));
             Assert.True(PermissionAssigner.CanReadFieldInForm(setting, item, "Salary", bob, SPControlMode.Display));
         }
+    
+        [Fact]
+        public void AViewRuleHidesTheViewFromThePeopleItNamesOnly()
+        {
+            PermissionSettingPart part = new PermissionSettingPart(Guid.NewGuid(), PermissionSettingType.ViewPermission);
+            part.Name = "Payroll for Ann";
+            part.Enabled = true;
+            part.IncludePeoples.Peoples.Add(@"CONTOSO\ann");
+            ViewPermissionSettingUnit payrollUnit = new ViewPermissionSettingUnit();
+            payrollUnit.ViewName = "Payroll";
+            payrollUnit.PermissionLevel = PermissionLevel.Invisible;
+            part.PermissionGrantSetting.ViewPermissionSetting.ViewPermissionUnits.Add(payrollUnit);
+            list.RootFolder.Properties[PermissionAssociationDataV1.ELRIFEN_PERMISSIONBOOST_VIEW_PERMISSION_SETTING] = Data(part);
+            list.RootFolder.Update();
+
+            SPList stored = new SPSite("http://sp.test/").RootWeb.Lists[listId];
+            PermissionSetting setting = ProjectGlobal.GetViewPermissionSetting(stored);
+            SPUser ann = web.EnsureUser(@"CONTOSO\ann");
+            SPUser bob = web.EnsureUser(@"CONTOSO\bob");
+            Assert.False(ViewSelectorAddPoint.UserCanSeeNormalView(stored.Views["Payroll"], setting, ann));
+            Assert.True(ViewSelectorAddPoint.UserCanSeeNormalView(stored.Views["All Items"], setting, ann));
+            Assert.True(ViewSelectorAddPoint.UserCanSeeNormalView(stored.Views["Payroll"], setting, bob));
         }
+    }
 
     /// <summary>008's batch pages served by the host on a farm the test writes: the batch apply grants a role on every
     /// item, the inherit restore gives each item with unique permissions back its list's, and both refuse once the
