@@ -1,0 +1,12 @@
+<%@ Control Language="C#" Inherits="ElriFen.PermissionBoost.PermissionGrantUnitControl, ElriFen" %>
+<%@ Register TagPrefix="pb" TagName="ConditionControl" Src="ConditionControl.ascx" %>
+<%@ Register TagPrefix="pb" TagName="ItemPermissionControl" Src="ItemPermissionControl.ascx" %>
+<%@ Register TagPrefix="pb" TagName="FormPermissionControl" Src="FormPermissionControl.ascx" %>
+<%-- PermissionGrantUnitControl in its plainest form: the controls its code uses, by their IDs. --%>
+<asp:Label id="ConditionTitleLabel" runat="server" />
+<asp:CheckBox id="EnableConditionCheckBox" runat="server" />
+<asp:Panel id="ConditionControlPanel" runat="server" />
+<pb:ConditionControl id="ConditionControl" runat="server" />
+<pb:ItemPermissionControl id="ItemPermissionControl" runat="server" />
+<pb:FormPermissionControl id="FormPermissionControl" runat="server" />
+<asp:HiddenField id="HideThisField" runat="server" />

@@ -1,0 +1,22 @@
+<%@ Page Language="C#" Inherits="ElriFen.PermissionBoost.PermissionMainForm, ElriFen" %>
+<%@ Register TagPrefix="pb" TagName="PermissionMainControl" Src="PermissionMainControl.ascx" %>
+<%@ Register TagPrefix="efui" Namespace="ElriFen.Common.UI" Assembly="ElriFen" %>
+<%-- PermissionMainForm in its plainest form: the controls its code uses, by their IDs. --%>
+<!DOCTYPE html>
+<html>
+<head runat="server"><title>PermissionMainForm</title></head>
+<body>
+<form id="form1" runat="server">
+<asp:Label id="PageTitleInAreaLabel" runat="server" />
+<asp:Label id="OKButtonTopLabel" runat="server" />
+<asp:Button id="OKButtonTop" runat="server" />
+<asp:Button id="CancelButtonTop" runat="server" />
+<asp:Label id="OKButtonLabel" runat="server" />
+<asp:Button id="OKButton" runat="server" />
+<asp:Button id="CancelButton" runat="server" />
+<pb:PermissionMainControl id="PermissionMainControl" runat="server" />
+<efui:SiteNavigatorControl id="NavigatorControl" runat="server" />
+<asp:Panel id="DisplayContentPanel" runat="server" />
+</form>
+</body>
+</html>
