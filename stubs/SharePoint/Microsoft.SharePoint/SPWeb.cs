@@ -141,6 +141,8 @@ namespace Microsoft.SharePoint
 
         private SPPropertyBag properties;
 
+        /// <summary>The web's property bag; one bag per SPWeb object, so that values set on it are the ones that
+        /// Properties.Update() writes.</summary>
         public SPPropertyBag Properties
         {
             get { return properties ?? (properties = new SPPropertyBag(Xml)); }
