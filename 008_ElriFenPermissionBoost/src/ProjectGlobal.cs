@@ -61,7 +61,9 @@ namespace ElriFen.PermissionBoost
 
         public static readonly string ListKey = "list";
         public static readonly string InitCallBack = "__theFormPostData = '';WebForm_InitCallback();";
-        public static readonly string PermissionGrantAssemblyName = "ElriFen.PermissionBoost, Version=1.0.0.2, Culture=neutral, PublicKeyToken=15fd9ef9a2ec3a95";
+        // The receivers are registered under the assembly the product is built into (ElriFen; the original shipped
+        // "ElriFen.PermissionBoost, Version=1.0.0.2, Culture=neutral, PublicKeyToken=15fd9ef9a2ec3a95").
+        public static readonly string PermissionGrantAssemblyName = typeof(ProjectGlobal).Assembly.FullName;
 
         internal static string VoidScript
         {

@@ -158,6 +158,41 @@ namespace ElriFen.Tests
         }
     
         [Fact]
+        public void AReadOnlyColumnKeepsItsValueWhenThePersonTheRuleNamesEditsItAndTakesAnotherPersonsEdit()
+        {
+            FormPermissionSetting form = new FormPermissionSetting();
+            form.EditFormFieldPermissionSettings.Add(new FieldPermissionSetting("Salary", PermissionLevel.Read));
+            PermissionGrantUnit unit = new PermissionGrantUnit();
+            unit.EnableColumnPermission = true;
+            unit.FormPermission = form;
+            list.RootFolder.Properties[PermissionAssociationDataV1.ELRIFEN_PERMISSIONBOOST_PERMISSION_SETTING] =
+                Data(Part(PermissionSettingType.FormPermission, @"CONTOSO\ann", unit));
+            list.RootFolder.Update();
+            ColumnPermissionEventReceiver.EnsureEventHandler(list);
+            SPUserToken ann = web.EnsureUser(@"CONTOSO\ann").UserToken;
+            SPUserToken bob = web.EnsureUser(@"CONTOSO\bob").UserToken;
+
+            using (SPSite annSite = new SPSite("http://sp.test/", ann))
+            {
+                SPListItem item = annSite.RootWeb.Lists[listId].GetItemById(1);
+                item["Salary"] = 999;
+                item["Title"] = "Dana B";
+                item.Update();
+            }
+            SPListItem afterAnn = new SPSite("http://sp.test/").RootWeb.Lists[listId].GetItemById(1);
+            Assert.Equal(100, Convert.ToInt32(afterAnn["Salary"]));
+            Assert.Equal("Dana B", afterAnn["Title"]);
+
+            using (SPSite bobSite = new SPSite("http://sp.test/", bob))
+            {
+                SPListItem item = bobSite.RootWeb.Lists[listId].GetItemById(1);
+                item["Salary"] = 999;
+                item.Update();
+            }
+            Assert.Equal(999, Convert.ToInt32(new SPSite("http://sp.test/").RootWeb.Lists[listId].GetItemById(1)["Salary"]));
+        }
+
+        [Fact]
         public void AViewRuleHidesTheViewFromThePeopleItNamesOnly()
         {
             PermissionSettingPart part = new PermissionSettingPart(Guid.NewGuid(), PermissionSettingType.ViewPermission);

@@ -17,10 +17,16 @@ namespace Microsoft.SharePoint
 
         internal SPEventReceiverType EventType { get; }
 
-        /// <summary>The item; null in ItemAdding (not added yet) and ItemDeleted (gone).</summary>
+        /// <summary>The item; null in ItemAdding (not added yet) and ItemDeleted (gone); in ItemUpdating the item as
+        /// stored, before the change (the new values are in AfterProperties).</summary>
         public SPListItem ListItem
         {
-            get { return EventType == SPEventReceiverType.ItemAdding || EventType == SPEventReceiverType.ItemDeleted ? null : item; }
+            get
+            {
+                if (EventType == SPEventReceiverType.ItemAdding || EventType == SPEventReceiverType.ItemDeleted)
+                    return null;
+                return EventType == SPEventReceiverType.ItemUpdating ? new SPListItem(item.ParentList, item.Element) : item;
+            }
         }
 
         public string ListTitle { get { return item.ParentList.Title; } }
