@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Workflow.ComponentModel;
+using Activity = System.Workflow.ComponentModel.Activity;
 using System.Workflow.Runtime;
 using System.Workflow.Activities;
 using System.Diagnostics;

@@ -6,8 +6,8 @@ using ElriFen.SharePoint;
 using ElriFen.SharePoint.ExpressionParser;
 using ElriFen.SharePoint.WebControls;
 using ElriFen.Workflow.Common;
-using ElriFen.SharePoint.Common.Constants;
 using System.Workflow.ComponentModel;
+using Activity = System.Workflow.ComponentModel.Activity;
 using System.Workflow.Runtime;
 using System.Diagnostics;
 
