@@ -10,7 +10,7 @@ namespace ElriFen.SharePoint
     {
         private SPCalendarType calendarType;
 
-        private Calendar calendar;
+        private System.Globalization.Calendar calendar;
         private CultureInfo currentCulture;
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace ElriFen.SharePoint
             this.calendarType = SPCalendarType.Gregorian;
         }
 
-        public Calendar Calendar
+        public System.Globalization.Calendar Calendar
         {
             get { return calendar; }
         }
@@ -83,7 +83,7 @@ namespace ElriFen.SharePoint
             DateTime dt = DateTime.MaxValue;
             // Tries each optional calendar of the culture and stops at the first that parses. The
             // loop leaves the culture's calendar set to the last one tried.
-            foreach (Calendar optional in this.CurrentCulture.OptionalCalendars)
+            foreach (System.Globalization.Calendar optional in this.CurrentCulture.OptionalCalendars)
             {
                 try
                 {
@@ -114,11 +114,11 @@ namespace ElriFen.SharePoint
         public DateTime TryParseDateTime(string cultureDateTime)
         {
             DateTime dt = DateTime.MaxValue;
-            IList<Calendar> calendars = GetAllCalendar();
+            IList<System.Globalization.Calendar> calendars = GetAllCalendar();
             // Tries every specific culture for each calendar, so a miss costs many failed parses;
             // the first match wins, so ambiguous input such as 01/02/2010 depends on this order.
             CultureInfo[] cultures = CultureInfo.GetCultures(CultureTypes.SpecificCultures);
-            foreach (Calendar calendar in calendars)
+            foreach (System.Globalization.Calendar calendar in calendars)
             {
                 foreach (CultureInfo culture in cultures)
                 {
@@ -225,9 +225,9 @@ namespace ElriFen.SharePoint
         /// New instances on each call; the order decides which calendar is tried first in
         /// TryParseDateTime.
         /// </summary>
-        private IList<Calendar> GetAllCalendar()
+        private IList<System.Globalization.Calendar> GetAllCalendar()
         {
-            IList<Calendar> calendars = new List<Calendar>();
+            IList<System.Globalization.Calendar> calendars = new List<System.Globalization.Calendar>();
             calendars.Add(new GregorianCalendar());
             calendars.Add(new JapaneseCalendar());
             calendars.Add(new HijriCalendar());
