@@ -549,6 +549,15 @@ namespace ElriFen.Calendar
             }
         }
 
+        // PDFsharp 6 (the served build) takes images from a stream, not from a GDI+ image.
+        private static MemoryStream PngOf(Bitmap image)
+        {
+            MemoryStream png = new MemoryStream();
+            image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+            png.Position = 0;
+            return png;
+        }
+
         private void CreatePdfByPdfSharp(string html)
         {
             PdfDocument document = null;
@@ -582,7 +591,8 @@ namespace ElriFen.Calendar
                         document.Pages.Add(page);
                         XGraphics gfx = XGraphics.FromPdfPage(document.Pages[0]);
 
-                        using (XImage xImage = XImage.FromGdiPlusImage(bitmap))
+                        using (MemoryStream png = PngOf(bitmap))
+                        using (XImage xImage = XImage.FromStream(png))
                         {
 
                             gfx.DrawImage(xImage, 7, 10);

@@ -9,7 +9,6 @@ using System.Threading;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls.WebParts;
-using GarriRex.GoogleApis;
 using Google.Apis.CalendarV3.Data;
 using Microsoft.Exchange.WebServices.Data;
 using Microsoft.SharePoint;

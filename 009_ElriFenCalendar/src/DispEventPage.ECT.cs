@@ -7,7 +7,6 @@ using System.Data.SqlClient;
 using System.Data.OleDb;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using GarriRex.SPBCommonDialogControl;
 using ElriFen.Calendar.Model;
 
 namespace ElriFen.Calendar

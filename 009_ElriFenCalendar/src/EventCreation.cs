@@ -5,7 +5,6 @@ using Microsoft.SharePoint;
 using System.Text;
 using System.Web.UI.WebControls;
 using Microsoft.SharePoint.WebControls;
-using ElriFen.Calendar.Utilities;
 
 namespace ElriFen.Calendar{
     public class EventCreation : PageBase , ICallbackEventHandler

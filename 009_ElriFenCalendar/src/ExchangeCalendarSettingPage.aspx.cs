@@ -1,5 +1,5 @@
-using GarriRex.GoogleApis;
 using Microsoft.Exchange.WebServices.Data;
+using ElriFen.SharePoint.WebControls;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
 using Microsoft.SharePoint.Utilities;

@@ -1,4 +1,3 @@
-using GarriRex.GoogleApis;
 
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;

@@ -6,6 +6,7 @@ using Microsoft.SharePoint.WebControls;
 using ElriFen.Calendar.Model;
 using ElriFen.SharePoint.WebControls;
 
+using PeopleEditor = Microsoft.SharePoint.WebControls.PeopleEditor;
 namespace ElriFen.Calendar
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.WebControls;
-using ElriFen.Calendar.Configuration;
 using ElriFen.Calendar.Model;
 using ElriFen.Calendar.WebControls;
 using ElriFen.License;

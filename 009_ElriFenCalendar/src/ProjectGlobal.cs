@@ -11,7 +11,7 @@ using Microsoft.SharePoint.Publishing;
 using ElriFen.SharePoint;
 using ElriFen.License;
 using ElriFen.Calendar.Model;
-using ElriFen.CrossSiteLookup.Compatible.Logging;
+using ElriFen.SharePoint.Logging;
 using System.IO;
 
 namespace ElriFen.Calendar
@@ -261,13 +261,19 @@ namespace ElriFen.Calendar
 
         internal static void WriteTrace(string message, TraceSeverity severity)
         {
-            CalendarTrace.WriteTrace(message, severity);
+            CalendarTrace.WriteTrace(message, ToTraceProviderSeverity(severity));
         }
 
         [Conditional("TraceInfo")]
         internal static void WriteTrace(string message, TraceSeverity severity, string cateogry)
         {
-            CalendarTrace.WriteTrace(message, severity, cateogry);
+            CalendarTrace.WriteTrace(message, ToTraceProviderSeverity(severity), cateogry);
+        }
+
+        // 029's TraceUtility (the product's trace writer) knows two levels: the verbose ones and all others.
+        private static TraceProvider.TraceSeverity ToTraceProviderSeverity(TraceSeverity severity)
+        {
+            return severity == TraceSeverity.Verbose || severity == TraceSeverity.VerboseEx ? TraceProvider.TraceSeverity.Verbose : TraceProvider.TraceSeverity.Exception;
         }
 
         /// <summary>

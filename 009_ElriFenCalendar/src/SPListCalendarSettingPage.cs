@@ -8,7 +8,6 @@ using Microsoft.SharePoint;
 using Microsoft.SharePoint.WebControls;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.WebPartPages;
-using ElriFen.Calendar.Configuration;
 using ElriFen.Calendar.Model;
 using ElriFen.SharePoint.WebControls;
 using ElriFen.SharePoint;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Exchange.WebServices.Data;
+using Microsoft.SharePoint;
 using System.Net;
 using System.Globalization;
 using ElriFen.Calendar.CalendarException;

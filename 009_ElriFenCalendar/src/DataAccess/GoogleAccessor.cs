@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using GarriRex.GoogleApis.Windows;
 using ElriFen.Calendar.Model;
-using ElriFen.SharePoint.Web;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
 using System.Linq;
@@ -432,7 +430,7 @@ namespace ElriFen.Calendar.DataAccess
                             case EventColumn.Start:
                                 filterField.Name = ColumnNameStartTime;
                                 filterField.FieldType = dateFormat == Microsoft.SharePoint.Utilities.SPDateFormat.DateOnly ?
-                                    FilterFieldType.ShortDate : FilterFieldType.DateTime;
+                                    FilterFieldType.DateOnly : FilterFieldType.DateTime;
                                 filterField.Value = calendarItem.StartDateTime;
                                 filterFields.Add(ColumnNameStartTime, filterField);
                                 displayViewFields.Add(ColumnNameStartTime, CalendarUtility.FormatDate(Web, calendarItem.StartDateTime, dateFormat, false));
@@ -440,7 +438,7 @@ namespace ElriFen.Calendar.DataAccess
                             case EventColumn.End:
                                 filterField.Name = ColumnNameEndTime;
                                 filterField.FieldType = dateFormat == Microsoft.SharePoint.Utilities.SPDateFormat.DateOnly ?
-                                    FilterFieldType.ShortDate : FilterFieldType.DateTime;                               
+                                    FilterFieldType.DateOnly : FilterFieldType.DateTime;                               
                                 filterField.Value = calendarItem.EndDateTime;
                                 filterFields.Add(ColumnNameEndTime, filterField);
                                 displayViewFields.Add(ColumnNameEndTime, CalendarUtility.FormatDate(Web, calendarItem.EndDateTime, dateFormat, false));

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using Microsoft.SharePoint;
 using ElriFen.SharePoint.Security;
-using ElriFen.Calendar.Common;
 using Microsoft.SharePoint.WebControls;
 using ElriFen.Calendar.Model;
 

@@ -1,4 +1,3 @@
-using ElriFen.Calendar.DataAccess.ConditionOperator;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;

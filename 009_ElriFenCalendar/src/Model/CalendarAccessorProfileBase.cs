@@ -1,5 +1,4 @@
 using Microsoft.SharePoint;
-using ElriFen.Calendar.DataAccess.ConditionOperator;
 using System;
 using System.Collections.Generic;
 using System.IO;

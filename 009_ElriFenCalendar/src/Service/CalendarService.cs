@@ -45,7 +45,7 @@ namespace ElriFen.Calendar.Service
             accessorProfile.WebRelativeUrl = SPContext.Current.Web.ServerRelativeUrl;
             accessorProfile.ListUrl = "Lists/Calendar";
             var accessor = CalendarAccessorManager.Create().CreateAccessor(accessorProfile);
-            var items = accessor.Retrieve(DateTime.Parse(selectedDate), viewType, lastModified) as List<ICalendarItem>;
+            var items = accessor.Retrieve(DateTime.Parse(selectedDate), viewType, lastModified, null, FilterLogicType.NONE) as List<ICalendarItem>;
             return CalenadrItemSerializer.Serialize(items);
         }
 

@@ -20,9 +20,9 @@ namespace ElriFen.Calendar.WebControls
     {
         protected System.Web.UI.WebControls.Image CloseImage = new System.Web.UI.WebControls.Image();
 
-        protected DatePicker StartTimeDatePicker = new DatePicker();
+        protected global::ElriFen.SharePoint.WebControls.DatePicker StartTimeDatePicker = new global::ElriFen.SharePoint.WebControls.DatePicker();
 
-        protected DatePicker EndTimeDatePicker = new DatePicker();
+        protected global::ElriFen.SharePoint.WebControls.DatePicker EndTimeDatePicker = new global::ElriFen.SharePoint.WebControls.DatePicker();
 
         protected CheckBox AllDayEventCheckBox = new CheckBox();
 
@@ -394,7 +394,7 @@ namespace ElriFen.Calendar.WebControls
             bool isAvaliable = true;
             if (CalendarUtility.DoesUserCanAddEvent(profile))
             {
-                if(profile.AccessorType == AccessorType.SPList)
+                if(profile.AccessorType == CalendarAccessorType.SPList)
                 {
                     // Assumes every profile with AccessorType SPList is an SPListAccessorProfile;
                     // another type would give null here.

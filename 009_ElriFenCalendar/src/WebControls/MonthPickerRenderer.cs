@@ -178,11 +178,11 @@ namespace ElriFen.Calendar.WebControls
             renderBuilder.Append(string.Format ("<table cellpadding=\"0\" cellspacing=\"0\" border=\"0\" class=\"{0}\" spbdatepicker=\"spbdatepicker\">\r", this.CssClassDatePicker));
             this.RenderMonthAsHtml(renderBuilder, date);
             this.RenderFooterAsHtml(renderBuilder, 3);
-            renderBuilder.Append(this.tableclose);
-            renderBuilder.Append(this.closedivs);
+            renderBuilder.Append(tableclose);
+            renderBuilder.Append(closedivs);
             // closedivs is appended twice, matching the two div levels opened by divopen and
             // opendivs.
-            renderBuilder.Append(this.closedivs);
+            renderBuilder.Append(closedivs);
         }
 
         // Fields

@@ -119,7 +119,7 @@ namespace ElriFen.Calendar.WebControls
              {
                  try
                  {
-                     this.EventManager.Retrieve(new DateTime(gregorianSelectedDate.Year, gregorianSelectedDate.Month, gregorianSelectedDate.Day), viewType, DateTime.MinValue, out calendarItems, out errorMessage);
+                     this.EventManager.Retrieve(new DateTime(gregorianSelectedDate.Year, gregorianSelectedDate.Month, gregorianSelectedDate.Day), viewType, DateTime.MinValue, ref calendarItems, ref errorMessage);
                      if (string.IsNullOrEmpty(errorMessage))
                      {
                          this.EventDataPanel.Attributes["data"] = DataAccess.CalenadrItemSerializer.Serialize(calendarItems);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ElriFen.Calendar.Common;
 using Microsoft.SharePoint.WebControls;
 using System.Web.UI;
 using Newtonsoft.Json;
