@@ -14,7 +14,6 @@ namespace ElriFen.Calendar.DataAccess
     /// </summary>
     internal static class RecurrenceItemExpander
     {
-        private const string RecurrenceIdField = "RecurrenceID";
         private const string MasterSeriesItemIdField = "MasterSeriesItemID";
         private const string EventTypeField = "EventType";
         private const string AllDayField = "fAllDayEvent";
@@ -43,10 +42,10 @@ namespace ElriFen.Calendar.DataAccess
                     continue;
 
                 bool isException = recurringItemIds.Contains(item.ID);
-                bool isInstance = !isException && IsTrue(item, RecurrenceField) && !string.IsNullOrEmpty(Text(item, RecurrenceIdField));
+                bool isInstance = !isException && IsTrue(item, RecurrenceField) && !string.IsNullOrEmpty(item.RecurrenceID);
                 var calendarItem = new CalendarItem();
                 if (isInstance)
-                    calendarItem.ID = Text(item, RecurrenceIdField);
+                    calendarItem.ID = item.RecurrenceID;
                 else if (isException && !string.IsNullOrEmpty(Text(item, MasterSeriesItemIdField)))
                     calendarItem.ID = item.ID.ToString(CultureInfo.InvariantCulture) + ".1." + Text(item, MasterSeriesItemIdField);
                 else
