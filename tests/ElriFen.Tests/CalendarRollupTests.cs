@@ -161,6 +161,17 @@ namespace ElriFen.Tests
 
             List<ICalendarItem> week = Rollup(manager, new DateTime(2027, 2, 17), CalendarViewType.AgendaWeek);
             Assert.Equal(new[] { "Company holiday 02-15", "Weekly standup 02-15" }, Titles(week));
+
+            // The agenda view renders that week's events (the table the web part and the print page show).
+            SPRegionalSettings settings = SPContext.Current.RegionalSettings;
+            string selected = new DateTime(2027, 2, 17).ToString();
+            var options = CalendarUtility.CreateDateOptions(settings, SPCalendarType.Gregorian, selected);
+            var profile = new CalendarProfile { AccessorProfiles = new List<CalendarAccessorProfileBase> { team, holidays } };
+            string agenda = CalendarUtility.GenerateTable(settings, options, CalendarViewType.AgendaWeek,
+                CalendarUtility.ConvertToSimpleDate(selected, options), week, profile, "rollup1");
+            Assert.Contains("Weekly standup", agenda);
+            Assert.Contains("Company holiday", agenda);
+            Assert.DoesNotContain("Budget review", agenda);
         }
 
         [Fact]
