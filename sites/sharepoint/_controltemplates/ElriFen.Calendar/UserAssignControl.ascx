@@ -1,0 +1,7 @@
+<%@ Control Language="C#" Inherits="ElriFen.Calendar.UserAssignControl, ElriFen" %>
+<%@ Register TagPrefix="SharePoint" Assembly="Microsoft.SharePoint" Namespace="Microsoft.SharePoint.WebControls" %>
+<%@ Register TagPrefix="ElriFen" Assembly="ElriFen" Namespace="ElriFen.SharePoint.WebControls" %>
+<%@ Register TagPrefix="Calendar" Assembly="ElriFen" Namespace="ElriFen.Calendar.WebControls" %>
+<%-- Calendar Rollup (009) settings control: the controls its code uses, by ID. --%>
+<asp:RadioButtonList ID="AssignTypeRDBList" runat="server" />
+<SharePoint:PeopleEditor ID="SpecifyPeople" runat="server" />

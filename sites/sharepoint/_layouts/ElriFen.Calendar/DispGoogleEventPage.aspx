@@ -1,0 +1,28 @@
+<%@ Page Language="C#" MasterPageFile="~/_layouts/application.master" Inherits="ElriFen.Calendar.DispGoogleEventPage, ElriFen" %>
+<%@ Register TagPrefix="SharePoint" Assembly="Microsoft.SharePoint" Namespace="Microsoft.SharePoint.WebControls" %>
+<%@ Register TagPrefix="ElriFen" Assembly="ElriFen" Namespace="ElriFen.SharePoint.WebControls" %>
+<%@ Register TagPrefix="Calendar" Assembly="ElriFen" Namespace="ElriFen.Calendar.WebControls" %>
+<%-- Calendar Rollup (009): One Google event. The controls its code-behind uses, by ID. --%>
+<asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
+  <SharePoint:ToolBar ID="ViewAlertPartToolbar" runat="server" />
+  <SharePoint:SPLinkButton ID="EditSPLinkButton" runat="server" />
+  <SharePoint:SPLinkButton ID="EditSeriesSPLinkButton" runat="server" />
+  <SharePoint:SPLinkButton ID="DeleteSPLinkButton" runat="server" />
+  <SharePoint:EncodedLiteral ID="TitleEncodedLiteral" runat="server" />
+  <SharePoint:EncodedLiteral ID="TitleContentEncodedLiteral" runat="server" />
+  <SharePoint:EncodedLiteral ID="LocationEncodedLiteral" runat="server" />
+  <SharePoint:EncodedLiteral ID="LocationContentEncodedLiteral" runat="server" />
+  <SharePoint:EncodedLiteral ID="StartTimeEncodedLiteral" runat="server" />
+  <SharePoint:EncodedLiteral ID="StartTimeContentEncodedLiteral" runat="server" />
+  <SharePoint:EncodedLiteral ID="EndTimeEncodedLiteral" runat="server" />
+  <SharePoint:EncodedLiteral ID="EndTimeContentEncodedLiteral" runat="server" />
+  <SharePoint:EncodedLiteral ID="DescriptionEncodedLiteral" runat="server" />
+  <div id="DescriptionContentPanel" runat="server"></div>
+  <SharePoint:EncodedLiteral ID="AllDayEventEncodedLiteral" runat="server" />
+  <SharePoint:EncodedLiteral ID="AllDayEventContentEncodedLiteral" runat="server" />
+  <SharePoint:EncodedLiteral ID="RecurrenceEncodedLiteral" runat="server" />
+  <SharePoint:EncodedLiteral ID="RecurrenceContentEncodedLiteral" runat="server" />
+  <SharePoint:EncodedLiteral ID="ModificationStatusEncodedLiteral" runat="server" />
+  <table id="EventContentTable" runat="server"><tr><td></td></tr></table>
+  <input type="button" id="CloseButton" runat="server" />
+</asp:Content>

@@ -1,0 +1,49 @@
+<%@ Page Language="C#" MasterPageFile="~/_layouts/application.master" Inherits="ElriFen.Calendar.EditGoogleEventPage, ElriFen" %>
+<%@ Register TagPrefix="SharePoint" Assembly="Microsoft.SharePoint" Namespace="Microsoft.SharePoint.WebControls" %>
+<%@ Register TagPrefix="ElriFen" Assembly="ElriFen" Namespace="ElriFen.SharePoint.WebControls" %>
+<%@ Register TagPrefix="Calendar" Assembly="ElriFen" Namespace="ElriFen.Calendar.WebControls" %>
+<%-- Calendar Rollup (009): New or edited Google event. The controls its code-behind uses, by ID. --%>
+<asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
+  <SharePoint:ToolBar ID="ViewAlertPartToolbar" runat="server" />
+  <SharePoint:SPLinkButton ID="EditSeriesSPLinkButton" runat="server" />
+  <SharePoint:SPLinkButton ID="DeleteSPLinkButton" runat="server" />
+  <input type="text" id="TitleTextBox" runat="server" />
+  <input type="text" id="LocationTextBox" runat="server" />
+  <ElriFen:DatePicker ID="StartDatePicker" runat="server" />
+  <ElriFen:DatePicker ID="EndDatePicker" runat="server" />
+  <textarea id="DescriptionTextArea" runat="server"></textarea>
+  <asp:CheckBox ID="AllDayEventCheckBox" runat="server" />
+  <asp:CheckBox ID="RecurrenceCheckBox" runat="server" />
+  <asp:Label ID="RecurrenceInfoLabel" runat="server" />
+  <table><tr id="StartTimeRow" runat="server"><td></td></tr></table>
+  <table><tr id="EndTimeRow" runat="server"><td></td></tr></table>
+  <table id="RecurrenceTable" runat="server"><tr><td></td></tr></table>
+  <asp:RadioButtonList ID="RecurrenceTypeRadioButtonList" runat="server" />
+  <div id="DailyPanel" runat="server"></div>
+  <input type="text" id="DailyDayFrequencyTextBox" runat="server" />
+  <asp:RadioButton ID="DailyType0RadioButton" runat="server" />
+  <asp:RadioButton ID="DailyType1RadioButton" runat="server" />
+  <div id="WeeklyPanel" runat="server"></div>
+  <input type="text" id="WeekFrequencyTextBox" runat="server" />
+  <asp:CheckBoxList ID="WeeklyMultiDaysCheckBoxList" runat="server" />
+  <div id="MonthlyPanel" runat="server"></div>
+  <asp:RadioButton ID="MonthlyType0RadioButton" runat="server" />
+  <input type="text" id="MonthDayTextBox" runat="server" />
+  <input type="text" id="MonthFrequencyTextBox" runat="server" />
+  <asp:RadioButton ID="MonthlyType1RadioButton" runat="server" />
+  <asp:DropDownList ID="MonthlyByDayWeekOfMonthSelect" runat="server" />
+  <asp:DropDownList ID="MonthlyByDayDaySelect" runat="server" />
+  <input type="text" id="MonthlyByDayMonthFrequencyTextBox" runat="server" />
+  <div id="YearlyPanel" runat="server"></div>
+  <select id="YearlyIntervalSelect" runat="server"></select>
+  <ElriFen:DatePicker ID="DateRangeStartDatePicker" runat="server" />
+  <ElriFen:DatePicker ID="DateRangeEndDatePicker" runat="server" />
+  <asp:RadioButton ID="DateRangeEndType0RadioButton" runat="server" />
+  <asp:RadioButton ID="DateRangeEndType1RadioButton" runat="server" />
+  <asp:RadioButton ID="DateRangeEndType2RadioButton" runat="server" />
+  <input type="text" id="RepeatInstancesTextBox" runat="server" />
+  <table id="EventContentTable" runat="server"><tr><td></td></tr></table>
+  <input type="button" id="CancelButton" runat="server" />
+  <asp:Button ID="SaveButton" runat="server" />
+  <asp:RequiredFieldValidator ID="TitleRequiredFieldValidator" runat="server" ControlToValidate="TitleTextBox" />
+</asp:Content>

@@ -1,0 +1,12 @@
+<%@ Page Language="C#" MasterPageFile="~/_layouts/application.master" Inherits="ElriFen.Calendar.ExportPdf, ElriFen" %>
+<%@ Register TagPrefix="SharePoint" Assembly="Microsoft.SharePoint" Namespace="Microsoft.SharePoint.WebControls" %>
+<%@ Register TagPrefix="ElriFen" Assembly="ElriFen" Namespace="ElriFen.SharePoint.WebControls" %>
+<%@ Register TagPrefix="Calendar" Assembly="ElriFen" Namespace="ElriFen.Calendar.WebControls" %>
+<%-- Calendar Rollup (009): PDF export of the calendar. The controls its code-behind uses, by ID. --%>
+<asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
+  <asp:Panel ID="CalendarPanel" runat="server" />
+  <asp:Label ID="DateLable" runat="server" />
+  <asp:Panel ID="OutterPanel" runat="server" />
+  <Calendar:SPBCalendar ID="Calendar" runat="server" />
+  <asp:Panel ID="EventBarPanel" runat="server" />
+</asp:Content>

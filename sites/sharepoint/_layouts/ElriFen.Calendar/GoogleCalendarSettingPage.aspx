@@ -1,0 +1,37 @@
+<%@ Page Language="C#" MasterPageFile="~/_layouts/application.master" Inherits="ElriFen.Calendar.GoogleCalendarSettingPage, ElriFen" %>
+<%@ Register TagPrefix="SharePoint" Assembly="Microsoft.SharePoint" Namespace="Microsoft.SharePoint.WebControls" %>
+<%@ Register TagPrefix="ElriFen" Assembly="ElriFen" Namespace="ElriFen.SharePoint.WebControls" %>
+<%@ Register TagPrefix="Calendar" Assembly="ElriFen" Namespace="ElriFen.Calendar.WebControls" %>
+<%@ Register TagPrefix="CalendarUC" TagName="ColorSettingControl" Src="~/_controltemplates/ElriFen.Calendar/ColorSettingControl.ascx" %>
+<%@ Register TagPrefix="CalendarUC" TagName="DisplayFieldPickerControl" Src="~/_controltemplates/ElriFen.Calendar/DisplayFieldPickerControl.ascx" %>
+<%@ Register TagPrefix="CalendarUC" TagName="PermissionSettingControl" Src="~/_controltemplates/ElriFen.Calendar/PermissionSettingControl.ascx" %>
+<%-- Calendar Rollup (009): A Google Calendar source. The controls its code-behind uses, by ID. --%>
+<asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
+  <ElriFen:SiteNavigatorControl ID="NavigatorControl" runat="server" />
+  <asp:Button ID="BottomOKButton" runat="server" />
+  <asp:Button ID="BottomDeleteButton" runat="server" />
+  <asp:Button ID="BottomCancelButton" runat="server" />
+  <SharePoint:InputFormTextBox ID="CalendarNameTextBox" runat="server" />
+  <SharePoint:InputFormRequiredFieldValidator ID="CalendarNameRequiredFieldValidator" runat="server" ControlToValidate="CalendarNameTextBox" />
+  <asp:Label ID="ExistNameErrorMessageLabel" runat="server" />
+  <asp:CheckBox ID="EnabledCheckBox" runat="server" />
+  <asp:CheckBox ID="ReadOnlyCheckBox" runat="server" />
+  <CalendarUC:ColorSettingControl ID="ColorSettingControl" runat="server" />
+  <SharePoint:InputFormSection ID="DataSourceSection" runat="server" />
+  <SharePoint:InputFormControl ID="GoogleAccountInputFormControl" runat="server" />
+  <SharePoint:InputFormControl ID="AvailableCalendarInputFormControl" runat="server" />
+  <div id="AvailableCalendarPanel" runat="server"></div>
+  <asp:DropDownList ID="AvailableCalendarDropDownList" runat="server" />
+  <asp:Label ID="AvailableCalendarErrorLabel" runat="server" />
+  <asp:Label ID="ServiceAccountLabel" runat="server" />
+  <asp:TextBox ID="ServiceAccountTextBox" runat="server" />
+  <asp:Label ID="UserAccountLabel" runat="server" />
+  <asp:TextBox ID="UserAccountTextBox" runat="server" />
+  <asp:Button ID="TestButton" runat="server" />
+  <asp:Label ID="TestInfoLabel" runat="server" />
+  <asp:Label ID="ExistAccountErrorLabel" runat="server" />
+  <asp:Panel ID="FieldPickerPanel" runat="server" />
+  <CalendarUC:DisplayFieldPickerControl ID="FieldPicker" runat="server" />
+  <CalendarUC:PermissionSettingControl ID="PermissionSettingControl" runat="server" />
+  <asp:HiddenField ID="PrivateKeyFileHiddenField" runat="server" />
+</asp:Content>

@@ -1,0 +1,21 @@
+<%@ Page Language="C#" MasterPageFile="~/_layouts/application.master" Inherits="ElriFen.Calendar.MainSettingPage, ElriFen" %>
+<%@ Register TagPrefix="SharePoint" Assembly="Microsoft.SharePoint" Namespace="Microsoft.SharePoint.WebControls" %>
+<%@ Register TagPrefix="ElriFen" Assembly="ElriFen" Namespace="ElriFen.SharePoint.WebControls" %>
+<%@ Register TagPrefix="Calendar" Assembly="ElriFen" Namespace="ElriFen.Calendar.WebControls" %>
+<%-- Calendar Rollup (009): Calendar Rollup settings: the list of data sources (?crollupId=&crollupUrl=). The controls its code-behind uses, by ID. --%>
+<asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
+  <ElriFen:SiteNavigatorControl ID="NavigatorControl" runat="server" />
+  <asp:Label ID="WebPartNameLabel" runat="server" />
+  <asp:HyperLink ID="WebPartAddressHyperLink" runat="server" />
+  <asp:Label ID="WebPartDescriptionLabel" runat="server" />
+  <asp:HyperLink ID="BasicSettingHyperLink" runat="server" />
+  <asp:HyperLink ID="PermissionSettingHyperLink" runat="server" />
+  <SharePoint:MenuTemplate ID="ManageCalendarMenuTemplate" runat="server" />
+  <SharePoint:MenuItemTemplate ID="EditMenuItem" runat="server" />
+  <SharePoint:MenuItemTemplate ID="DeleteMenuItem" runat="server" />
+  <SharePoint:MenuItemTemplate ID="ActivateMenuItem" runat="server" />
+  <SharePoint:MenuItemTemplate ID="DeactivateMenuItem" runat="server" />
+  <SharePoint:SPGridView ID="CalendarAccessorSPGridView" runat="server" />
+  <asp:Label ID="NoAccessorDescLabel" runat="server" />
+  <asp:HyperLink ID="AddDataSourceHyperLink" runat="server" />
+</asp:Content>

@@ -1,0 +1,45 @@
+<%@ Page Language="C#" MasterPageFile="~/_layouts/application.master" Inherits="ElriFen.Calendar.SPListCalendarSettingPage, ElriFen" %>
+<%@ Register TagPrefix="SharePoint" Assembly="Microsoft.SharePoint" Namespace="Microsoft.SharePoint.WebControls" %>
+<%@ Register TagPrefix="ElriFen" Assembly="ElriFen" Namespace="ElriFen.SharePoint.WebControls" %>
+<%@ Register TagPrefix="Calendar" Assembly="ElriFen" Namespace="ElriFen.Calendar.WebControls" %>
+<%@ Register TagPrefix="CalendarUC" TagName="ColorSettingControl" Src="~/_controltemplates/ElriFen.Calendar/ColorSettingControl.ascx" %>
+<%@ Register TagPrefix="CalendarUC" TagName="DisplayFieldPickerControl" Src="~/_controltemplates/ElriFen.Calendar/DisplayFieldPickerControl.ascx" %>
+<%@ Register TagPrefix="CalendarUC" TagName="PermissionSettingControl" Src="~/_controltemplates/ElriFen.Calendar/PermissionSettingControl.ascx" %>
+<%-- Calendar Rollup (009): A SharePoint list source (&accessorId= to edit one). The controls its code-behind uses, by ID. --%>
+<asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
+  <ElriFen:SiteNavigatorControl ID="NavigatorControl" runat="server" />
+  <asp:Button ID="BottomOKButton" runat="server" />
+  <asp:Button ID="BottomDeleteButton" runat="server" />
+  <asp:Button ID="BottomCancelButton" runat="server" />
+  <SharePoint:InputFormTextBox ID="CalendarNameTextBox" runat="server" />
+  <asp:CheckBox ID="EnabledCheckBox" runat="server" />
+  <asp:CheckBox ID="ReadOnlyCheckBox" runat="server" />
+  <asp:DropDownList ID="SourceSiteDropDownList" runat="server" />
+  <asp:DropDownList ID="SourceListDropDownList" runat="server" />
+  <asp:DropDownList ID="SourceViewDropDownList" runat="server" />
+  <asp:DropDownList ID="ColumnTitleDropDownList" runat="server" />
+  <asp:DropDownList ID="ColumnStartTimeDropDownList" runat="server" />
+  <asp:DropDownList ID="ColumnEndTimeDropDownList" runat="server" />
+  <asp:DropDownList ID="ColumnAllDayEventDropDownList" runat="server" />
+  <asp:HiddenField ID="StyleRulesField" runat="server" />
+  <div id="SourceListPanel" runat="server"></div>
+  <div id="ColumnTitlePanel" runat="server"></div>
+  <div id="ColumnStartTimePanel" runat="server"></div>
+  <div id="ColumnEndTimePanel" runat="server"></div>
+  <div id="ColumnLocationPanel" runat="server"></div>
+  <div id="ColumnDescriptionPanel" runat="server"></div>
+  <div id="ColumnAllDayEventPanel" runat="server"></div>
+  <asp:DropDownList ID="CustomizeColorSettingSection_Column" runat="server" />
+  <asp:DropDownList ID="CustomizeColorSettingSection_Value" runat="server" />
+  <asp:TextBox ID="CustomizeColorSettingSection_Input" runat="server" />
+  <SharePoint:InputFormRequiredFieldValidator ID="CalendarNameRequiredFieldValidator" runat="server" ControlToValidate="CalendarNameTextBox" />
+  <asp:Label ID="ExistNameErrorMessageLabel" runat="server" />
+  <asp:Label ID="SourceListErrorMessageLabel" runat="server" />
+  <asp:Label ID="ColumnTitleErrorMessageLabel" runat="server" />
+  <asp:Label ID="ColumnStartTimeErrorMessageLabel" runat="server" />
+  <asp:Label ID="ColumnEndTimeErrorMessageLabel" runat="server" />
+  <CalendarUC:ColorSettingControl ID="ColorSettingControl" runat="server" />
+  <asp:Panel ID="FieldPickerPanel" runat="server" />
+  <CalendarUC:DisplayFieldPickerControl ID="FieldPicker" runat="server" />
+  <CalendarUC:PermissionSettingControl ID="PermissionSettingControl" runat="server" />
+</asp:Content>
