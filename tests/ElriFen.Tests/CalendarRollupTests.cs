@@ -301,5 +301,29 @@ namespace ElriFen.Tests
                 Assert.False(string.IsNullOrEmpty(expired.LicenseManagementMessage));
             }
         }
+
+        private static string AjaxNumberCheck(string from, string to)
+        {
+            var output = new StringWriter();
+            var context = new HttpContext(new HttpRequest("AjaxHandler.ashx", SiteUrl + "/_layouts/15/ElriFen.Calendar/AjaxHandler.ashx",
+                "ct=number&ty=Integer&p1=" + from + "&p2=" + to), new HttpResponse(output));
+            new AjaxHandler().ProcessRequest(context);
+            return output.ToString();
+        }
+
+        [Fact]
+        public void TheFilterPagesAjaxHandlerChecksANumberRange()
+        {
+            string valid = AjaxNumberCheck("3", "9");
+            Assert.Contains("\"VerifiedVal1\":true", valid);
+            Assert.Contains("\"VerifiedVal2\":true", valid);
+            Assert.Contains("\"Vals\":[\"3\",\"9\"]", valid);
+
+            string reversed = AjaxNumberCheck("12", "5");
+            Assert.Contains("\"VerifiedVal1\":false", reversed);
+            Assert.Contains("\"ErrMsgVal1\":\"Larger\"", reversed);
+
+            Assert.Contains("\"VerifiedVal1\":false", AjaxNumberCheck("abc", "5"));
+        }
     }
 }
