@@ -9,23 +9,21 @@ using ElriFen.Workflow.Common;
 using ElriFen.Workflow.Designer;
 using ElriFen.Workflow.Model.Activities;
 using ElriFen.SharePoint;
-using ElriFen.SharePoint.Common;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.Script.Serialization;
 using ElriFen.Workflow;
 using ElriFen.Workflow.Controls.Data;
 using ElriFen.Workflow.Controls;
-using ElriFen.Workflow.Common.Extension;
-using ElriFen.SharePoint.WebControls.Extension;
 using Microsoft.SharePoint.Workflow;
 using ElriFen.Workflow.Model;
 using Condition = ElriFen.SharePoint.WebControls.Condition;
 using ConditionCategory = ElriFen.SharePoint.WebControls.ConditionCategory;
+using WorkflowUtility = ElriFen.Workflow.Common.WorkflowUtility;
 
 namespace ElriFen.Workflow.Layouts.ApplicationPages
 {
-    public partial class MatchCondition : ElriFen.SharePoint.PageBase
+    public partial class MatchCondition : global::ElriFen.SharePoint.PageBase
     {
         /// <summary>
         /// Event target posted when the other list changes; both editors are cleared on that
@@ -162,7 +160,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         protected void Page_Load(object sender, EventArgs e)
         {
             // Must run first: List, the variable group and the parsers all read helper.
-            helper = new ConfigPageHelper(Page);
+            helper = new ConfigPageHelper(this);
 
             // The two match type items are renamed after the previous list; the second reads as
             // that list title followed by the localized "with another list" text.
