@@ -40,6 +40,7 @@ namespace ElriFen.SharePoint
             // up.
             base.OnPreRender(e);
             BuildPageNavigator();
+            BuildSiteMap();
             RegisterScript();
             SetPageResource();
             SetControlStyle();
@@ -56,6 +57,13 @@ namespace ElriFen.SharePoint
         }
 
         protected virtual void BuildPageNavigator()
+        {
+        }
+
+        /// <summary>
+        /// Fills the page's breadcrumb (a ListSiteMapPathControl); the base adds nothing.
+        /// </summary>
+        protected virtual void BuildSiteMap()
         {
         }
 

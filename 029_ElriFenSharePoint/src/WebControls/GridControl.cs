@@ -9,8 +9,36 @@ namespace ElriFen.SharePoint.WebControls
     /// <summary>
     /// Grid contorl.
     /// </summary>
+    public enum GridControlUIVersion
+    {
+        Default,
+        V3,
+        Office12Desktop
+    }
+
+    public enum CellTextAlign
+    {
+        Left
+    }
+
     public sealed class GridControl : Table
     {
+        private bool enableAlternatingStyle = true;
+
+        /// <summary>
+        /// The SharePoint interface style the grid is drawn for (a display hint).
+        /// </summary>
+        public GridControlUIVersion UIVersion { get; set; }
+
+        /// <summary>
+        /// Whether even data rows get the shaded style; cells added afterwards follow it.
+        /// </summary>
+        public bool EnableAlternatingStyle
+        {
+            get { return enableAlternatingStyle; }
+            set { enableAlternatingStyle = value; }
+        }
+
         /// <summary>
         /// Grid control status format
         /// </summary>
@@ -45,6 +73,12 @@ namespace ElriFen.SharePoint.WebControls
         {
             this.CellSpacing = 0;
             this.CellPadding = 0;
+        }
+
+        public GridControl(GridControlUIVersion uiVersion)
+            : this()
+        {
+            this.UIVersion = uiVersion;
         }
 
         /// <summary>
@@ -104,6 +138,25 @@ namespace ElriFen.SharePoint.WebControls
         {
             TableCell cell = NewCell(rowIndex);
             cell.Text = text;
+        }
+
+        public void AddText(int rowIndex, string text, CellTextAlign align)
+        {
+            TableCell cell = NewCell(rowIndex);
+            cell.Text = text;
+            cell.HorizontalAlign = ToHorizontalAlign(align);
+        }
+
+        public void AddControl(int rowIndex, Control control, CellTextAlign align)
+        {
+            TableCell cell = NewCell(rowIndex);
+            cell.Controls.Add(control);
+            cell.HorizontalAlign = ToHorizontalAlign(align);
+        }
+
+        private static HorizontalAlign ToHorizontalAlign(CellTextAlign align)
+        {
+            return align == CellTextAlign.Left ? HorizontalAlign.Left : HorizontalAlign.NotSet;
         }
 
         /// <summary>
@@ -228,7 +281,7 @@ namespace ElriFen.SharePoint.WebControls
             TableCell cell = new TableCell();
             // Row 0 is the header, so even rows get the alternating style. The first data row, row
             // 1, is plain and row 2 is shaded.
-            if (rowIndex % 2 == 0)
+            if (enableAlternatingStyle && rowIndex % 2 == 0)
             {
                 cell.CssClass = "ms-vb2 ms-alternating"; // SharePoint class names.
             }

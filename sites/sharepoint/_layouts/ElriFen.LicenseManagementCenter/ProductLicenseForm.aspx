@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="ElriFen.License.ProductLicenseForm, ElriFen" MasterPageFile="~/_layouts/application.master" %>
+<%@ Page Language="C#" Inherits="ElriFen.License.ProductLicenseForm, ElriFen" MasterPageFile="~/_admin/admin.master" %>
 <%@ Register TagPrefix="SharePoint" Namespace="Microsoft.SharePoint.WebControls" Assembly="Microsoft.SharePoint" %>
 <%@ Register TagPrefix="ElriFen" Namespace="ElriFen.SharePoint.WebControls" Assembly="ElriFen" %>
 <%@ Register TagPrefix="License" Namespace="ElriFen.License" Assembly="ElriFen" %>
@@ -69,7 +69,7 @@
   <asp:RequiredFieldValidator ID="LicenseRequiredValidator" runat="server" ControlToValidate="LicenseTextBox" Display="Dynamic" />
   <asp:CustomValidator ID="LicenseCustomValidator" runat="server" ControlToValidate="LicenseTextBox" Display="Dynamic" />
   <asp:Label ID="LicenseMessageLabel" runat="server" Visible="false" />
-  <iframe id="hiddenframe" src="LicenseCodeForm.aspx" style="display
+  <iframe id="hiddenframe" src="LicenseCodeForm.aspx" style="display:none"></iframe>
   <asp:Button ID="BrowseButton" runat="server" CausesValidation="false" />
   <asp:Button ID="ValidateButton" runat="server" OnClick="ValidateButton_Click" />
 </asp:Content>

@@ -600,6 +600,26 @@ namespace ElriFen.ListManagement.Core.Status
             _contentApprovalNoOpen = contentApprovalNoOpenStr;
             _hasNoItemToApproval = hasNoItemToApproval;
         }
+
+        // Whether the approval page can open for the selected items ("1,2,3") of the request's list: the list
+        // must have content approval on and hold one of them that the user may approve.
+        public object Execute()
+        {
+            SPList list = SPContext.Current.List;
+            var result = new ResultMetaData { Succeed = true };
+            if (list == null || !list.EnableModeration)
+            {
+                result.Succeed = false;
+                result.Message = _contentApprovalNoOpen;
+            }
+            else if (!list.Items.Cast<SPListItem>().Any(item => _selectedIds.Split(',').Contains(item.ID.ToString(CultureInfo.InvariantCulture))
+                && item.DoesUserHavePermissions(SPBasePermissions.ApproveItems)))
+            {
+                result.Succeed = false;
+                result.Message = _hasNoItemToApproval;
+            }
+            return new JavaScriptSerializer().Serialize(result);
+        }
     }
     public class CheckoutEx : ICommand
     {

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="ElriFen.License.Management.LicenseCenterMainForm, ElriFen" MasterPageFile="~/_layouts/application.master" %>
+<%@ Page Language="C#" Inherits="ElriFen.License.Management.LicenseCenterMainForm, ElriFen" MasterPageFile="~/_admin/admin.master" %>
 <%@ Register TagPrefix="SharePoint" Namespace="Microsoft.SharePoint.WebControls" Assembly="Microsoft.SharePoint" %>
 <%@ Register TagPrefix="ElriFen" Namespace="ElriFen.SharePoint.WebControls" Assembly="ElriFen" %>
 <%@ Register TagPrefix="License" Namespace="ElriFen.License" Assembly="ElriFen" %>
