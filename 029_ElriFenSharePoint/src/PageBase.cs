@@ -60,9 +60,7 @@ namespace ElriFen.SharePoint
         {
         }
 
-        /// <summary>
-        /// Fills the page's breadcrumb (a ListSiteMapPathControl); the base adds nothing.
-        /// </summary>
+        /// <summary>Hook for pages with a site map path control: they add their nodes here (before rendering).</summary>
         protected virtual void BuildSiteMap()
         {
         }

@@ -10,14 +10,14 @@ using Microsoft.SharePoint;
 using Microsoft.SharePoint.WebControls;
 using ElriFen.Workflow.Designer;
 using ElriFen.SharePoint.WebControls;
-using ElriFen.Common.Xml;
+using ElriFen.Util.Xml;
 using System.Text;
 using ElriFen.SharePoint;
 using System.Text.RegularExpressions;
 using ElriFen.Workflow.Controls.Data;
 using System.Collections;
 using ElriFen.Workflow.Controls;
-using ProjectGlobal.ResourceManager;
+using PickerItem = ElriFen.SharePoint.WebControls.PickerItem;
 
 namespace ElriFen.Workflow.Layouts.ApplicationPages
 {
@@ -48,7 +48,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         protected System.Web.UI.WebControls.Label EmailAddressDescLabel;
         protected System.Web.UI.WebControls.Label EmailAddressLabel;
         protected System.Web.UI.WebControls.TextBox EmailTextBox;
-        protected ElriFen.SharePoint.WebControls.ColumnPicker FieldDropDownList;
+        protected global::ElriFen.SharePoint.WebControls.ColumnPicker FieldDropDownList;
         protected System.Web.UI.WebControls.Label ErrorMessageLabel;
         protected System.Web.UI.WebControls.Label LbWorflowVariableTitle;
         protected System.Web.UI.WebControls.Label LbVariableDesc;
@@ -60,7 +60,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 
         #endregion
 
-        private ElriFen.SharePoint.WebControls.ColumnHandler currHandler;
+        private global::ElriFen.SharePoint.WebControls.ColumnHandler currHandler;
         private ConfigPageHelper CurrentHelp;
 
         #region Properties
@@ -101,13 +101,13 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             }
         }
 
-        private ElriFen.SharePoint.WebControls.ColumnHandler CurrentHandler
+        private global::ElriFen.SharePoint.WebControls.ColumnHandler CurrentHandler
         {
             get
             {
                 if (currHandler == null)
                 {
-                    currHandler = new ElriFen.SharePoint.WebControls.ColumnHandler();
+                    currHandler = new global::ElriFen.SharePoint.WebControls.ColumnHandler();
                 }
                 if (currHandler.List == null)
                 {
@@ -212,7 +212,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 
         private void BindWorflowVariable()
         {
-            List<ElriFen.SharePoint.WebControls.Variable> variables = CurrentHelp.GetVariables().FindAll(variable => variable.VariableType == VariableType.String);
+            List<global::ElriFen.SharePoint.WebControls.Variable> variables = CurrentHelp.GetVariables().FindAll(variable => variable.VariableType == VariableType.String);
             variables.ForEach(variable => variable.Description = string.Format("[Variable.{0}]", variable.Name));
 
             CheckBoxListWorkflowVariables.DataTextField = "Name";
@@ -553,9 +553,9 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             }
             foreach (string strEmail in emails)
             {
-                if (strEmail[0] == ExpressionParser.FieldNode.FieldNodeStart)
+                if (strEmail[0] == global::ElriFen.SharePoint.ExpressionParser.FieldNode.FieldNodeStart)
                 {
-                    if (strEmail[strEmail.Length - 1] == ExpressionParser.FieldNode.FieldNodeEnd)
+                    if (strEmail[strEmail.Length - 1] == global::ElriFen.SharePoint.ExpressionParser.FieldNode.FieldNodeEnd)
                     {
                         string strColumnName = strEmail.Substring(1, strEmail.Length - 2);
                         if (strColumnName.Length > 2 && strColumnName[0] == '"' && strColumnName[strColumnName.Length - 1] == '"')

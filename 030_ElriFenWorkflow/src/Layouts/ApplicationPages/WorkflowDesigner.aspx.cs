@@ -17,14 +17,10 @@ using System.Text;
 using ElriFen.SharePoint;
 using System.Text.RegularExpressions;
 using ElriFen.Workflow.Common;
-using ElriFen.Workflow.Stuff;
 using ElriFen.Workflow.Model;
-using ElriFen.Workflow.Activities.Data;
-using ElriFen.Workflow.Activities.Data.Filter;
-using ElriFen.Workflow.Activities.Localization;
 using ElriFen.License;
-using ElriFen.Workflow.Stuff.Data.Fields;
 using ElriFen.Workflow.Designer;
+using WorkflowUtility = ElriFen.Workflow.Common.WorkflowUtility;
 
 namespace ElriFen.Workflow.Layouts.ApplicationPages
 {
@@ -44,8 +40,8 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         private bool needRecoverWorkflow;
         private string version;
         protected LicenseControl spbLicenseControl;
-        protected ElriFen.SharePoint.WebControls.ListSiteMapPathControl SiteMapControl;
-        protected ElriFen.SharePoint.WebControls.SiteNavigatorControl NavigatorControl;
+        protected global::ElriFen.SharePoint.WebControls.ListSiteMapPathControl SiteMapControl;
+        protected global::ElriFen.SharePoint.WebControls.SiteNavigatorControl NavigatorControl;
 
         private bool isWorkflowExist = true;
         private string ribbonSaveOrPublishedEnabled = "true";
@@ -196,7 +192,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             {
                 //如果存在工作流则显示
                 WorkflowRepository rep = new WorkflowRepository();
-                ElriFen.Workflow.Model.Workflow thisWorkflow = rep.GetNotDraftWorkflow(workflowID);
+                global::ElriFen.Workflow.Model.Workflow thisWorkflow = rep.GetNotDraftWorkflow(workflowID);
                 if (thisWorkflow == null)
                 {
                     SPUtility.TransferToErrorPage(ProjectGlobal.ResourceManager.Core.GetText(WorkflowDesigner.ResourceKey.WorkflowNotExist));
@@ -279,7 +275,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         public bool CreateWorkflowDesigner(string workflowID, VersionType version)
         {
             WorkflowRepository wfRep = new WorkflowRepository();
-            ElriFen.Workflow.Model.Workflow wf = wfRep.GetWorkflow(workflowID, version);
+            global::ElriFen.Workflow.Model.Workflow wf = wfRep.GetWorkflow(workflowID, version);
             if (wf == null)
             {
                 return false;

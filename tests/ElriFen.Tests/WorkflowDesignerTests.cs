@@ -1,0 +1,367 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Web;
+using System.Web.Hosting;
+using ElriFen.SharePoint.WebControls;
+using ElriFen.Workflow.Ajax;
+using ElriFen.Workflow.Common;
+using ElriFen.Workflow.Controls.Data;
+using ElriFen.Workflow.Layouts.ApplicationPages;
+using ElriFen.Workflow.Model;
+using ElriFen.Workflow.Model.Activities;
+using Microsoft.SharePoint;
+using Microsoft.SharePoint.Administration;
+using Xunit;
+using WorkflowModel = ElriFen.Workflow.Model.Workflow;
+
+namespace ElriFen.Tests
+{
+    /// <summary>
+    /// 030's workflow designer and runtime on a farm the test writes. As under the host, the designer's pages run in an
+    /// ASP.NET application domain on the web root (here a temporary one whose web.config sends mail to a pickup
+    /// folder): the draft is kept in the designer's repository, published through the designer's AJAX handler, and
+    /// then runs on the list's new items.
+    /// </summary>
+    public class WorkflowDesignerTests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), "wf030-" + Guid.NewGuid().ToString("N"));
+        private readonly Guid ordersId = Guid.NewGuid();
+        private readonly Guid tasksId;
+        private readonly WebRoot web;
+
+        public WorkflowDesignerTests()
+        {
+            Directory.CreateDirectory(Path.Combine(root, "mail"));
+            File.WriteAllText(Path.Combine(root, "farm.xml"), @"<Farm Id='" + Guid.NewGuid() + @"' DefaultUser='CONTOSO\admin'>
+  <WebApplication Id='" + Guid.NewGuid() + @"' Name='SharePoint' Url='http://127.0.0.1/'>
+    <Site Id='" + Guid.NewGuid() + @"' Url='/'>
+      <Users>
+        <User ID='1' LoginName='CONTOSO\admin' Name='Admin' Email='admin@contoso.test' IsSiteAdmin='TRUE'/>
+        <User ID='2' LoginName='CONTOSO\manager' Name='Manager' Email='manager@contoso.test'/>
+      </Users>
+      <Web Id='" + Guid.NewGuid() + @"' Url='/' Title='Home' Language='1033' Locale='1033' TimeZoneId='UTC'>
+        <ContentTypes>
+          <ContentType ID='0x010801007793a46b576c49e1bd499fa21f37f4e0' Name='Approval Task' Group='ElriFen Workflow' EditFormUrl='_layouts/ElriFen.Workflow/ApproveReject.aspx'/>
+        </ContentTypes>
+        <List Id='" + ordersId + @"' Title='Orders' Url='Lists/Orders' BaseTemplate='100' BaseType='0' NextId='1'>
+          <Fields>
+            <Field ID='" + Guid.NewGuid() + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>
+            <Field ID='" + Guid.NewGuid() + @"' Name='Amount' StaticName='Amount' DisplayName='Amount' Type='Number'/>
+          </Fields>
+        </List>
+      </Web>
+    </Site>
+  </WebApplication>
+</Farm>");
+            File.WriteAllText(Path.Combine(root, "web.config"), @"<configuration>
+  <system.web><compilation debug='true'/></system.web>
+  <system.net><mailSettings><smtp deliveryMethod='SpecifiedPickupDirectory' from='workflow@contoso.test'>
+    <specifiedPickupDirectory pickupDirectoryLocation='" + Path.Combine(root, "mail") + @"'/>
+  </smtp></mailSettings></system.net>
+</configuration>");
+            // The application loads the product from the web root's bin: the tests' own output folder.
+            using (Process ln = Process.Start(new ProcessStartInfo("ln", "-s \"" + AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "\" \"" + Path.Combine(root, "bin") + "\"") { UseShellExecute = false }))
+            {
+                ln.WaitForExit();
+            }
+            // The pages' markup: the web root's _layouts.
+            using (Process ln = Process.Start(new ProcessStartInfo("ln", "-s \"" + Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../sites/sharepoint/_layouts")) + "\" \"" + Path.Combine(root, "_layouts") + "\"") { UseShellExecute = false }))
+            {
+                ln.WaitForExit();
+            }
+            web = (WebRoot)ApplicationHost.CreateApplicationHost(typeof(WebRoot), "/", root);
+            tasksId = web.Open(Path.Combine(root, "farm.xml"));
+        }
+
+        public void Dispose()
+        {
+            File.Delete(Path.Combine(root, "bin"));
+            File.Delete(Path.Combine(root, "_layouts"));
+            Directory.Delete(root, true);
+        }
+
+        [Fact]
+        public void APublishedConditionWorkflowMailsFromTheBranchEachItemTakes()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            WorkflowModel workflow = NewWorkflow(workflowId, "Order check",
+                Node("Conditional", new ConditionParameter
+                {
+                    WorkflowId = workflowId,
+                    IsValid = true,
+                    Condition = new Condition { Category = ConditionCategory.Advanced, AdvancedContent = "[Amount] > 100" }
+                },
+                    Node("Branch", null, Mail(workflowId, "manager@contoso.test", "Big order [Title]")),
+                    Node("Branch", null, Mail(workflowId, "clerk@contoso.test", "Small order [Title]"))));
+
+            Assert.Equal("published", web.SaveAndPublish(SerializeUtil.Seralize(workflow)));
+
+            Assert.Equal("Completed", web.AddItem(ordersId, "Big one", 500));
+            Assert.Equal("Completed", web.AddItem(ordersId, "Small one", 20));
+
+            List<string> mails = Mails();
+            Assert.Equal(2, mails.Count);
+            string big = mails.Single(m => m.Contains("Big order Big one"));
+            Assert.Contains("manager@contoso.test", big);
+            Assert.Contains("Order Big one of 500", big);
+            Assert.DoesNotContain("clerk@contoso.test", big);
+            string small = mails.Single(m => m.Contains("Small order Small one"));
+            Assert.Contains("clerk@contoso.test", small);
+            Assert.DoesNotContain("manager@contoso.test", small);
+        }
+
+        [Fact]
+        public void AnApprovalWaitsForTheApproversAnswerAndRunsTheApprovedOrTheRejectedBranch()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            var approvers = new Recipient();
+            approvers.Peoples.Add(@"CONTOSO\manager");
+            WorkflowModel workflow = NewWorkflow(workflowId, "Order approval",
+                Node("Approval", new ApprovalParameter
+                {
+                    WorkflowId = workflowId,
+                    Approvers = SerializeUtil.Seralize(approvers),
+                    TaskName = "Approve the order",
+                    ApprovalOption = ApprovalOptions.FirstResponseApplies,
+                    ExpectedDuration = TimeSpan.FromDays(7).Ticks,
+                    EnableSendEmail = true,
+                    Subject = SerializeUtil.Seralize(new TextWithReferenceTags("Please approve [Title]")),
+                    Body = SerializeUtil.Seralize(new TextWithReferenceTags("Order [Title] of [Amount]"))
+                },
+                    Node("Branch", null, Mail(workflowId, "shipping@contoso.test", "Approved [Title]")),
+                    Node("Branch", null, Mail(workflowId, "sales@contoso.test", "Rejected [Title]"))));
+            Assert.Equal("published", web.SaveAndPublish(SerializeUtil.Seralize(workflow)));
+
+            Assert.Equal("Running", web.AddItem(ordersId, "First", 10));
+            Assert.Equal("Running", web.AddItem(ordersId, "Second", 20));
+            List<string> requests = Mails();
+            Assert.Equal(2, requests.Count);
+            Assert.All(requests, m => Assert.Contains("To: manager@contoso.test", m));
+            Assert.Single(requests, m => m.Contains("Subject: Please approve First"));
+            Assert.Single(requests, m => m.Contains("Subject: Please approve Second"));
+
+            Assert.Equal(new[] { @"Approve the order for CONTOSO\manager", @"Approve the order for CONTOSO\manager" }, web.Tasks(tasksId));
+            web.Answer(1, ApprovalOutcome.approved);
+            Assert.Equal("Completed", web.WorkflowStates(ordersId, 1));
+            Assert.Equal("Running", web.WorkflowStates(ordersId, 2));
+            web.Answer(2, ApprovalOutcome.declined);
+
+            Assert.Equal("Completed", web.WorkflowStates(ordersId, 1));
+            Assert.Equal("Completed", web.WorkflowStates(ordersId, 2));
+            List<string> outcomes = Mails().Except(requests).ToList();
+            Assert.Equal(2, outcomes.Count);
+            Assert.Contains("To: shipping@contoso.test", outcomes.Single(m => m.Contains("Subject: Approved First")));
+            Assert.Contains("To: sales@contoso.test", outcomes.Single(m => m.Contains("Subject: Rejected Second")));
+        }
+
+        [Fact]
+        public void TheDesignersStepDialogsRefuseToSaveOnceTheTrialIsOver()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            ActivityNode delay = Node("Delay", new DelayParameter { WorkflowId = workflowId, Days = 2, Hours = 3 });
+            web.SaveDraft(SerializeUtil.Seralize(NewWorkflow(workflowId, "Wait a little", delay)));
+            string query = "workflowID=" + HttpUtility.UrlEncode(workflowId) + "&sequenceActivityID=" + delay.ActivityID;
+
+            string inTrial = web.Get("_layouts/ElriFen.Workflow/DelayActivity.aspx", query);
+            Assert.Contains("value=\"2\"", inTrial);
+            Assert.Matches("<input[^>]*name=\"[^\"]*OkButton\"", inTrial);
+            Assert.DoesNotMatch("<input[^>]*name=\"[^\"]*OkButton\"[^>]*disabled", inTrial);
+
+            web.InstalledDaysAgo(31);
+            string afterTrial = web.Get("_layouts/ElriFen.Workflow/DelayActivity.aspx", query);
+            Assert.Matches("<input[^>]*name=\"[^\"]*OkButton\"[^>]*disabled", afterTrial);
+            Assert.Contains("expired", afterTrial);
+        }
+
+        private List<string> Mails()
+        {
+            return Directory.GetFiles(Path.Combine(root, "mail"), "*.eml").Select(File.ReadAllText).ToList();
+        }
+
+        private WorkflowModel NewWorkflow(string workflowId, string name, params ActivityNode[] activities)
+        {
+            return new WorkflowModel
+            {
+                WorkflowId = workflowId,
+                WorkflowName = name,
+                Version = VersionType.Draft,
+                ListId = ordersId.ToString("B"),
+                TaskListID = tasksId.ToString("B"),
+                StartOnCreated = true,
+                Activities = activities.ToList(),
+                Variables = new List<Variable>()
+            };
+        }
+
+        private static ActivityNode Node(string typeId, object parameter, params ActivityNode[] children)
+        {
+            return new ActivityNode
+            {
+                ActivityID = Guid.NewGuid().ToString(),
+                ActivityTypeID = typeId,
+                ActivityParameterEntity = parameter == null ? string.Empty : SerializeUtil.Seralize(parameter),
+                Children = children.ToList()
+            };
+        }
+
+        private static ActivityNode Mail(string workflowId, string to, string subject)
+        {
+            var recipient = new Recipient();
+            recipient.Emails.Add(to);
+            return Node("SendEmail", new SendEmailParameter
+            {
+                WorkflowId = workflowId,
+                To = recipient,
+                SubjectValue = new TextWithReferenceTags(subject),
+                BodyValue = new TextWithReferenceTags("Order [Title] of [Amount]")
+            });
+        }
+    }
+
+    /// <summary>The web root's application domain: requests to the designer's pages and the list's item form.</summary>
+    public class WebRoot : MarshalByRefObject
+    {
+        private SPSite site;
+
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+
+        /// <summary>Opens the farm and gives the id of the web's task list (made here, with the task columns).</summary>
+        public Guid Open(string farmPath)
+        {
+            SPFarm.Open(farmPath);
+            site = new SPSite("http://127.0.0.1/");
+            using (SPWeb web = site.OpenWeb())
+            {
+                return web.Lists.Add("Tasks", string.Empty, SPListTemplateType.Tasks);
+            }
+        }
+
+        /// <summary>The designer saves the draft, then its AJAX handler publishes it; "published" when the repository
+        /// then keeps a published version and no release.</summary>
+        public string SaveAndPublish(string workflowXml)
+        {
+            return InRequest(() =>
+            {
+                var workflow = (WorkflowModel)SerializeUtil.Deserialize(typeof(WorkflowModel), workflowXml);
+                new WorkflowRepository().SaveWorkflow(workflow);
+                ReturnValue result = new AjaxHandler().PublishWorkflow(workflow.WorkflowId);
+                if (result.hasError || !(bool)result.result)
+                {
+                    return "not published: " + result.exception;
+                }
+                var repository = new WorkflowRepository();
+                bool stored = repository.GetWorkflow(workflow.WorkflowId, VersionType.Published) != null
+                    && repository.GetWorkflow(workflow.WorkflowId, VersionType.Release) == null;
+                return stored ? "published" : "no published version in the repository";
+            });
+        }
+
+        public void SaveDraft(string workflowXml)
+        {
+            InRequest(() =>
+            {
+                new WorkflowRepository().SaveWorkflow((WorkflowModel)SerializeUtil.Deserialize(typeof(WorkflowModel), workflowXml));
+                return 0;
+            });
+        }
+
+        /// <summary>A GET of a page under the web root; gives the page's HTML.</summary>
+        public string Get(string page, string query)
+        {
+            var output = new StringWriter();
+            HttpRuntime.ProcessRequest(new PageRequest(page, query, output));
+            return output.ToString();
+        }
+
+        /// <summary>The farm's licence data of the workflow product: installed that many days ago.</summary>
+        public void InstalledDaysAgo(int days)
+        {
+            ElriFen.License.FeatureLicenseCollection farmData = ElriFen.License.FeatureLicenseManager.GetLicenseCollectionFromFarm(ElriFen.Workflow.ProjectGlobal.FeatureId);
+            farmData.FeatureId = ElriFen.Workflow.ProjectGlobal.FeatureId;
+            farmData.ProductInstallationDate = DateTime.Today.AddDays(-days);
+            farmData.SaveToFarm();
+        }
+
+        /// <summary>Adds an item (which starts the list's workflows); gives the state of its workflows.</summary>
+        public string AddItem(Guid listId, string title, double amount)
+        {
+            using (SPWeb web = site.OpenWeb())
+            {
+                SPListItem item = web.Lists[listId].Items.Add();
+                item["Title"] = title;
+                item["Amount"] = amount;
+                item.Update();
+                SPListItem stored = web.Lists[listId].GetItemById(item.ID);
+                return string.Join(", ", stored.Workflows.Cast<Microsoft.SharePoint.Workflow.SPWorkflow>().Select(w => w.InternalState.ToString()).ToArray());
+            }
+        }
+
+        public string WorkflowStates(Guid listId, int itemId)
+        {
+            using (SPWeb web = site.OpenWeb())
+            {
+                return string.Join(", ", web.Lists[listId].GetItemById(itemId).Workflows.Cast<Microsoft.SharePoint.Workflow.SPWorkflow>().Select(w => w.InternalState.ToString()).ToArray());
+            }
+        }
+
+        /// <summary>The tasks of the task list: "title for assignee".</summary>
+        public string[] Tasks(Guid taskListId)
+        {
+            using (SPWeb web = site.OpenWeb())
+            {
+                return web.Lists[taskListId].Items.Cast<SPListItem>()
+                    .Select(i => i.Title + " for " + Convert.ToString(i["AssignedTo"])).ToArray();
+            }
+        }
+
+        /// <summary>The approver's answer as the approval task form records it for a first-response approval: the
+        /// approval history entry of the item is handled with the outcome.</summary>
+        public void Answer(int orderItemId, ApprovalOutcome outcome)
+        {
+            using (SPWeb web = site.OpenWeb())
+            {
+                var history = new ApprovalHistory(web);
+                SPListItem entry = history.ApprovalHistoryList.Items.Cast<SPListItem>()
+                    .Single(i => Convert.ToString(i[ApprovalHistory.FieldItemID]) == orderItemId.ToString());
+                history.SaveApprovalResult(outcome, entry.ID, true);
+            }
+        }
+
+        private static T InRequest<T>(Func<T> code)
+        {
+            HttpContext.Current = new HttpContext(new SimpleWorkerRequest("AjaxHandler.aspx", string.Empty, new StringWriter()));
+            try
+            {
+                return code();
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
+    }
+
+    /// <summary>A GET of an .aspx page whose folder name has a dot (ElriFen.Workflow): the whole path is the file.</summary>
+    public class PageRequest : SimpleWorkerRequest
+    {
+        private readonly string page;
+
+        public PageRequest(string page, string query, TextWriter output)
+            : base(page, query, output)
+        {
+            this.page = "/" + page;
+        }
+
+        public override string GetFilePath() { return page; }
+
+        public override string GetPathInfo() { return string.Empty; }
+
+        public override string GetUriPath() { return page; }
+    }
+}
