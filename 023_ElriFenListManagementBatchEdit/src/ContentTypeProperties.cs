@@ -7,11 +7,10 @@ using Microsoft.Office.DocumentManagement;
 using Microsoft.SharePoint.WebControls;
 using ElriFen.SharePoint;
 using ElriFen.SharePoint.Security;
-using ElriFen.ListManagement.Core.Compatibility.Versions;
 using Microsoft.Office.Server.UserProfiles;
 using Microsoft.SharePoint.Administration;
-using SPPrincipalType = Microsoft.SharePoint.SPPrincipalType;
-using SPPrincipalInfo = Microsoft.SharePoint.SPPrincipalInfo;
+using SPPrincipalType = Microsoft.SharePoint.Utilities.SPPrincipalType;
+using SPPrincipalInfo = Microsoft.SharePoint.Utilities.SPPrincipalInfo;
 using System.Web;
 using Microsoft.SharePoint.JSGrid;
 using Microsoft.SharePoint.Taxonomy;
@@ -737,7 +736,7 @@ namespace ElriFen.ListManagement.BatchEdit
                         // The decoded metadata is split on spaces. The secondary static names are
                         // read from index i + j, which assumes they form the second half of the
                         // list, one for each secondary field name.
-                        string[] metaeName = HttpUtility.UrlDecode(FieldUtility.GetFieldMetaValue(field, "SecondaryFieldsWssStaticNames")).Split(' ');
+                        string[] metaeName = HttpUtility.UrlDecode(ElriFen.SharePoint.FieldUtility.GetFieldMetaValue(field, "SecondaryFieldsWssStaticNames")).Split(' ');
                         for (int i = 0, j = names.Length; i < j; i++)
                         {
                             item[metaeName[i + j]] = "";
@@ -754,7 +753,7 @@ namespace ElriFen.ListManagement.BatchEdit
                         string[] names = ((SPBusinessDataField)field).GetSecondaryFieldsNames();
                         if (names.Length != 0)
                         {
-                            string[] metaeName = HttpUtility.UrlDecode(FieldUtility.GetFieldMetaValue(field, "SecondaryFieldsWssStaticNames")).Split(' ');
+                            string[] metaeName = HttpUtility.UrlDecode(ElriFen.SharePoint.FieldUtility.GetFieldMetaValue(field, "SecondaryFieldsWssStaticNames")).Split(' ');
                             for (int i = 0, j = names.Length; i < j; i++)
                             {
                                 item[metaeName[i + j]] = entity.EntityData[names[i]];

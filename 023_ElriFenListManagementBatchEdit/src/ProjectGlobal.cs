@@ -4,7 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Text;
 using Microsoft.SharePoint;
 using ElriFen.License;
-using ElriFen.SharePoint.Logging;
+using ElriFen.ListTransfer.Logging;
 using System.Web.UI;
 using System.Web;
 using System.Web.UI.WebControls.WebParts;
@@ -14,10 +14,7 @@ using Microsoft.SharePoint.WebControls;
 using ElriFen.ListManagement.BatchEdit.Model;
 using ElriFen.ListManagement.Core.Utils;
 using ElriFen.SharePoint;
-using ElriFen.SharePoint.FileExtensions;
 using ElriFen.SharePoint.Security;
-using ElriFen.SharePoint.Utils;
-using ElriFen.SharePoint.Web;
 using Microsoft.SharePoint.WebPartPages;
 using System.Reflection;
 using Microsoft.SharePoint.Portal.WebControls;
@@ -25,9 +22,8 @@ using System.Web.Script.Serialization;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.Office.RecordsManagement.RecordsRepository;
 using ElriFen.ListManagement.Core;
-using ResourceKey = ElriFen.ListManagement.BatchEdit.Resource.SPB_ElriFen_ListManagement_BatchEdit_Common;
-using SPKeys = ElriFen.ListManagement.BatchEdit.Resource.SPB_ElriFen_ListManagement_BatchEdit_Common;
-using ListManagementHelper = ElriFen.ListManagement.Core.ListManagementHelper;
+using ResourceKey = ElriFen.ListManagement.BatchEdit.Resource.PRIBENIX_ElriFen_ListManagement_BatchEdit_Common;
+using SPKeys = ElriFen.ListManagement.BatchEdit.Resource.PRIBENIX_ElriFen_ListManagement_BatchEdit_Common;
 using SPWebExtensions = ElriFen.ListManagement.Core.Utils.SPWebExtensions;
 
 namespace ElriFen.ListManagement.BatchEdit
@@ -1234,7 +1230,7 @@ namespace ElriFen.ListManagement.BatchEdit
             if (new EcmDocumentRoutingWeb(list.ParentWeb).IsRoutingEnabled && !list.AllowDeletion)
             {
                 var status = new SPPageStatusSetter();
-                status.AddStatus(ResourceKey.RoutingFileWarningResource, ResourceKey.RoutingFileWarningHtml_Batch, SPPageStatusColor.Yellow);
+                status.AddStatus(SPKeys.RoutingFileWarningResource, SPKeys.RoutingFileWarningHtml_Batch, SPPageStatusColor.Yellow);
                 page.Controls.Add(status);
             }
         }

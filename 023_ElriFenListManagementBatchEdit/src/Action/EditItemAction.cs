@@ -6,7 +6,9 @@ using System.Web;
 using ElriFen.ListManagement.Core.Utils;
 using ElriFen.Integration.Permission;
 using ElriFen.ListManagement.BatchEdit.Resource;
-using ElriFen.SharePoint.Logging;
+using ElriFen.ListTransfer.Logging;
+
+using ProcessStatus = ElriFen.ListManagement.Core.Status.ProcessStatus;
 
 namespace ElriFen.ListManagement.BatchEdit.Action
 {
@@ -175,7 +177,7 @@ namespace ElriFen.ListManagement.BatchEdit.Action
             }
 
             // Complete is set even when every item failed.
-            status.WriteStatus = ProcessStatus.Complete;
+            status.WriteStatus = ProcessStatus.Succeed;
         }
     }
 }

@@ -6,6 +6,8 @@ using ElriFen.ListManagement.Core.Status;
 using ElriFen.ListManagement.Core.Compatibility.Permission;
 using ElriFen.Integration.Permission;
 
+using ProcessStatus = ElriFen.ListManagement.Core.Status.ProcessStatus;
+
 namespace ElriFen.ListManagement.BatchEdit.Action
 {
     /// <summary>
@@ -156,7 +158,7 @@ namespace ElriFen.ListManagement.BatchEdit.Action
                 status.ProcessedNum++;
             }
             // Closed is set only after every item has been tried.
-            status.WriteStatus = ProcessStatus.Closed;
+            status.WriteStatus = ProcessStatus.Succeed;
         }
     }
 }

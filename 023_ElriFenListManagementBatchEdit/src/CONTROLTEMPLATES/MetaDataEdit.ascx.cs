@@ -161,8 +161,8 @@ namespace ElriFen.ListManagement.BatchEdit.CONTROLTEMPLATES
             // adding again would duplicate them.
             if (!IsPostBack)
             {
-                this.InheritSettingsRadioList.Items.Add(new ListItem(SPB_ElriFen_ListManagement_BatchEdit_Common.InheritingSettings, InheritingOptions.Inheriting.ToString()));
-                this.InheritSettingsRadioList.Items.Add(new ListItem(SPB_ElriFen_ListManagement_BatchEdit_Common.StopInheritSettings, InheritingOptions.StopInheriting.ToString()));
+                this.InheritSettingsRadioList.Items.Add(new ListItem(PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.InheritingSettings, InheritingOptions.Inheriting.ToString()));
+                this.InheritSettingsRadioList.Items.Add(new ListItem(PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.StopInheritSettings, InheritingOptions.StopInheriting.ToString()));
                 this.InheritSettingsRadioList.SelectedIndex = 0;
 
                 // The root web has no parent to inherit from, so the inherit choice is hidden
@@ -182,7 +182,7 @@ namespace ElriFen.ListManagement.BatchEdit.CONTROLTEMPLATES
         protected void CancelButton_Click(object sender, EventArgs e)
         {
             // Both paths leave the page without saving anything.
-            if (this.SettingMode == Model.SettingType.ListSetting)
+            if (this.SettingMode == SettingType.ListSetting)
             {
                 Response.Redirect(CurrentListUrl);
             }

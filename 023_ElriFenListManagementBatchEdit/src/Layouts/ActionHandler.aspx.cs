@@ -47,16 +47,16 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                     command = new IsAllItemsCheckedOut(param, permission);
                     break;
                 case "ILikeIt":
-                    command = new ElriFen.ListManagement.BatchEdit.TagAndNote.QuickTagCommand(param);
+                    command = new global::ElriFen.ListManagement.BatchEdit.TagAndNote.QuickTagCommand(param);
                     break;
                 case "BatchApprovalReject":
                     command = new BatchApprovalRejectCommand(param, Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.BatchApprovalPage_ContentApproval_Deny, Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.BatchApprovalPage_HasNoItemToApproval);
                     break;
                 case "GetPdfStream":
-                    command = new ElriFen.ListManagement.BatchEdit.Action.GetPdfStreamAction(Microsoft.SharePoint.SPContext.Current.List, Microsoft.SharePoint.SPContext.Current.ItemId);
+                    command = new global::ElriFen.ListManagement.BatchEdit.Action.GetPdfStreamAction(Microsoft.SharePoint.SPContext.Current.List, Microsoft.SharePoint.SPContext.Current.ItemId);
                     break;
                 case "CheckoutEx":
-                    command = new ElriFen.ListManagement.Core.Status.CheckoutEx(param);
+                    command = new global::ElriFen.ListManagement.Core.Status.CheckoutEx(param);
                     break;
 
             }

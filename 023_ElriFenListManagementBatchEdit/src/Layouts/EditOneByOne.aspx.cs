@@ -15,7 +15,6 @@ using Microsoft.SharePoint.WebControls;
 using Microsoft.SharePoint.WebPartPages;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.Navigation;
-using ElriFen.License.Model;
 using System.Web.Script.Serialization;
 using ElriFen.ListManagement.BatchEdit.Action;
 using ElriFen.ListManagement.Core.Status;
@@ -124,7 +123,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                                 {
                                     this.selectedItemIds.Remove(str);
 
-                                    CreateStatus().Log(MessageCategory.NotMatchClassificationHierarchyColumn, item.ID, item.Name, ex.Message);
+                                    CreateStatus().Log(MessageCategory.Error, item.ID, item.Name, ex.Message);
 
                                 }
                                 finally
@@ -388,12 +387,12 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
 
                 if (SPContext.Current.ListItem.File.CheckedOutByUser != null)
                 {
-                    CheckInErrorMessage.Text = Resource.PRIBENIX_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_CheckInErrorOutByOther + " " +
+                    CheckInErrorMessage.Text = Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_CheckInErrorOutByOther + " " +
                                                SPContext.Current.ListItem.File.CheckedOutByUser.LoginName + ".";
                 }
                 else
                 {
-                    CheckInErrorMessage.Text = Resource.PRIBENIX_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_CheckInStatus;
+                    CheckInErrorMessage.Text = Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_CheckInStatus;
                 }
 
                 InitVersionText();
@@ -433,18 +432,18 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
             if (this.CheckIn.Enabled)
             {
                 SPFile file = SPContext.Current.ListItem.File;
-                majorVersion = SPHttpUtility.NoEncode((file.MajorVersion + 1) + ".0") + " " + Resource.PRIBENIX_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_VersionSection_MajorVersion;
+                majorVersion = SPHttpUtility.NoEncode((file.MajorVersion + 1) + ".0") + " " + Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_VersionSection_MajorVersion;
 
                 if (file.MinorVersion != 0)
                 {
                     minorVersion = SPHttpUtility.NoEncode(file.MajorVersion + "." +
-                                                              file.MinorVersion) + " " + Resource.PRIBENIX_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_VersionSection_MinorVersion;
+                                                              file.MinorVersion) + " " + Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_VersionSection_MinorVersion;
                 }
                 else
                 {
-                    minorVersion = SPHttpUtility.NoEncode(file.MajorVersion + ".1") + " " + Resource.PRIBENIX_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_VersionSection_MinorVersion;
+                    minorVersion = SPHttpUtility.NoEncode(file.MajorVersion + ".1") + " " + Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_VersionSection_MinorVersion;
                 }
-                overWriteMinorVersion = SPHttpUtility.NoEncode(file.MajorVersion + "." + (file.MinorVersion - 1)) + " " + Resource.PRIBENIX_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_VersionSection_OverwriteMinor;
+                overWriteMinorVersion = SPHttpUtility.NoEncode(file.MajorVersion + "." + (file.MinorVersion - 1)) + " " + Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_VersionSection_OverwriteMinor;
 
                 if (!SPContext.Current.List.EnableMinorVersions)
                 {
@@ -474,13 +473,13 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                         CheckInTypeRadioButtonList.Items.RemoveAt(2);
                     }
                 }
-                CheckInTypeRadioButtonList.Items[0].Text = minorVersion == "" ? Resource.PRIBENIX_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_VersionSection_MinorVersion : minorVersion;
-                CheckInTypeRadioButtonList.Items[1].Text = majorVersion == "" ? Resource.PRIBENIX_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_VersionSection_MajorVersion : majorVersion;
+                CheckInTypeRadioButtonList.Items[0].Text = minorVersion == "" ? Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_VersionSection_MinorVersion : minorVersion;
+                CheckInTypeRadioButtonList.Items[1].Text = majorVersion == "" ? Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_VersionSection_MajorVersion : majorVersion;
                 CheckInTypeRadioButtonList.Items[0].Attributes.Add("onclick", "enableCheckOutSwitchRadioButtonList()");
                 CheckInTypeRadioButtonList.Items[1].Attributes.Add("onclick", "diableCheckOutSwitchRadioButtonList()");
                 if (CheckInTypeRadioButtonList.Items.Count == 3)
                 {
-                    CheckInTypeRadioButtonList.Items[2].Text = overWriteMinorVersion == "" ? Resource.PRIBENIX_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_VersionSection_OverwriteMinor : overWriteMinorVersion;
+                    CheckInTypeRadioButtonList.Items[2].Text = overWriteMinorVersion == "" ? Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_VersionSection_OverwriteMinor : overWriteMinorVersion;
                     CheckInTypeRadioButtonList.Items[2].Attributes.Add("onclick", "enableCheckOutSwitchRadioButtonList()");
                 }
             }
@@ -514,7 +513,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                 this.CancelButton.Visible = true;
                 this.PropertyEditForm.ControlMode = SPControlMode.Display;
                 this.PropertyEditForm.TemplateName = "CustomGenericForm";
-                this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), this.GetType().Name, " SP.SOD.executeOrDelayUntilScriptLoaded(function () {\r\n       var strStatusID = SP.UI.Status.addStatus('', \"<img src='/_layouts/15/Images/error16by16.gif' align='absmiddle'> <font>" + Resource.PRIBENIX_ElriFen_ListManagement_BatchEdit_Core.EditOneByOne_HaveNOPermission + "</font>\", true);SP.UI.Status.setStatusPriColor(strStatusID, 'yellow');\r\n    }, 'SP.js');", true);
+                this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), this.GetType().Name, " SP.SOD.executeOrDelayUntilScriptLoaded(function () {\r\n       var strStatusID = SP.UI.Status.addStatus('', \"<img src='/_layouts/15/Images/error16by16.gif' align='absmiddle'> <font>" + Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.EditOneByOne_HaveNOPermission + "</font>\", true);SP.UI.Status.setStatusPriColor(strStatusID, 'yellow');\r\n    }, 'SP.js');", true);
                 return;
             }
 
@@ -532,14 +531,14 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                 NextDisabled = true;
                 HiddenSaveNext = true;
                 HiddenSave = false;
-                this.OKButton.Text = Resource.PRIBENIX_ElriFen_ListManagement_BatchEdit_Core.Common_ButtonText_Save;
+                this.OKButton.Text = Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.Common_ButtonText_Save;
             }
             if (currentItemIndex == 0)
             {
                 ImagePrev.Enabled = false;
                 PreviousDisabled = true;
             }
-            this.TotalCount.Text = string.Format("<b>{0}</b> {1} {2}", currentItemIndex + 1, Resource.PRIBENIX_ElriFen_ListManagement_BatchEdit_Core.of, items.Length);
+            this.TotalCount.Text = string.Format("<b>{0}</b> {1} {2}", currentItemIndex + 1, Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.of, items.Length);
         }
 
         private void Redirect(NameValueCollection queryStringCollection)
@@ -597,7 +596,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
 
         private void SetUI()
         {
-            var labTitle = string.Format("{0} - {1}", Resource.PRIBENIX_ElriFen_ListManagement_BatchEdit_Core.EditOneByOne_Title, this.ItemTitle);
+            var labTitle = string.Format("{0} - {1}", Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.EditOneByOne_Title, this.ItemTitle);
             this.labFormTitle.Text = labTitle;
             this.labPageTitle.Text = labTitle;
 

@@ -7,10 +7,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using SPContext = Microsoft.SharePoint.SPContext;
-using ElriFen.ListManagement.BatchEdit.Core;
 using ElriFen.ListManagement.BatchEdit.WebControls;
 using ElriFen.ListManagement.BatchEdit.Action;
-using ElriFen.ListManagement.BatchEdit.SharePoint;
 using ElriFen.ListManagement.BatchEdit.Resource;
 using ElriFen.ListManagement.Core.Status;
 

@@ -10,7 +10,6 @@ using System.Text;
 using SPContext = Microsoft.SharePoint.SPContext;
 using ElriFen.ListManagement.BatchEdit.TagAndNote;
 using Microsoft.Web.CommandUI;
-using ElriFen.ListManagement.BatchEdit.Core;
 using ElriFen.ListManagement.Core.Status;
 using Microsoft.SharePoint.Security;
 
@@ -88,12 +87,12 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
 
             this.InitializeRibbon();
 
-            this.statusManager = new ElriFen.ListManagement.Core.Status.StatusManager(SPContext.Current.Web);
+            this.statusManager = new global::ElriFen.ListManagement.Core.Status.StatusManager(SPContext.Current.Web);
         }
 
-        protected ElriFen.ListManagement.Core.Status.OperationStatus CreateStatus()
+        protected global::ElriFen.ListManagement.Core.Status.OperationStatus CreateStatus()
         {
-            ElriFen.ListManagement.Core.Status.OperationStatus status = new OperationStatus();
+            global::ElriFen.ListManagement.Core.Status.OperationStatus status = new OperationStatus();
             status.Id = Guid.NewGuid();
 
             this.statusManager.AddStatus(status);

@@ -80,7 +80,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
         protected override void OnLoad(EventArgs e)
         {
             OnLoad_Internal();
-            this.EncodedLiteral6.Text = Resource.SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataUploadAndEditText;
+            this.EncodedLiteral6.Text = Resource.PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataUploadAndEditText;
             // The redirect target is built only on the first request; postbacks keep whatever
             // ConfirmationURL already holds.
             if (!IsPostBack)

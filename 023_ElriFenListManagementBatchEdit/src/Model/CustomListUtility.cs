@@ -13,12 +13,9 @@ using Microsoft.Office.Policy.Administration;
 using Microsoft.SharePoint.Taxonomy;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.WebControls;
-using ElriFen.SharePoint.Model;
-using ElriFen.SharePoint.Converter;
-using ElriFen.SharePoint.Converter.SharePoint;
-using ElriFen.SharePoint.Converter.Taxonomy;
 using ElriFen.SharePoint;
 using ElriFen.SharePoint.Security;
+using ElriFen.Util.Xml;
 
 namespace ElriFen.ListManagement.BatchEdit.Model
 {
@@ -51,7 +48,7 @@ namespace ElriFen.ListManagement.BatchEdit.Model
 
                 // Elevated so users without permission to write root folder properties can still
                 // save; unsafe updates are enabled only around the write.
-                CustomSecurityUtility.RunWithElevatedPrivileges(list, (delegateList) =>
+                SecurityUtility.RunWithElevatedPrivileges(list, (delegateList) =>
                 {
                     delegateList.ParentWeb.AllowUnsafeUpdates = true;
                     // Replaces the whole stored list with a single entry; only element 0 is ever
@@ -75,7 +72,7 @@ namespace ElriFen.ListManagement.BatchEdit.Model
             List<MetadataEditModel> metadataEditSets = new List<MetadataEditModel>();
             metadataEditSets.Add(me);
 
-            CustomSecurityUtility.RunWithElevatedPrivileges(web, (delegateWeb) =>
+            SecurityUtility.RunWithElevatedPrivileges(web, (delegateWeb) =>
             {
                 delegateWeb.AllowUnsafeUpdates = true;
                 delegateWeb.Properties[ProjectGlobal.MetadataEditSettingWebKey] = XmlSerializerT<List<MetadataEditModel>>.Serialize(metadataEditSets);

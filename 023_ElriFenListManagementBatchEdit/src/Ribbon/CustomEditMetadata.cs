@@ -34,8 +34,8 @@ namespace ElriFen.ListManagement.BatchEdit.Ribbon
             {
                 SubMenuTemplate itemsGroup = new SubMenuTemplate();
                 itemsGroup.ID = "CustomActionMassEdit";
-                itemsGroup.Description = SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataMassEditDescription;
-                itemsGroup.Text = SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataMassEditTitle;
+                itemsGroup.Description = PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataMassEditDescription;
+                itemsGroup.Text = PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataMassEditTitle;
                 // Sequence 10 places this group before the tags-and-notes group at 12.
                 itemsGroup.Sequence = 10;
                 itemsGroup.ImageUrl = "/_layouts/15/ElriFen.ListManagement.BatchEdit/img/edit-Metadata.png";
@@ -43,8 +43,8 @@ namespace ElriFen.ListManagement.BatchEdit.Ribbon
                 //Classify
                 MenuItemTemplate editMetadataItem = new MenuItemTemplate();
                 editMetadataItem.ID = "CustomActionEditMetadata";
-                editMetadataItem.Text = SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonMetadataText;
-                editMetadataItem.Description = SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonMetadataDescripttion;
+                editMetadataItem.Text = PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonMetadataText;
+                editMetadataItem.Description = PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonMetadataDescripttion;
                 // Item sequences 1, 2 and 3 fix the order edit, one by one, edit all within the
                 // submenu.
                 editMetadataItem.Sequence = 1;
@@ -56,8 +56,8 @@ namespace ElriFen.ListManagement.BatchEdit.Ribbon
                 //One by One
                 MenuItemTemplate onebyoneItem = new MenuItemTemplate();
                 onebyoneItem.ID = "CustomActionOneByOne";
-                onebyoneItem.Text = SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonEditOnebyOneText;
-                onebyoneItem.Description = SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonEditOnebyOneDescription;
+                onebyoneItem.Text = PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonEditOnebyOneText;
+                onebyoneItem.Description = PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonEditOnebyOneDescription;
                 onebyoneItem.Sequence = 2;
                 onebyoneItem.ClientOnClickScript = "ElriFen.ListManagement.BatchEdit.PictureClassifyOneByOneHandler()";
                 onebyoneItem.ImageUrl = " /_layouts/15/ElriFen.ListManagement.BatchEdit/img/edit-OnebyOne.png";
@@ -65,8 +65,8 @@ namespace ElriFen.ListManagement.BatchEdit.Ribbon
                 //Edit All
                 MenuItemTemplate editAllItem = new MenuItemTemplate();
                 editAllItem.ID = "CustomActionEditAll";
-                editAllItem.Text = SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataEditAllText;
-                editAllItem.Description = SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataEditAllDescription;
+                editAllItem.Text = PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataEditAllText;
+                editAllItem.Description = PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataEditAllDescription;
                 editAllItem.Sequence = 3;
                 editAllItem.ClientOnClickScript = "ElriFen.ListManagement.BatchEdit.ClassifyAllHandler();";
                 editAllItem.ImageUrl = "/_layouts/15/ElriFen.ListManagement.BatchEdit/img/edit-All.png";

@@ -8,10 +8,7 @@ using Microsoft.SharePoint.WebControls;
 using Microsoft.SharePoint.WebPartPages;
 using System.Web;
 using System.Web.UI.WebControls;
-using ElriFen.ListManagement.Core.Service;
-using ElriFen.ListManagement.Basic;
 using ElriFen.ListManagement.BatchEdit.TagAndNote;
-using ElriFen.ListManagement.BatchEdit.Quota;
 
 namespace ElriFen.ListManagement.BatchEdit.Ribbon
 {

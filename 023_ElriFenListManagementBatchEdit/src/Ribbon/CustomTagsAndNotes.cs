@@ -35,8 +35,8 @@ namespace ElriFen.ListManagement.BatchEdit.Ribbon
             {
                 SubMenuTemplate itemsGroup = new SubMenuTemplate();
                 itemsGroup.ID = "CustomActionCustomTagsAndNotes";
-                itemsGroup.Description = SPB_ElriFen_ListManagement_BatchEdit_Common.Ribbon_TagsAndNotesGroup;
-                itemsGroup.Text = SPB_ElriFen_ListManagement_BatchEdit_Common.Ribbon_TagsAndNotesGroup;
+                itemsGroup.Description = PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.Ribbon_TagsAndNotesGroup;
+                itemsGroup.Text = PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.Ribbon_TagsAndNotesGroup;
               
                 // Sequence orders this group among sibling menu entries; 12 follows the metadata
                 // group, which uses 10.
@@ -45,8 +45,8 @@ namespace ElriFen.ListManagement.BatchEdit.Ribbon
 
                 MenuItemTemplate tagsAndNotesItem = new MenuItemTemplate();
                 tagsAndNotesItem.ID = "CustomActionTagsAndNotes";
-                tagsAndNotesItem.Text = SPB_ElriFen_ListManagement_BatchEdit_Common.Ribbon_TagsAndNotes;
-                tagsAndNotesItem.Description = SPB_ElriFen_ListManagement_BatchEdit_Common.Ribbon_TagsAndNotes;
+                tagsAndNotesItem.Text = PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.Ribbon_TagsAndNotes;
+                tagsAndNotesItem.Description = PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.Ribbon_TagsAndNotes;
                 tagsAndNotesItem.Sequence = 2;
                 // The click handler is a client-side script function name; renaming it in script
                 // requires changing this string.

@@ -36,8 +36,8 @@ namespace ElriFen.ListManagement.BatchEdit.Ribbon
 
                 MenuItemTemplate importFileItem = new MenuItemTemplate();
                 importFileItem.ID = "CustomActionUploadAndEdit";
-                importFileItem.Text = SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataUploadAndEditText;
-                importFileItem.Description = SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataUploadAndEditDescription;
+                importFileItem.Text = PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataUploadAndEditText;
+                importFileItem.Description = PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataUploadAndEditDescription;
                 // Sequence 803 positions this item among the other menu entries that share its
                 // container.
                 importFileItem.Sequence = 803;

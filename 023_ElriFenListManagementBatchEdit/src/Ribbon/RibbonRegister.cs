@@ -8,7 +8,6 @@ using System.Xml;
 using ElriFen.ListManagement.BatchEdit;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Taxonomy;
-using ElriFen.ListManagement.Basic;
 using ElriFen.ListManagement.Core;
 using System.Globalization;
 using ElriFen.ListManagement.BatchEdit.Resource;
@@ -146,56 +145,56 @@ namespace ElriFen.ListManagement.BatchEdit.Ribbon
         {
             // Longer keys are replaced before keys that are their prefixes, e.g. ...TipDescription
             // before ...Tip, or the shorter replacement would corrupt the longer placeholder.
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataUploadAndEditTipDescription", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataUploadAndEditTipDescription);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataUploadAndEditTip", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataUploadAndEditTip);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataUploadAndEditText", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataUploadAndEditText);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataUploadAndEditDescription", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataUploadAndEditDescription);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataUploadAndEditTipDescription", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataUploadAndEditTipDescription);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataUploadAndEditTip", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataUploadAndEditTip);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataUploadAndEditText", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataUploadAndEditText);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataUploadAndEditDescription", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataUploadAndEditDescription);
 
 
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataSplitButtonText", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonText);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataSplitButtonTipTitle", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonTipTitle);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataSplitButtonTipDescription", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonTipDescription);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataSplitButtonMetadataTipTitle", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonMetadataTipTitle);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataSplitButtonMetadataDescripttion", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonMetadataDescripttion);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataSplitButtonMetadataText", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonMetadataText);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataSplitButtonEditOnebyOneText", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonEditOnebyOneText);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataSplitButtonEditOnebyOneTipDescription", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonEditOnebyOneTipDescription);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataSplitButtonEditOnebyOneDescription", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonEditOnebyOneDescription);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataSplitButtonText", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonText);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataSplitButtonTipTitle", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonTipTitle);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataSplitButtonTipDescription", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonTipDescription);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataSplitButtonMetadataTipTitle", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonMetadataTipTitle);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataSplitButtonMetadataDescripttion", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonMetadataDescripttion);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataSplitButtonMetadataText", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonMetadataText);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataSplitButtonEditOnebyOneText", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonEditOnebyOneText);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataSplitButtonEditOnebyOneTipDescription", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonEditOnebyOneTipDescription);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataSplitButtonEditOnebyOneDescription", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataSplitButtonEditOnebyOneDescription);
 
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataEditAllTipDescription", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataEditAllTipDescription);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataEditAllTip", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataEditAllTip);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataEditAllText", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataEditAllText);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataEditAllDescription", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataEditAllDescription);
-
-
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,Ribbon_Organize_GroupTitle", SPB_ElriFen_ListManagement_BatchEdit_Common.Ribbon_Organize_GroupTitle);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,Ribbon_Organize_GroupDescription", SPB_ElriFen_ListManagement_BatchEdit_Common.Ribbon_Organize_GroupDescription);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataEditAllTipDescription", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataEditAllTipDescription);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataEditAllTip", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataEditAllTip);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataEditAllText", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataEditAllText);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataEditAllDescription", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataEditAllDescription);
 
 
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataApprovalRejectTipDescription", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataApprovalRejectTipDescription);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataApprovalRejectTip", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataApprovalRejectTip);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataApprovalRejectText", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataApprovalRejectText);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataApprovalRejectDescription", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataApprovalRejectDescription);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,Ribbon_Organize_GroupTitle", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.Ribbon_Organize_GroupTitle);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,Ribbon_Organize_GroupDescription", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.Ribbon_Organize_GroupDescription);
 
 
-
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonBulkCheckInTip", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonBulkCheckInTip);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonBuklCheckTipDescription", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonBuklCheckTipDescription);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonBulkCheckInText", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonBulkCheckInText);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonBulkCheckInDescription", SPB_ElriFen_ListManagement_BatchEdit_Common.RibbonBulkCheckInDescription);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataApprovalRejectTipDescription", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataApprovalRejectTipDescription);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataApprovalRejectTip", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataApprovalRejectTip);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataApprovalRejectText", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataApprovalRejectText);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonGroupMetadataApprovalRejectDescription", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonGroupMetadataApprovalRejectDescription);
 
 
 
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,ListRibbonGroupMetadataSplitButtonTipDescription", SPB_ElriFen_ListManagement_BatchEdit_Common.ListRibbonGroupMetadataSplitButtonTipDescription);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,ListRibbonGroupMetadataSplitButtonMetadataDescripttion", SPB_ElriFen_ListManagement_BatchEdit_Common.ListRibbonGroupMetadataSplitButtonMetadataDescripttion);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,ListRibbonGroupMetadataSplitButtonMetadataDescripttion", SPB_ElriFen_ListManagement_BatchEdit_Common.ListRibbonGroupMetadataSplitButtonMetadataDescripttion);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,ListRibbonGroupMetadataSplitButtonEditOnebyOneTipDescription", SPB_ElriFen_ListManagement_BatchEdit_Common.ListRibbonGroupMetadataSplitButtonEditOnebyOneTipDescription);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,ListRibbonGroupMetadataSplitButtonEditOnebyOneDescription", SPB_ElriFen_ListManagement_BatchEdit_Common.ListRibbonGroupMetadataSplitButtonEditOnebyOneDescription);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,ListRibbonGroupMetadataEditAllTipDescription", SPB_ElriFen_ListManagement_BatchEdit_Common.ListRibbonGroupMetadataEditAllTipDescription);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,ListRibbonGroupMetadataEditAllDescription", SPB_ElriFen_ListManagement_BatchEdit_Common.ListRibbonGroupMetadataEditAllDescription);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonBulkCheckInTip", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonBulkCheckInTip);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonBuklCheckTipDescription", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonBuklCheckTipDescription);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonBulkCheckInText", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonBulkCheckInText);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,RibbonBulkCheckInDescription", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RibbonBulkCheckInDescription);
 
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,cui_ButApproveReject", SPB_ElriFen_ListManagement_BatchEdit_Common.cui_ButApproveReject);
-            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,cui_STT_ButItemApproveReject", SPB_ElriFen_ListManagement_BatchEdit_Common.cui_STT_ButItemApproveReject);
+
+
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,ListRibbonGroupMetadataSplitButtonTipDescription", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.ListRibbonGroupMetadataSplitButtonTipDescription);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,ListRibbonGroupMetadataSplitButtonMetadataDescripttion", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.ListRibbonGroupMetadataSplitButtonMetadataDescripttion);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,ListRibbonGroupMetadataSplitButtonMetadataDescripttion", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.ListRibbonGroupMetadataSplitButtonMetadataDescripttion);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,ListRibbonGroupMetadataSplitButtonEditOnebyOneTipDescription", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.ListRibbonGroupMetadataSplitButtonEditOnebyOneTipDescription);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,ListRibbonGroupMetadataSplitButtonEditOnebyOneDescription", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.ListRibbonGroupMetadataSplitButtonEditOnebyOneDescription);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,ListRibbonGroupMetadataEditAllTipDescription", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.ListRibbonGroupMetadataEditAllTipDescription);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,ListRibbonGroupMetadataEditAllDescription", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.ListRibbonGroupMetadataEditAllDescription);
+
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,cui_ButApproveReject", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.cui_ButApproveReject);
+            xml = xml.Replace("$Resources:SPB_ElriFen_ListManagement_BatchEdit_Common,cui_STT_ButItemApproveReject", PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.cui_STT_ButItemApproveReject);
             
             return xml;
         }

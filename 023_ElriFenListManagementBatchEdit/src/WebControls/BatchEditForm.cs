@@ -336,7 +336,7 @@ namespace ElriFen.ListManagement.BatchEdit.WebControls
                 if (field.Field.Required)
                 {
                     // Only required fields carry validators that need resetting.
-                    Control[] childs = FormUtility.FindChildControls(field, delegate(Control control)
+                    var childs = FormUtility.FindChildControls(field, delegate(Control control)
                     {
                         return control is IValidator;
                     });
@@ -441,7 +441,7 @@ namespace ElriFen.ListManagement.BatchEdit.WebControls
             {
                 // A confirm prompt runs when the box is checked, and cancelling it clears the box
                 // again.
-                Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "spb_onContentTypeChecked", "var spb_BatchEdit_changeContentTypeRes=\"" + ElriFen.ListManagement.BatchEdit.Resource.SPB_ElriFen_ListManagement_BatchEdit_Common.ChangeContentTypeTip+ "\"; function spb_onContentTypeChecked(ctrl){if(ctrl && ctrl.checked){ if(!confirm(spb_BatchEdit_changeContentTypeRes))ctrl.checked=false; }} bpe$(function(){ bpe$(\":checkbox[id$='ChkChangeContentType']\").attr('onclick','spb_onContentTypeChecked(this)');});", true);
+                Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "spb_onContentTypeChecked", "var spb_BatchEdit_changeContentTypeRes=\"" + ElriFen.ListManagement.BatchEdit.Resource.PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.ChangeContentTypeTip+ "\"; function spb_onContentTypeChecked(ctrl){if(ctrl && ctrl.checked){ if(!confirm(spb_BatchEdit_changeContentTypeRes))ctrl.checked=false; }} bpe$(function(){ bpe$(\":checkbox[id$='ChkChangeContentType']\").attr('onclick','spb_onContentTypeChecked(this)');});", true);
             }
         }
 

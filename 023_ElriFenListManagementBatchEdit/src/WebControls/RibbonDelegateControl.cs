@@ -29,7 +29,7 @@ namespace ElriFen.ListManagement.BatchEdit.WebControls
       string strRedirect = string.Format("var BatchEditUploadPageUrl = '{0}/_layouts/15/ElriFen.ListManagement.BatchEdit/{1}?List={2}&RootFolder={3}&Source={4}&MultipleUpload=1';",
         SPContext.Current.Web.Url,
         "UploadDoc.aspx",
-        SPHttpUtility.UrlKeyValueEncode(SPContext.Current.ListId),
+        SPHttpUtility.UrlKeyValueEncode(SPContext.Current.ListId.ToString("B")),
         SPHttpUtility.UrlKeyValueEncode(SPContext.Current.RootFolderUrl),
         HttpUtility.UrlEncode(folderUrl));
       // The script text serves as its own key, so it is registered once per page.

@@ -23,7 +23,7 @@ namespace ElriFen.ListManagement.BatchEdit.WebControls
     /// </summary>
     public class SPBCompositeField : CompositeField
     {
-        Action OnSaveViewState;
+        System.Action OnSaveViewState;
 
         #region Clear a null default value
         protected override void OnInit(EventArgs e)

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.SharePoint;
 using ElriFen.Core.Xml;
-using ElriFen.Integration.Permission.Serialization;
 using ElriFen.SharePoint.Security;
 using Microsoft.SharePoint.Security;
 

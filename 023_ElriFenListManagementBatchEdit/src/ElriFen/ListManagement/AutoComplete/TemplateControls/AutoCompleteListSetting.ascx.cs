@@ -82,7 +82,7 @@ namespace ElriFen.ListManagement.AutoComplete.TemplateControls
         {
             string scriptTemplate = "ExecuteOrDelayUntilScriptLoaded(function(){{ var notify=SP.UI.Notify.addNotification('{0}', true);setTimeout(function () {{SP.UI.Notify.removeNotification(notify); }}, 3000);}},'core.js');";
             string message = string.Empty;
-            if (SPContext.Current.List != null && this.LicenseStatusControl.Status != LicenseStatus.Invalid)
+            if (SPContext.Current.List != null && this.LicenseStatusControl.Status != LicenseStatus.Error)
             {
                 var conf = new Model.Setting();
 
@@ -90,7 +90,7 @@ namespace ElriFen.ListManagement.AutoComplete.TemplateControls
                 try
                 {
                     SettingHelper.SaveSetting(SPContext.Current.List, conf);
-                    message = SPBClassifierAutoCompleteUI.SaveSuccessful;
+                    message = PRIBENIXClassifierAutoCompleteUI.SaveSuccessful;
                 }
                 catch (Exception ex)
                 {
@@ -108,11 +108,11 @@ namespace ElriFen.ListManagement.AutoComplete.TemplateControls
 
         private void SetUI()
         {
-            (this.TextFieldSettingSection as InputFormSection).Title = SPBClassifierAutoCompleteUI.FieldsSettingTitle;
-            (this.TextFieldSettingSection as InputFormSection).Description = SPBClassifierAutoCompleteUI.FieldsSettingDescription;
-            this.SaveButton.Text = SPBClassifierAutoCompleteUI.Save;
-            this.CancelButton.Text = SPBClassifierAutoCompleteUI.Cancel;
-            this.SelectAllCkb.Text = SPBClassifierAutoCompleteUI.SelectAll;
+            (this.TextFieldSettingSection as InputFormSection).Title = PRIBENIXClassifierAutoCompleteUI.FieldsSettingTitle;
+            (this.TextFieldSettingSection as InputFormSection).Description = PRIBENIXClassifierAutoCompleteUI.FieldsSettingDescription;
+            this.SaveButton.Text = PRIBENIXClassifierAutoCompleteUI.Save;
+            this.CancelButton.Text = PRIBENIXClassifierAutoCompleteUI.Cancel;
+            this.SelectAllCkb.Text = PRIBENIXClassifierAutoCompleteUI.SelectAll;
             this.SelectAllCkb.Attributes["onclick"] = string.Format("ElriFen.ListManagement.AutoComplete.relativeSelect(event, '{0}' );", this.TextFieldCkbList.ClientID);
             InitFieldsSelector();
         }

@@ -7,7 +7,6 @@ using Microsoft.SharePoint;
 using Microsoft.SharePoint.Portal.WebControls;
 using Microsoft.SharePoint.WebControls;
 using System.Web.Script.Serialization;
-using ElriFen.Integration.Permission.Serialization;
 using Microsoft.SharePoint.WebPartPages;
 using ElriFen.ListManagement.AutoComplete.BL;
 using ElriFen.Integration.Permission;

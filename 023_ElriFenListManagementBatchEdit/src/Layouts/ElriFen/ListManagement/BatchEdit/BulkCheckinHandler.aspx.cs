@@ -8,7 +8,6 @@ using System.Web.UI;
 using Microsoft.SharePoint.Administration;
 using System.Text;
 using Microsoft.Office.DocumentManagement.DocumentSets;
-using ElriFen.SharePoint.Utilities;
 using System.Web;
 
 namespace ElriFen.ListManagement.BatchEdit.Layouts.ElriFen.ListManagement.BatchEdit

@@ -12,8 +12,8 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts.ElriFen.ListManagement.BatchE
     using Microsoft.SharePoint;
     using Microsoft.SharePoint.WebControls;
 
-    using ElriFen.ListManagement.BatchEdit.Resource;
-    using ElriFen.Web.Json;
+    using global::ElriFen.ListManagement.BatchEdit.Resource;
+    using global::ElriFen.Web.Json;
 
     public class Html5Upload : LayoutsPageBase
     {

@@ -13,7 +13,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts.ElriFen.ListManagement.BatchE
     using Microsoft.SharePoint;
     using Microsoft.SharePoint.WebControls;
 
-    using ElriFen.ListManagement.BatchEdit.Resource;
+    using global::ElriFen.ListManagement.BatchEdit.Resource;
 
     public class ListItemNotExistPage : RibbonPage
     {
@@ -35,7 +35,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts.ElriFen.ListManagement.BatchE
             if (!string.IsNullOrEmpty(Request.QueryString[ProjectGlobal.AccessQueryKey]) && Request.QueryString[ProjectGlobal.AccessQueryKey] == "0") {
               status.AddStatus(SPB_ElriFen_ListManagement_BatchEdit_Core.EditOneByOne_HaveNOPermission, string.Empty, SPPageStatusColor.Red);
             } else {
-                status.AddStatus(SPB_ElriFen_ListManagement_BatchEdit_Common.RoutingFileItemNotExist, string.Empty, SPPageStatusColor.Red);    
+                status.AddStatus(PRIBENIX_ElriFen_ListManagement_BatchEdit_Common.RoutingFileItemNotExist, string.Empty, SPPageStatusColor.Red);    
             }
             this.Controls.Add(status);
         }

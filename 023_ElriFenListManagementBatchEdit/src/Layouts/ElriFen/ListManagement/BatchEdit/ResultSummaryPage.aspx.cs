@@ -6,8 +6,8 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts.ElriFen.ListManagement.BatchE
     using Microsoft.SharePoint.WebControls;
     using Microsoft.SharePoint.Utilities;
 
-    using ElriFen.ListManagement.BatchEdit.Resource;
-    using ElriFen.Web.UI.WebControls;
+    using global::ElriFen.ListManagement.BatchEdit.Resource;
+    using global::ElriFen.Web.UI.WebControls;
 
     public class ResultSummaryPage : UnsecuredLayoutsPageBase
     {

@@ -6,7 +6,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts.ElriFen.ListManagement.BatchE
     using Microsoft.SharePoint;
     using Microsoft.SharePoint.WebControls;
 
-    using ElriFen.ListManagement.BatchEdit.Resource;
+    using global::ElriFen.ListManagement.BatchEdit.Resource;
 
     public class jeRender : UnsecuredLayoutsPageBase
     {
