@@ -1,0 +1,93 @@
+// Batch Edit (023): the selected items of a list with content approval approved, or rejected with a comment, on
+// _layouts/15/ElriFen.ListManagement.BatchEdit/BatchApprovalPage.aspx in its dialog, through the host on a farm the
+// test writes; the items' approval status and comment are then in the farm file.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using Xunit;
+
+namespace ElriFen.Tests
+{
+    public class BatchApprovalPageTests : IDisposable
+    {
+        const string ListId = "7a0c2b1e-2d4b-4c55-9a0e-3b1e2f002301";
+
+        readonly RunningHost host = new RunningHost(Farm);
+
+        public void Dispose()
+        {
+            host.Dispose();
+        }
+
+        // Opens the page for the items, chooses the status (0 approved, 1 rejected) and posts it; returns the dialog's reply.
+        string Decide(string ids, string status, string comment)
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/BatchApprovalPage.aspx?List=" + ListId + "&ID=" + ids + "&IsDlg=1";
+            string form = host.Get(page);
+            var fields = new Dictionary<string, string>();
+            foreach (Match hidden in Regex.Matches(form, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+                fields[hidden.Groups[1].Value] = WebUtility.HtmlDecode(hidden.Groups[2].Value);
+            string radio = Regex.Match(form, "<input id=\"[^\"]*RadioBtnApprovalStatus_0\" type=\"radio\" name=\"([^\"]+)\"").Groups[1].Value;
+            string comments = Regex.Match(form, "<textarea[^>]*name=\"([^\"]+Comments)\"").Groups[1].Value;
+            string submit = Regex.Match(form, "<input type=\"submit\" name=\"([^\"]+BtnSubmit)\"").Groups[1].Value;
+            Assert.NotEqual("", radio);
+            Assert.NotEqual("", comments);
+            fields[radio] = status;
+            fields[comments] = comment;
+            fields[submit] = "OK";
+            string body = string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)));
+            return host.Post(page, "application/x-www-form-urlencoded", body, request => request.AllowAutoRedirect = false);
+        }
+
+        string Stored(int id, string name)
+        {
+            XElement item = XDocument.Load(host.FarmPath).Descendants("List").Single(l => (string)l.Attribute("Id") == ListId)
+                .Descendants("Item").Single(i => (int)i.Attribute("ID") == id);
+            return item.Elements("Value").Where(v => (string)v.Attribute("Name") == name).Select(v => v.Value).SingleOrDefault();
+        }
+
+        [Fact]
+        public void SelectedItemsAreApprovedAndOthersStayPending()
+        {
+            string reply = Decide("1,2", "0", "fine");
+            Assert.Contains("commonModalDialogClose(1, 'Batch approval page dealing success: 2||')", reply);
+            Assert.Equal("0", Stored(1, "_ModerationStatus"));
+            Assert.Equal("0", Stored(2, "_ModerationStatus"));
+            Assert.Equal("fine", Stored(2, "_ModerationComments"));
+            Assert.Equal("2", Stored(3, "_ModerationStatus"));
+        }
+
+        [Fact]
+        public void SelectedItemIsRejectedWithTheComment()
+        {
+            string reply = Decide("3", "1", "missing figures");
+            Assert.Contains("Batch approval page dealing success: 1", reply);
+            Assert.Equal("1", Stored(3, "_ModerationStatus"));
+            Assert.Equal("missing figures", Stored(3, "_ModerationComments"));
+            Assert.Equal("2", Stored(1, "_ModerationStatus"));
+        }
+
+        static string Farm(string url)
+        {
+            string items = string.Concat(Enumerable.Range(1, 3).Select(id =>
+                "<Item ID='" + id + "' UniqueId='" + Guid.NewGuid() + "'><Value Name='Title'>Claim " + id + "</Value><Value Name='_ModerationStatus'>2</Value></Item>"));
+            return @"<?xml version=""1.0"" encoding=""utf-8""?>
+<Farm Id='" + Guid.NewGuid() + @"' DefaultUser='ELRIFEN\administrator'>
+  <WebApplication Id='" + Guid.NewGuid() + @"' Name='SharePoint' Url='" + url + @"'>
+    <Site Id='" + Guid.NewGuid() + @"' Url='/' Owner='ELRIFEN\administrator'>
+      <Users><User ID='1' LoginName='ELRIFEN\administrator' Name='Administrator' IsSiteAdmin='TRUE' /></Users>
+      <Web Id='" + Guid.NewGuid() + @"' Url='/' Title='Root' Language='1033' Locale='1033' UIVersion='15'>
+        <List Id='" + ListId + @"' Title='Claims' Url='Lists/Claims' BaseTemplate='100' BaseType='0' EnableModeration='TRUE' NextId='4'>
+          <Fields><Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text' /></Fields>
+          <Items>" + items + @"</Items>
+        </List>
+      </Web>
+    </Site>
+  </WebApplication>
+</Farm>";
+        }
+    }
+}
