@@ -5,7 +5,6 @@ using ElriFen.ListTransfer.Logging;
 using Microsoft.SharePoint.Administration;
 using System.Collections.Generic;
 using ElriFen.ListTransfer.Resource;
-using ElriFen.Core.Util;
 
 namespace ElriFen.ListTransfer
 {
