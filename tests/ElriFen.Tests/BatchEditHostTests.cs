@@ -1,6 +1,6 @@
-// Batch Edit (023): the selected items of a list with content approval approved, or rejected with a comment, on
-// _layouts/15/ElriFen.ListManagement.BatchEdit/BatchApprovalPage.aspx in its dialog, through the host on a farm the
-// test writes; the items' approval status and comment are then in the farm file.
+// Batch Edit (023) through the host on a farm the test writes: the selected items of a list with content approval
+// approved, or rejected with a comment, on _layouts/15/ElriFen.ListManagement.BatchEdit/BatchApprovalPage.aspx in its
+// dialog (the approval status and comment are then in the farm file); the auto-complete handler's suggestions.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +11,7 @@ using Xunit;
 
 namespace ElriFen.Tests
 {
-    public class BatchApprovalPageTests : IDisposable
+    public class BatchEditHostTests : IDisposable
     {
         const string ListId = "7a0c2b1e-2d4b-4c55-9a0e-3b1e2f002301";
 
@@ -70,18 +70,32 @@ namespace ElriFen.Tests
             Assert.Equal("2", Stored(1, "_ModerationStatus"));
         }
 
+        [Fact]
+        public void AutoCompleteHandlerAnswersTheValuesOfASwitchedOnColumnThatBeginWithTheKeyword()
+        {
+            string handler = "_layouts/15/ElriFen.ListManagement.AutoComplete/AjaxHandler.aspx?List=" + ListId;
+            Assert.Equal("[\"Claim 1\",\"Claim 2\",\"Claim 3\"]", host.Get(handler + "&field=Title&keyword=Cl"));
+            Assert.Equal("[\"Claim 2\"]", host.Get(handler + "&field=Title&keyword=Claim%202"));
+            Assert.Equal("[]", host.Get(handler + "&field=Title&keyword=Note"));
+            // A column the list's auto-complete settings leave off gets nothing.
+            Assert.Equal("", host.Get(handler + "&field=Remark&keyword=Re"));
+        }
+
         static string Farm(string url)
         {
             string items = string.Concat(Enumerable.Range(1, 3).Select(id =>
-                "<Item ID='" + id + "' UniqueId='" + Guid.NewGuid() + "'><Value Name='Title'>Claim " + id + "</Value><Value Name='_ModerationStatus'>2</Value></Item>"));
+                "<Item ID='" + id + "' UniqueId='" + Guid.NewGuid() + "'><Value Name='Title'>Claim " + id + "</Value><Value Name='Remark'>Remark " + id + "</Value><Value Name='_ModerationStatus'>2</Value></Item>"));
             return @"<?xml version=""1.0"" encoding=""utf-8""?>
 <Farm Id='" + Guid.NewGuid() + @"' DefaultUser='ELRIFEN\administrator'>
   <WebApplication Id='" + Guid.NewGuid() + @"' Name='SharePoint' Url='" + url + @"'>
     <Site Id='" + Guid.NewGuid() + @"' Url='/' Owner='ELRIFEN\administrator'>
+      <Features><Feature Id='136bda4d-b10d-4502-b72c-dd586155b12b' Version='3.10.1.901' /></Features>
       <Users><User ID='1' LoginName='ELRIFEN\administrator' Name='Administrator' IsSiteAdmin='TRUE' /></Users>
       <Web Id='" + Guid.NewGuid() + @"' Url='/' Title='Root' Language='1033' Locale='1033' UIVersion='15'>
         <List Id='" + ListId + @"' Title='Claims' Url='Lists/Claims' BaseTemplate='100' BaseType='0' EnableModeration='TRUE' NextId='4'>
-          <Fields><Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text' /></Fields>
+          <Properties><Property Key='SPBClassifier_AutoComplete_Setting' Value='&lt;Setting&gt;&lt;Fields&gt;&lt;string&gt;Title&lt;/string&gt;&lt;/Fields&gt;&lt;/Setting&gt;' /></Properties>
+          <Fields><Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text' />
+            <Field ID='{0a0c2b1e-2d4b-4c55-9a0e-3b1e2f002302}' Name='Remark' StaticName='Remark' DisplayName='Remark' Type='Text' /></Fields>
           <Items>" + items + @"</Items>
         </List>
       </Web>
