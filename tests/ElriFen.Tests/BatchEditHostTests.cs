@@ -81,6 +81,15 @@ namespace ElriFen.Tests
             Assert.Equal("", host.Get(handler + "&field=Remark&keyword=Re"));
         }
 
+        [Fact]
+        public void TheClientScriptTellsTheRibbonTheTrialIsValidOnAFreshFarm()
+        {
+            string script = host.Get("_layouts/15/ElriFen.ListManagement.BatchEdit/jeRender.aspx");
+            Assert.Contains("ElriFen.ListManagement.BatchEdit = ElriFen.ListManagement.BatchEdit || {};", script);
+            Assert.Contains("ElriFen.ListManagement.BatchEdit.LicenseValid = 'True';", script);
+            Assert.Contains("ElriFen.ListManagement.BatchEdit.InvalidLicenseMessage = 'Invalid license message';", script);
+        }
+
         static string Farm(string url)
         {
             string items = string.Concat(Enumerable.Range(1, 3).Select(id =>
