@@ -82,6 +82,17 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void TheRibbonsApproveCommandOpensForPendingItemsOnly()
+        {
+            string handler = "_layouts/15/ElriFen.ListManagement.BatchEdit/ActionHandler.aspx?List=" + ListId;
+            string open = host.Post(handler, "application/x-www-form-urlencoded", "command=BatchApprovalReject&param=1%2C2", request => { });
+            Assert.Contains("\"Succeed\":true", open);
+            string none = host.Post(handler, "application/x-www-form-urlencoded", "command=BatchApprovalReject&param=9", request => { });
+            Assert.Contains("\"Succeed\":false", none);
+            Assert.Contains("Batch approval page has no item to approval", none);
+        }
+
+        [Fact]
         public void TheClientScriptTellsTheRibbonTheTrialIsValidOnAFreshFarm()
         {
             string script = host.Get("_layouts/15/ElriFen.ListManagement.BatchEdit/jeRender.aspx");
