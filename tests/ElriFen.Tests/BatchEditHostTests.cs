@@ -14,6 +14,7 @@ namespace ElriFen.Tests
     public class BatchEditHostTests : IDisposable
     {
         const string ListId = "7a0c2b1e-2d4b-4c55-9a0e-3b1e2f002301";
+        const string LibraryId = "7a0c2b1e-2d4b-4c55-9a0e-3b1e2f002303";
 
         readonly RunningHost host = new RunningHost(Farm);
 
@@ -93,6 +94,32 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void CheckedOutDocumentsAreCheckedInOnTheCheckInPage()
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/CheckInPage.aspx?List=" + LibraryId + "&items=1|2|3";
+            string form = host.Get(page);
+            var fields = new Dictionary<string, string>();
+            foreach (Match hidden in Regex.Matches(form, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+                fields[hidden.Groups[1].Value] = WebUtility.HtmlDecode(hidden.Groups[2].Value);
+            string keep = Regex.Match(form, "<input id=\"[^\"]*CheckOutSwitchRadioButtonList_1\" type=\"radio\" name=\"([^\"]+)\"").Groups[1].Value;
+            string comment = Regex.Match(form, "<textarea[^>]*name=\"([^\"]+CommentTextBox)\"").Groups[1].Value;
+            string ok = Regex.Match(form, "<input type=\"submit\" name=\"([^\"]+OKButton)\"").Groups[1].Value;
+            Assert.NotEqual("", keep);
+            fields[keep] = "No";
+            fields[comment] = "all done";
+            fields[ok] = "OK";
+            string body = string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)));
+            string reply = host.Post(page, "application/x-www-form-urlencoded", body, request => request.AllowAutoRedirect = false);
+
+            Assert.Contains("commitPopup('Check in page dealing success: 2 Check in page no item check in count message: 1')", reply);
+            XElement library = XDocument.Load(host.FarmPath).Descendants("List").Single(l => (string)l.Attribute("Id") == LibraryId);
+            Func<int, XElement> file = id => library.Descendants("Item").Single(i => (int)i.Attribute("ID") == id).Element("File");
+            Assert.Null(file(1).Attribute("CheckedOutBy"));
+            Assert.Null(file(2).Attribute("CheckedOutBy"));
+            Assert.NotNull(file(4).Attribute("CheckedOutBy"));
+        }
+
+        [Fact]
         public void TheClientScriptTellsTheRibbonTheTrialIsValidOnAFreshFarm()
         {
             string script = host.Get("_layouts/15/ElriFen.ListManagement.BatchEdit/jeRender.aspx");
@@ -105,6 +132,10 @@ namespace ElriFen.Tests
         {
             string items = string.Concat(Enumerable.Range(1, 3).Select(id =>
                 "<Item ID='" + id + "' UniqueId='" + Guid.NewGuid() + "'><Value Name='Title'>Claim " + id + "</Value><Value Name='Remark'>Remark " + id + "</Value><Value Name='_ModerationStatus'>2</Value></Item>"));
+            // Documents 1, 2 and 4 are checked out, 3 is not.
+            string files = string.Concat(Enumerable.Range(1, 4).Select(id =>
+                "<Item ID='" + id + "' UniqueId='" + Guid.NewGuid() + "' FSObjType='0' Folder='' Name='paper" + id + ".txt'><Value Name='Title'>Paper " + id + "</Value>" +
+                "<File" + (id == 3 ? "" : " CheckedOutBy='1;#Administrator' CheckOutType='Online'") + "><Content>" + Convert.ToBase64String(new byte[] { 65, (byte)(48 + id) }) + "</Content></File></Item>"));
             return @"<?xml version=""1.0"" encoding=""utf-8""?>
 <Farm Id='" + Guid.NewGuid() + @"' DefaultUser='ELRIFEN\administrator'>
   <WebApplication Id='" + Guid.NewGuid() + @"' Name='SharePoint' Url='" + url + @"'>
@@ -117,6 +148,10 @@ namespace ElriFen.Tests
           <Fields><Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text' />
             <Field ID='{0a0c2b1e-2d4b-4c55-9a0e-3b1e2f002302}' Name='Remark' StaticName='Remark' DisplayName='Remark' Type='Text' /></Fields>
           <Items>" + items + @"</Items>
+        </List>
+        <List Id='" + LibraryId + @"' Title='Papers' Url='Papers' BaseTemplate='101' BaseType='1' EnableVersioning='TRUE' NextId='5'>
+          <Fields><Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text' /></Fields>
+          <Items>" + files + @"</Items>
         </List>
       </Web>
     </Site>
