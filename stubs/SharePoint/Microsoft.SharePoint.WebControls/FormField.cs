@@ -6,12 +6,15 @@ namespace Microsoft.SharePoint.WebControls
 {
     public partial class FormField : BaseFieldControl
     {
+        // The field's own control; pages read it by reflection under this name.
+        private BaseFieldControl m_childControl;
+
         private BaseFieldControl FieldControl
         {
             get
             {
                 EnsureChildControls();
-                return Controls.Count > 0 ? Controls[0] as BaseFieldControl : null;
+                return m_childControl;
             }
         }
 
@@ -57,6 +60,7 @@ namespace Microsoft.SharePoint.WebControls
         protected override void CreateChildControls()
         {
             Controls.Clear();
+            m_childControl = null;
             SPField field = Field;
             if (field == null)
                 return;
@@ -68,6 +72,7 @@ namespace Microsoft.SharePoint.WebControls
             control.ItemContext = ItemContext;
             control.RenderContext = RenderContext;
             Controls.Add(control);
+            m_childControl = control;
         }
 
         protected override void Render(HtmlTextWriter output)

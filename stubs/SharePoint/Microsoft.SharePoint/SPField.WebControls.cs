@@ -10,7 +10,10 @@ namespace Microsoft.SharePoint
         {
             get
             {
-                BaseFieldControl control = this is SPFieldUser ? new UserField() : new BaseFieldControl();
+                BaseFieldControl control = this is SPFieldUser ? new UserField()
+                    : this is SPFieldRecurrence ? new RecurrenceField()
+                    : GetType() == typeof(SPFieldLookup) && !((SPFieldLookup)this).AllowMultipleValues ? new LookupField()
+                    : new BaseFieldControl();
                 control.FieldName = InternalName;
                 return control;
             }
