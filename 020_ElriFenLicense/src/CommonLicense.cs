@@ -90,7 +90,7 @@ namespace ElriFen.License
         /// <summary>
         /// The Regular = 4.
         /// </summary>
-        Regular
+        Regular, None, Beta
     }
 
     /// <summary>
