@@ -3,8 +3,6 @@ using System.Web.UI;
 using System.Security.Permissions;
 using ElriFen.EnterpriseSolution.Aop.Interceptor;
 using ElriFen.EnterpriseSolution.BLL.ServerModule;
-using ElriFen.EnterpriseSolution.BLL.SystemPermissionModule;
-using ElriFen.EnterpriseSolution.Config;
 using ElriFen.EnterpriseSolution.SystemInterface.SystemPermissionModule;
 
 namespace ElriFen.EnterpriseSolution.Core

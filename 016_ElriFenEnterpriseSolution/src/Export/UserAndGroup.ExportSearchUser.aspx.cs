@@ -4,6 +4,7 @@ using System.Web;
 using Microsoft.SharePoint;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
+using OfficeOpenXml.Style.XmlAccess;
 using ElriFen.EnterpriseSolution.Core;
 using ElriFen.EnterpriseSolution.BLL.ServerModule;
 using System.Globalization;

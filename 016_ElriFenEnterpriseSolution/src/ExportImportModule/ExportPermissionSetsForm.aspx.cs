@@ -2,10 +2,8 @@ using System;
 using System.Text;
 using System.Web;
 using System.Web.UI;
-using Newtonsoft.Json;
 using Resources;
 using ElriFen.EnterpriseSolution.Core;
-using ElriFen.EnterpriseSolution.SystemInterface.OperationLogModule;
 using ElriFen.PermissionTracking.SystemInterface.ExportImportModule;
 
 namespace ElriFen.EnterpriseSolution.ExportImportModule

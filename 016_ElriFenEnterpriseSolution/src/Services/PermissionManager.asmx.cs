@@ -13,7 +13,7 @@ using ElriFen.PermissionTracking.SystemInterface.PermissionLevelModule;
 using ElriFen.PermissionTracking.SystemInterface.PermissionSetModule;
 using ElriFen.PermissionTracking.SystemInterface.PrincipalModule;
 using ElriFen.PermissionTracking.SystemInterface.TreeModule;
-using ElriFen.EnterpriseSolution.UILogicalLayer.Base;
+using System.Web.Script.Services;
 using ElriFen.PermissionTracking.SystemInterface.GroupModule;
 using ElriFen.PermissionTracking.SystemInterface.GrantAccountPermissionModule;
 using ElriFen.PermissionTracking.SystemInterface.ViewPermissionModule;
