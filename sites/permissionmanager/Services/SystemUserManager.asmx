@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="ElriFen.EnterpriseSolution.Services.SystemUserManager, ElriFen" %>
