@@ -17,8 +17,8 @@ namespace ElriFen.Tests
         readonly string folder;
         readonly Process host;
 
-        /// <summary>farm: the farm file's text for the host's URL ("http://127.0.0.1:port/").</summary>
-        public RunningHost(Func<string, string> farm)
+        /// <summary>farm: the farm file's text for the host's URL ("http://127.0.0.1:port/"); webRoot: the folder under sites/ it serves.</summary>
+        public RunningHost(Func<string, string> farm, string webRoot = "sharepoint")
         {
             folder = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
@@ -32,7 +32,7 @@ namespace ElriFen.Tests
 
             string root = RepositoryRoot;
             var start = new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\" \"{2}\" {3}",
-                Path.Combine(root, "host", "bin", "Debug", "Host.exe"), FarmPath, Path.Combine(root, "sites", "sharepoint"), port))
+                Path.Combine(root, "host", "bin", "Debug", "Host.exe"), FarmPath, Path.Combine(root, "sites", webRoot), port))
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
