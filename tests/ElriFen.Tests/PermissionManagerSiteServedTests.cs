@@ -56,6 +56,20 @@ namespace ElriFen.Tests
                     Assert.True(logs.Status == HttpStatusCode.OK, logs.Body);
                     Assert.Contains("<string", logs.Body);
 
+                    // Each service's method group, as the page's script calls it (HTTP POST of its parameters).
+                    var calls = new[]
+                    {
+                        new[] { "PermissionManager.asmx/GetNormalString", Form("base64String", Convert.ToBase64String(Encoding.UTF8.GetBytes("abc"))), ">abc<" },
+                        new[] { "SearchManager.asmx/ResolvePrincipal", Form("webAppId", "6f2c1a0e-1d4b-4c55-9a0e-3b1e2f000002", "siteId", "6f2c1a0e-1d4b-4c55-9a0e-3b1e2f000003", "names", @"ELRIFEN\alice", "principalType", "1"), "alice" },
+                    };
+                    foreach (string[] call in calls)
+                    {
+                        var reply = Send(host.Url + "Services/" + call[0], call[1], cookies);
+                        Assert.True(reply.Status == HttpStatusCode.OK, call[0] + "\n" + reply.Body);
+                        Assert.Contains(call[2], reply.Body);
+                        Assert.Contains("InvalidAuthorizationException", Send(host.Url + "Services/" + call[0], call[1], new CookieContainer()).Body);
+                    }
+
                     var anonymous = new CookieContainer();
                     var noUsers = Send(host.Url + "Services/SystemUserManager.asmx/GetAllSystemUsers", "", anonymous);
                     Assert.Equal(HttpStatusCode.InternalServerError, noUsers.Status);
