@@ -1,0 +1,8 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="ElriFen.EnterpriseSolution.CVP.Export.ExportPermission" %>
+<!DOCTYPE html>
+<html>
+<head id="Head1" runat="server"><title></title></head>
+<body>
+  <form id="form1" runat="server"></form>
+</body>
+</html>

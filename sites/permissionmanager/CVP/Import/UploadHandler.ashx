@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="ElriFen.EnterpriseSolution.CVP.Import.UploadHandler, ElriFen" %>

@@ -1,0 +1,5 @@
+<%@ Page Language="C#" AutoEventWireup="true" MasterPageFile="~/CVP/Masters/DojoDialog.Master" Inherits="ElriFen.EnterpriseSolution.CVP.PermissionPart.ColumnPermissionPart" %>
+<asp:Content ContentPlaceHolderID="MainWorkspaceContentPlaceHoder" runat="server">
+  <asp:ScriptManager ID="ScriptManager1" runat="server" />
+  <div id="ColumnPermissionPartEditor"></div>
+</asp:Content>
