@@ -1,5 +1,5 @@
 // SharePoint's shared folders under every web's URL: "/sub/web/_layouts/x.aspx" and "/_layouts/15/x.aspx" are the web
-// root's "/_layouts/x.aspx".
+// root's "/_layouts/x.aspx"; a list's view and form pages are the web root's templates for them (ListPages).
 using System;
 using System.Collections;
 using System.Web;
@@ -26,9 +26,15 @@ namespace ElriFen.Host
             return path;
         }
 
-        public override bool FileExists(string virtualPath) { return Previous.FileExists(Map(virtualPath)); }
+        private string MapFile(string virtualPath)
+        {
+            string path = Map(virtualPath);
+            return Previous.FileExists(path) ? path : ListPages.TemplateFor(path) ?? path;
+        }
+
+        public override bool FileExists(string virtualPath) { return Previous.FileExists(MapFile(virtualPath)); }
         public override bool DirectoryExists(string virtualDir) { return Previous.DirectoryExists(Map(virtualDir)); }
-        public override VirtualFile GetFile(string virtualPath) { return new MappedFile(virtualPath, Previous.GetFile(Map(virtualPath))); }
+        public override VirtualFile GetFile(string virtualPath) { return new MappedFile(virtualPath, Previous.GetFile(MapFile(virtualPath))); }
         public override VirtualDirectory GetDirectory(string virtualDir) { return Previous.GetDirectory(Map(virtualDir)); }
 
         public override CacheDependency GetCacheDependency(string virtualPath, IEnumerable virtualPathDependencies, DateTime utcStart)

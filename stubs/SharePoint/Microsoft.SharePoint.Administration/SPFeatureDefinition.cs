@@ -1,7 +1,9 @@
 // Stand-in for Microsoft.SharePoint.Administration.SPFeatureDefinition, which no registry serves: an installed feature, read from
 // a feature.xml under the setup path's TEMPLATE\FEATURES\<Name>\ or from the farm's <FeatureDefinition> elements.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Xml.Linq;
 
 namespace Microsoft.SharePoint.Administration
@@ -85,6 +87,26 @@ namespace Microsoft.SharePoint.Administration
         {
             string image = Attr("ImageUrl");
             return "/_layouts/images/" + (string.IsNullOrEmpty(image) ? "GenericFeature.gif" : image);
+        }
+
+        /// <summary>The elements (Control, CustomAction, ...) of the feature's element manifests (ElementManifest Location,
+        /// relative to the feature's folder).</summary>
+        internal IEnumerable<XElement> ManifestElements()
+        {
+            if (RootDirectory == null) yield break;
+            foreach (XElement manifests in Xml.Elements())
+            {
+                if (manifests.Name.LocalName != "ElementManifests") continue;
+                foreach (XElement manifest in manifests.Elements())
+                {
+                    string location = (string)manifest.Attribute("Location");
+                    if (manifest.Name.LocalName != "ElementManifest" || location == null) continue;
+                    string file = Path.Combine(RootDirectory, location.Replace('\\', Path.DirectorySeparatorChar));
+                    if (!File.Exists(file)) continue;
+                    foreach (XElement element in XDocument.Load(file).Root.Elements())
+                        yield return element;
+                }
+            }
         }
 
         internal SPFeatureReceiver CreateReceiver()

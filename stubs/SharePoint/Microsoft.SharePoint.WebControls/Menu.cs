@@ -47,6 +47,9 @@ namespace Microsoft.SharePoint.WebControls
                 return;
             if (menuItem != null)
                 menuItem.RenderWithTokens(writer, tokens);
+            else if (item is FeatureMenuTemplate)
+                foreach (Control featureItem in item.Controls)
+                    RenderItem(featureItem, writer);
             else
                 item.RenderControl(writer);
         }
@@ -81,9 +84,15 @@ namespace Microsoft.SharePoint.WebControls
                 if (!(child is MenuTemplate))
                     RenderItem(child, writer);
             }
-            if (MenuTemplateControl != null && MenuTemplateControl.Parent != this)
+            MenuTemplate template = MenuTemplateControl;
+            foreach (Control child in Controls)
             {
-                foreach (Control child in MenuTemplateControl.Controls)
+                if (template == null)
+                    template = child as MenuTemplate;
+            }
+            if (template != null)
+            {
+                foreach (Control child in template.Controls)
                 {
                     RenderItem(child, writer);
                 }

@@ -1,11 +1,14 @@
 // Stand-in for Microsoft.SharePoint.WebControls.SPRibbon, which no registry serves:
 // the page's ribbon (one per page, found by GetCurrent) with the extensions registered on it;
-// it renders its available tabs and extensions as plain HTML.
+// it renders its available tabs and extensions as plain HTML (their buttons as buttons), and takes the ribbon
+// extensions of the active features' custom actions too.
 using System;
 using System.Collections.Generic;
 using System.Web;
 using System.Web.UI;
+using System.Linq;
 using System.Xml;
+using System.Xml.Linq;
 using Microsoft.Web.CommandUI;
 
 namespace Microsoft.SharePoint.WebControls
@@ -14,6 +17,7 @@ namespace Microsoft.SharePoint.WebControls
     {
         private const string ItemKey = "Microsoft.SharePoint.WebControls.SPRibbon";
         private readonly List<KeyValuePair<string, XmlNode>> extensions = new List<KeyValuePair<string, XmlNode>>();
+        private readonly Dictionary<string, string> handlers = new Dictionary<string, string>();
 
         public static SPRibbon GetCurrent(Page page)
         {
@@ -71,9 +75,59 @@ namespace Microsoft.SharePoint.WebControls
                 writer.Write("<div class=\"ms-cui-extension\" data-location=\"" + HttpUtility.HtmlAttributeEncode(extension.Key) + "\"");
                 if (!string.IsNullOrEmpty(id))
                     writer.Write(" data-id=\"" + HttpUtility.HtmlAttributeEncode(id) + "\"");
-                writer.Write("></div>");
+                writer.Write(">");
+                if (element != null)
+                    RenderButtons(element, writer);
+                writer.Write("</div>");
             }
             writer.Write("</div>");
+        }
+
+        // The extension's buttons as plain buttons: the label, the command and, when a custom action gives it, the
+        // command's script.
+        private void RenderButtons(XmlElement element, HtmlTextWriter writer)
+        {
+            List<XmlElement> buttons = new List<XmlElement>();
+            if (element.LocalName == "Button")
+                buttons.Add(element);
+            foreach (XmlNode node in element.GetElementsByTagName("Button"))
+                buttons.Add((XmlElement)node);
+            foreach (XmlElement button in buttons)
+            {
+                string command = button.GetAttribute("Command");
+                string script;
+                writer.Write("<button type=\"button\" id=\"" + HttpUtility.HtmlAttributeEncode(button.GetAttribute("Id")) + "\" data-command=\"" + HttpUtility.HtmlAttributeEncode(command) + "\"");
+                if (handlers.TryGetValue(command, out script))
+                    writer.Write(" onclick=\"" + HttpUtility.HtmlAttributeEncode(script) + "\"");
+                writer.Write(">" + HttpUtility.HtmlEncode(button.GetAttribute("LabelText")) + "</button>");
+            }
+        }
+
+        // The CommandUIExtensions of the active features' ribbon custom actions (Location CommandUI.Ribbon...) that
+        // apply to the context list: their definitions are registered like those of code, their handlers kept.
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            SPContext context = SPContext.Current;
+            if (context == null)
+                return;
+            foreach (XElement action in FeatureElements.Active(context.Web, "CustomAction"))
+            {
+                string location = (string)action.Attribute("Location") ?? string.Empty;
+                if (!location.StartsWith("CommandUI.Ribbon", StringComparison.OrdinalIgnoreCase) || !FeatureElements.Registered(action, context.List))
+                    continue;
+                foreach (XElement part in action.Descendants())
+                {
+                    if (part.Name.LocalName == "CommandUIDefinition" && part.Elements().Any())
+                    {
+                        XmlDocument document = new XmlDocument();
+                        document.LoadXml(part.Elements().First().ToString());
+                        RegisterDataExtension(document.DocumentElement, (string)part.Attribute("Location"));
+                    }
+                    else if (part.Name.LocalName == "CommandUIHandler")
+                        handlers[(string)part.Attribute("Command") ?? string.Empty] = (string)part.Attribute("CommandAction");
+                }
+            }
         }
     }
 }

@@ -26,11 +26,7 @@ namespace Microsoft.SharePoint.WebControls
             if (list == null)
                 return null;
             System.Web.HttpContext context = System.Web.HttpContext.Current;
-            string viewId = context == null ? null : context.Request.QueryString["View"];
-            Guid id;
-            if (!string.IsNullOrEmpty(viewId) && Guid.TryParse(viewId, out id))
-                return list.GetView(id);
-            return list.DefaultView;
+            return SPViewContext.ForRequest(list, context == null ? null : context.Request.QueryString["View"], context);
         }
 
         public Guid ViewId

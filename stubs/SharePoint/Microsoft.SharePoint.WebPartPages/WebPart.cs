@@ -4,14 +4,20 @@ namespace Microsoft.SharePoint.WebPartPages
 {
     public partial class WebPart : System.Web.UI.WebControls.WebParts.WebPart
     {
-        // The page is being edited (its web part manager is not in browse mode).
+        // Whether the page is being edited; the host serves pages in browse mode only (Mono's System.Web has no
+        // WebPartManager to switch modes).
         protected bool BrowserDesignMode
         {
-            get
-            {
-                System.Web.UI.WebControls.WebParts.WebPartManager manager = WebPartManager;
-                return manager != null && manager.DisplayMode != System.Web.UI.WebControls.WebParts.WebPartManager.BrowseDisplayMode;
-            }
+            get { return false; }
+        }
+
+        // Mono's WebPart does not implement the panel attributes (Direction) that its Render writes: the part is a
+        // plain div of its contents.
+        protected override void Render(System.Web.UI.HtmlTextWriter writer)
+        {
+            writer.Write("<div id=\"" + ClientID + "\">");
+            RenderContents(writer);
+            writer.Write("</div>");
         }
 
         // Fills the web part's drop-down menu; the stand-in draws no web part chrome, so there is nothing to add.

@@ -1,7 +1,6 @@
 // Stand-in for Microsoft.SharePoint.WebPartPages.WebPartPage, which no registry serves:
-// a page with web part zones; its SPWebPartManager is the page's web part manager.
+// a page of web parts; its SPWebPartManager is the one in its control tree (on SharePoint's master page).
 using System.Web.UI;
-using System.Web.UI.WebControls.WebParts;
 
 namespace Microsoft.SharePoint.WebPartPages
 {
@@ -9,7 +8,7 @@ namespace Microsoft.SharePoint.WebPartPages
     {
         internal SPWebPartManager SPWebPartManager
         {
-            get { return WebPartManager.GetCurrentWebPartManager(this) as SPWebPartManager; }
+            get { return SPWebPartManager.Find(this); }
         }
     }
 }

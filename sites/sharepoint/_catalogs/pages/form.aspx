@@ -1,0 +1,6 @@
+<%@ Page Language="C#" MasterPageFile="~/_catalogs/masterpage/default.master" Inherits="Microsoft.SharePoint.WebPartPages.WebPartPage" %>
+<%@ Register TagPrefix="WebPartPages" Assembly="Microsoft.SharePoint" Namespace="Microsoft.SharePoint.WebPartPages" %>
+<%-- A list's form page (DispForm, EditForm, NewForm.aspx): the list form web part shows the item of the query
+     string's ID in the mode of the page's name. --%><asp:Content ContentPlaceHolderID="PlaceHolderPageTitle" runat="server"><%= Microsoft.SharePoint.SPContext.Current.List.Title %></asp:Content><asp:Content ContentPlaceHolderID="PlaceHolderPageTitleInTitleArea" runat="server"><%= Microsoft.SharePoint.SPContext.Current.List.Title %></asp:Content><asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
+  <WebPartPages:ListFormWebPart ID="ListFormWebPart" runat="server" />
+</asp:Content>
