@@ -90,20 +90,26 @@ namespace Microsoft.SharePoint
         /// folder's fldtypes*.xml; null when the type or the property is not there.</summary>
         internal static string CustomFieldTypeProperty(string typeName, string property)
         {
+            foreach (var properties in CustomFieldTypes())
+            {
+                string name, value;
+                if (properties.TryGetValue("TypeName", out name) && name == typeName)
+                    return properties.TryGetValue(property, out value) ? value : null;
+            }
+            return null;
+        }
+
+        /// <summary>The properties of each custom field type in the setup folder's fldtypes*.xml.</summary>
+        internal static System.Collections.Generic.IEnumerable<System.Collections.Generic.Dictionary<string, string>> CustomFieldTypes()
+        {
             string folder = Microsoft.SharePoint.Utilities.SPUtility.GetGenericSetupPath(@"TEMPLATE\XML");
             if (!System.IO.Directory.Exists(folder))
-                return null;
+                yield break;
             foreach (string file in System.IO.Directory.GetFiles(folder, "fldtypes*.xml"))
             {
                 foreach (XElement fieldType in XDocument.Load(file).Root.Elements("FieldType"))
-                {
-                    var properties = fieldType.Elements("Field").GroupBy(f => SPXml.Get(f, "Name", string.Empty)).ToDictionary(g => g.Key, g => g.First().Value);
-                    string name, value;
-                    if (properties.TryGetValue("TypeName", out name) && name == typeName)
-                        return properties.TryGetValue(property, out value) ? value : null;
-                }
+                    yield return fieldType.Elements("Field").GroupBy(f => SPXml.Get(f, "Name", string.Empty)).ToDictionary(g => g.Key, g => g.First().Value);
             }
-            return null;
         }
 
         internal SPFieldCollection Collection

@@ -1,0 +1,12 @@
+<%@ Page Language="C#" Inherits="Microsoft.SharePoint.ApplicationPages.FieldCustomizationPage" MasterPageFile="~/_layouts/application.master" %>
+<%-- SharePoint's new column page (?List={id}): name, type, the type's editor control, OK. --%>
+<asp:Content ContentPlaceHolderID="PlaceHolderPageTitle" runat="server">Create Column</asp:Content>
+<asp:Content ContentPlaceHolderID="PlaceHolderPageTitleInTitleArea" runat="server">Create Column</asp:Content>
+<asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
+  <asp:TextBox ID="DisplayName" runat="server" />
+  <asp:RequiredFieldValidator ID="DisplayNameRequired" runat="server" ControlToValidate="DisplayName" ErrorMessage="You must specify a value for this required field." />
+  <asp:RadioButtonList ID="FieldTypes" runat="server" />
+  <asp:PlaceHolder ID="FieldEditorSection" runat="server" />
+  <asp:PlaceHolder ID="FieldEditorNewSection" runat="server" />
+  <asp:Button ID="BtnOK" runat="server" Text="OK" OnClick="BtnOK_Click" />
+</asp:Content>
