@@ -13,7 +13,7 @@ namespace ElriFen.SharePoint.WebControls
     /// <summary>
     /// AdvancedConditionEditor
     /// </summary>
-    public class AdvancedConditionEditor : CompositeControl, ICallbackEventHandler
+    public partial class AdvancedConditionEditor : CompositeControl, ICallbackEventHandler
     {
         #region members for class AdvancedConditionEditor
 
