@@ -1,3 +1,5 @@
+// Stand-in for the in-house ElriFen.ActiveDirectory library, which is not in the first commit: a domain's accounts and their state, read over LDAP
+// with System.DirectoryServices.
 using System;
 using System.Collections;
 using System.DirectoryServices;
@@ -13,15 +15,15 @@ namespace ElriFen.ActiveDirectory.Service
 
         /// <summary>
         /// The domain's users and groups by account name (sAMAccountName), each with whether the account is disabled.
-        /// With allAccounts false only the disabled user accounts are listed.
+        /// With disabledOnly true only the disabled user accounts are listed.
         /// </summary>
-        public static Hashtable GetAllUserAndGroupWithState(string domainName, bool allAccounts)
+        public static Hashtable GetAllUserAndGroupWithState(string domainName, bool disabledOnly)
         {
             var accounts = new Hashtable(StringComparer.OrdinalIgnoreCase);
-            string filter = allAccounts
-                ? "(|(&(objectCategory=person)(objectClass=user))(objectClass=group))"
-                : "(&(objectCategory=person)(objectClass=user)(userAccountControl:1.2.840.113556.1.4.803:=2))";
-            using (var root = new DirectoryEntry("LDAP://" + domainName))
+            string filter = disabledOnly
+                ? "(&(objectCategory=person)(objectClass=user)(userAccountControl:1.2.840.113556.1.4.803:=2))"
+                : "(|(&(objectCategory=person)(objectClass=user))(objectClass=group))";
+            using (var root = new DirectoryEntry(ADUtility.GetDomainPath(domainName)))
             using (var searcher = new DirectorySearcher(root, filter, new[] { "sAMAccountName", "userAccountControl" }))
             {
                 searcher.PageSize = 1000;
@@ -29,12 +31,15 @@ namespace ElriFen.ActiveDirectory.Service
                 {
                     foreach (SearchResult result in results)
                     {
-                        if (result.Properties["sAMAccountName"].Count == 0)
+                        // Mono gives null, not an empty collection, for an attribute the entry lacks.
+                        ResultPropertyValueCollection names = result.Properties["sAMAccountName"];
+                        if (names == null || names.Count == 0)
                         {
                             continue;
                         }
-                        string name = (string)result.Properties["sAMAccountName"][0];
-                        int control = result.Properties["userAccountControl"].Count > 0 ? Convert.ToInt32(result.Properties["userAccountControl"][0]) : 0;
+                        string name = (string)names[0];
+                        ResultPropertyValueCollection controls = result.Properties["userAccountControl"];
+                        int control = controls != null && controls.Count > 0 ? Convert.ToInt32(controls[0]) : 0;
                         accounts[name] = (control & AccountDisabled) == AccountDisabled;
                     }
                 }

@@ -1,3 +1,7 @@
+// Stand-in for the in-house ElriFen.ActiveDirectory library, which is not in the first commit: account names and the LDAP path of a domain, read over LDAP
+// with System.DirectoryServices.
+using System;
+
 namespace ElriFen.ActiveDirectory.Service
 {
     /// <summary>
@@ -30,6 +34,24 @@ namespace ElriFen.ActiveDirectory.Service
             string name = loginName.Substring(loginName.LastIndexOf('|') + 1);
             int slash = name.IndexOf('\\');
             return slash < 0 ? string.Empty : name.Substring(0, slash);
+        }
+
+        /// <summary>
+        /// The LDAP path of a domain's directory. Windows finds a domain's controller from its name ("LDAP://DOMAIN");
+        /// elsewhere the setting ELRIFEN_LDAP names it: "DOMAIN=host:port/naming context", several separated by ';'.
+        /// </summary>
+        public static string GetDomainPath(string domainName)
+        {
+            string setting = Environment.GetEnvironmentVariable("ELRIFEN_LDAP") ?? string.Empty;
+            foreach (string entry in setting.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int equals = entry.IndexOf('=');
+                if (equals > 0 && string.Equals(entry.Substring(0, equals).Trim(), domainName, StringComparison.OrdinalIgnoreCase))
+                {
+                    return "LDAP://" + entry.Substring(equals + 1).Trim();
+                }
+            }
+            return "LDAP://" + domainName;
         }
     }
 }

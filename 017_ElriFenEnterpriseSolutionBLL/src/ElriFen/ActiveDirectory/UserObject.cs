@@ -1,3 +1,5 @@
+// Stand-in for the in-house ElriFen.ActiveDirectory library, which is not in the first commit: a user's group membership, read over LDAP
+// with System.DirectoryServices.
 using System;
 using System.DirectoryServices;
 using System.Security.Principal;
@@ -25,7 +27,7 @@ namespace ElriFen.ActiveDirectory.Entity.ADObject
         {
             string domain = ADUtility.GetDomainName(loginName);
             string filter = string.Format("(&(objectCategory=person)(objectClass=user)(sAMAccountName={0}))", ADUtility.GetUserName(loginName));
-            using (var root = new DirectoryEntry(string.IsNullOrEmpty(domain) ? "LDAP://RootDSE" : "LDAP://" + domain))
+            using (var root = new DirectoryEntry(string.IsNullOrEmpty(domain) ? "LDAP://RootDSE" : ADUtility.GetDomainPath(domain)))
             using (var searcher = new DirectorySearcher(root, filter))
             {
                 SearchResult found = searcher.FindOne();

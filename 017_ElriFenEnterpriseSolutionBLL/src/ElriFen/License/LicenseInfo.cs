@@ -3,15 +3,23 @@ using System;
 namespace ElriFen.License
 {
     /// <summary>
-    /// The licence state of a product, from the summary of the licences the farm holds for its feature (020).
+    /// The licence state of a product as 020's licence engine judges it (LicenseUtilityEx on the product's site): a farm
+    /// that holds no licence for the product runs in its initial trial, counted from the installation date.
     /// </summary>
     public class LicenseInfo
     {
         public LicenseInfo(ProductInfo product)
         {
-            FeatureLicense summary = FeatureLicenseManager.GetLicenseCollectionFromFarm(product.Id).GetLicenseSummary();
-            Valid = summary.IsValid;
-            InvalidDate = summary.InvalidDate;
+            var utility = new LicenseUtilityEx(product.Site.RootWeb)
+            {
+                FeatureId = product.Id,
+                ProductName = product.Name,
+                ProductVersion = product.Version,
+                MajorVersionReleaseDate = product.ReleaseDate
+            };
+            FeatureLicense summary = utility.License;
+            Valid = utility.LicenseValid;
+            InvalidDate = summary.LicenseCount == 0 ? summary.InitialTrailExpireDate : summary.InvalidDate;
             PremuimSupportExpireDate = summary.PremuimSupportExpireDate;
             ServerAmount = (int)summary.Amount;
         }
