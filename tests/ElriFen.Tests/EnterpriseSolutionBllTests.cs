@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ElriFen.EnterpriseSolution.BLL.LicenseModule;
 using ElriFen.EnterpriseSolution.BLL.Log;
 using ElriFen.EnterpriseSolution.BLL.LogModule;
 using ElriFen.EnterpriseSolution.BLL.PeoplePickerModule;
+using ElriFen.EnterpriseSolution.SystemInterface.LicenseModule;
 using ElriFen.EnterpriseSolution.SystemInterface.LogModule;
+using ElriFen.License;
 using ElriFen.EnterpriseSolution.SystemInterface.PeoplePickerModule;
 using ElriFen.EnterpriseSolution.Services.Contracts;
 using ElriFen.EnterpriseSolution.Services.Services;
@@ -89,6 +92,30 @@ namespace ElriFen.Tests
 
             PrincipalInfo carol = service.EnsureUser(farm.SiteId, farm.RootWebId, "PM\\carol");
             Assert.Equal("PM\\carol", carol.LoginName);
+        }
+
+        [Fact]
+        public void OnAFreshFarmTheLicenceIsInItsTrialAndRefusedWhenTheTrialIsOver()
+        {
+            ILicenseManager licence = AopProxyWrapper.GetProxy<ILicenseManager>(new LicenseManager());
+            LicenseParameter product = ElriFen.EnterpriseSolution.Core.ProjectGlobal.LicenseParameter;
+
+            ElriFen.EnterpriseSolution.SystemInterface.LicenseModule.LicenseInfo trial = licence.GetLicenseInfo(product);
+            Assert.True(trial.IsValid);
+            Assert.Equal(DateTime.Today.AddDays(30).ToShortDateString(), trial.ExpirationDate);
+            Assert.Equal(LicenseUtilityRes.TRIAL_LICENSE_PO, trial.Message);
+            Assert.True(trial.ShowMessage);
+            Assert.False(licence.GetLicenseStatus(product).IsProductExpirationDateExpired);
+
+            // The trial start is moved back, as the licence engine keeps it with the farm.
+            FeatureLicenseCollection farmData = FeatureLicenseManager.GetLicenseCollectionFromFarm(product.ProductId);
+            farmData.ProductInstallationDate = DateTime.Today.AddDays(-31);
+            farmData.SaveToFarm();
+
+            ElriFen.EnterpriseSolution.SystemInterface.LicenseModule.LicenseInfo over = licence.GetLicenseInfo(product);
+            Assert.False(over.IsValid);
+            Assert.Equal(string.Format(LicenseUtilityRes.TRIAL_EXPIRED, product.ProductName), over.Message);
+            Assert.True(licence.GetLicenseStatus(product).IsProductExpirationDateExpired);
         }
     }
 }

@@ -8,7 +8,7 @@ namespace ElriFen.Tests
     /// <summary>
     /// A farm for the Permission Manager's business layer (017, 027): one site collection with a sub-site, a document
     /// library with a folder and a file, a custom list with an item, users alice, bob and carol, the three usual groups and
-    /// the usual permission levels. Written to a file of its own and opened with SPFarm.Open.
+    /// the usual permission levels; a Central Administration site. Written to a file of its own and opened with SPFarm.Open.
     /// </summary>
     internal sealed class PermissionManagerFarm : IDisposable
     {
@@ -69,6 +69,9 @@ namespace ElriFen.Tests
         <RoleDefinition ID='1073741825' Name='Limited Access' Type='Guest' BasePermissions='ViewFormPages, Open, BrowseUserInfo' Order='160' />
       </RoleDefinitions>
     </Site>
+  </WebApplication>
+  <WebApplication Id='" + Guid.NewGuid() + @"' Name='SharePoint Central Administration v4' Url='http://pm.test:2010/' Administration='TRUE'>
+    <Site Id='" + Guid.NewGuid() + @"' Url='/' Owner='PM\admin'><Web Id='" + Guid.NewGuid() + @"' Url='/' Title='Central Administration' /></Site>
   </WebApplication>
 </Farm>");
             SPFarm.Open(path);
