@@ -1,9 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using Npgsql;
+using OfficeOpenXml;
 using ElriFen.EnterpriseSolution.DAL;
 using Xunit;
 
@@ -11,79 +14,257 @@ namespace ElriFen.Tests
 {
     /// <summary>
     /// The Permission Manager site served by the host (sites/permissionmanager) as a browser reaches it: the sign-in
-    /// form of Default.aspx, then the .asmx services with the session and SecurableSid cookies it set, and without
-    /// them. The site's database is one of the test's own (ELRIFEN_DB of the host), the farm the sample one with a SID
-    /// for ELRIFEN\administrator, the default user of Configuration/Update.xml.
+    /// form of Default.aspx, then the pages and the .asmx services with the session and SecurableSid cookies it set,
+    /// and without them. The farm is the site's own (App_Data/farm.xml, with Central Administration), the database one
+    /// of the test's own (ELRIFEN_DB of the host); ELRIFEN\administrator is the default user of Configuration/Update.xml.
     /// </summary>
-    public class PermissionManagerSiteServedTests
+    public class PermissionManagerSiteServedTests : IClassFixture<PermissionManagerSiteServedTests.Site>
     {
-        [Fact]
-        public void SignedInAdministratorReachesTheServicesAndOthersAreRefused()
+        private const string SiteId = "6f2c1a0e-1d4b-4c55-9a0e-3b1e2f001007";
+        private const string WebId = "6f2c1a0e-1d4b-4c55-9a0e-3b1e2f001008";
+        private const string ListId = "6f2c1a0e-1d4b-4c55-9a0e-3b1e2f001009";
+
+        public sealed class Site : IDisposable
         {
-            string database = "elrifen_site_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            Execute("CREATE DATABASE " + database);
-            string saved = Environment.GetEnvironmentVariable(DatabaseStarter.ConnectionSetting);
-            Environment.SetEnvironmentVariable(DatabaseStarter.ConnectionSetting,
-                new NpgsqlConnectionStringBuilder(DatabaseStarter.ConnectionString) { Database = database }.ConnectionString);
-            try
+            private readonly string database = "elrifen_site_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            private readonly string saved = Environment.GetEnvironmentVariable(DatabaseStarter.ConnectionSetting);
+            public readonly RunningHost Host;
+            public readonly CookieContainer Cookies = new CookieContainer();
+
+            public Site()
             {
-                using (var host = new RunningHost(url => File.ReadAllText(Path.Combine(RunningHost.RepositoryRoot, "sites", "farm.xml"))
-                    .Replace("http://127.0.0.1:8080/", url)
-                    .Replace(@"LoginName=""ELRIFEN\administrator"" Name=""administrator""", @"Sid=""S-1-5-21-500"" LoginName=""ELRIFEN\administrator"" Name=""administrator"""),
-                    "permissionmanager"))
-                {
-                    var cookies = new CookieContainer();
-                    string form = Send(host.Url + "Default.aspx", null, cookies).Body;
-                    string viewState = Regex.Match(form, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value;
-
-                    var refused = Send(host.Url + "Default.aspx", Form("__VIEWSTATE", viewState, "UserNameTextBox", @"ELRIFEN\alice",
-                        "PasswordTextBox", "pw", "SignInButton", "Sign In"), cookies);
-                    Assert.Contains("MessageLabel\">", refused.Body);
-                    Assert.DoesNotContain("MessageLabel\"></span>", refused.Body);
-
-                    var signedIn = Send(host.Url + "Default.aspx", Form("__VIEWSTATE", viewState, "UserNameTextBox", @"ELRIFEN\administrator",
-                        "PasswordTextBox", "pw", "SignInButton", "Sign In"), cookies);
-                    Assert.Equal(HttpStatusCode.Found, signedIn.Status);
-                    Assert.EndsWith("/Main.aspx", signedIn.Location);
-
-                    var users = Send(host.Url + "Services/SystemUserManager.asmx/GetAllSystemUsers", "", cookies);
-                    Assert.Equal(HttpStatusCode.OK, users.Status);
-                    Assert.Contains("\"Name\":\"ELRIFEN\\\\administrator\"", users.Body);
-                    Assert.Contains("\"IsDefaultAdmin\":true", users.Body);
-
-                    string logsQuery = Form("pageIndex", "1", "pageItemAccount", "10");
-                    var logs = Send(host.Url + "Services/LogManager.asmx/GetOperationLogInfo", logsQuery, cookies);
-                    Assert.True(logs.Status == HttpStatusCode.OK, logs.Body);
-                    Assert.Contains("<string", logs.Body);
-
-                    // Each service's method group, as the page's script calls it (HTTP POST of its parameters).
-                    var calls = new[]
-                    {
-                        new[] { "PermissionManager.asmx/GetNormalString", Form("base64String", Convert.ToBase64String(Encoding.UTF8.GetBytes("abc"))), ">abc<" },
-                        new[] { "SearchManager.asmx/ResolvePrincipal", Form("webAppId", "6f2c1a0e-1d4b-4c55-9a0e-3b1e2f000002", "siteId", "6f2c1a0e-1d4b-4c55-9a0e-3b1e2f000003", "names", @"ELRIFEN\alice", "principalType", "1"), "alice" },
-                    };
-                    foreach (string[] call in calls)
-                    {
-                        var reply = Send(host.Url + "Services/" + call[0], call[1], cookies);
-                        Assert.True(reply.Status == HttpStatusCode.OK, call[0] + "\n" + reply.Body);
-                        Assert.Contains(call[2], reply.Body);
-                        Assert.Contains("InvalidAuthorizationException", Send(host.Url + "Services/" + call[0], call[1], new CookieContainer()).Body);
-                    }
-
-                    var anonymous = new CookieContainer();
-                    var noUsers = Send(host.Url + "Services/SystemUserManager.asmx/GetAllSystemUsers", "", anonymous);
-                    Assert.Equal(HttpStatusCode.InternalServerError, noUsers.Status);
-                    Assert.Contains("InvalidAuthorizationException", noUsers.Body);
-                    var noLogs = Send(host.Url + "Services/LogManager.asmx/GetOperationLogInfo", logsQuery, anonymous);
-                    Assert.Contains("InvalidAuthorizationException", noLogs.Body);
-                }
+                Execute("CREATE DATABASE " + database);
+                Environment.SetEnvironmentVariable(DatabaseStarter.ConnectionSetting,
+                    new NpgsqlConnectionStringBuilder(DatabaseStarter.ConnectionString) { Database = database }.ConnectionString);
+                Host = new RunningHost(url => File.ReadAllText(Path.Combine(RunningHost.RepositoryRoot, "sites", "permissionmanager", "App_Data", "farm.xml"))
+                    .Replace("http://127.0.0.1:8080/", url), "permissionmanager");
+                SignIn(this, @"ELRIFEN\administrator", Cookies);
             }
-            finally
+
+            public void Dispose()
             {
+                Host.Dispose();
                 Environment.SetEnvironmentVariable(DatabaseStarter.ConnectionSetting, saved);
                 NpgsqlConnection.ClearAllPools();
                 Execute("DROP DATABASE IF EXISTS " + database + " WITH (FORCE)");
             }
+        }
+
+        private readonly Site site;
+
+        public PermissionManagerSiteServedTests(Site site)
+        {
+            this.site = site;
+        }
+
+        private static Reply SignIn(Site site, string login, CookieContainer cookies)
+        {
+            string form = Send(site.Host.Url + "Default.aspx", null, cookies).Body;
+            string viewState = Regex.Match(form, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value;
+            return Send(site.Host.Url + "Default.aspx", Form("__VIEWSTATE", viewState, "UserNameTextBox", login,
+                "PasswordTextBox", "pw", "SignInButton", "Sign In"), cookies);
+        }
+
+        [Fact]
+        public void AnAdministratorOfTheFarmSignsInAndOthersAreRefused()
+        {
+            var refused = SignIn(site, @"ELRIFEN\alice", new CookieContainer());
+            Assert.Contains("MessageLabel\">", refused.Body);
+            Assert.DoesNotContain("MessageLabel\"></span>", refused.Body);
+
+            // A new sign-in renews the administrator's token: the fixture's session takes the new cookies.
+            var signedIn = SignIn(site, @"ELRIFEN\administrator", site.Cookies);
+            Assert.Equal(HttpStatusCode.Found, signedIn.Status);
+            Assert.EndsWith("/Main.aspx", signedIn.Location);
+        }
+
+        [Fact]
+        public void TheMainPageShowsItsToolbarsAndTheTrialToASignedInAdministratorOnly()
+        {
+            string main = Send(site.Host.Url + "Main.aspx", null, site.Cookies).Body;
+            foreach (string toolbar in new[] { "ManagementToolbar", "SearchToolbar", "SharePointGroupsToolbar", "AllUsersToolbar", "MemberShiperToolbar", "DomainGroupsToolbar" })
+                Assert.Contains("id=\"" + toolbar + "\"", main);
+            Assert.Matches("overflow:hidden;\">\\s*Grant Permission\\s*</div>", main);
+            Assert.Contains("Logon User: ELRIFEN\\administrator", main);
+            Assert.Contains("window.permissionManagerLicenseInfo = {\"IsValid\":true,", main);
+            string token = Regex.Match(main, "id=\"SecurableSid\" value=\"([^\"]*)\"").Groups[1].Value;
+            Assert.StartsWith(@"ELRIFEN\administrator|", Encoding.UTF8.GetString(Convert.FromBase64String(token)));
+
+            var anonymous = Send(site.Host.Url + "Main.aspx", null, new CookieContainer());
+            Assert.Equal(HttpStatusCode.Found, anonymous.Status);
+            Assert.EndsWith("/Default.aspx", anonymous.Location);
+        }
+
+        [Fact]
+        public void EachServiceAnswersASignedInSessionAndRefusesOthers()
+        {
+            // Each service's method group as the page's script calls it: HTTP POST of the parameters, or JSON for the
+            // services whose methods return objects (DataGrid, CVPManager: ASP.NET's script handler).
+            var calls = new[]
+            {
+                new[] { "SystemUserManager.asmx/GetAllSystemUsers", "", "\"IsDefaultAdmin\":true" },
+                new[] { "LogManager.asmx/GetOperationLogInfo", Form("pageIndex", "1", "pageItemAccount", "10"), "<string" },
+                new[] { "PermissionManager.asmx/GetNormalString", Form("base64String", Convert.ToBase64String(Encoding.UTF8.GetBytes("abc"))), ">abc<" },
+                new[] { "SearchManager.asmx/ResolvePrincipal", Form("webAppId", "6f2c1a0e-1d4b-4c55-9a0e-3b1e2f001006", "siteId", SiteId, "names", @"ELRIFEN\alice", "principalType", "1"), "alice" },
+                new[] { "LicenseManager.asmx/GetLicenseStatus", "", "\"IsProductExpirationDateExpired\":false" },
+                new[] { "AccountManager.asmx/GetDeadUser", Form("siteId", SiteId, "isDelete", "true", "isDisabled", "true"), "<string xmlns=\"http://tempuri.org/\">[" },
+                new[] { "DataGrid.asmx/GetSharePointGroups", "{\"siteId\":\"" + SiteId + "\",\"webId\":\"" + WebId + "\",\"zone\":\"Default\",\"showAllGroups\":true}", "ElriFen Members" },
+                new[] { "CVPManager.asmx/GetLists", "{\"siteId\":\"" + SiteId + "\",\"webId\":\"" + WebId + "\"}", "{\"Id\":\"" + ListId + "\",\"Title\":\"Tasks\"}" },
+            };
+            foreach (string[] call in calls)
+            {
+                var reply = Send(site.Host.Url + "Services/" + call[0], call[1], site.Cookies);
+                Assert.True(reply.Status == HttpStatusCode.OK, call[0] + "\n" + reply.Body);
+                Assert.Contains(call[2], reply.Body);
+                var refused = Send(site.Host.Url + "Services/" + call[0], call[1], new CookieContainer());
+                Assert.Equal(HttpStatusCode.InternalServerError, refused.Status);
+                Assert.Contains(call[1].StartsWith("{") ? "Invalid Authorization" : "InvalidAuthorizationException", refused.Body);
+            }
+        }
+
+        [Fact]
+        public void UsersAndGroupsAreExportedToExcelForASignedInSession()
+        {
+            using (var groups = new ExcelPackage(new MemoryStream(Send(site.Host.Url + "Export/ExportSharepointGroups.aspx?siteId=" + SiteId + "&webId=" + WebId, null, site.Cookies).Bytes)))
+            {
+                ExcelWorksheet sheet = groups.Workbook.Worksheets["SharepointGroups"];
+                var rows = Enumerable.Range(2, 3).Select(row => sheet.Cells[row, 1].Text + "|" + sheet.Cells[row, 3].Text).ToArray();
+                Assert.Contains(@"ElriFen Members|ELRIFEN\alice", rows);
+                Assert.Contains(@"ElriFen Visitors|ELRIFEN\bob", rows);
+            }
+
+            string node = Form("paramJson", "{\"type\":\"SiteExportAllUsersNodeType\",\"siteId\":\"" + SiteId + "\",\"webId\":\"" + WebId + "\",\"urlZone\":\"Default\"}");
+            var users = Send(site.Host.Url + "Export/UserAndGroup.ManagerExportExcel.aspx", node, site.Cookies);
+            Assert.Contains("filename=\"ElriFen_All Users.xlsx\"", users.Disposition);
+            using (var package = new ExcelPackage(new MemoryStream(users.Bytes)))
+            {
+                ExcelWorksheet sheet = package.Workbook.Worksheets.Single();
+                var names = Enumerable.Range(4, 3).Select(row => sheet.Cells[row, 1].Text).ToArray();
+                Assert.Equal(new[] { @"administrator(ELRIFEN\administrator)", @"alice(ELRIFEN\alice)", @"bob(ELRIFEN\bob)" }, names.OrderBy(n => n).ToArray());
+            }
+            // Without a session the export manager's AuthenticationInterceptor refuses.
+            var refused = Send(site.Host.Url + "Export/UserAndGroup.ManagerExportExcel.aspx", node, new CookieContainer());
+            Assert.Equal(HttpStatusCode.InternalServerError, refused.Status);
+            Assert.Contains("AuthenticationException", refused.Body);
+        }
+
+        [Fact]
+        public void APermissionSetIsExportedAsSpbUploadedAndImportedOntoTheList()
+        {
+            string item = "[{\"ItemType\":\"List\",\"Id\":\"" + ListId + "\",\"SiteId\":\"" + SiteId + "\",\"WebId\":\"" + WebId + "\",\"UrlZone\":\"Default\",\"Title\":\"Tasks\"}]";
+            var export = Send(site.Host.Url + "ExportImportModule/ExportPermissionSetsForm.aspx?Items=" + Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(item))), null, site.Cookies);
+            Assert.Contains("_PermissionSettings.spb", export.Disposition);
+            Assert.Contains("ElriFen Members", Encoding.UTF8.GetString(Convert.FromBase64String(Encoding.ASCII.GetString(export.Bytes))));
+
+            string uploaded = Upload("ExportImportModule/UploadHandler.ashx", "Tasks_PermissionSettings.spb", export.Bytes);
+            string serverFile = Regex.Match(uploaded, "serverFileName:\"([^\"]+)\"").Groups[1].Value;
+            Assert.EndsWith(".spb", serverFile);
+            try
+            {
+                var preview = Send(site.Host.Url + "Services/PermissionManager.asmx/GetImportFileProview", Form("fileName", serverFile), site.Cookies);
+                Assert.Contains("ElriFen Members", preview.Body);
+                var imported = Send(site.Host.Url + "Services/PermissionManager.asmx/ImportPermissionSets", Form("serverFileName", serverFile, "isReplace", "true", "items", item), site.Cookies);
+                Assert.True(imported.Status == HttpStatusCode.OK, imported.Body);
+                Assert.True(int.Parse(Regex.Match(imported.Body, ">(\\d+)</string>").Groups[1].Value) > 0, imported.Body);
+                // The list's own permissions, written back to the host's farm file: its inheritance broken, the set's members in.
+                XElement tasks = XDocument.Load(site.Host.FarmPath).Descendants("List").Single(l => (string)l.Attribute("Id") == ListId);
+                Assert.Contains(tasks.Element("RoleAssignments").Elements("RoleAssignment"), a => (string)a.Attribute("Principal") == "5");
+                Assert.Contains("InvalidAuthorizationException", Send(site.Host.Url + "Services/PermissionManager.asmx/ImportPermissionSets",
+                    Form("serverFileName", serverFile, "isReplace", "true", "items", item), new CookieContainer()).Body);
+            }
+            finally
+            {
+                File.Delete(Path.Combine(RunningHost.RepositoryRoot, "sites", "permissionmanager", "ExportImportModule", "UploadPermissionSetsData", serverFile));
+            }
+        }
+
+        [Fact]
+        public void AColumnPermissionPartIsSavedListedExportedAndImportedBack()
+        {
+            string list = "\"siteId\":\"" + SiteId + "\",\"webId\":\"" + WebId + "\",\"listId\":\"" + ListId + "\"";
+            var saved = Send(site.Host.Url + "Services/CVPManager.asmx/SaveColumnPermissionConfPart", "{" + list + ",\"permissionConfPart\":{\"Name\":\"Owner hidden\"," +
+                "\"IncludePeoples\":{\"Principals\":[\"ELRIFEN\\\\bob\"]},\"PermissionGrants\":[{\"FormPermission\":{\"ViewFormFieldPermissionSettings\":" +
+                "[{\"FieldName\":\"Owner\",\"FieldPermissionType\":\"Hidden\"}]}}]}}", site.Cookies);
+            Assert.Contains("\"succeed\":true", saved.Body);
+
+            string mainForm = site.Host.Url + "CVP/PermissionPart/ColumnPermissionMainForm.aspx?List=" + ListId;
+            string partId = Regex.Match(Send(mainForm, null, site.Cookies).Body, "ID=([0-9a-f-]{36})\">Owner hidden</a>").Groups[1].Value;
+            Assert.NotEmpty(partId);
+            Assert.Contains("isEdit:true", Send(site.Host.Url + "CVP/PermissionPart/ColumnPermissionPart.aspx?Site=" + SiteId + "&Web=" + WebId + "&List=" + ListId + "&ID=" + partId, null, site.Cookies).Body);
+
+            var export = Send(site.Host.Url + "CVP/Export/ExportPermission.aspx?Site=" + SiteId + "&Web=" + WebId + "&List=" + ListId + "&Type=Column", null, site.Cookies);
+            Assert.Contains("Column permission", export.Disposition);
+            Send(site.Host.Url + "Services/CVPManager.asmx/DeleteColumnPermissionConfPart", "{" + list + ",\"partId\":\"" + partId + "\"}", site.Cookies);
+            Assert.DoesNotContain("Owner hidden", Send(mainForm, null, site.Cookies).Body);
+
+            string uploaded = Upload("CVP/Import/UploadHandler.ashx", "tasks.xml", export.Bytes);
+            string serverFile = Regex.Match(uploaded, "serverFileName:\"([^\"]+)\"").Groups[1].Value;
+            try
+            {
+                var imported = Send(site.Host.Url + "Services/CVPManager.asmx/ImportColumnPermission", "{" + list + ",\"fileName\":\"" + serverFile + "\"}", site.Cookies);
+                Assert.Equal("{\"d\":true}", imported.Body);
+                Assert.Contains("ID=" + partId + "\">Owner hidden</a>", Send(mainForm, null, site.Cookies).Body);
+            }
+            finally
+            {
+                File.Delete(Path.Combine(RunningHost.RepositoryRoot, "sites", "permissionmanager", "Temp", "CVPImport", serverFile));
+            }
+        }
+
+        [Fact]
+        public void TheConditionDialogOffersTheListsColumnsAndTestsAConditionsSyntax()
+        {
+            string page = site.Host.Url + "CVP/PermissionPart/ConditionPage.aspx?Site=" + SiteId + "&Web=" + WebId + "&List=" + ListId;
+            string form = Send(page, null, site.Cookies).Body;
+            Assert.Contains(">Owner (Single line of text)</option>", form);
+            string editor = Name(form, "ColumnPicker").Replace("$ColumnPicker", "");
+
+            Func<string, string> test = condition => Send(page, Form("__VIEWSTATE", Field(form, "__VIEWSTATE"), "__CALLBACKID", editor, "__CALLBACKPARAM", "Test",
+                editor + "$ConditionTextBox", condition, editor + "$SiteIDHiddenField", SiteId, editor + "$WebIDHiddenField", WebId,
+                editor + "$ListIDHiddenField", ListId), site.Cookies).Body;
+            Assert.Contains("\"result\": \"True\"", test("[Owner] == \"alice\""));
+            Assert.Contains("{\"result\": \"False\", \"message\": \"Nope\"}", test("[Nope] == 1"));
+        }
+
+        [Fact]
+        public void TheDefaultAdministratorAddsAndDeletesAnAdministrator()
+        {
+            string page = site.Host.Url + "ManageAdminModule/ManageAdmin.aspx";
+            string form = Send(page, null, site.Cookies).Body;
+            var added = Send(page, Form("__VIEWSTATE", Field(form, "__VIEWSTATE"), Name(form, "UserNameTextBox"), @"ELRIFEN\bob",
+                Name(form, "AddButton"), "Add"), site.Cookies).Body;
+            Assert.Contains("class=\"admin\">ELRIFEN\\bob<", added);
+
+            string target = Regex.Match(added, "__doPostBack\\((?:&#39;|')([^'&]+DeleteButton)").Groups[1].Value;
+            var deleted = Send(page, Form("__VIEWSTATE", Field(added, "__VIEWSTATE"), "__EVENTTARGET", target, "__EVENTARGUMENT", ""), site.Cookies).Body;
+            Assert.DoesNotContain("ELRIFEN\\bob", deleted);
+            Assert.Contains("class=\"admin\">ELRIFEN\\administrator<", deleted);
+
+            // Without a session the page sends to the sign-in.
+            Assert.Equal(HttpStatusCode.Found, Send(page, null, new CookieContainer()).Status);
+        }
+
+        private static string Field(string html, string name)
+        {
+            return Regex.Match(html, "id=\"" + name + "\" value=\"([^\"]*)\"").Groups[1].Value;
+        }
+
+        private static string Name(string html, string id)
+        {
+            return Regex.Match(html, "name=\"([^\"]*" + id + ")\"").Groups[1].Value;
+        }
+
+        private string Upload(string path, string fileName, byte[] content)
+        {
+            string boundary = "----pm" + Guid.NewGuid().ToString("N");
+            var body = new MemoryStream();
+            byte[] head = Encoding.UTF8.GetBytes("--" + boundary + "\r\nContent-Disposition: form-data; name=\"name\"\r\n\r\n" + fileName + "\r\n--" + boundary +
+                "\r\nContent-Disposition: form-data; name=\"file\"; filename=\"" + fileName + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
+            byte[] tail = Encoding.UTF8.GetBytes("\r\n--" + boundary + "--\r\n");
+            body.Write(head, 0, head.Length);
+            body.Write(content, 0, content.Length);
+            body.Write(tail, 0, tail.Length);
+            return Send(site.Host.Url + path, body.ToArray(), "multipart/form-data; boundary=" + boundary, site.Cookies).Body;
         }
 
         private static string Form(params string[] pairs)
@@ -97,23 +278,31 @@ namespace ElriFen.Tests
         private class Reply
         {
             public HttpStatusCode Status;
+            public byte[] Bytes;
             public string Body;
             public string Location;
+            public string Disposition;
         }
 
         private static Reply Send(string url, string form, CookieContainer cookies)
         {
+            string type = form != null && form.StartsWith("{") ? "application/json; charset=utf-8" : "application/x-www-form-urlencoded";
+            return Send(url, form == null ? null : Encoding.UTF8.GetBytes(form), type, cookies);
+        }
+
+        private static Reply Send(string url, byte[] body, string contentType, CookieContainer cookies)
+        {
             var request = (HttpWebRequest)WebRequest.Create(url);
             request.CookieContainer = cookies;
             request.AllowAutoRedirect = false;
+            request.UserAgent = "Mozilla/5.0";
             request.Timeout = 120000;
-            if (form != null)
+            if (body != null)
             {
                 request.Method = "POST";
-                request.ContentType = "application/x-www-form-urlencoded";
-                byte[] bytes = Encoding.UTF8.GetBytes(form);
+                request.ContentType = contentType;
                 using (Stream stream = request.GetRequestStream())
-                    stream.Write(bytes, 0, bytes.Length);
+                    stream.Write(body, 0, body.Length);
             }
             HttpWebResponse response;
             try
@@ -125,8 +314,18 @@ namespace ElriFen.Tests
                 response = (HttpWebResponse)ex.Response;
             }
             using (response)
-            using (var reader = new StreamReader(response.GetResponseStream()))
-                return new Reply { Status = response.StatusCode, Body = reader.ReadToEnd(), Location = response.Headers["Location"] };
+            using (var bytes = new MemoryStream())
+            {
+                response.GetResponseStream().CopyTo(bytes);
+                return new Reply
+                {
+                    Status = response.StatusCode,
+                    Bytes = bytes.ToArray(),
+                    Body = Encoding.UTF8.GetString(bytes.ToArray()),
+                    Location = response.Headers["Location"],
+                    Disposition = response.Headers["Content-Disposition"] ?? "",
+                };
+            }
         }
 
         private static void Execute(string sql)
