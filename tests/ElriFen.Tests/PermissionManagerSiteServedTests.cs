@@ -142,6 +142,10 @@ namespace ElriFen.Tests
                 var names = Enumerable.Range(4, 3).Select(row => sheet.Cells[row, 1].Text).ToArray();
                 Assert.Equal(new[] { @"administrator(ELRIFEN\administrator)", @"alice(ELRIFEN\alice)", @"bob(ELRIFEN\bob)" }, names.OrderBy(n => n).ToArray());
             }
+            // The search results' workbook: its header rows (the rows come from SharePoint's content database, not here).
+            var search = Send(site.Host.Url + "Export/UserAndGroup.ExportSearchUser.aspx", Form("paramJson", "{\"SiteId\":\"" + SiteId + "\"}"), site.Cookies);
+            using (var package = new ExcelPackage(new MemoryStream(search.Bytes)))
+                Assert.Equal("Account Name", package.Workbook.Worksheets.Single().Cells[3, 2].Text);
             // Without a session the export manager's AuthenticationInterceptor refuses.
             var refused = Send(site.Host.Url + "Export/UserAndGroup.ManagerExportExcel.aspx", node, new CookieContainer());
             Assert.Equal(HttpStatusCode.InternalServerError, refused.Status);
