@@ -208,6 +208,14 @@ namespace ElriFen.Tests
                 var imported = Send(site.Host.Url + "Services/CVPManager.asmx/ImportColumnPermission", "{" + list + ",\"fileName\":\"" + serverFile + "\"}", site.Cookies);
                 Assert.Equal("{\"d\":true}", imported.Body);
                 Assert.Contains("ID=" + partId + "\">Owner hidden</a>", Send(mainForm, null, site.Cookies).Body);
+
+                // The same file through the import page's own form.
+                Send(site.Host.Url + "Services/CVPManager.asmx/DeleteColumnPermissionConfPart", "{" + list + ",\"partId\":\"" + partId + "\"}", site.Cookies);
+                string importPage = "CVP/Import/ImportPermission.aspx?Site=" + SiteId + "&Web=" + WebId + "&List=" + ListId + "&Type=Column";
+                string form = Send(site.Host.Url + importPage, null, site.Cookies).Body;
+                string reply = Upload(importPage, "tasks.xml", export.Bytes, Name(form, "ConfigFileUpload"), "__VIEWSTATE", Field(form, "__VIEWSTATE"), Name(form, "OKButton"), "OK");
+                Assert.Contains("window.contextSetting = { success: true, upload: true };", reply);
+                Assert.Contains("ID=" + partId + "\">Owner hidden</a>", Send(mainForm, null, site.Cookies).Body);
             }
             finally
             {
@@ -258,16 +266,22 @@ namespace ElriFen.Tests
             return Regex.Match(html, "name=\"([^\"]*" + id + ")\"").Groups[1].Value;
         }
 
-        private string Upload(string path, string fileName, byte[] content)
+        /// <summary>A multipart POST of a file (field fileField) and the other fields given by name and value, as a browser's upload.</summary>
+        private string Upload(string path, string fileName, byte[] content, string fileField = "file", params string[] fields)
         {
             string boundary = "----pm" + Guid.NewGuid().ToString("N");
+            var head = new StringBuilder();
+            if (fields.Length == 0)
+                fields = new[] { "name", fileName };
+            for (int i = 0; i < fields.Length; i += 2)
+                head.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + fields[i] + "\"\r\n\r\n" + fields[i + 1] + "\r\n");
+            head.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + fileField + "\"; filename=\"" + fileName + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
             var body = new MemoryStream();
-            byte[] head = Encoding.UTF8.GetBytes("--" + boundary + "\r\nContent-Disposition: form-data; name=\"name\"\r\n\r\n" + fileName + "\r\n--" + boundary +
-                "\r\nContent-Disposition: form-data; name=\"file\"; filename=\"" + fileName + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
-            byte[] tail = Encoding.UTF8.GetBytes("\r\n--" + boundary + "--\r\n");
-            body.Write(head, 0, head.Length);
+            byte[] bytes = Encoding.UTF8.GetBytes(head.ToString());
+            body.Write(bytes, 0, bytes.Length);
             body.Write(content, 0, content.Length);
-            body.Write(tail, 0, tail.Length);
+            bytes = Encoding.UTF8.GetBytes("\r\n--" + boundary + "--\r\n");
+            body.Write(bytes, 0, bytes.Length);
             return Send(site.Host.Url + path, body.ToArray(), "multipart/form-data; boundary=" + boundary, site.Cookies).Body;
         }
 
