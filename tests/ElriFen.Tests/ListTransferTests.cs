@@ -453,22 +453,6 @@ namespace ElriFen.Tests
         }
 
         [Fact]
-        public void WithTheLogOnATransferIsTracedToTheFarmLog()
-        {
-            using (var site = new SPSite("http://lt.test/"))
-            using (SPWeb spWeb = site.OpenWeb())
-            {
-                ListTransferSettingsManager.Current.Save(new ListTransferSettings { EnableLog = true }, spWeb.ID, site.ID);
-            }
-            web.Domain.Open(farmPath, HiveFolder());
-
-            Paste(tasksId, "Move", "2|4", archiveId);
-
-            string[] lines = Directory.GetFiles(logFolder, "*.log").SelectMany(File.ReadAllLines).ToArray();
-            Assert.Contains(lines, l => l.Contains("moved 2 item(s) from 'http://lt.test/Lists/Tasks' to '/Lists/Archive'."));
-        }
-
-        [Fact]
         public void WithoutTheLogNothingIsTraced()
         {
             Paste(tasksId, "Copy", "2", archiveId);
@@ -612,15 +596,27 @@ namespace ElriFen.Tests
         }
 
         [Fact]
-        public void SettingsOfTheWebDecideWhetherAPasteKeepsAttachmentsAndPermissions()
+        public void SettingsPageSavesTheWebsDefaultsAndAPasteKeepsToThem()
         {
-            using (var site = new SPSite("http://lt.test/"))
-            using (SPWeb web = site.OpenWeb())
+            string settingsPage = "http://lt.test/_layouts/15/ElriFen.ListTransfer/Settings.aspx";
+            ResponseData page = Send("GET", settingsPage, string.Empty, null, null);
+            string html = Encoding.UTF8.GetString(page.Body);
+            Assert.True(page.Status == 200, html);
+            Assert.Contains("Default Options for Copy", html);
+            Dictionary<string, string> inputs = Inputs(html);
+
+            var form = new Dictionary<string, string>
             {
-                var settings = new ListTransferSettings { SyncAttachmentsCopy = false, SyncPermissionCopy = false };
-                ListTransferSettingsManager.Current.Save(settings, web.ID, site.ID);
-            }
-            this.web.Domain.Open(farmPath, HiveFolder());
+                { "__VIEWSTATE", inputs["__VIEWSTATE"] },
+                { NameOf(inputs, "CopyVersionHistoryCheckBox"), "on" },
+                { NameOf(inputs, "EnableLogCheckBox"), "on" },
+                { NameOf(inputs, "OkButton"), inputs[NameOf(inputs, "OkButton")] },
+            };
+            if (inputs.ContainsKey("__VIEWSTATEGENERATOR"))
+                form["__VIEWSTATEGENERATOR"] = inputs["__VIEWSTATEGENERATOR"];
+            ResponseData saved = Send("POST", settingsPage, string.Empty, null, string.Join("&", form.Select(f => HttpUtility.UrlEncode(f.Key) + "=" + HttpUtility.UrlEncode(f.Value))));
+            Assert.True(saved.Status == 302, Encoding.UTF8.GetString(saved.Body));
+            Assert.Equal("http://lt.test/_layouts/settings.aspx", Header(saved, "Location"));
 
             Paste(tasksId, "Copy", "1", archiveId);
 
@@ -632,6 +628,8 @@ namespace ElriFen.Tests
                 Assert.Equal(0, alpha.Attachments.Count);
                 Assert.False(alpha.HasUniqueRoleAssignments);
             }
+            string[] lines = Directory.GetFiles(logFolder, "*.log").SelectMany(File.ReadAllLines).ToArray();
+            Assert.Contains(lines, l => l.Contains("copied 1 item(s) from 'http://lt.test/Lists/Tasks' to '/Lists/Archive'."));
         }
 
         /// <summary>The host's web application (ApplicationHost) on a copy of sites/sharepoint, made once for these
