@@ -33,6 +33,7 @@ namespace ElriFen.Tests
         private readonly Guid archiveId = Guid.NewGuid();
         private readonly Guid docsId = Guid.NewGuid();
         private readonly Guid oldDocsId = Guid.NewGuid();
+        private readonly Guid boardId = Guid.NewGuid();
 
         private readonly Web web;
 
@@ -51,6 +52,7 @@ namespace ElriFen.Tests
             File.WriteAllText(farmPath, @"<Farm Id='" + Guid.NewGuid() + @"' DefaultUser='CONTOSO\admin' LogLocation='" + logFolder + @"'>
   <WebApplication Id='" + Guid.NewGuid() + @"' Name='SharePoint' Url='http://lt.test/'>
     <Site Id='" + Guid.NewGuid() + @"' Url='/'>
+      <Features><Feature Id='6928b71f-528d-4e78-b922-00d1eba8da29' Version='1.3.508.0' TimeActivated='2024-01-01T00:00:00Z'/></Features>
       <Users>
         <User ID='1' LoginName='CONTOSO\admin' Name='Admin' IsSiteAdmin='TRUE'/>
         <User ID='7' LoginName='CONTOSO\ann' Name='Ann'/>
@@ -66,7 +68,7 @@ namespace ElriFen.Tests
                 + Field(SPBuiltInFieldId.DocIcon, "DocIcon", "Computed", "Type") + Field(new Guid("105f76ce-724a-4bba-aece-f81f2fce58f5"), "ServerUrl", "Computed", "URL Path") + @"
           </Fields>
           <Views>
-            <View ID='" + tasksViewId.ToString("B") + @"' DisplayName='All Items' Url='Lists/Tasks/AllItems.aspx' DefaultView='TRUE' Type='HTML'>
+            <View ID='" + tasksViewId.ToString("B") + @"' DisplayName='All Items' Url='AllItems.aspx' DefaultView='TRUE' Type='HTML'>
               <ViewFields><FieldRef Name='Title'/><FieldRef Name='Amount'/></ViewFields><Query></Query><RowLimit Paged='TRUE'>3</RowLimit>
             </View>
           </Views>
@@ -105,6 +107,7 @@ namespace ElriFen.Tests
           <Fields>
             <Field ID='" + title + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>" + contentType + library + @"
           </Fields>
+          <Views><View ID='" + Guid.NewGuid().ToString("B") + @"' DisplayName='All Documents' Url='Forms/AllItems.aspx' DefaultView='TRUE' Type='HTML'><ViewFields><FieldRef Name='Title'/></ViewFields><Query></Query></View></Views>
           <Items>
             <Item ID='1' UniqueId='" + Guid.NewGuid() + @"' FSObjType='0' Name='plan.txt'>
               <Value Name='Title'>Plan</Value><Value Name='_UIVersionString'>3.0</Value>
@@ -122,6 +125,11 @@ namespace ElriFen.Tests
           <Fields>
             <Field ID='" + title + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>" + contentType + library + @"
           </Fields>
+          <Items/>
+        </List>
+        <List Id='" + boardId + @"' Title='Board' Url='Lists/Board' BaseTemplate='108' BaseType='0' NextId='1'>
+          <Fields><Field ID='" + title + @"' Name='Title' StaticName='Title' DisplayName='Subject' Type='Text'/></Fields>
+          <Views><View ID='" + Guid.NewGuid().ToString("B") + @"' DisplayName='All Items' Url='AllItems.aspx' DefaultView='TRUE' Type='HTML'><ViewFields><FieldRef Name='Title'/></ViewFields><Query></Query></View></Views>
           <Items/>
         </List>
       </Web>
@@ -530,33 +538,38 @@ namespace ElriFen.Tests
             Assert.Contains("ids=1|3&op=copy", HttpUtility.UrlDecode(location));
         }
 
-        /// <summary>A list page as SharePoint's master page makes it: the page's ribbon, and List Transfer's ActionControl in
-        /// the page head (the AdditionalPageHead delegate control).</summary>
-        private string ListPage(Guid list)
+        /// <summary>A list's view page as the host serves it: SharePoint's master page with the ribbon and the
+        /// AdditionalPageHead delegate controls of the active features, List Transfer's ActionControl among them.</summary>
+        private string ListPage(string url)
         {
-            string folder = Path.Combine(web.Root, "Lists", "Tasks");
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "AllItems.aspx"), @"<%@ Page Language=""C#"" %>
-<%@ Register TagPrefix=""SharePoint"" Namespace=""Microsoft.SharePoint.WebControls"" Assembly=""Microsoft.SharePoint"" %>
-<%@ Register TagPrefix=""ListTransfer"" Namespace=""ElriFen.ListTransfer.WebControls"" Assembly=""ElriFen"" %>
-<html><head runat=""server""><ListTransfer:ActionControl ID=""ListTransferActions"" runat=""server"" /></head>
-<body><form runat=""server""><SharePoint:SPRibbon ID=""Ribbon"" runat=""server"" /></form></body></html>");
-            ResponseData page = Send("GET", "http://lt.test/Lists/Tasks/AllItems.aspx", "List=" + list, null, null);
+            string[] parts = url.Split('?');
+            ResponseData page = Send("GET", "http://lt.test/" + parts[0], parts.Length > 1 ? parts[1] : string.Empty, null, null);
             string html = Encoding.UTF8.GetString(page.Body);
             Assert.True(page.Status == 200, html);
             return html;
         }
 
         [Fact]
-        public void RibbonOffersCopyMoveAndDuplicateAndTellsItsScriptTheLicenceHoldsInTheTrial()
+        public void ListPagesCarryTheTransferRibbonOnSupportedListsAndLibrariesAndTellItsScriptTheLicenceHolds()
         {
-            string html = ListPage(tasksId);
+            string tasks = ListPage("Lists/Tasks/AllItems.aspx");
+            Assert.Contains("Ribbon.Items.SPBListTransfer.CopyCommand", tasks);
+            Assert.Contains("Ribbon.Items.SPBListTransfer.MoveCommand", tasks);
+            Assert.Contains("Ribbon.Items.SPBListTransfer.DuplicateCommand", tasks);
+            Assert.DoesNotContain("SPBListTransfer.Paste", tasks);
+            Assert.Contains("ElriFen.ListTransfer/actions.js", tasks);
+            Assert.Contains("\"licenseValid\":\"True\"", tasks);
 
-            Assert.Contains("Ribbon.Items.SPBListTransfer.CopyCommand", html);
-            Assert.Contains("Ribbon.Items.SPBListTransfer.MoveCommand", html);
-            Assert.Contains("Ribbon.Items.SPBListTransfer.DuplicateCommand", html);
-            Assert.Contains("ElriFen.ListTransfer/actions.js", html);
-            Assert.Contains("\"licenseValid\":\"True\"", html);
+            // (List named in the query: the stand-in's context takes a library found by the page's URL for a plain list.)
+            string docs = ListPage("Docs/Forms/AllItems.aspx?List=" + docsId);
+            Assert.Contains("Ribbon.Documents.SPBListTransfer.CopyToClipboard", docs);
+            Assert.Contains("Ribbon.Documents.SPBListTransfer.CutToClipboard", docs);
+            Assert.Contains("Ribbon.Documents.SPBListTransfer.Paste", docs);
+
+            // A discussion board is no list that List Transfer supports.
+            string board = ListPage("Lists/Board/AllItems.aspx");
+            Assert.DoesNotContain("SPBListTransfer", board);
+            Assert.DoesNotContain("ElriFen.ListTransfer/actions.js", board);
 
             ResponseData script = Send("GET", "http://lt.test/_layouts/15/ElriFen.ListTransfer/actions.js", string.Empty, null, null);
             Assert.Equal(200, script.Status);
@@ -567,13 +580,13 @@ namespace ElriFen.Tests
         public void AfterTheTrialTheRibbonsScriptIsToldTheLicenceNoLongerHolds()
         {
             Guid featureId = new Guid("6928B71F-528D-4e78-B922-00D1EBA8DA29");
-            ListPage(tasksId);
+            ListPage("Lists/Tasks/AllItems.aspx");
             ElriFen.License.FeatureLicenseCollection farmData = ElriFen.License.FeatureLicenseManager.GetLicenseCollectionFromFarm(featureId);
             farmData.ProductInstallationDate = DateTime.Today.AddDays(-31);
             farmData.SaveToFarm();
             web.Domain.Open(farmPath, HiveFolder());
 
-            string html = ListPage(tasksId);
+            string html = ListPage("Lists/Tasks/AllItems.aspx");
 
             Assert.Contains("\"licenseValid\":\"False\"", html);
             Assert.Contains("Ribbon.Items.SPBListTransfer.CopyCommand", html);
@@ -598,6 +611,8 @@ namespace ElriFen.Tests
         [Fact]
         public void SettingsPageSavesTheWebsDefaultsAndAPasteKeepsToThem()
         {
+            string siteSettings = Encoding.UTF8.GetString(Send("GET", "http://lt.test/_layouts/settings.aspx", string.Empty, null, null).Body);
+            Assert.Contains("href=\"/_layouts/15/ElriFen.ListTransfer/Settings.aspx\"", siteSettings);
             string settingsPage = "http://lt.test/_layouts/15/ElriFen.ListTransfer/Settings.aspx";
             ResponseData page = Send("GET", settingsPage, string.Empty, null, null);
             string html = Encoding.UTF8.GetString(page.Body);
