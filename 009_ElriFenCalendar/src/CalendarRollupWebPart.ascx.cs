@@ -595,7 +595,8 @@ namespace ElriFen.Calendar
                         using (XImage xImage = XImage.FromStream(png))
                         {
 
-                            gfx.DrawImage(xImage, 7, 10);
+                            // Drawn at 96 pixels an inch, as the page is sized; PDFsharp 6 takes a PNG without a resolution as 72.
+                            gfx.DrawImage(xImage, 7, 10, XUnit.FromPresentation(scrollWidth).Point, XUnit.FromPresentation(scrollHeight).Point);
                            
                             document.Save(stream, false);
                             ViewPdf(stream);

@@ -25,7 +25,7 @@ namespace ElriFen.Tests
     public class CalendarRollupTests : IDisposable
     {
         private const string SiteUrl = "http://127.0.0.1:8080";
-        private static readonly Guid WebId = new Guid("ca1e0da0-0000-4000-8000-000000000001");
+        internal static readonly Guid WebId = new Guid("ca1e0da0-0000-4000-8000-000000000001");
         private readonly string folder = Path.Combine(Path.GetTempPath(), "calendar-" + Guid.NewGuid().ToString("N"));
         private readonly string previousEwsStore = Environment.GetEnvironmentVariable("EWS_STORE");
 
@@ -33,6 +33,22 @@ namespace ElriFen.Tests
         {
             Directory.CreateDirectory(folder);
             string farmFile = Path.Combine(folder, "farm.xml");
+            File.WriteAllText(farmFile, Farm(SiteUrl, folder, string.Empty));
+            SPFarm.Open(farmFile);
+            Environment.SetEnvironmentVariable("EWS_STORE", Path.Combine(folder, "ews"));
+            AppDomain.CurrentDomain.SetData(".appPath", Path.GetTempPath());
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            HttpContext.Current = new HttpContext(
+                new HttpRequest("default.aspx", SiteUrl + "/default.aspx", string.Empty),
+                new HttpResponse(new StringWriter()));
+        }
+
+        /// <summary>
+        /// The farm: a web with two calendar lists, Team (a meeting and a weekly series in February 2027) and Holidays
+        /// (a holiday in February, an offsite in March); pages: more of the web's content (web part pages).
+        /// </summary>
+        internal static string Farm(string siteUrl, string logFolder, string pages)
+        {
             const string eventFields =
                 "<Fields>" +
                 "<Field ID=\"{fa564e0f-0c70-4ab9-b863-0177e6ddd247}\" Name=\"Title\" StaticName=\"Title\" DisplayName=\"Title\" Type=\"Text\" Required=\"TRUE\" />" +
@@ -48,10 +64,10 @@ namespace ElriFen.Tests
                 "<Field ID=\"{ca1e0da0-0000-4000-8000-0000000000f4}\" Name=\"Category\" StaticName=\"Category\" DisplayName=\"Category\" Type=\"Choice\">" +
                 "<CHOICES><CHOICE>Meeting</CHOICE><CHOICE>Holiday</CHOICE></CHOICES></Field>" +
                 "</Fields>";
-            File.WriteAllText(farmFile,
-                "<Farm Id=\"" + Guid.NewGuid() + "\" LogLocation=\"" + folder + "\" DefaultUser=\"ELRIFEN\\administrator\" Administrators=\"ELRIFEN\\administrator\">" +
+            return
+                "<Farm Id=\"" + Guid.NewGuid() + "\" LogLocation=\"" + logFolder + "\" DefaultUser=\"ELRIFEN\\administrator\" Administrators=\"ELRIFEN\\administrator\">" +
                 "<FeatureDefinitions><FeatureDefinition Id=\"d7d957b2-65b4-4d49-ba04-9f081a0f6d7f\" Name=\"ElriFen.Calendar\" Title=\"Calendar Rollup\" Scope=\"Site\" Version=\"3.3.7.712\" /></FeatureDefinitions>" +
-                "<WebApplication Id=\"" + Guid.NewGuid() + "\" Name=\"SharePoint - 8080\" Url=\"" + SiteUrl + "/\">" +
+                "<WebApplication Id=\"" + Guid.NewGuid() + "\" Name=\"SharePoint - 8080\" Url=\"" + siteUrl.TrimEnd('/') + "/\">" +
                 "<Site Id=\"" + Guid.NewGuid() + "\" Url=\"/\" Owner=\"ELRIFEN\\administrator\">" +
                 "<Web Id=\"" + WebId + "\" Url=\"/\" Title=\"Home\" Locale=\"1033\" Language=\"1033\" TimeZone=\"93\" TimeZoneId=\"UTC\" CalendarType=\"1\" Time24=\"TRUE\">" +
                 "<List Id=\"" + Guid.NewGuid() + "\" Title=\"Team Calendar\" Url=\"Lists/Team\" BaseTemplate=\"106\" BaseType=\"0\" NextId=\"3\">" + eventFields +
@@ -65,17 +81,10 @@ namespace ElriFen.Tests
                 "<Items>" +
                 Event(1, "Company holiday", "2027-02-15T00:00:00Z", "2027-02-15T23:59:00Z", "Holiday", true, null) +
                 Event(2, "March offsite", "2027-03-20T09:00:00Z", "2027-03-20T17:00:00Z", "Meeting", false, null) +
-                "</Items></List>" +
+                "</Items></List>" + pages +
                 "</Web>" +
                 "<Users><User ID=\"1\" LoginName=\"ELRIFEN\\administrator\" Name=\"administrator\" IsSiteAdmin=\"TRUE\" /></Users>" +
-                "</Site></WebApplication></Farm>");
-            SPFarm.Open(farmFile);
-            Environment.SetEnvironmentVariable("EWS_STORE", Path.Combine(folder, "ews"));
-            AppDomain.CurrentDomain.SetData(".appPath", Path.GetTempPath());
-            AppDomain.CurrentDomain.SetData(".appVPath", "/");
-            HttpContext.Current = new HttpContext(
-                new HttpRequest("default.aspx", SiteUrl + "/default.aspx", string.Empty),
-                new HttpResponse(new StringWriter()));
+                "</Site></WebApplication></Farm>";
         }
 
         public void Dispose()
@@ -102,7 +111,7 @@ namespace ElriFen.Tests
                 "</Item>";
         }
 
-        private static SPListAccessorProfile ListSource(string title, string listUrl)
+        internal static SPListAccessorProfile ListSource(string title, string listUrl, string siteUrl = SiteUrl)
         {
             return new SPListAccessorProfile
             {
@@ -111,7 +120,7 @@ namespace ElriFen.Tests
                 Enabled = true,
                 AccessorType = CalendarAccessorType.SPList,
                 WebId = WebId,
-                WebUrl = SiteUrl,
+                WebUrl = siteUrl.TrimEnd('/'),
                 WebRelativeUrl = "/",
                 ListUrl = "/" + listUrl,
                 ListName = title,

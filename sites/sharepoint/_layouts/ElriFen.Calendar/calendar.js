@@ -1,0 +1,57 @@
+/* Calendar Rollup (009): the calendar view's client side as far as the print and PDF pages need it. The server draws
+   the grid (cells carry their day as date="yyyy-MM-dd") and sends the events in the hidden data panel
+   (class defaultEvents, attribute data: the item list in an extra pair of braces); this lays each event into the
+   days it spans, with the class c<source id> that the source's colour rule styles. */
+var SPB = window.SPB || {};
+window.SPB = SPB;
+SPB.calendarViews = SPB.calendarViews || {};
+
+function SPB_RegisterCalendarView(id, context) {
+    SPB.calendarViews[id] = context;
+}
+
+SPB.ParseCalendarDay = function (text) {
+    // The items' dates are written in the invariant culture: MM/dd/yyyy HH:mm:ss.
+    var m = /^(\d+)\/(\d+)\/(\d+)/.exec(text || '');
+    return m ? new Date(Date.UTC(+m[3], +m[1] - 1, +m[2])) : null;
+};
+
+SPB.CalendarDayKey = function (day) {
+    function two(n) { return (n < 10 ? '0' : '') + n; }
+    return day.getUTCFullYear() + '-' + two(day.getUTCMonth() + 1) + '-' + two(day.getUTCDate());
+};
+
+SPB.RenderCalendarView = function (id) {
+    var root = document.getElementById(id);
+    if (!root) return;
+    var panel = root.querySelector('.defaultEvents');
+    var data = panel ? panel.getAttribute('data') : null;
+    if (!data || data.charAt(0) !== '{') return;
+    var items;
+    try {
+        items = JSON.parse(data.substring(1, data.length - 1));
+    } catch (e) {
+        return;
+    }
+    // The month view has a row of item cells (div[date]); the week and day views put the events under the day heads.
+    var cells = root.querySelectorAll('div[date]');
+    if (cells.length === 0) cells = root.querySelectorAll('td[evtid=day][date]');
+    var byDay = {};
+    for (var c = 0; c < cells.length; c++) byDay[cells[c].getAttribute('date')] = cells[c];
+    for (var i = 0; i < items.length; i++) {
+        var item = items[i];
+        var start = SPB.ParseCalendarDay(item.StartDate), end = SPB.ParseCalendarDay(item.EndDate) || start;
+        if (!start) continue;
+        for (var day = start; day <= end; day = new Date(day.getTime() + 86400000)) {
+            var cell = byDay[SPB.CalendarDayKey(day)];
+            if (!cell) continue;
+            var box = document.createElement('div');
+            box.className = 'ms-acal-item etb c' + item.CalendarAccessorId;
+            var text = document.createElement('div');
+            text.className = 'ms-acal-mdiv';
+            text.appendChild(document.createTextNode((item.IsAllDayEvent ? '' : (item.StartTime ? item.StartTime + ' ' : '')) + item.Title));
+            box.appendChild(text);
+            cell.appendChild(box);
+        }
+    }
+};

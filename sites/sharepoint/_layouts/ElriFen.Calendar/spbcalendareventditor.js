@@ -1,0 +1,1 @@
+/* Calendar Rollup (009): spbcalendareventditor.js, one of the web part's client scripts; its code is not in the first commit. The PDF export reads it by name. */

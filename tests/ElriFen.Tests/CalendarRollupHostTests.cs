@@ -1,0 +1,126 @@
+// Calendar Rollup (009) through the host: the PDF export of a web part's month, drawn by Chromium and opened back
+// with PDFsharp.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Security;
+using ElriFen.Calendar.Model;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.Advanced;
+using PdfSharp.Pdf.IO;
+using Xunit;
+
+namespace ElriFen.Tests
+{
+    public class CalendarRollupHostTests : IDisposable
+    {
+        const string WebPartId = "g_rollup1";
+        readonly string logs = Path.Combine(Path.GetTempPath(), "calendar-host-" + Guid.NewGuid().ToString("N"));
+        SPListAccessorProfile team;
+        SPListAccessorProfile holidays;
+        readonly RunningHost host;
+
+        public CalendarRollupHostTests()
+        {
+            Directory.CreateDirectory(logs);
+            host = new RunningHost(Farm);
+        }
+
+        public void Dispose()
+        {
+            host.Dispose();
+            Directory.Delete(logs, true);
+        }
+
+        // The web part on the web's page Rollup.aspx, its profile the two calendar lists, each in a colour of its own;
+        // the web's themed style folder (the stand-in's ThemedCssFolderUrl), with no styles in it.
+        string Farm(string url)
+        {
+            team = CalendarRollupTests.ListSource("Team", "Lists/Team", url);
+            team.Color = "#c00000";
+            holidays = CalendarRollupTests.ListSource("Holidays", "Lists/Holidays", url);
+            holidays.Color = "#00a000";
+            foreach (SPListAccessorProfile source in new[] { team, holidays })
+            {
+                source.ByDefaultColor = false;
+                source.TextColor = "#ffffff";
+                source.BorderColor = source.Color;
+            }
+            var profile = new CalendarProfile { AccessorProfiles = new List<CalendarAccessorProfileBase> { team, holidays } };
+            string page = "<File Name=\"Rollup.aspx\" UniqueId=\"" + Guid.NewGuid() + "\">" +
+                "<WebPart ID=\"" + WebPartId + "\" Type=\"ElriFen.Calendar.CalendarWebPart, ElriFen\">" +
+                "<Property Name=\"Title\">Team rollup</Property>" +
+                "<Property Name=\"ProfileInfo\">" + SecurityElement.Escape(ElriFen.Common.Xml.XmlSerializerT<CalendarProfile>.Serialize(profile)) + "</Property>" +
+                "</WebPart></File><Folder Name=\"_themes\" />";
+            return CalendarRollupTests.Farm(url, logs, page);
+        }
+
+        byte[] Export(string accessors)
+        {
+            var request = (HttpWebRequest)WebRequest.Create(host.Url + "_layouts/15/ElriFen.Calendar/ExportPdf.aspx?crollupId=" + WebPartId +
+                "&crollupUrl=/Rollup.aspx&viewType=Month&date=2027-02-12&webpartWidth=900&accessors=" + accessors);
+            request.Timeout = 120000;
+            HttpWebResponse response;
+            try
+            {
+                response = (HttpWebResponse)request.GetResponse();
+            }
+            catch (WebException ex) when (ex.Response != null)
+            {
+                using (var reader = new StreamReader(ex.Response.GetResponseStream()))
+                    throw new Xunit.Sdk.XunitException(ex.Message + "\n" + reader.ReadToEnd());
+            }
+            using (response)
+            using (var body = new MemoryStream())
+            {
+                Assert.Equal("application/pdf", response.ContentType);
+                response.GetResponseStream().CopyTo(body);
+                return body.ToArray();
+            }
+        }
+
+        // The page's picture: its width in pixels and whether a colour (r, g, b) is among its pixels.
+        static PdfDictionary Picture(PdfDocument document)
+        {
+            PdfDictionary objects = document.Pages[0].Elements.GetDictionary("/Resources").Elements.GetDictionary("/XObject");
+            return objects.Elements.Values.Select(v => (PdfDictionary)((PdfReference)v).Value)
+                .Single(x => x.Elements.GetName("/Subtype") == "/Image");
+        }
+
+        static bool HasColour(PdfDictionary picture, byte r, byte g, byte b)
+        {
+            Assert.Equal(8, picture.Elements.GetInteger("/BitsPerComponent"));
+            byte[] pixels = picture.Stream.UnfilteredValue;
+            for (int i = 0; i + 2 < pixels.Length; i += 3)
+                if (pixels[i] == r && pixels[i + 1] == g && pixels[i + 2] == b)
+                    return true;
+            return false;
+        }
+
+        [Fact]
+        public void TheMonthIsExportedAsAPdfWithTheEventsOfTheChosenSourcesInTheirColours()
+        {
+            using (PdfDocument both = PdfReader.Open(new MemoryStream(Export(team.ID + "," + holidays.ID)), PdfDocumentOpenMode.Import))
+            {
+                Assert.Equal(1, both.PageCount);
+                Assert.Equal("Team rollup", both.Info.Title);
+                Assert.Equal("Calendar Rollup", both.Info.Subject);
+                PdfDictionary picture = Picture(both);
+                // The picture is the 900-pixel calendar panel and a 10-pixel margin; the page is sized to it.
+                Assert.Equal(910, picture.Elements.GetInteger("/Width"));
+                Assert.Equal((910 + 25) * 0.75, both.Pages[0].Width.Point, 1);
+                Assert.True(HasColour(picture, 0xc0, 0x00, 0x00), "no event of Team");
+                Assert.True(HasColour(picture, 0x00, 0xa0, 0x00), "no event of Holidays");
+            }
+
+            using (PdfDocument teamOnly = PdfReader.Open(new MemoryStream(Export(team.ID.ToString())), PdfDocumentOpenMode.Import))
+            {
+                PdfDictionary picture = Picture(teamOnly);
+                Assert.True(HasColour(picture, 0xc0, 0x00, 0x00), "no event of Team");
+                Assert.False(HasColour(picture, 0x00, 0xa0, 0x00), "an event of Holidays, which was not chosen");
+            }
+        }
+    }
+}
