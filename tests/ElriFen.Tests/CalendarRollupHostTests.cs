@@ -6,6 +6,8 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Security;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using ElriFen.Calendar.Model;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.Advanced;
@@ -97,6 +99,41 @@ namespace ElriFen.Tests
                 if (pixels[i] == r && pixels[i + 1] == g && pixels[i + 2] == b)
                     return true;
             return false;
+        }
+
+        // The web part's profile as the farm file holds it now.
+        CalendarProfile StoredProfile()
+        {
+            XElement webPart = XDocument.Load(host.FarmPath).Descendants("WebPart").Single(w => (string)w.Attribute("ID") == WebPartId);
+            string info = webPart.Elements("Property").Single(p => (string)p.Attribute("Name") == "ProfileInfo").Value;
+            return ElriFen.Common.Xml.XmlSerializerT<CalendarProfile>.Deserialize(info);
+        }
+
+        [Fact]
+        public void TheSettingsPageListsTheSourcesAndDeletesOneFromItsMenu()
+        {
+            string path = "_layouts/15/ElriFen.Calendar/MainSettingPage.aspx?crollupId=" + WebPartId + "&crollupUrl=/Rollup.aspx";
+            string page = host.Get(path);
+            Assert.Contains("<span id=\"ctl00_PlaceHolderMain_WebPartNameLabel\">Team rollup</span>", page);
+            // A row per source: its menu (the active one offers to deactivate, not to activate), its type and status.
+            string teamRow = Regex.Match(page, "<td title=\"Team\">.*?</tr>", RegexOptions.Singleline).Value;
+            Assert.Contains("Deactivate", teamRow);
+            Assert.DoesNotContain(">Activate<", teamRow);
+            Assert.Contains("<span>Calendar type sp list</span>", teamRow);
+            Assert.Contains("status active", teamRow);
+            Assert.Contains("<td title=\"Holidays\">", page);
+
+            string delete = Regex.Match(teamRow, "__doPostBack\\(&#39;([^&]+)&#39;,&#39;(2,[^&]+)&#39;\\)").Value;
+            Assert.Contains("2," + team.ID, delete);
+            var fields = new Dictionary<string, string>();
+            foreach (Match hidden in Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+                fields[hidden.Groups[1].Value] = WebUtility.HtmlDecode(hidden.Groups[2].Value);
+            fields["__EVENTTARGET"] = "ctl00$PlaceHolderMain$CalendarAccessorSPGridView";
+            fields["__EVENTARGUMENT"] = "2," + team.ID;
+            host.Post(path, "application/x-www-form-urlencoded",
+                string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value))), request => request.AllowAutoRedirect = false);
+
+            Assert.Equal(new[] { "Holidays" }, StoredProfile().AccessorProfiles.Select(a => a.Title).ToArray());
         }
 
         [Fact]

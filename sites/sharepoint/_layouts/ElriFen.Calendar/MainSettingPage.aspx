@@ -10,11 +10,12 @@
   <asp:Label ID="WebPartDescriptionLabel" runat="server" />
   <asp:HyperLink ID="BasicSettingHyperLink" runat="server" />
   <asp:HyperLink ID="PermissionSettingHyperLink" runat="server" />
-  <SharePoint:MenuTemplate ID="ManageCalendarMenuTemplate" runat="server" />
-  <SharePoint:MenuItemTemplate ID="EditMenuItem" runat="server" />
-  <SharePoint:MenuItemTemplate ID="DeleteMenuItem" runat="server" />
-  <SharePoint:MenuItemTemplate ID="ActivateMenuItem" runat="server" />
-  <SharePoint:MenuItemTemplate ID="DeactivateMenuItem" runat="server" />
+  <SharePoint:MenuTemplate ID="ManageCalendarMenuTemplate" runat="server">
+    <SharePoint:MenuItemTemplate ID="EditMenuItem" Text="Edit" runat="server" />
+    <SharePoint:MenuItemTemplate ID="DeleteMenuItem" Text="Delete" runat="server" />
+    <SharePoint:MenuItemTemplate ID="ActivateMenuItem" Text="Activate" runat="server" />
+    <SharePoint:MenuItemTemplate ID="DeactivateMenuItem" Text="Deactivate" runat="server" />
+  </SharePoint:MenuTemplate>
   <SharePoint:SPGridView ID="CalendarAccessorSPGridView" runat="server" />
   <asp:Label ID="NoAccessorDescLabel" runat="server" />
   <asp:HyperLink ID="AddDataSourceHyperLink" runat="server" />
