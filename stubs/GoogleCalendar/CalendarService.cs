@@ -1,6 +1,7 @@
 // Stand-in for the Google Calendar API client's CalendarService and its resources (Google.Apis.CalendarV3): the
 // members part 009 (Calendar Rollup) calls. There is no Google server here: each request reads or writes the
-// calendars of the signed-in service account in the local store (CalendarStore).
+// calendars of the signed-in account in the local store (CalendarStore): the user the service account acts for, else
+// the service account itself.
 using System;
 using System.Collections.Generic;
 using Google.Apis.Auth.OAuth2;
@@ -16,7 +17,7 @@ namespace Google.Apis.CalendarV3
             var credential = initializer.HttpClientInitializer as ServiceAccountCredential;
             if (credential == null)
                 throw new ArgumentException("The calendar service needs a service account credential.", "initializer");
-            Store = new CalendarStore(credential.Id);
+            Store = new CalendarStore(string.IsNullOrEmpty(credential.User) ? credential.Id : credential.User);
             Events = new EventsResource(this);
             Calendars = new CalendarsResource(this);
             CalendarList = new CalendarListResource(this);

@@ -18,9 +18,10 @@ using Recurrence = Microsoft.Exchange.WebServices.Data.Recurrence;
 namespace ElriFen.Tests
 {
     /// <summary>
-    /// 009 Calendar Rollup on a farm from a farm file: two calendar lists (one with a weekly series) and an Exchange
-    /// mailbox rolled up by the web part's event manager into a month and an agenda week, a filter, an event saved
-    /// through the Exchange edit page's code path, and the licence refusal after the trial.
+    /// 009 Calendar Rollup on a farm from a farm file: two calendar lists (one with a weekly series), an Exchange
+    /// mailbox, a Google calendar and an external list (BCS) rolled up by the web part's event manager into a month and
+    /// an agenda week, a filter, an event saved through the Exchange edit page's code path, and the licence refusal
+    /// after the trial.
     /// </summary>
     public class CalendarRollupTests : IDisposable
     {
@@ -33,7 +34,20 @@ namespace ElriFen.Tests
         {
             Directory.CreateDirectory(folder);
             string farmFile = Path.Combine(folder, "farm.xml");
-            File.WriteAllText(farmFile, Farm(SiteUrl, folder, string.Empty));
+            File.WriteAllText(farmFile, Farm(SiteUrl, folder, string.Empty,
+                // The Business Data Connectivity service with one external content type, the fleet's bookings, whose rows
+                // are in bookings.xml beside the farm file.
+                "<Services><Service Id=\"" + Guid.NewGuid() + "\" Name=\"\" TypeName=\"Microsoft.SharePoint.BusinessData.SharedService.BdcService, Microsoft.SharePoint\" /></Services>" +
+                "<BusinessData><LobSystem Name=\"Fleet\"><LobSystemInstance Name=\"FleetStore\" Store=\"bookings.xml\" />" +
+                "<Entity Id=\"1\" Namespace=\"http://contoso/fleet\" Name=\"Booking\">" +
+                "<Method Name=\"ReadList\" Type=\"IdEnumerator\" /><Method Name=\"ReadItem\" Type=\"SpecificFinder\" />" +
+                "<Field Name=\"BookingId\" TypeName=\"System.Int32\" Identifier=\"true\" /><Field Name=\"Vehicle\" TypeName=\"System.String\" />" +
+                "<Field Name=\"From\" TypeName=\"System.DateTime\" /><Field Name=\"To\" TypeName=\"System.DateTime\" />" +
+                "</Entity></LobSystem></BusinessData>"));
+            File.WriteAllText(Path.Combine(folder, "bookings.xml"), "<Rows>" +
+                Booking(1, "Van 7", "2027-02-09T08:00:00Z", "2027-02-09T10:00:00Z") +
+                Booking(2, "Truck 2", "2027-02-22T13:00:00Z", "2027-02-23T12:00:00Z") +
+                Booking(3, "Van 7", "2027-04-05T08:00:00Z", "2027-04-05T09:00:00Z") + "</Rows>");
             SPFarm.Open(farmFile);
             Environment.SetEnvironmentVariable("EWS_STORE", Path.Combine(folder, "ews"));
             AppDomain.CurrentDomain.SetData(".appPath", Path.GetTempPath());
@@ -47,7 +61,7 @@ namespace ElriFen.Tests
         /// The farm: a web with two calendar lists, Team (a meeting and a weekly series in February 2027) and Holidays
         /// (a holiday in February, an offsite in March); pages: more of the web's content (web part pages).
         /// </summary>
-        internal static string Farm(string siteUrl, string logFolder, string pages)
+        internal static string Farm(string siteUrl, string logFolder, string pages, string farmContent = "")
         {
             const string eventFields =
                 "<Fields>" +
@@ -67,6 +81,7 @@ namespace ElriFen.Tests
             return
                 "<Farm Id=\"" + Guid.NewGuid() + "\" LogLocation=\"" + logFolder + "\" DefaultUser=\"ELRIFEN\\administrator\" Administrators=\"ELRIFEN\\administrator\">" +
                 "<FeatureDefinitions><FeatureDefinition Id=\"d7d957b2-65b4-4d49-ba04-9f081a0f6d7f\" Name=\"ElriFen.Calendar\" Title=\"Calendar Rollup\" Scope=\"Site\" Version=\"3.3.7.712\" /></FeatureDefinitions>" +
+                farmContent +
                 "<WebApplication Id=\"" + Guid.NewGuid() + "\" Name=\"SharePoint - 8080\" Url=\"" + siteUrl.TrimEnd('/') + "/\">" +
                 "<Site Id=\"" + Guid.NewGuid() + "\" Url=\"/\" Owner=\"ELRIFEN\\administrator\">" +
                 "<Web Id=\"" + WebId + "\" Url=\"/\" Title=\"Home\" Locale=\"1033\" Language=\"1033\" TimeZone=\"93\" TimeZoneId=\"UTC\" CalendarType=\"1\" Time24=\"TRUE\">" +
@@ -249,6 +264,90 @@ namespace ElriFen.Tests
             Assert.Equal("Daily sync", appointment.Appointment.Subject);
             Assert.False(string.IsNullOrEmpty(appointment.MasterAppointmentId));
             Assert.False(string.IsNullOrEmpty(appointment.RecurrenceInfo));
+        }
+
+        private static string Booking(int id, string vehicle, string from, string to)
+        {
+            return "<Row Entity=\"Booking\"><Field Name=\"BookingId\">" + id + "</Field><Field Name=\"Vehicle\">" + vehicle + "</Field>" +
+                "<Field Name=\"From\">" + from + "</Field><Field Name=\"To\">" + to + "</Field></Row>";
+        }
+
+        [Fact]
+        public void AnExternalListsBookingsAreReadThroughTheBusinessDataCatalogBesideTheLists()
+        {
+            var bookings = new ECTAccessorProfile
+            {
+                ID = Guid.NewGuid(),
+                Title = "Fleet bookings",
+                Enabled = true,
+                AccessorType = CalendarAccessorType.ExternalContentType,
+                ExternalContentTypeNamespace = "http://contoso/fleet",
+                ExternalContentTypeName = "Booking",
+                ExternalContentTypeIdentifier = "BookingId",
+                TitleColumnName = "Vehicle",
+                StartDateColumnName = "From",
+                EndDateColumnName = "To",
+                ViewFields = new List<string> { "Vehicle", "From", "To" },
+                StyleRules = new List<CalendarItemStyleRule>()
+            };
+            var manager = new EventManager(new List<CalendarAccessorProfileBase> { bookings, ListSource("Holidays", "Lists/Holidays") });
+            List<ICalendarItem> month = Rollup(manager, new DateTime(2027, 2, 12), CalendarViewType.Month);
+
+            Assert.Equal(new[] { "Company holiday 02-15", "Truck 2 02-22", "Van 7 02-09" }, Titles(month));
+            ICalendarItem truck = month.Single(i => i.Title == "Truck 2");
+            Assert.Equal("2", truck.ID);
+            Assert.Equal(bookings.ID.ToString(), truck.CalendarAccessorId);
+            Assert.Equal(3, truck.CalendarType);
+            Assert.Equal(new DateTime(2027, 2, 23, 12, 0, 0), DateTime.Parse(truck.EndDate, System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        [Fact]
+        public void AGoogleCalendarIsReadThroughItsReplacementWithTheServiceAccountsKey()
+        {
+            Environment.SetEnvironmentVariable("GOOGLE_CALENDAR_STORE", Path.Combine(folder, "google"));
+            try
+            {
+                GoogleAccessorProfile google;
+                using (SPSite site = new SPSite(SiteUrl))
+                {
+                    // The key the settings page uploads into the web's root folder.
+                    site.RootWeb.RootFolder.Files.Add("rollup.p12", File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Fixtures", "google-service-account.p12")));
+                    google = new GoogleAccessorProfile
+                    {
+                        ID = Guid.NewGuid(),
+                        Title = "Alice's Google calendar",
+                        Enabled = true,
+                        AccessorType = CalendarAccessorType.Google,
+                        SiteId = site.ID,
+                        WebId = WebId,
+                        ServiceAccount = "calendar-rollup@elrifen-test.iam.gserviceaccount.com",
+                        UserAccount = "alice@contoso.test",
+                        CalendarId = "alice@contoso.test",
+                        PrivateKey = new P12Key { Name = "rollup.p12", Title = "rollup.p12" },
+                        ViewFields = new List<string> { "Title", "Start", "End" },
+                        StyleRules = new List<CalendarItemStyleRule>()
+                    };
+                }
+                var calendar = (GoogleAccessor)CalendarAccessorManager.Create().CreateAccessor(google);
+                Assert.True(calendar.AddOrUpdateEvent(string.Empty, "Release party", new DateTime(2027, 2, 19, 16, 0, 0), new DateTime(2027, 2, 19, 18, 0, 0),
+                    "Roof", string.Empty, false, null));
+                Assert.True(calendar.AddOrUpdateEvent(string.Empty, "Design sync", new DateTime(2027, 2, 3, 11, 0, 0), new DateTime(2027, 2, 3, 11, 30, 0),
+                    string.Empty, string.Empty, false, new List<string> { "RRULE:FREQ=WEEKLY;COUNT=2" }));
+
+                var manager = new EventManager(new List<CalendarAccessorProfileBase> { google, ListSource("Holidays", "Lists/Holidays") });
+                List<ICalendarItem> month = Rollup(manager, new DateTime(2027, 2, 12), CalendarViewType.Month);
+
+                Assert.Equal(new[] { "Company holiday 02-15", "Design sync 02-03", "Design sync 02-10", "Release party 02-19" }, Titles(month));
+                ICalendarItem party = month.Single(i => i.Title == "Release party");
+                Assert.Equal(1, party.CalendarType);
+                Assert.Equal("Roof", calendar.GetEventEntry(party.ID).Location);
+                Assert.Equal(new DateTime(2027, 2, 19, 16, 0, 0), DateTime.Parse(party.StartDate, System.Globalization.CultureInfo.InvariantCulture));
+                Assert.True(month.Where(i => i.Title == "Design sync").All(i => i.IsRecurrence));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GOOGLE_CALENDAR_STORE", null);
+            }
         }
 
         [Fact]
