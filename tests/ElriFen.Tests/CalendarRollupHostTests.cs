@@ -137,6 +137,21 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void ThePrintPageShowsTheMonthWithTheChosenSourcesEvents()
+        {
+            string page = host.Get("_layouts/15/ElriFen.Calendar/PrintDialog.aspx?crollupId=" + WebPartId +
+                "&crollupUrl=/Rollup.aspx&viewType=Month&date=2027-02-12&accessors=" + team.ID);
+            // The month's grid, from the last days of January to the first of March, and the events it is to show.
+            Assert.Contains("date=\"2027-01-31\"", page);
+            Assert.Contains("date=\"2027-02-28\"", page);
+            string events = WebUtility.HtmlDecode(Regex.Match(page, "class=\"defaultEvents\" data=\"([^\"]*)\"").Groups[1].Value);
+            Assert.Contains("\"Title\":\"Budget review\"", events);
+            Assert.Contains("\"Title\":\"Weekly standup\"", events);
+            Assert.DoesNotContain("Company holiday", events);
+            Assert.Contains("SPB_RegisterCalendarView", page);
+        }
+
+        [Fact]
         public void TheMonthIsExportedAsAPdfWithTheEventsOfTheChosenSourcesInTheirColours()
         {
             using (PdfDocument both = PdfReader.Open(new MemoryStream(Export(team.ID + "," + holidays.ID)), PdfDocumentOpenMode.Import))
