@@ -351,6 +351,23 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void TheRestServiceAddsAndDeletesAListsEventsAsTheViewsAskIt()
+        {
+            SPListAccessorProfile team = ListSource("Team", "Lists/Team");
+            string source = JsonSerializer<SPListAccessorProfile>.Serialize(team);
+            var service = new ElriFen.Calendar.Service.CalendarService();
+
+            Assert.True(service.AddOrUpdateEvent(source, CalendarAccessorType.SPList, string.Empty, "Retrospective", "2027-02-26 15:00", "2027-02-26 16:00", false));
+            Assert.True(service.DeleteEvent(source, CalendarAccessorType.SPList, "1"));
+
+            var manager = new EventManager(new List<CalendarAccessorProfileBase> { team });
+            List<ICalendarItem> month = Rollup(manager, new DateTime(2027, 2, 12), CalendarViewType.Month);
+            Assert.Contains("Retrospective 02-26", Titles(month));
+            Assert.DoesNotContain(month, i => i.Title == "Budget review");
+            Assert.Equal(new DateTime(2027, 2, 26, 16, 0, 0), DateTime.Parse(month.Single(i => i.Title == "Retrospective").EndDate, System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        [Fact]
         public void AnEventSavedThroughTheExchangeEditPageIsInTheRollup()
         {
             ExchangeAccessorProfile mailbox = MailboxSource();
