@@ -1,5 +1,6 @@
-// Calendar Rollup (009) through the host: the PDF export of a web part's month, drawn by Chromium and opened back
-// with PDFsharp.
+// Calendar Rollup (009) through the host, for a web part on the web's page Rollup.aspx: its settings page, an Exchange
+// event saved on the edit page and shown on the view page, the print page, and the PDF export of the month, drawn by
+// Chromium and opened back with PDFsharp.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,17 +23,22 @@ namespace ElriFen.Tests
         readonly string logs = Path.Combine(Path.GetTempPath(), "calendar-host-" + Guid.NewGuid().ToString("N"));
         SPListAccessorProfile team;
         SPListAccessorProfile holidays;
+        ExchangeAccessorProfile mailbox;
+        readonly string previousEwsStore = Environment.GetEnvironmentVariable("EWS_STORE");
         readonly RunningHost host;
 
         public CalendarRollupHostTests()
         {
             Directory.CreateDirectory(logs);
+            // The host keeps the Exchange mailboxes where the test does.
+            Environment.SetEnvironmentVariable("EWS_STORE", Path.Combine(logs, "ews"));
             host = new RunningHost(Farm);
         }
 
         public void Dispose()
         {
             host.Dispose();
+            Environment.SetEnvironmentVariable("EWS_STORE", previousEwsStore);
             Directory.Delete(logs, true);
         }
 
@@ -50,7 +56,8 @@ namespace ElriFen.Tests
                 source.TextColor = "#ffffff";
                 source.BorderColor = source.Color;
             }
-            var profile = new CalendarProfile { AccessorProfiles = new List<CalendarAccessorProfileBase> { team, holidays } };
+            mailbox = CalendarRollupTests.MailboxSource();
+            var profile = new CalendarProfile { AccessorProfiles = new List<CalendarAccessorProfileBase> { team, holidays, mailbox } };
             string page = "<File Name=\"Rollup.aspx\" UniqueId=\"" + Guid.NewGuid() + "\">" +
                 "<WebPart ID=\"" + WebPartId + "\" Type=\"ElriFen.Calendar.CalendarWebPart, ElriFen\">" +
                 "<Property Name=\"Title\">Team rollup</Property>" +
@@ -133,7 +140,7 @@ namespace ElriFen.Tests
             host.Post(path, "application/x-www-form-urlencoded",
                 string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value))), request => request.AllowAutoRedirect = false);
 
-            Assert.Equal(new[] { "Holidays" }, StoredProfile().AccessorProfiles.Select(a => a.Title).ToArray());
+            Assert.Equal(new[] { "Holidays", "Alice's mailbox" }, StoredProfile().AccessorProfiles.Select(a => a.Title).ToArray());
         }
 
         [Fact]
@@ -149,6 +156,51 @@ namespace ElriFen.Tests
             Assert.Contains("\"Title\":\"Weekly standup\"", events);
             Assert.DoesNotContain("Company holiday", events);
             Assert.Contains("SPB_RegisterCalendarView", page);
+        }
+
+        static Dictionary<string, string> HiddenFields(string page)
+        {
+            var fields = new Dictionary<string, string>();
+            foreach (Match hidden in Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+                fields[hidden.Groups[1].Value] = WebUtility.HtmlDecode(hidden.Groups[2].Value);
+            return fields;
+        }
+
+        static string Form(Dictionary<string, string> fields)
+        {
+            return string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)));
+        }
+
+        [Fact]
+        public void AnEventSavedOnTheExchangeEditPageIsInTheMailboxAndOnItsViewPage()
+        {
+            string source = "crollupId=" + WebPartId + "&crollupUrl=/Rollup.aspx&accessorId=" + mailbox.ID;
+            string edit = "_layouts/15/ElriFen.Calendar/EditExchangeEventPage.aspx?" + source + "&IsDlg=1";
+            Dictionary<string, string> fields = HiddenFields(host.Get(edit));
+            const string main = "ctl00$PlaceHolderMain$";
+            fields[main + "TitleTextBox"] = "Design review";
+            fields[main + "LocationTextBox"] = "Lab";
+            fields[main + "DescriptionTextArea"] = "Second round";
+            fields[main + "StartDatePicker$StartDatePickerDate"] = "2027-02-24";
+            fields[main + "StartDatePicker$StartDatePickerDateHours"] = "10";
+            fields[main + "StartDatePicker$StartDatePickerDateMinutes"] = "0";
+            fields[main + "EndDatePicker$EndDatePickerDate"] = "2027-02-24";
+            fields[main + "EndDatePicker$EndDatePickerDateHours"] = "11";
+            fields[main + "EndDatePicker$EndDatePickerDateMinutes"] = "30";
+            fields[main + "SaveButton"] = "Save";
+            host.Post(edit, "application/x-www-form-urlencoded", Form(fields), request => request.AllowAutoRedirect = false);
+
+            // The mailbox's month, as the print page has it.
+            string month = WebUtility.HtmlDecode(host.Get("_layouts/15/ElriFen.Calendar/PrintDialog.aspx?crollupId=" + WebPartId +
+                "&crollupUrl=/Rollup.aspx&viewType=Month&date=2027-02-12&accessors=" + mailbox.ID));
+            Match saved = Regex.Match(month, "\"ID\":\"([^\"]+)\",\"Title\":\"Design review\",\"Location\":\"Lab\"");
+            Assert.True(saved.Success, month);
+            Assert.Contains("\"StartDate\":\"02/24/2027 10:00:00\",", month);
+            Assert.Contains("\"EndDate\":\"02/24/2027 11:30:00\",", month);
+
+            string view = host.Get("_layouts/15/ElriFen.Calendar/DispExchangeEventPage.aspx?" + source + "&ID=" + Uri.EscapeDataString(saved.Groups[1].Value) + "&IsDlg=1");
+            Assert.Contains("Design review", view);
+            Assert.Contains("Second round", view);
         }
 
         [Fact]

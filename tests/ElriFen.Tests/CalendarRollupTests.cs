@@ -20,8 +20,8 @@ namespace ElriFen.Tests
     /// <summary>
     /// 009 Calendar Rollup on a farm from a farm file: two calendar lists (one with a weekly series), an Exchange
     /// mailbox, a Google calendar and an external list (BCS) rolled up by the web part's event manager into a month and
-    /// an agenda week, a filter, an event saved through the Exchange edit page's code path, and the licence refusal
-    /// after the trial.
+    /// an agenda week, a filter, the REST service's add and delete, the filter page's AJAX check and the licence refusal
+    /// after the trial (the pages are in CalendarRollupHostTests).
     /// </summary>
     public class CalendarRollupTests : IDisposable
     {
@@ -214,7 +214,7 @@ namespace ElriFen.Tests
         }
 
         /// <summary>An Exchange mailbox as the web part reads it: an Exchange 2013 server with the user's credentials.</summary>
-        private static ExchangeAccessorProfile MailboxSource()
+        internal static ExchangeAccessorProfile MailboxSource()
         {
             // The web's zone (SharePoint number 93) is "GMT Standard Time" to the Exchange code, a Windows zone id; a
             // Windows server has it, and under Mono the test lays it out beside the system's zones under that name.
@@ -365,46 +365,6 @@ namespace ElriFen.Tests
             Assert.Contains("Retrospective 02-26", Titles(month));
             Assert.DoesNotContain(month, i => i.Title == "Budget review");
             Assert.Equal(new DateTime(2027, 2, 26, 16, 0, 0), DateTime.Parse(month.Single(i => i.Title == "Retrospective").EndDate, System.Globalization.CultureInfo.InvariantCulture));
-        }
-
-        [Fact]
-        public void AnEventSavedThroughTheExchangeEditPageIsInTheRollup()
-        {
-            ExchangeAccessorProfile mailbox = MailboxSource();
-            var page = new EditExchangeEventPage();
-            Set(page, "AccessorProfile", mailbox);
-            Set(page, "IsNewAppointment", true);
-            Set(page, "TitleTextBox", new System.Web.UI.HtmlControls.HtmlInputText { Value = "Design review" });
-            Set(page, "LocationTextBox", new System.Web.UI.HtmlControls.HtmlInputText { Value = "Lab" });
-            Set(page, "DescriptionTextArea", new System.Web.UI.HtmlControls.HtmlTextArea { Value = "Second round" });
-            var start = new ElriFen.SharePoint.WebControls.DatePicker { ID = "StartDatePicker" };
-            var end = new ElriFen.SharePoint.WebControls.DatePicker { ID = "EndDatePicker" };
-            start.SelectedDate = new DateTime(2027, 2, 24, 10, 0, 0);
-            end.SelectedDate = new DateTime(2027, 2, 24, 11, 30, 0);
-            Set(page, "StartDatePicker", start);
-            Set(page, "EndDatePicker", end);
-            Set(page, "AllDayEventCheckBox", new System.Web.UI.WebControls.CheckBox());
-            Set(page, "RecurrenceCheckBox", new System.Web.UI.WebControls.CheckBox());
-
-            typeof(EditExchangeEventPage).GetMethod("SaveAppointment", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Invoke(page, null);
-
-            var manager = new EventManager(new List<CalendarAccessorProfileBase> { mailbox });
-            ICalendarItem saved = Rollup(manager, new DateTime(2027, 2, 12), CalendarViewType.Month).Single();
-            Assert.Equal("Design review", saved.Title);
-            Assert.Equal("Lab", saved.Location);
-            Assert.Equal(new DateTime(2027, 2, 24, 10, 0, 0), DateTime.Parse(saved.StartDate, System.Globalization.CultureInfo.InvariantCulture));
-            Assert.Equal(new DateTime(2027, 2, 24, 11, 30, 0), DateTime.Parse(saved.EndDate, System.Globalization.CultureInfo.InvariantCulture));
-        }
-
-        private static void Set(object target, string name, object value)
-        {
-            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance;
-            System.Reflection.FieldInfo field = target.GetType().GetField(name, flags);
-            if (field != null)
-                field.SetValue(target, value);
-            else
-                target.GetType().GetProperty(name, flags).SetValue(target, value, null);
         }
 
         [Fact]
