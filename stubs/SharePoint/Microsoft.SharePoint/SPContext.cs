@@ -73,7 +73,7 @@ namespace Microsoft.SharePoint
                     if (id != Guid.Empty)
                         list = Web.Lists.GetList(id, true);
                     else if (http != null && explicitItemId < 0)
-                        list = Web.FindListByUrl(http.Request.Url.AbsolutePath);
+                        list = Web.FindListByUrl(Uri.UnescapeDataString(http.Request.Url.AbsolutePath));
                 }
                 return list;
             }
