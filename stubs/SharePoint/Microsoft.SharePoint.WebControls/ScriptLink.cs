@@ -1,7 +1,9 @@
 // Stand-in for Microsoft.SharePoint.WebControls.ScriptLink, which no registry serves:
-// adds a script include to the page; bare names are SharePoint's scripts under /_layouts.
+// adds a script include to the page; bare names are SharePoint's scripts under /_layouts. Without a Name (the master
+// page's), it includes the scripts of the active features' ScriptLink custom actions (ScriptSrc).
 using System;
 using System.Web.UI;
+using System.Xml.Linq;
 
 namespace Microsoft.SharePoint.WebControls
 {
@@ -49,6 +51,12 @@ namespace Microsoft.SharePoint.WebControls
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
+            if (string.IsNullOrEmpty(Name) && SPContext.Current != null)
+            {
+                foreach (XElement action in FeatureElements.CustomActions(SPContext.Current.Web, SPContext.Current.List, "ScriptLink", null))
+                    Register(Page, (string)action.Attribute("ScriptSrc"), false);
+                return;
+            }
             if (LoadAfterUI)
                 RegisterScriptAfterUI(Page, Name, Localizable, false);
             else

@@ -1,7 +1,7 @@
 // Stand-in for Microsoft.SharePoint.WebPartPages.ListViewWebPart, which no registry serves:
 // shows the items of a list view (ListName is the list's ID in braces, ViewGuid the view's; without them the
 // request's list and view), under a ViewSelectorMenu that lists the list's views and the custom actions of the
-// ViewSelectorMenu group.
+// ViewSelectorMenu group, and a Settings menu (list settings and the SettingsMenu delegate controls).
 using System;
 using System.Web.UI;
 using Microsoft.SharePoint.WebControls;
@@ -45,6 +45,23 @@ namespace Microsoft.SharePoint.WebPartPages
             menu.Controls.Add(template);
             menu.MenuTemplateControl = template;
             Controls.Add(menu);
+
+            Menu settings = new Menu();
+            settings.ID = "SettingsMenu";
+            settings.Text = "Settings";
+            MenuTemplate settingsTemplate = new MenuTemplate();
+            settingsTemplate.ID = "SettingsMenuTemplate";
+            MenuItemTemplate listSettings = new MenuItemTemplate("List Settings");
+            listSettings.ID = "ListSettings";
+            listSettings.ClientOnClickNavigateUrl = context.Web.ServerRelativeUrl.TrimEnd('/') + "/_layouts/listedit.aspx?List=" + list.ID.ToString("B");
+            settingsTemplate.Controls.Add(listSettings);
+            DelegateControl settingsControls = new DelegateControl();
+            settingsControls.ControlId = "SettingsMenu";
+            settingsControls.AllowMultipleControls = true;
+            settingsTemplate.Controls.Add(settingsControls);
+            settings.Controls.Add(settingsTemplate);
+            settings.MenuTemplateControl = settingsTemplate;
+            Controls.Add(settings);
 
             Microsoft.SharePoint.WebControls.ListView items = new Microsoft.SharePoint.WebControls.ListView();
             items.ListId = list.ID.ToString("B");
