@@ -1,6 +1,7 @@
 // Stand-in for Microsoft.SharePoint.WebPartPages.SPWebPartManager, which no registry serves:
 // the page's web part manager; its web parts are the web parts in the page's control tree. Mono's System.Web has no
 // WebPartManager (nor WebPartCollection), so it is a plain control here; WebParts works only where System.Web has them.
+// For that missing type, markup declares it without attributes (Mono's page compiler then reflects on no property).
 using System.Collections.Generic;
 using System.Web.UI;
 using System.Web.UI.WebControls.WebParts;

@@ -1,5 +1,6 @@
 <%@ Page Language="C#" MasterPageFile="~/_catalogs/masterpage/default.master" Inherits="Microsoft.SharePoint.WebPartPages.WebPartPage" %>
 <%@ Register TagPrefix="WebPartPages" Assembly="Microsoft.SharePoint" Namespace="Microsoft.SharePoint.WebPartPages" %>
-<%-- A list's view page (served at each view's URL): the list view web part shows the view of the page's URL. --%><asp:Content ContentPlaceHolderID="PlaceHolderPageTitle" runat="server"><%= Microsoft.SharePoint.SPContext.Current.List.Title %></asp:Content><asp:Content ContentPlaceHolderID="PlaceHolderPageTitleInTitleArea" runat="server"><%= Microsoft.SharePoint.SPContext.Current.List.Title %></asp:Content><asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
+<%-- A list's view page (served at each view's URL): the list view web part shows the view of the page's URL. No line breaks between the top-level
+     tags: Mono numbers no line for text between them in a page served at another URL, and its compiler refuses it. --%><asp:Content ContentPlaceHolderID="PlaceHolderPageTitle" runat="server"><%= Microsoft.SharePoint.SPContext.Current.List.Title %></asp:Content><asp:Content ContentPlaceHolderID="PlaceHolderPageTitleInTitleArea" runat="server"><%= Microsoft.SharePoint.SPContext.Current.List.Title %></asp:Content><asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
   <WebPartPages:ListViewWebPart ID="ListViewWebPart" runat="server" />
 </asp:Content>
