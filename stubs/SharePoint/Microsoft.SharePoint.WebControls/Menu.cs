@@ -50,6 +50,8 @@ namespace Microsoft.SharePoint.WebControls
             else if (item is FeatureMenuTemplate)
                 foreach (Control featureItem in item.Controls)
                     RenderItem(featureItem, writer);
+            else if (item is Menu)
+                ((Menu)item).RenderItems(writer);
             else
                 item.RenderControl(writer);
         }
@@ -79,6 +81,15 @@ namespace Microsoft.SharePoint.WebControls
             writer.Write("<a href=\"" + HttpUtility.HtmlAttributeEncode(string.IsNullOrEmpty(NavigateUrl) ? "javascript:;" : NavigateUrl)
                 + "\" class=\"ms-menu-a\">" + HttpUtility.HtmlEncode(Text ?? string.Empty) + "</a>");
             writer.Write("<ul class=\"ms-menu\">");
+            RenderItems(writer);
+            writer.Write("</ul></span>");
+        }
+
+        // The menu's entries: its own children, then its template's; a menu among them (a custom action's toolbar
+        // button) gives its entries to this one.
+        private void RenderItems(HtmlTextWriter writer)
+        {
+            EnsureChildControls();
             foreach (Control child in Controls)
             {
                 if (!(child is MenuTemplate))
@@ -97,7 +108,6 @@ namespace Microsoft.SharePoint.WebControls
                     RenderItem(child, writer);
                 }
             }
-            writer.Write("</ul></span>");
         }
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for Microsoft.SharePoint.WebPartPages.ListViewWebPart, which no registry serves:
 // shows the items of a list view (ListName is the list's ID in braces, ViewGuid the view's; without them the
 // request's list and view), under a ViewSelectorMenu that lists the list's views and the custom actions of the
-// ViewSelectorMenu group, and a Settings menu (list settings and the SettingsMenu delegate controls).
+// ViewSelectorMenu group, an Actions menu (the custom actions of the ActionsMenu group) and a Settings menu (list
+// settings and the SettingsMenu delegate controls).
 using System;
 using System.Web.UI;
 using Microsoft.SharePoint.WebControls;
@@ -38,13 +39,26 @@ namespace Microsoft.SharePoint.WebPartPages
                 item.ClientOnClickScript = "window.location.href='" + listView.ServerRelativeUrl + "';";
                 template.Controls.Add(item);
             }
-            FeatureMenuTemplate actions = new FeatureMenuTemplate();
-            actions.Location = "Microsoft.SharePoint.StandardMenu";
-            actions.GroupId = "ViewSelectorMenu";
-            template.Controls.Add(actions);
+            FeatureMenuTemplate viewActions = new FeatureMenuTemplate();
+            viewActions.Location = "Microsoft.SharePoint.StandardMenu";
+            viewActions.GroupId = "ViewSelectorMenu";
+            template.Controls.Add(viewActions);
             menu.Controls.Add(template);
             menu.MenuTemplateControl = template;
             Controls.Add(menu);
+
+            Menu actions = new Menu();
+            actions.ID = "ActionsMenu";
+            actions.Text = "Actions";
+            MenuTemplate actionsTemplate = new MenuTemplate();
+            actionsTemplate.ID = "ActionsMenuTemplate";
+            FeatureMenuTemplate actionItems = new FeatureMenuTemplate();
+            actionItems.Location = "Microsoft.SharePoint.StandardMenu";
+            actionItems.GroupId = "ActionsMenu";
+            actionsTemplate.Controls.Add(actionItems);
+            actions.Controls.Add(actionsTemplate);
+            actions.MenuTemplateControl = actionsTemplate;
+            Controls.Add(actions);
 
             Menu settings = new Menu();
             settings.ID = "SettingsMenu";
