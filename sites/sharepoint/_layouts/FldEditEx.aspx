@@ -1,0 +1,14 @@
+<%@ Page Language="C#" Inherits="Microsoft.SharePoint.ApplicationPages.FieldEditPage" MasterPageFile="~/_layouts/application.master" %>
+<%-- SharePoint's change column page under the name Cross-Site Lookup's ConvertFromForm sends a converted list column to
+     (?List={id}&Field={internal name}; a site column, without List, is not served): as FldEdit.aspx. --%>
+<asp:Content ContentPlaceHolderID="PlaceHolderPageTitle" runat="server">Change Column</asp:Content>
+<asp:Content ContentPlaceHolderID="PlaceHolderPageTitleInTitleArea" runat="server">Change Column</asp:Content>
+<asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
+  <asp:TextBox ID="DisplayName" runat="server" />
+  <asp:RequiredFieldValidator ID="DisplayNameRequired" runat="server" ControlToValidate="DisplayName" ErrorMessage="You must specify a value for this required field." />
+  <asp:RadioButtonList ID="FieldTypes" runat="server" />
+  <asp:PlaceHolder ID="FieldEditorSection" runat="server" />
+  <asp:PlaceHolder ID="FieldEditorNewSection" runat="server" />
+  <asp:Button ID="BtnOK" runat="server" Text="OK" OnClick="BtnOK_Click" />
+  <asp:Button ID="BtnDelete" runat="server" Text="Delete" />
+</asp:Content>
