@@ -1,6 +1,7 @@
 // Cross-Site Lookup (013): a list's standard lookup column is converted to a Cross-Site Lookup column on the page
 // _layouts/ElriFen.CrossSiteLookup/ConvertFromForm.aspx (the site collection's administrator posts the column
-// chosen), through the host on a farm the test writes; the column's type is then the product's, in the farm file.
+// chosen), through the host on a farm the test writes; the column's type is then the product's, in the farm file, and
+// the page sends the user on to the column's settings page, where the Cross-Site Lookup editor shows it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,6 +46,7 @@ namespace ElriFen.Tests
 
             string next = host.Post(page, "application/x-www-form-urlencoded", body, request => request.AllowAutoRedirect = false);
             Assert.EndsWith("/team/_layouts/FldEditEx.aspx?List=" + OrdersId + "&Field=OldProduct", next);
+            Assert.Matches("<span id=\"[^\"]*LabelSourceListTitle\">Products</span>", host.Get(next.Substring(next.IndexOf("team/"))));
 
             XElement column = XDocument.Load(host.FarmPath).Descendants("Field").Single(f => (string)f.Attribute("Name") == "OldProduct");
             Assert.Equal(CrossSiteType, (string)column.Attribute("Type"));
