@@ -45,7 +45,7 @@ namespace Microsoft.SharePoint.ApplicationPages
             }
         }
 
-        private void OnSaveChange(SPFieldLookup field)
+        internal void OnSaveChange(SPFieldLookup field)
         {
             EnsureChildControls();
             bool enforced = enforce.Checked && !field.AllowMultipleValues;
