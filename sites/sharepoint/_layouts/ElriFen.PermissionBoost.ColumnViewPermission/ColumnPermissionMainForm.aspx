@@ -9,11 +9,11 @@
 <form id="form1" runat="server">
 <asp:Label id="PageTitleInAreaLabel" runat="server" />
 <asp:Label id="OKButtonTopLabel" runat="server" />
-<asp:Button id="OKButtonTop" runat="server" />
-<asp:Button id="CancelButtonTop" runat="server" />
+<asp:Button id="OKButtonTop" runat="server" OnClick="OKButton_Click" />
+<asp:Button id="CancelButtonTop" runat="server" OnClick="CancelButton_Click" />
 <asp:Label id="OKButtonLabel" runat="server" />
-<asp:Button id="OKButton" runat="server" />
-<asp:Button id="CancelButton" runat="server" />
+<asp:Button id="OKButton" runat="server" OnClick="OKButton_Click" />
+<asp:Button id="CancelButton" runat="server" OnClick="CancelButton_Click" />
 <pb:PermissionMainControl id="PermissionMainControl" runat="server" />
 <efui:SiteNavigatorControl id="NavigatorControl" runat="server" />
 </form>

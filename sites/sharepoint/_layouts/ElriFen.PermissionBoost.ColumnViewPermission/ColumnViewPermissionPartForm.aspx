@@ -8,12 +8,12 @@
 <body>
 <form id="form1" runat="server">
 <pb:PermissionPartControl id="PermissionPartControl" runat="server" />
-<asp:Button id="OKButtonTop" runat="server" />
-<asp:Button id="DeleteButtonTop" runat="server" />
-<asp:Button id="CancelButtonTop" runat="server" />
-<asp:Button id="OKButton" runat="server" />
-<asp:Button id="DeleteButton" runat="server" />
-<asp:Button id="CancelButton" runat="server" />
+<asp:Button id="OKButtonTop" runat="server" OnClick="OKButton_Click" />
+<asp:Button id="DeleteButtonTop" runat="server" OnClick="DeleteButton_Click" />
+<asp:Button id="CancelButtonTop" runat="server" OnClick="CancelButton_Click" />
+<asp:Button id="OKButton" runat="server" OnClick="OKButton_Click" />
+<asp:Button id="DeleteButton" runat="server" OnClick="DeleteButton_Click" />
+<asp:Button id="CancelButton" runat="server" OnClick="CancelButton_Click" />
 <efui:SiteNavigatorControl id="NavigatorControl" runat="server" />
 </form>
 </body>

@@ -12,4 +12,4 @@
 <asp:HyperLink id="FeildHelpLink" runat="server" />
 <asp:HyperLink id="OperatorHelpLink" runat="server" />
 <asp:HyperLink id="FunctionHelpLink" runat="server" />
-<button id="TestButton" runat="server"></button>
+<button id="TestButton" runat="server" onserverclick="TestButton_Click"></button>

@@ -8,4 +8,4 @@
 <pb:PeopleSelectionControl id="IncludePeopleSelectionControl" runat="server" />
 <asp:Label id="RoleLabel" runat="server" />
 <pb:PermissionGrantControl id="PermissionGrantControl" runat="server" />
-<asp:Button id="ApplyButton" runat="server" />
+<asp:Button id="ApplyButton" runat="server" OnClick="ApplyButton_Click" />

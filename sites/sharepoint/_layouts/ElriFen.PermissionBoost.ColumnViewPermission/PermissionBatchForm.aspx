@@ -16,8 +16,8 @@
 <asp:Label id="SetPermissionTitleLable" runat="server" />
 <asp:Label id="SetPermissionDescriptionLable" runat="server" />
 <asp:Label id="SetActionWarningLabel" runat="server" />
-<asp:Button id="InheritPermissionButton" runat="server" />
-<asp:Button id="CancelButton" runat="server" />
+<asp:Button id="InheritPermissionButton" runat="server" OnClick="InheritPermissionButton_Click" />
+<asp:Button id="CancelButton" runat="server" OnClick="CancelButton_Click" />
 <asp:HyperLink id="LicenseLink" runat="server" />
 <asp:Label id="WarningLabel" runat="server" />
 <pb:PermissionBatchControl id="PermissionBatchControl" runat="server" />

@@ -29,10 +29,10 @@
 <tr id="AddViewPermissionRow" runat="server"></tr>
 <tr id="EditViewPermissionRedirectPageSettingRow" runat="server"></tr>
 <tr id="CopyPermissionRow" runat="server"></tr>
-<asp:LinkButton id="AddItemPermissionButton" runat="server" />
-<asp:LinkButton id="AddFormPermissionButton" runat="server" />
-<asp:LinkButton id="AddViewPermissionButton" runat="server" />
-<asp:LinkButton id="EditViewPermissionRedirectPageSettingButton" runat="server" />
+<asp:LinkButton id="AddItemPermissionButton" runat="server" OnClick="AddPermissionButton_Click" />
+<asp:LinkButton id="AddFormPermissionButton" runat="server" OnClick="AddPermissionButton_Click" />
+<asp:LinkButton id="AddViewPermissionButton" runat="server" OnClick="AddPermissionButton_Click" />
+<asp:LinkButton id="EditViewPermissionRedirectPageSettingButton" runat="server" OnClick="EditViewPermissionRedirectPageSettingButton_Click" />
 <asp:LinkButton id="CopyPermissionButton" runat="server" />
 <td id="DataMigrationCell" runat="server"></td>
 <asp:Label id="DataMigrationTitleLabel" runat="server" />

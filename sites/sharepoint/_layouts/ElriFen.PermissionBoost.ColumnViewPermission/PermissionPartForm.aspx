@@ -1,20 +1,25 @@
 <%@ Page Language="C#" Inherits="ElriFen.PermissionBoost.PermissionPartForm, ElriFen" %>
 <%@ Register TagPrefix="pb" TagName="PermissionPartControl" Src="PermissionPartControl.ascx" %>
 <%@ Register TagPrefix="efui" Namespace="ElriFen.Common.UI" Assembly="ElriFen" %>
-<%-- PermissionPartForm in its plainest form: the controls its code uses, by their IDs. --%>
+<%-- PermissionPartForm in its plainest form: the controls its code uses, by their IDs; the
+     association's parameters (posted by SharePoint's AddWrkfl.aspx) and the setting go back with each postback. --%>
 <!DOCTYPE html>
 <html>
 <head runat="server"><title>PermissionPartForm</title></head>
 <body>
 <form id="form1" runat="server">
 <pb:PermissionPartControl id="PermissionPartControl" runat="server" />
-<asp:Button id="OKButtonTop" runat="server" />
-<asp:Button id="DeleteButtonTop" runat="server" />
-<asp:Button id="CancelButtonTop" runat="server" />
-<asp:Button id="OKButton" runat="server" />
-<asp:Button id="DeleteButton" runat="server" />
-<asp:Button id="CancelButton" runat="server" />
+<asp:Button id="OKButtonTop" runat="server" OnClick="OKButton_Click" />
+<asp:Button id="DeleteButtonTop" runat="server" OnClick="DeleteButton_Click" />
+<asp:Button id="CancelButtonTop" runat="server" OnClick="CancelButton_Click" />
+<asp:Button id="OKButton" runat="server" OnClick="OKButton_Click" />
+<asp:Button id="DeleteButton" runat="server" OnClick="DeleteButton_Click" />
+<asp:Button id="CancelButton" runat="server" OnClick="CancelButton_Click" />
 <efui:SiteNavigatorControl id="NavigatorControl" runat="server" />
+<input type="hidden" name="AssociationData" value="<%= HttpUtility.HtmlAttributeEncode(CollectAssociationData()) %>" />
+<% foreach (string name in new string[] { "WorkflowDefinition", "WorkflowName", "GuidAssoc", "UpdateLists", "TaskList", "HistoryList", "AutoStartCreate", "AutoStartChange", "AllowManual" }) { if (Request.Form[name] != null) { %>
+<input type="hidden" name="<%= name %>" value="<%= HttpUtility.HtmlAttributeEncode(Request.Form[name]) %>" />
+<% } } %>
 </form>
 </body>
 </html>

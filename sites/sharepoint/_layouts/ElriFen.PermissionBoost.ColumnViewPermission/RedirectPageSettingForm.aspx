@@ -7,10 +7,10 @@
 <head runat="server"><title>RedirectPageSettingForm</title></head>
 <body>
 <form id="form1" runat="server">
-<asp:Button id="OKButtonTop" runat="server" />
-<asp:Button id="CancelButtonTop" runat="server" />
-<asp:Button id="OKButton" runat="server" />
-<asp:Button id="CancelButton" runat="server" />
+<asp:Button id="OKButtonTop" runat="server" OnClick="OKButton_Click" />
+<asp:Button id="CancelButtonTop" runat="server" OnClick="CancelButton_Click" />
+<asp:Button id="OKButton" runat="server" OnClick="OKButton_Click" />
+<asp:Button id="CancelButton" runat="server" OnClick="CancelButton_Click" />
 <asp:Label id="RedirectPageSettingTitleLabel" runat="server" />
 <asp:Label id="RedirectPageSettingDescriptionLabel" runat="server" />
 <pb:RedirectPageSettingControl id="RedirectPageSettingControl" runat="server" />
