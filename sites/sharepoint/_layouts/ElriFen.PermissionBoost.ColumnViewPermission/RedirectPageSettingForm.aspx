@@ -1,7 +1,8 @@
 <%@ Page Language="C#" Inherits="ElriFen.PermissionBoost.RedirectPageSettingForm, ElriFen" %>
 <%@ Register TagPrefix="pb" TagName="RedirectPageSettingControl" Src="RedirectPageSettingControl.ascx" %>
 <%@ Register TagPrefix="efui" Namespace="ElriFen.Common.UI" Assembly="ElriFen" %>
-<%-- RedirectPageSettingForm in its plainest form: the controls its code uses, by their IDs. --%>
+<%-- RedirectPageSettingForm in its plainest form: the controls its code uses, by their IDs; the setting
+     (Context.Items["AssociationData"], set by PermissionSettingPage.OnPreRender) goes back with each postback. --%>
 <!DOCTYPE html>
 <html>
 <head runat="server"><title>RedirectPageSettingForm</title></head>
@@ -15,6 +16,7 @@
 <asp:Label id="RedirectPageSettingDescriptionLabel" runat="server" />
 <pb:RedirectPageSettingControl id="RedirectPageSettingControl" runat="server" />
 <efui:SiteNavigatorControl id="NavigatorControl" runat="server" />
+<input type="hidden" name="AssociationData" value="<%= HttpUtility.HtmlAttributeEncode(Convert.ToString(Context.Items["AssociationData"])) %>" />
 </form>
 </body>
 </html>

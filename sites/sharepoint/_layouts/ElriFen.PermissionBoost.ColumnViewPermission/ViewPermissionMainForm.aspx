@@ -1,7 +1,8 @@
 <%@ Page Language="C#" Inherits="ElriFen.PermissionBoost.ViewPermissionMainForm, ElriFen" %>
 <%@ Register TagPrefix="pb" TagName="PermissionMainControl" Src="PermissionMainControl.ascx" %>
 <%@ Register TagPrefix="efui" Namespace="ElriFen.Common.UI" Assembly="ElriFen" %>
-<%-- ViewPermissionMainForm in its plainest form: the controls its code uses, by their IDs. --%>
+<%-- ViewPermissionMainForm in its plainest form: the controls its code uses, by their IDs; the setting
+     (Context.Items["AssociationData"], set by PermissionSettingPage.OnPreRender) goes back with each postback. --%>
 <!DOCTYPE html>
 <html>
 <head runat="server"><title>ViewPermissionMainForm</title></head>
@@ -16,6 +17,7 @@
 <asp:Button id="CancelButton" runat="server" OnClick="CancelButton_Click" />
 <pb:PermissionMainControl id="PermissionMainControl" runat="server" />
 <efui:SiteNavigatorControl id="NavigatorControl" runat="server" />
+<input type="hidden" name="AssociationData" value="<%= HttpUtility.HtmlAttributeEncode(Convert.ToString(Context.Items["AssociationData"])) %>" />
 </form>
 </body>
 </html>
