@@ -4,6 +4,7 @@
 <html>
 <head runat="server"><title>ClearEventHandlerNoteForm</title></head>
 <body>
+<h1><%= pageTitle %></h1>
 <form id="form1" runat="server">
 <asp:Literal id="PreLinkLiteral" runat="server" />
 <asp:HyperLink id="ClearEventLink" runat="server" />

@@ -7,6 +7,9 @@
 <html>
 <head runat="server"><title>ColumnViewPermissionPartForm</title></head>
 <body>
+<h1><%= pageTitle %></h1>
+<h2><%= pageTitleInArea %></h2>
+<p><%= pageDescription %></p>
 <form id="form1" runat="server">
 <pb:PermissionPartControl id="PermissionPartControl" runat="server" />
 <asp:Button id="OKButtonTop" runat="server" OnClick="OKButton_Click" />

@@ -4,6 +4,7 @@
 <html>
 <head runat="server"><title>DownloadXMLDialog</title></head>
 <body>
+<h1><%= pageTitle %></h1>
 <form id="form1" runat="server">
 <asp:TextBox id="XMLContentTextBox" runat="server" />
 <asp:Button id="DownloadBtn" runat="server" />

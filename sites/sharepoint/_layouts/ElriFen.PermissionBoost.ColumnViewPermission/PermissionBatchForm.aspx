@@ -6,6 +6,8 @@
 <html>
 <head runat="server"><title>PermissionBatchForm</title></head>
 <body>
+<h1><%= pageTitle %></h1>
+<p><%= pageDescription %></p>
 <form id="form1" runat="server">
 <asp:Label id="PageTitleInAreaLabel" runat="server" />
 <asp:Label id="InheritPermissionTitleLabel" runat="server" />

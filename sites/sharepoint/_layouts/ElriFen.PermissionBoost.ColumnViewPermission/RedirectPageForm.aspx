@@ -4,6 +4,8 @@
 <html>
 <head runat="server"><title>RedirectPageForm</title></head>
 <body>
+<h1><%= pageTitle %></h1>
+<h2><%= pageTitleInArea %></h2>
 <form id="form1" runat="server">
 <asp:Label id="ViewPermissionLabel" runat="server" />
 <asp:HyperLink id="NextAvailableViewLink" runat="server" />

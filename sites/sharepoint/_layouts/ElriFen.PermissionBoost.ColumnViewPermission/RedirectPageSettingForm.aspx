@@ -7,6 +7,9 @@
 <html>
 <head runat="server"><title>RedirectPageSettingForm</title></head>
 <body>
+<h1><%= pageTitle %></h1>
+<h2><%= pageTitleInArea %></h2>
+<p><%= pageDescription %></p>
 <form id="form1" runat="server">
 <asp:Button id="OKButtonTop" runat="server" OnClick="OKButton_Click" />
 <asp:Button id="CancelButtonTop" runat="server" OnClick="CancelButton_Click" />

@@ -4,6 +4,7 @@
 <html>
 <head runat="server"><title>UploadXMLDialog</title></head>
 <body>
+<h1><%= pageTitle %></h1>
 <form id="form1" runat="server">
 <asp:TextBox id="SettingDataTextBox" runat="server" />
 <asp:FileUpload id="SettingFileUpload" runat="server" />
