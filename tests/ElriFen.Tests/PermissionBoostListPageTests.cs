@@ -1,0 +1,153 @@
+// Permission Boost (008) on SharePoint's list pages served by the host, with its feature ElriFen.PermissionBoost.ColumnViewPermission
+// active (SiteActionAddPoint in the site actions menu, ViewSelectorAddPoint in the view selector): a column rule hides
+// a field on the display form from the person it names, a view rule hides a view from the view selector; others see
+// both.
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+using ElriFen.PermissionBoost;
+using Microsoft.SharePoint;
+using Microsoft.SharePoint.Administration;
+using Xunit;
+
+namespace ElriFen.Tests
+{
+    public class PermissionBoostListPageTests : IDisposable
+    {
+        const string FeatureId = "0f7d993f-10c2-47c2-bc60-42324c30ba2f";
+        static readonly Guid ListId = new Guid("5b2c1a0e-1d4b-4c55-9a0e-3b1e2f0008b1");
+
+        readonly RunningHost host = new RunningHost(Farm);
+
+        public void Dispose()
+        {
+            host.Dispose();
+        }
+
+        /// <summary>The farm with Ann's rules saved on the list by 008's own setting classes.</summary>
+        static string Farm(string url)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "pboost-pages-" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, @"<Farm Id='" + Guid.NewGuid() + @"' DefaultUser='CONTOSO\admin'>
+  <WebApplication Id='" + Guid.NewGuid() + @"' Name='SharePoint' Url='" + url + @"'>
+    <Site Id='" + Guid.NewGuid() + @"' Url='/'>
+      <Features><Feature Id='" + FeatureId + @"' Version='1.0.0.0'/></Features>
+      <Users>
+        <User ID='1' LoginName='CONTOSO\admin' Name='Admin' IsSiteAdmin='TRUE'/>
+        <User ID='7' LoginName='CONTOSO\ann' Name='Ann'/>
+        <User ID='8' LoginName='CONTOSO\bob' Name='Bob'/>
+      </Users>
+      <Web Id='" + Guid.NewGuid() + @"' Url='/' Title='Home' Language='1033' Locale='1033' TimeZoneId='UTC'>
+        <RoleAssignments>
+          <RoleAssignment Principal='7'><Binding RoleDefinition='1073741826'/></RoleAssignment>
+          <RoleAssignment Principal='8'><Binding RoleDefinition='1073741826'/></RoleAssignment>
+        </RoleAssignments>
+        <List Id='" + ListId + @"' Title='Staff' Url='Lists/Staff' BaseTemplate='100' BaseType='0' NextId='2'>
+          <Fields>
+            <Field ID='" + Guid.NewGuid() + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>
+            <Field ID='" + Guid.NewGuid() + @"' Name='Salary' StaticName='Salary' DisplayName='Salary' Type='Number'/>
+          </Fields>
+          <Views>
+            <View ID='" + Guid.NewGuid() + @"' DisplayName='All Items' Url='AllItems.aspx' DefaultView='TRUE'><ViewFields><FieldRef Name='Title'/></ViewFields></View>
+            <View ID='" + Guid.NewGuid() + @"' DisplayName='Payroll' Url='Payroll.aspx'><ViewFields><FieldRef Name='Title'/><FieldRef Name='Salary'/></ViewFields></View>
+          </Views>
+          <Items><Item ID='1' UniqueId='" + Guid.NewGuid() + @"'><Value Name='Title'>Dana</Value><Value Name='Salary'>4321</Value></Item></Items>
+        </List>
+      </Web>
+    </Site>
+  </WebApplication>
+</Farm>");
+            SPFarm.Open(path);
+            using (SPSite site = new SPSite(url))
+            {
+                SPList list = site.RootWeb.Lists[ListId];
+
+                FormPermissionSetting form = new FormPermissionSetting();
+                form.DisplayFormFieldPermissionSettings.Add(new FieldPermissionSetting("Salary", PermissionLevel.Invisible));
+                PermissionGrantUnit unit = new PermissionGrantUnit();
+                unit.EnableColumnPermission = true;
+                unit.FormPermission = form;
+                PermissionSettingPart column = Part(PermissionSettingType.FormPermission);
+                column.PermissionGrantSetting.PermissionGrantUnits.Add(unit);
+
+                PermissionSettingPart view = Part(PermissionSettingType.ViewPermission);
+                ViewPermissionSettingUnit payroll = new ViewPermissionSettingUnit();
+                payroll.ViewName = "Payroll";
+                payroll.PermissionLevel = PermissionLevel.Invisible;
+                view.PermissionGrantSetting.ViewPermissionSetting.ViewPermissionUnits.Add(payroll);
+
+                list.RootFolder.Properties[PermissionAssociationDataV1.ELRIFEN_PERMISSIONBOOST_PERMISSION_SETTING] = Data(column);
+                list.RootFolder.Properties[PermissionAssociationDataV1.ELRIFEN_PERMISSIONBOOST_VIEW_PERMISSION_SETTING] = Data(view);
+                list.RootFolder.Update();
+            }
+            string text = File.ReadAllText(path);
+            File.Delete(path);
+            return text;
+        }
+
+        static PermissionSettingPart Part(PermissionSettingType type)
+        {
+            PermissionSettingPart part = new PermissionSettingPart(Guid.NewGuid(), type);
+            part.Name = type + " for Ann";
+            part.Enabled = true;
+            part.IncludePeoples.Peoples.Add(@"CONTOSO\ann");
+            return part;
+        }
+
+        static string Data(PermissionSettingPart part)
+        {
+            PermissionAssociationDataV1 data = new PermissionAssociationDataV1();
+            data.PermissionSetting2 = new PermissionSetting();
+            data.PermissionSetting2.Enabled = true;
+            data.PermissionSetting2.PermissionParts.Add(part);
+            return data.Serialize();
+        }
+
+        /// <summary>GET as the user (Basic header, user name only): the status, the redirect's location and the body.</summary>
+        string Get(string path, string user)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(host.Url + path);
+            request.AllowAutoRedirect = false;
+            request.Timeout = 120000;
+            request.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":any"));
+            HttpWebResponse response;
+            try
+            {
+                response = (HttpWebResponse)request.GetResponse();
+            }
+            catch (WebException e)
+            {
+                response = (HttpWebResponse)e.Response;
+            }
+            using (response)
+            using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                return (int)response.StatusCode + " " + response.Headers["Location"] + "\n" + reader.ReadToEnd();
+        }
+
+        [Fact]
+        public void TheDisplayFormHidesTheColumnFromThePersonTheRuleNamesOnly()
+        {
+            string ann = Get("Lists/Staff/DispForm.aspx?ID=1", @"CONTOSO\ann");
+            string bob = Get("Lists/Staff/DispForm.aspx?ID=1", @"CONTOSO\bob");
+
+            Assert.StartsWith("200", ann);
+            Assert.Contains("Dana", ann);
+            Assert.DoesNotContain("4321", ann);
+            Assert.Contains("Dana", bob);
+            Assert.Contains("4321", bob);
+        }
+
+        [Fact]
+        public void TheViewSelectorHidesTheViewFromThePersonTheRuleNamesOnly()
+        {
+            string ann = Get("Lists/Staff/AllItems.aspx", @"CONTOSO\ann");
+            string bob = Get("Lists/Staff/AllItems.aspx", @"CONTOSO\bob");
+
+            Assert.StartsWith("200", ann);
+            Assert.DoesNotContain("Payroll.aspx", ann);
+            Assert.Contains("Payroll.aspx", bob);
+            Assert.Contains("AllItems.aspx", ann);
+        }
+    }
+}
