@@ -16,7 +16,6 @@ namespace ElriFen.Tests
 {
     public class PermissionBoostAssociationTests : IDisposable
     {
-        const string Layouts = "_layouts/ElriFen.PermissionBoost.ColumnViewPermission/";
         const string ListId = "5b2c1a0e-1d4b-4c55-9a0e-3b1e2f0008a1";
         const string TaskListId = "5b2c1a0e-1d4b-4c55-9a0e-3b1e2f0008a2";
 
@@ -51,40 +50,6 @@ namespace ElriFen.Tests
             host.Dispose();
         }
 
-        /// <summary>The fields a browser posts with the page's form: hidden and text inputs, checked boxes, selected options.</summary>
-        static Dictionary<string, string> Fields(string page)
-        {
-            var fields = new Dictionary<string, string>();
-            foreach (Match input in Regex.Matches(page, "<input((?:[^>\"]|\"[^\"]*\")*)>"))
-            {
-                string attributes = input.Groups[1].Value;
-                string type = Regex.Match(attributes, "type=\"([^\"]*)\"").Groups[1].Value;
-                string name = WebUtility.HtmlDecode(Regex.Match(attributes, "name=\"([^\"]*)\"").Groups[1].Value);
-                bool posted = type == "hidden" || type == "text" || ((type == "radio" || type == "checkbox") && attributes.Contains("checked"));
-                if (name.Length > 0 && posted)
-                    fields[name] = WebUtility.HtmlDecode(Regex.Match(attributes, "value=\"([^\"]*)\"").Groups[1].Value);
-            }
-            return fields;
-        }
-
-        /// <summary>Posts the fields to the form's action (a page of 008's folder); returns the reply, or where it redirects.</summary>
-        string Submit(string page, Dictionary<string, string> fields)
-        {
-            string action = WebUtility.HtmlDecode(Regex.Match(page, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
-            string body = string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)));
-            return host.Post(Layouts + action, "application/x-www-form-urlencoded", body, request => request.AllowAutoRedirect = false);
-        }
-
-        /// <summary>A postback of the page with the named fields changed; the redirect page's post on to the next page is followed.</summary>
-        string PostBack(string page, params string[] changes)
-        {
-            Dictionary<string, string> fields = Fields(page);
-            for (int i = 0; i < changes.Length; i += 2)
-                fields[changes[i]] = changes[i + 1];
-            string reply = Submit(page, fields);
-            return reply.Contains("document.forms[0].submit()") ? Submit(reply, Fields(reply)) : reply;
-        }
-
         static string[] Roles(SPListItem item, string login)
         {
             return item.RoleAssignments.Cast<SPRoleAssignment>()
@@ -97,16 +62,16 @@ namespace ElriFen.Tests
         {
             string association = "WorkflowDefinition=3B20B9A3-1998-447a-BC9E-A578530DB05D&WorkflowName=Staff%20permissions&TaskList=" + TaskListId +
                 "&HistoryList=zWorkflow%20History&AutoStartCreate=ON";
-            string main = host.Post(Layouts + "PermissionMainForm.aspx?List=" + ListId, "application/x-www-form-urlencoded", association, request => { });
-            string part = PostBack(main, "__EVENTTARGET", "PermissionMainControl$AddItemPermissionButton");
+            string main = host.Post(PermissionBoostForms.Layouts + "PermissionMainForm.aspx?List=" + ListId, "application/x-www-form-urlencoded", association, request => { });
+            string part = PermissionBoostForms.PostBack(host, main, "__EVENTTARGET", "PermissionMainControl$AddItemPermissionButton");
             Assert.Contains("PermissionPartControl$PartNameTextBox", part);
 
-            main = PostBack(part, "PermissionPartControl$PartNameTextBox", "Ann contributes",
+            main = PermissionBoostForms.PostBack(host, part, "PermissionPartControl$PartNameTextBox", "Ann contributes",
                 "PermissionPartControl$IncludePeopleSelectionControl$PeopleRecipientControl$PeopleEditor", @"CONTOSO\ann",
                 "PermissionPartControl$PermissionGrantControl$PermissionGrantUnit_0$ItemPermissionControl$ItemRoleList$3", "Contribute",
                 "OKButton", "OK");
             Assert.Contains("Ann contributes", main);
-            string done = PostBack(main, "PermissionMainControl$AssignPermissionCheckBox", "on", "OKButton", "OK");
+            string done = PermissionBoostForms.PostBack(host, main, "PermissionMainControl$AssignPermissionCheckBox", "on", "OKButton", "OK");
             Assert.Equal("/_layouts/WrkSetng.aspx?List=" + ListId, done);
 
             SPFarm.Open(host.FarmPath);
@@ -126,6 +91,47 @@ namespace ElriFen.Tests
             added["Title"] = "Fay";
             added.Update();
             Assert.Equal(new[] { "Contribute" }, Roles(list.GetItemById(added.ID), @"CONTOSO\ann"));
+        }
+    }
+
+    /// <summary>008's pages as a browser posts them: their forms' fields, postbacks, and the redirect pages that post
+    /// the setting on to the next page.</summary>
+    static class PermissionBoostForms
+    {
+        public const string Layouts = "_layouts/ElriFen.PermissionBoost.ColumnViewPermission/";
+
+        /// <summary>The fields a browser posts with the page's form: hidden and text inputs, checked boxes and radios.</summary>
+        static Dictionary<string, string> Fields(string page)
+        {
+            var fields = new Dictionary<string, string>();
+            foreach (Match input in Regex.Matches(page, "<input((?:[^>\"]|\"[^\"]*\")*)>"))
+            {
+                string attributes = input.Groups[1].Value;
+                string type = Regex.Match(attributes, "type=\"([^\"]*)\"").Groups[1].Value;
+                string name = WebUtility.HtmlDecode(Regex.Match(attributes, "name=\"([^\"]*)\"").Groups[1].Value);
+                bool posted = type == "hidden" || type == "text" || ((type == "radio" || type == "checkbox") && attributes.Contains("checked"));
+                if (name.Length > 0 && posted)
+                    fields[name] = WebUtility.HtmlDecode(Regex.Match(attributes, "value=\"([^\"]*)\"").Groups[1].Value);
+            }
+            return fields;
+        }
+
+        /// <summary>Posts the fields to the form's action (a page of 008's folder); returns the reply, or where it redirects.</summary>
+        static string Submit(RunningHost host, string page, Dictionary<string, string> fields)
+        {
+            string action = WebUtility.HtmlDecode(Regex.Match(page, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
+            string body = string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)));
+            return host.Post(Layouts + action, "application/x-www-form-urlencoded", body, request => request.AllowAutoRedirect = false);
+        }
+
+        /// <summary>A postback of the page with the named fields changed; the redirect page's post on to the next page is followed.</summary>
+        public static string PostBack(RunningHost host, string page, params string[] changes)
+        {
+            Dictionary<string, string> fields = Fields(page);
+            for (int i = 0; i < changes.Length; i += 2)
+                fields[changes[i]] = changes[i + 1];
+            string reply = Submit(host, page, fields);
+            return reply.Contains("document.forms[0].submit()") ? Submit(host, reply, Fields(reply)) : reply;
         }
     }
 }

@@ -1,7 +1,7 @@
 // Permission Boost (008) on SharePoint's list pages served by the host, with its feature ElriFen.PermissionBoost.ColumnViewPermission
 // active (SiteActionAddPoint in the site actions menu, ViewSelectorAddPoint in the view selector): a column rule hides
 // a field on the display form from the person it names, a view rule hides a view from the view selector; others see
-// both.
+// both. A column rule made on the column permission pages hides the column from the person it names.
 using System;
 using System.IO;
 using System.Net;
@@ -148,6 +148,22 @@ namespace ElriFen.Tests
             Assert.DoesNotContain("Payroll.aspx", ann);
             Assert.Contains("Payroll.aspx", bob);
             Assert.Contains("AllItems.aspx", ann);
+        }
+
+        [Fact]
+        public void AColumnRuleMadeOnTheSettingsPagesHidesTheColumnFromThePersonItNames()
+        {
+            string main = host.Get(PermissionBoostForms.Layouts + "ColumnPermissionMainForm.aspx?List=" + ListId);
+            string part = PermissionBoostForms.PostBack(host, main, "__EVENTTARGET", "PermissionMainControl$AddFormPermissionButton");
+            main = PermissionBoostForms.PostBack(host, part, "PermissionPartControl$PartNameTextBox", "Salary hidden from Bob",
+                "PermissionPartControl$IncludePeopleSelectionControl$PeopleRecipientControl$PeopleEditor", @"CONTOSO\bob",
+                "PermissionPartControl$PermissionGrantControl$PermissionGrantUnit_0$FormPermissionControl$DisplayFormGroupPicker$ItemPicker_data", "Salary",
+                "OKButton", "OK");
+            Assert.Contains("Salary hidden from Bob", main);
+            Assert.Equal("/_layouts/listedit.aspx?List=" + ListId, PermissionBoostForms.PostBack(host, main, "OKButton", "OK"));
+
+            Assert.DoesNotContain("4321", Get("Lists/Staff/DispForm.aspx?ID=1", @"CONTOSO\bob"));
+            Assert.Contains("4321", Get("Lists/Staff/DispForm.aspx?ID=1", @"CONTOSO\admin"));
         }
     }
 }
