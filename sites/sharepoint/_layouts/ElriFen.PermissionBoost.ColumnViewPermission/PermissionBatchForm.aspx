@@ -6,6 +6,8 @@
 <html>
 <head runat="server"><title>PermissionBatchForm</title></head>
 <body>
+<h1><%= pageTitle %></h1>
+<p><%= pageDescription %></p>
 <form id="form1" runat="server">
 <asp:Label id="PageTitleInAreaLabel" runat="server" />
 <asp:Label id="InheritPermissionTitleLabel" runat="server" />
@@ -16,8 +18,8 @@
 <asp:Label id="SetPermissionTitleLable" runat="server" />
 <asp:Label id="SetPermissionDescriptionLable" runat="server" />
 <asp:Label id="SetActionWarningLabel" runat="server" />
-<asp:Button id="InheritPermissionButton" runat="server" />
-<asp:Button id="CancelButton" runat="server" />
+<asp:Button id="InheritPermissionButton" runat="server" OnClick="InheritPermissionButton_Click" />
+<asp:Button id="CancelButton" runat="server" OnClick="CancelButton_Click" />
 <asp:HyperLink id="LicenseLink" runat="server" />
 <asp:Label id="WarningLabel" runat="server" />
 <pb:PermissionBatchControl id="PermissionBatchControl" runat="server" />
