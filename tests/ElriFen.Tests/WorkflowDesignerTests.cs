@@ -29,6 +29,8 @@ namespace ElriFen.Tests
     {
         private readonly string root = Path.Combine(Path.GetTempPath(), "wf030-" + Guid.NewGuid().ToString("N"));
         private readonly Guid ordersId = Guid.NewGuid();
+        private readonly Guid customersId = Guid.NewGuid();
+        private readonly Guid regionFieldId = Guid.NewGuid();
         private readonly Guid tasksId;
         private readonly WebRoot web;
 
@@ -48,8 +50,14 @@ namespace ElriFen.Tests
         </ContentTypes>
         <List Id='" + ordersId + @"' Title='Orders' Url='Lists/Orders' BaseTemplate='100' BaseType='0' NextId='1'>
           <Fields>
-            <Field ID='" + Guid.NewGuid() + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>
+            <Field ID='" + SPBuiltInFieldId.Title + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>
             <Field ID='" + Guid.NewGuid() + @"' Name='Amount' StaticName='Amount' DisplayName='Amount' Type='Number'/>
+          </Fields>
+        </List>
+        <List Id='" + customersId + @"' Title='Customers' Url='Lists/Customers' BaseTemplate='100' BaseType='0' NextId='1'>
+          <Fields>
+            <Field ID='" + SPBuiltInFieldId.Title + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>
+            <Field ID='" + regionFieldId + @"' Name='Region' StaticName='Region' DisplayName='Region' Type='Text'/>
           </Fields>
         </List>
       </Web>
@@ -176,6 +184,79 @@ namespace ElriFen.Tests
             Assert.Contains("expired", afterTrial);
         }
 
+        [Fact]
+        public void QueryDataAndRequestDataStepsFillVariablesFromAListAndFromTheRequestDataForm()
+        {
+            web.AddCustomer("Fabrikam", "South");
+            web.AddCustomer("Contoso", "North");
+            string workflowId = Guid.NewGuid().ToString("B");
+            var manager = new Recipient();
+            manager.Peoples.Add(@"CONTOSO\manager");
+            var query = new QueryDataParameter
+            {
+                WorkflowId = workflowId,
+                PropertySiteId = web.SiteId(),
+                PropertyWebId = web.WebId(),
+                PropertyListId = customersId.ToString(),
+                PropertyFieldId = regionFieldId,
+                PropertyVariableName = "Region",
+                RootQueryCondition = new QueryCondition
+                {
+                    SiteId = web.SiteId(),
+                    WebId = web.WebId(),
+                    ListId = customersId.ToString(),
+                    Condition = new Condition
+                    {
+                        Category = ConditionCategory.Advanced,
+                        AdvancedContent = "[(Customers).Title] == [Title]",
+                        PickerTags = new ColumnPickerListTagCollection { new ColumnPickerListTag { SiteID = web.SiteId(), WebID = web.WebId(), ListID = customersId.ToString(), Prefix = "Customers", IsQuery = true } }
+                    }
+                }
+            };
+            var request = new RequestDataConfig
+            {
+                WorkflowId = workflowId,
+                DataFrom = manager,
+                PropertyTaskName = "Discount wanted",
+                PropertyEnableSendEmail = true,
+                EmailSubject = new TextWithReferenceTags("Discount for [Title]?"),
+                EmailBody = new TextWithReferenceTags("Order [Title]"),
+                ContentFieldsMapping = new List<DataVariablePair>
+                {
+                    new DataVariablePair { DataName = "Discount", DataType = "Number", VariableName = "Discount" }
+                }
+            };
+            WorkflowModel workflow = NewWorkflow(workflowId, "Order data",
+                Node("QueryData", query),
+                Node("RequestData", request),
+                Mail(workflowId, "clerk@contoso.test", "[Title] in [Variable.Region] at [Variable.Discount] off"));
+            workflow.Variables.Add(new Variable { Name = "Region", VariableType = VariableType.SingleLine, DefaultValue = "none" });
+            workflow.Variables.Add(new Variable { Name = "Discount", VariableType = VariableType.Number, DefaultValue = "0" });
+            Assert.Equal("published", web.SaveAndPublish(SerializeUtil.Seralize(workflow)));
+
+            Assert.Equal("Running", web.AddItem(ordersId, "Contoso", 300));
+            string asking = Mails().Single();
+            Assert.Contains("To: manager@contoso.test", asking);
+            Assert.Contains("Subject: Discount for Contoso?", asking);
+            Assert.Contains("RequestDataEdit.aspx?List=" + tasksId + "&ID=1", asking);
+
+            string taskQuery = "List=" + tasksId + "&ID=1";
+            string form = web.Get("_layouts/ElriFen.Workflow/RequestDataEdit.aspx", taskQuery);
+            string discountBox = System.Text.RegularExpressions.Regex.Match(form, "name=\"([^\"]*RequestData__Discount)\"").Groups[1].Value;
+            Assert.NotEqual(string.Empty, discountBox);
+            web.Post("_layouts/ElriFen.Workflow/RequestDataEdit.aspx", taskQuery, form, discountBox + "=15&BtnSubmit=Submit");
+
+            Assert.Equal("Completed", web.WorkflowStates(ordersId, 1));
+            string saved = web.TaskData(tasksId, 1);
+            Assert.Contains("TaskStatus=Completed", saved);
+            Assert.Contains("<DataValue>15</DataValue>", saved);
+            string result = Mails().Single(m => m.Contains("clerk@contoso.test"));
+            Assert.Contains("Subject: Contoso in North at 15 off", result);
+            string answered = web.Get("_layouts/ElriFen.Workflow/RequestDataEdit.aspx", taskQuery);
+            Assert.DoesNotContain("BtnSubmit", answered);
+            Assert.Contains(">15</td>", answered);
+        }
+
         private List<string> Mails()
         {
             return Directory.GetFiles(Path.Combine(root, "mail"), "*.eml").Select(File.ReadAllText).ToList();
@@ -231,14 +312,19 @@ namespace ElriFen.Tests
             return null;
         }
 
-        /// <summary>Opens the farm and gives the id of the web's task list (made here, with the task columns).</summary>
+        /// <summary>Opens the farm and gives the id of the web's task list (made here, with the task columns and the
+        /// workflow's list and item columns of a SharePoint task list).</summary>
         public Guid Open(string farmPath)
         {
             SPFarm.Open(farmPath);
             site = new SPSite("http://127.0.0.1/");
             using (SPWeb web = site.OpenWeb())
             {
-                return web.Lists.Add("Tasks", string.Empty, SPListTemplateType.Tasks);
+                Guid tasks = web.Lists.Add("Tasks", string.Empty, SPListTemplateType.Tasks);
+                SPFieldCollection fields = web.Lists[tasks].Fields;
+                fields.AddFieldAsXml("<Field ID='" + SPBuiltInFieldId.WorkflowListId.ToString("B") + "' Name='WorkflowListId' StaticName='WorkflowListId' Type='Text' Hidden='TRUE'/>");
+                fields.AddFieldAsXml("<Field ID='" + SPBuiltInFieldId.WorkflowItemId.ToString("B") + "' Name='WorkflowItemId' StaticName='WorkflowItemId' Type='Integer' Hidden='TRUE'/>");
+                return tasks;
             }
         }
 
@@ -279,6 +365,19 @@ namespace ElriFen.Tests
             return output.ToString();
         }
 
+        /// <summary>A postback of a page's form (its hidden fields taken from the HTML given) with the fields given.</summary>
+        public string Post(string page, string query, string html, string fields)
+        {
+            var body = new System.Text.StringBuilder(fields);
+            foreach (System.Text.RegularExpressions.Match hidden in System.Text.RegularExpressions.Regex.Matches(html, "<input type=\"hidden\" name=\"([^\"]*)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+            {
+                body.Append("&" + HttpUtility.UrlEncode(hidden.Groups[1].Value) + "=" + HttpUtility.UrlEncode(HttpUtility.HtmlDecode(hidden.Groups[2].Value)));
+            }
+            var output = new StringWriter();
+            HttpRuntime.ProcessRequest(new PageRequest(page, query, output, body.ToString()));
+            return output.ToString();
+        }
+
         /// <summary>The farm's licence data of the workflow product: installed that many days ago.</summary>
         public void InstalledDaysAgo(int days)
         {
@@ -299,6 +398,40 @@ namespace ElriFen.Tests
                 item.Update();
                 SPListItem stored = web.Lists[listId].GetItemById(item.ID);
                 return string.Join(", ", stored.Workflows.Cast<Microsoft.SharePoint.Workflow.SPWorkflow>().Select(w => w.InternalState.ToString()).ToArray());
+            }
+        }
+
+        public string SiteId()
+        {
+            return site.ID.ToString();
+        }
+
+        public string WebId()
+        {
+            using (SPWeb web = site.OpenWeb())
+            {
+                return web.ID.ToString();
+            }
+        }
+
+        public void AddCustomer(string title, string region)
+        {
+            using (SPWeb web = site.OpenWeb())
+            {
+                SPListItem item = web.Lists["Customers"].Items.Add();
+                item["Title"] = title;
+                item["Region"] = region;
+                item.Update();
+            }
+        }
+
+        /// <summary>The task's extended properties, as the workflow's pages read them.</summary>
+        public string TaskData(Guid taskListId, int taskId)
+        {
+            using (SPWeb web = site.OpenWeb())
+            {
+                System.Collections.Hashtable data = Microsoft.SharePoint.Workflow.SPWorkflowTask.GetExtendedPropertiesAsHashtable(web.Lists[taskListId].GetItemById(taskId));
+                return string.Join(" ", data.Keys.Cast<object>().Select(k => k + "=" + data[k]).ToArray());
             }
         }
 
@@ -347,16 +480,38 @@ namespace ElriFen.Tests
         }
     }
 
-    /// <summary>A GET of an .aspx page whose folder name has a dot (ElriFen.Workflow): the whole path is the file.</summary>
+    /// <summary>A GET (or, with a body, a form POST) of an .aspx page whose folder name has a dot (ElriFen.Workflow):
+    /// the whole path is the file.</summary>
     public class PageRequest : SimpleWorkerRequest
     {
         private readonly string page;
+        private readonly byte[] body;
 
-        public PageRequest(string page, string query, TextWriter output)
+        public PageRequest(string page, string query, TextWriter output, string body = null)
             : base(page, query, output)
         {
             this.page = "/" + page;
+            this.body = body == null ? null : System.Text.Encoding.UTF8.GetBytes(body);
         }
+
+        public override string GetHttpVerbName() { return body == null ? "GET" : "POST"; }
+
+        public override string GetKnownRequestHeader(int index)
+        {
+            if (body != null && index == HeaderContentType)
+            {
+                return "application/x-www-form-urlencoded";
+            }
+            if (body != null && index == HeaderContentLength)
+            {
+                return body.Length.ToString();
+            }
+            return base.GetKnownRequestHeader(index);
+        }
+
+        public override byte[] GetPreloadedEntityBody() { return body; }
+
+        public override bool IsEntireEntityBodyIsPreloaded() { return body != null; }
 
         public override string GetFilePath() { return page; }
 

@@ -21,6 +21,8 @@ namespace ElriFen.Workflow.Common
             Define("Delay", "Delay", "ElriFen.Workflow.Adapter.DelayActivityAdapter", "Flow", 4, "Delay.png"),
             Define("Approval", "Approval", "ElriFen.Workflow.Adapter.ApprovalActivityAdapter", "Tasks", 1, "Approval.png"),
             Define("SendEmail", "Send E-mail", "ElriFen.Workflow.Adapter.SendEmailActivityAdapter", "Tasks", 2, "Email.png"),
+            Define("RequestData", "Request Data", "ElriFen.Workflow.Adapter.RequestDataActivityAdapter", "Tasks", 3, "RequestDataActivity.png"),
+            Define("QueryData", "Query Data", "ElriFen.Workflow.Adapter.QueryDataActivityAdapter", "Data", 1, "QueryData.png"),
         };
 
         public static List<Activity> ActivityDefinitions

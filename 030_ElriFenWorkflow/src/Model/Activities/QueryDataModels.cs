@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using ElriFen.SharePoint.WebControls;
+using ElriFen.Workflow.Common;
 using ElriFen.Workflow.Controls.Data;
+using ElriFen.Workflow.Runtime;
 
 namespace ElriFen.Workflow.Model.Activities
 {
@@ -35,6 +37,10 @@ namespace ElriFen.Workflow.Model.Activities
     /// list whose value goes into a workflow variable.
     /// </summary>
     [Serializable]
+    [WorkflowContextBinder(PropertyName = "Context")]
+    [WorkflowPropertiesBinder(PropertyName = "WorkflowProperties")]
+    [WorkflowVariablesBinder(PropertyName = "WorkflowVariables")]
+    [WorkflowVariablesTypeBinder(PropertyName = "WorkflowVariablesType")]
     public class QueryDataParameter : ActivityConfigBase
     {
         public string PropertySiteId { get; set; }
@@ -50,6 +56,13 @@ namespace ElriFen.Workflow.Model.Activities
         public ReferenceTagCollection ReferenceTags { get; set; }
 
         public QueryCondition RootQueryCondition { get; set; }
+
+        /// <summary>The whole setting as XML, which the runtime activity gets (markup keeps it as one attribute).</summary>
+        [WorkflowParameterMapping(TargetPropertyName = "QueryConfig")]
+        public string QueryConfig
+        {
+            get { return SerializeUtil.Seralize(this); }
+        }
 
         /// <summary>A chain is valid when it has a list and every list of it names its list and has a condition.</summary>
         public static bool ValidQuery(QueryCondition root)
@@ -96,6 +109,10 @@ namespace ElriFen.Workflow.Model.Activities
     /// variables, the task title and the mail that announces it.
     /// </summary>
     [Serializable]
+    [WorkflowContextBinder(PropertyName = "Context")]
+    [WorkflowPropertiesBinder(PropertyName = "WorkflowProperties")]
+    [WorkflowVariablesBinder(PropertyName = "WorkflowVariables")]
+    [WorkflowVariablesTypeBinder(PropertyName = "WorkflowVariablesType")]
     public class RequestDataConfig : ActivityConfigBase
     {
         public Recipient DataFrom { get; set; }
@@ -109,5 +126,12 @@ namespace ElriFen.Workflow.Model.Activities
         public bool PropertyEnableSendEmail { get; set; }
 
         public string PropertyTaskName { get; set; }
+
+        /// <summary>The whole setting as XML, which the runtime activity gets (markup keeps it as one attribute).</summary>
+        [WorkflowParameterMapping(TargetPropertyName = "RequestConfig")]
+        public string RequestConfig
+        {
+            get { return SerializeUtil.Seralize(this); }
+        }
     }
 }

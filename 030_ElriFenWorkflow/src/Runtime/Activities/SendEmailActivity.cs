@@ -94,7 +94,7 @@ namespace ElriFen.Workflow.Runtime.Activities
             {
                 Web = WorkflowProperties.Web,
                 ListItem = WorkflowProperties.Item,
-                NodeParsers = GetValueParsers(),
+                NodeParsers = ValueParsers(WorkflowProperties, WorkflowVariables, WorkflowVariablesType),
                 Recipient = recipient
             };
             return handler.GetEmailRecipient();
@@ -106,36 +106,36 @@ namespace ElriFen.Workflow.Runtime.Activities
             {
                 return string.Empty;
             }
-            return TokenHandler.AnalyseToken(WorkflowProperties.Item, text.Text, GetTextParsers());
+            return TokenHandler.AnalyseToken(WorkflowProperties.Item, text.Text, TextParsers(WorkflowProperties, WorkflowVariables, WorkflowVariablesType));
         }
 
-        /// <summary>Item columns, variables and special values as typed values (for recipients).</summary>
-        private NodeParserCollection GetValueParsers()
+        /// <summary>Item columns, variables and special values as typed values (for recipients and conditions).</summary>
+        internal static NodeParserCollection ValueParsers(SPWorkflowActivationProperties properties, Hashtable variables, Hashtable variablesType)
         {
-            NodeParserCollection parsers = new NodeParserCollection(WorkflowProperties.Web);
-            parsers.Add(new FieldNodeParser(WorkflowProperties.Item, new ColumnPickerItemFormater("", new WorkflowKeyWords())));
+            NodeParserCollection parsers = new NodeParserCollection(properties.Web);
+            parsers.Add(new FieldNodeParser(properties.Item, new ColumnPickerItemFormater("", new WorkflowKeyWords())));
             parsers.Add(new WorkflowVariableHandler
             {
-                Variables = WorkflowVariables,
-                VariablesType = WorkflowVariablesType,
+                Variables = variables,
+                VariablesType = variablesType,
                 NodeFormater = new VariablesPickerItemFormater(new WorkflowKeyWords())
             });
-            parsers.Add(new SPWorkflowActivationPropertiesHandler(WorkflowProperties, new SpecialPickerItemFormater(new WorkflowKeyWords())));
+            parsers.Add(new SPWorkflowActivationPropertiesHandler(properties, new SpecialPickerItemFormater(new WorkflowKeyWords())));
             return parsers;
         }
 
-        /// <summary>The same three sources as display text (for the subject and body).</summary>
-        private NodeParserCollection GetTextParsers()
+        /// <summary>The same three sources as display text (for subjects and bodies).</summary>
+        internal static NodeParserCollection TextParsers(SPWorkflowActivationProperties properties, Hashtable variables, Hashtable variablesType)
         {
-            NodeParserCollection parsers = new NodeParserCollection(WorkflowProperties.Web);
-            parsers.Add(new FieldRegexParser(WorkflowProperties.Item, new ColumnPickerItemFormater("", new WorkflowKeyWords())));
+            NodeParserCollection parsers = new NodeParserCollection(properties.Web);
+            parsers.Add(new FieldRegexParser(properties.Item, new ColumnPickerItemFormater("", new WorkflowKeyWords())));
             parsers.Add(new VariableRegParser
             {
-                Variables = WorkflowVariables,
-                VariablesType = WorkflowVariablesType,
+                Variables = variables,
+                VariablesType = variablesType,
                 NodeFormater = new VariablesPickerItemFormater(new WorkflowKeyWords())
             });
-            parsers.Add(new SpecialNodeRegexParser(WorkflowProperties, new SpecialPickerItemFormater(new WorkflowKeyWords())));
+            parsers.Add(new SpecialNodeRegexParser(properties, new SpecialPickerItemFormater(new WorkflowKeyWords())));
             return parsers;
         }
     }
