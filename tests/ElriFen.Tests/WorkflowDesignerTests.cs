@@ -40,6 +40,7 @@ namespace ElriFen.Tests
             File.WriteAllText(Path.Combine(root, "farm.xml"), @"<Farm Id='" + Guid.NewGuid() + @"' DefaultUser='CONTOSO\admin'>
   <WebApplication Id='" + Guid.NewGuid() + @"' Name='SharePoint' Url='http://127.0.0.1/'>
     <Site Id='" + Guid.NewGuid() + @"' Url='/'>
+      <Features><Feature Id='" + ElriFen.Workflow.ProjectGlobal.FeatureId + @"' Version='1.0.0.0'/></Features>
       <Users>
         <User ID='1' LoginName='CONTOSO\admin' Name='Admin' Email='admin@contoso.test' IsSiteAdmin='TRUE'/>
         <User ID='2' LoginName='CONTOSO\manager' Name='Manager' Email='manager@contoso.test'/>
@@ -257,6 +258,34 @@ namespace ElriFen.Tests
             Assert.Contains(">15</td>", answered);
         }
 
+        [Fact]
+        public void TheDesignerShowsTheToolboxAndAPublishedWorkflowsStepsWithTheirBranches()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            WorkflowModel workflow = NewWorkflow(workflowId, "Order check",
+                Node("Conditional", new ConditionParameter
+                {
+                    WorkflowId = workflowId,
+                    IsValid = true,
+                    Condition = new Condition { Category = ConditionCategory.Advanced, AdvancedContent = "[Amount] > 100" }
+                },
+                    Node("Branch", null, Mail(workflowId, "manager@contoso.test", "Big order [Title]")),
+                    Node("Branch", null)));
+            Assert.Equal("published", web.SaveAndPublish(SerializeUtil.Seralize(workflow)));
+
+            string page = web.Get("_layouts/ElriFen.Workflow/WorkflowDesigner.aspx", "listID=" + ordersId + "&workflowID=" + HttpUtility.UrlEncode(workflowId));
+
+            Assert.Contains("activityType='QueryData'", page);
+            Assert.Contains("activityType='RequestData'", page);
+            Assert.DoesNotContain("activityType='Branch'", page);
+            Assert.Contains("Ribbon.ElriFen.Workflow", page);
+            Assert.Contains("var workflowID='" + workflowId + "'", page);
+            Assert.Contains("var isNew=false", page);
+            string canvas = page.Substring(page.IndexOf("class=\"WorkSpace\"", StringComparison.Ordinal)).Replace("\n", " ");
+            Assert.Matches("configurationUrl='ConditionalActivity.aspx'.*class=\"LeftBranch\">.*configurationUrl='SendEmailActivity.aspx'.*class=\"RightBranch\"", canvas);
+            Assert.DoesNotContain("SendEmailActivity.aspx", canvas.Substring(canvas.IndexOf("class=\"RightBranch\"", StringComparison.Ordinal)));
+        }
+
         private List<string> Mails()
         {
             return Directory.GetFiles(Path.Combine(root, "mail"), "*.eml").Select(File.ReadAllText).ToList();
@@ -270,6 +299,7 @@ namespace ElriFen.Tests
                 WorkflowName = name,
                 Version = VersionType.Draft,
                 ListId = ordersId.ToString("B"),
+                WebID = web.WebId(),
                 TaskListID = tasksId.ToString("B"),
                 StartOnCreated = true,
                 Activities = activities.ToList(),
