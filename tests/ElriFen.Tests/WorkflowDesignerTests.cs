@@ -231,7 +231,7 @@ namespace ElriFen.Tests
                 Node("QueryData", query),
                 Node("RequestData", request),
                 Mail(workflowId, "clerk@contoso.test", "[Title] in [Variable.Region] at [Variable.Discount] off"));
-            workflow.Variables.Add(new Variable { Name = "Region", VariableType = VariableType.SingleLine, DefaultValue = "none" });
+            workflow.Variables.Add(new Variable { Name = "Region", VariableType = VariableType.Text, DefaultValue = "none" });
             workflow.Variables.Add(new Variable { Name = "Discount", VariableType = VariableType.Number, DefaultValue = "0" });
             Assert.Equal("published", web.SaveAndPublish(SerializeUtil.Seralize(workflow)));
 
@@ -284,6 +284,50 @@ namespace ElriFen.Tests
             string canvas = page.Substring(page.IndexOf("class=\"WorkSpace\"", StringComparison.Ordinal)).Replace("\n", " ");
             Assert.Matches("configurationUrl='ConditionalActivity.aspx'.*class=\"LeftBranch\">.*configurationUrl='SendEmailActivity.aspx'.*class=\"RightBranch\"", canvas);
             Assert.DoesNotContain("SendEmailActivity.aspx", canvas.Substring(canvas.IndexOf("class=\"RightBranch\"", StringComparison.Ordinal)));
+        }
+
+        [Fact]
+        public void TheStepDialogsShowTheSettingsSavedForTheirStep()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            ActivityNode condition = Node("Conditional", new ConditionParameter
+            {
+                WorkflowId = workflowId,
+                IsValid = true,
+                Condition = new Condition { Category = ConditionCategory.Advanced, AdvancedContent = "[Amount] > 100" }
+            }, Node("Branch", null), Node("Branch", null));
+            ActivityNode mail = Mail(workflowId, "clerk@contoso.test", "Order [Title] noted");
+            ActivityNode query = Node("QueryData", new QueryDataParameter
+            {
+                WorkflowId = workflowId,
+                PropertyWebId = web.WebId(),
+                PropertyListId = customersId.ToString(),
+                PropertyFieldId = regionFieldId,
+                PropertyVariableName = "Region"
+            });
+            ActivityNode request = Node("RequestData", new RequestDataConfig
+            {
+                WorkflowId = workflowId,
+                PropertyEnableSendEmail = true,
+                EmailSubject = new TextWithReferenceTags("Discount for [Title]?"),
+                ContentFieldsMapping = new List<DataVariablePair> { new DataVariablePair { DataName = "Discount", DataType = "Number", VariableName = "Discount" } }
+            });
+            WorkflowModel workflow = NewWorkflow(workflowId, "Dialogs", condition, mail, query, request);
+            workflow.Variables.Add(new Variable { Name = "Region", VariableType = VariableType.Text, DefaultValue = "none" });
+            workflow.Variables.Add(new Variable { Name = "Discount", VariableType = VariableType.Number, DefaultValue = "0" });
+            web.SaveDraft(SerializeUtil.Seralize(workflow));
+            Func<string, ActivityNode, string> dialog = (page, node) => web.Get("_layouts/ElriFen.Workflow/" + page,
+                "workflowID=" + HttpUtility.UrlEncode(workflowId) + "&sequenceActivityID=" + node.ActivityID + "&listID=" + ordersId);
+
+            Assert.Matches("ConditionTextBox\"[^>]*>\\s*\\[Amount\\] &gt; 100", dialog("ConditionalActivity.aspx", condition));
+            Assert.Contains("value=\"Order [Title] noted\"", dialog("SendEmailActivity.aspx", mail));
+            string queryDialog = dialog("QueryDataActivity.aspx", query);
+            Assert.Contains(">Home >> Customers<", queryDialog);
+            Assert.Contains("selected=\"selected\" value=\"" + regionFieldId + "\">Region<", queryDialog);
+            Assert.Contains("selected=\"selected\" value=\"Region\">Region<", queryDialog);
+            string requestDialog = dialog("RequestDataActivity.aspx", request);
+            Assert.Contains("value=\"Discount,Number,,Discount,", requestDialog);
+            Assert.Contains("value=\"Discount for [Title]?\"", requestDialog);
         }
 
         private List<string> Mails()
