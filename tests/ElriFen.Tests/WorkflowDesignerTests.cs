@@ -330,6 +330,26 @@ namespace ElriFen.Tests
             Assert.Contains("value=\"Discount for [Title]?\"", requestDialog);
         }
 
+        [Fact]
+        public void TheListsWorkflowSettingsListThePublishedWorkflowAndOfferANewOneOnlyInTheTrial()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            Assert.Equal("published", web.SaveAndPublish(SerializeUtil.Seralize(NewWorkflow(workflowId, "Order notice", Mail(workflowId, "clerk@contoso.test", "Order [Title]")))));
+            string query = "ListID=" + HttpUtility.UrlEncode(ordersId.ToString("B"));
+
+            string page = web.Get("_layouts/ElriFen.Workflow/WorkflowSettings.aspx", query);
+            string published = page.Substring(page.IndexOf("<table class=\"Published\">", StringComparison.Ordinal));
+            Assert.Contains("workflowID=" + HttpUtility.UrlEncode(workflowId) + "&amp;src=", published);
+            Assert.Contains(">Order notice</a>", published);
+            Assert.Contains("<table class=\"Unpublished\"></table>", page);
+            Assert.Matches("<a id=\"CreateWorkflowHyperLink\" href=\"[^\"]*WorkflowDesigner.aspx\\?ListID=", page);
+
+            web.InstalledDaysAgo(31);
+            string afterTrial = web.Get("_layouts/ElriFen.Workflow/WorkflowSettings.aspx", query);
+            Assert.Contains(">Order notice</a>", afterTrial);
+            Assert.DoesNotMatch("<a id=\"CreateWorkflowHyperLink\" href=", afterTrial);
+        }
+
         private List<string> Mails()
         {
             return Directory.GetFiles(Path.Combine(root, "mail"), "*.eml").Select(File.ReadAllText).ToList();
