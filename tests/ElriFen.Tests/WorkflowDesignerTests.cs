@@ -186,7 +186,7 @@ namespace ElriFen.Tests
         }
 
         [Fact]
-        public void QueryDataAndRequestDataStepsFillVariablesFromAListAndFromTheRequestDataForm()
+        public void QueryDataAndRequestDataStepsFillVariablesFromAListAndFromTheRequestDataFormWhichRefusesANonNumber()
         {
             web.AddCustomer("Fabrikam", "South");
             web.AddCustomer("Contoso", "North");
@@ -245,6 +245,10 @@ namespace ElriFen.Tests
             string form = web.Get("_layouts/ElriFen.Workflow/RequestDataEdit.aspx", taskQuery);
             string discountBox = System.Text.RegularExpressions.Regex.Match(form, "name=\"([^\"]*RequestData__Discount)\"").Groups[1].Value;
             Assert.NotEqual(string.Empty, discountBox);
+            string refused = web.Post("_layouts/ElriFen.Workflow/RequestDataEdit.aspx", taskQuery, form, discountBox + "=many&BtnSubmit=Submit");
+            Assert.Contains("Number error", refused);
+            Assert.DoesNotContain("TaskStatus=Completed", web.TaskData(tasksId, 1));
+            Assert.Equal("Running", web.WorkflowStates(ordersId, 1));
             web.Post("_layouts/ElriFen.Workflow/RequestDataEdit.aspx", taskQuery, form, discountBox + "=15&BtnSubmit=Submit");
 
             Assert.Equal("Completed", web.WorkflowStates(ordersId, 1));
