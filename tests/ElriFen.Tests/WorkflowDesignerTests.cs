@@ -21,8 +21,8 @@ namespace ElriFen.Tests
 {
     /// <summary>
     /// 030's workflow designer and runtime on a farm the test writes. As under the host, the designer's pages run in an
-    /// ASP.NET application domain on the web root (here a temporary one whose web.config sends mail to a pickup
-    /// folder): the draft is kept in the designer's repository, published through the designer's AJAX handler, and
+    /// ASP.NET application domain on the web root (here a temporary one whose web.config, like the host's, leaves
+    /// request validation to the pages and sends mail to a pickup folder): the draft is kept in the designer's repository, published through the designer's AJAX handler, and
     /// then runs on the list's new items.
     /// </summary>
     public class WorkflowDesignerTests : IDisposable
@@ -66,7 +66,7 @@ namespace ElriFen.Tests
   </WebApplication>
 </Farm>");
             File.WriteAllText(Path.Combine(root, "web.config"), @"<configuration>
-  <system.web><compilation debug='true'/></system.web>
+  <system.web><compilation debug='true'/><httpRuntime requestValidationMode='2.0'/><pages validateRequest='false' enableEventValidation='false'/></system.web>
   <system.net><mailSettings><smtp deliveryMethod='SpecifiedPickupDirectory' from='workflow@contoso.test'>
     <specifiedPickupDirectory pickupDirectoryLocation='" + Path.Combine(root, "mail") + @"'/>
   </smtp></mailSettings></system.net>
@@ -354,6 +354,38 @@ namespace ElriFen.Tests
             Assert.DoesNotMatch("<a id=\"CreateWorkflowHyperLink\" href=", afterTrial);
         }
 
+        [Fact]
+        public void TheDesignersAjaxHandlerAndStepDialogBuildSaveAndPublishAWorkflowThatRunsOnNewItems()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            string activityId = Guid.NewGuid().ToString();
+            string common = "&workflowID=" + HttpUtility.UrlEncode(workflowId) + "&listID=" + HttpUtility.UrlEncode(ordersId.ToString("B"));
+            Func<string, string> ajax = form => web.Post("_layouts/ElriFen.Workflow/AjaxHandler.aspx", string.Empty, string.Empty, form + common);
+
+            Assert.Contains("\"result\":true", ajax("_method=AddWorkflow&workflowName=Order+notice&workflowDescription="));
+            string added = ajax("_method=AddActivity&relativeIDs=&typeId=SendEmail&relation=&activityID=" + activityId);
+            Assert.Contains("SendEmailActivity.aspx", added);
+            Assert.Contains("\"hasError\":false", added);
+
+            string dialogQuery = "workflowID=" + HttpUtility.UrlEncode(workflowId) + "&sequenceActivityID=" + activityId;
+            string dialog = web.Get("_layouts/ElriFen.Workflow/SendEmailActivity.aspx", dialogQuery);
+            var to = new Recipient();
+            to.Emails.Add("clerk@contoso.test");
+            web.Post("_layouts/ElriFen.Workflow/SendEmailActivity.aspx", dialogQuery, dialog,
+                "ctl00%24PlaceHolderMain%24RecipientSelectorTo%24ContextValue=" + HttpUtility.UrlEncode(ElriFen.Util.Xml.XmlSerializerT<Recipient>.Serialize(to))
+                + "&ctl00%24PlaceHolderMain%24fieldEditControlSubject%24hiddenTextBoxID=" + HttpUtility.UrlEncode(SerializeUtil.Seralize(new TextWithReferenceTags("New order [Title]")))
+                + "&ctl00%24PlaceHolderMain%24txtBody=" + HttpUtility.UrlEncode("Order [Title] of [Amount]")
+                + "&ctl00%24OkButton=OK");
+
+            Assert.Contains("\"result\":true", ajax("_method=SaveWorkflow"));
+            Assert.Contains("\"result\":true", ajax("_method=PublishWorkflow"));
+            Assert.Equal("Completed", web.AddItem(ordersId, "Bolt", 12));
+            string mail = Mails().Single();
+            Assert.Contains("To: clerk@contoso.test", mail);
+            Assert.Contains("Subject: New order Bolt", mail);
+            Assert.Contains("Order Bolt of 12", mail);
+        }
+
         private List<string> Mails()
         {
             return Directory.GetFiles(Path.Combine(root, "mail"), "*.eml").Select(File.ReadAllText).ToList();
@@ -463,13 +495,16 @@ namespace ElriFen.Tests
             return output.ToString();
         }
 
-        /// <summary>A postback of a page's form (its hidden fields taken from the HTML given) with the fields given.</summary>
+        /// <summary>A postback of a page's form with the fields given (URL-encoded) and the hidden fields of the HTML given
+        /// that the fields do not set.</summary>
         public string Post(string page, string query, string html, string fields)
         {
             var body = new System.Text.StringBuilder(fields);
+            var given = new HashSet<string>(fields.Split('&').Select(f => HttpUtility.UrlDecode(f.Split('=')[0])));
             foreach (System.Text.RegularExpressions.Match hidden in System.Text.RegularExpressions.Regex.Matches(html, "<input type=\"hidden\" name=\"([^\"]*)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
             {
-                body.Append("&" + HttpUtility.UrlEncode(hidden.Groups[1].Value) + "=" + HttpUtility.UrlEncode(HttpUtility.HtmlDecode(hidden.Groups[2].Value)));
+                if (!given.Contains(hidden.Groups[1].Value))
+                    body.Append("&" + HttpUtility.UrlEncode(hidden.Groups[1].Value) + "=" + HttpUtility.UrlEncode(HttpUtility.HtmlDecode(hidden.Groups[2].Value)));
             }
             var output = new StringWriter();
             HttpRuntime.ProcessRequest(new PageRequest(page, query, output, body.ToString()));
