@@ -386,6 +386,27 @@ namespace ElriFen.Tests
             Assert.Contains("Order Bolt of 12", mail);
         }
 
+        [Fact]
+        public void TheInitiationFormStartsAManualWorkflowOnAnItemInTheTrialOnly()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            WorkflowModel workflow = NewWorkflow(workflowId, "Order notice", Mail(workflowId, "clerk@contoso.test", "Order [Title] noted"));
+            workflow.StartOnCreated = false;
+            workflow.StartManully = true;
+            Assert.Equal("published", web.SaveAndPublish(SerializeUtil.Seralize(workflow)));
+            Assert.Equal(string.Empty, web.AddItem(ordersId, "Bolt", 12));
+            string query = "List=" + ordersId + "&ID=1&TemplateID=" + web.AssociationId(ordersId);
+
+            string form = web.Get("_layouts/ElriFen.Workflow/WorkflowInitiation.aspx", query);
+            Assert.DoesNotMatch("name=\"StartWorkflow\"[^>]*disabled", form);
+            web.Post("_layouts/ElriFen.Workflow/WorkflowInitiation.aspx", query, form, "StartWorkflow=Start");
+            Assert.Equal("Completed", web.WorkflowStates(ordersId, 1));
+            Assert.Contains("Subject: Order Bolt noted", Mails().Single());
+
+            web.InstalledDaysAgo(31);
+            Assert.Matches("name=\"StartWorkflow\"[^>]*disabled", web.Get("_layouts/ElriFen.Workflow/WorkflowInitiation.aspx", query));
+        }
+
         private List<string> Mails()
         {
             return Directory.GetFiles(Path.Combine(root, "mail"), "*.eml").Select(File.ReadAllText).ToList();
@@ -565,6 +586,14 @@ namespace ElriFen.Tests
             {
                 System.Collections.Hashtable data = Microsoft.SharePoint.Workflow.SPWorkflowTask.GetExtendedPropertiesAsHashtable(web.Lists[taskListId].GetItemById(taskId));
                 return string.Join(" ", data.Keys.Cast<object>().Select(k => k + "=" + data[k]).ToArray());
+            }
+        }
+
+        public string AssociationId(Guid listId)
+        {
+            using (SPWeb web = site.OpenWeb())
+            {
+                return web.Lists[listId].WorkflowAssociations.Cast<Microsoft.SharePoint.Workflow.SPWorkflowAssociation>().Single().Id.ToString("B");
             }
         }
 
