@@ -1,11 +1,15 @@
 using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
 using Xunit;
 
 namespace ElriFen.Tests
 {
     /// <summary>030 through the host, on a farm that the test writes with Workflow Boost's feature listed on the site
-    /// collection: the host activates it, the list settings page links to the list's workflow settings, and those
-    /// open the designer.</summary>
+    /// collection and its timer job: the host activates the feature, the list settings page links to the list's
+    /// workflow settings, and those open the designer; the job, run with the host's run-job, has the served AJAX
+    /// handler of each web end the time events that are due.</summary>
     public class WorkflowHostTests : IDisposable
     {
         private const string ListId = "6f2c1a0e-1d4b-4c55-9a0e-3b1e2f00d0a1";
@@ -15,6 +19,9 @@ namespace ElriFen.Tests
         {
             return @"<Farm Id='" + Guid.NewGuid() + @"' DefaultUser='CONTOSO\ann'>
   <WebApplication Id='" + Guid.NewGuid() + @"' Name='SharePoint' Url='" + url + @"'>
+    <JobDefinitions>
+      <JobDefinition Id='" + Guid.NewGuid() + @"' Name='ElriFenTimeEventGeneratorJob' Title='ElriFenTimeEventGeneratorJob' Type='ElriFen.Workflow.Common.TimerCenter+TimeEventGeneratorJob, ElriFen' LockType='ContentDatabase' Schedule='every 1 minutes between 0 and 59' />
+    </JobDefinitions>
     <Site Id='" + Guid.NewGuid() + @"' Url='/'>
       <Features><Feature Id='de0cac6f-747c-4e93-9d62-befc8a1aabb2' Version='1.4.1008.0'/></Features>
       <Users><User ID='7' LoginName='CONTOSO\ann' Name='Ann' IsSiteAdmin='TRUE'/></Users>
@@ -23,6 +30,17 @@ namespace ElriFen.Tests
           <Fields>
             <Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>
           </Fields>
+        </List>
+        <List Id='" + Guid.NewGuid() + @"' Title='ElriFenTimeEventGeneratorJob' Url='Lists/ElriFenTimeEventGeneratorJob' BaseTemplate='100' BaseType='0' Hidden='TRUE' NextId='3'>
+          <Fields>
+            <Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>
+            <Field ID='" + Guid.NewGuid() + @"' Name='SubscribeDate' StaticName='SubscribeDate' DisplayName='SubscribeDate' Type='Text'/>
+            <Field ID='" + Guid.NewGuid() + @"' Name='DueDate' StaticName='DueDate' DisplayName='DueDate' Type='DateTime'/>
+          </Fields>
+          <Items>
+            <Item ID='1' UniqueId='" + Guid.NewGuid() + @"'><Value Name='Title'>Due</Value><Value Name='DueDate'>" + DateTime.UtcNow.AddDays(-1).ToString("yyyy-MM-ddTHH:mm:ssZ") + @"</Value></Item>
+            <Item ID='2' UniqueId='" + Guid.NewGuid() + @"'><Value Name='Title'>Later</Value><Value Name='DueDate'>" + DateTime.UtcNow.AddDays(30).ToString("yyyy-MM-ddTHH:mm:ssZ") + @"</Value></Item>
+          </Items>
         </List>
       </Web>
     </Site>
@@ -49,6 +67,32 @@ namespace ElriFen.Tests
             string page = host.Get(designer.Substring(designer.IndexOf("/_layouts", StringComparison.Ordinal)).Replace("&amp;", "&"));
             Assert.Contains("activityType='SendEmail'", page);
             Assert.Contains("var isNew=true", page);
+        }
+
+        [Fact]
+        public void TheTimerJobHasEachWebsAjaxHandlerEndTheTimeEventsThatAreDue()
+        {
+            var start = new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\" run-job ElriFenTimeEventGeneratorJob",
+                Path.Combine(RunningHost.RepositoryRoot, "host", "bin", "Debug", "Host.exe"), host.FarmPath))
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (Process job = Process.Start(start))
+            {
+                string output = job.StandardOutput.ReadToEnd() + job.StandardError.ReadToEnd();
+                job.WaitForExit();
+                Assert.True(job.ExitCode == 0, output);
+            }
+
+            // The host's list forms: the due event's item is gone, the later one is still there.
+            var due = (HttpWebRequest)WebRequest.Create(host.Url + "Lists/ElriFenTimeEventGeneratorJob/DispForm.aspx?ID=1");
+            WebException gone = Assert.Throws<WebException>(() => due.GetResponse().Close());
+            using (var reader = new StreamReader(gone.Response.GetResponseStream()))
+                Assert.Contains("Item does not exist", reader.ReadToEnd());
+            Assert.Contains("Later", host.Get("Lists/ElriFenTimeEventGeneratorJob/DispForm.aspx?ID=2"));
         }
     }
 }
