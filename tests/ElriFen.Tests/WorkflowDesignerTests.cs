@@ -21,14 +21,16 @@ namespace ElriFen.Tests
 {
     /// <summary>
     /// 030's workflow designer and runtime on a farm the test writes. As under the host, the designer's pages run in an
-    /// ASP.NET application domain on the web root (here a temporary one whose web.config sends mail to a pickup
-    /// folder): the draft is kept in the designer's repository, published through the designer's AJAX handler, and
+    /// ASP.NET application domain on the web root (here a temporary one whose web.config, like the host's, leaves
+    /// request validation to the pages and sends mail to a pickup folder): the draft is kept in the designer's repository, published through the designer's AJAX handler, and
     /// then runs on the list's new items.
     /// </summary>
     public class WorkflowDesignerTests : IDisposable
     {
         private readonly string root = Path.Combine(Path.GetTempPath(), "wf030-" + Guid.NewGuid().ToString("N"));
         private readonly Guid ordersId = Guid.NewGuid();
+        private readonly Guid customersId = Guid.NewGuid();
+        private readonly Guid regionFieldId = Guid.NewGuid();
         private readonly Guid tasksId;
         private readonly WebRoot web;
 
@@ -38,6 +40,7 @@ namespace ElriFen.Tests
             File.WriteAllText(Path.Combine(root, "farm.xml"), @"<Farm Id='" + Guid.NewGuid() + @"' DefaultUser='CONTOSO\admin'>
   <WebApplication Id='" + Guid.NewGuid() + @"' Name='SharePoint' Url='http://127.0.0.1/'>
     <Site Id='" + Guid.NewGuid() + @"' Url='/'>
+      <Features><Feature Id='" + ElriFen.Workflow.ProjectGlobal.FeatureId + @"' Version='1.0.0.0'/></Features>
       <Users>
         <User ID='1' LoginName='CONTOSO\admin' Name='Admin' Email='admin@contoso.test' IsSiteAdmin='TRUE'/>
         <User ID='2' LoginName='CONTOSO\manager' Name='Manager' Email='manager@contoso.test'/>
@@ -48,8 +51,14 @@ namespace ElriFen.Tests
         </ContentTypes>
         <List Id='" + ordersId + @"' Title='Orders' Url='Lists/Orders' BaseTemplate='100' BaseType='0' NextId='1'>
           <Fields>
-            <Field ID='" + Guid.NewGuid() + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>
+            <Field ID='" + SPBuiltInFieldId.Title + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>
             <Field ID='" + Guid.NewGuid() + @"' Name='Amount' StaticName='Amount' DisplayName='Amount' Type='Number'/>
+          </Fields>
+        </List>
+        <List Id='" + customersId + @"' Title='Customers' Url='Lists/Customers' BaseTemplate='100' BaseType='0' NextId='1'>
+          <Fields>
+            <Field ID='" + SPBuiltInFieldId.Title + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>
+            <Field ID='" + regionFieldId + @"' Name='Region' StaticName='Region' DisplayName='Region' Type='Text'/>
           </Fields>
         </List>
       </Web>
@@ -57,7 +66,7 @@ namespace ElriFen.Tests
   </WebApplication>
 </Farm>");
             File.WriteAllText(Path.Combine(root, "web.config"), @"<configuration>
-  <system.web><compilation debug='true'/></system.web>
+  <system.web><compilation debug='true'/><httpRuntime requestValidationMode='2.0'/><pages validateRequest='false' enableEventValidation='false'/></system.web>
   <system.net><mailSettings><smtp deliveryMethod='SpecifiedPickupDirectory' from='workflow@contoso.test'>
     <specifiedPickupDirectory pickupDirectoryLocation='" + Path.Combine(root, "mail") + @"'/>
   </smtp></mailSettings></system.net>
@@ -176,6 +185,228 @@ namespace ElriFen.Tests
             Assert.Contains("expired", afterTrial);
         }
 
+        [Fact]
+        public void QueryDataAndRequestDataStepsFillVariablesFromAListAndFromTheRequestDataFormWhichRefusesANonNumber()
+        {
+            web.AddCustomer("Fabrikam", "South");
+            web.AddCustomer("Contoso", "North");
+            string workflowId = Guid.NewGuid().ToString("B");
+            var manager = new Recipient();
+            manager.Peoples.Add(@"CONTOSO\manager");
+            var query = new QueryDataParameter
+            {
+                WorkflowId = workflowId,
+                PropertySiteId = web.SiteId(),
+                PropertyWebId = web.WebId(),
+                PropertyListId = customersId.ToString(),
+                PropertyFieldId = regionFieldId,
+                PropertyVariableName = "Region",
+                RootQueryCondition = new QueryCondition
+                {
+                    SiteId = web.SiteId(),
+                    WebId = web.WebId(),
+                    ListId = customersId.ToString(),
+                    Condition = new Condition
+                    {
+                        Category = ConditionCategory.Advanced,
+                        AdvancedContent = "[(Customers).Title] == [Title]",
+                        PickerTags = new ColumnPickerListTagCollection { new ColumnPickerListTag { SiteID = web.SiteId(), WebID = web.WebId(), ListID = customersId.ToString(), Prefix = "Customers", IsQuery = true } }
+                    }
+                }
+            };
+            var request = new RequestDataConfig
+            {
+                WorkflowId = workflowId,
+                DataFrom = manager,
+                PropertyTaskName = "Discount wanted",
+                PropertyEnableSendEmail = true,
+                EmailSubject = new TextWithReferenceTags("Discount for [Title]?"),
+                EmailBody = new TextWithReferenceTags("Order [Title]"),
+                ContentFieldsMapping = new List<DataVariablePair>
+                {
+                    new DataVariablePair { DataName = "Discount", DataType = "Number", VariableName = "Discount" }
+                }
+            };
+            WorkflowModel workflow = NewWorkflow(workflowId, "Order data",
+                Node("QueryData", query),
+                Node("RequestData", request),
+                Mail(workflowId, "clerk@contoso.test", "[Title] in [Variable.Region] at [Variable.Discount] off"));
+            workflow.Variables.Add(new Variable { Name = "Region", VariableType = VariableType.Text, DefaultValue = "none" });
+            workflow.Variables.Add(new Variable { Name = "Discount", VariableType = VariableType.Number, DefaultValue = "0" });
+            Assert.Equal("published", web.SaveAndPublish(SerializeUtil.Seralize(workflow)));
+
+            Assert.Equal("Running", web.AddItem(ordersId, "Contoso", 300));
+            string asking = Mails().Single();
+            Assert.Contains("To: manager@contoso.test", asking);
+            Assert.Contains("Subject: Discount for Contoso?", asking);
+            Assert.Contains("RequestDataEdit.aspx?List=" + tasksId + "&ID=1", asking);
+
+            string taskQuery = "List=" + tasksId + "&ID=1";
+            string form = web.Get("_layouts/ElriFen.Workflow/RequestDataEdit.aspx", taskQuery);
+            string discountBox = System.Text.RegularExpressions.Regex.Match(form, "name=\"([^\"]*RequestData__Discount)\"").Groups[1].Value;
+            Assert.NotEqual(string.Empty, discountBox);
+            string refused = web.Post("_layouts/ElriFen.Workflow/RequestDataEdit.aspx", taskQuery, form, discountBox + "=many&BtnSubmit=Submit");
+            Assert.Contains("Number error", refused);
+            Assert.DoesNotContain("TaskStatus=Completed", web.TaskData(tasksId, 1));
+            Assert.Equal("Running", web.WorkflowStates(ordersId, 1));
+            web.Post("_layouts/ElriFen.Workflow/RequestDataEdit.aspx", taskQuery, form, discountBox + "=15&BtnSubmit=Submit");
+
+            Assert.Equal("Completed", web.WorkflowStates(ordersId, 1));
+            string saved = web.TaskData(tasksId, 1);
+            Assert.Contains("TaskStatus=Completed", saved);
+            Assert.Contains("<DataValue>15</DataValue>", saved);
+            string result = Mails().Single(m => m.Contains("clerk@contoso.test"));
+            Assert.Contains("Subject: Contoso in North at 15 off", result);
+            string answered = web.Get("_layouts/ElriFen.Workflow/RequestDataEdit.aspx", taskQuery);
+            Assert.DoesNotContain("BtnSubmit", answered);
+            Assert.Contains(">15</td>", answered);
+        }
+
+        [Fact]
+        public void TheDesignerShowsTheToolboxAndAPublishedWorkflowsStepsWithTheirBranches()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            WorkflowModel workflow = NewWorkflow(workflowId, "Order check",
+                Node("Conditional", new ConditionParameter
+                {
+                    WorkflowId = workflowId,
+                    IsValid = true,
+                    Condition = new Condition { Category = ConditionCategory.Advanced, AdvancedContent = "[Amount] > 100" }
+                },
+                    Node("Branch", null, Mail(workflowId, "manager@contoso.test", "Big order [Title]")),
+                    Node("Branch", null)));
+            Assert.Equal("published", web.SaveAndPublish(SerializeUtil.Seralize(workflow)));
+
+            string page = web.Get("_layouts/ElriFen.Workflow/WorkflowDesigner.aspx", "listID=" + ordersId + "&workflowID=" + HttpUtility.UrlEncode(workflowId));
+
+            Assert.Contains("activityType='QueryData'", page);
+            Assert.Contains("activityType='RequestData'", page);
+            Assert.DoesNotContain("activityType='Branch'", page);
+            Assert.Contains("Ribbon.ElriFen.Workflow", page);
+            Assert.Contains("var workflowID='" + workflowId + "'", page);
+            Assert.Contains("var isNew=false", page);
+            string canvas = page.Substring(page.IndexOf("class=\"WorkSpace\"", StringComparison.Ordinal)).Replace("\n", " ");
+            Assert.Matches("configurationUrl='ConditionalActivity.aspx'.*class=\"LeftBranch\">.*configurationUrl='SendEmailActivity.aspx'.*class=\"RightBranch\"", canvas);
+            Assert.DoesNotContain("SendEmailActivity.aspx", canvas.Substring(canvas.IndexOf("class=\"RightBranch\"", StringComparison.Ordinal)));
+        }
+
+        [Fact]
+        public void TheStepDialogsShowTheSettingsSavedForTheirStep()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            ActivityNode condition = Node("Conditional", new ConditionParameter
+            {
+                WorkflowId = workflowId,
+                IsValid = true,
+                Condition = new Condition { Category = ConditionCategory.Advanced, AdvancedContent = "[Amount] > 100" }
+            }, Node("Branch", null), Node("Branch", null));
+            ActivityNode mail = Mail(workflowId, "clerk@contoso.test", "Order [Title] noted");
+            ActivityNode query = Node("QueryData", new QueryDataParameter
+            {
+                WorkflowId = workflowId,
+                PropertyWebId = web.WebId(),
+                PropertyListId = customersId.ToString(),
+                PropertyFieldId = regionFieldId,
+                PropertyVariableName = "Region"
+            });
+            ActivityNode request = Node("RequestData", new RequestDataConfig
+            {
+                WorkflowId = workflowId,
+                PropertyEnableSendEmail = true,
+                EmailSubject = new TextWithReferenceTags("Discount for [Title]?"),
+                ContentFieldsMapping = new List<DataVariablePair> { new DataVariablePair { DataName = "Discount", DataType = "Number", VariableName = "Discount" } }
+            });
+            WorkflowModel workflow = NewWorkflow(workflowId, "Dialogs", condition, mail, query, request);
+            workflow.Variables.Add(new Variable { Name = "Region", VariableType = VariableType.Text, DefaultValue = "none" });
+            workflow.Variables.Add(new Variable { Name = "Discount", VariableType = VariableType.Number, DefaultValue = "0" });
+            web.SaveDraft(SerializeUtil.Seralize(workflow));
+            Func<string, ActivityNode, string> dialog = (page, node) => web.Get("_layouts/ElriFen.Workflow/" + page,
+                "workflowID=" + HttpUtility.UrlEncode(workflowId) + "&sequenceActivityID=" + node.ActivityID + "&listID=" + ordersId);
+
+            Assert.Matches("ConditionTextBox\"[^>]*>\\s*\\[Amount\\] &gt; 100", dialog("ConditionalActivity.aspx", condition));
+            Assert.Contains("value=\"Order [Title] noted\"", dialog("SendEmailActivity.aspx", mail));
+            string queryDialog = dialog("QueryDataActivity.aspx", query);
+            Assert.Contains(">Home >> Customers<", queryDialog);
+            Assert.Contains("selected=\"selected\" value=\"" + regionFieldId + "\">Region<", queryDialog);
+            Assert.Contains("selected=\"selected\" value=\"Region\">Region<", queryDialog);
+            string requestDialog = dialog("RequestDataActivity.aspx", request);
+            Assert.Contains("value=\"Discount,Number,,Discount,", requestDialog);
+            Assert.Contains("value=\"Discount for [Title]?\"", requestDialog);
+        }
+
+        [Fact]
+        public void TheListsWorkflowSettingsListThePublishedWorkflowAndOfferANewOneOnlyInTheTrial()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            Assert.Equal("published", web.SaveAndPublish(SerializeUtil.Seralize(NewWorkflow(workflowId, "Order notice", Mail(workflowId, "clerk@contoso.test", "Order [Title]")))));
+            string query = "ListID=" + HttpUtility.UrlEncode(ordersId.ToString("B"));
+
+            string page = web.Get("_layouts/ElriFen.Workflow/WorkflowSettings.aspx", query);
+            string published = page.Substring(page.IndexOf("<table class=\"Published\">", StringComparison.Ordinal));
+            Assert.Contains("workflowID=" + HttpUtility.UrlEncode(workflowId) + "&amp;src=", published);
+            Assert.Contains(">Order notice</a>", published);
+            Assert.Contains("<table class=\"Unpublished\"></table>", page);
+            Assert.Matches("<a id=\"CreateWorkflowHyperLink\" href=\"[^\"]*WorkflowDesigner.aspx\\?ListID=", page);
+
+            web.InstalledDaysAgo(31);
+            string afterTrial = web.Get("_layouts/ElriFen.Workflow/WorkflowSettings.aspx", query);
+            Assert.Contains(">Order notice</a>", afterTrial);
+            Assert.DoesNotMatch("<a id=\"CreateWorkflowHyperLink\" href=", afterTrial);
+        }
+
+        [Fact]
+        public void TheDesignersAjaxHandlerAndStepDialogBuildSaveAndPublishAWorkflowThatRunsOnNewItems()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            string activityId = Guid.NewGuid().ToString();
+            string common = "&workflowID=" + HttpUtility.UrlEncode(workflowId) + "&listID=" + HttpUtility.UrlEncode(ordersId.ToString("B"));
+            Func<string, string> ajax = form => web.Post("_layouts/ElriFen.Workflow/AjaxHandler.aspx", string.Empty, string.Empty, form + common);
+
+            Assert.Contains("\"result\":true", ajax("_method=AddWorkflow&workflowName=Order+notice&workflowDescription="));
+            string added = ajax("_method=AddActivity&relativeIDs=&typeId=SendEmail&relation=&activityID=" + activityId);
+            Assert.Contains("SendEmailActivity.aspx", added);
+            Assert.Contains("\"hasError\":false", added);
+
+            string dialogQuery = "workflowID=" + HttpUtility.UrlEncode(workflowId) + "&sequenceActivityID=" + activityId;
+            string dialog = web.Get("_layouts/ElriFen.Workflow/SendEmailActivity.aspx", dialogQuery);
+            var to = new Recipient();
+            to.Emails.Add("clerk@contoso.test");
+            web.Post("_layouts/ElriFen.Workflow/SendEmailActivity.aspx", dialogQuery, dialog,
+                "ctl00%24PlaceHolderMain%24RecipientSelectorTo%24ContextValue=" + HttpUtility.UrlEncode(ElriFen.Util.Xml.XmlSerializerT<Recipient>.Serialize(to))
+                + "&ctl00%24PlaceHolderMain%24fieldEditControlSubject%24hiddenTextBoxID=" + HttpUtility.UrlEncode(SerializeUtil.Seralize(new TextWithReferenceTags("New order [Title]")))
+                + "&ctl00%24PlaceHolderMain%24txtBody=" + HttpUtility.UrlEncode("Order [Title] of [Amount]")
+                + "&ctl00%24OkButton=OK");
+
+            Assert.Contains("\"result\":true", ajax("_method=SaveWorkflow"));
+            Assert.Contains("\"result\":true", ajax("_method=PublishWorkflow"));
+            Assert.Equal("Completed", web.AddItem(ordersId, "Bolt", 12));
+            string mail = Mails().Single();
+            Assert.Contains("To: clerk@contoso.test", mail);
+            Assert.Contains("Subject: New order Bolt", mail);
+            Assert.Contains("Order Bolt of 12", mail);
+        }
+
+        [Fact]
+        public void TheInitiationFormStartsAManualWorkflowOnAnItemInTheTrialOnly()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            WorkflowModel workflow = NewWorkflow(workflowId, "Order notice", Mail(workflowId, "clerk@contoso.test", "Order [Title] noted"));
+            workflow.StartOnCreated = false;
+            workflow.StartManully = true;
+            Assert.Equal("published", web.SaveAndPublish(SerializeUtil.Seralize(workflow)));
+            Assert.Equal(string.Empty, web.AddItem(ordersId, "Bolt", 12));
+            string query = "List=" + ordersId + "&ID=1&TemplateID=" + web.AssociationId(ordersId);
+
+            string form = web.Get("_layouts/ElriFen.Workflow/WorkflowInitiation.aspx", query);
+            Assert.DoesNotMatch("name=\"StartWorkflow\"[^>]*disabled", form);
+            web.Post("_layouts/ElriFen.Workflow/WorkflowInitiation.aspx", query, form, "StartWorkflow=Start");
+            Assert.Equal("Completed", web.WorkflowStates(ordersId, 1));
+            Assert.Contains("Subject: Order Bolt noted", Mails().Single());
+
+            web.InstalledDaysAgo(31);
+            Assert.Matches("name=\"StartWorkflow\"[^>]*disabled", web.Get("_layouts/ElriFen.Workflow/WorkflowInitiation.aspx", query));
+        }
+
         private List<string> Mails()
         {
             return Directory.GetFiles(Path.Combine(root, "mail"), "*.eml").Select(File.ReadAllText).ToList();
@@ -189,6 +420,7 @@ namespace ElriFen.Tests
                 WorkflowName = name,
                 Version = VersionType.Draft,
                 ListId = ordersId.ToString("B"),
+                WebID = web.WebId(),
                 TaskListID = tasksId.ToString("B"),
                 StartOnCreated = true,
                 Activities = activities.ToList(),
@@ -231,14 +463,19 @@ namespace ElriFen.Tests
             return null;
         }
 
-        /// <summary>Opens the farm and gives the id of the web's task list (made here, with the task columns).</summary>
+        /// <summary>Opens the farm and gives the id of the web's task list (made here, with the task columns and the
+        /// workflow's list and item columns of a SharePoint task list).</summary>
         public Guid Open(string farmPath)
         {
             SPFarm.Open(farmPath);
             site = new SPSite("http://127.0.0.1/");
             using (SPWeb web = site.OpenWeb())
             {
-                return web.Lists.Add("Tasks", string.Empty, SPListTemplateType.Tasks);
+                Guid tasks = web.Lists.Add("Tasks", string.Empty, SPListTemplateType.Tasks);
+                SPFieldCollection fields = web.Lists[tasks].Fields;
+                fields.AddFieldAsXml("<Field ID='" + SPBuiltInFieldId.WorkflowListId.ToString("B") + "' Name='WorkflowListId' StaticName='WorkflowListId' Type='Text' Hidden='TRUE'/>");
+                fields.AddFieldAsXml("<Field ID='" + SPBuiltInFieldId.WorkflowItemId.ToString("B") + "' Name='WorkflowItemId' StaticName='WorkflowItemId' Type='Integer' Hidden='TRUE'/>");
+                return tasks;
             }
         }
 
@@ -279,6 +516,22 @@ namespace ElriFen.Tests
             return output.ToString();
         }
 
+        /// <summary>A postback of a page's form with the fields given (URL-encoded) and the hidden fields of the HTML given
+        /// that the fields do not set.</summary>
+        public string Post(string page, string query, string html, string fields)
+        {
+            var body = new System.Text.StringBuilder(fields);
+            var given = new HashSet<string>(fields.Split('&').Select(f => HttpUtility.UrlDecode(f.Split('=')[0])));
+            foreach (System.Text.RegularExpressions.Match hidden in System.Text.RegularExpressions.Regex.Matches(html, "<input type=\"hidden\" name=\"([^\"]*)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+            {
+                if (!given.Contains(hidden.Groups[1].Value))
+                    body.Append("&" + HttpUtility.UrlEncode(hidden.Groups[1].Value) + "=" + HttpUtility.UrlEncode(HttpUtility.HtmlDecode(hidden.Groups[2].Value)));
+            }
+            var output = new StringWriter();
+            HttpRuntime.ProcessRequest(new PageRequest(page, query, output, body.ToString()));
+            return output.ToString();
+        }
+
         /// <summary>The farm's licence data of the workflow product: installed that many days ago.</summary>
         public void InstalledDaysAgo(int days)
         {
@@ -299,6 +552,48 @@ namespace ElriFen.Tests
                 item.Update();
                 SPListItem stored = web.Lists[listId].GetItemById(item.ID);
                 return string.Join(", ", stored.Workflows.Cast<Microsoft.SharePoint.Workflow.SPWorkflow>().Select(w => w.InternalState.ToString()).ToArray());
+            }
+        }
+
+        public string SiteId()
+        {
+            return site.ID.ToString();
+        }
+
+        public string WebId()
+        {
+            using (SPWeb web = site.OpenWeb())
+            {
+                return web.ID.ToString();
+            }
+        }
+
+        public void AddCustomer(string title, string region)
+        {
+            using (SPWeb web = site.OpenWeb())
+            {
+                SPListItem item = web.Lists["Customers"].Items.Add();
+                item["Title"] = title;
+                item["Region"] = region;
+                item.Update();
+            }
+        }
+
+        /// <summary>The task's extended properties, as the workflow's pages read them.</summary>
+        public string TaskData(Guid taskListId, int taskId)
+        {
+            using (SPWeb web = site.OpenWeb())
+            {
+                System.Collections.Hashtable data = Microsoft.SharePoint.Workflow.SPWorkflowTask.GetExtendedPropertiesAsHashtable(web.Lists[taskListId].GetItemById(taskId));
+                return string.Join(" ", data.Keys.Cast<object>().Select(k => k + "=" + data[k]).ToArray());
+            }
+        }
+
+        public string AssociationId(Guid listId)
+        {
+            using (SPWeb web = site.OpenWeb())
+            {
+                return web.Lists[listId].WorkflowAssociations.Cast<Microsoft.SharePoint.Workflow.SPWorkflowAssociation>().Single().Id.ToString("B");
             }
         }
 
@@ -347,16 +642,38 @@ namespace ElriFen.Tests
         }
     }
 
-    /// <summary>A GET of an .aspx page whose folder name has a dot (ElriFen.Workflow): the whole path is the file.</summary>
+    /// <summary>A GET (or, with a body, a form POST) of an .aspx page whose folder name has a dot (ElriFen.Workflow):
+    /// the whole path is the file.</summary>
     public class PageRequest : SimpleWorkerRequest
     {
         private readonly string page;
+        private readonly byte[] body;
 
-        public PageRequest(string page, string query, TextWriter output)
+        public PageRequest(string page, string query, TextWriter output, string body = null)
             : base(page, query, output)
         {
             this.page = "/" + page;
+            this.body = body == null ? null : System.Text.Encoding.UTF8.GetBytes(body);
         }
+
+        public override string GetHttpVerbName() { return body == null ? "GET" : "POST"; }
+
+        public override string GetKnownRequestHeader(int index)
+        {
+            if (body != null && index == HeaderContentType)
+            {
+                return "application/x-www-form-urlencoded";
+            }
+            if (body != null && index == HeaderContentLength)
+            {
+                return body.Length.ToString();
+            }
+            return base.GetKnownRequestHeader(index);
+        }
+
+        public override byte[] GetPreloadedEntityBody() { return body; }
+
+        public override bool IsEntireEntityBodyIsPreloaded() { return body != null; }
 
         public override string GetFilePath() { return page; }
 
