@@ -1,6 +1,7 @@
 // SharePoint's list pages: a list's view pages (<web>/Lists/<list>/AllItems.aspx, <web>/<library>/Forms/AllItems.aspx,
 // each view's URL) and forms (DispForm, EditForm, NewForm.aspx) are served from the web root's template pages
-// _catalogs/pages/viewpage.aspx and form.aspx; the page's list and view come from its URL.
+// _catalogs/pages/viewpage.aspx and form.aspx; the page's list and view come from its URL. A page file stored in the
+// farm (with its web parts) is served from _catalogs/pages/webpartpage.aspx.
 using System;
 using System.IO;
 using System.Web;
@@ -12,6 +13,7 @@ namespace ElriFen.Host
     {
         public const string ViewTemplate = "/_catalogs/pages/viewpage.aspx";
         public const string FormTemplate = "/_catalogs/pages/form.aspx";
+        public const string WebPartPageTemplate = "/_catalogs/pages/webpartpage.aspx";
 
         /// <summary>The template for the list page at that server-relative path, or null when it is none.</summary>
         public static string TemplateFor(string path)
@@ -42,6 +44,8 @@ namespace ElriFen.Host
                         if (string.Equals(form.ServerRelativeUrl, path, StringComparison.OrdinalIgnoreCase))
                             return FormTemplate;
                 }
+                if (web.GetFile(path).Exists)
+                    return WebPartPageTemplate;
             }
             return null;
         }
