@@ -1,6 +1,6 @@
 // Permission Boost (008) on SharePoint's list pages served by the host, with its feature ElriFen.PermissionBoost.ColumnViewPermission
 // active (SiteActionAddPoint in the site actions menu, ViewSelectorAddPoint in the view selector): a column rule hides
-// a field on the display form from the person it names, a view rule hides a view from the view selector; others see
+// a field on the display form from the person it names, a view rule hides a view from the view selector (and sends her from its page to the next view); others see
 // both. A column rule made on the column permission pages hides the column from the person it names.
 using System;
 using System.IO;
@@ -148,6 +148,9 @@ namespace ElriFen.Tests
             Assert.DoesNotContain("Payroll.aspx", ann);
             Assert.Contains("Payroll.aspx", bob);
             Assert.Contains("AllItems.aspx", ann);
+            string sent = Get("Lists/Staff/Payroll.aspx", @"CONTOSO\ann");
+            Assert.StartsWith("302 ", sent);
+            Assert.Contains("/Lists/Staff/AllItems.aspx", sent.Split('\n')[0]);
         }
 
         [Fact]

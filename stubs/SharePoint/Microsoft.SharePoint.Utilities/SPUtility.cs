@@ -47,14 +47,13 @@ namespace Microsoft.SharePoint.Utilities
 
         // ---- pages and URLs ----
 
-        /// <summary>The server-relative URL of the request's web: the request path before "/_layouts/", else its folder.</summary>
+        /// <summary>The server-relative URL of the request's web: the request path before "/_layouts/", else the context's web.</summary>
         static string RequestWebUrl(HttpContext context)
         {
             string path = context.Request.Path;
             int layouts = path.IndexOf("/_layouts/", StringComparison.OrdinalIgnoreCase);
             if (layouts >= 0) return path.Substring(0, layouts);
-            int slash = path.LastIndexOf('/');
-            return slash > 0 ? path.Substring(0, slash) : string.Empty;
+            return SPContext.GetContext(context).Web.ServerRelativeUrl.TrimEnd('/');
         }
 
         public static bool Redirect(string url, SPRedirectFlags flags, HttpContext context)
@@ -96,11 +95,13 @@ namespace Microsoft.SharePoint.Utilities
             return Uri.TryCreate(url, UriKind.Absolute, out uri) && string.Equals(uri.Host, context.Request.Url.Host, StringComparison.OrdinalIgnoreCase);
         }
 
-        /// <summary>Shows SharePoint's error page (_layouts/error.aspx) with the message in its ErrorText parameter.</summary>
+        /// <summary>Shows SharePoint's error page (_layouts/error.aspx) with the message in its ErrorText parameter; a
+        /// response already being redirected stays so.</summary>
         public static void TransferToErrorPage(string message)
         {
             HttpContext context = HttpContext.Current;
             if (context == null) throw new SPException(message);
+            if (context.Response.IsRequestBeingRedirected) return;
             context.Response.Redirect(RequestWebUrl(context) + "/_layouts/error.aspx?ErrorText=" + SPHttpUtility.UrlKeyValueEncode(message), true);
         }
 
