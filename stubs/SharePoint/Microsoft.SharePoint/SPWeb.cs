@@ -338,7 +338,7 @@ namespace Microsoft.SharePoint
                 string root = SPXml.CombineUrl(ServerRelativeUrl, SPXml.Get(list, "Url", string.Empty));
                 if (SPSite.IsUnder(path, root) && root.Length > bestLength)
                 {
-                    best = new SPList(this, list);
+                    best = SPList.Create(this, list);
                     bestLength = root.Length;
                 }
             }
