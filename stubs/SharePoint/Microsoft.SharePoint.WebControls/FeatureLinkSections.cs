@@ -22,7 +22,7 @@ namespace Microsoft.SharePoint.WebControls
                 {
                     XElement url = action.Elements().FirstOrDefault(u => u.Name.LocalName == "UrlAction");
                     string href = url == null ? string.Empty : FeatureElements.ResolveUrl((string)url.Attribute("Url"), context.Web, context.List, context.ListItem);
-                    writer.Write("<li><a href=\"" + HttpUtility.HtmlAttributeEncode(href) + "\">" + HttpUtility.HtmlEncode((string)action.Attribute("Title")) + "</a></li>");
+                    writer.Write("<li><a href=\"" + HttpUtility.HtmlAttributeEncode(href) + "\">" + HttpUtility.HtmlEncode(FeatureElements.Text(action, "Title", context.Web)) + "</a></li>");
                 }
                 writer.Write("</ul>");
             }

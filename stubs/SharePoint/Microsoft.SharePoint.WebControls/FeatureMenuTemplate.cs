@@ -27,9 +27,9 @@ namespace Microsoft.SharePoint.WebControls
                     continue;
                 }
                 XElement url = action.Elements().FirstOrDefault(u => u.Name.LocalName == "UrlAction");
-                MenuItemTemplate item = new MenuItemTemplate((string)action.Attribute("Title"), (string)action.Attribute("ImageUrl"));
+                MenuItemTemplate item = new MenuItemTemplate(FeatureElements.Text(action, "Title", context.Web), (string)action.Attribute("ImageUrl"));
                 item.ID = ((string)action.Attribute("Id") ?? string.Empty).Replace(".", "_");
-                item.Description = (string)action.Attribute("Description");
+                item.Description = FeatureElements.Text(action, "Description", context.Web);
                 item.Sequence = FeatureElements.Sequence(action);
                 if (url != null)
                     item.ClientOnClickNavigateUrl = FeatureElements.ResolveUrl((string)url.Attribute("Url"), context.Web, context.List, context.ListItem);

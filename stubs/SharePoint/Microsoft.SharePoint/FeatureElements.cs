@@ -39,6 +39,12 @@ namespace Microsoft.SharePoint
             return elements.OrderBy(Sequence).ToList();
         }
 
+        /// <summary>A custom action's Title or Description, with a "$Resources:File,Key;" reference resolved for the web's language.</summary>
+        public static string Text(XElement action, string attribute, SPWeb web)
+        {
+            return Microsoft.SharePoint.Utilities.SPUtility.GetLocalizedString((string)action.Attribute(attribute), null, web.Language);
+        }
+
         public static int Sequence(XElement element)
         {
             int sequence;
