@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.SharePoint.SPFieldTypeDefinition, which no registry serves: a column type's name, display
-// name and class.
+// name (a custom type's from its fldtypes*.xml) and class.
 using System;
 
 namespace Microsoft.SharePoint
@@ -34,7 +34,7 @@ namespace Microsoft.SharePoint
                     case "User": case "UserMulti": return "Person or Group";
                     case "URL": return "Hyperlink or Picture";
                     case "Calculated": return "Calculated";
-                    default: return TypeName;
+                    default: return SPField.CustomFieldTypeProperty(TypeName, "TypeDisplayName") ?? TypeName;
                 }
             }
         }

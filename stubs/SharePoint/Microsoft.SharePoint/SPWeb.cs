@@ -208,9 +208,10 @@ namespace Microsoft.SharePoint
             get { return new SPRegionalSettings(this); }
         }
 
+        /// <summary>The folder of the web's theme CSS (attribute ThemedCssFolderUrl of the web); null for a web without a theme.</summary>
         public string ThemedCssFolderUrl
         {
-            get { return SPXml.CombineUrl(ServerRelativeUrl, "_themes"); }
+            get { return SPXml.Get(Xml, "ThemedCssFolderUrl"); }
         }
 
         /// <summary>Finds a list by its root folder URL (absolute, server-relative or web-relative).</summary>
