@@ -463,19 +463,14 @@ namespace ElriFen.Tests
             return null;
         }
 
-        /// <summary>Opens the farm and gives the id of the web's task list (made here, with the task columns and the
-        /// workflow's list and item columns of a SharePoint task list).</summary>
+        /// <summary>Opens the farm and gives the id of the web's task list (made here).</summary>
         public Guid Open(string farmPath)
         {
             SPFarm.Open(farmPath);
             site = new SPSite("http://127.0.0.1/");
             using (SPWeb web = site.OpenWeb())
             {
-                Guid tasks = web.Lists.Add("Tasks", string.Empty, SPListTemplateType.Tasks);
-                SPFieldCollection fields = web.Lists[tasks].Fields;
-                fields.AddFieldAsXml("<Field ID='" + SPBuiltInFieldId.WorkflowListId.ToString("B") + "' Name='WorkflowListId' StaticName='WorkflowListId' Type='Text' Hidden='TRUE'/>");
-                fields.AddFieldAsXml("<Field ID='" + SPBuiltInFieldId.WorkflowItemId.ToString("B") + "' Name='WorkflowItemId' StaticName='WorkflowItemId' Type='Integer' Hidden='TRUE'/>");
-                return tasks;
+                return web.Lists.Add("Tasks", string.Empty, SPListTemplateType.Tasks);
             }
         }
 

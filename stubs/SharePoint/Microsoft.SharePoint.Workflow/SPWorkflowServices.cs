@@ -1,6 +1,6 @@
 // Stand-in for SharePoint's workflow services: what the activities of one workflow instance get from
-// ActivityExecutionContext.GetService: e-mail, tasks in the workflow's task list (extended properties in
-// the task's property bag), and waits for changes of an item.
+// ActivityExecutionContext.GetService: e-mail, tasks in the workflow's task list (an extended property in the
+// task-list column its key names, else in the task's property bag), and waits for changes of an item.
 using System;
 using System.Collections;
 using System.Collections.Specialized;
@@ -95,7 +95,15 @@ namespace Microsoft.SharePoint.Workflow
             Hashtable extended = task.Properties;
             foreach (DictionaryEntry entry in properties.ExtendedProperties)
             {
-                extended[entry.Key] = entry.Value == null ? null : Convert.ToString(entry.Value, System.Globalization.CultureInfo.InvariantCulture);
+                string key = Convert.ToString(entry.Key);
+                if (taskList.Fields.ContainsField(key))
+                {
+                    task[key] = entry.Value;
+                }
+                else
+                {
+                    extended[key] = entry.Value == null ? null : Convert.ToString(entry.Value, System.Globalization.CultureInfo.InvariantCulture);
+                }
             }
             task.Update();
             return task.ID;

@@ -158,6 +158,10 @@ namespace Microsoft.SharePoint
                     fields.Add(Field(StartDate, "StartDate", "DateTime", "Start Date", new XAttribute("Format", "DateOnly")));
                     fields.Add(Field(Named("DueDate"), "DueDate", "DateTime", "Due Date", new XAttribute("Format", "DateOnly")));
                     fields.Add(Field(Named("Body"), "Body", "Note", "Description", new XAttribute("RichText", "TRUE")));
+                    fields.Add(Field(WorkflowListId, "WorkflowListId", "Text", "Workflow List ID", Hidden()));
+                    fields.Add(Field(WorkflowItemId, "WorkflowItemId", "Integer", "Workflow Item ID", Hidden()));
+                    fields.Add(Field(WorkflowOutcome, "WorkflowOutcome", "Text", "Outcome", Hidden()));
+                    fields.Add(Field(Completed, "Completed", "Boolean", "Completed", Hidden()));
                     break;
                 case SPListTemplateType.Links:
                     fields.Add(Field(URL, "URL", "URL", "URL", new XAttribute("Required", "TRUE")));

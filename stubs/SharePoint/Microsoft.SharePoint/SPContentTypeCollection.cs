@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.SharePoint.SPContentTypeCollection, which no registry serves: the content types of a web
-// or a list.
+// or a list (a content type added to a list brings its columns).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -69,7 +69,12 @@ namespace Microsoft.SharePoint
             XElement xml = new XElement(contentType.Xml);
             owner.Add(xml);
             if (List != null)
+            {
                 List.ContentTypesEnabled = true;
+                foreach (SPField field in contentType.Fields)
+                    if (!List.Fields.Contains(field.Id))
+                        SPXml.Child(List.Xml, "Fields").Add(new XElement(field.Xml));
+            }
             SPFarm.Local.Save();
             return Wrap(xml);
         }
