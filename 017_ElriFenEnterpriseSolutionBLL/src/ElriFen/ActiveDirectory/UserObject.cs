@@ -1,4 +1,4 @@
-// Stand-in for the in-house ElriFen.ActiveDirectory library, which is not in the first commit: a user's group membership, read over LDAP
+// The in-house ElriFen.ActiveDirectory library (not in the first commit), the members 017 and 027 call: a user's group membership, read over LDAP
 // with System.DirectoryServices.
 using System;
 using System.DirectoryServices;
