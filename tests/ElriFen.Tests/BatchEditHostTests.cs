@@ -96,7 +96,7 @@ namespace ElriFen.Tests
         [Fact]
         public void CheckedOutDocumentsAreCheckedInOnTheCheckInPage()
         {
-            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/CheckInPage.aspx?List=" + LibraryId + "&items=1|2|3";
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/CheckinPage.aspx?List=" + LibraryId + "&items=1|2|3";
             string form = host.Get(page);
             var fields = new Dictionary<string, string>();
             foreach (Match hidden in Regex.Matches(form, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))

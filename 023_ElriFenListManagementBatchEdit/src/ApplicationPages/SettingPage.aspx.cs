@@ -111,7 +111,8 @@ namespace ElriFen.ListManagement.BatchEdit.ApplicationPages
                 setting.ModifiedBy = this.Web.CurrentUser.LoginName;
                 // Nothing is saved and no redirect happens when the license is invalid; the page
                 // just posts back unchanged.
-                XmlSerializerT.Serialize<BatchCheckInSetting>(setting);
+                list.RootFolder.Properties[ProjectGlobal.BatchCheckInSetting] = XmlSerializerT.Serialize<BatchCheckInSetting>(setting);
+                list.RootFolder.Update();
                 SPUtility.Redirect(string.Format("listedit.aspx?List={0}", list.ID), SPRedirectFlags.CheckUrl | SPRedirectFlags.RelativeToLayoutsPage, HttpContext.Current);
             }
         }
