@@ -1,6 +1,9 @@
 // Batch Edit (023) through the host on a farm the test writes: the selected items of a list with content approval
 // approved, or rejected with a comment, on _layouts/15/ElriFen.ListManagement.BatchEdit/BatchApprovalPage.aspx in its
-// dialog (the approval status and comment are then in the farm file); the auto-complete handler's suggestions.
+// dialog (the approval status and comment are then in the farm file); the auto-complete handler's suggestions; an upload
+// on UploadEx.aspx going on, through SelectActionPage.aspx, to the edit of the documents just uploaded; tags and notes
+// on TagAndNotePage.aspx (kept in the farm file's SocialData); the list's switches on SettingPage.aspx and its
+// metadata-edit settings on Settings.aspx, shown again when the page is opened anew.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,6 +44,122 @@ namespace ElriFen.Tests
             fields[submit] = "OK";
             string body = string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)));
             return host.Post(page, "application/x-www-form-urlencoded", body, request => request.AllowAutoRedirect = false);
+        }
+
+        static Dictionary<string, string> HiddenFields(string form)
+        {
+            var fields = new Dictionary<string, string>();
+            foreach (Match hidden in Regex.Matches(form, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+                fields[hidden.Groups[1].Value] = WebUtility.HtmlDecode(hidden.Groups[2].Value);
+            return fields;
+        }
+
+        static string Encoded(Dictionary<string, string> fields)
+        {
+            return string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)));
+        }
+
+        string PostForm(string page, Dictionary<string, string> fields)
+        {
+            return host.Post(page, "application/x-www-form-urlencoded", Encoded(fields), request => request.AllowAutoRedirect = false);
+        }
+
+        string Local(string url)
+        {
+            return url.Substring(url.IndexOf("/_layouts/", StringComparison.Ordinal) + 1);
+        }
+
+        [Fact]
+        public void AnUploadedDocumentGoesOnToTheEditOfTheDocumentsJustUploaded()
+        {
+            string upload = "_layouts/15/ElriFen.ListManagement.BatchEdit/UploadEx.aspx?List=" + LibraryId;
+            string form = host.Get(upload);
+            string file = Regex.Match(form, "name=\"([^\"]+InputFile)\"").Groups[1].Value;
+            string ok = Regex.Match(form, "name=\"([^\"]+btnOK)\"").Groups[1].Value;
+            var fields = HiddenFields(form);
+            fields[ok] = "OK";
+            string boundary = "----upload" + Guid.NewGuid().ToString("N");
+            string body = string.Concat(fields.Select(f => "--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"\r\n\r\n" + f.Value + "\r\n")) +
+                "--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + file + "\"; filename=\"report.txt\"\r\nContent-Type: text/plain\r\n\r\nquarterly figures\r\n--" + boundary + "--\r\n";
+            string next = host.Post(upload, "multipart/form-data; boundary=" + boundary, body, request => request.AllowAutoRedirect = false);
+            Assert.Contains("/_layouts/15/ElriFen.ListManagement.BatchEdit/SelectActionPage.aspx?List=" + LibraryId + "&uploadTime=", next);
+            XElement added = XDocument.Load(host.FarmPath).Descendants("List").Single(l => (string)l.Attribute("Id") == LibraryId)
+                .Descendants("Item").Single(i => (string)i.Attribute("Name") == "report.txt");
+            Assert.Equal("5", (string)added.Attribute("ID"));
+
+            string select = Local(next);
+            fields = HiddenFields(host.Get(select));
+            fields["ctl00$PlaceHolderMain$Action"] = "EditAllRadioButton";
+            fields["ctl00$PlaceHolderMain$OKButton"] = "OK";
+            string classify = PostForm(select, fields);
+            Assert.Contains("/_layouts/15/ElriFen.ListManagement.BatchEdit/BatchEdit.aspx?", classify);
+            Assert.Contains("&items=%7c5&", classify);
+            Assert.Contains("&BatchClassify=true", classify);
+        }
+
+        [Fact]
+        public void SelectedItemsAreTaggedAndGetTheNote()
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/TagAndNotePage.aspx?listId=" + ListId + "&id=1,2";
+            var fields = HiddenFields(host.Get(page));
+            fields["DataFrameManager$ctl06"] = "Urgent|1;Finance|2";
+            fields["__CALLBACKID"] = "__Page";
+            fields["__CALLBACKPARAM"] = "Tag";
+            host.Post(page, "application/x-www-form-urlencoded", Encoded(fields), request => { });
+            fields["__CALLBACKPARAM"] = "Checked twice";
+            host.Post(page, "application/x-www-form-urlencoded", Encoded(fields), request => { });
+
+            XElement social = XDocument.Load(host.FarmPath).Root.Element("SocialData");
+            Func<string, int, string[]> on = (kind, id) => social.Elements(kind)
+                .Where(t => ((string)t.Attribute("Url")).EndsWith("/Lists/Claims/DispForm.aspx?ID=" + id))
+                .Select(t => kind == "Tag" ? (string)t.Attribute("Name") : t.Value).OrderBy(n => n).ToArray();
+            Assert.Equal(new[] { "Finance", "Urgent" }, on("Tag", 1));
+            Assert.Equal(new[] { "Finance", "Urgent" }, on("Tag", 2));
+            Assert.Empty(on("Tag", 3));
+            Assert.Equal(new[] { "Checked twice" }, on("Comment", 2));
+            Assert.Empty(on("Comment", 3));
+        }
+
+        [Fact]
+        public void TheListsSwitchesAreSavedOnTheSettingPage()
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/SettingPage.aspx?List=" + LibraryId;
+            var fields = HiddenFields(host.Get(page));
+            fields["ctl00$PlaceHolderMain$FunctionSwitchRadioButtonList"] = "True";
+            fields["ctl00$PlaceHolderMain$UploadSwitchCheckBox"] = "on";
+            fields["ctl00$PlaceHolderMain$HideTitleFieldCheckBox"] = "on";
+            fields["ctl00$PlaceHolderMain$OKButton"] = "OK";
+            Assert.Contains("listedit.aspx?List=" + LibraryId, PostForm(page, fields));
+
+            string again = host.Get(page);
+            Func<string, bool> isChecked = id => Regex.IsMatch(again, "<input id=\"ctl00_PlaceHolderMain_" + id + "\" type=\"checkbox\"[^>]* checked=\"checked\"");
+            Assert.True(isChecked("UploadSwitchCheckBox"));
+            Assert.True(isChecked("HideTitleFieldCheckBox"));
+            Assert.False(isChecked("CheckInSwitchCheckBox"));
+            Assert.False(isChecked("DiscardCheckOutSwitchCheckBox"));
+        }
+
+        [Fact]
+        public void TheMetadataEditSettingsOfAListAreSavedOnTheSettingsPage()
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/Settings.aspx?List=" + ListId;
+            string form = host.Get(page);
+            var fields = HiddenFields(form);
+            string prefix = Regex.Match(form, "name=\"([^\"]+\\$)CBFillInEmpty\"").Groups[1].Value;
+            Assert.NotEqual("", prefix);
+            fields[prefix + "InheritSettingsRadioList"] = "StopInheriting";
+            fields[prefix + "CBFillInEmpty"] = "on";
+            fields[prefix + "CBDefaultStatus"] = "on";
+            fields[prefix + "MetaDataEnableRadioButtonList"] = "1";
+            fields[prefix + "RBLPreserve"] = "0";
+            fields[prefix + "OKButton"] = "Save";
+            Assert.Contains("listedit.aspx?List=" + ListId, PostForm(page, fields));
+
+            string again = host.Get(page);
+            Func<string, bool> isChecked = id => Regex.IsMatch(again, "<input id=\"[^\"]*_" + id + "\" type=\"checkbox\"[^>]* checked=\"checked\"");
+            Assert.True(isChecked("CBFillInEmpty"));
+            Assert.True(isChecked("CBDefaultStatus"));
+            Assert.False(isChecked("CBContainsRequire"));
         }
 
         string Stored(int id, string name)
@@ -138,6 +257,8 @@ namespace ElriFen.Tests
                 "<File" + (id == 3 ? "" : " CheckedOutBy='1;#Administrator' CheckOutType='Online'") + "><Content>" + Convert.ToBase64String(new byte[] { 65, (byte)(48 + id) }) + "</Content></File></Item>"));
             return @"<?xml version=""1.0"" encoding=""utf-8""?>
 <Farm Id='" + Guid.NewGuid() + @"' DefaultUser='ELRIFEN\administrator'>
+  <TermStores><TermStore Id='" + Guid.NewGuid() + @"' Name='Managed Metadata Service' DefaultLanguage='1033' DefaultKeywords='true' KeywordsTermSetId='{7a0c2b1e-2d4b-4c55-9a0e-3b1e2f002304}'>
+    <Group Id='" + Guid.NewGuid() + @"' Name='System'><TermSet Id='{7a0c2b1e-2d4b-4c55-9a0e-3b1e2f002304}' Name='Keywords' /></Group></TermStore></TermStores>
   <WebApplication Id='" + Guid.NewGuid() + @"' Name='SharePoint' Url='" + url + @"'>
     <Site Id='" + Guid.NewGuid() + @"' Url='/' Owner='ELRIFEN\administrator'>
       <Features><Feature Id='136bda4d-b10d-4502-b72c-dd586155b12b' Version='3.10.1.901' /></Features>
@@ -150,7 +271,9 @@ namespace ElriFen.Tests
           <Items>" + items + @"</Items>
         </List>
         <List Id='" + LibraryId + @"' Title='Papers' Url='Papers' BaseTemplate='101' BaseType='1' EnableVersioning='TRUE' NextId='5'>
-          <Fields><Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text' /></Fields>
+          <Fields><Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text' />
+            <Field ID='{28cf69c5-fa48-462a-b5cd-27b6f9d2bd5f}' Name='Modified' StaticName='Modified' DisplayName='Modified' Type='DateTime' ReadOnly='TRUE' />
+            <Field ID='{d31655d1-1d5b-4511-95a1-7a09e9b75bf2}' Name='Editor' StaticName='Editor' DisplayName='Modified By' Type='User' ReadOnly='TRUE' List='UserInfo' /></Fields>
           <Items>" + files + @"</Items>
         </List>
       </Web>
