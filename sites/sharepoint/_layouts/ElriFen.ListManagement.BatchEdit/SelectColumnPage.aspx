@@ -1,0 +1,8 @@
+<%@ Page Language="C#" Inherits="ElriFen.ListManagement.BatchEdit.Layouts.SelectColumnPage" MasterPageFile="~/_layouts/ElriFen.ListManagement.BatchEdit/dialog.master" %>
+<%-- Batch Edit (023): the edit form's dialog that picks the column to copy a column's value from
+     (?List={id}&ctId={content type}&fldName={column}&mc=target-$-source=$=...). --%>
+<asp:Content ContentPlaceHolderID="PlaceHolderPageTitle" runat="server">Select a column</asp:Content>
+<asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
+  <asp:DropDownList ID="FieldDropDownList" runat="server" />
+  <asp:Label ID="NoFieldLabel" runat="server" Visible="false" Text="No column to copy from" />
+</asp:Content>
