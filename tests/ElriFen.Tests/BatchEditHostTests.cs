@@ -162,6 +162,41 @@ namespace ElriFen.Tests
             Assert.False(isChecked("CBContainsRequire"));
         }
 
+        const string EditAll = "id=\"ListManagementButton.SharePoint.Ribbon.CustomTabDocLib.CommonGroup.Controls.EditAllRibbonButton\"";
+
+        [Fact]
+        public void ListPagesCarryTheBatchEditRibbonOfTheirKindOfListAndTheUploadPageUrl()
+        {
+            string list = host.Get("Lists/Claims/AllItems.aspx");
+            Assert.Contains(EditAll, list);
+            Assert.Contains("data-command=\"ElriFen.ListManagement.BatchEdit.PictureClassifyOneByOne\"", list);
+            Assert.Contains("data-command=\"ElriFen.ListManagement.BatchEdit.BatchApprovalReject\"", list);
+            Assert.DoesNotContain("data-command=\"ElriFen.ListManagement.BatchEdit.BulkCheckIn\"", list);
+            Assert.Contains("var BatchEditUploadPageUrl = '" + host.Url + "_layouts/15/ElriFen.ListManagement.BatchEdit/UploadDoc.aspx?List=%7B" + ListId + "%7D&RootFolder=%2FLists%2FClaims", list);
+
+            string library = host.Get("Papers/Forms/AllItems.aspx");
+            Assert.Contains("data-command=\"ElriFen.ListManagement.BatchEdit.BulkCheckIn\"", library);
+            Assert.Contains("data-command=\"ElriFen.ListManagement.BatchEdit.PictureUploadAndEdit\"", library);
+        }
+
+        [Fact]
+        public void TheRibbonLeavesOutEditAllWhereTheMetadataEditIsSwitchedOff()
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/Settings.aspx?List=" + ListId;
+            string form = host.Get(page);
+            var fields = HiddenFields(form);
+            string prefix = Regex.Match(form, "name=\"([^\"]+\\$)CBFillInEmpty\"").Groups[1].Value;
+            fields[prefix + "InheritSettingsRadioList"] = "StopInheriting";
+            fields[prefix + "MetaDataEnableRadioButtonList"] = "0";
+            fields[prefix + "RBLPreserve"] = "0";
+            fields[prefix + "OKButton"] = "Save";
+            PostForm(page, fields);
+
+            string list = host.Get("Lists/Claims/AllItems.aspx");
+            Assert.DoesNotContain(EditAll, list);
+            Assert.Contains("data-command=\"ElriFen.ListManagement.BatchEdit.PictureClassify\"", list);
+        }
+
         string Stored(int id, string name)
         {
             XElement item = XDocument.Load(host.FarmPath).Descendants("List").Single(l => (string)l.Attribute("Id") == ListId)
@@ -268,12 +303,14 @@ namespace ElriFen.Tests
           <Properties><Property Key='SPBClassifier_AutoComplete_Setting' Value='&lt;Setting&gt;&lt;Fields&gt;&lt;string&gt;Title&lt;/string&gt;&lt;/Fields&gt;&lt;/Setting&gt;' /></Properties>
           <Fields><Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text' />
             <Field ID='{0a0c2b1e-2d4b-4c55-9a0e-3b1e2f002302}' Name='Remark' StaticName='Remark' DisplayName='Remark' Type='Text' /></Fields>
+          <Views><View ID='7a0c2b1e-2d4b-4c55-9a0e-3b1e2f002305' DisplayName='All Items' Url='AllItems.aspx' DefaultView='TRUE' Type='HTML'><ViewFields><FieldRef Name='Title' /></ViewFields></View></Views>
           <Items>" + items + @"</Items>
         </List>
         <List Id='" + LibraryId + @"' Title='Papers' Url='Papers' BaseTemplate='101' BaseType='1' EnableVersioning='TRUE' NextId='5'>
           <Fields><Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text' />
             <Field ID='{28cf69c5-fa48-462a-b5cd-27b6f9d2bd5f}' Name='Modified' StaticName='Modified' DisplayName='Modified' Type='DateTime' ReadOnly='TRUE' />
             <Field ID='{d31655d1-1d5b-4511-95a1-7a09e9b75bf2}' Name='Editor' StaticName='Editor' DisplayName='Modified By' Type='User' ReadOnly='TRUE' List='UserInfo' /></Fields>
+          <Views><View ID='7a0c2b1e-2d4b-4c55-9a0e-3b1e2f002306' DisplayName='All Documents' Url='Forms/AllItems.aspx' DefaultView='TRUE' Type='HTML'><ViewFields><FieldRef Name='Title' /></ViewFields></View></Views>
           <Items>" + files + @"</Items>
         </List>
       </Web>
