@@ -3,7 +3,8 @@
 // dialog (the approval status and comment are then in the farm file); the auto-complete handler's suggestions; an upload
 // on UploadEx.aspx going on, through SelectActionPage.aspx, to the edit of the documents just uploaded; tags and notes
 // on TagAndNotePage.aspx (kept in the farm file's SocialData); the list's switches on SettingPage.aspx and its
-// metadata-edit settings on Settings.aspx, shown again when the page is opened anew.
+// metadata-edit settings on Settings.aspx, shown again when the page is opened anew; the edit of many items on
+// BatchEdit.aspx (the ticked column written to the selected items only); the ribbon on the list pages.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -162,6 +163,28 @@ namespace ElriFen.Tests
             Assert.False(isChecked("CBContainsRequire"));
         }
 
+        [Fact]
+        public void TheColumnTickedOnTheEditPageIsWrittenToEverySelectedItem()
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/BatchEdit.aspx?List=" + ListId + "&items=1|3&folders=";
+            string form = host.Get(page);
+            var fields = HiddenFields(form);
+            string row = Regex.Match(form, "name=\"([^\"]+)\\$FormField\\$ctl00\\$TextField\"[^>]*title=\"Remark\"").Groups[1].Value;
+            Assert.NotEqual("", row);
+            fields[row + "$FieldCheckBox"] = "on";
+            fields[row + "$FormField$ctl00$TextField"] = "Checked";
+            fields["hid_manual_Remark"] = "1";
+            fields["ctl00$PlaceHolderMain$OKButton"] = "OK";
+            Assert.Contains("/_layouts/15/ElriFen.ListManagement.BatchEdit/ProgressPage.aspx?IsDlg=0&isEmptyFolder=false&statusId=", PostForm(page, fields));
+
+            for (int i = 0; i < 100 && Stored(3, "Remark") != "Checked"; i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.Equal("Checked", Stored(1, "Remark"));
+            Assert.Equal("Checked", Stored(3, "Remark"));
+            Assert.Equal("Remark 2", Stored(2, "Remark"));
+            Assert.Equal("Claim 1", Stored(1, "Title"));
+        }
+
         const string EditAll = "id=\"ListManagementButton.SharePoint.Ribbon.CustomTabDocLib.CommonGroup.Controls.EditAllRibbonButton\"";
 
         [Fact]
@@ -303,6 +326,7 @@ namespace ElriFen.Tests
           <Properties><Property Key='SPBClassifier_AutoComplete_Setting' Value='&lt;Setting&gt;&lt;Fields&gt;&lt;string&gt;Title&lt;/string&gt;&lt;/Fields&gt;&lt;/Setting&gt;' /></Properties>
           <Fields><Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text' />
             <Field ID='{0a0c2b1e-2d4b-4c55-9a0e-3b1e2f002302}' Name='Remark' StaticName='Remark' DisplayName='Remark' Type='Text' /></Fields>
+          <ContentTypes><ContentType ID='0x0100A7C0' Name='Claim'><FieldRefs><FieldRef Name='Title' /><FieldRef Name='Remark' /></FieldRefs></ContentType></ContentTypes>
           <Views><View ID='7a0c2b1e-2d4b-4c55-9a0e-3b1e2f002305' DisplayName='All Items' Url='AllItems.aspx' DefaultView='TRUE' Type='HTML'><ViewFields><FieldRef Name='Title' /></ViewFields></View></Views>
           <Items>" + items + @"</Items>
         </List>
