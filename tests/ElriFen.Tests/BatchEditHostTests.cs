@@ -4,7 +4,8 @@
 // on UploadEx.aspx going on, through SelectActionPage.aspx, to the edit of the documents just uploaded; tags and notes
 // on TagAndNotePage.aspx (kept in the farm file's SocialData); the list's switches on SettingPage.aspx and its
 // metadata-edit settings on Settings.aspx, shown again when the page is opened anew; the edit of many items on
-// BatchEdit.aspx (the ticked column written to the selected items only); the ribbon on the list pages.
+// BatchEdit.aspx (the ticked column written, or another column copied, to the selected items only) and one by one on ListItemEditOneByOnePage.aspx;
+// the ribbon on the list pages.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -183,6 +184,51 @@ namespace ElriFen.Tests
             Assert.Equal("Checked", Stored(3, "Remark"));
             Assert.Equal("Remark 2", Stored(2, "Remark"));
             Assert.Equal("Claim 1", Stored(1, "Title"));
+        }
+
+        [Fact]
+        public void AColumnCopiedOnTheEditPageTakesEachItemsOwnValueOfTheSourceColumn()
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/BatchEdit.aspx?List=" + ListId + "&items=2|3&folders=";
+            string form = host.Get(page);
+            var fields = HiddenFields(form);
+            string row = Regex.Match(form, "name=\"([^\"]+)\\$FormField\\$ctl00\\$TextField\"[^>]*title=\"Remark\"").Groups[1].Value;
+            fields[row + "$FieldCheckBox"] = "on";
+            fields["hid_manual_Remark"] = "0";
+            fields["hid_fld_Remark"] = "Title";
+            fields["ctl00$PlaceHolderMain$OKButton"] = "OK";
+            PostForm(page, fields);
+
+            for (int i = 0; i < 100 && Stored(3, "Remark") != "Claim 3"; i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.Equal("Claim 2", Stored(2, "Remark"));
+            Assert.Equal("Claim 3", Stored(3, "Remark"));
+            Assert.Equal("Remark 1", Stored(1, "Remark"));
+        }
+
+        [Fact]
+        public void TheOneByOneEditSavesTheItemOnScreenAndGoesOnToTheNext()
+        {
+            // The form keeps its lock session in a cookie that a browser has from its first visit.
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/ListItemEditOneByOnePage.aspx?List=" + ListId + "&items=1|2|3&folders=&ID=2";
+            var request = (HttpWebRequest)WebRequest.Create(host.Url + page);
+            request.Headers[HttpRequestHeader.Cookie] = "lockSession=one";
+            string form;
+            using (var response = request.GetResponse())
+            using (var reader = new System.IO.StreamReader(response.GetResponseStream()))
+                form = reader.ReadToEnd();
+            var fields = HiddenFields(form);
+            string remark = Regex.Match(form, "name=\"([^\"]+CompositeField_Remark[^\"]+TextField)\"").Groups[1].Value;
+            Assert.Contains("value=\"Remark 2\"", Regex.Match(form, "<input[^>]*CompositeField_Remark[^>]*>").Value);
+            fields[remark] = "Second only";
+            fields["hid_manual_Remark"] = "1";
+            fields["ctl00$PlaceHolderMain$OKButton"] = "Save";
+            string next = host.Post(page, "application/x-www-form-urlencoded", Encoded(fields), post => post.Headers[HttpRequestHeader.Cookie] = "lockSession=one");
+
+            Assert.Contains("ListItemEditOneByOnePage.aspx?List=" + ListId + "&amp;items=1%7c2%7c3&amp;folders=&amp;ID=3'", next);
+            Assert.Equal("Second only", Stored(2, "Remark"));
+            Assert.Equal("Remark 1", Stored(1, "Remark"));
+            Assert.Equal("Remark 3", Stored(3, "Remark"));
         }
 
         const string EditAll = "id=\"ListManagementButton.SharePoint.Ribbon.CustomTabDocLib.CommonGroup.Controls.EditAllRibbonButton\"";

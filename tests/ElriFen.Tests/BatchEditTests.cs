@@ -1,6 +1,6 @@
 // Batch Edit (023) on a farm the test writes: the edit of several items at once (EditSelectedItemAction), the edit
-// with a bulk check-in of checked-out documents (EditSelectedItemAndCheckInAction), and the auto-complete of text
-// columns (AutoCompleteFacade, ColumnsValueFilter) in the trial and after it.
+// with a bulk check-in of checked-out documents (EditSelectedItemAndCheckInAction), the order of chained column copies,
+// and the auto-complete of text columns (AutoCompleteFacade, ColumnsValueFilter) in the trial and after it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -233,22 +233,6 @@ namespace ElriFen.Tests
         }
 
         [Fact]
-        public void ACopiedColumnTakesEachItemsOwnValueOfItsSourceColumn()
-        {
-            HttpRequest request = Request(ListId, "items=1|2|3", "ELRIFEN\\administrator");
-            var properties = new ContentTypeProperties(Item(ListId, 1).ContentType.Id.ToString());
-            properties.FieldValues = new Dictionary<string, object>();
-            properties.MappingColumns = new Dictionary<string, string> { { "Status", "Code" } };
-            var status = new OperationStatus();
-            new EditSelectedItemAction(request, properties, SPContext.Current.List, null).Execute(status);
-            WaitUntilFinished(status);
-
-            for (int id = 1; id <= 3; id++)
-                Assert.Equal("C" + id, Item(ListId, id)["Status"]);
-            Assert.Equal("Open", Item(ListId, 4)["Status"]);
-        }
-
-        [Fact]
         public void AChainOfCopiesFillsTheMiddleColumnBeforeItIsCopiedOn()
         {
             HttpRequest request = Request(ListId, "items=2", "ELRIFEN\\administrator");
@@ -261,23 +245,6 @@ namespace ElriFen.Tests
 
             Assert.Equal("C2", Item(ListId, 2)["Status"]);
             Assert.Equal("C2", Item(ListId, 2)["Title"]);
-        }
-
-        [Fact]
-        public void TheOneByOneEditSavesOnlyTheItemOnScreen()
-        {
-            HttpRequest request = Request(ListId, "ID=2&items=1|2|3", "ELRIFEN\\carol");
-            var properties = new ContentTypeProperties(Item(ListId, 2).ContentType.Id.ToString());
-            properties.FieldValues["Status"] = "Second";
-            var status = new OperationStatus();
-            new EditItemAction(request, properties, ListAs("ELRIFEN\\carol", ListId)).Execute(status);
-            WaitUntilFinished(status);
-
-            Assert.Equal(1, status.SucceedNum);
-            Assert.Equal("Second", Item(ListId, 2)["Status"]);
-            Assert.Equal("carol", new SPFieldUserValue(Item(ListId, 2).ParentList.ParentWeb, Convert.ToString(Item(ListId, 2)["Editor"])).LookupValue);
-            Assert.Equal("Open", Item(ListId, 1)["Status"]);
-            Assert.Equal("Open", Item(ListId, 3)["Status"]);
         }
 
         private static void EnableAutoComplete(params string[] fields)

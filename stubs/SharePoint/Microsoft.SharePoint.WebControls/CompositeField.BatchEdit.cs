@@ -5,12 +5,12 @@ namespace Microsoft.SharePoint.WebControls
 {
     public partial class CompositeField
     {
-        protected override void EnsureChildControls()
+        protected override void MakeChildControls()
         {
             System.Web.UI.ITemplate template = string.IsNullOrEmpty(TemplateName) ? null : Template;
-            if (ChildControlsCreated || template == null)
+            if (template == null)
             {
-                base.EnsureChildControls();
+                base.MakeChildControls();
                 return;
             }
             ChildControlsCreated = true;

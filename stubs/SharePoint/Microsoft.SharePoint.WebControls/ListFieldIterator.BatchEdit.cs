@@ -7,12 +7,12 @@ namespace Microsoft.SharePoint.WebControls
 {
     public partial class ListFieldIterator
     {
-        protected override void EnsureChildControls()
+        protected override void MakeChildControls()
         {
             ITemplate template = string.IsNullOrEmpty(TemplateName) ? null : Template;
-            if (ChildControlsCreated || template == null)
+            if (template == null)
             {
-                base.EnsureChildControls();
+                base.MakeChildControls();
                 return;
             }
             ChildControlsCreated = true;
