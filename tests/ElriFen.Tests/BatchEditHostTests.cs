@@ -126,6 +126,7 @@ namespace ElriFen.Tests
         public void TheListsSwitchesAreSavedOnTheSettingPage()
         {
             string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/SettingPage.aspx?List=" + LibraryId;
+            Assert.Contains("/_layouts/15/ElriFen.ListManagement.BatchEdit/SettingPage.aspx?List={" + LibraryId + "}\"", host.Get("_layouts/listedit.aspx?List=" + LibraryId));
             var fields = HiddenFields(host.Get(page));
             fields["ctl00$PlaceHolderMain$FunctionSwitchRadioButtonList"] = "True";
             fields["ctl00$PlaceHolderMain$UploadSwitchCheckBox"] = "on";

@@ -10,7 +10,7 @@
 <SharePoint:RenderingTemplate ID="SPB_LM_BatchEdit_Template" runat="server">
   <Template>
     <table id="spb_lm_BatchEdit_Form">
-      <tr><td><asp:HyperLink ID="HyperLinkSelectAllField" runat="server" NavigateUrl="javascript:;" ImageUrl="/_layouts/15/images/ElriFen.ListManagement.BatchEdit/UNCHECKALL.GIF" /></td></tr>
+      <tr><td><asp:HyperLink ID="HyperLinkSelectAllField" runat="server" NavigateUrl="javascript:;" Text="Select all" /></td></tr>
       <tr><td><asp:Panel ID="SPB_LM_BatchEdit_ChangeContentType" runat="server"><asp:CheckBox ID="ChkChangeContentType" runat="server" Text="Change the content type" /></asp:Panel></td></tr>
       <tr id="PreservTr" runat="server"><td><input type="checkbox" name="Preserve_851FD120_C942_440E_AB94_5A14A42FFA88" /> Keep Modified and Modified By</td></tr>
       <tr><td><asp:Label ID="LabelNoEditableProperty" runat="server" Visible="false" Text="No property can be edited" /><asp:HiddenField ID="MappingColumnHiddenField" runat="server" /></td></tr>
