@@ -18,14 +18,15 @@ using Recurrence = Microsoft.Exchange.WebServices.Data.Recurrence;
 namespace ElriFen.Tests
 {
     /// <summary>
-    /// 009 Calendar Rollup on a farm from a farm file: two calendar lists (one with a weekly series) and an Exchange
-    /// mailbox rolled up by the web part's event manager into a month and an agenda week, a filter, an event saved
-    /// through the Exchange edit page's code path, and the licence refusal after the trial.
+    /// 009 Calendar Rollup on a farm from a farm file: two calendar lists (one with a weekly series), an Exchange
+    /// mailbox, a Google calendar and an external list (BCS) rolled up by the web part's event manager into a month and
+    /// an agenda week, a filter, the REST service's add and delete, the filter page's AJAX check and the licence refusal
+    /// after the trial (the pages are in CalendarRollupHostTests).
     /// </summary>
     public class CalendarRollupTests : IDisposable
     {
         private const string SiteUrl = "http://127.0.0.1:8080";
-        private static readonly Guid WebId = new Guid("ca1e0da0-0000-4000-8000-000000000001");
+        internal static readonly Guid WebId = new Guid("ca1e0da0-0000-4000-8000-000000000001");
         private readonly string folder = Path.Combine(Path.GetTempPath(), "calendar-" + Guid.NewGuid().ToString("N"));
         private readonly string previousEwsStore = Environment.GetEnvironmentVariable("EWS_STORE");
 
@@ -33,6 +34,35 @@ namespace ElriFen.Tests
         {
             Directory.CreateDirectory(folder);
             string farmFile = Path.Combine(folder, "farm.xml");
+            File.WriteAllText(farmFile, Farm(SiteUrl, folder, string.Empty,
+                // The Business Data Connectivity service with one external content type, the fleet's bookings, whose rows
+                // are in bookings.xml beside the farm file.
+                "<Services><Service Id=\"" + Guid.NewGuid() + "\" Name=\"\" TypeName=\"Microsoft.SharePoint.BusinessData.SharedService.BdcService, Microsoft.SharePoint\" /></Services>" +
+                "<BusinessData><LobSystem Name=\"Fleet\"><LobSystemInstance Name=\"FleetStore\" Store=\"bookings.xml\" />" +
+                "<Entity Id=\"1\" Namespace=\"http://contoso/fleet\" Name=\"Booking\">" +
+                "<Method Name=\"ReadList\" Type=\"IdEnumerator\" /><Method Name=\"ReadItem\" Type=\"SpecificFinder\" />" +
+                "<Field Name=\"BookingId\" TypeName=\"System.Int32\" Identifier=\"true\" /><Field Name=\"Vehicle\" TypeName=\"System.String\" />" +
+                "<Field Name=\"From\" TypeName=\"System.DateTime\" /><Field Name=\"To\" TypeName=\"System.DateTime\" />" +
+                "</Entity></LobSystem></BusinessData>"));
+            File.WriteAllText(Path.Combine(folder, "bookings.xml"), "<Rows>" +
+                Booking(1, "Van 7", "2027-02-09T08:00:00Z", "2027-02-09T10:00:00Z") +
+                Booking(2, "Truck 2", "2027-02-22T13:00:00Z", "2027-02-23T12:00:00Z") +
+                Booking(3, "Van 7", "2027-04-05T08:00:00Z", "2027-04-05T09:00:00Z") + "</Rows>");
+            SPFarm.Open(farmFile);
+            Environment.SetEnvironmentVariable("EWS_STORE", Path.Combine(folder, "ews"));
+            AppDomain.CurrentDomain.SetData(".appPath", Path.GetTempPath());
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            HttpContext.Current = new HttpContext(
+                new HttpRequest("default.aspx", SiteUrl + "/default.aspx", string.Empty),
+                new HttpResponse(new StringWriter()));
+        }
+
+        /// <summary>
+        /// The farm: a web with two calendar lists, Team (a meeting and a weekly series in February 2027) and Holidays
+        /// (a holiday in February, an offsite in March); pages: more of the web's content (web part pages).
+        /// </summary>
+        internal static string Farm(string siteUrl, string logFolder, string pages, string farmContent = "")
+        {
             const string eventFields =
                 "<Fields>" +
                 "<Field ID=\"{fa564e0f-0c70-4ab9-b863-0177e6ddd247}\" Name=\"Title\" StaticName=\"Title\" DisplayName=\"Title\" Type=\"Text\" Required=\"TRUE\" />" +
@@ -48,10 +78,11 @@ namespace ElriFen.Tests
                 "<Field ID=\"{ca1e0da0-0000-4000-8000-0000000000f4}\" Name=\"Category\" StaticName=\"Category\" DisplayName=\"Category\" Type=\"Choice\">" +
                 "<CHOICES><CHOICE>Meeting</CHOICE><CHOICE>Holiday</CHOICE></CHOICES></Field>" +
                 "</Fields>";
-            File.WriteAllText(farmFile,
-                "<Farm Id=\"" + Guid.NewGuid() + "\" LogLocation=\"" + folder + "\" DefaultUser=\"ELRIFEN\\administrator\" Administrators=\"ELRIFEN\\administrator\">" +
+            return
+                "<Farm Id=\"" + Guid.NewGuid() + "\" LogLocation=\"" + logFolder + "\" DefaultUser=\"ELRIFEN\\administrator\" Administrators=\"ELRIFEN\\administrator\">" +
                 "<FeatureDefinitions><FeatureDefinition Id=\"d7d957b2-65b4-4d49-ba04-9f081a0f6d7f\" Name=\"ElriFen.Calendar\" Title=\"Calendar Rollup\" Scope=\"Site\" Version=\"3.3.7.712\" /></FeatureDefinitions>" +
-                "<WebApplication Id=\"" + Guid.NewGuid() + "\" Name=\"SharePoint - 8080\" Url=\"" + SiteUrl + "/\">" +
+                farmContent +
+                "<WebApplication Id=\"" + Guid.NewGuid() + "\" Name=\"SharePoint - 8080\" Url=\"" + siteUrl.TrimEnd('/') + "/\">" +
                 "<Site Id=\"" + Guid.NewGuid() + "\" Url=\"/\" Owner=\"ELRIFEN\\administrator\">" +
                 "<Web Id=\"" + WebId + "\" Url=\"/\" Title=\"Home\" Locale=\"1033\" Language=\"1033\" TimeZone=\"93\" TimeZoneId=\"UTC\" CalendarType=\"1\" Time24=\"TRUE\">" +
                 "<List Id=\"" + Guid.NewGuid() + "\" Title=\"Team Calendar\" Url=\"Lists/Team\" BaseTemplate=\"106\" BaseType=\"0\" NextId=\"3\">" + eventFields +
@@ -65,17 +96,10 @@ namespace ElriFen.Tests
                 "<Items>" +
                 Event(1, "Company holiday", "2027-02-15T00:00:00Z", "2027-02-15T23:59:00Z", "Holiday", true, null) +
                 Event(2, "March offsite", "2027-03-20T09:00:00Z", "2027-03-20T17:00:00Z", "Meeting", false, null) +
-                "</Items></List>" +
+                "</Items></List>" + pages +
                 "</Web>" +
                 "<Users><User ID=\"1\" LoginName=\"ELRIFEN\\administrator\" Name=\"administrator\" IsSiteAdmin=\"TRUE\" /></Users>" +
-                "</Site></WebApplication></Farm>");
-            SPFarm.Open(farmFile);
-            Environment.SetEnvironmentVariable("EWS_STORE", Path.Combine(folder, "ews"));
-            AppDomain.CurrentDomain.SetData(".appPath", Path.GetTempPath());
-            AppDomain.CurrentDomain.SetData(".appVPath", "/");
-            HttpContext.Current = new HttpContext(
-                new HttpRequest("default.aspx", SiteUrl + "/default.aspx", string.Empty),
-                new HttpResponse(new StringWriter()));
+                "</Site></WebApplication></Farm>";
         }
 
         public void Dispose()
@@ -102,7 +126,7 @@ namespace ElriFen.Tests
                 "</Item>";
         }
 
-        private static SPListAccessorProfile ListSource(string title, string listUrl)
+        internal static SPListAccessorProfile ListSource(string title, string listUrl, string siteUrl = SiteUrl)
         {
             return new SPListAccessorProfile
             {
@@ -111,7 +135,7 @@ namespace ElriFen.Tests
                 Enabled = true,
                 AccessorType = CalendarAccessorType.SPList,
                 WebId = WebId,
-                WebUrl = SiteUrl,
+                WebUrl = siteUrl.TrimEnd('/'),
                 WebRelativeUrl = "/",
                 ListUrl = "/" + listUrl,
                 ListName = title,
@@ -190,7 +214,7 @@ namespace ElriFen.Tests
         }
 
         /// <summary>An Exchange mailbox as the web part reads it: an Exchange 2013 server with the user's credentials.</summary>
-        private static ExchangeAccessorProfile MailboxSource()
+        internal static ExchangeAccessorProfile MailboxSource()
         {
             // The web's zone (SharePoint number 93) is "GMT Standard Time" to the Exchange code, a Windows zone id; a
             // Windows server has it, and under Mono the test lays it out beside the system's zones under that name.
@@ -242,44 +266,105 @@ namespace ElriFen.Tests
             Assert.False(string.IsNullOrEmpty(appointment.RecurrenceInfo));
         }
 
-        [Fact]
-        public void AnEventSavedThroughTheExchangeEditPageIsInTheRollup()
+        private static string Booking(int id, string vehicle, string from, string to)
         {
-            ExchangeAccessorProfile mailbox = MailboxSource();
-            var page = new EditExchangeEventPage();
-            Set(page, "AccessorProfile", mailbox);
-            Set(page, "IsNewAppointment", true);
-            Set(page, "TitleTextBox", new System.Web.UI.HtmlControls.HtmlInputText { Value = "Design review" });
-            Set(page, "LocationTextBox", new System.Web.UI.HtmlControls.HtmlInputText { Value = "Lab" });
-            Set(page, "DescriptionTextArea", new System.Web.UI.HtmlControls.HtmlTextArea { Value = "Second round" });
-            var start = new ElriFen.SharePoint.WebControls.DatePicker { ID = "StartDatePicker" };
-            var end = new ElriFen.SharePoint.WebControls.DatePicker { ID = "EndDatePicker" };
-            start.SelectedDate = new DateTime(2027, 2, 24, 10, 0, 0);
-            end.SelectedDate = new DateTime(2027, 2, 24, 11, 30, 0);
-            Set(page, "StartDatePicker", start);
-            Set(page, "EndDatePicker", end);
-            Set(page, "AllDayEventCheckBox", new System.Web.UI.WebControls.CheckBox());
-            Set(page, "RecurrenceCheckBox", new System.Web.UI.WebControls.CheckBox());
-
-            typeof(EditExchangeEventPage).GetMethod("SaveAppointment", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Invoke(page, null);
-
-            var manager = new EventManager(new List<CalendarAccessorProfileBase> { mailbox });
-            ICalendarItem saved = Rollup(manager, new DateTime(2027, 2, 12), CalendarViewType.Month).Single();
-            Assert.Equal("Design review", saved.Title);
-            Assert.Equal("Lab", saved.Location);
-            Assert.Equal(new DateTime(2027, 2, 24, 10, 0, 0), DateTime.Parse(saved.StartDate, System.Globalization.CultureInfo.InvariantCulture));
-            Assert.Equal(new DateTime(2027, 2, 24, 11, 30, 0), DateTime.Parse(saved.EndDate, System.Globalization.CultureInfo.InvariantCulture));
+            return "<Row Entity=\"Booking\"><Field Name=\"BookingId\">" + id + "</Field><Field Name=\"Vehicle\">" + vehicle + "</Field>" +
+                "<Field Name=\"From\">" + from + "</Field><Field Name=\"To\">" + to + "</Field></Row>";
         }
 
-        private static void Set(object target, string name, object value)
+        [Fact]
+        public void AnExternalListsBookingsAreReadThroughTheBusinessDataCatalogBesideTheLists()
         {
-            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance;
-            System.Reflection.FieldInfo field = target.GetType().GetField(name, flags);
-            if (field != null)
-                field.SetValue(target, value);
-            else
-                target.GetType().GetProperty(name, flags).SetValue(target, value, null);
+            var bookings = new ECTAccessorProfile
+            {
+                ID = Guid.NewGuid(),
+                Title = "Fleet bookings",
+                Enabled = true,
+                AccessorType = CalendarAccessorType.ExternalContentType,
+                ExternalContentTypeNamespace = "http://contoso/fleet",
+                ExternalContentTypeName = "Booking",
+                ExternalContentTypeIdentifier = "BookingId",
+                TitleColumnName = "Vehicle",
+                StartDateColumnName = "From",
+                EndDateColumnName = "To",
+                ViewFields = new List<string> { "Vehicle", "From", "To" },
+                StyleRules = new List<CalendarItemStyleRule>()
+            };
+            var manager = new EventManager(new List<CalendarAccessorProfileBase> { bookings, ListSource("Holidays", "Lists/Holidays") });
+            List<ICalendarItem> month = Rollup(manager, new DateTime(2027, 2, 12), CalendarViewType.Month);
+
+            Assert.Equal(new[] { "Company holiday 02-15", "Truck 2 02-22", "Van 7 02-09" }, Titles(month));
+            ICalendarItem truck = month.Single(i => i.Title == "Truck 2");
+            Assert.Equal("2", truck.ID);
+            Assert.Equal(bookings.ID.ToString(), truck.CalendarAccessorId);
+            Assert.Equal(3, truck.CalendarType);
+            Assert.Equal(new DateTime(2027, 2, 23, 12, 0, 0), DateTime.Parse(truck.EndDate, System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        [Fact]
+        public void AGoogleCalendarIsReadThroughItsReplacementWithTheServiceAccountsKey()
+        {
+            Environment.SetEnvironmentVariable("GOOGLE_CALENDAR_STORE", Path.Combine(folder, "google"));
+            try
+            {
+                GoogleAccessorProfile google;
+                using (SPSite site = new SPSite(SiteUrl))
+                {
+                    // The key the settings page uploads into the web's root folder.
+                    site.RootWeb.RootFolder.Files.Add("rollup.p12", File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Fixtures", "google-service-account.p12")));
+                    google = new GoogleAccessorProfile
+                    {
+                        ID = Guid.NewGuid(),
+                        Title = "Alice's Google calendar",
+                        Enabled = true,
+                        AccessorType = CalendarAccessorType.Google,
+                        SiteId = site.ID,
+                        WebId = WebId,
+                        ServiceAccount = "calendar-rollup@elrifen-test.iam.gserviceaccount.com",
+                        UserAccount = "alice@contoso.test",
+                        CalendarId = "alice@contoso.test",
+                        PrivateKey = new P12Key { Name = "rollup.p12", Title = "rollup.p12" },
+                        ViewFields = new List<string> { "Title", "Start", "End" },
+                        StyleRules = new List<CalendarItemStyleRule>()
+                    };
+                }
+                var calendar = (GoogleAccessor)CalendarAccessorManager.Create().CreateAccessor(google);
+                Assert.True(calendar.AddOrUpdateEvent(string.Empty, "Release party", new DateTime(2027, 2, 19, 16, 0, 0), new DateTime(2027, 2, 19, 18, 0, 0),
+                    "Roof", string.Empty, false, null));
+                Assert.True(calendar.AddOrUpdateEvent(string.Empty, "Design sync", new DateTime(2027, 2, 3, 11, 0, 0), new DateTime(2027, 2, 3, 11, 30, 0),
+                    string.Empty, string.Empty, false, new List<string> { "RRULE:FREQ=WEEKLY;COUNT=2" }));
+
+                var manager = new EventManager(new List<CalendarAccessorProfileBase> { google, ListSource("Holidays", "Lists/Holidays") });
+                List<ICalendarItem> month = Rollup(manager, new DateTime(2027, 2, 12), CalendarViewType.Month);
+
+                Assert.Equal(new[] { "Company holiday 02-15", "Design sync 02-03", "Design sync 02-10", "Release party 02-19" }, Titles(month));
+                ICalendarItem party = month.Single(i => i.Title == "Release party");
+                Assert.Equal(1, party.CalendarType);
+                Assert.Equal("Roof", calendar.GetEventEntry(party.ID).Location);
+                Assert.Equal(new DateTime(2027, 2, 19, 16, 0, 0), DateTime.Parse(party.StartDate, System.Globalization.CultureInfo.InvariantCulture));
+                Assert.True(month.Where(i => i.Title == "Design sync").All(i => i.IsRecurrence));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GOOGLE_CALENDAR_STORE", null);
+            }
+        }
+
+        [Fact]
+        public void TheRestServiceAddsAndDeletesAListsEventsAsTheViewsAskIt()
+        {
+            SPListAccessorProfile team = ListSource("Team", "Lists/Team");
+            string source = JsonSerializer<SPListAccessorProfile>.Serialize(team);
+            var service = new ElriFen.Calendar.Service.CalendarService();
+
+            Assert.True(service.AddOrUpdateEvent(source, CalendarAccessorType.SPList, string.Empty, "Retrospective", "2027-02-26 15:00", "2027-02-26 16:00", false));
+            Assert.True(service.DeleteEvent(source, CalendarAccessorType.SPList, "1"));
+
+            var manager = new EventManager(new List<CalendarAccessorProfileBase> { team });
+            List<ICalendarItem> month = Rollup(manager, new DateTime(2027, 2, 12), CalendarViewType.Month);
+            Assert.Contains("Retrospective 02-26", Titles(month));
+            Assert.DoesNotContain(month, i => i.Title == "Budget review");
+            Assert.Equal(new DateTime(2027, 2, 26, 16, 0, 0), DateTime.Parse(month.Single(i => i.Title == "Retrospective").EndDate, System.Globalization.CultureInfo.InvariantCulture));
         }
 
         [Fact]
