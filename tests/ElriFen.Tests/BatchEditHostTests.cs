@@ -5,7 +5,7 @@
 // on TagAndNotePage.aspx (kept in the farm file's SocialData); the list's switches on SettingPage.aspx and its
 // metadata-edit settings on Settings.aspx, shown again when the page is opened anew; the edit of many items on
 // BatchEdit.aspx (the ticked column written, or another column copied, to the selected items only) and one by one on ListItemEditOneByOnePage.aspx;
-// the ribbon on the list pages.
+// the ribbon on the list pages and the auto-complete on their forms.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -304,6 +304,14 @@ namespace ElriFen.Tests
             Assert.Equal("[]", host.Get(handler + "&field=Title&keyword=Note"));
             // A column the list's auto-complete settings leave off gets nothing.
             Assert.Equal("", host.Get(handler + "&field=Remark&keyword=Re"));
+        }
+
+        [Fact]
+        public void TheListsFormsStartTheAutoCompleteOfTheSwitchedOnColumnsOnly()
+        {
+            string form = host.Get("Lists/Claims/EditForm.aspx?ID=1");
+            Assert.Contains("ElriFen.ListManagement.AutoComplete.init({\"webUrl\":\"" + host.Url.TrimEnd('/') + "\",\"listId\":\"" + ListId + "\",\"fieldName\":\"Title\"", form);
+            Assert.DoesNotContain("\"fieldName\":\"Remark\"", form);
         }
 
         [Fact]
