@@ -1,6 +1,6 @@
 // Batch Edit (023) on a farm the test writes: the edit of several items at once (EditSelectedItemAction), the edit
-// with a bulk check-in of checked-out documents (EditSelectedItemAndCheckInAction), and the auto-complete of text
-// columns (AutoCompleteFacade, ColumnsValueFilter) in the trial and after it.
+// with a bulk check-in of checked-out documents (EditSelectedItemAndCheckInAction), the order of chained column copies,
+// and the auto-complete of text columns (AutoCompleteFacade, ColumnsValueFilter) in the trial and after it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -230,6 +230,21 @@ namespace ElriFen.Tests
             Assert.Equal("keep", item.File.CheckInComment);
             Assert.NotEqual(SPFile.SPCheckOutType.None, item.File.CheckOutType);
             Assert.Equal("Reviewed", item["Status"]);
+        }
+
+        [Fact]
+        public void AChainOfCopiesFillsTheMiddleColumnBeforeItIsCopiedOn()
+        {
+            HttpRequest request = Request(ListId, "items=2", "ELRIFEN\\administrator");
+            var properties = new ContentTypeProperties(Item(ListId, 2).ContentType.Id.ToString());
+            properties.FieldValues = new Dictionary<string, object>();
+            properties.MappingColumns = new Dictionary<string, string> { { "Title", "Status" }, { "Status", "Code" } };
+            var status = new OperationStatus();
+            new EditSelectedItemAction(request, properties, SPContext.Current.List, null).Execute(status);
+            WaitUntilFinished(status);
+
+            Assert.Equal("C2", Item(ListId, 2)["Status"]);
+            Assert.Equal("C2", Item(ListId, 2)["Title"]);
         }
 
         private static void EnableAutoComplete(params string[] fields)
