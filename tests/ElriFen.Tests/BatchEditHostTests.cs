@@ -1,6 +1,11 @@
 // Batch Edit (023) through the host on a farm the test writes: the selected items of a list with content approval
 // approved, or rejected with a comment, on _layouts/15/ElriFen.ListManagement.BatchEdit/BatchApprovalPage.aspx in its
-// dialog (the approval status and comment are then in the farm file); the auto-complete handler's suggestions.
+// dialog (the approval status and comment are then in the farm file); the auto-complete handler's suggestions; an upload
+// on UploadEx.aspx going on, through SelectActionPage.aspx, to the edit of the documents just uploaded; tags and notes
+// on TagAndNotePage.aspx (kept in the farm file's SocialData); the list's switches on SettingPage.aspx and its
+// metadata-edit settings on Settings.aspx, shown again when the page is opened anew; the edit of many items on
+// BatchEdit.aspx (the ticked column written, or another column copied, to the selected items only) and one by one on ListItemEditOneByOnePage.aspx;
+// the ribbon on the list pages and the auto-complete on their forms.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,6 +48,225 @@ namespace ElriFen.Tests
             return host.Post(page, "application/x-www-form-urlencoded", body, request => request.AllowAutoRedirect = false);
         }
 
+        static Dictionary<string, string> HiddenFields(string form)
+        {
+            var fields = new Dictionary<string, string>();
+            foreach (Match hidden in Regex.Matches(form, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+                fields[hidden.Groups[1].Value] = WebUtility.HtmlDecode(hidden.Groups[2].Value);
+            return fields;
+        }
+
+        static string Encoded(Dictionary<string, string> fields)
+        {
+            return string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)));
+        }
+
+        string PostForm(string page, Dictionary<string, string> fields)
+        {
+            return host.Post(page, "application/x-www-form-urlencoded", Encoded(fields), request => request.AllowAutoRedirect = false);
+        }
+
+        string Local(string url)
+        {
+            return url.Substring(url.IndexOf("/_layouts/", StringComparison.Ordinal) + 1);
+        }
+
+        [Fact]
+        public void AnUploadedDocumentGoesOnToTheEditOfTheDocumentsJustUploaded()
+        {
+            string upload = "_layouts/15/ElriFen.ListManagement.BatchEdit/UploadEx.aspx?List=" + LibraryId;
+            string form = host.Get(upload);
+            string file = Regex.Match(form, "name=\"([^\"]+InputFile)\"").Groups[1].Value;
+            string ok = Regex.Match(form, "name=\"([^\"]+btnOK)\"").Groups[1].Value;
+            var fields = HiddenFields(form);
+            fields[ok] = "OK";
+            string boundary = "----upload" + Guid.NewGuid().ToString("N");
+            string body = string.Concat(fields.Select(f => "--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"\r\n\r\n" + f.Value + "\r\n")) +
+                "--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + file + "\"; filename=\"report.txt\"\r\nContent-Type: text/plain\r\n\r\nquarterly figures\r\n--" + boundary + "--\r\n";
+            string next = host.Post(upload, "multipart/form-data; boundary=" + boundary, body, request => request.AllowAutoRedirect = false);
+            Assert.Contains("/_layouts/15/ElriFen.ListManagement.BatchEdit/SelectActionPage.aspx?List=" + LibraryId + "&uploadTime=", next);
+            XElement added = XDocument.Load(host.FarmPath).Descendants("List").Single(l => (string)l.Attribute("Id") == LibraryId)
+                .Descendants("Item").Single(i => (string)i.Attribute("Name") == "report.txt");
+            Assert.Equal("5", (string)added.Attribute("ID"));
+
+            string select = Local(next);
+            fields = HiddenFields(host.Get(select));
+            fields["ctl00$PlaceHolderMain$Action"] = "EditAllRadioButton";
+            fields["ctl00$PlaceHolderMain$OKButton"] = "OK";
+            string classify = PostForm(select, fields);
+            Assert.Contains("/_layouts/15/ElriFen.ListManagement.BatchEdit/BatchEdit.aspx?", classify);
+            Assert.Contains("&items=%7c5&", classify);
+            Assert.Contains("&BatchClassify=true", classify);
+        }
+
+        [Fact]
+        public void SelectedItemsAreTaggedAndGetTheNote()
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/TagAndNotePage.aspx?listId=" + ListId + "&id=1,2";
+            var fields = HiddenFields(host.Get(page));
+            fields["DataFrameManager$ctl06"] = "Urgent|1;Finance|2";
+            fields["__CALLBACKID"] = "__Page";
+            fields["__CALLBACKPARAM"] = "Tag";
+            host.Post(page, "application/x-www-form-urlencoded", Encoded(fields), request => { });
+            fields["__CALLBACKPARAM"] = "Checked twice";
+            host.Post(page, "application/x-www-form-urlencoded", Encoded(fields), request => { });
+
+            XElement social = XDocument.Load(host.FarmPath).Root.Element("SocialData");
+            Func<string, int, string[]> on = (kind, id) => social.Elements(kind)
+                .Where(t => ((string)t.Attribute("Url")).EndsWith("/Lists/Claims/DispForm.aspx?ID=" + id))
+                .Select(t => kind == "Tag" ? (string)t.Attribute("Name") : t.Value).OrderBy(n => n).ToArray();
+            Assert.Equal(new[] { "Finance", "Urgent" }, on("Tag", 1));
+            Assert.Equal(new[] { "Finance", "Urgent" }, on("Tag", 2));
+            Assert.Empty(on("Tag", 3));
+            Assert.Equal(new[] { "Checked twice" }, on("Comment", 2));
+            Assert.Empty(on("Comment", 3));
+        }
+
+        [Fact]
+        public void TheListsSwitchesAreSavedOnTheSettingPage()
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/SettingPage.aspx?List=" + LibraryId;
+            Assert.Contains("/_layouts/15/ElriFen.ListManagement.BatchEdit/SettingPage.aspx?List={" + LibraryId + "}\"", host.Get("_layouts/listedit.aspx?List=" + LibraryId));
+            var fields = HiddenFields(host.Get(page));
+            fields["ctl00$PlaceHolderMain$FunctionSwitchRadioButtonList"] = "True";
+            fields["ctl00$PlaceHolderMain$UploadSwitchCheckBox"] = "on";
+            fields["ctl00$PlaceHolderMain$HideTitleFieldCheckBox"] = "on";
+            fields["ctl00$PlaceHolderMain$OKButton"] = "OK";
+            Assert.Contains("listedit.aspx?List=" + LibraryId, PostForm(page, fields));
+
+            string again = host.Get(page);
+            Func<string, bool> isChecked = id => Regex.IsMatch(again, "<input id=\"ctl00_PlaceHolderMain_" + id + "\" type=\"checkbox\"[^>]* checked=\"checked\"");
+            Assert.True(isChecked("UploadSwitchCheckBox"));
+            Assert.True(isChecked("HideTitleFieldCheckBox"));
+            Assert.False(isChecked("CheckInSwitchCheckBox"));
+            Assert.False(isChecked("DiscardCheckOutSwitchCheckBox"));
+        }
+
+        [Fact]
+        public void TheMetadataEditSettingsOfAListAreSavedOnTheSettingsPage()
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/Settings.aspx?List=" + ListId;
+            string form = host.Get(page);
+            var fields = HiddenFields(form);
+            string prefix = Regex.Match(form, "name=\"([^\"]+\\$)CBFillInEmpty\"").Groups[1].Value;
+            Assert.NotEqual("", prefix);
+            fields[prefix + "InheritSettingsRadioList"] = "StopInheriting";
+            fields[prefix + "CBFillInEmpty"] = "on";
+            fields[prefix + "CBDefaultStatus"] = "on";
+            fields[prefix + "MetaDataEnableRadioButtonList"] = "1";
+            fields[prefix + "RBLPreserve"] = "0";
+            fields[prefix + "OKButton"] = "Save";
+            Assert.Contains("listedit.aspx?List=" + ListId, PostForm(page, fields));
+
+            string again = host.Get(page);
+            Func<string, bool> isChecked = id => Regex.IsMatch(again, "<input id=\"[^\"]*_" + id + "\" type=\"checkbox\"[^>]* checked=\"checked\"");
+            Assert.True(isChecked("CBFillInEmpty"));
+            Assert.True(isChecked("CBDefaultStatus"));
+            Assert.False(isChecked("CBContainsRequire"));
+        }
+
+        [Fact]
+        public void TheColumnTickedOnTheEditPageIsWrittenToEverySelectedItem()
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/BatchEdit.aspx?List=" + ListId + "&items=1|3&folders=";
+            string form = host.Get(page);
+            var fields = HiddenFields(form);
+            string row = Regex.Match(form, "name=\"([^\"]+)\\$FormField\\$ctl00\\$TextField\"[^>]*title=\"Remark\"").Groups[1].Value;
+            Assert.NotEqual("", row);
+            fields[row + "$FieldCheckBox"] = "on";
+            fields[row + "$FormField$ctl00$TextField"] = "Checked";
+            fields["hid_manual_Remark"] = "1";
+            fields["ctl00$PlaceHolderMain$OKButton"] = "OK";
+            Assert.Contains("/_layouts/15/ElriFen.ListManagement.BatchEdit/ProgressPage.aspx?IsDlg=0&isEmptyFolder=false&statusId=", PostForm(page, fields));
+
+            for (int i = 0; i < 100 && Stored(3, "Remark") != "Checked"; i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.Equal("Checked", Stored(1, "Remark"));
+            Assert.Equal("Checked", Stored(3, "Remark"));
+            Assert.Equal("Remark 2", Stored(2, "Remark"));
+            Assert.Equal("Claim 1", Stored(1, "Title"));
+        }
+
+        [Fact]
+        public void AColumnCopiedOnTheEditPageTakesEachItemsOwnValueOfTheSourceColumn()
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/BatchEdit.aspx?List=" + ListId + "&items=2|3&folders=";
+            string form = host.Get(page);
+            var fields = HiddenFields(form);
+            string row = Regex.Match(form, "name=\"([^\"]+)\\$FormField\\$ctl00\\$TextField\"[^>]*title=\"Remark\"").Groups[1].Value;
+            fields[row + "$FieldCheckBox"] = "on";
+            fields["hid_manual_Remark"] = "0";
+            fields["hid_fld_Remark"] = "Title";
+            fields["ctl00$PlaceHolderMain$OKButton"] = "OK";
+            PostForm(page, fields);
+
+            for (int i = 0; i < 100 && Stored(3, "Remark") != "Claim 3"; i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.Equal("Claim 2", Stored(2, "Remark"));
+            Assert.Equal("Claim 3", Stored(3, "Remark"));
+            Assert.Equal("Remark 1", Stored(1, "Remark"));
+        }
+
+        [Fact]
+        public void TheOneByOneEditSavesTheItemOnScreenAndGoesOnToTheNext()
+        {
+            // The form keeps its lock session in a cookie that a browser has from its first visit.
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/ListItemEditOneByOnePage.aspx?List=" + ListId + "&items=1|2|3&folders=&ID=2";
+            var request = (HttpWebRequest)WebRequest.Create(host.Url + page);
+            request.Headers[HttpRequestHeader.Cookie] = "lockSession=one";
+            string form;
+            using (var response = request.GetResponse())
+            using (var reader = new System.IO.StreamReader(response.GetResponseStream()))
+                form = reader.ReadToEnd();
+            var fields = HiddenFields(form);
+            string remark = Regex.Match(form, "name=\"([^\"]+CompositeField_Remark[^\"]+TextField)\"").Groups[1].Value;
+            Assert.Contains("value=\"Remark 2\"", Regex.Match(form, "<input[^>]*CompositeField_Remark[^>]*>").Value);
+            fields[remark] = "Second only";
+            fields["hid_manual_Remark"] = "1";
+            fields["ctl00$PlaceHolderMain$OKButton"] = "Save";
+            string next = host.Post(page, "application/x-www-form-urlencoded", Encoded(fields), post => post.Headers[HttpRequestHeader.Cookie] = "lockSession=one");
+
+            Assert.Contains("ListItemEditOneByOnePage.aspx?List=" + ListId + "&amp;items=1%7c2%7c3&amp;folders=&amp;ID=3'", next);
+            Assert.Equal("Second only", Stored(2, "Remark"));
+            Assert.Equal("Remark 1", Stored(1, "Remark"));
+            Assert.Equal("Remark 3", Stored(3, "Remark"));
+        }
+
+        const string EditAll = "id=\"ListManagementButton.SharePoint.Ribbon.CustomTabDocLib.CommonGroup.Controls.EditAllRibbonButton\"";
+
+        [Fact]
+        public void ListPagesCarryTheBatchEditRibbonOfTheirKindOfListAndTheUploadPageUrl()
+        {
+            string list = host.Get("Lists/Claims/AllItems.aspx");
+            Assert.Contains(EditAll, list);
+            Assert.Contains("data-command=\"ElriFen.ListManagement.BatchEdit.PictureClassifyOneByOne\"", list);
+            Assert.Contains("data-command=\"ElriFen.ListManagement.BatchEdit.BatchApprovalReject\"", list);
+            Assert.DoesNotContain("data-command=\"ElriFen.ListManagement.BatchEdit.BulkCheckIn\"", list);
+            Assert.Contains("var BatchEditUploadPageUrl = '" + host.Url + "_layouts/15/ElriFen.ListManagement.BatchEdit/UploadDoc.aspx?List=%7B" + ListId + "%7D&RootFolder=%2FLists%2FClaims", list);
+
+            string library = host.Get("Papers/Forms/AllItems.aspx");
+            Assert.Contains("data-command=\"ElriFen.ListManagement.BatchEdit.BulkCheckIn\"", library);
+            Assert.Contains("data-command=\"ElriFen.ListManagement.BatchEdit.PictureUploadAndEdit\"", library);
+        }
+
+        [Fact]
+        public void TheRibbonLeavesOutEditAllWhereTheMetadataEditIsSwitchedOff()
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/Settings.aspx?List=" + ListId;
+            string form = host.Get(page);
+            var fields = HiddenFields(form);
+            string prefix = Regex.Match(form, "name=\"([^\"]+\\$)CBFillInEmpty\"").Groups[1].Value;
+            fields[prefix + "InheritSettingsRadioList"] = "StopInheriting";
+            fields[prefix + "MetaDataEnableRadioButtonList"] = "0";
+            fields[prefix + "RBLPreserve"] = "0";
+            fields[prefix + "OKButton"] = "Save";
+            PostForm(page, fields);
+
+            string list = host.Get("Lists/Claims/AllItems.aspx");
+            Assert.DoesNotContain(EditAll, list);
+            Assert.Contains("data-command=\"ElriFen.ListManagement.BatchEdit.PictureClassify\"", list);
+        }
+
         string Stored(int id, string name)
         {
             XElement item = XDocument.Load(host.FarmPath).Descendants("List").Single(l => (string)l.Attribute("Id") == ListId)
@@ -83,6 +307,14 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void TheListsFormsStartTheAutoCompleteOfTheSwitchedOnColumnsOnly()
+        {
+            string form = host.Get("Lists/Claims/EditForm.aspx?ID=1");
+            Assert.Contains("ElriFen.ListManagement.AutoComplete.init({\"webUrl\":\"" + host.Url.TrimEnd('/') + "\",\"listId\":\"" + ListId + "\",\"fieldName\":\"Title\"", form);
+            Assert.DoesNotContain("\"fieldName\":\"Remark\"", form);
+        }
+
+        [Fact]
         public void TheRibbonsApproveCommandOpensForPendingItemsOnly()
         {
             string handler = "_layouts/15/ElriFen.ListManagement.BatchEdit/ActionHandler.aspx?List=" + ListId;
@@ -96,7 +328,7 @@ namespace ElriFen.Tests
         [Fact]
         public void CheckedOutDocumentsAreCheckedInOnTheCheckInPage()
         {
-            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/CheckInPage.aspx?List=" + LibraryId + "&items=1|2|3";
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/CheckinPage.aspx?List=" + LibraryId + "&items=1|2|3";
             string form = host.Get(page);
             var fields = new Dictionary<string, string>();
             foreach (Match hidden in Regex.Matches(form, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
@@ -138,6 +370,8 @@ namespace ElriFen.Tests
                 "<File" + (id == 3 ? "" : " CheckedOutBy='1;#Administrator' CheckOutType='Online'") + "><Content>" + Convert.ToBase64String(new byte[] { 65, (byte)(48 + id) }) + "</Content></File></Item>"));
             return @"<?xml version=""1.0"" encoding=""utf-8""?>
 <Farm Id='" + Guid.NewGuid() + @"' DefaultUser='ELRIFEN\administrator'>
+  <TermStores><TermStore Id='" + Guid.NewGuid() + @"' Name='Managed Metadata Service' DefaultLanguage='1033' DefaultKeywords='true' KeywordsTermSetId='{7a0c2b1e-2d4b-4c55-9a0e-3b1e2f002304}'>
+    <Group Id='" + Guid.NewGuid() + @"' Name='System'><TermSet Id='{7a0c2b1e-2d4b-4c55-9a0e-3b1e2f002304}' Name='Keywords' /></Group></TermStore></TermStores>
   <WebApplication Id='" + Guid.NewGuid() + @"' Name='SharePoint' Url='" + url + @"'>
     <Site Id='" + Guid.NewGuid() + @"' Url='/' Owner='ELRIFEN\administrator'>
       <Features><Feature Id='136bda4d-b10d-4502-b72c-dd586155b12b' Version='3.10.1.901' /></Features>
@@ -147,10 +381,15 @@ namespace ElriFen.Tests
           <Properties><Property Key='SPBClassifier_AutoComplete_Setting' Value='&lt;Setting&gt;&lt;Fields&gt;&lt;string&gt;Title&lt;/string&gt;&lt;/Fields&gt;&lt;/Setting&gt;' /></Properties>
           <Fields><Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text' />
             <Field ID='{0a0c2b1e-2d4b-4c55-9a0e-3b1e2f002302}' Name='Remark' StaticName='Remark' DisplayName='Remark' Type='Text' /></Fields>
+          <ContentTypes><ContentType ID='0x0100A7C0' Name='Claim'><FieldRefs><FieldRef Name='Title' /><FieldRef Name='Remark' /></FieldRefs></ContentType></ContentTypes>
+          <Views><View ID='7a0c2b1e-2d4b-4c55-9a0e-3b1e2f002305' DisplayName='All Items' Url='AllItems.aspx' DefaultView='TRUE' Type='HTML'><ViewFields><FieldRef Name='Title' /></ViewFields></View></Views>
           <Items>" + items + @"</Items>
         </List>
         <List Id='" + LibraryId + @"' Title='Papers' Url='Papers' BaseTemplate='101' BaseType='1' EnableVersioning='TRUE' NextId='5'>
-          <Fields><Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text' /></Fields>
+          <Fields><Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text' />
+            <Field ID='{28cf69c5-fa48-462a-b5cd-27b6f9d2bd5f}' Name='Modified' StaticName='Modified' DisplayName='Modified' Type='DateTime' ReadOnly='TRUE' />
+            <Field ID='{d31655d1-1d5b-4511-95a1-7a09e9b75bf2}' Name='Editor' StaticName='Editor' DisplayName='Modified By' Type='User' ReadOnly='TRUE' List='UserInfo' /></Fields>
+          <Views><View ID='7a0c2b1e-2d4b-4c55-9a0e-3b1e2f002306' DisplayName='All Documents' Url='Forms/AllItems.aspx' DefaultView='TRUE' Type='HTML'><ViewFields><FieldRef Name='Title' /></ViewFields></View></Views>
           <Items>" + files + @"</Items>
         </List>
       </Web>
