@@ -96,12 +96,16 @@ namespace Microsoft.SharePoint.Utilities
         }
 
         /// <summary>Shows SharePoint's error page (_layouts/error.aspx) with the message in its ErrorText parameter; a
-        /// response already being redirected stays so.</summary>
+        /// response already being redirected ends with that redirect.</summary>
         public static void TransferToErrorPage(string message)
         {
             HttpContext context = HttpContext.Current;
             if (context == null) throw new SPException(message);
-            if (context.Response.IsRequestBeingRedirected) return;
+            if (context.Response.IsRequestBeingRedirected)
+            {
+                context.Response.End();
+                return;
+            }
             context.Response.Redirect(RequestWebUrl(context) + "/_layouts/error.aspx?ErrorText=" + SPHttpUtility.UrlKeyValueEncode(message), true);
         }
 
