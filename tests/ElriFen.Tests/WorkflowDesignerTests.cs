@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Web;
 using System.Web.Hosting;
+using System.Xml.Linq;
 using ElriFen.SharePoint.WebControls;
 using ElriFen.Workflow.Ajax;
 using ElriFen.Workflow.Common;
@@ -23,7 +24,7 @@ namespace ElriFen.Tests
     /// 030's workflow designer and runtime on a farm the test writes. As under the host, the designer's pages run in an
     /// ASP.NET application domain on the web root (here a temporary one whose web.config, like the host's, leaves
     /// request validation to the pages and sends mail to a pickup folder): the draft is kept in the designer's repository, published through the designer's AJAX handler, and
-    /// then runs on the list's new items.
+    /// then runs on the list's new items (for the approval, in the host's process, on a copy of the farm served by the host).
     /// </summary>
     public class WorkflowDesignerTests : IDisposable
     {
@@ -46,8 +47,15 @@ namespace ElriFen.Tests
         <User ID='2' LoginName='CONTOSO\manager' Name='Manager' Email='manager@contoso.test'/>
       </Users>
       <Web Id='" + Guid.NewGuid() + @"' Url='/' Title='Home' Language='1033' Locale='1033' TimeZoneId='UTC'>
+        <RoleAssignments><RoleAssignment Principal='2'><Binding RoleDefinition='1073741827'/></RoleAssignment></RoleAssignments>
+        <Fields>
+          <Field ID='{de0cac6f-0000-4000-8000-0000000000a1}' Name='WorkflowApprovalHistoryItemID' StaticName='WorkflowApprovalHistoryItemID' DisplayName='Approval History Item ID' Type='Integer' Hidden='TRUE'/>
+          <Field ID='" + SPBuiltInFieldId.Comments + @"' Name='Comments' StaticName='Comments' DisplayName='Comments' Type='Note'/>
+        </Fields>
         <ContentTypes>
-          <ContentType ID='0x010801007793a46b576c49e1bd499fa21f37f4e0' Name='Approval Task' Group='ElriFen Workflow' EditFormUrl='_layouts/ElriFen.Workflow/ApproveReject.aspx'/>
+          <ContentType ID='0x010801007793a46b576c49e1bd499fa21f37f4e0' Name='Approval Task' Group='ElriFen Workflow' EditFormUrl='_layouts/ElriFen.Workflow/ApproveReject.aspx'>
+            <FieldRefs><FieldRef ID='{de0cac6f-0000-4000-8000-0000000000a1}' Name='WorkflowApprovalHistoryItemID'/><FieldRef ID='" + SPBuiltInFieldId.Comments + @"' Name='Comments'/></FieldRefs>
+          </ContentType>
         </ContentTypes>
         <List Id='" + ordersId + @"' Title='Orders' Url='Lists/Orders' BaseTemplate='100' BaseType='0' NextId='1'>
           <Fields>
@@ -123,7 +131,7 @@ namespace ElriFen.Tests
         }
 
         [Fact]
-        public void AnApprovalWaitsForTheApproversAnswerAndRunsTheApprovedOrTheRejectedBranch()
+        public void AnApprovalStartedByAnItemAddedThroughTheHostEndsWithTheAnswerItsApproverGivesOnTheTaskForm()
         {
             string workflowId = Guid.NewGuid().ToString("B");
             var approvers = new Recipient();
@@ -136,34 +144,37 @@ namespace ElriFen.Tests
                     TaskName = "Approve the order",
                     ApprovalOption = ApprovalOptions.FirstResponseApplies,
                     ExpectedDuration = TimeSpan.FromDays(7).Ticks,
-                    EnableSendEmail = true,
-                    Subject = SerializeUtil.Seralize(new TextWithReferenceTags("Please approve [Title]")),
-                    Body = SerializeUtil.Seralize(new TextWithReferenceTags("Order [Title] of [Amount]"))
-                },
-                    Node("Branch", null, Mail(workflowId, "shipping@contoso.test", "Approved [Title]")),
-                    Node("Branch", null, Mail(workflowId, "sales@contoso.test", "Rejected [Title]"))));
+                    EnableSendEmail = false
+                }, Node("Branch", null), Node("Branch", null)));
             Assert.Equal("published", web.SaveAndPublish(SerializeUtil.Seralize(workflow)));
+            string farm = File.ReadAllText(Path.Combine(root, "farm.xml"));
 
-            Assert.Equal("Running", web.AddItem(ordersId, "First", 10));
-            Assert.Equal("Running", web.AddItem(ordersId, "Second", 20));
-            List<string> requests = Mails();
-            Assert.Equal(2, requests.Count);
-            Assert.All(requests, m => Assert.Contains("To: manager@contoso.test", m));
-            Assert.Single(requests, m => m.Contains("Subject: Please approve First"));
-            Assert.Single(requests, m => m.Contains("Subject: Please approve Second"));
+            using (var host = new RunningHost(url => farm.Replace("http://127.0.0.1/", url)))
+            {
+                // The farm the host saves: the values of a column in every list's items, and the items' workflow states.
+                Func<string, string[]> values = column => XDocument.Load(host.FarmPath).Descendants("Item").Elements("Value")
+                    .Where(v => (string)v.Attribute("Name") == column).Select(v => v.Value).ToArray();
+                Func<string[]> states = () => XDocument.Load(host.FarmPath).Descendants("Workflow").Select(w => (string)w.Attribute("State")).ToArray();
+                foreach (string title in new[] { "First", "Second" })
+                {
+                    string form = host.Get("Lists/Orders/NewForm.aspx");
+                    Func<string, string> name = pattern => HttpUtility.UrlEncode(System.Text.RegularExpressions.Regex.Match(form, "name=\"([^\"]*" + pattern + ")\"").Groups[1].Value);
+                    host.Post("Lists/Orders/NewForm.aspx?Source=%2F", "application/x-www-form-urlencoded",
+                        WebRoot.FormBody(form, name("Title[^\"]*TextField") + "=" + title + "&" + name("SaveItem") + "=Save"), r => r.AllowAutoRedirect = false);
+                }
+                Assert.Equal(new[] { "Running", "Running" }, states());
+                Assert.Equal(new[] { "2;#Manager", "2;#Manager" }, values("AssignedTo"));
 
-            Assert.Equal(new[] { @"Approve the order for CONTOSO\manager", @"Approve the order for CONTOSO\manager" }, web.Tasks(tasksId));
-            web.Answer(1, ApprovalOutcome.approved);
-            Assert.Equal("Completed", web.WorkflowStates(ordersId, 1));
-            Assert.Equal("Running", web.WorkflowStates(ordersId, 2));
-            web.Answer(2, ApprovalOutcome.declined);
+                string page = "_layouts/ElriFen.Workflow/ApproveReject.aspx?List=" + tasksId.ToString("B") + "&ID=";
+                Assert.Contains("/_layouts/AccessDenied.aspx", As(host, @"CONTOSO\clerk", page + "1", null));
+                As(host, @"CONTOSO\manager", page + "1", WebRoot.FormBody(As(host, @"CONTOSO\manager", page + "1", null), "Outcome=rbApproved&btnOk=OK"));
+                As(host, @"CONTOSO\manager", page + "2", WebRoot.FormBody(As(host, @"CONTOSO\manager", page + "2", null), "Outcome=rbRejected&btnOk=OK"));
 
-            Assert.Equal("Completed", web.WorkflowStates(ordersId, 1));
-            Assert.Equal("Completed", web.WorkflowStates(ordersId, 2));
-            List<string> outcomes = Mails().Except(requests).ToList();
-            Assert.Equal(2, outcomes.Count);
-            Assert.Contains("To: shipping@contoso.test", outcomes.Single(m => m.Contains("Subject: Approved First")));
-            Assert.Contains("To: sales@contoso.test", outcomes.Single(m => m.Contains("Subject: Rejected Second")));
+                Assert.Equal(new[] { "Completed", "Completed" }, states());
+                Assert.Equal(new[] { "Approved", "Rejected" }, values("WorkflowOutcome"));
+                Assert.Equal(new[] { "Completed", "Completed" }, values("Status"));
+                Assert.Equal(new[] { "approved", "declined" }, values("Outcome"));
+            }
         }
 
         [Fact]
@@ -407,6 +418,25 @@ namespace ElriFen.Tests
             Assert.Matches("name=\"StartWorkflow\"[^>]*disabled", web.Get("_layouts/ElriFen.Workflow/WorkflowInitiation.aspx", query));
         }
 
+        /// <summary>A GET, or with a body a form POST, as the user (Basic header): the reply's body, or a redirect's location.</summary>
+        private static string As(RunningHost host, string user, string path, string body)
+        {
+            var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(host.Url + path);
+            request.AllowAutoRedirect = false;
+            request.Headers["Authorization"] = "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(user + ":any"));
+            if (body != null)
+            {
+                request.Method = "POST";
+                request.ContentType = "application/x-www-form-urlencoded";
+                byte[] bytes = System.Text.Encoding.UTF8.GetBytes(body);
+                using (Stream stream = request.GetRequestStream())
+                    stream.Write(bytes, 0, bytes.Length);
+            }
+            using (var response = (System.Net.HttpWebResponse)request.GetResponse())
+            using (var reader = new StreamReader(response.GetResponseStream()))
+                return (int)response.StatusCode / 100 == 3 ? response.Headers["Location"] : reader.ReadToEnd();
+        }
+
         private List<string> Mails()
         {
             return Directory.GetFiles(Path.Combine(root, "mail"), "*.eml").Select(File.ReadAllText).ToList();
@@ -515,6 +545,14 @@ namespace ElriFen.Tests
         /// that the fields do not set.</summary>
         public string Post(string page, string query, string html, string fields)
         {
+            var output = new StringWriter();
+            HttpRuntime.ProcessRequest(new PageRequest(page, query, output, FormBody(html, fields)));
+            return output.ToString();
+        }
+
+        /// <summary>The fields given (URL-encoded) and the hidden fields of the HTML given that the fields do not set.</summary>
+        public static string FormBody(string html, string fields)
+        {
             var body = new System.Text.StringBuilder(fields);
             var given = new HashSet<string>(fields.Split('&').Select(f => HttpUtility.UrlDecode(f.Split('=')[0])));
             foreach (System.Text.RegularExpressions.Match hidden in System.Text.RegularExpressions.Regex.Matches(html, "<input type=\"hidden\" name=\"([^\"]*)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
@@ -522,9 +560,7 @@ namespace ElriFen.Tests
                 if (!given.Contains(hidden.Groups[1].Value))
                     body.Append("&" + HttpUtility.UrlEncode(hidden.Groups[1].Value) + "=" + HttpUtility.UrlEncode(HttpUtility.HtmlDecode(hidden.Groups[2].Value)));
             }
-            var output = new StringWriter();
-            HttpRuntime.ProcessRequest(new PageRequest(page, query, output, body.ToString()));
-            return output.ToString();
+            return body.ToString();
         }
 
         /// <summary>The farm's licence data of the workflow product: installed that many days ago.</summary>
@@ -597,29 +633,6 @@ namespace ElriFen.Tests
             using (SPWeb web = site.OpenWeb())
             {
                 return string.Join(", ", web.Lists[listId].GetItemById(itemId).Workflows.Cast<Microsoft.SharePoint.Workflow.SPWorkflow>().Select(w => w.InternalState.ToString()).ToArray());
-            }
-        }
-
-        /// <summary>The tasks of the task list: "title for assignee".</summary>
-        public string[] Tasks(Guid taskListId)
-        {
-            using (SPWeb web = site.OpenWeb())
-            {
-                return web.Lists[taskListId].Items.Cast<SPListItem>()
-                    .Select(i => i.Title + " for " + Convert.ToString(i["AssignedTo"])).ToArray();
-            }
-        }
-
-        /// <summary>The approver's answer as the approval task form records it for a first-response approval: the
-        /// approval history entry of the item is handled with the outcome.</summary>
-        public void Answer(int orderItemId, ApprovalOutcome outcome)
-        {
-            using (SPWeb web = site.OpenWeb())
-            {
-                var history = new ApprovalHistory(web);
-                SPListItem entry = history.ApprovalHistoryList.Items.Cast<SPListItem>()
-                    .Single(i => Convert.ToString(i[ApprovalHistory.FieldItemID]) == orderItemId.ToString());
-                history.SaveApprovalResult(outcome, entry.ID, true);
             }
         }
 

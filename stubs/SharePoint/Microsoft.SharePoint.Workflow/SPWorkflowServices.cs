@@ -1,6 +1,7 @@
 // Stand-in for SharePoint's workflow services: what the activities of one workflow instance get from
-// ActivityExecutionContext.GetService: e-mail, tasks in the workflow's task list (an extended property in the
-// task-list column its key names, else in the task's property bag), and waits for changes of an item.
+// ActivityExecutionContext.GetService: e-mail, tasks in the workflow's task list (assigned to the site's user of
+// the login, an extended property in the task-list column its key names, else in the task's property bag), and
+// waits for changes of an item.
 using System;
 using System.Collections;
 using System.Collections.Specialized;
@@ -87,7 +88,11 @@ namespace Microsoft.SharePoint.Workflow
                 task["ContentTypeId"] = taskList.ContentTypes.BestMatch(new SPContentTypeId(taskContentTypeId)).ToString();
             }
             Set(taskList, task, "Title", properties.Title);
-            Set(taskList, task, "AssignedTo", properties.AssignedTo);
+            if (!string.IsNullOrEmpty(properties.AssignedTo))
+            {
+                SPUser user = taskList.ParentWeb.EnsureUser(properties.AssignedTo);
+                Set(taskList, task, "AssignedTo", new SPFieldUserValue(taskList.ParentWeb, user.ID, user.Name).ToString());
+            }
             Set(taskList, task, "WorkflowInstanceID", this.properties.WorkflowId.ToString("B"));
             Set(taskList, task, "WorkflowListId", this.properties.ListId.ToString("B"));
             Set(taskList, task, "WorkflowItemId", this.properties.ItemId.ToString(System.Globalization.CultureInfo.InvariantCulture));

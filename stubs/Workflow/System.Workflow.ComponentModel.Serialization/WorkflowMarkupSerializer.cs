@@ -375,10 +375,12 @@ namespace System.Workflow.ComponentModel.Serialization
             writer.WriteEndElement();
         }
 
-        // The values to write: bindings, then readable properties holding something other than their default.
+        // The values to write: bindings, then readable properties holding something other than their default (for an
+        // object that is not an activity, the value a new object of its type has).
         private static IEnumerable<KeyValuePair<string, object>> Members(object obj)
         {
             List<KeyValuePair<string, object>> result = new List<KeyValuePair<string, object>>();
+            object fresh = obj is Activity || obj.GetType().GetConstructor(Type.EmptyTypes) == null ? null : Activator.CreateInstance(obj.GetType());
             HashSet<string> done = new HashSet<string>();
             DependencyObject dependencyObject = obj as DependencyObject;
             if (dependencyObject != null)
@@ -401,9 +403,11 @@ namespace System.Workflow.ComponentModel.Serialization
                     continue;
                 }
                 object value;
+                object unset;
                 try
                 {
                     value = property.GetValue(obj, null);
+                    unset = fresh == null || !property.PropertyType.IsValueType ? null : property.GetValue(fresh, null);
                 }
                 catch (Exception)
                 {
@@ -417,7 +421,7 @@ namespace System.Workflow.ComponentModel.Serialization
                 {
                     continue;
                 }
-                if (property.PropertyType.IsValueType && value.Equals(Activator.CreateInstance(property.PropertyType)))
+                if (property.PropertyType.IsValueType && value.Equals(unset ?? Activator.CreateInstance(property.PropertyType)))
                 {
                     continue;
                 }
