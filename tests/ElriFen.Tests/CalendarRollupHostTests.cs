@@ -62,7 +62,7 @@ namespace ElriFen.Tests
                 "<WebPart ID=\"" + WebPartId + "\" Type=\"ElriFen.Calendar.CalendarWebPart, ElriFen\">" +
                 "<Property Name=\"Title\">Team rollup</Property>" +
                 "<Property Name=\"ProfileInfo\">" + SecurityElement.Escape(ElriFen.Common.Xml.XmlSerializerT<CalendarProfile>.Serialize(profile)) + "</Property>" +
-                "</WebPart></File><Folder Name=\"_themes\" />";
+                "</WebPart></File>";
             return CalendarRollupTests.Farm(url, logs, page);
         }
 

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="ElriFen.ListManagement.BatchEdit.Layouts.SelectColumnPage" MasterPageFile="~/_layouts/ElriFen.ListManagement.BatchEdit/dialog.master" %>
+<%@ Page Language="C#" Inherits="ElriFen.ListManagement.BatchEdit.Layouts.SelectColumnPage" MasterPageFile="~/_layouts/dialog.master" %>
 <%-- Batch Edit (023): the edit form's dialog that picks the column to copy a column's value from
      (?List={id}&ctId={content type}&fldName={column}&mc=target-$-source=$=...). --%>
 <asp:Content ContentPlaceHolderID="PlaceHolderPageTitle" runat="server">Select a column</asp:Content>
