@@ -242,6 +242,7 @@ namespace ElriFen.Tests
             Assert.Contains("data-command=\"ElriFen.ListManagement.BatchEdit.PictureClassifyOneByOne\"", list);
             Assert.Contains("data-command=\"ElriFen.ListManagement.BatchEdit.BatchApprovalReject\"", list);
             Assert.DoesNotContain("data-command=\"ElriFen.ListManagement.BatchEdit.BulkCheckIn\"", list);
+            Assert.Contains("ActionsMenu_CustomActionMassEdit", list);
             Assert.Contains("var BatchEditUploadPageUrl = '" + host.Url + "_layouts/15/ElriFen.ListManagement.BatchEdit/UploadDoc.aspx?List=%7B" + ListId + "%7D&RootFolder=%2FLists%2FClaims", list);
 
             string library = host.Get("Papers/Forms/AllItems.aspx");
