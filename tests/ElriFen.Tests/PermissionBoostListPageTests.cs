@@ -1,7 +1,8 @@
 // Permission Boost (008) on SharePoint's list pages served by the host, with its feature ElriFen.PermissionBoost.ColumnViewPermission
 // active (SiteActionAddPoint in the site actions menu, ViewSelectorAddPoint in the view selector): a column rule hides
 // a field on the display form from the person it names, a view rule hides a view from the view selector (and sends her from its page to the next view); others see
-// both. A column rule made on the column permission pages hides the column from the person it names.
+// both; the version history hides the column's values in every version from her. A column rule made on the column
+// permission pages hides the column from the person it names.
 using System;
 using System.IO;
 using System.Net;
@@ -52,7 +53,8 @@ namespace ElriFen.Tests
             <View ID='" + Guid.NewGuid() + @"' DisplayName='All Items' Url='AllItems.aspx' DefaultView='TRUE'><ViewFields><FieldRef Name='Title'/></ViewFields></View>
             <View ID='" + Guid.NewGuid() + @"' DisplayName='Payroll' Url='Payroll.aspx'><ViewFields><FieldRef Name='Title'/><FieldRef Name='Salary'/></ViewFields></View>
           </Views>
-          <Items><Item ID='1' UniqueId='" + Guid.NewGuid() + @"'><Value Name='Title'>Dana</Value><Value Name='Salary'>4321</Value></Item></Items>
+          <Items><Item ID='1' UniqueId='" + Guid.NewGuid() + @"'><Value Name='Title'>Dana</Value><Value Name='Salary'>4321</Value><Value Name='_UIVersionString'>2.0</Value>
+            <Version Label='1.0' Created='2020-01-31T08:00:00Z' CreatedBy='1;#Admin'><Value Name='Title'>Dana</Value><Value Name='Salary'>1234</Value></Version></Item></Items>
         </List>
       </Web>
     </Site>
@@ -151,6 +153,22 @@ namespace ElriFen.Tests
             string sent = Get("Lists/Staff/Payroll.aspx", @"CONTOSO\ann");
             Assert.StartsWith("302 ", sent);
             Assert.Contains("/Lists/Staff/AllItems.aspx", sent.Split('\n')[0]);
+        }
+
+        [Fact]
+        public void TheVersionHistoryHidesTheColumnsValuesFromThePersonTheRuleNamesOnly()
+        {
+            string page = "_layouts/Versions.aspx?list=" + ListId + "&ID=1";
+            string ann = Get(page, @"CONTOSO\ann");
+            string bob = Get(page, @"CONTOSO\bob");
+
+            Assert.StartsWith("200", ann);
+            Assert.Contains(">1.0<", ann);
+            Assert.Contains("Dana", ann);
+            Assert.DoesNotContain("4321", ann);
+            Assert.DoesNotContain("1234", ann);
+            Assert.Contains("4321", bob);
+            Assert.Contains("1234", bob);
         }
 
         [Fact]

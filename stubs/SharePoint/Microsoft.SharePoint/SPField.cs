@@ -242,16 +242,20 @@ namespace Microsoft.SharePoint
             set { SetNullableBool("ShowInListSettings", value); }
         }
 
+        // Set without Update, these stay on this object (the page's columns for one request); Update writes them.
+        private bool? showInViewForms, showInVersionHistory;
+        private bool showInViewFormsSet;
+
         public bool? ShowInViewForms
         {
-            get { return NullableBool("ShowInViewForms"); }
-            set { SetNullableBool("ShowInViewForms", value); }
+            get { return showInViewFormsSet ? showInViewForms : NullableBool("ShowInViewForms"); }
+            set { showInViewForms = value; showInViewFormsSet = true; }
         }
 
         public bool ShowInVersionHistory
         {
-            get { return SPXml.GetBool(Xml, "ShowInVersionHistory", true); }
-            set { SPXml.SetBool(Xml, "ShowInVersionHistory", value); }
+            get { return showInVersionHistory ?? SPXml.GetBool(Xml, "ShowInVersionHistory", true); }
+            set { showInVersionHistory = value; }
         }
 
         /// <summary>Whether the edit form shows the column: not hidden, not read-only and not turned off for the form.</summary>
@@ -377,6 +381,10 @@ namespace Microsoft.SharePoint
 
         public void Update(bool pushChangesToLists)
         {
+            if (showInViewFormsSet)
+                SetNullableBool("ShowInViewForms", showInViewForms);
+            if (showInVersionHistory.HasValue)
+                SPXml.SetBool(Xml, "ShowInVersionHistory", showInVersionHistory.Value);
             WriteSchema();
             if (pushChangesToLists && ParentList == null && fields != null && fields.Web != null)
             {

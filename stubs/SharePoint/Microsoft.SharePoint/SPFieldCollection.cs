@@ -14,6 +14,7 @@ namespace Microsoft.SharePoint
     {
         private readonly XElement owner;
         private readonly List<XElement> elements;
+        private readonly Dictionary<XElement, KeyValuePair<string, SPField>> made = new Dictionary<XElement, KeyValuePair<string, SPField>>();
 
         internal SPFieldCollection(SPWeb web, XElement fieldsElement, SPList list, List<XElement> elements = null)
         {
@@ -32,14 +33,25 @@ namespace Microsoft.SharePoint
             get { return elements ?? owner.Elements("Field"); }
         }
 
+        /// <summary>The collection's object for that column: one per column (and type), so a change a caller makes to it
+        /// without Update stays with this collection, as SharePoint's in-memory columns do.</summary>
+        private SPField Make(XElement element)
+        {
+            string type = SPXml.Get(element, "Type", "Text");
+            KeyValuePair<string, SPField> field;
+            if (!made.TryGetValue(element, out field) || field.Key != type)
+                made[element] = field = new KeyValuePair<string, SPField>(type, SPField.Create(this, element));
+            return field.Value;
+        }
+
         private List<SPField> All()
         {
-            return Elements.Select(e => SPField.Create(this, e)).ToList();
+            return Elements.Select(Make).ToList();
         }
 
         public override int Count { get { return Elements.Count(); } }
 
-        public SPField this[int index] { get { return SPField.Create(this, Elements.ElementAt(index)); } }
+        public SPField this[int index] { get { return Make(Elements.ElementAt(index)); } }
 
         public SPField this[Guid id]
         {
@@ -80,7 +92,7 @@ namespace Microsoft.SharePoint
         public SPField TryGetFieldByID(Guid id)
         {
             XElement field = Elements.FirstOrDefault(e => SPXml.GetGuid(e, "ID") == id);
-            return field == null ? null : SPField.Create(this, field);
+            return field == null ? null : Make(field);
         }
 
         public SPField GetField(string strName)
@@ -96,13 +108,13 @@ namespace Microsoft.SharePoint
             XElement field = Elements.FirstOrDefault(e => SPXml.Get(e, "Name") == strName);
             if (field == null)
                 throw new ArgumentException("Value does not fall within the expected range.");
-            return SPField.Create(this, field);
+            return Make(field);
         }
 
         public SPField TryGetFieldByStaticName(string staticName)
         {
             XElement field = Elements.FirstOrDefault(e => SPXml.Get(e, "StaticName", SPXml.Get(e, "Name")) == staticName);
-            return field == null ? null : SPField.Create(this, field);
+            return field == null ? null : Make(field);
         }
 
         public bool Contains(Guid id)

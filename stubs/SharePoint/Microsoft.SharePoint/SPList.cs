@@ -181,9 +181,11 @@ namespace Microsoft.SharePoint
             get { return SPXml.CombineUrl(ParentWeb.ServerRelativeUrl, SPXml.Get(Xml, "Url", string.Empty)); }
         }
 
+        private SPFieldCollection fields;
+
         public SPFieldCollection Fields
         {
-            get { return new SPFieldCollection(ParentWeb, SPXml.Child(Xml, "Fields"), this); }
+            get { return fields ?? (fields = new SPFieldCollection(ParentWeb, SPXml.Child(Xml, "Fields"), this)); }
         }
 
         public SPViewCollection Views
