@@ -1,8 +1,8 @@
 // Permission Boost (008) on SharePoint's list pages served by the host, with its feature ElriFen.PermissionBoost.ColumnViewPermission
 // active (SiteActionAddPoint in the site actions menu, ViewSelectorAddPoint in the view selector): a column rule hides
 // a field on the display form from the person it names, a view rule hides a view from the view selector (and sends her from its page to the next view); others see
-// both; the version history hides the column's values in every version from her. A column rule made on the column
-// permission pages hides the column from the person it names.
+// both. The version history hides the column's values in every version from her, and the new view page does not offer
+// the column to her. A column rule made on the column permission pages hides the column from the person it names.
 using System;
 using System.IO;
 using System.Net;
@@ -41,8 +41,8 @@ namespace ElriFen.Tests
       </Users>
       <Web Id='" + Guid.NewGuid() + @"' Url='/' Title='Home' Language='1033' Locale='1033' TimeZoneId='UTC'>
         <RoleAssignments>
-          <RoleAssignment Principal='7'><Binding RoleDefinition='1073741826'/></RoleAssignment>
-          <RoleAssignment Principal='8'><Binding RoleDefinition='1073741826'/></RoleAssignment>
+          <RoleAssignment Principal='7'><Binding RoleDefinition='1073741827'/></RoleAssignment>
+          <RoleAssignment Principal='8'><Binding RoleDefinition='1073741827'/></RoleAssignment>
         </RoleAssignments>
         <List Id='" + ListId + @"' Title='Staff' Url='Lists/Staff' BaseTemplate='100' BaseType='0' NextId='2'>
           <Fields>
@@ -169,6 +169,19 @@ namespace ElriFen.Tests
             Assert.DoesNotContain("1234", ann);
             Assert.Contains("4321", bob);
             Assert.Contains("1234", bob);
+        }
+
+        [Fact]
+        public void TheNewViewPageOffersTheColumnToEveryoneButThePersonTheRuleNames()
+        {
+            string page = "_layouts/ViewNew.aspx?List=" + ListId;
+            string ann = Get(page, @"CONTOSO\ann");
+            string bob = Get(page, @"CONTOSO\bob");
+
+            Assert.StartsWith("200", ann);
+            Assert.Contains("value=\"Title\"", ann);
+            Assert.DoesNotContain("value=\"Salary\"", ann);
+            Assert.Contains("value=\"Salary\"", bob);
         }
 
         [Fact]
