@@ -380,7 +380,8 @@ namespace ElriFen.Tests
       <Web Id='" + Guid.NewGuid() + @"' Url='/' Title='Root' Language='1033' Locale='1033' UIVersion='15'>
         <List Id='" + ListId + @"' Title='Claims' Url='Lists/Claims' BaseTemplate='100' BaseType='0' EnableModeration='TRUE' NextId='4'>
           <Properties><Property Key='SPBClassifier_AutoComplete_Setting' Value='&lt;Setting&gt;&lt;Fields&gt;&lt;string&gt;Title&lt;/string&gt;&lt;/Fields&gt;&lt;/Setting&gt;' /></Properties>
-          <Fields><Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text' />
+          <Fields><Field ID='{1d22ea11-1e32-424e-89ab-9fedbadb6ce1}' Name='ID' StaticName='ID' DisplayName='ID' Type='Counter' ReadOnly='TRUE' />
+            <Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text' />
             <Field ID='{0a0c2b1e-2d4b-4c55-9a0e-3b1e2f002302}' Name='Remark' StaticName='Remark' DisplayName='Remark' Type='Text' /></Fields>
           <ContentTypes><ContentType ID='0x0100A7C0' Name='Claim'><FieldRefs><FieldRef Name='Title' /><FieldRef Name='Remark' /></FieldRefs></ContentType></ContentTypes>
           <Views><View ID='7a0c2b1e-2d4b-4c55-9a0e-3b1e2f002305' DisplayName='All Items' Url='AllItems.aspx' DefaultView='TRUE' Type='HTML'><ViewFields><FieldRef Name='Title' /></ViewFields></View></Views>

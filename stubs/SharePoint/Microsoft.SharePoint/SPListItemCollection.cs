@@ -75,16 +75,15 @@ namespace Microsoft.SharePoint
             elements.RemoveAll(e => SPXml.GetInt(e, "ID") == id);
         }
 
-        /// <summary>The items as a table: one column per view field (every column of the list without view fields),
-        /// holding the columns' texts.</summary>
+        /// <summary>The items as a table: one column per view field, in the view fields' order (every column of the list
+        /// without view fields), holding the columns' texts.</summary>
         public DataTable GetDataTable()
         {
             if (elements.Count == 0)
                 return null;
             var table = new DataTable();
-            List<SPField> fields = List.Fields.Cast<SPField>()
-                .Where(f => viewFields == null || viewFields.Count == 0 || viewFields.Contains(f.InternalName) || f.InternalName == "ID")
-                .ToList();
+            List<SPField> fields = viewFields == null || viewFields.Count == 0 ? List.Fields.Cast<SPField>().ToList()
+                : viewFields.Select(n => List.Fields.Cast<SPField>().FirstOrDefault(f => f.InternalName == n)).Where(f => f != null).ToList();
             foreach (SPField field in fields)
                 if (!table.Columns.Contains(field.InternalName))
                     table.Columns.Add(field.InternalName, ColumnType(field));
