@@ -4,8 +4,8 @@
 // on UploadEx.aspx going on, through SelectActionPage.aspx, to the edit of the documents just uploaded; tags and notes
 // on TagAndNotePage.aspx (kept in the farm file's SocialData); the list's switches on SettingPage.aspx and its
 // metadata-edit settings on Settings.aspx, shown again when the page is opened anew; the edit of many items on
-// BatchEdit.aspx (the ticked column written, or another column copied, to the selected items only) and one by one on ListItemEditOneByOnePage.aspx;
-// the ribbon on the list pages and the auto-complete on their forms.
+// BatchEdit.aspx (the ticked column written, or another column copied, to the selected items only) and one by one on ListItemEditOneByOnePage.aspx
+// and EditOneByOne.aspx from a browser's first visit; the ribbon on the list pages and the auto-complete on their forms.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -207,29 +207,46 @@ namespace ElriFen.Tests
             Assert.Equal("Remark 1", Stored(1, "Remark"));
         }
 
-        [Fact]
-        public void TheOneByOneEditSavesTheItemOnScreenAndGoesOnToTheNext()
+        // Opens a one-by-one page as a browser's first visit (no cookies), types the column's value and saves with the
+        // cookies the page set; returns the reply, which goes on to the next item.
+        string SaveOnFirstVisit(string page, string column, string value)
         {
-            // The form keeps its lock session in a cookie that a browser has from its first visit.
-            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/ListItemEditOneByOnePage.aspx?List=" + ListId + "&items=1|2|3&folders=&ID=2";
+            var cookies = new CookieContainer();
             var request = (HttpWebRequest)WebRequest.Create(host.Url + page);
-            request.Headers[HttpRequestHeader.Cookie] = "lockSession=one";
+            request.CookieContainer = cookies;
             string form;
             using (var response = request.GetResponse())
             using (var reader = new System.IO.StreamReader(response.GetResponseStream()))
                 form = reader.ReadToEnd();
+            Assert.NotNull(cookies.GetCookies(new Uri(host.Url))["lockSession"]);
             var fields = HiddenFields(form);
-            string remark = Regex.Match(form, "name=\"([^\"]+CompositeField_Remark[^\"]+TextField)\"").Groups[1].Value;
-            Assert.Contains("value=\"Remark 2\"", Regex.Match(form, "<input[^>]*CompositeField_Remark[^>]*>").Value);
-            fields[remark] = "Second only";
-            fields["hid_manual_Remark"] = "1";
+            fields[Regex.Match(form, "name=\"([^\"]+CompositeField_" + column + "[^\"]+TextField)\"").Groups[1].Value] = value;
+            fields["hid_manual_" + column] = "1";
             fields["ctl00$PlaceHolderMain$OKButton"] = "Save";
-            string next = host.Post(page, "application/x-www-form-urlencoded", Encoded(fields), post => post.Headers[HttpRequestHeader.Cookie] = "lockSession=one");
+            return host.Post(page, "application/x-www-form-urlencoded", Encoded(fields), post => post.CookieContainer = cookies);
+        }
+
+        [Fact]
+        public void TheOneByOneEditSavesTheItemOnScreenAndGoesOnToTheNext()
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/ListItemEditOneByOnePage.aspx?List=" + ListId + "&items=1|2|3&folders=&ID=2";
+            string next = SaveOnFirstVisit(page, "Remark", "Second only");
 
             Assert.Contains("ListItemEditOneByOnePage.aspx?List=" + ListId + "&amp;items=1%7c2%7c3&amp;folders=&amp;ID=3'", next);
             Assert.Equal("Second only", Stored(2, "Remark"));
             Assert.Equal("Remark 1", Stored(1, "Remark"));
             Assert.Equal("Remark 3", Stored(3, "Remark"));
+        }
+
+        [Fact]
+        public void TheOneByOneEditOfDocumentsSavesTheDocumentOnScreenAndGoesOnToTheNext()
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/EditOneByOne.aspx?List=" + LibraryId + "&items=3|4&folders=&ID=3";
+            string next = SaveOnFirstVisit(page, "Title", "Signed");
+
+            Assert.Contains("EditOneByOne.aspx?List=" + LibraryId + "&amp;items=3%7c4&amp;folders=&amp;ID=4'", next);
+            Assert.Equal("Signed", Stored(3, "Title", LibraryId));
+            Assert.Equal("Paper 4", Stored(4, "Title", LibraryId));
         }
 
         const string EditAll = "id=\"ListManagementButton.SharePoint.Ribbon.CustomTabDocLib.CommonGroup.Controls.EditAllRibbonButton\"";
@@ -268,9 +285,9 @@ namespace ElriFen.Tests
             Assert.Contains("data-command=\"ElriFen.ListManagement.BatchEdit.PictureClassify\"", list);
         }
 
-        string Stored(int id, string name)
+        string Stored(int id, string name, string list = ListId)
         {
-            XElement item = XDocument.Load(host.FarmPath).Descendants("List").Single(l => (string)l.Attribute("Id") == ListId)
+            XElement item = XDocument.Load(host.FarmPath).Descendants("List").Single(l => (string)l.Attribute("Id") == list)
                 .Descendants("Item").Single(i => (int)i.Attribute("ID") == id);
             return item.Elements("Value").Where(v => (string)v.Attribute("Name") == name).Select(v => v.Value).SingleOrDefault();
         }
@@ -390,7 +407,9 @@ namespace ElriFen.Tests
         <List Id='" + LibraryId + @"' Title='Papers' Url='Papers' BaseTemplate='101' BaseType='1' EnableVersioning='TRUE' NextId='5'>
           <Fields><Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text' />
             <Field ID='{28cf69c5-fa48-462a-b5cd-27b6f9d2bd5f}' Name='Modified' StaticName='Modified' DisplayName='Modified' Type='DateTime' ReadOnly='TRUE' />
-            <Field ID='{d31655d1-1d5b-4511-95a1-7a09e9b75bf2}' Name='Editor' StaticName='Editor' DisplayName='Modified By' Type='User' ReadOnly='TRUE' List='UserInfo' /></Fields>
+            <Field ID='{d31655d1-1d5b-4511-95a1-7a09e9b75bf2}' Name='Editor' StaticName='Editor' DisplayName='Modified By' Type='User' ReadOnly='TRUE' List='UserInfo' />
+            <Field ID='{3c430f60-35b7-d1ed-3537-05fbe2841834}' Name='LinkFilename' StaticName='LinkFilename' DisplayName='Name' Type='Computed' ReadOnly='TRUE' /></Fields>
+          <ContentTypes><ContentType ID='0x0101A7C0' Name='Paper'><FieldRefs><FieldRef Name='Title' /></FieldRefs></ContentType></ContentTypes>
           <Views><View ID='7a0c2b1e-2d4b-4c55-9a0e-3b1e2f002306' DisplayName='All Documents' Url='Forms/AllItems.aspx' DefaultView='TRUE' Type='HTML'><ViewFields><FieldRef Name='Title' /></ViewFields></View></Views>
           <Items>" + files + @"</Items>
         </List>

@@ -150,11 +150,13 @@ namespace ElriFen.ListManagement.BatchEdit.WebControls
     protected override void OnLoad(EventArgs e)
     {
       base.OnLoad(e);
-      // A new lock session id is only written to the response, so on this request the request
-      // cookie can still be missing or empty when other methods read it.
+      // A new lock session id goes on the response and into the request's cookies, where the other
+      // methods read it on this request (.NET Framework adds it there by itself, Mono does not); an
+      // empty request cookie stays the one they read.
       if (Page.Request.Cookies["lockSession"] == null || string.IsNullOrEmpty(Page.Request.Cookies["lockSession"].Value))
       {
         Page.Response.Cookies["lockSession"].Value = Guid.NewGuid().ToString();
+        Page.Request.Cookies.Add(Page.Response.Cookies["lockSession"]);
       }
       if (Page.IsPostBack)
       {
@@ -421,8 +423,6 @@ namespace ElriFen.ListManagement.BatchEdit.WebControls
       }
 
 
-      // Throws if the lockSession cookie is absent from the request, for instance on the first
-      // request of a session.
       string clientCTLockKey = Page.Request.Cookies["lockSession"].Value + "ContentTypeLock";
       string clientIsPostBackKey = Page.Request.Cookies["lockSession"].Value + "IsPostBack";
       if (CacheManager.Contain(clientCTLockKey))
