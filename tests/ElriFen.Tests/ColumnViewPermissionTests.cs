@@ -19,7 +19,8 @@ namespace ElriFen.Tests
         private const string SettingKey = "RentaNor_SharePoint_Together_Permission_";
         private const string CvpFeature = "1D27901A-6A24-42c2-A743-BC0CD187002C";
         private readonly string farmPath = Path.Combine(Path.GetTempPath(), "cvp-farm-" + Guid.NewGuid().ToString("N") + ".xml");
-        private readonly string directoryPath = Path.Combine(Path.GetTempPath(), "cvp-directory-" + Guid.NewGuid().ToString("N") + ".xml");
+        private readonly string directoryFolder = Path.Combine(Path.GetTempPath(), "cvp-slapd-" + Guid.NewGuid().ToString("N"));
+        private readonly System.Diagnostics.Process slapd;
         private readonly SPSite site;
         private readonly SPWeb web;
 
@@ -59,13 +60,8 @@ namespace ElriFen.Tests
     </Site>
   </WebApplication>
 </Farm>");
-            // The directory: Cid is in the domain group Payroll Staff, Dee in none.
-            File.WriteAllText(directoryPath, @"<Directory><Domain Name='CONTOSO'>
-  <User Sid='S-1-5-21-9-1010' Name='cid'><MemberOf Sid='S-1-5-21-9-2001'/></User>
-  <User Sid='S-1-5-21-9-1012' Name='dee'/>
-  <Group Sid='S-1-5-21-9-2001' Name='payroll-staff'/>
-</Domain></Directory>");
-            Environment.SetEnvironmentVariable("ACTIVE_DIRECTORY", directoryPath);
+            // The directory of CONTOSO on a slapd of the test's: Cid is in the domain group Payroll Staff, Dee in none.
+            slapd = DeadAccountTests.StartSlapd(directoryFolder, "CONTOSO", DirectoryEntries);
             SPFarm.Open(farmPath);
             site = new SPSite("http://sp.test/");
             web = site.OpenWeb();
@@ -76,9 +72,18 @@ namespace ElriFen.Tests
             web.Dispose();
             site.Dispose();
             File.Delete(farmPath);
-            Environment.SetEnvironmentVariable("ACTIVE_DIRECTORY", null);
-            File.Delete(directoryPath);
+            Environment.SetEnvironmentVariable("ELRIFEN_LDAP", null);
+            slapd.Kill();
+            slapd.WaitForExit();
+            Directory.Delete(directoryFolder, true);
         }
+
+        /// <summary>CONTOSO's users Cid and Dee and the group payroll-staff (Cid its member), with the SIDs the site gives them.</summary>
+        internal const string DirectoryEntries =
+            "dn: cn=cid,dc=contoso,dc=test\nobjectClass: user\ncn: cid\nsn: cid\nsAMAccountName: cid\nobjectSid: S-1-5-21-9-1010\n\n" +
+            "dn: cn=dee,dc=contoso,dc=test\nobjectClass: user\ncn: dee\nsn: dee\nsAMAccountName: dee\nobjectSid: S-1-5-21-9-1012\n\n" +
+            "dn: cn=payroll-staff,dc=contoso,dc=test\nobjectClass: group\ncn: payroll-staff\nsAMAccountName: payroll-staff\nobjectSid: S-1-5-21-9-2001\n" +
+            "member: cn=cid,dc=contoso,dc=test\n\n";
 
         /// <summary>The repository's SharePoint setup folder (sites/hive), where 002's Spring configuration ships.</summary>
         private static string SetupPath()

@@ -28,13 +28,15 @@ namespace ElriFen.Tests
         private readonly Process slapd;
 
         // The attributes and classes of Active Directory that the code reads, with their AD OIDs; objectCategory holds the
-        // category's name, where AD keeps a DN that its server matches to "person".
+        // category's name, where AD keeps a DN that its server matches to "person"; objectSid the SID's text, where AD
+        // keeps its binary form (and matches a filter's text to it).
         private const string Schema = @"
 attributetype ( 1.2.840.113556.1.4.221 NAME 'sAMAccountName' EQUALITY caseIgnoreMatch SYNTAX 1.3.6.1.4.1.1466.115.121.1.15 SINGLE-VALUE )
 attributetype ( 1.2.840.113556.1.4.8 NAME 'userAccountControl' EQUALITY integerMatch SYNTAX 1.3.6.1.4.1.1466.115.121.1.27 SINGLE-VALUE )
 attributetype ( 1.2.840.113556.1.4.782 NAME 'objectCategory' EQUALITY caseIgnoreMatch SYNTAX 1.3.6.1.4.1.1466.115.121.1.15 SINGLE-VALUE )
-objectclass ( 1.2.840.113556.1.5.9 NAME 'user' SUP organizationalPerson STRUCTURAL MAY ( sAMAccountName $ userAccountControl $ objectCategory ) )
-objectclass ( 1.2.840.113556.1.5.8 NAME 'group' SUP top STRUCTURAL MUST cn MAY ( sAMAccountName $ member $ objectCategory ) )
+attributetype ( 1.2.840.113556.1.4.146 NAME 'objectSid' EQUALITY caseIgnoreMatch SYNTAX 1.3.6.1.4.1.1466.115.121.1.15 SINGLE-VALUE )
+objectclass ( 1.2.840.113556.1.5.9 NAME 'user' SUP organizationalPerson STRUCTURAL MAY ( sAMAccountName $ userAccountControl $ objectCategory $ objectSid ) )
+objectclass ( 1.2.840.113556.1.5.8 NAME 'group' SUP top STRUCTURAL MUST cn MAY ( sAMAccountName $ member $ objectCategory $ objectSid ) )
 ";
 
         public DeadAccountTests()
@@ -44,19 +46,8 @@ objectclass ( 1.2.840.113556.1.5.8 NAME 'group' SUP top STRUCTURAL MUST cn MAY (
             new UserProfile { Name = "PM\\admin", DisplayName = "admin", Sid = sid }.Save();
 
             // dave is enabled, erin disabled (userAccountControl bit 2), frank is not in the directory.
-            Directory.CreateDirectory(Path.Combine(folder, "db"));
-            File.WriteAllText(Path.Combine(folder, "ad.schema"), Schema);
-            File.WriteAllText(Path.Combine(folder, "slapd.conf"), "include /etc/ldap/schema/core.schema\ninclude " + Path.Combine(folder, "ad.schema") +
-                "\nmodulepath /usr/lib/ldap\nmoduleload back_mdb\ndatabase mdb\nsuffix \"dc=pm,dc=test\"\ndirectory " + Path.Combine(folder, "db") + "\nmaxsize 10485760\n");
-            File.WriteAllText(Path.Combine(folder, "pm.ldif"), "dn: dc=pm,dc=test\nobjectClass: dcObject\nobjectClass: organization\no: PM\ndc: pm\n\n" +
-                Account("dave", 512) + Account("erin", 514) +
+            slapd = StartSlapd(folder, "PM", Account("dave", 512) + Account("erin", 514) +
                 "dn: cn=staff,dc=pm,dc=test\nobjectClass: group\ncn: staff\nsAMAccountName: staff\nobjectCategory: group\n\n");
-            Run("/usr/sbin/slapadd", "-f slapd.conf -l pm.ldif").WaitForExit();
-
-            int port = FreePort();
-            slapd = Run("/usr/sbin/slapd", "-d 0 -f slapd.conf -h ldap://127.0.0.1:" + port + "/");
-            WaitForPort(port);
-            Environment.SetEnvironmentVariable("ELRIFEN_LDAP", "PM=127.0.0.1:" + port + "/dc=pm,dc=test");
 
             // Accounts of the site with a Windows SID (the manager passes over the short ones of built-in accounts).
             using (SPSite site = farm.OpenSite())
@@ -87,7 +78,29 @@ objectclass ( 1.2.840.113556.1.5.8 NAME 'group' SUP top STRUCTURAL MUST cn MAY (
                 "\nobjectCategory: person\nuserAccountControl: " + control + "\n\n";
         }
 
-        private Process Run(string program, string arguments)
+        /// <summary>
+        /// slapd on a free loopback port, its directory in folder: domain's naming context dc=domain,dc=test with the
+        /// entries given (LDIF), named to the code for that domain by ELRIFEN_LDAP.
+        /// </summary>
+        internal static Process StartSlapd(string folder, string domain, string entries)
+        {
+            string dc = domain.ToLowerInvariant();
+            Directory.CreateDirectory(Path.Combine(folder, "db"));
+            File.WriteAllText(Path.Combine(folder, "ad.schema"), Schema);
+            File.WriteAllText(Path.Combine(folder, "slapd.conf"), "include /etc/ldap/schema/core.schema\ninclude " + Path.Combine(folder, "ad.schema") +
+                "\nmodulepath /usr/lib/ldap\nmoduleload back_mdb\ndatabase mdb\nsuffix \"dc=" + dc + ",dc=test\"\ndirectory " + Path.Combine(folder, "db") + "\nmaxsize 10485760\n");
+            File.WriteAllText(Path.Combine(folder, "domain.ldif"), "dn: dc=" + dc + ",dc=test\nobjectClass: dcObject\nobjectClass: organization\no: " + domain +
+                "\ndc: " + dc + "\n\n" + entries);
+            Run(folder, "/usr/sbin/slapadd", "-f slapd.conf -l domain.ldif").WaitForExit();
+
+            int port = FreePort();
+            Process slapd = Run(folder, "/usr/sbin/slapd", "-d 0 -f slapd.conf -h ldap://127.0.0.1:" + port + "/");
+            WaitForPort(port);
+            Environment.SetEnvironmentVariable("ELRIFEN_LDAP", domain + "=127.0.0.1:" + port + "/dc=" + dc + ",dc=test");
+            return slapd;
+        }
+
+        private static Process Run(string folder, string program, string arguments)
         {
             return Process.Start(new ProcessStartInfo(program, arguments) { WorkingDirectory = folder, UseShellExecute = false });
         }

@@ -35,12 +35,16 @@ namespace Microsoft.SharePoint.Administration.Claims
             return ConvertIdentifierToClaim(login, SPIdentifierTypes.WindowsSamAccountName);
         }
 
-        /// <summary>The identifier of an encoded claim: the text after its last '|'.</summary>
+        /// <summary>The identifier of an encoded claim: the text after its last '|'; for a Windows group SID claim, the
+        /// login (DOMAIN\name) of the farm's account with that SID, as Windows translates a SID, when there is one.</summary>
         public string ConvertClaimToIdentifier(string encodedClaim)
         {
             if (string.IsNullOrEmpty(encodedClaim)) return encodedClaim;
             int bar = encodedClaim.LastIndexOf('|');
-            return bar >= 0 ? encodedClaim.Substring(bar + 1) : encodedClaim;
+            string identifier = bar >= 0 ? encodedClaim.Substring(bar + 1) : encodedClaim;
+            XElement account = !encodedClaim.StartsWith("c:0+.w|", StringComparison.Ordinal) ? null : SPFarm.Local.Xml.Descendants("User")
+                .FirstOrDefault(u => string.Equals((string)u.Attribute("Sid"), identifier, StringComparison.OrdinalIgnoreCase));
+            return account != null ? (string)account.Attribute("LoginName") : identifier;
         }
 
         public List<SPTrustedClaimProvider> TrustedClaimProviders
