@@ -31,12 +31,16 @@ namespace ElriFen.Tests
         private const string ViewSettingKey = "RentaNor_SharePoint_Together_View_Permission_";
         private readonly string farmPath = Path.Combine(Path.GetTempPath(), "cvp-bll-farm-" + Guid.NewGuid().ToString("N") + ".xml");
         private readonly Guid partId = Guid.NewGuid();
+        private readonly string directoryFolder = Path.Combine(Path.GetTempPath(), "cvp-bll-slapd-" + Guid.NewGuid().ToString("N"));
+        private readonly System.Diagnostics.Process slapd;
         private SPSite site;
         private SPWeb web;
 
         public CVPBusinessLayerTests()
         {
             Environment.SetEnvironmentVariable("SHAREPOINT_SETUP_PATH", SetupPath());
+            // The engine reads the directory groups of each CONTOSO user it checks: an empty CONTOSO on a slapd of the test's.
+            slapd = DeadAccountTests.StartSlapd(directoryFolder, "CONTOSO", string.Empty);
             OpenFarm("4.6.0.0");
         }
 
@@ -86,6 +90,10 @@ namespace ElriFen.Tests
             web.Dispose();
             site.Dispose();
             File.Delete(farmPath);
+            Environment.SetEnvironmentVariable("ELRIFEN_LDAP", null);
+            slapd.Kill();
+            slapd.WaitForExit();
+            Directory.Delete(directoryFolder, true);
         }
 
         private static string SetupPath()

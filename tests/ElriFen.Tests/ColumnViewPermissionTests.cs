@@ -109,7 +109,14 @@ namespace ElriFen.Tests
         /// <summary>A part for the included principals, less the excluded ones: Salary hidden on every form, Grade read-only.</summary>
         private void StoreSetting(bool enabled, string[] include, string[] exclude, string exemptUser = "None", string[] includeUserFields = null, string condition = null)
         {
-            string setting = "<ColumnPermissionConf><Id>" + Guid.NewGuid() + "</Id><Enabled>" + (enabled ? "true" : "false") + "</Enabled>" +
+            SPList list = Staff;
+            list.RootFolder.Properties[SettingKey] = ColumnSetting(enabled, include, exclude, exemptUser, includeUserFields, condition);
+            list.RootFolder.Update();
+        }
+
+        internal static string ColumnSetting(bool enabled, string[] include, string[] exclude, string exemptUser = "None", string[] includeUserFields = null, string condition = null)
+        {
+            return "<ColumnPermissionConf><Id>" + Guid.NewGuid() + "</Id><Enabled>" + (enabled ? "true" : "false") + "</Enabled>" +
                 "<ExemptUser>" + exemptUser + "</ExemptUser><PermissionParts><ColumnPermissionConfPart><Id>" + Guid.NewGuid() + "</Id><Enabled>true</Enabled>" +
                 "<IncludePeoples>" + People(include, includeUserFields ?? new string[0]) + "<SelectAllPeople>false</SelectAllPeople></IncludePeoples>" +
                 "<ExcludePeoples>" + People(exclude) + "</ExcludePeoples>" +
@@ -119,9 +126,6 @@ namespace ElriFen.Tests
                 "<NewFormFieldPermissionSettings>" + Fields("Invisible", "Salary") + "</NewFormFieldPermissionSettings>" +
                 "<EditFormFieldPermissionSettings>" + Fields("Invisible", "Salary") + Fields("Read", "Grade") + "</EditFormFieldPermissionSettings>" +
                 "</FormPermission></ColumnPermissionGrantPart></PermissionGrants></ColumnPermissionConfPart></PermissionParts></ColumnPermissionConf>";
-            SPList list = Staff;
-            list.RootFolder.Properties[SettingKey] = setting;
-            list.RootFolder.Update();
         }
 
         private IColumnPermissionProvider Provider() => new PermissionFactory().CreateColumnPermission(Staff);
@@ -213,7 +217,7 @@ namespace ElriFen.Tests
         private const string ViewSettingKey = "RentaNor_SharePoint_Together_View_Permission_";
 
         /// <summary>A view part: its people (with exclusions when any are given), view levels by title, and whether it stops view creation.</summary>
-        private static string ViewPart(string[] include, string[] exclude, bool allPeople, bool disableCreateView, params string[] viewLevels) =>
+        internal static string ViewPart(string[] include, string[] exclude, bool allPeople, bool disableCreateView, params string[] viewLevels) =>
             "<ViewPermissionConfPart><Id>" + Guid.NewGuid() + "</Id><Name>part</Name><Enabled>true</Enabled>" +
             "<IncludePeoples>" + People(include) + "<SelectAllPeople>" + (allPeople ? "true" : "false") + "</SelectAllPeople></IncludePeoples>" +
             "<EnableExcludePeople>" + (exclude.Length > 0 ? "true" : "false") + "</EnableExcludePeople>" +
@@ -225,9 +229,14 @@ namespace ElriFen.Tests
         private void StoreViewSetting(bool enabled, string defaultType, params string[] parts)
         {
             SPList list = Staff;
-            list.RootFolder.Properties[ViewSettingKey] = "<ViewPermissionConf><Id>" + Guid.NewGuid() + "</Id><Enabled>" + (enabled ? "true" : "false") + "</Enabled>" +
-                "<DefaultViewPermissionType>" + defaultType + "</DefaultViewPermissionType><PermissionParts>" + string.Concat(parts) + "</PermissionParts></ViewPermissionConf>";
+            list.RootFolder.Properties[ViewSettingKey] = ViewSetting(enabled, defaultType, parts);
             list.RootFolder.Update();
+        }
+
+        internal static string ViewSetting(bool enabled, string defaultType, params string[] parts)
+        {
+            return "<ViewPermissionConf><Id>" + Guid.NewGuid() + "</Id><Enabled>" + (enabled ? "true" : "false") + "</Enabled>" +
+                "<DefaultViewPermissionType>" + defaultType + "</DefaultViewPermissionType><PermissionParts>" + string.Concat(parts) + "</PermissionParts></ViewPermissionConf>";
         }
 
         private IViewPermissionProvider ViewProvider() => new PermissionFactory().CreateViewPermission(Staff);
