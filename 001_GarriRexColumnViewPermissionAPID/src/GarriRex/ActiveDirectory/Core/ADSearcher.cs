@@ -9,14 +9,14 @@ namespace GarriRex.ActiveDirectory.Core
 {
     /// <summary>
     /// Searches the operator's domain. The domain's LDAP path is ElriFen.ActiveDirectory's (the setting ELRIFEN_LDAP
-    /// where no domain controller is found from the name); no domain searches the default one (RootDSE).
+    /// where no domain controller is found from the name); no domain searches the computer's own (an empty path).
     /// </summary>
     internal static class ADSearcher
     {
         internal static DirectorySearcher Create(IADOperator adOperator, string filter, params string[] properties)
         {
             ADOperatorInfo info = adOperator.GetOperatorInfo();
-            string path = string.IsNullOrEmpty(info.OperateDomainName) ? "LDAP://RootDSE" : ADUtility.GetDomainPath(info.OperateDomainName);
+            string path = string.IsNullOrEmpty(info.OperateDomainName) ? string.Empty : ADUtility.GetDomainPath(info.OperateDomainName);
             DirectoryEntry root = string.IsNullOrEmpty(info.UserLoginName)
                 ? new DirectoryEntry(path)
                 : new DirectoryEntry(path, info.UserLoginName, info.Password);

@@ -40,8 +40,13 @@ namespace GarriRex.ActiveDirectory.Entity.Object
                     return null;
                 }
 
-                // The path is LDAP://server/DN.
-                string distinguishedName = found.Path.Substring(found.Path.IndexOf('/', "LDAP://".Length) + 1);
+                // The path is LDAP://server/DN, or LDAP://DN when the search named no server.
+                string distinguishedName = found.Path.Substring("LDAP://".Length);
+                int slash = distinguishedName.IndexOf('/');
+                if (slash >= 0 && slash < distinguishedName.IndexOf('='))
+                {
+                    distinguishedName = distinguishedName.Substring(slash + 1);
+                }
                 var groupSids = new List<string>();
                 searcher.Filter = string.Format("(&(objectClass=group)(member={0}))", ADSearcher.Escape(distinguishedName));
                 searcher.PropertiesToLoad.Add("objectSid");
