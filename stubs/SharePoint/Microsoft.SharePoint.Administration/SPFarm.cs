@@ -7,6 +7,8 @@
 //                                                        SPListItem.Properties, SPFolder/SPFile.Properties)
 //   <WebApplication Id Name Url Administration RecycleBinEnabled>   Url: "http://host:port/"; Administration="TRUE"
 //                                                        for the central administration web application
+//     MaxItemsPerThrottledOperation="5000"               the list view threshold: a list with more items is
+//                                                        throttled (SPList.IsThrottled) but for farm administrators
 //     <AlternateUrl Url Zone/>...                        other URLs of the same web application (Zone: SPUrlZone name)
 //     <Site Id Url PortalName>                           site collection; Url: server-relative ("/", "/sites/x")
 //       <ListTemplate Name Type BaseType Hidden/>...     custom list templates (SPSite.GetCustomListTemplates)

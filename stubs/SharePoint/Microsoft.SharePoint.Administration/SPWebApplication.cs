@@ -53,9 +53,10 @@ namespace Microsoft.SharePoint.Administration
             set { SPXml.SetBool(Xml, "RecycleBinEnabled", value); }
         }
 
+        /// <summary>Farm administrators are not held to the list view threshold.</summary>
         public bool CurrentUserIgnoreThrottle()
         {
-            return true;
+            return Farm.CurrentUserIsAdministrator();
         }
 
         public SPSiteCollection Sites

@@ -41,9 +41,10 @@ namespace Microsoft.SharePoint.WebControls
             }
         }
 
+        /// <summary>The item's value as its field's value object (a lookup's SPFieldLookupValue, ...).</summary>
         public object ListItemFieldValue
         {
-            get { return ItemFieldValue; }
+            get { object value = ItemFieldValue; return Field != null && value is string ? Field.GetFieldValue((string)value) : value; }
             set { ItemFieldValue = value; }
         }
 

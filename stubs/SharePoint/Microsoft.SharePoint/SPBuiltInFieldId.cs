@@ -28,6 +28,7 @@ namespace Microsoft.SharePoint
         public static readonly Guid LinkTitle = Named("LinkTitle");
         public static readonly Guid LinkFilename = Named("LinkFilename");
         public static readonly Guid DocIcon = Named("DocIcon");
+        public static readonly Guid ServerUrl = Named("ServerUrl");
         public static readonly Guid _ModerationStatus = Named("_ModerationStatus");
         public static readonly Guid _ModerationComments = Named("_ModerationComments");
         public static readonly Guid _UIVersionString = Named("_UIVersionString");
@@ -95,6 +96,16 @@ namespace Microsoft.SharePoint
         private static XAttribute Hidden() { return new XAttribute("Hidden", "TRUE"); }
 
         private static XAttribute ReadOnly() { return new XAttribute("ReadOnly", "TRUE"); }
+
+        /// <summary>Adds the columns every list has (DocIcon, ServerUrl) to a list's columns that lack them.</summary>
+        internal static XElement EveryListFields(XElement fields)
+        {
+            if (!fields.Elements("Field").Any(f => SPXml.Get(f, "Name") == "DocIcon"))
+                fields.Add(Field(DocIcon, "DocIcon", "Computed", "Type", ReadOnly()));
+            if (!fields.Elements("Field").Any(f => SPXml.Get(f, "Name") == "ServerUrl"))
+                fields.Add(Field(ServerUrl, "ServerUrl", "Computed", "Server Relative URL", Hidden(), ReadOnly()));
+            return fields;
+        }
 
         /// <summary>The columns a new list of the template starts with.</summary>
         internal static List<XElement> TemplateFields(SPListTemplateType template)

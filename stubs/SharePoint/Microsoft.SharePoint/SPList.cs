@@ -128,9 +128,10 @@ namespace Microsoft.SharePoint
             get { return SPXml.GetBool(Xml, "HasExternalDataSource"); }
         }
 
+        /// <summary>Whether the list has more items than its web application's list view threshold.</summary>
         public bool IsThrottled
         {
-            get { return false; }
+            get { return ItemCount > ParentWeb.Site.WebApplication.MaxItemsPerThrottledOperation; }
         }
 
         public string ImageUrl
@@ -185,7 +186,7 @@ namespace Microsoft.SharePoint
 
         public SPFieldCollection Fields
         {
-            get { return fields ?? (fields = new SPFieldCollection(ParentWeb, SPXml.Child(Xml, "Fields"), this)); }
+            get { return fields ?? (fields = new SPFieldCollection(ParentWeb, SPBuiltInFieldId.EveryListFields(SPXml.Child(Xml, "Fields")), this)); }
         }
 
         public SPViewCollection Views
