@@ -64,8 +64,7 @@ namespace ElriFen.Tests
           <Fields>
             <Field ID='" + title + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>" + contentType + @"
             <Field ID='" + Guid.NewGuid() + @"' Name='Amount' StaticName='Amount' DisplayName='Amount' Type='Number'/>
-            <Field ID='" + Guid.NewGuid() + @"' Name='Code' StaticName='Code' DisplayName='Code' Type='Text'/>" + Field(SPBuiltInFieldId.ID, "ID", "Counter", "ID")
-                + Field(SPBuiltInFieldId.DocIcon, "DocIcon", "Computed", "Type") + Field(new Guid("105f76ce-724a-4bba-aece-f81f2fce58f5"), "ServerUrl", "Computed", "URL Path") + @"
+            <Field ID='" + Guid.NewGuid() + @"' Name='Code' StaticName='Code' DisplayName='Code' Type='Text'/>" + Field(SPBuiltInFieldId.ID, "ID", "Counter", "ID") + @"
           </Fields>
           <Views>
             <View ID='" + tasksViewId.ToString("B") + @"' DisplayName='All Items' Url='AllItems.aspx' DefaultView='TRUE' Type='HTML'>
@@ -105,7 +104,8 @@ namespace ElriFen.Tests
         </List>
         <List Id='" + docsId + @"' Title='Docs' Url='Docs' BaseTemplate='101' BaseType='1' EnableVersioning='TRUE' NextId='2'>
           <Fields>
-            <Field ID='" + title + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>" + contentType + library + @"
+            <Field ID='" + title + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>" + contentType + library
+                + Field(SPBuiltInFieldId.ID, "ID", "Counter", "ID") + Field(SPBuiltInFieldId.File_x0020_Size, "File_x0020_Size", "Lookup", "File Size") + @"
           </Fields>
           <Views><View ID='" + Guid.NewGuid().ToString("B") + @"' DisplayName='All Documents' Url='Forms/AllItems.aspx' DefaultView='TRUE' Type='HTML'><ViewFields><FieldRef Name='Title'/></ViewFields><Query></Query></View></Views>
           <Items>
@@ -505,6 +505,8 @@ namespace ElriFen.Tests
             Assert.Equal("Target folder can not be current folder.", same["message"]);
         }
 
+        /// <summary>The farm's list and library do not name the DocIcon and ServerUrl columns the picker shows: every
+        /// list has them.</summary>
         [Fact]
         public void ItemPickerPagesThroughTheViewAndPassesTheChosenItemsToTheCopyDialog()
         {
@@ -520,6 +522,9 @@ namespace ElriFen.Tests
 
             ResponseData second = Send("GET", picker, query + "&page=1", null, null);
             Assert.Contains("Delta", Encoding.UTF8.GetString(second.Body));
+            ResponseData library = Send("GET", picker, "List=" + docsId + "&op=copy", null, null);
+            Assert.True(library.Status == 200, Encoding.UTF8.GetString(library.Body));
+            Assert.Contains("plan.txt", Encoding.UTF8.GetString(library.Body));
 
             Dictionary<string, string> inputs = Inputs(html);
             var form = new Dictionary<string, string>

@@ -5,8 +5,10 @@
 // the editors' scripts would put in from the product's own services.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Web.UI;
 using System.Xml.Linq;
@@ -119,10 +121,47 @@ namespace ElriFen.Tests
             fields[Name(form, "SaveItem")] = "Save";
             Assert.EndsWith("/team/Lists/Orders/AllItems.aspx", Post(page, fields));
 
-            XElement order = XDocument.Load(host.FarmPath).Descendants("List").Single(l => (string)l.Attribute("Id") == OrdersId).Descendants("Item").Single();
+            XElement order = XDocument.Load(host.FarmPath).Descendants("List").Single(l => (string)l.Attribute("Id") == OrdersId).Descendants("Item").First();
             Assert.Equal("2;#Pear", order.Elements("Value").Single(v => (string)v.Attribute("Name") == "OrderedProduct").Value);
             string shown = Regex.Replace(host.Get("team/Lists/Orders/DispForm.aspx?ID=1"), "<[^>]+>", " ");
             Assert.Matches("Ordered product\\s+Pear", shown);
+        }
+
+        [Fact]
+        public void LookupValuesShownOnEditFormAreKeptWhenAnotherColumnIsSaved()
+        {
+            foreach (string[] value in new[] { new[] { "team/Lists/Orders", "2", "OrderedProduct", "1;#Apple" }, new[] { "Lists/Addresses", "1", "City", "1;#Lyon" } })
+            {
+                string page = value[0] + "/EditForm.aspx?ID=" + value[1];
+                string form = host.Get(page);
+                Dictionary<string, string> fields = FormFields(form);
+                Assert.Equal("1", fields[Name(form, "CompositeField_" + value[2] + "$ctl00$FormField$ctl00$ctl00$SPBDropdown$ctl00")]);
+                Assert.Equal(value[3].Substring(3), fields[Name(form, "CompositeField_" + value[2] + "$ctl00$FormField$ctl00$ctl00$SPBDropdown$DropDownInput")]);
+
+                fields[Name(form, "CompositeField_Title$ctl00$FormField$ctl00$TextField")] = value[2] + " renamed";
+                fields[Name(form, "SaveItem")] = "Save";
+                Post(page, fields);
+                XElement item = XDocument.Load(host.FarmPath).Descendants("Item").Single(i => i.Elements("Value").Any(v => v.Value == value[2] + " renamed"));
+                Assert.Equal(value[3], item.Elements("Value").Single(v => (string)v.Attribute("Name") == value[2]).Value);
+            }
+        }
+
+        [Fact]
+        public void SourceListPastTheThresholdShowsTheWarningInsteadOfThePickerButToFarmAdministrators()
+        {
+            string page = "team/Lists/Orders/EditForm.aspx?ID=2";
+            var request = (HttpWebRequest)WebRequest.Create(host.Url + page);
+            request.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("ELRIFEN\\alice:any"));
+            string throttled;
+            using (WebResponse response = request.GetResponse())
+            using (var reader = new StreamReader(response.GetResponseStream()))
+                throttled = reader.ReadToEnd();
+            Assert.Contains("The lookup list has more than 1 items; only some of them are shown.", throttled);
+            Assert.DoesNotContain("SPBDropdown", throttled);
+
+            string form = host.Get(page);
+            Assert.DoesNotContain("The lookup list has more than", form);
+            Assert.Contains("SPBDropdown", form);
         }
 
         [Fact]
@@ -195,8 +234,8 @@ namespace ElriFen.Tests
               <View ID=""{0}2"" DisplayName=""Datasheet"" Url=""Datasheet.aspx"" Type=""GRID""><ViewFields><FieldRef Name=""Title"" /></ViewFields></View>
             </Views>";
             return @"<?xml version=""1.0"" encoding=""utf-8""?>
-<Farm Id=""" + Guid.NewGuid() + @""" DefaultUser=""ELRIFEN\administrator"">
-  <WebApplication Id=""" + Guid.NewGuid() + @""" Name=""SharePoint"" Url=""" + url + @""">
+<Farm Id=""" + Guid.NewGuid() + @""" DefaultUser=""ELRIFEN\administrator"" Administrators=""ELRIFEN\administrator"">
+  <WebApplication Id=""" + Guid.NewGuid() + @""" Name=""SharePoint"" Url=""" + url + @""" MaxItemsPerThrottledOperation=""1"">
     <Site Id=""" + SiteId + @""" Url=""/"" Owner=""ELRIFEN\administrator"">
       <Users><User ID=""1"" LoginName=""ELRIFEN\administrator"" Name=""Administrator"" IsSiteAdmin=""TRUE"" /></Users>
       <Features>
@@ -211,22 +250,25 @@ namespace ElriFen.Tests
             <Item ID=""2""><Value Name=""Title"">Pear</Value><Value Name=""Kind"">Fruit</Value></Item>
           </Items>
         </List>
-        <List Id=""" + CitiesId + @""" Title=""Cities"" Url=""Lists/Cities"" BaseTemplate=""100"" BaseType=""0"" NextId=""1"">
+        <List Id=""" + CitiesId + @""" Title=""Cities"" Url=""Lists/Cities"" BaseTemplate=""100"" BaseType=""0"" NextId=""2"">
           <Fields>" + title + @"<Field ID=""{" + CityCountryId + @"}"" Name=""Country"" StaticName=""Country"" DisplayName=""Country"" Type=""Text"" /></Fields>
+          <Items><Item ID=""1""><Value Name=""Title"">Lyon</Value><Value Name=""Country"">France</Value></Item></Items>
         </List>
-        <List Id=""" + AddressesId + @""" Title=""Addresses"" Url=""Lists/Addresses"" BaseTemplate=""100"" BaseType=""0"" NextId=""1"">
+        <List Id=""" + AddressesId + @""" Title=""Addresses"" Url=""Lists/Addresses"" BaseTemplate=""100"" BaseType=""0"" NextId=""2"">
           <Fields>" + title + @"
             <Field ID=""{" + AddressCountryId + @"}"" Name=""Country"" StaticName=""Country"" DisplayName=""Country"" Type=""Choice""><CHOICES><CHOICE>France</CHOICE><CHOICE>Germany</CHOICE></CHOICES></Field>
             <Field ID=""{0b0b0b0b-0000-4000-8000-000000004004}"" Name=""City"" StaticName=""City"" DisplayName=""City"" Type=""Rentanor.SharePoint.LookupPro.CascadedLookup"" List=""{" + CitiesId + @"}"" WebId=""" + RootWebId + @""" ShowField=""Title"" />
           </Fields>
+          <Items><Item ID=""1""><Value Name=""Title"">Home</Value><Value Name=""Country"">France</Value><Value Name=""City"">1;#Lyon</Value></Item></Items>
+          " + string.Format(views, "6f2c1a0e-1d4b-4c55-9a0e-3b1e2f0040e") + @"
         </List>
         <Web Id=""" + Guid.NewGuid() + @""" Url=""/team"" Title=""Team"" Language=""1033"" Locale=""1033"" UIVersion=""4"">
-          <List Id=""" + OrdersId + @""" Title=""Orders"" Url=""Lists/Orders"" BaseTemplate=""100"" BaseType=""0"" NextId=""2"">
+          <List Id=""" + OrdersId + @""" Title=""Orders"" Url=""Lists/Orders"" BaseTemplate=""100"" BaseType=""0"" NextId=""3"">
             <Fields>" + title + @"
               <Field ID=""{0b0b0b0b-0000-4000-8000-000000004005}"" Name=""OrderedProduct"" StaticName=""OrderedProduct"" DisplayName=""Ordered product"" Type=""" + CrossSiteType + @""" List=""{" + ProductsId + @"}"" WebId=""" + RootWebId + @""" ShowField=""Title"" />
             </Fields>
             " + string.Format(views, "6f2c1a0e-1d4b-4c55-9a0e-3b1e2f0040c") + @"
-            <Items><Item ID=""1""><Value Name=""Title"">Order 1</Value></Item></Items>
+            <Items><Item ID=""1""><Value Name=""Title"">Order 1</Value></Item><Item ID=""2""><Value Name=""Title"">Order 2</Value><Value Name=""OrderedProduct"">1;#Apple</Value></Item></Items>
           </List>
         </Web>
       </Web>
