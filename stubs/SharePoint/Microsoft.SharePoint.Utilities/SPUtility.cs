@@ -63,21 +63,23 @@ namespace Microsoft.SharePoint.Utilities
 
         /// <summary>
         /// Redirects the response: to the request's Source parameter when UseSource is set and one is given (same host
-        /// unless Trusted), else to the URL, taken under the web's _layouts when RelativeToLayoutsPage is set.
+        /// unless Trusted), else to the URL, a relative one taken under the web's _layouts (with or without
+        /// RelativeToLayoutsPage: the product names _layouts pages so under Default and Static too).
         /// </summary>
         public static bool Redirect(string url, SPRedirectFlags flags, HttpContext context, string queryString)
         {
             string target = url ?? string.Empty;
+            bool fromSource = false;
             if ((flags & SPRedirectFlags.UseSource) != 0)
             {
                 string source = context.Request.QueryString["Source"];
                 if (!string.IsNullOrEmpty(source) && ((flags & SPRedirectFlags.Trusted) != 0 || IsLocalUrl(source, context)))
                 {
                     target = source;
-                    flags &= ~SPRedirectFlags.RelativeToLayoutsPage;
+                    fromSource = true;
                 }
             }
-            if ((flags & SPRedirectFlags.RelativeToLayoutsPage) != 0 && !target.StartsWith("/", StringComparison.Ordinal) && !target.Contains("://"))
+            if (!fromSource && !target.StartsWith("/", StringComparison.Ordinal) && !target.Contains("://"))
                 target = RequestWebUrl(context) + "/_layouts/" + target;
             if (!string.IsNullOrEmpty(queryString))
                 target += (target.Contains("?") ? "&" : "?") + queryString.TrimStart('?', '&');
@@ -96,13 +98,16 @@ namespace Microsoft.SharePoint.Utilities
         }
 
         /// <summary>Shows SharePoint's error page (_layouts/error.aspx) with the message in its ErrorText parameter; a
-        /// response already being redirected ends with that redirect.</summary>
+        /// response already being redirected ends with that redirect: it is sent, and nothing the page writes after
+        /// it (Mono loses the redirect's abort once a catch-all has caught it, and the page renders on).</summary>
         public static void TransferToErrorPage(string message)
         {
             HttpContext context = HttpContext.Current;
             if (context == null) throw new SPException(message);
             if (context.Response.IsRequestBeingRedirected)
             {
+                context.Response.Flush();
+                context.Response.SuppressContent = true;
                 context.Response.End();
                 return;
             }
