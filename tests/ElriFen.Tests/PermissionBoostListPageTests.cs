@@ -1,6 +1,7 @@
 // Permission Boost (008) on SharePoint's list pages served by the host, with its feature ElriFen.PermissionBoost.ColumnViewPermission
 // active (SiteActionAddPoint in the site actions menu, ViewSelectorAddPoint in the view selector): a column rule hides
-// a field on the display form from the person it names, a view rule hides a view from the view selector (and sends her from its page to the next view); others see
+// a field on the display form from the person it names and shows it read-only on her edit form, a view rule hides a view
+// from the view selector (and sends her from its page to the next view, with none of the view in the reply); others see
 // both. The version history hides the column's values in every version from her, and the new view page does not offer
 // the column to her. A column rule made on the column permission pages hides the column from the person it names.
 using System;
@@ -67,6 +68,7 @@ namespace ElriFen.Tests
 
                 FormPermissionSetting form = new FormPermissionSetting();
                 form.DisplayFormFieldPermissionSettings.Add(new FieldPermissionSetting("Salary", PermissionLevel.Invisible));
+                form.EditFormFieldPermissionSettings.Add(new FieldPermissionSetting("Salary", PermissionLevel.Read));
                 PermissionGrantUnit unit = new PermissionGrantUnit();
                 unit.EnableColumnPermission = true;
                 unit.FormPermission = form;
@@ -153,6 +155,20 @@ namespace ElriFen.Tests
             string sent = Get("Lists/Staff/Payroll.aspx", @"CONTOSO\ann");
             Assert.StartsWith("302 ", sent);
             Assert.Contains("/Lists/Staff/AllItems.aspx", sent.Split('\n')[0]);
+            Assert.DoesNotContain("4321", sent);
+        }
+
+        [Fact]
+        public void TheEditFormShowsAReadOnlyColumnAsTextToThePersonTheRuleNamesOnly()
+        {
+            string ann = Get("Lists/Staff/EditForm.aspx?ID=1", @"CONTOSO\ann");
+            string bob = Get("Lists/Staff/EditForm.aspx?ID=1", @"CONTOSO\bob");
+
+            Assert.StartsWith("200", ann);
+            Assert.Contains("title=\"Title\"", ann);
+            Assert.DoesNotContain("title=\"Salary\"", ann);
+            Assert.Contains(">4321<", ann);
+            Assert.Contains("title=\"Salary\"", bob);
         }
 
         [Fact]

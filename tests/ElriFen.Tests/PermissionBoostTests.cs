@@ -217,8 +217,9 @@ namespace ElriFen.Tests
     }
 
     /// <summary>008's batch pages served by the host on a farm the test writes: the batch apply grants a role on every
-    /// item, the inherit restore gives each item with unique permissions back its list's, and both refuse once the
-    /// batch product's trial is over.</summary>
+    /// item, the batch form's Run goes on to the inherit restore, which gives each item with unique permissions back
+    /// its list's (fifty items a page), both end on the list settings, and both refuse once the batch product's trial
+    /// is over.</summary>
     public class PermissionBoostBatchPageTests : IDisposable
     {
         private static readonly Guid BatchFeatureId = new Guid("5E57F1C3-07DD-42a9-9942-87B037AD97B7");
@@ -374,8 +375,7 @@ namespace ElriFen.Tests
             StartHost();
             string applied = Send(Layouts + "PermissionBatchApplyForm.aspx?List=" + listId, "AssociationData=" +
                 BatchPart(@"CONTOSO\ann", "Contribute", PermissionBatchType.AddPermission), @"CONTOSO\admin");
-            Assert.StartsWith("302 ", applied);
-            Assert.Contains("listedit.aspx?List=" + listId, applied);
+            Assert.Equal("302 /_layouts/listedit.aspx?List=" + listId, applied);
             StopHost();
 
             SPList list = OpenList();
@@ -388,7 +388,9 @@ namespace ElriFen.Tests
             }
 
             StartHost();
-            Assert.StartsWith("302 ", Get(Layouts + "PermissionInheritApplyForm.aspx?List=" + listId, @"CONTOSO\admin"));
+            string run = Send(Layouts + "PermissionBatchForm.aspx?List=" + listId, "__EVENTTARGET=&InheritPermissionButton=Run", @"CONTOSO\admin");
+            Assert.Equal("302 " + Layouts + "PermissionInheritApplyForm.aspx?List=" + listId, run);
+            Assert.Equal("302 /_layouts/listedit.aspx?List=" + listId, Get(run.Substring(4), @"CONTOSO\admin"));
             StopHost();
 
             list = OpenList();
@@ -398,6 +400,23 @@ namespace ElriFen.Tests
                 Assert.False(item.HasUniqueRoleAssignments);
                 Assert.Empty(Roles(item, @"CONTOSO\ann"));
             }
+        }
+
+        [Fact]
+        public void TheInheritPageGoesOnWithTheItemsAfterTheFiftiethOnItsOwnPage()
+        {
+            SPList list = OpenList();
+            for (int i = 4; i <= 51; i++)
+            {
+                SPListItem item = list.AddItem();
+                item["Title"] = "Item " + i;
+                item.Update();
+            }
+
+            StartHost();
+            Assert.Equal("302 " + Layouts + "PermissionInheritApplyForm.aspx?List=" + listId + "&FromIndex=50",
+                Get(Layouts + "PermissionInheritApplyForm.aspx?List=" + listId, @"CONTOSO\admin"));
+            StopHost();
         }
 
         [Fact]
