@@ -67,17 +67,19 @@ namespace ElriFen.Calendar
         /// </summary>
         public static void Add(string id, object data)
         {
-            if (!cache.ContainsKey(id))
+            lock (lok)
             {
-                cache.Add(id, data);
-                cacheTime.Add(id, DateTime.UtcNow);
+                if (!cache.ContainsKey(id))
+                {
+                    cache.Add(id, data);
+                    cacheTime.Add(id, DateTime.UtcNow);
+                }
+                else
+                {
+                    cache[id] = data;
+                    cacheTime[id] = DateTime.UtcNow;
+                }
             }
-            else
-            {
-                cache[id] = data;
-                cacheTime[id] = DateTime.UtcNow;
-            }
-           
         }
 
         public static void Remove(string id)
@@ -128,6 +130,8 @@ namespace ElriFen.Calendar
 
         private static void FindExpred()
         {
+            // The sweep runs on its own thread; Add takes the same lock, so the keys do not change under it.
+            lock (lok)
             foreach (string key in cache.Keys)
             {
                 // An entry expires when its last touch is more than TimeOut minutes ago, e.g.

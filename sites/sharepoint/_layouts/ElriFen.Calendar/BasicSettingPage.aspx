@@ -13,8 +13,10 @@
   <asp:CheckBox ID="ShowTooltipCheckBox" runat="server" />
   <asp:CheckBox ID="ExpandAllCheckBox" runat="server" />
   <asp:CheckBox ID="AutoRefreshCheck" runat="server" />
-  <asp:TextBox ID="AutoRefreshTime" runat="server" />
+  <asp:TextBox ID="AutoRefreshTime" runat="server" onchange="this.nextElementSibling.value = this.value" />
   <asp:HiddenField ID="AutoRefreshTimeValue" runat="server" />
-  <asp:RadioButtonList ID="RBLAgendViewShow" runat="server" />
+  <asp:RadioButtonList ID="RBLAgendViewShow" runat="server"><asp:ListItem Value="0">Agenda view by month</asp:ListItem><asp:ListItem Value="1">Agenda view by week</asp:ListItem><asp:ListItem Value="2">Agenda view by day</asp:ListItem></asp:RadioButtonList>
   <CalendarUC:ColorSettingControl ID="ColorSettingControl" runat="server" />
+  <asp:Button ID="OKButton" runat="server" Text="OK" OnClick="OKButton_Click" />
+  <asp:Button ID="CancelButton" runat="server" Text="Cancel" OnClick="CancelButton_Click" CausesValidation="false" />
 </asp:Content>

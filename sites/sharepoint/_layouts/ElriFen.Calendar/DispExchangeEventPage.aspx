@@ -6,7 +6,7 @@
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
   <SharePoint:SPLinkButton ID="EditSPLinkButton" runat="server" />
   <SharePoint:SPLinkButton ID="EditSeriesSPLinkButton" runat="server" />
-  <SharePoint:SPLinkButton ID="DeleteSPLinkButton" runat="server" />
+  <SharePoint:SPLinkButton ID="DeleteSPLinkButton" runat="server" OnClick="DeleteSPLinkButton_Click" />
   <SharePoint:EncodedLiteral ID="TitleEncodedLiteral" runat="server" />
   <SharePoint:EncodedLiteral ID="TitleContentEncodedLiteral" runat="server" />
   <SharePoint:EncodedLiteral ID="LocationEncodedLiteral" runat="server" />

@@ -7,7 +7,7 @@
   <SharePoint:ToolBar ID="ViewAlertPartToolbar" runat="server" />
   <SharePoint:SPLinkButton ID="EditSPLinkButton" runat="server" />
   <SharePoint:SPLinkButton ID="EditSeriesSPLinkButton" runat="server" />
-  <SharePoint:SPLinkButton ID="DeleteSPLinkButton" runat="server" />
+  <SharePoint:SPLinkButton ID="DeleteSPLinkButton" runat="server" OnClick="DeleteSPLinkButton_Click" />
   <SharePoint:EncodedLiteral ID="TitleEncodedLiteral" runat="server" />
   <SharePoint:EncodedLiteral ID="TitleContentEncodedLiteral" runat="server" />
   <SharePoint:EncodedLiteral ID="LocationEncodedLiteral" runat="server" />

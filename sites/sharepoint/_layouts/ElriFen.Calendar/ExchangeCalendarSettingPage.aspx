@@ -9,8 +9,8 @@
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
   <ElriFen:SiteNavigatorControl ID="NavigatorControl" runat="server" />
   <asp:Button ID="BottomOKButton" runat="server" />
-  <asp:Button ID="BottomDeleteButton" runat="server" />
-  <asp:Button ID="BottomCancelButton" runat="server" />
+  <asp:Button ID="BottomDeleteButton" runat="server" Text="Delete" OnClick="DeleteButton_Click" CausesValidation="false" />
+  <asp:Button ID="BottomCancelButton" runat="server" Text="Cancel" OnClick="CancelButton_Click" CausesValidation="false" />
   <SharePoint:InputFormTextBox ID="CalendarNameTextBox" runat="server" />
   <SharePoint:InputFormRequiredFieldValidator ID="CalendarNameRequiredFieldValidator" runat="server" ControlToValidate="CalendarNameTextBox" />
   <asp:Label ID="ExistNameErrorMessageLabel" runat="server" />
@@ -47,6 +47,6 @@
   <SharePoint:InputFormRequiredFieldValidator ID="PasswordRequiredFieldValidator" runat="server" ControlToValidate="PasswordTextBox" />
   <asp:Panel ID="FieldPickerPanel" runat="server" />
   <CalendarUC:DisplayFieldPickerControl ID="FieldPicker" runat="server" />
-  <asp:CheckBoxList ID="AdditionalInfoOptCheckBoxList" runat="server" />
+  <asp:CheckBoxList ID="AdditionalInfoOptCheckBoxList" runat="server"><asp:ListItem>Location</asp:ListItem><asp:ListItem>Organizer</asp:ListItem></asp:CheckBoxList>
   <CalendarUC:PermissionSettingControl ID="PermissionSettingControl" runat="server" />
 </asp:Content>

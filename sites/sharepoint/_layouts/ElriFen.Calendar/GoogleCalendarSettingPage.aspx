@@ -9,8 +9,8 @@
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
   <ElriFen:SiteNavigatorControl ID="NavigatorControl" runat="server" />
   <asp:Button ID="BottomOKButton" runat="server" />
-  <asp:Button ID="BottomDeleteButton" runat="server" />
-  <asp:Button ID="BottomCancelButton" runat="server" />
+  <asp:Button ID="BottomDeleteButton" runat="server" Text="Delete" OnClick="DeleteButton_Click" CausesValidation="false" />
+  <asp:Button ID="BottomCancelButton" runat="server" Text="Cancel" OnClick="CancelButton_Click" CausesValidation="false" />
   <SharePoint:InputFormTextBox ID="CalendarNameTextBox" runat="server" />
   <SharePoint:InputFormRequiredFieldValidator ID="CalendarNameRequiredFieldValidator" runat="server" ControlToValidate="CalendarNameTextBox" />
   <asp:Label ID="ExistNameErrorMessageLabel" runat="server" />

@@ -9,4 +9,6 @@
   <SharePoint:InputFormControl ID="PermissionInputFormControl" runat="server" />
   <asp:RadioButtonList ID="PermissionTypeRadioButtonList" runat="server" />
   <SharePoint:PeopleEditor ID="PermissionPeopleEditor" runat="server" />
+  <asp:Button ID="OKButton" runat="server" Text="OK" OnClick="OKButton_Click" />
+  <asp:Button ID="CancelButton" runat="server" Text="Cancel" OnClick="CancelButton_Click" CausesValidation="false" />
 </asp:Content>
