@@ -1,1 +1,37 @@
-/* Calendar Rollup (009): calendar-agendaview.js, one of the web part's client scripts; its code is not in the first commit. The PDF export reads it by name. */
+/* Calendar Rollup (009): the agenda view. The server writes its list with the events; its mode buttons (by month,
+   week or day) keep the mode in the cookie AgendaViewMode, which the server reads, and ask for the agenda again;
+   an event's title opens the event's page. */
+var SPB = window.SPB || {};
+window.SPB = SPB;
+SPB.CalendarRollup = SPB.CalendarRollup || {};
+SPB.CalendarRollup.AgendaView = SPB.CalendarRollup.AgendaView || function () { };
+
+// The web part whose calendar view is the element given (the view's id is a global name for it).
+SPB.CalendarWebPartOf = function (calendar) {
+    for (var i = 0; i < SPB.calendarWebParts.length; i++) {
+        var options = SPB.calendarWebParts[i].options;
+        if (options.calendarViewID === calendar.id) return options;
+    }
+    return null;
+};
+
+SPB.CalendarRollup.AgendaView.prototype.radioButtonListClick = function (list, calendar) {
+    var chosen = window.event && window.event.target;
+    if (!chosen || chosen.tagName !== 'INPUT') return;
+    document.cookie = 'AgendaViewMode=' + chosen.value + '; path=/';
+    var options = SPB.CalendarWebPartOf(calendar);
+    var bar = options && SPB.toolBars && SPB.toolBars[options.toolbarID];
+    if (bar) bar.changeView(SPB.CalendarViewType.agenda);
+};
+
+function SPB_AgenderShowItem(calendar, id, accessorId) {
+    var options = SPB.CalendarWebPartOf(calendar);
+    var profiles = options ? options.context.AccessorProfiles : [];
+    for (var i = 0; i < profiles.length; i++) {
+        var url = profiles[i].ViewItemUrl;
+        if (profiles[i].ID === accessorId && url) {
+            window.location.href = url + (url.indexOf('?') < 0 ? '?' : '&') + 'ID=' + encodeURIComponent(id) + '&accessorId=' + accessorId;
+        }
+    }
+    return false;
+}

@@ -1,1 +1,12 @@
-/* Calendar Rollup (009): calendar-dayview.js, one of the web part's client scripts; its code is not in the first commit. The PDF export reads it by name. */
+/* Calendar Rollup (009): the day view. Its one head (th.ms-acal-day-top) carries no date; given the view's day, it
+   takes that date, and calendar.js lays the day's events under it. */
+var SPB = window.SPB || {};
+window.SPB = SPB;
+SPB.calendarViewCells = SPB.calendarViewCells || [];
+
+SPB.calendarViewCells.push(function (root, day) {
+    var head = root.querySelector('table.ms-acal-detail th.ms-acal-day-top');
+    if (!head || !day) return [];
+    head.setAttribute('date', SPB.CalendarDayKey(day));
+    return [head];
+});

@@ -1,1 +1,9 @@
-/* Calendar Rollup (009): calendar-monthview.js, one of the web part's client scripts; its code is not in the first commit. The PDF export reads it by name. */
+/* Calendar Rollup (009): the month view. Its grid has a row of item cells under each week's day numbers
+   (div[date]); calendar.js lays each day's events into them. */
+var SPB = window.SPB || {};
+window.SPB = SPB;
+SPB.calendarViewCells = SPB.calendarViewCells || [];
+
+SPB.calendarViewCells.push(function (root) {
+    return root.querySelectorAll('table.ms-acal-month div[date]');
+});

@@ -1,1 +1,9 @@
-/* Calendar Rollup (009): calendar-weekview.js, one of the web part's client scripts; its code is not in the first commit. The PDF export reads it by name. */
+/* Calendar Rollup (009): the week view. The events go under the heads of the week's days (td[evtid=day][date]);
+   calendar.js lays them in. */
+var SPB = window.SPB || {};
+window.SPB = SPB;
+SPB.calendarViewCells = SPB.calendarViewCells || [];
+
+SPB.calendarViewCells.push(function (root) {
+    return root.querySelectorAll('table.ms-acal-detail tr.ms-acal-week-top td[evtid=day][date]');
+});

@@ -1,7 +1,7 @@
 /* Calendar Rollup (009): the calendar view's client side as far as the print and PDF pages need it. The server draws
    the grid (cells carry their day as date="yyyy-MM-dd") and sends the events in the hidden data panel
    (class defaultEvents, attribute data: the item list in an extra pair of braces); this lays each event into the
-   days it spans, with the class c<source id> that the source's colour rule styles. */
+   days it spans, with the class c<source id> that the source's colour rule styles, in the cells the view scripts find. */
 var SPB = window.SPB || {};
 window.SPB = SPB;
 SPB.calendarViews = SPB.calendarViews || {};
@@ -21,7 +21,11 @@ SPB.CalendarDayKey = function (day) {
     return day.getUTCFullYear() + '-' + two(day.getUTCMonth() + 1) + '-' + two(day.getUTCDate());
 };
 
-SPB.RenderCalendarView = function (id) {
+// Each view script (calendar-monthview.js, -weekview, -dayview) adds a function that finds the cells of its view's
+// grid that hold a day's events (date="yyyy-MM-dd"), given the root and the view's day when it is known.
+SPB.calendarViewCells = SPB.calendarViewCells || [];
+
+SPB.RenderCalendarView = function (id, selectedDay) {
     var root = document.getElementById(id);
     if (!root) return;
     var panel = root.querySelector('.defaultEvents');
@@ -33,9 +37,8 @@ SPB.RenderCalendarView = function (id) {
     } catch (e) {
         return;
     }
-    // The month view has a row of item cells (div[date]); the week and day views put the events under the day heads.
-    var cells = root.querySelectorAll('div[date]');
-    if (cells.length === 0) cells = root.querySelectorAll('td[evtid=day][date]');
+    var cells = [];
+    for (var v = 0; v < SPB.calendarViewCells.length && cells.length === 0; v++) cells = SPB.calendarViewCells[v](root, selectedDay);
     var byDay = {};
     for (var c = 0; c < cells.length; c++) byDay[cells[c].getAttribute('date')] = cells[c];
     for (var i = 0; i < items.length; i++) {
