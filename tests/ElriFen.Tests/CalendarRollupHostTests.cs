@@ -32,6 +32,7 @@ namespace ElriFen.Tests
             Directory.CreateDirectory(logs);
             // The host keeps the Exchange mailboxes where the test does.
             Environment.SetEnvironmentVariable("EWS_STORE", Path.Combine(logs, "ews"));
+            Environment.SetEnvironmentVariable("GOOGLE_CALENDAR_STORE", Path.Combine(logs, "google"));
             host = new RunningHost(Farm);
         }
 
@@ -39,6 +40,7 @@ namespace ElriFen.Tests
         {
             host.Dispose();
             Environment.SetEnvironmentVariable("EWS_STORE", previousEwsStore);
+            Environment.SetEnvironmentVariable("GOOGLE_CALENDAR_STORE", null);
             Directory.Delete(logs, true);
         }
 
@@ -63,7 +65,8 @@ namespace ElriFen.Tests
                 "<Property Name=\"Title\">Team rollup</Property>" +
                 "<Property Name=\"ProfileInfo\">" + SecurityElement.Escape(ElriFen.Common.Xml.XmlSerializerT<CalendarProfile>.Serialize(profile)) + "</Property>" +
                 "</WebPart></File>";
-            return CalendarRollupTests.Farm(url, logs, page);
+            return CalendarRollupTests.Farm(url, logs, page).Replace("</Users>",
+                "<User ID=\"2\" LoginName=\"ELRIFEN\\alice\" Name=\"alice\" /><User ID=\"3\" LoginName=\"ELRIFEN\\bob\" Name=\"bob\" /></Users>");
         }
 
         byte[] Export(string accessors)
@@ -158,7 +161,7 @@ namespace ElriFen.Tests
             Assert.Contains("SPB_RegisterCalendarView", page);
         }
 
-        static Dictionary<string, string> HiddenFields(string page)
+        internal static Dictionary<string, string> HiddenFields(string page)
         {
             var fields = new Dictionary<string, string>();
             foreach (Match hidden in Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
@@ -166,7 +169,7 @@ namespace ElriFen.Tests
             return fields;
         }
 
-        static string Form(Dictionary<string, string> fields)
+        internal static string Form(Dictionary<string, string> fields)
         {
             return string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)));
         }
@@ -203,6 +206,163 @@ namespace ElriFen.Tests
             Assert.Contains("Second round", view);
         }
 
+        const string Main = "ctl00$PlaceHolderMain$";
+
+        // A settings page's Save, the callback its OK button sends with the form's fields; the reply "True=$=<next page>".
+        string SaveSettings(string page, Dictionary<string, string> values)
+        {
+            string path = "_layouts/15/ElriFen.Calendar/" + page + "?crollupId=" + WebPartId + "&crollupUrl=/Rollup.aspx";
+            Dictionary<string, string> fields = HiddenFields(host.Get(path));
+            foreach (var value in values)
+                fields[Main + value.Key] = value.Value;
+            fields["__CALLBACKID"] = "__Page";
+            fields["__CALLBACKPARAM"] = "Save";
+            return host.Post(path, "application/x-www-form-urlencoded", Form(fields), request => { });
+        }
+
+        // An event of 10:00 to 11:00 saved on an event page by a user (the farm's default one when none), with the
+        // recurrence section's fields when given.
+        void SaveEvent(string page, Guid source, string title, string day, string user, Dictionary<string, string> recurrence = null)
+        {
+            string path = "_layouts/15/ElriFen.Calendar/" + page + "?crollupId=" + WebPartId + "&crollupUrl=/Rollup.aspx&accessorId=" + source + "&IsDlg=1";
+            Dictionary<string, string> fields = HiddenFields(host.Get(path));
+            fields[Main + "TitleTextBox"] = title;
+            fields[Main + "StartDatePicker$StartDatePickerDate"] = day;
+            fields[Main + "StartDatePicker$StartDatePickerDateHours"] = "10";
+            fields[Main + "StartDatePicker$StartDatePickerDateMinutes"] = "0";
+            fields[Main + "EndDatePicker$EndDatePickerDate"] = day;
+            fields[Main + "EndDatePicker$EndDatePickerDateHours"] = "11";
+            fields[Main + "EndDatePicker$EndDatePickerDateMinutes"] = "0";
+            fields[Main + "SaveButton"] = "Save";
+            foreach (var value in recurrence ?? new Dictionary<string, string>())
+                fields[Main + value.Key] = value.Value;
+            host.Post(path, "application/x-www-form-urlencoded", Form(fields), request =>
+            {
+                request.AllowAutoRedirect = false;
+                if (user != null)
+                    request.Headers["Authorization"] = "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("ELRIFEN\\" + user + ":any"));
+            });
+        }
+
+        // The start of each event of a source in February 2027's month, as the print page has them.
+        string[] PrintedStarts(Guid source, string title)
+        {
+            string month = WebUtility.HtmlDecode(host.Get("_layouts/15/ElriFen.Calendar/PrintDialog.aspx?crollupId=" + WebPartId +
+                "&crollupUrl=/Rollup.aspx&viewType=Month&date=2027-02-12&accessors=" + source));
+            return Regex.Matches(month, "\"Title\":\"" + title + "\".*?\"StartDate\":\"([^ ]+) ").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+        }
+
+        [Fact]
+        public void AnExchangeSourceSavedOnItsSettingsPageKeepsItsOptionsAndOnlyItsNamedPeopleAddEvents()
+        {
+            string reply = SaveSettings("ExchangeCalendarSettingPage.aspx", new Dictionary<string, string>
+            {
+                { "CalendarNameTextBox", "Bob's mailbox" },
+                { "EnabledCheckBox", "on" },
+                { "ExchangeVersionDropDownList", "4" },
+                { "ServiceUrlTextBox", "https://mail.contoso.test/EWS/Exchange.asmx" },
+                { "UserNameTextBox", "contoso\\bob" },
+                { "PasswordTextBox", "secret" },
+                // A browser posts a ticked box of the list with its item's value.
+                { "AdditionalInfoOptCheckBoxList$0", "Location" },
+                { "PermissionSettingControl$AddUserAssignControl$AssignTypeRDBList", "1" },
+                { "PermissionSettingControl$AddUserAssignControl$SpecifyPeople", "ELRIFEN\\alice" },
+                { "PermissionSettingControl$EditUserAssignControl$AssignTypeRDBList", "0" },
+                { "PermissionSettingControl$DeleteUserAssignControl$AssignTypeRDBList", "0" },
+            });
+            Assert.Contains("True=$=", reply);
+
+            var saved = (ExchangeAccessorProfile)StoredProfile().AccessorProfiles.Single(a => a.Title == "Bob's mailbox");
+            Assert.Equal("bob", saved.UserName);
+            Assert.True(saved.ShowLocationInEventBar);
+            Assert.False(saved.ShowOrganizerInEventBar);
+            Assert.False(saved.AddPermission.ByDefault);
+            Assert.Equal(new[] { "ELRIFEN\\alice" }, saved.AddPermission.People);
+            Assert.True(saved.EditPermission.ByDefault);
+
+            SaveEvent("EditExchangeEventPage.aspx", saved.ID, "Lunch of bob", "2027-02-17", "bob");
+            SaveEvent("EditExchangeEventPage.aspx", saved.ID, "Lunch of alice", "2027-02-18", "alice");
+            Assert.Empty(PrintedStarts(saved.ID, "Lunch of bob"));
+            Assert.Equal(new[] { "02/18/2027" }, PrintedStarts(saved.ID, "Lunch of alice"));
+        }
+
+        [Fact]
+        public void AWeeklySeriesOnTwoWeekdaysMadeOnTheExchangeAndGoogleEventPagesIsShownOnThoseDays()
+        {
+            // A Google source saved through its settings page with the service account's key uploaded there.
+            string key;
+            using (var client = new WebClient())
+                key = System.Text.Encoding.UTF8.GetString(client.UploadFile(host.Url + "_layouts/15/ElriFen.Calendar/AjaxHandlerPage.aspx?action=uploadP12Key",
+                    Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Fixtures", "google-service-account.p12")));
+            Assert.Contains("True=$=", SaveSettings("GoogleCalendarSettingPage.aspx", new Dictionary<string, string>
+            {
+                { "CalendarNameTextBox", "Alice's Google calendar" },
+                { "EnabledCheckBox", "on" },
+                { "ServiceAccountTextBox", "calendar-rollup@elrifen-test.iam.gserviceaccount.com" },
+                { "UserAccountTextBox", "alice@contoso.test" },
+                { "AvailableCalendarDropDownList", "alice@contoso.test" },
+                { "PrivateKeyFileHiddenField", key },
+                { "PermissionSettingControl$AddUserAssignControl$AssignTypeRDBList", "0" },
+                { "PermissionSettingControl$EditUserAssignControl$AssignTypeRDBList", "0" },
+                { "PermissionSettingControl$DeleteUserAssignControl$AssignTypeRDBList", "0" },
+            }));
+            Guid google = StoredProfile().AccessorProfiles.Single(a => a.Title == "Alice's Google calendar").ID;
+
+            // Weekly on Tuesday and Thursday from Monday 1 February with no end; the week days' boxes post their values.
+            var weekly = new Dictionary<string, string>
+            {
+                { "RecurrenceCheckBox", "on" },
+                { "RecurrenceTypeRadioButtonList", "1" },
+                { "WeekFrequencyTextBox", "1" },
+                { "DateRangeStartDatePicker$DateRangeStartDatePickerDate", "2027-02-01" },
+                { "DateRangeEndType", "DateRangeEndType0RadioButton" },
+            };
+            weekly["WeeklyMultiDaysCheckBoxList$2"] = "Tuesday";
+            weekly["WeeklyMultiDaysCheckBoxList$4"] = "Thursday";
+            SaveEvent("EditExchangeEventPage.aspx", mailbox.ID, "Yoga", "2027-02-01", null, weekly);
+            weekly["WeeklyMultiDaysCheckBoxList$2"] = "TU";
+            weekly["WeeklyMultiDaysCheckBoxList$4"] = "TH";
+            SaveEvent("EditGoogleEventPage.aspx", google, "Pairing", "2027-02-01", null, weekly);
+
+            string[] february = { "02/02/2027", "02/04/2027", "02/09/2027", "02/11/2027", "02/16/2027", "02/18/2027", "02/23/2027", "02/25/2027", "03/02/2027", "03/04/2027" };
+            Assert.Equal(february, PrintedStarts(mailbox.ID, "Yoga"));
+            Assert.Equal(february, PrintedStarts(google, "Pairing"));
+        }
+
+        [Fact]
+        public void ThePermissionAndBasicSettingsAreSavedOnOKAndShownAgain()
+        {
+            string query = "?crollupId=" + WebPartId + "&crollupUrl=/Rollup.aspx";
+            string permissionPage = "_layouts/15/ElriFen.Calendar/PermissionSettingPage.aspx" + query;
+            Dictionary<string, string> fields = HiddenFields(host.Get(permissionPage));
+            fields[Main + "PermissionTypeRadioButtonList"] = "1";
+            fields[Main + "PermissionPeopleEditor"] = "ELRIFEN\\bob";
+            fields[Main + "OKButton"] = "OK";
+            Assert.Contains("MainSettingPage.aspx", host.Post(permissionPage, "application/x-www-form-urlencoded", Form(fields), request => request.AllowAutoRedirect = false));
+
+            string basicPage = "_layouts/15/ElriFen.Calendar/BasicSettingPage.aspx" + query;
+            fields = HiddenFields(host.Get(basicPage));
+            fields[Main + "ViewsDropDownList"] = ((int)ElriFen.Calendar.CalendarViewType.Agenda).ToString();
+            fields[Main + "AutoRefreshCheck"] = "on";
+            fields[Main + "AutoRefreshTime"] = "5";
+            fields[Main + "AutoRefreshTimeValue"] = "5";
+            fields[Main + "RBLAgendViewShow"] = "2";
+            fields[Main + "OKButton"] = "OK";
+            Assert.Contains("MainSettingPage.aspx", host.Post(basicPage, "application/x-www-form-urlencoded", Form(fields), request => request.AllowAutoRedirect = false));
+
+            CalendarProfile profile = StoredProfile();
+            Assert.False(profile.Permission.ByDefault);
+            Assert.Equal(new[] { "ELRIFEN\\bob" }, profile.Permission.People);
+            Assert.Equal(ElriFen.Calendar.CalendarViewType.Agenda, profile.BasicSetting.DefaultView);
+            Assert.Equal("5", profile.BasicSetting.RefreshTime);
+            Assert.Equal(AgendViewShow.ByDay, profile.BasicSetting.AgendViewShowMode);
+
+            Assert.Contains("PermissionTypeRadioButtonList\" value=\"1\" checked=\"checked\"", host.Get(permissionPage));
+            string basic = host.Get(basicPage);
+            Assert.Contains("RBLAgendViewShow\" value=\"2\" checked=\"checked\"", basic);
+            Assert.Contains("value=\"5\" name=\"ctl00$PlaceHolderMain$AutoRefreshTime\"", basic);
+        }
+
         [Fact]
         public void TheMonthIsExportedAsAPdfWithTheEventsOfTheChosenSourcesInTheirColours()
         {
@@ -225,6 +385,77 @@ namespace ElriFen.Tests
                 Assert.True(HasColour(picture, 0xc0, 0x00, 0x00), "no event of Team");
                 Assert.False(HasColour(picture, 0x00, 0xa0, 0x00), "an event of Holidays, which was not chosen");
             }
+        }
+    }
+
+    // The shipped farm (sites/farm.xml) on the host's port: its web part page /CalendarRollup.aspx on the Calendar list.
+    public class CalendarRollupShippedFarmTests : IDisposable
+    {
+        const string Rollup = "?crollupId=g_calendarrollup&crollupUrl=/CalendarRollup.aspx";
+        readonly RunningHost host = new RunningHost(url => File.ReadAllText(Path.Combine(RunningHost.RepositoryRoot, "sites", "farm.xml"))
+            .Replace("http://127.0.0.1:8080", url.TrimEnd('/')).Replace("localhost:8080", new Uri(url).Authority));
+
+        public void Dispose()
+        {
+            host.Dispose();
+        }
+
+        [Fact]
+        public void TheFilterSettingsPageOpensOnTheCalendarSourceOfTheShippedFarm()
+        {
+            string page = host.Get("_layouts/15/ElriFen.Calendar/CalendarFilterSettingPage.aspx" + Rollup);
+            Assert.Contains("WebPartId:'g_calendarrollup", page);
+        }
+
+        // The page as a browser shows it once its scripts have run: the month of today, drawn from the web part's callback.
+        string BrowserView(string path)
+        {
+            string profile = Path.Combine(Path.GetTempPath(), "chromium-" + Guid.NewGuid().ToString("N"));
+            var start = new System.Diagnostics.ProcessStartInfo("chromium", "--headless --no-sandbox --disable-gpu --disable-quic --no-first-run " +
+                "--disable-background-networking --disable-component-update --disable-sync --user-data-dir=" + profile +
+                " --virtual-time-budget=15000 --dump-dom " + host.Url + path)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            try
+            {
+                using (var browser = System.Diagnostics.Process.Start(start))
+                {
+                    browser.BeginErrorReadLine();
+                    string dom = browser.StandardOutput.ReadToEnd();
+                    browser.WaitForExit();
+                    return dom;
+                }
+            }
+            finally
+            {
+                Directory.Delete(profile, true);
+            }
+        }
+
+        [Fact]
+        public void TheRollupPageShowsTheMonthsEventsOfTheCalendarListInABrowser()
+        {
+            DateTime today = DateTime.Today;
+            var days = new[] { new DateTime(today.Year, today.Month, 9), new DateTime(today.Year, today.Month, 20) };
+            const string field = "ctl00$PlaceHolderMain$ListFormWebPart$ListFieldIterator$CompositeField_{0}$ctl00$FormField$ctl00$TextField";
+            foreach (var e in new[] { Tuple.Create("Board meeting", days[0]), Tuple.Create("Winter party", days[1]) })
+            {
+                Dictionary<string, string> fields = CalendarRollupHostTests.HiddenFields(host.Get("Lists/Calendar/NewForm.aspx"));
+                fields[string.Format(field, "Title")] = e.Item1;
+                fields[string.Format(field, "EventDate")] = e.Item2.ToString("yyyy-MM-dd") + " 10:00";
+                fields[string.Format(field, "EndDate")] = e.Item2.ToString("yyyy-MM-dd") + " 11:00";
+                fields["ctl00$PlaceHolderMain$ListFormWebPart$SaveItem"] = "Save";
+                host.Post("Lists/Calendar/NewForm.aspx", "application/x-www-form-urlencoded", CalendarRollupHostTests.Form(fields), request => request.AllowAutoRedirect = false);
+            }
+
+            string dom = BrowserView("CalendarRollup.aspx");
+            Assert.Contains("<table class=\"ms-acal-month\"", dom);
+            // Each event in the item cell of its day.
+            Assert.Matches("date=\"" + days[0].ToString("yyyy-MM-dd") + "\">\\s*<div class=\"ms-acal-item[^>]*><div class=\"ms-acal-mdiv\">[^<]*Board meeting</div>", dom);
+            Assert.Matches("date=\"" + days[1].ToString("yyyy-MM-dd") + "\">\\s*<div class=\"ms-acal-item[^>]*><div class=\"ms-acal-mdiv\">[^<]*Winter party</div>", dom);
         }
     }
 }

@@ -18,11 +18,11 @@
   <table><tr id="StartTimeRow" runat="server"><td></td></tr></table>
   <table><tr id="EndTimeRow" runat="server"><td></td></tr></table>
   <table id="RecurrenceTable" runat="server"><tr><td></td></tr></table>
-  <asp:RadioButtonList ID="RecurrenceTypeRadioButtonList" runat="server"><asp:ListItem Value="0">Daily</asp:ListItem><asp:ListItem Value="1">Weekly</asp:ListItem><asp:ListItem Value="2">Monthly</asp:ListItem><asp:ListItem Value="3">Yearly</asp:ListItem></asp:RadioButtonList>
+  <asp:RadioButtonList ID="RecurrenceTypeRadioButtonList" runat="server"><asp:ListItem Value="0" Selected="True">Daily</asp:ListItem><asp:ListItem Value="1">Weekly</asp:ListItem><asp:ListItem Value="2">Monthly</asp:ListItem><asp:ListItem Value="3">Yearly</asp:ListItem></asp:RadioButtonList>
   <div id="DailyPanel" runat="server"></div>
   <input type="text" id="DailyDayFrequencyTextBox" runat="server" />
-  <asp:RadioButton ID="DailyType0RadioButton" runat="server" />
-  <asp:RadioButton ID="DailyType1RadioButton" runat="server" />
+  <asp:RadioButton ID="DailyType0RadioButton" GroupName="DailyType" runat="server" Checked="true" />
+  <asp:RadioButton ID="DailyType1RadioButton" GroupName="DailyType" runat="server" />
   <div id="WeeklyPanel" runat="server"></div>
   <input type="text" id="WeekFrequencyTextBox" runat="server" />
   <asp:CheckBoxList ID="WeeklyMultiDaysCheckBoxList" runat="server" RepeatDirection="Horizontal"><asp:ListItem Value="SU">Sunday</asp:ListItem><asp:ListItem Value="MO">Monday</asp:ListItem><asp:ListItem Value="TU">Tuesday</asp:ListItem><asp:ListItem Value="WE">Wednesday</asp:ListItem><asp:ListItem Value="TH">Thursday</asp:ListItem><asp:ListItem Value="FR">Friday</asp:ListItem><asp:ListItem Value="SA">Saturday</asp:ListItem></asp:CheckBoxList>
@@ -38,9 +38,9 @@
   <select id="YearlyIntervalSelect" runat="server"></select>
   <ElriFen:DatePicker ID="DateRangeStartDatePicker" runat="server" />
   <ElriFen:DatePicker ID="DateRangeEndDatePicker" runat="server" />
-  <asp:RadioButton ID="DateRangeEndType0RadioButton" runat="server" />
-  <asp:RadioButton ID="DateRangeEndType1RadioButton" runat="server" />
-  <asp:RadioButton ID="DateRangeEndType2RadioButton" runat="server" />
+  <asp:RadioButton ID="DateRangeEndType0RadioButton" GroupName="DateRangeEndType" runat="server" Checked="true" />
+  <asp:RadioButton ID="DateRangeEndType1RadioButton" GroupName="DateRangeEndType" runat="server" />
+  <asp:RadioButton ID="DateRangeEndType2RadioButton" GroupName="DateRangeEndType" runat="server" />
   <input type="text" id="RepeatInstancesTextBox" runat="server" />
   <table id="EventContentTable" runat="server"><tr><td></td></tr></table>
   <input type="button" id="CancelButton" runat="server" />
