@@ -35,7 +35,7 @@
   <asp:DropDownList ID="MonthlyByDayDaySelect" runat="server" />
   <input type="text" id="MonthlyByDayMonthFrequencyTextBox" runat="server" />
   <div id="YearlyPanel" runat="server"></div>
-  <select id="YearlyIntervalSelect" runat="server"></select>
+  <select id="YearlyIntervalSelect" runat="server"><option>1</option><option>2</option><option>3</option><option>4</option><option>5</option><option>6</option><option>7</option><option>8</option><option>9</option><option>10</option></select>
   <ElriFen:DatePicker ID="DateRangeStartDatePicker" runat="server" />
   <ElriFen:DatePicker ID="DateRangeEndDatePicker" runat="server" />
   <asp:RadioButton ID="DateRangeEndType0RadioButton" GroupName="DateRangeEndType" runat="server" Checked="true" />
