@@ -388,12 +388,14 @@ namespace ElriFen.Tests
         }
     }
 
-    // The shipped farm (sites/farm.xml) on the host's port: its web part page /CalendarRollup.aspx on the Calendar list.
+    // The shipped farm (sites/farm.xml) on the host's port: its web part page /CalendarRollup.aspx on the Calendar list,
+    // whose source shows the list's Location column too (a column its settings page offers).
     public class CalendarRollupShippedFarmTests : IDisposable
     {
         const string Rollup = "?crollupId=g_calendarrollup&crollupUrl=/CalendarRollup.aspx";
         readonly RunningHost host = new RunningHost(url => File.ReadAllText(Path.Combine(RunningHost.RepositoryRoot, "sites", "farm.xml"))
-            .Replace("http://127.0.0.1:8080", url.TrimEnd('/')).Replace("localhost:8080", new Uri(url).Authority));
+            .Replace("http://127.0.0.1:8080", url.TrimEnd('/')).Replace("localhost:8080", new Uri(url).Authority)
+            .Replace("&lt;string&gt;EndDate&lt;/string&gt;&lt;/ViewFields&gt;", "&lt;string&gt;EndDate&lt;/string&gt;&lt;string&gt;Location&lt;/string&gt;&lt;/ViewFields&gt;"));
 
         public void Dispose()
         {
@@ -404,7 +406,8 @@ namespace ElriFen.Tests
         public void TheFilterSettingsPageOpensOnTheCalendarSourceOfTheShippedFarm()
         {
             string page = host.Get("_layouts/15/ElriFen.Calendar/CalendarFilterSettingPage.aspx" + Rollup);
-            Assert.Contains("WebPartId:'g_calendarrollup", page);
+            // The filter's columns, read from the source's list.
+            Assert.Contains("\"InternalName\":\"Location\",\"DisplayName\":\"Location\",\"TypeAsString\":\"Text\"", page);
         }
 
         // The page as a browser shows it once its scripts have run: the month of today, drawn from the web part's callback.
