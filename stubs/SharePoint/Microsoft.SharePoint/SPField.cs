@@ -200,10 +200,13 @@ namespace Microsoft.SharePoint
             set { SPXml.SetBool(Xml, "ReadOnly", value); }
         }
 
+        // Set without Update, it stays on this object (a form's column for one request), as ShowInVersionHistory does.
+        private bool? required;
+
         public bool Required
         {
-            get { return SPXml.GetBool(Xml, "Required"); }
-            set { SPXml.SetBool(Xml, "Required", value); }
+            get { return required ?? SPXml.GetBool(Xml, "Required"); }
+            set { required = value; }
         }
 
         public bool EnforceUniqueValues
@@ -385,6 +388,8 @@ namespace Microsoft.SharePoint
                 SetNullableBool("ShowInViewForms", showInViewForms);
             if (showInVersionHistory.HasValue)
                 SPXml.SetBool(Xml, "ShowInVersionHistory", showInVersionHistory.Value);
+            if (required.HasValue)
+                SPXml.SetBool(Xml, "Required", required.Value);
             WriteSchema();
             if (pushChangesToLists && ParentList == null && fields != null && fields.Web != null)
             {

@@ -136,7 +136,7 @@ namespace Microsoft.SharePoint
         public string Add(string strDisplayName, SPFieldType type, bool bRequired)
         {
             var created = new SPField(this, type.ToString(), strDisplayName);
-            created.Required = bRequired;
+            SPXml.SetBool(created.Xml, "Required", bRequired);
             return AddElement(created.Xml, SPAddFieldOptions.Default);
         }
 
@@ -184,7 +184,7 @@ namespace Microsoft.SharePoint
             var field = new SPFieldLookup(this, displayName);
             field.LookupList = lookupListId.ToString("B");
             field.LookupWebId = lookupWebId;
-            field.Required = bRequired;
+            SPXml.SetBool(field.Xml, "Required", bRequired);
             return AddElement(field.Xml, SPAddFieldOptions.Default);
         }
 
