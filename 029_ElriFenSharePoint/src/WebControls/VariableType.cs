@@ -2,36 +2,36 @@ namespace ElriFen.SharePoint.WebControls
 {
     /// <summary>
     /// The type of a workflow variable. The workflow's files name the same types in several ways; each
-    /// name they use is here, with a value of its own.
+    /// name they use is here, and the names of one type share its value.
     /// </summary>
     public enum VariableType
     {
         String,
-        Text,
-        SingleLine,
-        SingleLineOfText,
+        Text = String,
+        SingleLine = String,
+        SingleLineOfText = String,
         Note,
-        MultiLine,
-        MultipleLines,
-        MultipleLineOfText,
+        MultiLine = Note,
+        MultipleLines = Note,
+        MultipleLineOfText = Note,
         Integer,
         Counter,
         Number,
-        Float,
+        Float = Number,
         Bool,
-        Boolean,
-        YesNo,
-        YesOrNo,
+        Boolean = Bool,
+        YesNo = Bool,
+        YesOrNo = Bool,
         DateTime,
-        DateAndTime,
+        DateAndTime = DateTime,
         User,
-        PersonOrGroup,
+        PersonOrGroup = User,
         Choice,
         Lookup,
         Hyperlink,
         ItemId,
-        ListItemID,
-        ListItemId,
+        ListItemID = ItemId,
+        ListItemId = ItemId,
         Array
     }
 }

@@ -55,7 +55,7 @@ namespace ElriFen.Workflow.Common
                     fieldType = SPFieldType.Text;
                     break;
 
-                case VariableType.Text:
+                case VariableType.Note:
                     fieldType = SPFieldType.Note;
                     break;
 

@@ -149,7 +149,8 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 			if (variable != null)
 			{
 				tbName.Text = variable.Name;
-				rblType.SelectedValue = variable.VariableType.ToString();
+				// The type's names share one value, so the item is found by the value its name stands for.
+				rblType.SelectedValue = rblType.Items.Cast<ListItem>().First(item => (VariableType)Enum.Parse(typeof(VariableType), item.Value) == variable.VariableType).Value;
 
 				switch (variable.VariableType)
 				{
@@ -162,7 +163,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 					case VariableType.Float:
 						tbNumber.Text = variable.DefaultValue;
 						break;
-					case VariableType.Number:
+					case VariableType.Integer:
 						tbInteger.Text = variable.DefaultValue;
 						break;
 					case VariableType.MultiLine:
@@ -223,7 +224,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 				case VariableType.Float:
 					variableinfo.DefaultValue = tbNumber.Text.Trim();
 					break;
-				case VariableType.Number:
+				case VariableType.Integer:
 					variableinfo.DefaultValue = tbInteger.Text.Trim();
 					break;
 				case VariableType.User:
@@ -300,7 +301,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 					if (!peUser.IsValid)
 						return;
 					break;
-				case VariableType.Number:
+				case VariableType.Integer:
 					// Only whole numbers that fit in an int pass; "1.5" or an empty box shows the
 					// error.
 					int num = 0;

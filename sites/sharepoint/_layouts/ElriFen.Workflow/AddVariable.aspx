@@ -12,7 +12,7 @@
   <wf:TinyMceEditor ID="TinyMCE" runat="server" />
   <asp:TextBox ID="tbName" runat="server" /><div id="divErrorInfo" runat="server" visible="false"></div>
   <asp:RadioButtonList ID="rblType" runat="server">
-    <asp:ListItem Value="Text" Selected="True" /><asp:ListItem Value="MultiLine" /><asp:ListItem Value="Number" /><asp:ListItem Value="Float" />
+    <asp:ListItem Value="Text" Selected="True" /><asp:ListItem Value="MultiLine" /><asp:ListItem Value="Integer" /><asp:ListItem Value="Float" />
     <asp:ListItem Value="DateTime" /><asp:ListItem Value="User" /><asp:ListItem Value="YesOrNo" /><asp:ListItem Value="ListItemID" />
   </asp:RadioButtonList>
   <asp:TextBox ID="tbDefaultValue" runat="server" />
