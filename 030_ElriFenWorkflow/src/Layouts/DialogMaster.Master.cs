@@ -47,6 +47,9 @@ namespace ElriFen.Workflow.Layouts
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
+            // As SharePoint's pages do, the form carries the postback fields (__EVENTTARGET, __EVENTARGUMENT) the
+            // variable picker and the step dialogs read on a post.
+            Page.ClientScript.GetPostBackEventReference(this, string.Empty);
         }
   
 

@@ -41,7 +41,7 @@ namespace ElriFen.Workflow.Model.Activities
     [WorkflowPropertiesBinder(PropertyName = "WorkflowProperties")]
     [WorkflowVariablesBinder(PropertyName = "WorkflowVariables")]
     [WorkflowVariablesTypeBinder(PropertyName = "WorkflowVariablesType")]
-    public class QueryDataParameter : ActivityConfigBase
+    public class QueryDataParameter : ActivityConfigBase, IValidatable
     {
         public string PropertySiteId { get; set; }
 
@@ -80,6 +80,13 @@ namespace ElriFen.Workflow.Model.Activities
             }
             return true;
         }
+
+        /// <summary>As the dialog saves it: a list, its column, the variable and a valid chain.</summary>
+        public bool Validate()
+        {
+            return !string.IsNullOrEmpty(PropertyListId) && PropertyFieldId != Guid.Empty
+                && !string.IsNullOrEmpty(PropertyVariableName) && ValidQuery(RootQueryCondition);
+        }
     }
 
     /// <summary>One piece of data the request-data step asks for, and the variable it goes into.</summary>
@@ -113,7 +120,7 @@ namespace ElriFen.Workflow.Model.Activities
     [WorkflowPropertiesBinder(PropertyName = "WorkflowProperties")]
     [WorkflowVariablesBinder(PropertyName = "WorkflowVariables")]
     [WorkflowVariablesTypeBinder(PropertyName = "WorkflowVariablesType")]
-    public class RequestDataConfig : ActivityConfigBase
+    public class RequestDataConfig : ActivityConfigBase, IValidatable
     {
         public Recipient DataFrom { get; set; }
 
@@ -132,6 +139,14 @@ namespace ElriFen.Workflow.Model.Activities
         public string RequestConfig
         {
             get { return SerializeUtil.Seralize(this); }
+        }
+
+        /// <summary>As the dialog saves it: the person asked, the data asked for and, with the mail on, its subject.</summary>
+        public bool Validate()
+        {
+            bool hasPerson = DataFrom != null && (DataFrom.Peoples.Count > 0 || DataFrom.UserFields.Count > 0 || DataFrom.WorkflowVariables.Count > 0);
+            bool hasSubject = EmailSubject != null && !string.IsNullOrWhiteSpace(EmailSubject.Text);
+            return hasPerson && ContentFieldsMapping != null && ContentFieldsMapping.Count > 0 && (!PropertyEnableSendEmail || hasSubject);
         }
     }
 }
