@@ -155,13 +155,15 @@ namespace ElriFen.Tests
                 Func<string, string[]> values = column => XDocument.Load(host.FarmPath).Descendants("Item").Elements("Value")
                     .Where(v => (string)v.Attribute("Name") == column).Select(v => v.Value).ToArray();
                 Func<string[]> states = () => XDocument.Load(host.FarmPath).Descendants("Workflow").Select(w => (string)w.Attribute("State")).ToArray();
-                foreach (string title in new[] { "First", "Second" })
+                Action<string> add = title =>
                 {
                     string form = host.Get("Lists/Orders/NewForm.aspx");
                     Func<string, string> name = pattern => HttpUtility.UrlEncode(System.Text.RegularExpressions.Regex.Match(form, "name=\"([^\"]*" + pattern + ")\"").Groups[1].Value);
                     host.Post("Lists/Orders/NewForm.aspx?Source=%2F", "application/x-www-form-urlencoded",
                         WebRoot.FormBody(form, name("Title[^\"]*TextField") + "=" + title + "&" + name("SaveItem") + "=Save"), r => r.AllowAutoRedirect = false);
-                }
+                };
+                add("First");
+                add("Second");
                 Assert.Equal(new[] { "Running", "Running" }, states());
                 Assert.Equal(new[] { "2;#Manager", "2;#Manager" }, values("AssignedTo"));
 
@@ -174,6 +176,10 @@ namespace ElriFen.Tests
                 Assert.Equal(new[] { "Approved", "Rejected" }, values("WorkflowOutcome"));
                 Assert.Equal(new[] { "Completed", "Completed" }, values("Status"));
                 Assert.Equal(new[] { "approved", "declined" }, values("Outcome"));
+
+                // The task form makes the item's columns required for its own form only: the list's new form still saves.
+                add("Third");
+                Assert.Equal(new[] { "Completed", "Completed", "Running" }, states());
             }
         }
 
@@ -398,6 +404,71 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void TheApprovalDialogSavesTheApproversAndMailThatThePublishedApprovalStepUses()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            string approvalId = Guid.NewGuid().ToString();
+            Func<string, string> ajax = form => web.Post("_layouts/ElriFen.Workflow/AjaxHandler.aspx", string.Empty, string.Empty,
+                form + "&workflowID=" + HttpUtility.UrlEncode(workflowId) + "&listID=" + HttpUtility.UrlEncode(ordersId.ToString("B")));
+            ajax("_method=AddWorkflow&workflowName=Order+approval&workflowDescription=");
+            ajax("_method=AddActivity&relativeIDs=&typeId=Approval&relation=&activityID=" + approvalId);
+            ajax("_method=AddActivity&relativeIDs=" + approvalId + "&typeId=Branch&relation=Child&activityID=" + Guid.NewGuid());
+            ajax("_method=AddActivity&relativeIDs=" + approvalId + "&typeId=Branch&relation=Child&activityID=" + Guid.NewGuid());
+            web.AddVariable(workflowId, new Variable { Name = "Note", VariableType = VariableType.Text, DefaultValue = "urgent" });
+            Assert.Contains(approvalId, ajax("_method=CheckAllActivities"));
+
+            string query = "workflowID=" + HttpUtility.UrlEncode(workflowId) + "&sequenceActivityID=" + approvalId;
+            string dialog = web.Get("_layouts/ElriFen.Workflow/ApprovalActivity.aspx", query);
+            Assert.Contains("An approver is required.", web.Post("_layouts/ElriFen.Workflow/ApprovalActivity.aspx", query, dialog, "ctl00%24OkButton=OK"));
+            var approvers = new Recipient { ReferenceTags = new ReferenceTagCollection() };
+            approvers.Peoples.Add(@"CONTOSO\manager");
+            approvers.DisplayNames.Add("Manager");
+            web.Post("_layouts/ElriFen.Workflow/ApprovalActivity.aspx", query, dialog,
+                "ctl00%24PlaceHolderMain%24RecipientSelectorApprovers%24ContextValue=" + HttpUtility.UrlEncode(ElriFen.Util.Xml.XmlSerializerT<Recipient>.Serialize(approvers))
+                + "&ctl00%24PlaceHolderMain%24txtTaskName=" + HttpUtility.UrlEncode("Approve [Title]")
+                + "&ctl00%24PlaceHolderMain%24rblApprovalOption=FirstResponseApplies&ctl00%24PlaceHolderMain%24DurationDayTextBox=2"
+                + "&ctl00%24PlaceHolderMain%24chkEnableSendEmail=on&ctl00%24PlaceHolderMain%24fieldEditControlSubject%24hiddenTextBoxID="
+                + HttpUtility.UrlEncode(SerializeUtil.Seralize(new TextWithReferenceTags("Approve [Title]?") { ReferenceTags = new ReferenceTagCollection() }))
+                + "&ctl00%24PlaceHolderMain%24txtBody=" + HttpUtility.UrlEncode("Order [Title], [Variable.Note]")
+                + "&ctl00%24OkButton=OK");
+
+            Assert.Contains("\"result\":[]", ajax("_method=CheckAllActivities"));
+            Assert.Contains("\"result\":true", ajax("_method=SaveWorkflow"));
+            Assert.Contains("\"result\":true", ajax("_method=PublishWorkflow"));
+            Assert.Equal("Running", web.AddItem(ordersId, "Bolt", 12));
+            string mail = Mails().Single();
+            Assert.Contains("To: manager@contoso.test", mail);
+            Assert.Contains("Subject: Approve Bolt?", mail);
+            Assert.Contains("Order Bolt, urgent", mail);
+        }
+
+        [Fact]
+        public void CheckAllActivitiesListsTheQueryAndRequestDataStepsTheirDialogsWouldNotSave()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            var manager = new Recipient();
+            manager.Peoples.Add(@"CONTOSO\manager");
+            var mapping = new List<DataVariablePair> { new DataVariablePair { DataName = "Discount", DataType = "Number", VariableName = "Discount" } };
+            ActivityNode query = Node("QueryData", new QueryDataParameter
+            {
+                WorkflowId = workflowId,
+                PropertyListId = customersId.ToString(),
+                PropertyFieldId = regionFieldId,
+                PropertyVariableName = "Region",
+                RootQueryCondition = new QueryCondition { ListId = customersId.ToString(), Condition = new Condition { Category = ConditionCategory.Advanced, AdvancedContent = "[(Customers).Title] == [Title]" } }
+            });
+            ActivityNode noColumn = Node("QueryData", new QueryDataParameter { WorkflowId = workflowId, PropertyListId = customersId.ToString(), PropertyVariableName = "Region" });
+            ActivityNode request = Node("RequestData", new RequestDataConfig { WorkflowId = workflowId, DataFrom = manager, ContentFieldsMapping = mapping });
+            ActivityNode noSubject = Node("RequestData", new RequestDataConfig { WorkflowId = workflowId, DataFrom = manager, ContentFieldsMapping = mapping, PropertyEnableSendEmail = true });
+            web.SaveDraft(SerializeUtil.Seralize(NewWorkflow(workflowId, "Order data", query, noColumn, request, noSubject)));
+
+            string result = web.Post("_layouts/ElriFen.Workflow/AjaxHandler.aspx", string.Empty, string.Empty, "_method=CheckAllActivities&workflowId=" + HttpUtility.UrlEncode(workflowId));
+
+            Assert.Contains("\"result\":[\"" + noColumn.ActivityID + "\",\"" + noSubject.ActivityID + "\"]", result);
+            Assert.Contains("\"hasError\":false", result);
+        }
+
+        [Fact]
         public void TheInitiationFormStartsAManualWorkflowOnAnItemInTheTrialOnly()
         {
             string workflowId = Guid.NewGuid().ToString("B");
@@ -521,6 +592,19 @@ namespace ElriFen.Tests
                 bool stored = repository.GetWorkflow(workflow.WorkflowId, VersionType.Published) != null
                     && repository.GetWorkflow(workflow.WorkflowId, VersionType.Release) == null;
                 return stored ? "published" : "no published version in the repository";
+            });
+        }
+
+        /// <summary>Adds a variable to the draft, as AddVariable.aspx saves it.</summary>
+        public void AddVariable(string workflowId, Variable variable)
+        {
+            InRequest(() =>
+            {
+                var repository = new WorkflowRepository();
+                WorkflowModel workflow = repository.GetWorkflow(workflowId, VersionType.Draft);
+                workflow.Variables.Add(variable);
+                repository.SaveWorkflow(workflow);
+                return 0;
             });
         }
 
