@@ -160,7 +160,8 @@ namespace ElriFen.Tests
                     string form = host.Get("Lists/Orders/NewForm.aspx");
                     Func<string, string> name = pattern => HttpUtility.UrlEncode(System.Text.RegularExpressions.Regex.Match(form, "name=\"([^\"]*" + pattern + ")\"").Groups[1].Value);
                     host.Post("Lists/Orders/NewForm.aspx?Source=%2F", "application/x-www-form-urlencoded",
-                        WebRoot.FormBody(form, name("Title[^\"]*TextField") + "=" + title + "&" + name("SaveItem") + "=Save"), r => r.AllowAutoRedirect = false);
+                        WebRoot.FormBody(form, name("Title[^\"]*TextField") + "=" + title + "&" + name("Amount[^\"]*TextField") + "=&" + name("SaveItem") + "=Save"),
+                        r => r.AllowAutoRedirect = false);
                 };
                 add("First");
                 add("Second");
