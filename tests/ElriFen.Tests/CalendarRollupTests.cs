@@ -61,9 +61,8 @@ namespace ElriFen.Tests
         /// The farm: a web with two calendar lists, Team (a meeting and a weekly series in February 2027) and Holidays
         /// (a holiday in February, an offsite in March); pages: more of the web's content (web part pages).
         /// </summary>
-        internal static string Farm(string siteUrl, string logFolder, string pages, string farmContent = "")
-        {
-            const string eventFields =
+        /// <summary>A calendar list's columns (Category: Meeting or Holiday).</summary>
+        internal const string EventFields =
                 "<Fields>" +
                 "<Field ID=\"{fa564e0f-0c70-4ab9-b863-0177e6ddd247}\" Name=\"Title\" StaticName=\"Title\" DisplayName=\"Title\" Type=\"Text\" Required=\"TRUE\" />" +
                 "<Field ID=\"{64cd368d-2f95-4bfc-a1f9-8d4324ecb007}\" Name=\"EventDate\" StaticName=\"EventDate\" DisplayName=\"Start Time\" Type=\"DateTime\" Required=\"TRUE\" />" +
@@ -78,6 +77,9 @@ namespace ElriFen.Tests
                 "<Field ID=\"{ca1e0da0-0000-4000-8000-0000000000f4}\" Name=\"Category\" StaticName=\"Category\" DisplayName=\"Category\" Type=\"Choice\">" +
                 "<CHOICES><CHOICE>Meeting</CHOICE><CHOICE>Holiday</CHOICE></CHOICES></Field>" +
                 "</Fields>";
+
+        internal static string Farm(string siteUrl, string logFolder, string pages, string farmContent = "")
+        {
             return
                 "<Farm Id=\"" + Guid.NewGuid() + "\" LogLocation=\"" + logFolder + "\" DefaultUser=\"ELRIFEN\\administrator\" Administrators=\"ELRIFEN\\administrator\">" +
                 "<FeatureDefinitions><FeatureDefinition Id=\"d7d957b2-65b4-4d49-ba04-9f081a0f6d7f\" Name=\"ElriFen.Calendar\" Title=\"Calendar Rollup\" Scope=\"Site\" Version=\"3.3.7.712\" /></FeatureDefinitions>" +
@@ -85,14 +87,14 @@ namespace ElriFen.Tests
                 "<WebApplication Id=\"" + Guid.NewGuid() + "\" Name=\"SharePoint - 8080\" Url=\"" + siteUrl.TrimEnd('/') + "/\">" +
                 "<Site Id=\"" + Guid.NewGuid() + "\" Url=\"/\" Owner=\"ELRIFEN\\administrator\">" +
                 "<Web Id=\"" + WebId + "\" Url=\"/\" Title=\"Home\" Locale=\"1033\" Language=\"1033\" TimeZone=\"93\" TimeZoneId=\"UTC\" CalendarType=\"1\" Time24=\"TRUE\">" +
-                "<List Id=\"" + Guid.NewGuid() + "\" Title=\"Team Calendar\" Url=\"Lists/Team\" BaseTemplate=\"106\" BaseType=\"0\" NextId=\"3\">" + eventFields +
+                "<List Id=\"" + Guid.NewGuid() + "\" Title=\"Team Calendar\" Url=\"Lists/Team\" BaseTemplate=\"106\" BaseType=\"0\" NextId=\"3\">" + EventFields +
                 "<Items>" +
                 Event(1, "Budget review", "2027-02-10T09:00:00Z", "2027-02-10T10:00:00Z", "Meeting", false, null) +
                 Event(2, "Weekly standup", "2027-02-01T09:00:00Z", "2027-02-28T09:30:00Z", "Meeting", false,
                     "<recurrence><rule><firstDayOfWeek>su</firstDayOfWeek><repeat><weekly mo=\"TRUE\" weekFrequency=\"1\" /></repeat>" +
                     "<windowEnd>2027-02-28T09:30:00Z</windowEnd></rule></recurrence>") +
                 "</Items></List>" +
-                "<List Id=\"" + Guid.NewGuid() + "\" Title=\"Holidays\" Url=\"Lists/Holidays\" BaseTemplate=\"106\" BaseType=\"0\" NextId=\"3\">" + eventFields +
+                "<List Id=\"" + Guid.NewGuid() + "\" Title=\"Holidays\" Url=\"Lists/Holidays\" BaseTemplate=\"106\" BaseType=\"0\" NextId=\"3\">" + EventFields +
                 "<Items>" +
                 Event(1, "Company holiday", "2027-02-15T00:00:00Z", "2027-02-15T23:59:00Z", "Holiday", true, null) +
                 Event(2, "March offsite", "2027-03-20T09:00:00Z", "2027-03-20T17:00:00Z", "Meeting", false, null) +

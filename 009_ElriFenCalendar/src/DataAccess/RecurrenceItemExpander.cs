@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
+using Microsoft.SharePoint.WebControls;
 using ElriFen.Calendar.Model;
 
 namespace ElriFen.Calendar.DataAccess
@@ -114,6 +115,7 @@ namespace ElriFen.Calendar.DataAccess
             var viewFields = new Dictionary<string, string>();
             if (profile.ViewFields == null)
                 return viewFields;
+            bool cvpV4Enabled = CVPExtension.CVPV4Enabled(item.ParentList.ParentWeb.Site);
             foreach (string name in profile.ViewFields)
             {
                 if (!item.Fields.ContainsField(name))
@@ -121,6 +123,12 @@ namespace ElriFen.Calendar.DataAccess
                 SPField field = item.Fields.GetFieldByInternalName(name);
                 if (viewFields.ContainsKey(field.Title))
                     continue;
+                // As in the tooltip of a plain list: a column the user may not see shows empty and is not filtered on.
+                if (cvpV4Enabled && !CVPExtension.DoesUserHavePermissions(item, field.InternalName, SPControlMode.Display))
+                {
+                    viewFields[field.Title] = string.Empty;
+                    continue;
+                }
                 var filterField = new FilterFieldItem { Name = name, FieldType = FilterFieldType.Text, IsAllDayEvent = allDay };
                 object value = item[field.Id];
                 if (name == profile.StartDateColumnName || name == profile.EndDateColumnName)
