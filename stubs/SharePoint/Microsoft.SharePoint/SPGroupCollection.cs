@@ -12,11 +12,14 @@ namespace Microsoft.SharePoint
     {
         readonly SPWeb web;
         readonly Func<IEnumerable<XElement>> source;
+        readonly int? member;
 
-        internal SPGroupCollection(SPWeb web, Func<IEnumerable<XElement>> source)
+        /// <summary>member: the user whose groups these are (removing one takes only his membership).</summary>
+        internal SPGroupCollection(SPWeb web, Func<IEnumerable<XElement>> source, int? member = null)
         {
             this.web = web;
             this.source = source;
+            this.member = member;
         }
 
         List<SPGroup> Items { get { return source().Select(e => new SPGroup(e, web)).ToList(); } }
@@ -46,7 +49,14 @@ namespace Microsoft.SharePoint
         {
             XElement e = SPPrincipalStore.GroupElements(web).FirstOrDefault(g => SecurityXml.GetInt(g, "ID") == id);
             if (e == null) throw new SPException("Group cannot be found.");
-            e.Remove();
+            if (member != null)
+                e.Elements("Member").Where(m => SecurityXml.GetInt(m, "ID") == member).Remove();
+            else
+            {
+                // A deleted group's role assignments on the site's webs, lists and items go with it.
+                web.Site.Xml.Descendants("RoleAssignment").Where(a => SecurityXml.GetInt(a, "Principal") == id).Remove();
+                e.Remove();
+            }
             SecurityXml.Save();
         }
 

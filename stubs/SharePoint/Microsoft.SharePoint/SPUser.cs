@@ -33,7 +33,7 @@ namespace Microsoft.SharePoint
             {
                 int id = ID;
                 return new SPGroupCollection(ParentWeb, () => SPPrincipalStore.GroupElements(ParentWeb)
-                    .Where(g => g.Elements("Member").Any(m => SecurityXml.GetInt(m, "ID") == id)));
+                    .Where(g => g.Elements("Member").Any(m => SecurityXml.GetInt(m, "ID") == id)), id);
             }
         }
 
