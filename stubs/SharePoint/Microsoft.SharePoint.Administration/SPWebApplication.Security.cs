@@ -25,7 +25,7 @@ namespace Microsoft.SharePoint.Administration
             }
         }
 
-        /// <summary>The IIS settings of each zone, from the &lt;IisSettings Zone&gt; children.</summary>
+        /// <summary>The IIS settings of each zone, from the &lt;IisSettings Zone&gt; children; the Default zone, from the URL, always.</summary>
         public Dictionary<SPUrlZone, SPIisSettings> IisSettings
         {
             get
@@ -33,6 +33,8 @@ namespace Microsoft.SharePoint.Administration
                 var settings = new Dictionary<SPUrlZone, SPIisSettings>();
                 foreach (XElement e in Xml.Elements("IisSettings"))
                     settings[SecurityXml.GetEnum(e, "Zone", SPUrlZone.Default)] = new SPIisSettings(e, SecurityXml.Get(Xml, "Url"));
+                if (!settings.ContainsKey(SPUrlZone.Default))
+                    settings[SPUrlZone.Default] = new SPIisSettings(new XElement("IisSettings"), SecurityXml.Get(Xml, "Url"));
                 return settings;
             }
         }

@@ -10,18 +10,26 @@ namespace Microsoft.SharePoint.Administration
     public partial class SPWebApplicationCollection : IEnumerable<SPWebApplication>
     {
         private readonly SPFarm farm;
+        private readonly bool? administration;
 
-        internal SPWebApplicationCollection(SPFarm farm)
+        /// <summary>administration: only Central Administration (true), only the others (false), or all (null).</summary>
+        internal SPWebApplicationCollection(SPFarm farm, bool? administration = null)
         {
             this.farm = farm;
+            this.administration = administration;
+        }
+
+        private IEnumerable<XElement> Elements()
+        {
+            return farm.Xml.Elements("WebApplication").Where(x => administration == null || SecurityXml.GetBool(x, "Administration") == administration);
         }
 
         private List<SPWebApplication> All()
         {
-            return farm.Xml.Elements("WebApplication").Select(x => new SPWebApplication(farm, x)).ToList();
+            return Elements().Select(x => new SPWebApplication(farm, x)).ToList();
         }
 
-        public int Count { get { return farm.Xml.Elements("WebApplication").Count(); } }
+        public int Count { get { return Elements().Count(); } }
 
         public SPWebApplication this[Guid id]
         {

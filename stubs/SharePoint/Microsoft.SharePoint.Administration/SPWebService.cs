@@ -21,8 +21,8 @@ namespace Microsoft.SharePoint.Administration
 
         bool IsAdministration { get { return Name == AdministrationServiceName; } }
 
-        /// <summary>The farm's web applications (the stand-in keeps every web application in one list).</summary>
-        public SPWebApplicationCollection WebApplications { get { return SPFarm.Local.WebApplications; } }
+        /// <summary>The service's web applications: Central Administration for the administration service, the others for the content service.</summary>
+        public SPWebApplicationCollection WebApplications { get { return new SPWebApplicationCollection(SPFarm.Local, IsAdministration); } }
 
         /// <summary>A child of the service: for the administration service, the Central Administration web application.</summary>
         public T GetChild<T>() where T : class
