@@ -8,36 +8,22 @@ namespace Castle.ActiveRecord
 {
     public abstract class ActiveRecordBase<T> where T : class
     {
-        /// <summary>Inserts a new entity or updates a stored one.</summary>
+        /// <summary>
+        /// Inserts a new entity or updates a stored one: a versioned entity by its version (never saved: 0, the mapping's
+        /// unsaved-value, see MappingWriter), others by their key.
+        /// </summary>
         public virtual void Save()
         {
-            ActiveRecordStarter.Run(session => SaveOrUpdate(session));
+            ActiveRecordStarter.Run(session => session.SaveOrUpdate(this));
         }
 
         public virtual void SaveAndFlush()
         {
             ActiveRecordStarter.Run(session =>
             {
-                SaveOrUpdate(session);
+                session.SaveOrUpdate(this);
                 session.Flush();
             });
-        }
-
-        /// <summary>
-        /// A versioned entity that was never saved (version 0) is inserted even when the product set its key first
-        /// (InheritanceOperationLogDetailInfo { Id = Guid.NewGuid() }); others are inserted or updated by their key.
-        /// </summary>
-        private void SaveOrUpdate(ISession session)
-        {
-            var metadata = session.SessionFactory.GetClassMetadata(GetType());
-            if (metadata != null && metadata.IsVersioned && Equals(metadata.GetVersion(this), 0) && !session.Contains(this))
-            {
-                session.Save(this);
-            }
-            else
-            {
-                session.SaveOrUpdate(this);
-            }
         }
 
         public virtual void UpdateAndFlush()

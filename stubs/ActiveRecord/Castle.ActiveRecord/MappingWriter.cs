@@ -34,7 +34,8 @@ namespace Castle.ActiveRecord
                 var version = property.GetCustomAttribute<VersionAttribute>();
                 if (version != null)
                 {
-                    members.Add(new XElement(Hbm + "version", new XAttribute("name", property.Name), new XAttribute("column", Quote(version.Column))));
+                    members.Add(new XElement(Hbm + "version", new XAttribute("name", property.Name), new XAttribute("column", Quote(version.Column)),
+                        new XAttribute("unsaved-value", "0")));
                 }
             }
             foreach (var property in properties)
@@ -92,9 +93,12 @@ namespace Castle.ActiveRecord
                     }
                     break;
             }
+            // A versioned entity's version alone tells whether it is saved: one still at its unsaved version is inserted
+            // however it is reached (a direct save or its parent's cascade), even when the product set its key first.
             return new XElement(Hbm + "id",
                 new XAttribute("name", key.Name),
                 new XAttribute("column", Quote(key.Name)),
+                properties.Any(p => p.IsDefined(typeof(VersionAttribute))) ? new XAttribute("unsaved-value", "undefined") : null,
                 element);
         }
 
