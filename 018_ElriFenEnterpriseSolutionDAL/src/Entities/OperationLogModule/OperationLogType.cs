@@ -124,8 +124,8 @@ namespace ElriFen.EnterpriseSolution.DAL.Entities.OperationLogModule
         GroupCreateAssigningPermission = 18,
         /// <summary>A member's entry in a group changed (GroupMemberManager).</summary>
         SharePointGroupUserChanged = 19,
-        /// <summary>An operation of no other type.</summary>
-        Operation = 20,
+        /// <summary>A grant of permissions: GrantAccountPermissionManager's name for GrantPermission.</summary>
+        Operation = GrantPermission,
         /// <summary>A group created with its first members (logged apart from CreateSharePointGroup).</summary>
         CreateSharePointGroupAndAddUsers = 21,
     }
