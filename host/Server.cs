@@ -13,6 +13,7 @@ namespace ElriFen.Host
         private readonly string farmPath;
         private readonly string setupPath;
         private AppHost host;
+        private readonly object pages = new object();
 
         public Server(string webRoot, string farmPath, string setupPath)
         {
@@ -30,15 +31,26 @@ namespace ElriFen.Host
             while (true)
             {
                 HttpListenerContext context = listener.GetContext();
-                try
+                // One at a time, but a web service under /_vti_bin/ is answered while the page that calls it waits.
+                bool service = context.Request.Url.AbsolutePath.Contains("/_vti_bin/");
+                System.Threading.ThreadPool.QueueUserWorkItem(state =>
                 {
-                    Respond(context.Response, Process(Read(context.Request)));
-                }
-                catch (Exception ex)
-                {
-                    Console.Error.WriteLine(ex);
-                    context.Response.Abort();
-                }
+                    if (service) Serve(context);
+                    else lock (pages) Serve(context);
+                });
+            }
+        }
+
+        private void Serve(HttpListenerContext context)
+        {
+            try
+            {
+                Respond(context.Response, Process(Read(context.Request)));
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine(ex);
+                context.Response.Abort();
             }
         }
 
