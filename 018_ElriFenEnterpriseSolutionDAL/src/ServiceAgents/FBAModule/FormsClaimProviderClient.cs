@@ -13,6 +13,8 @@ namespace ElriFen.EnterpriseSolution.DAL.ServiceAgents.FBAModule
         public FormsClaimProviderClient(Binding binding, EndpointAddress remoteAddress)
             : base(binding, remoteAddress)
         {
+            // NTLM as the process's own account, as the Windows client does unasked (Mono's client asks for a user name).
+            ClientCredentials.UserName.UserName = Environment.UserName;
         }
 
         public PrincipalInfo ResolvePrincipal(Guid siteId, string principalName, FormPrincipalType formPrincipalType)
