@@ -13,7 +13,6 @@ namespace ElriFen.Host
         private readonly string farmPath;
         private readonly string setupPath;
         private AppHost host;
-        private readonly object pages = new object();
 
         public Server(string webRoot, string farmPath, string setupPath)
         {
@@ -28,17 +27,22 @@ namespace ElriFen.Host
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
             Console.WriteLine("Serving " + webRoot + " on http://127.0.0.1:" + port + "/");
-            while (true)
+            // Requests are served one at a time on this thread, but a web service under /_vti_bin/ is answered (on a
+            // thread of the pool) while the page that calls it waits.
+            var pages = new System.Collections.Concurrent.BlockingCollection<HttpListenerContext>();
+            new System.Threading.Thread(() =>
             {
-                HttpListenerContext context = listener.GetContext();
-                // One at a time, but a web service under /_vti_bin/ is answered while the page that calls it waits.
-                bool service = context.Request.Url.AbsolutePath.Contains("/_vti_bin/");
-                System.Threading.ThreadPool.QueueUserWorkItem(state =>
+                while (true)
                 {
-                    if (service) Serve(context);
-                    else lock (pages) Serve(context);
-                });
-            }
+                    HttpListenerContext context = listener.GetContext();
+                    if (context.Request.Url.AbsolutePath.Contains("/_vti_bin/"))
+                        System.Threading.ThreadPool.QueueUserWorkItem(state => Serve(context));
+                    else
+                        pages.Add(context);
+                }
+            }) { IsBackground = true }.Start();
+            foreach (HttpListenerContext context in pages.GetConsumingEnumerable())
+                Serve(context);
         }
 
         private void Serve(HttpListenerContext context)
