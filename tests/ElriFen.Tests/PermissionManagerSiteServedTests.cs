@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Web.Script.Serialization;
 using System.Xml.Linq;
 using Npgsql;
 using OfficeOpenXml;
@@ -254,6 +256,36 @@ namespace ElriFen.Tests
 
             // Without a session the page sends to the sign-in.
             Assert.Equal(HttpStatusCode.Found, Send(page, null, new CookieContainer()).Status);
+        }
+
+        [Fact]
+        public void TheWebApplicationGridListsTheManagedWebApplicationWithItsPortButNotCentralAdministration()
+        {
+            var grid = Send(site.Host.Url + "Services/DataGrid.asmx/GetTreeNodeItems", "{\"nodeJson\":\"{\\\"type\\\":\\\"WebApplicationTitle\\\"}\"}", site.Cookies);
+            Assert.True(grid.Status == HttpStatusCode.OK, grid.Body);
+            var serializer = new JavaScriptSerializer();
+            var items = (System.Collections.IEnumerable)serializer.Deserialize<Dictionary<string, object>>(
+                (string)serializer.Deserialize<Dictionary<string, object>>(grid.Body)["d"])["Items"];
+            var row = (Dictionary<string, object>)Assert.Single(items.Cast<object>());
+            Assert.Equal("SharePoint - 8080", row["Name"]);
+            Assert.Equal(new Uri(site.Host.Url).Port, row["Port"]);
+        }
+
+        [Fact]
+        public void AFormsUsersGroupsComeFromTheFormsClaimServiceOfTheManagedWebApplication()
+        {
+            const string erin = "i:0#.f|fbamembers|erin";
+            string service = site.Host.Url + "Services/PermissionManager.asmx/";
+            Send(service + "AddUsersToSharePointGroup", Form("siteId", SiteId, "webId", WebId, "groupName", "ElriFen Members", "memberJsons", "[\"" + erin + "\"]"), site.Cookies);
+            try
+            {
+                var groups = Send(site.Host.Url + "Services/SearchManager.asmx/GetGroupsFromUser", "{\"siteId\":\"" + SiteId + "\",\"webId\":\"" + WebId + "\",\"name\":\"" + erin + "\"}", site.Cookies);
+                Assert.Contains("\"SharePointGroups\":[{\"LoginName\":\"ElriFen Members\"", groups.Body);
+            }
+            finally
+            {
+                Send(service + "DeleteUsersFromSiteCollection", Form("siteId", SiteId, "webId", WebId, "userJsons", "[\"" + erin + "\"]"), site.Cookies);
+            }
         }
 
         private static string Field(string html, string name)

@@ -23,6 +23,7 @@ using ElriFen.PermissionTracking.SystemInterface.TreeModule;
 using Microsoft.SharePoint.Administration;
 using ElriFen.PermissionTracking.BLL.GrantAccountPermissionModule;
 using ElriFen.PermissionTracking.BLL.OperationLogModule;
+using ElriFen.PermissionTracking.BLL.PermissionSetModule;
 using ElriFen.PermissionTracking.BLL.RemovePermissionModule;
 using ElriFen.PermissionTracking.Core.Aop.AopProxy;
 using ElriFen.PermissionTracking.SystemInterface.ChangeInheritanceModule;
@@ -31,6 +32,7 @@ using ElriFen.PermissionTracking.SystemInterface.OperationLogModule;
 using ElriFen.PermissionTracking.SystemInterface.PermissionLevelModule;
 using ElriFen.PermissionTracking.SystemInterface.PrincipalModule;
 using ElriFen.PermissionTracking.SystemInterface.RemovePermissionModule;
+using ElriFen.PermissionTracking.SystemInterface.ViewPermissionModule;
 using Microsoft.SharePoint;
 using Xunit;
 
@@ -267,6 +269,91 @@ namespace ElriFen.Tests
             var rows = table.Rows.Cast<System.Data.DataRow>().ToList();
             Assert.Contains(rows, r => r.ItemArray.Contains("PM\\carol") && r.ItemArray.Contains("Read"));
             Assert.Contains(rows, r => r.ItemArray.Contains("Root Members") && r.ItemArray.Contains("Contribute"));
+        }
+
+        [Fact]
+        public void RemovingAUserFromHisGroupsKeepsTheGroupsAndTheirOtherMembers()
+        {
+            using (SPSite site = farm.OpenSite())
+            {
+                site.RootWeb.SiteGroups["Root Members"].AddUser(site.RootWeb.SiteUsers["PM\\bob"]);
+            }
+            IRemovePermissionManager remove = AopProxyWrapper.GetProxy<IRemovePermissionManager>(new RemovePermissionManager());
+
+            remove.RemoveUserPermission("[" + ListRowJson(farm.TeamWebId, farm.TasksId, "Tasks") + "]", true, false,
+                new List<PrincipalProfile> { new PrincipalProfile("PM\\alice", "S-1-5-21-2") }, sid);
+
+            using (SPSite site = farm.OpenSite())
+            {
+                Assert.Equal(0, site.RootWeb.SiteUsers["PM\\alice"].Groups.Count);
+                Assert.Equal(new[] { "PM\\bob" }, site.RootWeb.SiteGroups["Root Members"].Users.Cast<SPUser>().Select(u => u.LoginName).ToArray());
+                Assert.Equal(3, site.RootWeb.SiteGroups.Count);
+            }
+        }
+
+        [Fact]
+        public void ADeletedGroupsRoleAssignmentsGoWithItAndItsScopesPermissionSetsImportAfterwards()
+        {
+            GiveDirectly(farm.TasksId, farm.TeamWebId, "PM\\carol", "Read");
+            IGroupManager groups = AopProxyWrapper.GetProxy<IGroupManager>(new GroupManager());
+            groups.DeleteSharePointGroup(farm.SiteId, farm.RootWebId, new List<Dictionary<string, string>> { new Dictionary<string, string> { { "Id", "6" }, { "Name", "Root Visitors" } } }, sid);
+            Assert.DoesNotContain(System.Xml.Linq.XDocument.Load(System.IO.Path.Combine(farm.Folder, "farm.xml")).Descendants("RoleAssignment"), a => (string)a.Attribute("Principal") == "6");
+
+            string xml = AopProxyWrapper.GetProxy<IPermissionExportManager>(new PermissionExportManager()).GetExportSerializedString("[" + ListRowJson(farm.TeamWebId, farm.TasksId, "Tasks") + "]");
+            string file = System.IO.Path.Combine(farm.Folder, "tasks.spb");
+            System.IO.File.WriteAllText(file, Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(xml)));
+            IPermissionImportManager import = AopProxyWrapper.GetProxy<IPermissionImportManager>(new PermissionImportManager(new ChangeInheritanceManager()));
+            int logId = int.Parse(import.ImportPermissionSets(file, true, "[" + ListRowJson(farm.RootWebId, farm.DocumentsId, "Documents") + "]", sid));
+
+            Assert.All(OperationLogInfo.GetOperationLogInfo(logId).OperationLogDetailInfos, d => Assert.Equal(OperationResultType.Success, d.ResultType));
+            using (SPSite site = farm.OpenSite())
+            {
+                SPList documents = site.RootWeb.Lists[farm.DocumentsId];
+                Assert.Equal(new[] { "Read" }, Levels(documents, "PM\\carol"));
+                Assert.Equal(new[] { "Contribute" }, Levels(documents, "Root Members"));
+            }
+        }
+
+        [Fact]
+        public void APermissionSetIsEditedAndDeletedWithTheirLogDetails()
+        {
+            IPermissionSetManager sets = AopProxyWrapper.GetProxy<IPermissionSetManager>(new PermissionSetManager());
+            string item = "[" + ListRowJson(farm.TeamWebId, farm.TasksId, "Tasks") + "]";
+
+            int edited = sets.EditPermissionSets(item, "Root Members", new List<PermissionLevelInfo> { new PermissionLevelInfo(1073741826, "Read") }, sid, true);
+            using (SPSite site = farm.OpenSite())
+            {
+                Assert.Equal(new[] { "Read" }, Levels(Tasks(site), "Root Members"));
+            }
+            int deleted = sets.DeletePermissionSets(item, "Root Members", sid, true);
+            using (SPSite site = farm.OpenSite())
+            {
+                Assert.Empty(Levels(Tasks(site), "Root Members"));
+            }
+
+            foreach (int logId in new[] { edited, deleted })
+            {
+                Assert.True(logId > 0);
+                var detail = Assert.Single(OperationLogInfo.GetOperationLogInfo(logId).OperationLogDetailInfos);
+                Assert.Equal("Root Members", detail.AccountName);
+            }
+        }
+
+        [Fact]
+        public void AGrantsDetailsAreReadBackForItsLogsDetailDialog()
+        {
+            IGrantAccountPermissionManager grant = AopProxyWrapper.GetProxy<IGrantAccountPermissionManager>(
+                new GrantAccountPermissionManager(new SystemLog(), new ChangeInheritanceManager()));
+            string items = "[" + ListRowJson(farm.TeamWebId, farm.TasksId, "Tasks") + "]";
+            AopProxyWrapper.GetProxy<IChangeInheritanceManager>(new ChangeInheritanceManager()).ChangeInheritance(Items(items), true, sid);
+
+            int logId = int.Parse(grant.GrantAccountPermission(items, GrantType.Directly, new List<PrincipalProfile> { new PrincipalProfile("PM\\carol", "S-1-5-21-7") },
+                new List<PermissionLevelInfo> { new PermissionLevelInfo(1073741826, "Read") }, new List<GroupProfile>(), sid));
+
+            var details = AopProxyWrapper.GetProxy<IOperationDetailLogManager>(new OperationDetailLogManager()).GetSettingsCenterPermissionOperationLogDetails(logId);
+            var entry = Assert.Single(details.Items.Cast<PermissionOperationDetail>());
+            Assert.Equal("PM\\carol", entry.AccountName);
+            Assert.Equal("Tasks", entry.Scope);
         }
     }
 }
