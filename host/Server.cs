@@ -27,18 +27,34 @@ namespace ElriFen.Host
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
             Console.WriteLine("Serving " + webRoot + " on http://127.0.0.1:" + port + "/");
-            while (true)
+            // Requests are served one at a time on this thread, but a web service under /_vti_bin/ is answered (on a
+            // thread of the pool) while the page that calls it waits.
+            var pages = new System.Collections.Concurrent.BlockingCollection<HttpListenerContext>();
+            new System.Threading.Thread(() =>
             {
-                HttpListenerContext context = listener.GetContext();
-                try
+                while (true)
                 {
-                    Respond(context.Response, Process(Read(context.Request)));
+                    HttpListenerContext context = listener.GetContext();
+                    if (context.Request.Url.AbsolutePath.Contains("/_vti_bin/"))
+                        System.Threading.ThreadPool.QueueUserWorkItem(state => Serve(context));
+                    else
+                        pages.Add(context);
                 }
-                catch (Exception ex)
-                {
-                    Console.Error.WriteLine(ex);
-                    context.Response.Abort();
-                }
+            }) { IsBackground = true }.Start();
+            foreach (HttpListenerContext context in pages.GetConsumingEnumerable())
+                Serve(context);
+        }
+
+        private void Serve(HttpListenerContext context)
+        {
+            try
+            {
+                Respond(context.Response, Process(Read(context.Request)));
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine(ex);
+                context.Response.Abort();
             }
         }
 
