@@ -1,8 +1,10 @@
-// The host program: `Host.exe <farm file> <web root> <port>` serves the web root on 127.0.0.1;
+// The host program: `Host.exe <farm file> <web root> <port>` serves the web root on 127.0.0.1 at the port and each
+// web application's port;
 // `Host.exe <farm file> run-job <job name>` runs a timer job once. The SharePoint setup folder is the setting
 // SHAREPOINT_SETUP_PATH, else sites/hive (the web root's folders in the "14 hive" layout).
 using System;
 using System.IO;
+using System.Linq;
 using Microsoft.SharePoint.Administration;
 
 namespace ElriFen.Host
@@ -27,7 +29,7 @@ namespace ElriFen.Host
 
             string webRoot = Path.GetFullPath(args[1]);
             CopyAssemblies(Path.Combine(webRoot, "bin"));
-            new Server(webRoot, farmPath, setupPath).Serve(int.Parse(args[2]));
+            new Server(webRoot, farmPath, setupPath).Serve(int.Parse(args[2]), farm.WebApplications.Select(a => a.GetResponseUri(SPUrlZone.Default)));
             return 0;
         }
 

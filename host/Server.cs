@@ -1,6 +1,7 @@
 // IIS's part: an HttpListener on 127.0.0.1 whose requests are served by the web application's domain; when ASP.NET
 // unloads that domain (web.config or bin changed), a new one is made.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Web.Hosting;
@@ -21,12 +22,18 @@ namespace ElriFen.Host
             this.setupPath = setupPath;
         }
 
-        public void Serve(int port)
+        /// <summary>Serves the port and each web application's port (Central Administration's too), as far as they are free.</summary>
+        public void Serve(int port, IEnumerable<Uri> applications)
         {
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
-            Console.WriteLine("Serving " + webRoot + " on http://127.0.0.1:" + port + "/");
+            foreach (Uri url in applications)
+            {
+                try { listener.Prefixes.Add("http://127.0.0.1:" + url.Port + "/"); }
+                catch (Exception ex) { Console.Error.WriteLine("Not serving " + url + ": " + ex.Message); }
+            }
+            Console.WriteLine("Serving " + webRoot + " on " + string.Join(", ", listener.Prefixes));
             while (true)
             {
                 HttpListenerContext context = listener.GetContext();

@@ -53,8 +53,10 @@
 // (SPListItem: the internal Element property, since its public Xml is SharePoint's rowset text).
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml.Linq;
 
 namespace Microsoft.SharePoint.Administration
@@ -67,11 +69,13 @@ namespace Microsoft.SharePoint.Administration
         internal XDocument Document { get; private set; }
         internal XElement Xml { get { return Document.Root; } }
         internal string FilePath { get; private set; }
+        private XDocument saved;
 
         private SPFarm(XDocument document, string path)
         {
             Document = document;
             FilePath = path;
+            saved = new XDocument(document);
         }
 
         /// <summary>Loads the farm file at path (an empty farm if it does not exist) and makes it the local farm.</summary>
@@ -137,19 +141,84 @@ namespace Microsoft.SharePoint.Administration
             Save();
         }
 
-        /// <summary>Writes the farm back to its file (nothing to write for a farm without a file).</summary>
+        /// <summary>Writes the farm back to its file (nothing to write for a farm without a file). One process writes
+        /// at a time (the lock file beside it); what another process saved since this one last loaded or saved the
+        /// file is first merged into this farm, so that neither drops the other's changes.</summary>
         public void Save()
         {
             if (string.IsNullOrEmpty(FilePath))
                 return;
             lock (Document)
             {
-                string temp = FilePath + ".tmp";
-                Document.Save(temp);
-                if (File.Exists(FilePath))
-                    File.Delete(FilePath);
-                File.Move(temp, FilePath);
+                FileStream lockFile = null;
+                for (int i = 0; lockFile == null; i++)
+                {
+                    try { lockFile = new FileStream(FilePath + ".lock", FileMode.CreateNew, FileAccess.Write, FileShare.None, 1, FileOptions.DeleteOnClose); }
+                    catch (IOException) when (i < 1000) { Thread.Sleep(10); }
+                }
+                using (lockFile)
+                {
+                    if (File.Exists(FilePath))
+                        Merge(saved.Root, Xml, XDocument.Load(FilePath).Root);
+                    string temp = FilePath + ".tmp";
+                    Document.Save(temp);
+                    if (File.Exists(FilePath))
+                        File.Delete(FilePath);
+                    File.Move(temp, FilePath);
+                    saved = new XDocument(Document);
+                }
             }
+        }
+
+        /// <summary>Applies to mine the changes from old to theirs (the file as another process saved it): attributes,
+        /// text, and child elements added or removed; where both changed the same value, mine stays.</summary>
+        private static void Merge(XElement old, XElement mine, XElement theirs)
+        {
+            if (XNode.DeepEquals(old, theirs))
+                return;
+            foreach (XName name in old.Attributes().Concat(theirs.Attributes()).Select(a => a.Name).Distinct())
+            {
+                if ((string)old.Attribute(name) != (string)theirs.Attribute(name) && (string)old.Attribute(name) == (string)mine.Attribute(name))
+                    mine.SetAttributeValue(name, (string)theirs.Attribute(name));
+            }
+            if (!old.HasElements && !theirs.HasElements)
+            {
+                if (old.Value != theirs.Value && old.Value == mine.Value && !mine.HasElements)
+                    mine.Value = theirs.Value;
+                return;
+            }
+            var olds = Keyed(old);
+            var mines = Keyed(mine);
+            var theirKeys = Keyed(theirs);
+            foreach (var child in theirKeys)
+            {
+                if (!olds.ContainsKey(child.Key) && !mines.ContainsKey(child.Key))
+                    mine.Add(new XElement(child.Value));
+                else if (olds.ContainsKey(child.Key) && mines.ContainsKey(child.Key))
+                    Merge(olds[child.Key], mines[child.Key], child.Value);
+            }
+            foreach (var child in olds)
+            {
+                if (!theirKeys.ContainsKey(child.Key) && mines.ContainsKey(child.Key))
+                    mines[child.Key].Remove();
+            }
+        }
+
+        /// <summary>Child elements by name and identity (Id, ID, Key, Name, ... else their place among those of that name).</summary>
+        private static Dictionary<string, XElement> Keyed(XElement parent)
+        {
+            var keyed = new Dictionary<string, XElement>();
+            foreach (XElement child in parent.Elements())
+            {
+                XAttribute id = new[] { "Id", "ID", "Key", "Name", "Principal", "RoleDefinition", "Label", "Url" }
+                    .Select(a => child.Attribute(a)).FirstOrDefault(a => a != null);
+                string key = child.Name + "|" + (id == null ? "" : id.Name + "=" + id.Value);
+                int n = 0;
+                while (keyed.ContainsKey(key + "#" + n))
+                    n++;
+                keyed[key + "#" + n] = child;
+            }
+            return keyed;
         }
 
         internal SPWebApplication FindWebApplication(Uri uri)

@@ -78,9 +78,9 @@ namespace Microsoft.SharePoint.Administration
             }
         }
 
-        public string GetTitle(CultureInfo culture) { return Attr("Title") ?? DisplayName; }
+        public string GetTitle(CultureInfo culture) { return Utilities.SPUtility.GetLocalizedString(Attr("Title"), Attr("DefaultResourceFile"), culture == null ? 0 : (uint)culture.LCID) ?? DisplayName; }
 
-        public string GetDescription(CultureInfo culture) { return Attr("Description") ?? string.Empty; }
+        public string GetDescription(CultureInfo culture) { return Utilities.SPUtility.GetLocalizedString(Attr("Description"), Attr("DefaultResourceFile"), culture == null ? 0 : (uint)culture.LCID) ?? string.Empty; }
 
         /// <summary>The feature's image under _layouts/images (its ImageUrl attribute, else SharePoint's generic feature icon).</summary>
         public string GetImageUrl(CultureInfo culture)
