@@ -1,7 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
+using System.Xml.Linq;
+using Microsoft.SharePoint.Administration;
 using Xunit;
 
 namespace ElriFen.Tests
@@ -72,6 +75,32 @@ namespace ElriFen.Tests
         [Fact]
         public void TheTimerJobHasEachWebsAjaxHandlerEndTheTimeEventsThatAreDue()
         {
+            RunJob();
+
+            // The host's list forms: the due event's item is gone, the later one is still there.
+            var due = (HttpWebRequest)WebRequest.Create(host.Url + "Lists/ElriFenTimeEventGeneratorJob/DispForm.aspx?ID=1");
+            WebException gone = Assert.Throws<WebException>(() => due.GetResponse().Close());
+            using (var reader = new StreamReader(gone.Response.GetResponseStream()))
+                Assert.Contains("Item does not exist", reader.ReadToEnd());
+            Assert.Contains("Later", host.Get("Lists/ElriFenTimeEventGeneratorJob/DispForm.aspx?ID=2"));
+        }
+
+        [Fact]
+        public void TheFarmFileKeepsTheHostsAndTheJobsChangesAndThoseOfAnotherProcessSavingAfterThem()
+        {
+            SPFarm other = SPFarm.Open(host.FarmPath);
+            RunJob();
+            other.Properties["Other"] = "kept";
+            other.Update();
+
+            XDocument file = XDocument.Load(host.FarmPath);
+            Assert.NotNull(file.Descendants("JobDefinition").Single().Attribute("LastRunTime"));
+            Assert.Equal(new[] { "2" }, file.Descendants("Item").Select(i => (string)i.Attribute("ID")));
+            Assert.Equal("kept", file.Root.Element("Properties").Elements().Where(p => (string)p.Attribute("Key") == "Other").Select(p => (string)p.Attribute("Value")).Single());
+        }
+
+        private void RunJob()
+        {
             var start = new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\" run-job ElriFenTimeEventGeneratorJob",
                 Path.Combine(RunningHost.RepositoryRoot, "host", "bin", "Debug", "Host.exe"), host.FarmPath))
             {
@@ -86,13 +115,6 @@ namespace ElriFen.Tests
                 job.WaitForExit();
                 Assert.True(job.ExitCode == 0, output);
             }
-
-            // The host's list forms: the due event's item is gone, the later one is still there.
-            var due = (HttpWebRequest)WebRequest.Create(host.Url + "Lists/ElriFenTimeEventGeneratorJob/DispForm.aspx?ID=1");
-            WebException gone = Assert.Throws<WebException>(() => due.GetResponse().Close());
-            using (var reader = new StreamReader(gone.Response.GetResponseStream()))
-                Assert.Contains("Item does not exist", reader.ReadToEnd());
-            Assert.Contains("Later", host.Get("Lists/ElriFenTimeEventGeneratorJob/DispForm.aspx?ID=2"));
         }
     }
 }
