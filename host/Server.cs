@@ -28,12 +28,14 @@ namespace ElriFen.Host
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
+            string served = "http://127.0.0.1:" + port + "/";
             foreach (Uri url in applications)
             {
                 try { listener.Prefixes.Add("http://127.0.0.1:" + url.Port + "/"); }
-                catch (Exception ex) { Console.Error.WriteLine("Not serving " + url + ": " + ex.Message); }
+                catch (Exception ex) { Console.Error.WriteLine("Not serving " + url + ": " + ex.Message); continue; }
+                if (url.Port != port) served += ", http://127.0.0.1:" + url.Port + "/";
             }
-            Console.WriteLine("Serving " + webRoot + " on " + string.Join(", ", listener.Prefixes));
+            Console.WriteLine("Serving " + webRoot + " on " + served);
             while (true)
             {
                 HttpListenerContext context = listener.GetContext();
