@@ -1,6 +1,7 @@
 // IIS's part: an HttpListener on 127.0.0.1 whose requests are served by the web application's domain; when ASP.NET
 // unloads that domain (web.config or bin changed), a new one is made.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Web.Hosting;
@@ -21,12 +22,20 @@ namespace ElriFen.Host
             this.setupPath = setupPath;
         }
 
-        public void Serve(int port)
+        /// <summary>Serves the port and each web application's port (Central Administration's too), as far as they are free.</summary>
+        public void Serve(int port, IEnumerable<Uri> applications)
         {
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
-            Console.WriteLine("Serving " + webRoot + " on http://127.0.0.1:" + port + "/");
+            string served = "http://127.0.0.1:" + port + "/";
+            foreach (Uri url in applications)
+            {
+                try { listener.Prefixes.Add("http://127.0.0.1:" + url.Port + "/"); }
+                catch (Exception ex) { Console.Error.WriteLine("Not serving " + url + ": " + ex.Message); continue; }
+                if (url.Port != port) served += ", http://127.0.0.1:" + url.Port + "/";
+            }
+            Console.WriteLine("Serving " + webRoot + " on " + served);
             // Requests are served one at a time on this thread, but a web service under /_vti_bin/ is answered (on a
             // thread of the pool) while the page that calls it waits.
             var pages = new System.Collections.Concurrent.BlockingCollection<HttpListenerContext>();
