@@ -254,4 +254,29 @@ namespace ElriFen.Tests
             Assert.NotNull(FarmProperty("ElriFenLicenseGlobalEnvironmentConfiguration"));
         }
     }
+
+    /// <summary>The licence centre through the host on the shipped farm, as its farm administrator opens it.</summary>
+    public class LicenceCentreHostTests : IDisposable
+    {
+        readonly RunningHost host = new RunningHost(url => File.ReadAllText(Path.Combine(RunningHost.RepositoryRoot, "sites", "farm.xml"))
+            .Replace("http://127.0.0.1:8080/", url));
+
+        public void Dispose()
+        {
+            host.Dispose();
+        }
+
+        [Fact]
+        public void TheCentreListsTheFarmsProductsByTheirTitlesWithTheirIcons()
+        {
+            // The first visit starts the farm's licence configuration; the products are listed once it is made.
+            string page = "";
+            for (int i = 0; i < 30 && !page.Contains("GenericFeature.gif"); i++, System.Threading.Thread.Sleep(1000))
+                page = host.Get("_admin/elrifen.foundation/licensemanagement/licensecentermainform.aspx");
+
+            Assert.Contains("<img title=\"List Transfer\"", page);
+            Assert.Contains("src=\"/_layouts/images/GenericFeature.gif\"", page);
+            Assert.DoesNotContain("$Resources", page);
+        }
+    }
 }

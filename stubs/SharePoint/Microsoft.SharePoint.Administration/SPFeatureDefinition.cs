@@ -82,11 +82,12 @@ namespace Microsoft.SharePoint.Administration
 
         public string GetDescription(CultureInfo culture) { return Utilities.SPUtility.GetLocalizedString(Attr("Description"), Attr("DefaultResourceFile"), culture == null ? 0 : (uint)culture.LCID) ?? string.Empty; }
 
-        /// <summary>The feature's image under _layouts/images (its ImageUrl attribute, else SharePoint's generic feature icon).</summary>
+        /// <summary>The feature's image, relative to _layouts/images (its ImageUrl attribute, else SharePoint's generic
+        /// feature icon).</summary>
         public string GetImageUrl(CultureInfo culture)
         {
             string image = Attr("ImageUrl");
-            return "/_layouts/images/" + (string.IsNullOrEmpty(image) ? "GenericFeature.gif" : image);
+            return string.IsNullOrEmpty(image) ? "GenericFeature.gif" : image;
         }
 
         /// <summary>The elements (Control, CustomAction, ...) of the feature's element manifests (ElementManifest Location,
