@@ -344,7 +344,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             ClientScript.RegisterHiddenField("IsWorkflowExist", isWorkflowExist.ToString().ToLower());
             // String values are ECMAScript-encoded; the boolean flags are lower-cased so they read
             // as JavaScript literals.
-            ClientScript.RegisterClientScriptBlock(GetType(), "RegisteID", string.Format("var workflowID='{0}';var isNew={1}; listID='{2}';var webUrl='{3}';var previousPageUrl='{4}';var needRecoverWorkflow={5};var needSaveOrPublishedEnabled={6} ", SPHttpUtility.EcmaScriptStringLiteralEncode(workflowID), isNew.ToString().ToLower(), SPHttpUtility.EcmaScriptStringLiteralEncode(listID), SPHttpUtility.EcmaScriptStringLiteralEncode(webUrl), SPHttpUtility.EcmaScriptStringLiteralEncode(previousPageUrl), needRecoverWorkflow.ToString().ToLower(), ribbonSaveOrPublishedEnabled.ToString().ToLower()), true);
+            ClientScript.RegisterClientScriptBlock(GetType(), "RegisteID", string.Format("var workflowID='{0}';var isNew={1}; listID='{2}';var webUrl='{3}';var previousPageUrl='{4}';var needRecoverWorkflow={5};var needSaveOrPublishedEnabled={6};", SPHttpUtility.EcmaScriptStringLiteralEncode(workflowID), isNew.ToString().ToLower(), SPHttpUtility.EcmaScriptStringLiteralEncode(listID), SPHttpUtility.EcmaScriptStringLiteralEncode(webUrl), SPHttpUtility.EcmaScriptStringLiteralEncode(previousPageUrl), needRecoverWorkflow.ToString().ToLower(), ribbonSaveOrPublishedEnabled.ToString().ToLower()), true);
             ScriptLink.RegisterScriptAfterUI(Page, "SP.Core.js", false, true);
             ScriptLink.RegisterScriptAfterUI(Page, "CUI.js", false, true);
             ScriptLink.RegisterScriptAfterUI(Page, "core.js", true, false);

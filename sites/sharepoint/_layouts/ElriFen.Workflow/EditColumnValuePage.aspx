@@ -21,7 +21,7 @@
     <wfe:TextEditControl ID="TextField1" runat="server" />
   </asp:Panel>
   <asp:Button ID="AssociateWorkflow" runat="server" Text="OK" OnClick="AssociateWorkflow_Click" />
-  <asp:Button ID="Cancel" runat="server" Text="Cancel" OnClientClick="window.close(); return false;" />
+  <asp:Button ID="Cancel" runat="server" Text="Cancel" OnClientClick="SP.UI.ModalDialog.commonModalDialogClose(SP.UI.DialogResult.cancel); return false;" />
   <asp:HiddenField ID="ctl_returnvalue" runat="server" /><asp:HiddenField ID="ctl_returntext" runat="server" /><asp:HiddenField ID="ctl_FieldEditValueType" runat="server" />
 </form>
 </body>

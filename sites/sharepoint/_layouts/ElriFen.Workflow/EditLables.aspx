@@ -15,7 +15,7 @@
   <SharePoint:InputFormTextBox ID="txtRightLabel" runat="server" />
   <SharePoint:InputFormTextBox ID="txtBottomLabel" runat="server" />
   <asp:Button ID="btnSave" runat="server" Text="OK" OnClick="btnOK_Click" />
-  <asp:Button ID="btnCancel" runat="server" Text="Cancel" OnClientClick="window.close(); return false;" />
+  <asp:Button ID="btnCancel" runat="server" Text="Cancel" OnClientClick="SP.UI.ModalDialog.commonModalDialogClose(SP.UI.DialogResult.cancel); return false;" />
 </form>
 </body>
 </html>

@@ -20,7 +20,7 @@
   <asp:Panel ID="AdvancedConditionPanel" runat="server"><ElriFen:AdvancedConditionEditor ID="AdvancedConditionControl" runat="server" /></asp:Panel>
   <asp:Button ID="OKButton" runat="server" Text="OK" />
   <asp:Button ID="DeleteButton" runat="server" Text="Delete" />
-  <input type="button" id="CancelButton" runat="server" value="Cancel" onclick="window.close();" />
+  <input type="button" id="CancelButton" runat="server" value="Cancel" onclick="SP.UI.ModalDialog.commonModalDialogClose(SP.UI.DialogResult.cancel);" />
   <input type="hidden" id="ExternalColumnControlClientIDHtmlInputHidden" runat="server" />
   <input type="hidden" id="ExternalColumnDialogClientIDHtmlInputHidden" runat="server" />
   <asp:HiddenField ID="CanSetAgain" runat="server" />

@@ -21,7 +21,7 @@
   <ElriFen:BasicConditionEditor ID="BasicConditionEditor" runat="server" />
   <ElriFen:AdvancedConditionEditor ID="AdvancedControl" runat="server" />
   <asp:Button ID="btnOk" runat="server" Text="OK" OnClick="btnOk_Click" />
-  <asp:Button ID="btnCancel" runat="server" Text="Cancel" OnClientClick="window.close(); return false;" />
+  <asp:Button ID="btnCancel" runat="server" Text="Cancel" OnClientClick="SP.UI.ModalDialog.commonModalDialogClose(SP.UI.DialogResult.cancel); return false;" />
 </form>
 </body>
 </html>

@@ -16,7 +16,7 @@
   <div id="ListPanel" runat="server"><asp:Label ID="ListLabel" runat="server" Text="List" /><asp:DropDownList ID="dplistSelectList" runat="server" /></div>
   <input type="hidden" id="hidderList" runat="server" />
   <asp:Button ID="btnOk" runat="server" Text="OK" OnClick="btnOK_Click" />
-  <asp:Button ID="btnCancel" runat="server" Text="Cancel" OnClientClick="window.close(); return false;" />
+  <asp:Button ID="btnCancel" runat="server" Text="Cancel" OnClientClick="SP.UI.ModalDialog.commonModalDialogClose(SP.UI.DialogResult.cancel); return false;" />
 </form>
 </body>
 </html>

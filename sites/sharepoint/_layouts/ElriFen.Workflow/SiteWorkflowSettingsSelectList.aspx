@@ -12,7 +12,7 @@
   <asp:Label ID="lblDescription" runat="server" Text="The list the workflow runs on" />
   <asp:DropDownList ID="DropDownList_SiteListCollection" runat="server" />
   <asp:Button ID="btnOk" runat="server" Text="OK" OnClick="btnOk_Click" />
-  <asp:Button ID="btnCancel" runat="server" Text="Cancel" OnClientClick="window.close(); return false;" />
+  <asp:Button ID="btnCancel" runat="server" Text="Cancel" OnClientClick="SP.UI.ModalDialog.commonModalDialogClose(SP.UI.DialogResult.cancel); return false;" />
   <SharePoint:EncodedLiteral ID="EncodedLiteral1" runat="server" Text="" />
 </form>
 </body>

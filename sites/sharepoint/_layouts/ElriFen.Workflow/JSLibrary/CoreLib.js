@@ -1,0 +1,197 @@
+// The workflow dialogs' common script (ConfigPageHelper includes it after jQuery on every dialog page): the functions
+// their controls' event attributes name, the OK and Cancel of the dialogs that have no server handler (SetBasicInfo,
+// StartOption, RecoverWorkfow, VariablesSettings), and the closing of a picker whose OK defined closepage(). The page
+// writes webUrl; dialogs close through SharePoint's SP.UI.ModalDialog.
+
+function stringTrim(text) {
+    return String(text).replace(/^\s+|\s+$/g, '');
+}
+
+// AjaxHandler.aspx, as the designer posts to it.
+function wf_post(fields, done) {
+    $.post(webUrl + '/_layouts/ElriFen.Workflow/AjaxHandler.aspx', fields, function (text) {
+        var answer = JSON.parse(text);
+        if (answer.hasError) {
+            alert(answer.message);
+            return;
+        }
+        done(answer.result);
+    }, 'text');
+}
+
+function wf_query(name) {
+    var match = new RegExp('[?&]' + name + '=([^&]*)', 'i').exec(location.search);
+    return match ? decodeURIComponent(match[1].replace(/\+/g, ' ')) : '';
+}
+
+function wf_close(value) {
+    SP.UI.ModalDialog.commonModalDialogClose(SP.UI.DialogResult.OK, value);
+}
+
+// Delay, loop: an emptied number box gets its default back (unless the loop's limit is off); the box's message
+// element (ctl_msg) shows while the text is no whole number.
+function checkNullValue(input, defaultValue, checkBoxId) {
+    if (checkBoxId && !document.getElementById(checkBoxId).checked) {
+        return;
+    }
+    if (stringTrim(input.value) == '') {
+        input.value = defaultValue;
+    }
+    var message = document.getElementById(input.getAttribute('ctl_msg'));
+    if (message) {
+        message.style.display = /^\d+$/.test(stringTrim(input.value)) ? 'none' : '';
+    }
+}
+
+// Condition, loop: a basic condition needs a row with a column.
+function validBasicCondition() {
+    var basic = $("input[type='radio'][value='basic']");
+    if (basic.length == 0 || !basic[0].checked) {
+        return true;
+    }
+    var columns = $("select[id$='BasicConditionEditor_Column0']");
+    var rows = $("select[id*='BasicConditionEditor_Column']").filter(function () { return this.value != ''; });
+    if (rows.length == 0) {
+        columns.css('border', '1px solid red').focus();
+        return false;
+    }
+    return true;
+}
+
+// The recipients' external column page: the basic or the advanced panel, as the category chosen; going to advanced
+// takes the basic condition's expression when the user agrees.
+function SPB_ConditionCategorySelectChanged(radioListId, args) {
+    var radios = document.getElementById(radioListId).getElementsByTagName('input');
+    var advanced = radios.length > 1 && radios[1].checked;
+    document.getElementById(args[0]).style.display = advanced ? 'none' : '';
+    document.getElementById(args[1]).style.display = advanced ? '' : 'none';
+    if (advanced && args[2] && args[2].getAdvancedExpression && confirm(args[4])) {
+        document.getElementById(args[3]).value = args[2].getAdvancedExpression();
+    }
+}
+
+// AddVariable: the default value's box of the type chosen.
+var wf_variableBoxes = {
+    Text: ['tbDefaultValue'], MultiLine: ['tbMultiple'], Integer: ['tbInteger', 'divIntegerErrorMsg'], Float: ['tbNumber', 'divNumberErrorMsg'],
+    DateTime: ['rblDateTime', 'divDate', 'divDateErrorMsg'], User: ['peUser'], YesOrNo: ['ddlBoolean'], ListItemID: []
+};
+
+function ChangePanel(radio) {
+    for (var type in wf_variableBoxes) {
+        for (var i = 0; i < wf_variableBoxes[type].length; i++) {
+            $("[id$='" + wf_variableBoxes[type][i] + "']").toggle(type == radio.value);
+        }
+    }
+    if (radio.value == 'DateTime') {
+        ChangeDefaultDate($("input[id*='rblDateTime']:checked")[0]);
+    }
+}
+
+function ChangeDefaultDate(radio) {
+    $("[id$='divDate']").toggle(radio != null && radio.value == 'SpecifyDate');
+}
+
+function DeleteVariable(workflowId, variableName) {
+    if (!confirm($("input[id$='btnDelete']").val() + ' ' + variableName + '?')) {
+        return;
+    }
+    wf_post({ _method: 'DeleteVariable', workflowID: workflowId, listID: listID, variableName: encodeURIComponent(variableName) }, function () {
+        wf_close('');
+    });
+}
+
+$(function () {
+    // A picker whose OK succeeded defined closepage(): it hands its value back.
+    if (typeof closepage == 'function') {
+        closepage();
+        return;
+    }
+
+    var type = $("input[id*='rblType']:checked");
+    if (type.length > 0 && typeof regVariableName != 'undefined') {
+        ChangePanel(type[0]);
+    }
+
+    // A picker opened to edit: the value its opener holds (in the field gIdContainer names), posted to fill the page.
+    if (typeof gIsPostBack != 'undefined' && !gIsPostBack && gIsEdit) {
+        var openerId = document.getElementById(gIdContainer).value;
+        var frames = [window.parent].concat($.makeArray(window.top.frames));
+        for (var i = 0; i < frames.length; i++) {
+            var field = frames[i].document.getElementById(openerId);
+            if (field) {
+                document.getElementById(gValueContainer).value = field.value;
+                __doPostBack('', '');
+                break;
+            }
+        }
+    }
+
+    var page = location.pathname.substring(location.pathname.lastIndexOf('/') + 1).toLowerCase();
+    var ok = $("input[id$='btnOk']");
+    $("input[id$='btnCancel']").filter(function () { return !this.getAttribute('onclick'); }).click(function () {
+        SP.UI.ModalDialog.commonModalDialogClose(SP.UI.DialogResult.cancel);
+        return false;
+    });
+
+    // SetBasicInfo: the name (required, no characters a file name can't hold, 255 at most; a changed one not taken
+    // by another workflow of the list) and description, handed to the designer, which saves them.
+    if (page == 'setbasicinfo.aspx') {
+        ok.click(function () {
+            var name = stringTrim($("input[id$='txtName']").val());
+            var description = $("textarea[id$='txtDescription'], input[id$='txtDescription']").val();
+            $("[id$='txtNameRequired'], [id$='txtWorkflowNameInvalid'], [id$='txtWorkflowNameTooLong']").hide();
+            if (name == '') {
+                $("[id$='txtNameRequired']").show();
+                return false;
+            }
+            if (/[~"#%&*:<>?\/\\{|}]/.test(name)) {
+                $("[id$='txtWorkflowNameInvalid']").show();
+                return false;
+            }
+            if (name.length > 255) {
+                $("[id$='txtWorkflowNameTooLong']").show();
+                return false;
+            }
+            var value = JSON.stringify({ name: name, description: description });
+            if (name == $("input[id$='txtOriginalName']").val()) {
+                wf_close(value);
+                return false;
+            }
+            wf_post({ _method: 'IsWorkflowExist', workflowName: name, listID: workflowBaseInfo.listID }, function (exists) {
+                if (exists) {
+                    $("[id$='txtWorkflowNameInvalid']").show();
+                } else {
+                    wf_close(value);
+                }
+            });
+            return false;
+        });
+    }
+
+    // StartOption: how the workflow starts and its task list, handed to the designer (SetStartOptions' fields).
+    if (page == 'startoption.aspx') {
+        ok.click(function () {
+            wf_close(JSON.stringify({
+                manual: String($("input[id$='chkStartmanullay']")[0].checked),
+                created: String($("input[id$='chkStartOnCreated']")[0].checked),
+                modified: String($("input[id$='chkStartOnModified']")[0].checked),
+                taskListId: $("select[id$='listboxTaskList']").val()
+            }));
+            return false;
+        });
+    }
+
+    // VariablesSettings: done.
+    $("input[id$='btnOK']").click(function () {
+        wf_close('');
+        return false;
+    });
+
+    // RecoverWorkfow: the designer takes the published version as its draft.
+    if (page == 'recoverworkfow.aspx') {
+        ok.click(function () {
+            wf_close('');
+            return false;
+        });
+    }
+});

@@ -1,0 +1,1 @@
+../../../../../node_modules/tinymce/tinymce.min.js
