@@ -6,7 +6,7 @@
 <%-- A workflow variable: name, type and starting value (?workflowID={workflow}&listID={list}[&variableName=]). --%>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Variable</title></head>
+<head runat="server"><title>Variable</title><SharePoint:ScriptLink ID="ScriptLinks" runat="server" /></head>
 <body>
 <form id="form1" runat="server">
   <wf:TinyMceEditor ID="TinyMCE" runat="server" />

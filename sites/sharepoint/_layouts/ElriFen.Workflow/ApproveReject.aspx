@@ -1,9 +1,10 @@
 <%@ Page Language="C#" AutoEventWireup="true" Inherits="ElriFen.Workflow.Layouts.ApplicationPages.ApproveReject" %>
+<%@ Register TagPrefix="SharePoint" Namespace="Microsoft.SharePoint.WebControls" Assembly="Microsoft.SharePoint" %>
 <%-- The approval task form: ?List={task list id}&ID={task id}. The approver chooses approve or reject, may comment, and
      submits; the item under approval is shown below. --%>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Approve or reject</title></head>
+<head runat="server"><title>Approve or reject</title><SharePoint:ScriptLink ID="ScriptLinks" runat="server" /></head>
 <body>
 <form id="form1" runat="server">
   <div id="panelExpired" runat="server" visible="false"><span id="expried" runat="server">This task has already been answered.</span></div>

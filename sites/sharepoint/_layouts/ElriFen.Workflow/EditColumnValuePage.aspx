@@ -8,7 +8,7 @@
      with column and variable tokens. --%>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Column value</title></head>
+<head runat="server"><title>Column value</title><SharePoint:ScriptLink ID="ScriptLinks" runat="server" /></head>
 <body>
 <form id="form1" runat="server">
   <lic:LicenseControl ID="spbLicenseControl" runat="server" />

@@ -6,7 +6,7 @@
 <%-- A step's title and labels on the canvas (?workflowID={workflow}&sequenceActivityID={activity}). --%>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Labels</title></head>
+<head runat="server"><title>Labels</title><SharePoint:ScriptLink ID="ScriptLinks" runat="server" /></head>
 <body>
 <form id="form1" runat="server">
   <lic:LicenseControl ID="spbLicenseControl" runat="server" />

@@ -6,7 +6,7 @@
 <%-- Recipients from a person column of another list's items that meet a condition (opened from RecipientPickerPage.aspx). --%>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Recipients from another list</title></head>
+<head runat="server"><title>Recipients from another list</title><SharePoint:ScriptLink ID="ScriptLinks" runat="server" /></head>
 <body>
 <form id="form1" runat="server">
   <lic:LicenseControl ID="spbLicenseControl" runat="server" />

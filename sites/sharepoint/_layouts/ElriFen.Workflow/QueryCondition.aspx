@@ -6,7 +6,7 @@
 <%-- One list of the query-data step's chain and the condition its items meet (opened from QueryDataActivity.aspx). --%>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Query condition</title></head>
+<head runat="server"><title>Query condition</title><SharePoint:ScriptLink ID="ScriptLinks" runat="server" /></head>
 <body>
 <form id="form1" runat="server">
   <asp:Label ID="LbMatchType" runat="server" Text="Match" />

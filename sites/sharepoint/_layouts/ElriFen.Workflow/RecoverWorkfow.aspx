@@ -6,7 +6,7 @@
 <%-- Asks whether the designer restores the unsaved draft (?workflowID={workflow}). --%>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Restore the draft</title></head>
+<head runat="server"><title>Restore the draft</title><SharePoint:ScriptLink ID="ScriptLinks" runat="server" /></head>
 <body>
 <form id="form1" runat="server">
   <asp:Label ID="lblHit" runat="server" />

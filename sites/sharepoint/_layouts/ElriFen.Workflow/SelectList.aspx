@@ -6,7 +6,7 @@
 <%-- Picks a site and one of its lists (for the query-data step). --%>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Select a list</title></head>
+<head runat="server"><title>Select a list</title><SharePoint:ScriptLink ID="ScriptLinks" runat="server" /></head>
 <body>
 <form id="form1" runat="server">
   <lic:LicenseControl ID="spbLicenseControl" runat="server" />

@@ -6,7 +6,7 @@
 <%-- The workflow's name and description (?workflowID={workflow}&listID={list}); OK hands them to the designer. --%>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Name and description</title></head>
+<head runat="server"><title>Name and description</title><SharePoint:ScriptLink ID="ScriptLinks" runat="server" /></head>
 <body>
 <form id="form1" runat="server">
   <asp:Label ID="lblName" runat="server" Text="Name" />

@@ -6,7 +6,7 @@
 <%-- The list a new workflow of the site belongs to. --%>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Select a list</title></head>
+<head runat="server"><title>Select a list</title><SharePoint:ScriptLink ID="ScriptLinks" runat="server" /></head>
 <body>
 <form id="form1" runat="server">
   <asp:Label ID="lblDescription" runat="server" Text="The list the workflow runs on" />

@@ -6,7 +6,7 @@
 <%-- How the workflow starts (by hand, on a new item, on a change) and its task list. --%>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Start options</title></head>
+<head runat="server"><title>Start options</title><SharePoint:ScriptLink ID="ScriptLinks" runat="server" /></head>
 <body>
 <form id="form1" runat="server">
   <asp:Label ID="StartOptions" runat="server" Text="Start options" />

@@ -6,7 +6,7 @@
 <%-- The workflow's variables (?workflowID={workflow}&listID={list}); each opens AddVariable.aspx in the dialog. --%>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Variables</title></head>
+<head runat="server"><title>Variables</title><SharePoint:ScriptLink ID="ScriptLinks" runat="server" /></head>
 <body>
 <form id="form1" runat="server">
   <table class="Variables">

@@ -7,7 +7,7 @@
      commands (Ribbon/Designer.*.xml) and the toolbox's activities act on the canvas through AjaxHandler.aspx. --%>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Workflow designer</title></head>
+<head runat="server"><title>Workflow designer</title><SharePoint:ScriptLink ID="ScriptLinks" runat="server" /></head>
 <body>
 <form id="form1" runat="server">
   <SharePoint:SPRibbon ID="SPRibbon1" runat="server" />

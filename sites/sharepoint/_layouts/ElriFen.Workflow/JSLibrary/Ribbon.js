@@ -18,10 +18,10 @@ ElriFen.Workflow.PageComponent = {
     },
 
     initialize: function () {
+        wf_initDesigner();
         SP.SOD.executeOrDelayUntilScriptLoaded(function () {
             SP.Ribbon.PageManager.get_instance().addPageComponent(ElriFen.Workflow.PageComponent.instance);
         }, 'SP.Ribbon.js');
-        wf_initDesigner();
     }
 };
 
