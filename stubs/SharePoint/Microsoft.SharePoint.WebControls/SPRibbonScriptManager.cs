@@ -1,5 +1,8 @@
 // Stand-in for Microsoft.SharePoint.WebControls.SPRibbonScriptManager, which no registry serves:
-// writes the page component's client functions (command list, enabled check, handler) into the page.
+// writes the page component's client functions (command list, enabled check, handler) into the page, each in its own
+// script element (a block the page wrote before them may lack its closing ';'). A command's handler statement is
+// joined to what follows with ';' (the product's statements may lack it); an enabled statement given as .NET's
+// "True"/"False" is the script's true/false.
 using System.Collections.Generic;
 using System.Text;
 using System.Web;
@@ -32,7 +35,10 @@ namespace Microsoft.SharePoint.WebControls
             foreach (IRibbonCommand command in commands)
             {
                 script.Append(" if (commandId === '").Append(HttpUtility.JavaScriptStringEncode(command.Id)).Append("') { return ");
-                script.Append(string.IsNullOrEmpty(command.EnabledStatement) ? "true" : command.EnabledStatement).Append("; }");
+                bool value;
+                string enabled = string.IsNullOrEmpty(command.EnabledStatement) ? "true"
+                    : bool.TryParse(command.EnabledStatement, out value) ? (value ? "true" : "false") : command.EnabledStatement;
+                script.Append(enabled).Append("; }");
             }
             script.Append(" return false; }");
             Register(page, functionName, script.ToString());
@@ -45,7 +51,7 @@ namespace Microsoft.SharePoint.WebControls
             foreach (IRibbonCommand command in commands)
             {
                 script.Append(" if (commandId === '").Append(HttpUtility.JavaScriptStringEncode(command.Id)).Append("') { ");
-                script.Append(command.HandlerStatement).Append(" return true; }");
+                script.Append(command.HandlerStatement).Append("; return true; }");
             }
             script.Append(" return false; }");
             Register(page, functionName, script.ToString());
@@ -61,7 +67,8 @@ namespace Microsoft.SharePoint.WebControls
 
         private static void Register(Page page, string key, string script)
         {
-            page.ClientScript.RegisterClientScriptBlock(typeof(SPRibbonScriptManager), key, script, true);
+            page.ClientScript.RegisterClientScriptBlock(typeof(SPRibbonScriptManager), key,
+                "<script type=\"text/javascript\">" + script + "</script>", false);
         }
     }
 }

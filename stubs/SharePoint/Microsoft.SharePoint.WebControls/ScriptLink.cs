@@ -1,7 +1,10 @@
 // Stand-in for Microsoft.SharePoint.WebControls.ScriptLink, which no registry serves:
 // adds a script include to the page; bare names are SharePoint's scripts under /_layouts. Without a Name (the master
-// page's), it includes the scripts of the active features' ScriptLink custom actions (ScriptSrc).
+// page's), it includes the scripts of the active features' ScriptLink custom actions (ScriptSrc), and writes where it
+// stands the page context (_spPageContextInfo) and the includes of SharePoint's client library (the host's stand-in
+// files under /_layouts).
 using System;
+using System.Web;
 using System.Web.UI;
 using System.Xml.Linq;
 
@@ -46,6 +49,38 @@ namespace Microsoft.SharePoint.WebControls
                 || name.IndexOf("://", StringComparison.Ordinal) >= 0)
                 return name;
             return localizable ? "/_layouts/1033/" + name : "/_layouts/" + name;
+        }
+
+        // SharePoint's client library, as its masters load it (core.js is localizable: /_layouts/1033/core.js).
+        private static readonly string[] Library = { "/_layouts/1033/core.js", "/_layouts/SP.Core.js", "/_layouts/SP.Runtime.js",
+            "/_layouts/SP.js", "/_layouts/sp.ui.dialog.js", "/_layouts/CUI.js", "/_layouts/SP.Ribbon.js" };
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            if (!string.IsNullOrEmpty(Name))
+                return;
+            SPContext context = SPContext.Current;
+            if (context != null)
+            {
+                SPList list = null;
+                try
+                {
+                    list = context.List;
+                }
+                catch (Exception)
+                {
+                }
+                writer.Write("<script type=\"text/javascript\">var _spPageContextInfo = {"
+                    + "webServerRelativeUrl: \"" + HttpUtility.JavaScriptStringEncode(context.Web.ServerRelativeUrl) + "\", "
+                    + "webAbsoluteUrl: \"" + HttpUtility.JavaScriptStringEncode(context.Web.Url) + "\", "
+                    + "siteServerRelativeUrl: \"" + HttpUtility.JavaScriptStringEncode(context.Site.ServerRelativeUrl) + "\", "
+                    + "siteAbsoluteUrl: \"" + HttpUtility.JavaScriptStringEncode(context.Site.Url) + "\", "
+                    + (list == null ? string.Empty : "pageListId: \"" + list.ID.ToString("B") + "\", ")
+                    + (list == null || context.ItemId <= 0 ? string.Empty : "pageItemId: " + context.ItemId + ", ")
+                    + "userId: " + context.Web.CurrentUser.ID + "};</script>");
+            }
+            foreach (string url in Library)
+                writer.Write("<script type=\"text/javascript\" src=\"" + url + "\"></script>");
         }
 
         protected override void OnPreRender(EventArgs e)
