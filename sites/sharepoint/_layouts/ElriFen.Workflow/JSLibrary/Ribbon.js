@@ -60,7 +60,7 @@ function wf_ajax(method, fields, done) {
     request.send(body);
 }
 
-function wf_dialog(page, query, title, width, height, onOk) {
+function wf_dialog(page, query, title, width, height, onOk, onCancel) {
     SP.UI.ModalDialog.showModalDialog({
         url: webUrl + '/_layouts/ElriFen.Workflow/' + page + '?workflowID=' + encodeURIComponent(workflowID) + '&listID=' + encodeURIComponent(listID) + query,
         title: title,
@@ -69,6 +69,8 @@ function wf_dialog(page, query, title, width, height, onOk) {
         dialogReturnValueCallback: function (result, value) {
             if (result == SP.UI.DialogResult.OK && onOk) {
                 onOk(value);
+            } else if (result != SP.UI.DialogResult.OK && onCancel) {
+                onCancel();
             }
         }
     });
@@ -115,8 +117,12 @@ function wf_initDesigner() {
         } else if (isNew) {
             addNewWorkflow();
         } else if (needRecoverWorkflow) {
+            // The canvas shows the saved version: recovered, the draft's changes are saved and shown; declined, the
+            // draft goes back to the saved version.
             wf_dialog('RecoverWorkfow.aspx', '', wf_texts.WorkflowDesigner_recoverWorkflow, 400, 200, function () {
-                wf_ajax('OverrideDraft', {}, function () { location.reload(); });
+                wf_ajax('SaveWorkflow', {}, function () { location.reload(); });
+            }, function () {
+                wf_ajax('OverrideDraft', {}, function () { });
             });
         }
     });
@@ -217,13 +223,24 @@ function wf_canvasClick(e) {
     e.stopPropagation();
 }
 
+// The zone's own container of that class (not one of a step in its branches).
+function wf_own(zone, className) {
+    var found = zone.querySelectorAll('.' + className);
+    for (var i = 0; i < found.length; i++) {
+        if (wf_zoneOf(found[i]) == zone) {
+            return found[i];
+        }
+    }
+    return null;
+}
+
 // The step as AjaxHandler renders it now, its branches' steps kept.
 function wf_refreshActivity(zone, path) {
     wf_ajax('GetActivityHtml', { sequenceActivityID: path }, function (result) {
         var fresh = wf_parse(result.activityui).firstChild;
         var containers = ['LeftBranch', 'RightBranch', 'LoopBody'];
         for (var i = 0; i < containers.length; i++) {
-            var from = zone.querySelector('.' + containers[i]);
+            var from = wf_own(zone, containers[i]);
             var to = fresh.querySelector('.' + containers[i]);
             if (from && to) {
                 to.innerHTML = '';
