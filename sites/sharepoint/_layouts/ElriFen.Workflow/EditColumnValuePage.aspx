@@ -12,7 +12,7 @@
 <body>
 <form id="form1" runat="server">
   <lic:LicenseControl ID="spbLicenseControl" runat="server" />
-  <asp:Panel ID="panel1" runat="server"><asp:HiddenField ID="sctl" runat="server" /><asp:LinkButton ID="Button1" runat="server" style="display:none" /></asp:Panel>
+  <asp:Panel ID="panel1" runat="server"><asp:HiddenField ID="sctl" runat="server" /><asp:LinkButton ID="Button1" runat="server" style="display:none" OnClick="Button1_Click" /></asp:Panel>
   <asp:Panel ID="panel2" runat="server">
     <asp:Label ID="Label_inputType" runat="server" Text="Value" />
     <asp:RadioButtonList ID="RadioButtonList1" runat="server" AutoPostBack="true" />

@@ -239,9 +239,12 @@ function wf_refreshActivity(zone, path) {
     wf_ajax('GetActivityHtml', { sequenceActivityID: path }, function (result) {
         var fresh = wf_parse(result.activityui).firstChild;
         var containers = ['LeftBranch', 'RightBranch', 'LoopBody'];
+        var pairs = [];
         for (var i = 0; i < containers.length; i++) {
-            var from = wf_own(zone, containers[i]);
-            var to = fresh.querySelector('.' + containers[i]);
+            pairs.push([wf_own(zone, containers[i]), fresh.querySelector('.' + containers[i])]);
+        }
+        for (var j = 0; j < pairs.length; j++) {
+            var from = pairs[j][0], to = pairs[j][1];
             if (from && to) {
                 to.innerHTML = '';
                 while (from.firstChild) {
