@@ -32,7 +32,9 @@ ElriFen.Workflow.MasterRibbon = {
 
 var wf_texts = {};
 
-// AjaxHandler.aspx: POST _method and the method's fields; the answer is a ReturnValue (result, message, hasError).
+// AjaxHandler.aspx: POST _method and the method's fields (listID and workflowID always: the handler checks the user's
+// permission on them, and the form's names are read without letter case, so they stand for workflowId too); the
+// answer is a ReturnValue (result, message, hasError).
 function wf_ajax(method, fields, done) {
     var body = '_method=' + encodeURIComponent(method) + '&listID=' + encodeURIComponent(listID) + '&workflowID=' + encodeURIComponent(workflowID);
     for (var name in fields) {
@@ -354,7 +356,7 @@ function deleteWorkflow() {
 
 // Publishes when every step's settings are complete; otherwise the incomplete steps are marked.
 function publishWorkflow() {
-    wf_ajax('CheckAllActivities', { workflowId: workflowID }, function (invalid) {
+    wf_ajax('CheckAllActivities', {}, function (invalid) {
         if (invalid.length > 0) {
             for (var i = 0; i < invalid.length; i++) {
                 var zone = wf_canvas().querySelector("table.ActivityZone[activityID='" + invalid[i] + "']");
