@@ -100,11 +100,107 @@ function DeleteVariable(workflowId, variableName) {
     });
 }
 
+// RequestDataActivity: the data the step asks for (g_UserDatas, as the page wrote them and as AddData adds them),
+// shown in the page and kept in its HFUserDatas field (name,type,description,variable,choices; one per '=$=').
+var Form = {
+    getValue: function () {
+        var lines = [];
+        for (var i = 0; i < g_UserDatas.length; i++) {
+            var data = g_UserDatas[i];
+            lines.push([data.dataName, data.dataTypeValue, data.dataDescription, data.variableName, data.dataExternal].join(','));
+        }
+        $("input[id$='HFUserDatas']").val(lines.join('=$='));
+    },
+
+    submit: function () {
+        Form.getValue();
+        return true;
+    },
+
+    show: function () {
+        var table = $('#wf_UserDatas');
+        if (table.length == 0) {
+            table = $("<table id='wf_UserDatas'></table>").insertAfter($("input[id$='HFUserDatas']"));
+        }
+        table.empty();
+        for (var i = 0; i < g_UserDatas.length; i++) {
+            var row = $('<tr></tr>').appendTo(table);
+            var data = g_UserDatas[i];
+            var cells = [data.dataName, data.dataTypeText, data.dataDescription, data.variableName];
+            for (var j = 0; j < cells.length; j++) {
+                $('<td></td>').text(cells[j]).appendTo(row);
+            }
+        }
+    }
+};
+
+// The AddData dialog's argument: the data asked for so far.
+var g_ContentypeField = null;
+
+function getNewArgs() {
+    g_ContentypeField = g_UserDatas;
+}
+
+function onDialogClose(result, value) {
+    if (result == SP.UI.DialogResult.OK) {
+        g_UserDatas.push(value);
+        Form.show();
+        Form.getValue();
+    }
+}
+
+// AddData: the variables of the data type chosen (g_variables), and the new data handed back to RequestDataActivity.
+function filterVariables(radio) {
+    var list = $("select[id$='DDLVariables']")[0];
+    while (list.options.length > 1) {
+        list.remove(1);
+    }
+    for (var i = 0; i < g_variables.length; i++) {
+        if (g_variables[i].variableTypeValue == radio.value) {
+            list.options.add(new Option(g_variables[i].variableName, g_variables[i].variableTypeValue));
+        }
+    }
+}
+
+function closePage() {
+    var name = $("input[id$='TextDataName']");
+    var variable = $("select[id$='DDLVariables']")[0];
+    var type = $("input[id*='DataTypeRadios']:checked");
+    var taken = false;
+    var asked = window.frameElement && window.frameElement.dialogArgs ? window.frameElement.dialogArgs : [];
+    for (var i = 0; i < asked.length; i++) {
+        taken = taken || asked[i].dataName == stringTrim(name.val());
+    }
+    if (stringTrim(name.val()) == '' || taken) {
+        name.css('border', '1px solid red').focus();
+        return;
+    }
+    if (variable.selectedIndex < 1) {
+        $(variable).css('border', '1px solid red').focus();
+        return;
+    }
+    wf_close({
+        dataName: stringTrim(name.val()),
+        dataTypeValue: type.val(),
+        dataTypeText: $("label[for='" + type.attr('id') + "']").text(),
+        dataDescription: $("textarea[id$='txtDataDescription']").val(),
+        variableName: variable.options[variable.selectedIndex].text,
+        dataExternal: $("textarea[id$='TxtExternal']").val()
+    });
+}
+
 $(function () {
     // A picker whose OK succeeded defined closepage(): it hands its value back.
     if (typeof closepage == 'function') {
         closepage();
         return;
+    }
+
+    if (typeof g_UserDatas != 'undefined') {
+        Form.show();
+    }
+    if (typeof g_variables != 'undefined') {
+        filterVariables($("input[id*='DataTypeRadios']:checked")[0]);
     }
 
     var type = $("input[id*='rblType']:checked");
