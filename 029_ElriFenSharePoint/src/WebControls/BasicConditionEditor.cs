@@ -110,6 +110,12 @@ namespace ElriFen.SharePoint.WebControls
                 {
                     column.Items.Add(new ListItem(rows[i][0], rows[i][0]));
                 }
+                // On a post the rows are made before the page fills DataSource: the column posted stays choosable.
+                string posted = Page == null ? null : Page.Request.Form[UniqueID + IdSeparator + column.ID];
+                if (!string.IsNullOrEmpty(posted) && column.Items.FindByValue(posted) == null)
+                {
+                    column.Items.Add(new ListItem(posted, posted));
+                }
                 column.SelectedValue = rows[i][0];
 
                 DropDownList op = new DropDownList { ID = "Operator" + i };
