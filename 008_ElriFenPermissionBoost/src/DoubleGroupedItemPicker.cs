@@ -9,7 +9,8 @@ namespace ElriFen.PermissionBoost
 {
     /// <summary>
     /// A grouped item picker with two result lists (on the edit form: list 1 read-only columns, list 2 hidden ones).
-    /// The chosen ids come back on post back in the hidden fields "&lt;UniqueID&gt;_data1" and "_data2", one id a line.
+    /// The chosen ids come back on post back in the hidden fields "&lt;UniqueID&gt;_data1" and "_data2", one id a line;
+    /// DoubleGroupedItemPicker.js moves the choices by its buttons and keeps those fields in step.
     /// </summary>
     public class DoubleGroupedItemPicker : Control, IPostBackDataHandler
     {
@@ -30,6 +31,10 @@ namespace ElriFen.PermissionBoost
         public string CandidateControlId { get; set; }
         public string Result1ControlId { get; set; }
         public string Result2ControlId { get; set; }
+        public string Add1ButtonId { get; set; }
+        public string Remove1ButtonId { get; set; }
+        public string Add2ButtonId { get; set; }
+        public string Remove2ButtonId { get; set; }
 
         public IList<string> Selected1Ids
         {
@@ -78,9 +83,9 @@ namespace ElriFen.PermissionBoost
             selected1Ids.Clear();
             selected2Ids.Clear();
             if (posted1 != null)
-                selected1Ids.AddRange(posted1.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries));
+                selected1Ids.AddRange(posted1.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries));
             if (posted2 != null)
-                selected2Ids.AddRange(posted2.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries));
+                selected2Ids.AddRange(posted2.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries));
             return true;
         }
 
@@ -113,17 +118,35 @@ namespace ElriFen.PermissionBoost
                 if (target != null)
                     target.Items.Add(new System.Web.UI.WebControls.ListItem(choice.Text, choice.Id));
             }
+            if (Page != null && candidates != null && results1 != null && results2 != null)
+            {
+                string script = string.Format("DoubleGroupedItemPicker_Initialize('{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}_data1', '{7}_data2');",
+                    candidates.ClientID, results1.ClientID, results2.ClientID, ClientIDOf(Add1ButtonId), ClientIDOf(Remove1ButtonId),
+                    ClientIDOf(Add2ButtonId), ClientIDOf(Remove2ButtonId), ClientID);
+                Page.ClientScript.RegisterStartupScript(typeof(DoubleGroupedItemPicker), ClientID, script, true);
+            }
+        }
+
+        private string ClientIDOf(string id)
+        {
+            Control control = FindByWalking(id);
+            return control != null ? control.ClientID : string.Empty;
         }
 
         private HtmlSelect FindSelect(string id)
+        {
+            return FindByWalking(id) as HtmlSelect;
+        }
+
+        private Control FindByWalking(string id)
         {
             if (string.IsNullOrEmpty(id))
                 return null;
             for (Control container = NamingContainer; container != null; container = container.NamingContainer)
             {
-                HtmlSelect select = container.FindControl(id) as HtmlSelect;
-                if (select != null)
-                    return select;
+                Control found = container.FindControl(id);
+                if (found != null)
+                    return found;
             }
             return null;
         }

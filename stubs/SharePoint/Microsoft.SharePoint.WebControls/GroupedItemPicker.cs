@@ -1,6 +1,7 @@
 // Stand-in for Microsoft.SharePoint.WebControls.GroupedItemPicker, which no registry serves:
 // moves choices between a candidate list and a result list (selects found by their control IDs);
-// the chosen IDs come back in a hidden field ("<ClientID>_data") on post back.
+// the chosen IDs come back in a hidden field ("<ClientID>_data") on post back. Its client side, SharePoint's
+// GipInitializeGroup and the Add/Remove it wires, is the stand-in script /_layouts/GroupedItemPicker.js.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -71,7 +72,7 @@ namespace Microsoft.SharePoint.WebControls
             if (posted == null)
                 return false;
             selectedIds.Clear();
-            foreach (string id in posted.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (string id in posted.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
                 selectedIds.Add(id);
             m_updateSelectedItems = true;
             return true;
@@ -94,8 +95,11 @@ namespace Microsoft.SharePoint.WebControls
             List<PickerItem> ordered = new List<PickerItem>(choices);
             if (Comparer != null)
                 ordered.Sort(Comparer);
+            HtmlSelect groups = FindSelect(GroupControlId);
             HtmlSelect candidates = FindSelect(CandidateControlId);
             HtmlSelect results = FindSelect(ResultControlId);
+            if (groups != null)
+                groups.Items.Clear();
             if (candidates != null)
                 candidates.Items.Clear();
             if (results != null)
@@ -104,6 +108,10 @@ namespace Microsoft.SharePoint.WebControls
             foreach (PickerItem item in ordered)
             {
                 System.Web.UI.WebControls.ListItem option = new System.Web.UI.WebControls.ListItem(item.Text, item.Id);
+                option.Attributes["group"] = item.Group ?? string.Empty;
+                option.Attributes["title"] = item.Description ?? string.Empty;
+                if (groups != null && groups.Items.FindByValue(option.Attributes["group"]) == null)
+                    groups.Items.Add(option.Attributes["group"]);
                 if (selectedIds.Contains(item.Id))
                     selected.Add(item);
                 else if (candidates != null)
@@ -113,26 +121,51 @@ namespace Microsoft.SharePoint.WebControls
             if (results != null)
             {
                 foreach (PickerItem item in selected)
-                    results.Items.Add(new System.Web.UI.WebControls.ListItem(item.Text, item.Id));
+                {
+                    System.Web.UI.WebControls.ListItem option = new System.Web.UI.WebControls.ListItem(item.Text, item.Id);
+                    option.Attributes["group"] = item.Group ?? string.Empty;
+                    option.Attributes["title"] = item.Description ?? string.Empty;
+                    results.Items.Add(option);
+                }
+            }
+            if (Page != null && candidates != null && results != null)
+            {
+                // SharePoint's set-up of the picker's client side, with the arguments GipInitializeGroup takes.
+                Page.ClientScript.RegisterClientScriptInclude(typeof(GroupedItemPicker), "GroupedItemPicker", "/_layouts/GroupedItemPicker.js");
+                Control add = FindByWalking(AddButtonId), remove = FindByWalking(RemoveButtonId), description = FindByWalking(DescriptionControlId);
+                string m = ClientID + "_m";
+                string script = string.Format("{0} = new Object(); GipInitializeGroup({0},\"{1}\",\"{2}\",\"{3}\",\"{4}\",\"{5}\",\"{6}\",\"{7}_data\",\"{7}_initial\",\"{7}\",{8},true,true);",
+                    m, groups != null ? groups.ClientID : string.Empty, candidates.ClientID, results.ClientID,
+                    description != null ? description.ClientID : string.Empty, add != null ? add.ClientID : string.Empty,
+                    remove != null ? remove.ClientID : string.Empty, ClientID, MinimumWidth);
+                Page.ClientScript.RegisterStartupScript(typeof(GroupedItemPicker), ClientID, script, true);
             }
         }
 
-        private HtmlSelect FindSelect(string id)
+        private Control FindByWalking(string id)
         {
             if (string.IsNullOrEmpty(id))
                 return null;
             for (Control container = NamingContainer; container != null; container = container.NamingContainer)
             {
-                HtmlSelect select = container.FindControl(id) as HtmlSelect;
-                if (select != null)
-                    return select;
+                Control found = container.FindControl(id);
+                if (found != null)
+                    return found;
             }
             return null;
+        }
+
+        private HtmlSelect FindSelect(string id)
+        {
+            return FindByWalking(id) as HtmlSelect;
         }
 
         protected override void Render(HtmlTextWriter writer)
         {
             writer.Write("<input type=\"hidden\" name=\"" + UniqueID + "_data\" id=\"" + ClientID + "_data\" value=\"");
+            writer.Write(HttpUtility.HtmlAttributeEncode(string.Join("\n", selectedIds)));
+            writer.Write("\" />");
+            writer.Write("<input type=\"hidden\" id=\"" + ClientID + "_initial\" value=\"");
             writer.Write(HttpUtility.HtmlAttributeEncode(string.Join("\n", selectedIds)));
             writer.Write("\" />");
         }
