@@ -170,8 +170,9 @@ namespace ElriFen.PermissionBoost
             string jsFunctionCallBackRef = this.Page.ClientScript.GetCallbackEventReference(this, null, callbackFunctionString, null, true);
 
             // ProjectGlobal.InitCallBack is placed in front of the callback reference so the
-            // client-side setup runs before the asynchronous call is sent.
-            TestButton.Attributes["onclick"] = string.Format("{0}{1}", ProjectGlobal.InitCallBack, jsFunctionCallBackRef);
+            // client-side setup runs before the asynchronous call is sent; the ";" ends the call before
+            // the button's own post back script, which ASP.NET appends to this onclick.
+            TestButton.Attributes["onclick"] = string.Format("{0}{1};", ProjectGlobal.InitCallBack, jsFunctionCallBackRef);
         }
 
         private void InitializeFieldDropDownList(SPList currentList, SPList externalList, SPContentType contentType, ConditionType conditionType)

@@ -1,5 +1,6 @@
 // Inserts picker values (columns, operators, functions) into a text box at the caret that
-// SaveTextBoxPos remembered; used by ColumnPicker and AdvancedConditionEditor.
+// SaveTextBoxPos remembered, and shows the help for the word at the caret; used by ColumnPicker and
+// AdvancedConditionEditor, and served to 008's condition control as its InsertText.js.
 var SPB_TextBoxPos = {};
 
 function SaveTextBoxPos(textBoxId) {
@@ -52,4 +53,29 @@ function InsertFieldTextToRichTextBos(pickerId, targetId) {
     } else {
         target.innerHTML += value;
     }
+}
+
+var helpContentId;
+var SPB_HelpContents = {};
+
+function GetFunctionHelpContent(contents) {
+    SPB_HelpContents = contents;
+}
+
+function ParseTextToDisplayHelp(textBoxId, helpId) {
+    var box = document.getElementById(textBoxId);
+    var help = document.getElementById(helpId || helpContentId);
+    if (!box || !help) return;
+    var caret = typeof box.selectionStart === "number" ? box.selectionStart : box.value.length;
+    var before = box.value.substring(0, caret);
+    var match = /([A-Za-z]+|[^\sA-Za-z0-9\[\]"(),]+)\s*\(?\s*$/.exec(before);
+    var word = match ? match[1].toLowerCase() : "";
+    help.innerHTML = SPB_HelpContents[word] || SPB_HelpContents["defaultValue"] || "";
+}
+
+// 008's condition control: its Test button is usable only when there is an expression to test.
+function EnableTestButtonBaseExpressionTextBox(textBoxId, testButtonId) {
+    var box = document.getElementById(textBoxId);
+    var button = document.getElementById(testButtonId);
+    if (box && button) button.disabled = box.value.replace(/\s+/g, "").length == 0;
 }

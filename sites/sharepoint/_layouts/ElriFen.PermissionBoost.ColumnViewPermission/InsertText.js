@@ -1,0 +1,1 @@
+../../../../029_ElriFenSharePoint/src/WebResources/ElriFen.SharePoint.WebControls.Resources.InsertText.js
