@@ -1,7 +1,6 @@
 <%@ Control Language="C#" Inherits="ElriFen.PermissionBoost.ActionMenuItemControl, ElriFen" %>
-<%-- ActionMenuItemControl in its plainest form: the controls its code uses, by their IDs. --%>
-<table id="MenuItemTable" runat="server"></table>
-<td id="MenuItemImageCell" runat="server"></td>
-<asp:Image id="MenuItemImage" runat="server" />
-<asp:Label id="MenuItemLabel" runat="server" />
-<asp:CheckBox id="MenuItemCheckBox" runat="server" />
+<%-- ActionMenuItemControl in its plainest form: the controls its code uses, by their IDs, as one row of the menu. --%>
+<table id="MenuItemTable" runat="server">
+<tr runat="server"><td id="MenuItemImageCell" runat="server"><asp:Image id="MenuItemImage" runat="server" /></td>
+<td runat="server"><asp:CheckBox id="MenuItemCheckBox" runat="server" /><asp:Label id="MenuItemLabel" runat="server" /></td></tr>
+</table>
