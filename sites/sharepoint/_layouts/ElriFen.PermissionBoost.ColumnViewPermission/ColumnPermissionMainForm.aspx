@@ -1,11 +1,13 @@
 <%@ Page Language="C#" Inherits="ElriFen.PermissionBoost.ColumnPermissionMainForm, ElriFen" %>
 <%@ Register TagPrefix="pb" TagName="PermissionMainControl" Src="PermissionMainControl.ascx" %>
 <%@ Register TagPrefix="efui" Namespace="ElriFen.Common.UI" Assembly="ElriFen" %>
-<%-- ColumnPermissionMainForm in its plainest form: the controls its code uses, by their IDs; the setting
+<%@ Register TagPrefix="SharePoint" Namespace="Microsoft.SharePoint.WebControls" Assembly="Microsoft.SharePoint" %>
+<%-- ColumnPermissionMainForm in its plainest form: the controls its code uses, by their IDs, and SharePoint's
+     client library (its dialogs open the export and import pages), which application.master includes; the setting
      (Context.Items["AssociationData"], set by PermissionSettingPage.OnPreRender) goes back with each postback. --%>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>ColumnPermissionMainForm</title></head>
+<head runat="server"><title>ColumnPermissionMainForm</title><SharePoint:ScriptLink ID="ScriptLinks" runat="server" /></head>
 <body>
 <h1><%= pageTitle %></h1>
 <p><%= pageDescription %></p>

@@ -1,11 +1,13 @@
 <%@ Page Language="C#" Inherits="ElriFen.PermissionBoost.PermissionMainForm, ElriFen" %>
 <%@ Register TagPrefix="pb" TagName="PermissionMainControl" Src="PermissionMainControl.ascx" %>
 <%@ Register TagPrefix="efui" Namespace="ElriFen.Common.UI" Assembly="ElriFen" %>
-<%-- PermissionMainForm in its plainest form: the controls its code uses, by their IDs; the
+<%@ Register TagPrefix="SharePoint" Namespace="Microsoft.SharePoint.WebControls" Assembly="Microsoft.SharePoint" %>
+<%-- PermissionMainForm in its plainest form: the controls its code uses, by their IDs, and SharePoint's
+     client library (its dialogs open the export and import pages), which application.master includes; the
      association's parameters (posted by SharePoint's AddWrkfl.aspx) and the setting go back with each postback. --%>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>PermissionMainForm</title></head>
+<head runat="server"><title>PermissionMainForm</title><SharePoint:ScriptLink ID="ScriptLinks" runat="server" /></head>
 <body>
 <h1><%= pageTitle %></h1>
 <p><%= pageDescription %></p>
