@@ -3,11 +3,13 @@
 // a field on the display form from the person it names and shows it read-only on her edit form, a view rule hides a view
 // from the view selector (and sends her from its page to the next view, with none of the view in the reply); others see
 // both. The version history hides the column's values in every version from her, and the new view page does not offer
-// the column to her. A column rule made on the column permission pages hides the column from the person it names.
+// the column to her. A column rule made on the column permission pages hides the column from the person it names; the
+// rule form serves the scripts it includes and sets up its column pickers, which keep the columns a browser posts.
 using System;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using ElriFen.PermissionBoost;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
@@ -214,6 +216,27 @@ namespace ElriFen.Tests
 
             Assert.DoesNotContain("4321", Get("Lists/Staff/DispForm.aspx?ID=1", @"CONTOSO\bob"));
             Assert.Contains("4321", Get("Lists/Staff/DispForm.aspx?ID=1", @"CONTOSO\admin"));
+        }
+
+        [Fact]
+        public void TheColumnRuleFormServesItsScriptsAndItsPickersKeepThePostedColumns()
+        {
+            string main = host.Get(PermissionBoostForms.Layouts + "ColumnPermissionMainForm.aspx?List=" + ListId);
+            string part = PermissionBoostForms.PostBack(host, main, "__EVENTTARGET", "PermissionMainControl$AddFormPermissionButton");
+            foreach (Match script in Regex.Matches(part, "<script[^>]* src=\"([^\"]+)\""))
+            {
+                string src = WebUtility.HtmlDecode(script.Groups[1].Value);
+                Assert.StartsWith("200", Get(src.StartsWith("/") ? src.Substring(1) : PermissionBoostForms.Layouts + src, @"CONTOSO\admin"));
+            }
+            Assert.Contains("GipInitializeGroup(", part);
+            Assert.Contains("DoubleGroupedItemPicker_Initialize(", part);
+
+            // A browser posts the picker's hidden field with its line ends as CRLF.
+            string picker = "PermissionPartControl$PermissionGrantControl$PermissionGrantUnit_0$FormPermissionControl$DisplayFormGroupPicker$";
+            part = PermissionBoostForms.PostBack(host, part, picker + "ItemPicker_data", "Salary\r\nTitle");
+            string result = Regex.Match(part, "<select[^>]*id=\"[^\"]*DisplayFormGroupPicker_ResultList\"[^>]*>(.*?)</select>", RegexOptions.Singleline).Groups[1].Value;
+            Assert.Contains("value=\"Salary\"", result);
+            Assert.Contains("value=\"Title\"", result);
         }
     }
 }
