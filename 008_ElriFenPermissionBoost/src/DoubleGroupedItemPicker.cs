@@ -103,6 +103,33 @@ namespace ElriFen.PermissionBoost
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
+            FillLists();
+            string script = InitializeScript;
+            if (Page != null && script.Length > 0)
+                Page.ClientScript.RegisterStartupScript(typeof(DoubleGroupedItemPicker), ClientID, script, true);
+        }
+
+        /// <summary>
+        /// The call that sets up the picker's client side (DoubleGroupedItemPicker.js), empty without its three lists.
+        /// </summary>
+        internal string InitializeScript
+        {
+            get
+            {
+                HtmlSelect candidates = FindSelect(CandidateControlId);
+                HtmlSelect results1 = FindSelect(Result1ControlId);
+                HtmlSelect results2 = FindSelect(Result2ControlId);
+                if (candidates == null || results1 == null || results2 == null)
+                    return string.Empty;
+                return string.Format("DoubleGroupedItemPicker_Initialize('{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}_data1', '{7}_data2');",
+                    candidates.ClientID, results1.ClientID, results2.ClientID, ClientIDOf(Add1ButtonId), ClientIDOf(Remove1ButtonId),
+                    ClientIDOf(Add2ButtonId), ClientIDOf(Remove2ButtonId), ClientID);
+            }
+        }
+
+        // Fills the declared lists: the candidates and the two lists of chosen columns.
+        private void FillLists()
+        {
             HtmlSelect candidates = FindSelect(CandidateControlId);
             HtmlSelect results1 = FindSelect(Result1ControlId);
             HtmlSelect results2 = FindSelect(Result2ControlId);
@@ -117,13 +144,6 @@ namespace ElriFen.PermissionBoost
                     : selected2Ids.Contains(choice.Id) ? results2 : candidates;
                 if (target != null)
                     target.Items.Add(new System.Web.UI.WebControls.ListItem(choice.Text, choice.Id));
-            }
-            if (Page != null && candidates != null && results1 != null && results2 != null)
-            {
-                string script = string.Format("DoubleGroupedItemPicker_Initialize('{0}', '{1}', '{2}', '{3}', '{4}', '{5}', '{6}', '{7}_data1', '{7}_data2');",
-                    candidates.ClientID, results1.ClientID, results2.ClientID, ClientIDOf(Add1ButtonId), ClientIDOf(Remove1ButtonId),
-                    ClientIDOf(Add2ButtonId), ClientIDOf(Remove2ButtonId), ClientID);
-                Page.ClientScript.RegisterStartupScript(typeof(DoubleGroupedItemPicker), ClientID, script, true);
             }
         }
 
@@ -153,6 +173,8 @@ namespace ElriFen.PermissionBoost
 
         protected override void Render(HtmlTextWriter writer)
         {
+            // Again as it renders: a picker built during a callback got its choices after the page's pre-render.
+            FillLists();
             RenderData(writer, "_data1", selected1Ids);
             RenderData(writer, "_data2", selected2Ids);
         }

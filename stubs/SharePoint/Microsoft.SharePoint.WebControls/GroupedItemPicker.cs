@@ -92,6 +92,27 @@ namespace Microsoft.SharePoint.WebControls
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
+            FillLists();
+            HtmlSelect groups = FindSelect(GroupControlId);
+            HtmlSelect candidates = FindSelect(CandidateControlId);
+            HtmlSelect results = FindSelect(ResultControlId);
+            if (Page != null && candidates != null && results != null)
+            {
+                // SharePoint's set-up of the picker's client side, with the arguments GipInitializeGroup takes.
+                Page.ClientScript.RegisterClientScriptInclude(typeof(GroupedItemPicker), "GroupedItemPicker", "/_layouts/GroupedItemPicker.js");
+                Control add = FindByWalking(AddButtonId), remove = FindByWalking(RemoveButtonId), description = FindByWalking(DescriptionControlId);
+                string m = ClientID + "_m";
+                string script = string.Format("{0} = new Object(); GipInitializeGroup({0},\"{1}\",\"{2}\",\"{3}\",\"{4}\",\"{5}\",\"{6}\",\"{7}_data\",\"{7}_initial\",\"{7}\",{8},true,true);",
+                    m, groups != null ? groups.ClientID : string.Empty, candidates.ClientID, results.ClientID,
+                    description != null ? description.ClientID : string.Empty, add != null ? add.ClientID : string.Empty,
+                    remove != null ? remove.ClientID : string.Empty, ClientID, MinimumWidth);
+                Page.ClientScript.RegisterStartupScript(typeof(GroupedItemPicker), ClientID, script, true);
+            }
+        }
+
+        // Fills the declared lists with the choices: the group list, the candidates and the chosen items, in order.
+        private void FillLists()
+        {
             List<PickerItem> ordered = new List<PickerItem>(choices);
             if (Comparer != null)
                 ordered.Sort(Comparer);
@@ -128,18 +149,6 @@ namespace Microsoft.SharePoint.WebControls
                     results.Items.Add(option);
                 }
             }
-            if (Page != null && candidates != null && results != null)
-            {
-                // SharePoint's set-up of the picker's client side, with the arguments GipInitializeGroup takes.
-                Page.ClientScript.RegisterClientScriptInclude(typeof(GroupedItemPicker), "GroupedItemPicker", "/_layouts/GroupedItemPicker.js");
-                Control add = FindByWalking(AddButtonId), remove = FindByWalking(RemoveButtonId), description = FindByWalking(DescriptionControlId);
-                string m = ClientID + "_m";
-                string script = string.Format("{0} = new Object(); GipInitializeGroup({0},\"{1}\",\"{2}\",\"{3}\",\"{4}\",\"{5}\",\"{6}\",\"{7}_data\",\"{7}_initial\",\"{7}\",{8},true,true);",
-                    m, groups != null ? groups.ClientID : string.Empty, candidates.ClientID, results.ClientID,
-                    description != null ? description.ClientID : string.Empty, add != null ? add.ClientID : string.Empty,
-                    remove != null ? remove.ClientID : string.Empty, ClientID, MinimumWidth);
-                Page.ClientScript.RegisterStartupScript(typeof(GroupedItemPicker), ClientID, script, true);
-            }
         }
 
         private Control FindByWalking(string id)
@@ -162,6 +171,8 @@ namespace Microsoft.SharePoint.WebControls
 
         protected override void Render(HtmlTextWriter writer)
         {
+            // Again as it renders: a picker built during a callback got its choices after its pre-render step ran.
+            FillLists();
             writer.Write("<input type=\"hidden\" name=\"" + UniqueID + "_data\" id=\"" + ClientID + "_data\" value=\"");
             writer.Write(HttpUtility.HtmlAttributeEncode(string.Join("\n", selectedIds)));
             writer.Write("\" />");
