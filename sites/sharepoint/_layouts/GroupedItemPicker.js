@@ -19,13 +19,13 @@ function GipInitializeGroup(m, groupId, candidateId, resultId, descriptionId, ad
         m.items.push(m.candidate.options[i]);
     }
     var add = byId(addId), remove = byId(removeId);
-    if (add) add.onclick = function () { GipAddSelectedItems(m); return false; };
-    if (remove) remove.onclick = function () { GipRemoveSelectedItems(m); return false; };
-    m.candidate.ondblclick = function () { GipAddSelectedItems(m); };
-    m.result.ondblclick = function () { GipRemoveSelectedItems(m); };
-    m.candidate.onchange = function () { GipShowDescription(m, m.candidate); };
-    m.result.onchange = function () { GipShowDescription(m, m.result); };
-    if (m.group) m.group.onchange = function () { GipShowGroup(m); };
+    if (add) add.addEventListener("click", function (e) { e.preventDefault(); GipAddSelectedItems(m); });
+    if (remove) remove.addEventListener("click", function (e) { e.preventDefault(); GipRemoveSelectedItems(m); });
+    m.candidate.addEventListener("dblclick", function () { GipAddSelectedItems(m); });
+    m.result.addEventListener("dblclick", function () { GipRemoveSelectedItems(m); });
+    m.candidate.addEventListener("change", function () { GipShowDescription(m, m.candidate); });
+    m.result.addEventListener("change", function () { GipShowDescription(m, m.result); });
+    if (m.group) m.group.addEventListener("change", function () { GipShowGroup(m); });
     GipShowGroup(m);
     GipSaveResult(m);
 }
