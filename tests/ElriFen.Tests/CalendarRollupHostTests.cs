@@ -439,6 +439,15 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void ThePrintPagesDayViewShowsThatDaysEventsInABrowser()
+        {
+            string dom = BrowserView("_layouts/15/ElriFen.Calendar/PrintDialog.aspx" + Rollup +
+                "&viewType=Day&date=2020-01-13&accessors=d7d957b2-0000-4000-8000-0000000000a3");
+            // The shipped Calendar list's event, laid under the day's head.
+            Assert.Matches("(?s)<th class=\"ms-acal-day-top\"[^>]*date=\"2020-01-13\">.*<div class=\"ms-acal-item[^>]*><div class=\"ms-acal-mdiv\">[^<]*Team meeting</div>", dom);
+        }
+
+        [Fact]
         public void TheRollupPageShowsTheMonthsEventsOfTheCalendarListInABrowser()
         {
             DateTime today = DateTime.Today;

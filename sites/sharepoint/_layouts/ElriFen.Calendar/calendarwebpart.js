@@ -48,7 +48,10 @@ function SPB_CalendarWebPart_ReceiveServerData(arg, context) {
 function RenderCalendar(isPrinting, delayLoad) {
     for (var i = 0; i < SPB.calendarWebParts.length; i++) {
         var options = SPB.calendarWebParts[i].options;
-        if (SPB.RenderCalendarView) SPB.RenderCalendarView(options.calendarViewID || SPB.calendarWebParts[i].id);
+        // The print and PDF pages give the view's day (calendarCurrentDate, yyyy-MM-dd): the day view lays its events under it.
+        var m = /^(\d+)-(\d+)-(\d+)/.exec(options.calendarCurrentDate || '');
+        var day = m ? new Date(Date.UTC(+m[1], +m[2] - 1, +m[3])) : undefined;
+        if (SPB.RenderCalendarView) SPB.RenderCalendarView(options.calendarViewID || SPB.calendarWebParts[i].id, day);
     }
     var rollups = document.querySelectorAll('.spb-calendarrollup');
     for (var r = 0; r < rollups.length; r++) rollups[r].setAttribute('render', 'finsh');
