@@ -50,6 +50,7 @@ SPB.RenderCalendarView = function (id, selectedDay) {
             if (!cell) continue;
             var box = document.createElement('div');
             box.className = 'ms-acal-item etb c' + item.CalendarAccessorId;
+            box.calendarItem = item; // read by tooltip.js
             var text = document.createElement('div');
             text.className = 'ms-acal-mdiv';
             text.appendChild(document.createTextNode((item.IsAllDayEvent ? '' : (item.StartTime ? item.StartTime + ' ' : '')) + item.Title));
