@@ -5,7 +5,8 @@
 <%@ Register TagPrefix="CalendarUC" TagName="ColorPickerControl" Src="~/_controltemplates/ElriFen.Calendar/ColorPickerControl.ascx" %>
 <%-- Calendar Rollup (009) settings control: the controls its code uses, by ID. --%>
 <asp:RadioButtonList ID="ColorTypeRadioButtonList" runat="server" />
+<div id="ColorPickerPanel" runat="server">
 <CalendarUC:ColorPickerControl ID="ColorPicker" runat="server" />
-<div id="ColorPickerPanel" runat="server"></div>
 <CalendarUC:ColorPickerControl ID="ColorPickerText" runat="server" />
 <asp:Panel ID="EventBarPreview" runat="server" />
+</div>

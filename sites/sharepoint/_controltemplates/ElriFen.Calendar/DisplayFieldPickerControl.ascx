@@ -6,9 +6,9 @@
 <SharePoint:GroupedItemPicker ID="ItemPicker" runat="server" />
 <SharePoint:SPHtmlSelect ID="ResultSelect" runat="server" />
 <SharePoint:SPHtmlSelect ID="CandidateSelect" runat="server" />
-<button id="AddButton" runat="server"></button>
-<button id="RemoveButton" runat="server"></button>
-<button id="MoveUpButton" runat="server"></button>
-<button id="MoveDownButton" runat="server"></button>
+<button type="button" id="AddButton" runat="server"></button>
+<button type="button" id="RemoveButton" runat="server"></button>
+<button type="button" id="MoveUpButton" runat="server"></button>
+<button type="button" id="MoveDownButton" runat="server"></button>
 <SharePoint:EncodedLiteral ID="MoveUpLiteral" runat="server" />
 <SharePoint:EncodedLiteral ID="MoveDownLiteral" runat="server" />
