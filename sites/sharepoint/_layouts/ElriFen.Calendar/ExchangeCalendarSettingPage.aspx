@@ -30,7 +30,7 @@
   <asp:Button ID="TestButton" runat="server" />
   <asp:Label ID="TestInfoLabel" runat="server" />
   <asp:Label ID="ExistServiceUrlLabel" runat="server" />
-  <asp:Label ID="ExistAccountErrorLabel" runat="server" />
+  <asp:Label ID="ExistAccountErrorLabel" runat="server" Text="This account is already a source of this rollup." style="display:none" />
   <asp:CheckBox ID="UseOauthCheckBox" runat="server" />
   <asp:Label ID="ConsentTips" runat="server" />
   <asp:HyperLink ID="ConsentUrl" runat="server" />

@@ -29,7 +29,7 @@
   <asp:TextBox ID="UserAccountTextBox" runat="server" />
   <asp:Button ID="TestButton" runat="server" />
   <asp:Label ID="TestInfoLabel" runat="server" />
-  <asp:Label ID="ExistAccountErrorLabel" runat="server" />
+  <asp:Label ID="ExistAccountErrorLabel" runat="server" Text="This calendar is already a source of this rollup." style="display:none" />
   <asp:Panel ID="FieldPickerPanel" runat="server" />
   <CalendarUC:DisplayFieldPickerControl ID="FieldPicker" runat="server" />
   <CalendarUC:PermissionSettingControl ID="PermissionSettingControl" runat="server" />
