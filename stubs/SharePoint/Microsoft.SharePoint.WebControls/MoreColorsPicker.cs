@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.SharePoint.WebControls.MoreColorsPicker, which no registry serves:
-// a colour input (hex value like #RRGGBB) whose value comes back on post back.
+// a colour input (hex value like #RRGGBB, id <ClientID>_colorValue) whose value comes back on post back.
 using System;
 using System.Collections.Specialized;
 using System.Text.RegularExpressions;
@@ -36,7 +36,8 @@ namespace Microsoft.SharePoint.WebControls
 
         protected override void Render(HtmlTextWriter writer)
         {
-            writer.Write("<input type=\"text\" class=\"ms-input\" maxlength=\"7\" name=\"" + UniqueID + "\" id=\"" + ClientID + "\" value=\"");
+            // The value box has SharePoint's id for it (<id>_colorValue), which the pages' scripts read.
+            writer.Write("<input type=\"text\" class=\"ms-input\" maxlength=\"7\" name=\"" + UniqueID + "\" id=\"" + ClientID + "_colorValue\" value=\"");
             writer.Write(HttpUtility.HtmlAttributeEncode(ColorValue ?? string.Empty));
             writer.Write("\" />");
         }
