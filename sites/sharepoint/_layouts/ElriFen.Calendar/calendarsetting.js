@@ -284,6 +284,61 @@ window.spbCR = window.spbCR || function () {
         }
     };
 
+    // The event pages (Disp/Edit Exchange, Google and external content type events), opened in SharePoint's dialog from the
+    // rollup or on their own: a saved or deleted event closes the dialog with OK (1), the rollup then showing it again;
+    // on its own the page goes back to the rollup's page (crollupUrl).
+    window.CloseDialog = function (refresh, result) {
+        var frame = window.frameElement;
+        if (frame && frame.commonModalDialogClose) {
+            frame.commonModalDialogClose(result, refresh);
+            return;
+        }
+        var back = /[?&]crollupUrl=([^&]*)/.exec(window.location.search);
+        if (back) window.location.href = decodeURIComponent(back[1]);
+        else window.history.back();
+    };
+
+    window.CloseDialogWithSuccess = function () {
+        CloseDialog(true, 1);
+    };
+
+    window.saveEventSucceed = function () {
+        CloseDialog(true, 1);
+    };
+
+    // A new event's start and end from the query (the day and time clicked on the rollup): the date box, hour and minute
+    // of the start and end date controls.
+    window.SPB_InitAppoinment = function (startDate, startHour, startMinutes, endDate, endHour, endMinutes) {
+        function set(name, date, hour, minutes) {
+            var box = document.querySelector('input[id$="_' + name + '_' + name + 'Date"]');
+            var hours = document.querySelector('select[id$="_' + name + '_' + name + 'DateHours"]');
+            var mins = document.querySelector('select[id$="_' + name + '_' + name + 'DateMinutes"]');
+            if (box && date) box.value = date;
+            if (hours && hour) hours.value = String(parseInt(hour, 10));
+            if (mins && minutes) mins.value = String(parseInt(minutes, 10));
+        }
+        set('StartDatePicker', startDate, startHour, startMinutes);
+        set('EndDatePicker', endDate, endHour, endMinutes);
+    };
+
+    // The recurrence's pattern: the panel of the type chosen (daily 0, weekly 1, monthly 2, yearly 3) is shown.
+    window.SPB_EditExchangeEvent_RecurrenceTypeSelectChanged = function (list, panels) {
+        var chosen = list.querySelector('input:checked'), order = [panels.dailyPanel, panels.weeklyPanel, panels.monthlyPanel, panels.yearlyPanel];
+        for (var i = 0; i < order.length; i++) {
+            if (order[i]) order[i].style.display = chosen && +chosen.value === i ? '' : 'none';
+        }
+    };
+
+    // The event page's delete (its callback answers True or False): a deleted event closes the page.
+    window.SPB_EditExchangeEvent_ReceiveServerData = function (arg, context) {
+        if (context.action === 'Delete' && arg === 'True') CloseDialogWithSuccess();
+        else if (arg === 'False') alert(SPB.errorMes || arg);
+    };
+
+    window.SPB_DispExchangeEvent_ReceiveServerData = function (arg, context) {
+        SPB_EditExchangeEvent_ReceiveServerData(arg, context);
+    };
+
     // A read-only source takes no add, edit or delete permission: the permission control is off while read-only is ticked.
     window.SPB_BindPermissionSettingToReadonly = function (readonlyId, permissionId) {
         var box = document.getElementById(readonlyId);
