@@ -1,7 +1,8 @@
 /* Calendar Rollup (009): the calendar view's client side as far as the print and PDF pages need it. The server draws
    the grid (cells carry their day as date="yyyy-MM-dd") and sends the events in the hidden data panel
    (class defaultEvents, attribute data: the item list in an extra pair of braces); this lays each event into the
-   days it spans, with the class c<source id> that the source's colour rule styles, in the cells the view scripts find. */
+   days it spans, with the class c<source id> that the source's colour styles (and the colours of a colour rule the event
+   meets), in the cells the view scripts find. */
 var SPB = window.SPB || {};
 window.SPB = SPB;
 SPB.calendarViews = SPB.calendarViews || {};
@@ -55,6 +56,9 @@ SPB.RenderCalendarView = function (id, selectedDay) {
             text.className = 'ms-acal-mdiv';
             text.appendChild(document.createTextNode((item.IsAllDayEvent ? '' : (item.StartTime ? item.StartTime + ' ' : '')) + item.Title));
             box.appendChild(text);
+            // A colour rule of the source that the event meets gives its own colours.
+            if (item.BackgroundColor) box.style.backgroundColor = item.BackgroundColor;
+            if (item.ForegroundColor) text.style.color = item.ForegroundColor;
             cell.appendChild(box);
         }
     }

@@ -1,1 +1,3 @@
-/* Calendar Rollup (009): elrifen.js, one of the web part's client scripts; its code is not in the first commit. The PDF export reads it by name. */
+/* Calendar Rollup (009): elrifen.js, loaded after jQuery by the web part and its print page: the name spbCR, by which
+   the product's scripts call jQuery. */
+window.spbCR = window.spbCR || window.jQuery;
