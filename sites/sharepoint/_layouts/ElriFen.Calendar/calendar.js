@@ -42,8 +42,11 @@ SPB.RenderCalendarView = function (id, selectedDay) {
     for (var v = 0; v < SPB.calendarViewCells.length && cells.length === 0; v++) cells = SPB.calendarViewCells[v](root, selectedDay);
     var byDay = {};
     for (var c = 0; c < cells.length; c++) byDay[cells[c].getAttribute('date')] = cells[c];
+    // The sources the toolbar's calendars menu shows (calendarwebpart.js); the others' events are left out.
+    var showing = SPB.spbCalendars && SPB.spbCalendars[id] && SPB.spbCalendars[id].showingAccessors;
     for (var i = 0; i < items.length; i++) {
         var item = items[i];
+        if (showing && !showing[item.CalendarAccessorId]) continue;
         var start = SPB.ParseCalendarDay(item.StartDate), end = SPB.ParseCalendarDay(item.EndDate) || start;
         if (!start) continue;
         for (var day = start; day <= end; day = new Date(day.getTime() + 86400000)) {

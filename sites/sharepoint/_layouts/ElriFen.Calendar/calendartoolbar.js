@@ -1,7 +1,8 @@
 /* Calendar Rollup (009): the web part's toolbar. Its day, week, month and agenda links ask for that view of the
    toolbar's day through the web part's callback (viewChanged); the reply's view, caption and day are shown here. The
    previous and next buttons move the view by its month, week or day, the refresh button asks for it again and the
-   date picker's day moves it there (moveToDate, the same callback). */
+   date picker's day moves it there (moveToDate, the same callback); the menu's print and PDF entries open the print page
+   and the PDF of the view shown, and the calendars menu chooses the sources whose events are shown. */
 var SPB = window.SPB || {};
 window.SPB = SPB;
 SPB.toolBars = SPB.toolBars || {};
@@ -37,6 +38,59 @@ function SPB_RegisterToolBar(id, options) {
     // The date picker's day moves the view to it (the C#'s DatePicker.DateChanged = MoveToDate).
     if (options.dateSelector) options.dateSelector.dateChanged = function (day) {
         options.moveToDate(bar.viewType, day);
+    };
+    // The web part of this toolbar: its view's id and the sources it shows (calendarwebpart.js).
+    function calendar() {
+        for (var i = 0; i < SPB.calendarWebParts.length; i++) {
+            var o = SPB.calendarWebParts[i].options;
+            if (o.toolbarID === id) return SPB.spbCalendars[o.calendarViewID];
+        }
+        return null;
+    }
+    // The menu's print and PDF entries: the print page, and the PDF of the view, of the view shown with its sources.
+    function pageUrl(page) {
+        function two(n) { return (n < 10 ? '0' : '') + n; }
+        var shown = calendar();
+        return options.webUrl + '/_layouts/15/ElriFen.Calendar/' + page + '?crollupId=' + encodeURIComponent(options.webpartID) +
+            '&crollupUrl=' + options.crollupUrl + '&viewType=' + bar.viewType +
+            '&date=' + bar.day.year + '-' + two(bar.day.month + 1) + '-' + two(bar.day.day) +
+            '&accessors=' + (shown ? Object.keys(shown.showingAccessors).join(',') : '');
+    }
+    var menu = document.getElementById(options.configMenuContainer);
+    var print = menu && menu.querySelector('li.printoption'), pdf = menu && menu.querySelector('li.printpdfoption');
+    if (print) print.onclick = function () {
+        menu.style.display = 'none';
+        window.open(pageUrl('PrintDialog.aspx'));
+        return false;
+    };
+    if (pdf) pdf.onclick = function () {
+        menu.style.display = 'none';
+        var shown = calendar(), view = shown && document.getElementById(shown.options.calendarViewID);
+        window.location.href = pageUrl('ExportPdf.aspx') + '&webpartWidth=' + (view ? view.offsetWidth : 900);
+        return false;
+    };
+    // The calendars menu: a source's entry shows or hides its events, the first entry all of them; the view is asked for again.
+    var sources = document.getElementById(options.filterPanel);
+    var entries = sources ? sources.getElementsByTagName('li') : [];
+    for (var e = 0; e < entries.length; e++) entries[e].onclick = function () {
+        var shown = calendar();
+        if (!shown) return false;
+        var source = this.getAttribute('accessorID'), on = !this.querySelector('span.checked');
+        for (var j = 0; j < entries.length; j++) {
+            var other = entries[j].getAttribute('accessorID');
+            if (source && other !== source && j > 0) continue;
+            if (other) {
+                if (on) shown.showingAccessors[other] = true;
+                else delete shown.showingAccessors[other];
+            }
+        }
+        for (var k = 0; k < entries.length; k++) {
+            var each = entries[k].getAttribute('accessorID'), span = entries[k].querySelector('span');
+            var checked = each ? !!shown.showingAccessors[each] : Object.keys(shown.showingAccessors).length === entries.length - 1;
+            if (span) span.className = checked ? 'checked' : '';
+        }
+        bar.step(0);
+        return false;
     };
     var buttons = [[options.prevItemButton, -1], [options.nextItemButton, 1], [options.refreshButton, 0]];
     for (var b = 0; b < buttons.length; b++) {
