@@ -39,11 +39,16 @@ window.spbCR = window.spbCR || function () {
     // A colour rule's value control for the column chosen: the column's values (a select) or a box (an input); the
     // other one is hidden.
     function valueControl(html) {
-        var control = replaceControl(html);
-        if (!control) return;
-        control.style.display = '';
+        var box = document.createElement('div');
+        box.innerHTML = html;
+        var control = box.firstElementChild;
+        if (!control || !control.id) return;
+        var old = document.getElementById(control.id);
         var other = document.getElementById(/_Value$/.test(control.id) ? control.id.replace(/_Value$/, '_Input') : control.id.replace(/_Input$/, '_Value'));
-        if (other && other !== control) other.style.display = 'none';
+        // The page may have drawn only the other one (the server leaves the hidden one out).
+        if (old) old.parentNode.replaceChild(control, old);
+        else if (other) other.parentNode.insertBefore(control, other);
+        if (other) other.style.display = 'none';
     }
 
     // The field picker's choices from the server's JSON (internal name: title): the candidates; the chosen ones are cleared.
