@@ -2,7 +2,8 @@
    toolbar's day through the web part's callback (viewChanged); the reply's view, caption and day are shown here. The
    previous and next buttons move the view by its month, week or day, the refresh button asks for it again and the
    date picker's day moves it there (moveToDate, the same callback); the menu's print and PDF entries open the print page
-   and the PDF of the view shown, and the calendars menu chooses the sources whose events are shown. */
+   and the PDF of the view shown, its filter entry the filter page (calendar-filter.js), and the calendars menu chooses the
+   sources whose events are shown. */
 var SPB = window.SPB || {};
 window.SPB = SPB;
 SPB.toolBars = SPB.toolBars || {};
@@ -90,6 +91,20 @@ function SPB_RegisterToolBar(id, options) {
             if (span) span.className = checked ? 'checked' : '';
         }
         bar.step(0);
+        return false;
+    };
+    // The menu's filter entry: the filter page in SharePoint's dialog; its conditions applied, the view is asked for again.
+    var filter = document.getElementById(options.calFilterButton);
+    if (filter) filter.onclick = function () {
+        menu.style.display = 'none';
+        SP.UI.ModalDialog.showModalDialog({
+            title: options.filterTitle,
+            url: options.webUrl + '/_layouts/15/ElriFen.Calendar/CalendarFilterSettingPage.aspx?crollupId=' + encodeURIComponent(options.webpartID) +
+                '&crollupUrl=' + options.crollupUrl,
+            dialogReturnValueCallback: function (result) {
+                if (result === SP.UI.DialogResult.OK) bar.step(0);
+            }
+        });
         return false;
     };
     var buttons = [[options.prevItemButton, -1], [options.nextItemButton, 1], [options.refreshButton, 0]];
