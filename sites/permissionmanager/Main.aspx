@@ -1,11 +1,22 @@
 <%@ Page Language="C#" AutoEventWireup="true" MasterPageFile="~/Masters/Dojo.Master" Inherits="ElriFen.EnterpriseSolution.Main" %>
 <asp:Content ContentPlaceHolderID="TitleContentPlaceHolder" runat="server"><asp:Literal ID="PageTitleLiteral" runat="server" /></asp:Content>
+<asp:Content ContentPlaceHolderID="HeadContentPlaceHolder" runat="server">
+  <script type="text/javascript" src="Scripts/PermissionManager.js"></script>
+</asp:Content>
 <asp:Content ContentPlaceHolderID="MainWorkspaceContentPlaceHoder" runat="server">
   <form id="form1" runat="server">
     <asp:ScriptManager ID="ScriptManager1" runat="server" />
     <input type="hidden" id="SecurableSid" value="<%= GetSecurableSid() %>" />
     <input type="hidden" id="IsCVP4Existing" value="<%= IsCVP4Existing() %>" />
     <script type="text/javascript">window.permissionManagerResources = <%= Resource %>;</script>
+    <div id="LicenseMessage" style="display:none;background:#ffd;border:1px solid #cc9;padding:4px"></div>
+    <div id="Navigation">
+      <a href="javascript:void(0)" onclick="pm.show('home')" data-text="Navigation_Home"></a> |
+      <a href="javascript:void(0)" onclick="pm.show('manage')" data-text="Navigation_ManagePermission"></a> |
+      <a href="javascript:void(0)" onclick="pm.show('search')" data-text="Navigation_SearchPermssion"></a> |
+      <a href="javascript:void(0)" onclick="pm.show('cvp')" data-text="Navigation_CVP"></a> |
+      <a href="javascript:void(0)" onclick="pm.show('pag')" data-text="Navigation_PeopleAndGroups"></a>
+    </div>
       <pm:ToolbarControl ID="ManagementToolbar" runat="server">
         <pm:ToolbarButtonControl ID="GrantPermissionButton" runat="server" />
         <pm:ToolbarButtonControl ID="RemoveAccountPermissionButton" runat="server" />
@@ -57,6 +68,20 @@
         <pm:ToolbarSplitLineControl ID="ToolbarSplitLineControl9" runat="server" />
         <pm:ToolbarButtonControl ID="ExportAllDomainGroupsButton" runat="server" />
       </pm:ToolbarControl>
+      <div id="HomeSection"><div id="OperationLogGrid"></div></div>
+      <div id="ScopeSection">
+        <div id="ScopeTree" style="float:left;width:25%"></div>
+        <div style="margin-left:27%">
+          <div id="SearchSection"><span data-text="GrantDialog_AccountName_UserName"></span> <input type="text" id="SearchAccount" /> <button type="button" onclick="pm.search()" data-text="Navigation_SearchPermssion"></button><div id="SearchGrid"></div></div>
+          <div id="CVPSection"><iframe id="CVPFrame" style="width:100%;height:500px;border:0"></iframe></div>
+          <input type="text" id="ScopeFilter" onchange="pm.showGrid()" />
+          <div id="ScopeGrid"></div>
+        </div>
+      </div>
+      <div id="PeopleAndGroupsSection">
+        <div id="PeopleAndGroupsTree" style="float:left;width:25%"></div>
+        <div style="margin-left:27%"><input type="text" id="PeopleFilter" onchange="pm.showPeopleGrid()" /><div id="PeopleAndGroupsGrid"></div></div>
+      </div>
   </form>
 </asp:Content>
 <asp:Content ContentPlaceHolderID="DialogContentPlaceHolder" runat="server">
