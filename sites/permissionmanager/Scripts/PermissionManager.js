@@ -71,7 +71,7 @@ pm.grid = function (structure, items, selectable) {
     var table = pm.el("table", { border: "1", cellspacing: "0", style: "width:100%;border-collapse:collapse" });
     var head = pm.el("tr");
     if (selectable) { head.appendChild(pm.el("th", { style: "width:20px" })); }
-    structure.forEach(function (column) { head.appendChild(pm.el("th", { html: column.name, style: "width:" + column.width })); });
+    structure.forEach(function (column) { head.appendChild(pm.el("th", { html: column.name || column.title || "", style: "width:" + (column.width || "auto") })); });
     table.appendChild(head);
     if (!items || items.length === 0) {
         table.appendChild(pm.el("tr", {}, [pm.el("td", { colspan: structure.length + 1, text: pm.res.DataGrid_NoDataMessage })]));
@@ -139,6 +139,8 @@ window.resultDetailDialog = {
     ShowDetail: function (id, title) {
         pm.call("LogManager", "GetPermissionDetailLog", { actionId: +id }).then(function (detail) {
             var body = [];
+            ((detail && detail.Propertys) || []).forEach(function (property) { body.push(pm.el("div", { text: property.Key + ": " + property.Value })); });
+            ((detail && detail.Messages) || []).forEach(function (message) { body.push(pm.el("p", { text: message })); });
             if (detail && detail.Structure) { body.push(pm.grid(detail.Structure, detail.Items || detail.Details || [])); }
             else { body.push(pm.el("pre", { text: JSON.stringify(detail, null, 1) })); }
             pm.dialog(title, body, [[pm.res.Dialog_ResultDetail_Close, function (box) { box.close(); pm.refresh(); }]]);
@@ -254,7 +256,7 @@ pm.grantDialog = function () {
     var items = pm.needItems(); if (items.length === 0) { return; }
     var siteId = pm.siteOf(items);
     Promise.all([pm.call("PermissionManager", "GetSitePermissionLevels", { items: siteId }),
-        pm.call("PermissionManager", "GetSiteCollectionGroups", { items: JSON.stringify(items) })]).then(function (answers) {
+        pm.call("PermissionManager", "GetSiteCollectionGroups", { items: siteId })]).then(function (answers) {
         var levels = answers[0] || [], groups = answers[1] || [];
         var levelBoxes = levels.filter(function (level) { return !level.IsHidden; }).map(function (level) { return pm.check("GrantLevel" + level.Id, level.DisplayName); });
         var groupList = pm.el("select", { id: "GrantGroup" }, groups.map(function (group) { return pm.el("option", { value: group.Id, text: group.Name || group.DisplayName || group.Text }); }));
@@ -273,9 +275,21 @@ pm.grantDialog = function () {
             if (directly && chosenLevels.length === 0) { pm.alert(pm.res.GrantDialog_SelectPermissionLevelsError); return; }
             if (!directly && chosenGroups.length === 0) { pm.alert(pm.res.GrantDialog_SelectGroupError); return; }
             pm.resolve(pm.value("GrantAccounts"), siteId).then(function (logins) {
-                return pm.call("PermissionManager", "GrantPermission", { items: JSON.stringify(items), grantProfileJsons: JSON.stringify(logins),
-                    permissionLevelJsons: JSON.stringify(chosenLevels), groupJsons: JSON.stringify(chosenGroups), isGrandDirectly: directly });
-            }).then(function (id) { box.close(); window.resultDetailDialog.ShowDetail(id, pm.res.GrantPermissionResultDialog_Title); });
+                var grant = function () {
+                    return pm.call("PermissionManager", "GrantPermission", { items: JSON.stringify(items), grantProfileJsons: JSON.stringify(logins),
+                        permissionLevelJsons: JSON.stringify(chosenLevels), groupJsons: JSON.stringify(chosenGroups), isGrandDirectly: directly })
+                        .then(function (id) { box.close(); window.resultDetailDialog.ShowDetail(id, pm.res.GrantPermissionResultDialog_Title); });
+                };
+                // Permissions given directly need the scopes' own permissions: those that inherit break first, when the user agrees.
+                var inheriting = items.filter(function (item) { return item.HasUniquePermission === false; });
+                if (!directly || inheriting.length === 0) { return grant(); }
+                pm.confirm(pm.res.ConfirmDialog_BreakInheritance, function () {
+                    pm.call("PermissionManager", "BreakInheritedPermission", { json: JSON.stringify(inheriting), bBreakPermission: true }).then(function () {
+                        inheriting.forEach(function (item) { item.HasUniquePermission = true; });
+                        grant();
+                    });
+                });
+            });
         }], [pm.res.GrantDialog_Button_Cancel]]);
     });
 };
