@@ -85,7 +85,7 @@
   </form>
 </asp:Content>
 <asp:Content ContentPlaceHolderID="DialogContentPlaceHolder" runat="server">
-  <div id="ImportPermissionDialog">
+  <div id="ImportPermissionDialog" style="display:none">
     <h3><asp:Literal ID="ScopeNameLiteral" runat="server" /></h3>
     <p><asp:Literal ID="ScopeDescriptionLiteral" runat="server" /></p>
     <h3><asp:Literal ID="LocationNameLiteral" runat="server" /></h3>

@@ -385,17 +385,20 @@ pm.exportPermission = function () {
 // The import dialog (Main.aspx's ImportPermissionDialog): upload a .spb, see what it holds, merge or replace.
 pm.importDialog = function () {
     var items = pm.needItems(); if (items.length === 0) { return; }
-    var texts = document.getElementById("ImportPermissionDialog");
-    var file = pm.el("input", { type: "file", id: "ImportFile", accept: ".spb" });
+    var texts = document.getElementById("ImportPermissionDialog").cloneNode(true);
+    texts.removeAttribute("id");
+    texts.style.display = "";
+    var file = pm.el("input", { type: "file", id: "ImportFile", name: "file", accept: ".spb" });
+    var fileName = pm.el("input", { type: "hidden", name: "name" });
+    var upload = pm.el("form", { method: "post", enctype: "multipart/form-data" }, [fileName, file]);
     var preview = pm.el("div", { id: "ImportPreview" });
     var uploaded = null;
+    // The upload handler answers as Dojo's iframe transport reads it: the answer in a textarea.
     file.onchange = function () {
-        var form = new FormData();
-        form.append("name", file.files[0].name);
-        form.append("file", file.files[0]);
-        require(["dojo/request/xhr"], function (xhr) {
-            xhr.post("ExportImportModule/UploadHandler.ashx", { data: form, handleAs: "text" }).then(function (text) {
-                var answer = (new Function("return " + text.replace(/<\/?textarea>/g, "")))()[0];
+        fileName.value = file.files[0].name;
+        require(["dojo/request/iframe"], function (iframe) {
+            iframe.post("ExportImportModule/UploadHandler.ashx", { form: upload, handleAs: "text" }).then(function (text) {
+                var answer = (new Function("return " + text))()[0];
                 if (answer.errorMessage) { pm.alert(answer.errorMessage); return; }
                 uploaded = answer.serverFileName;
                 pm.call("PermissionManager", "GetImportFileProview", { fileName: uploaded }).then(function (sets) {
@@ -406,8 +409,7 @@ pm.importDialog = function () {
             });
         });
     };
-    pm.dialog(pm.res.ImportPermissionResultDialog_Title, [pm.scopeNames(items), texts.cloneNode(true), file, preview,
-        pm.check("ImportMerge", pm.res.ImportDialog_OperationName || "Merge", true, "ImportOperation"), pm.check("ImportReplace", texts.querySelectorAll("p")[4].textContent, false, "ImportOperation")],
+    pm.dialog(pm.res.ImportPermissionResultDialog_Title, [pm.scopeNames(items), texts, upload, preview, pm.check("ImportReplace", texts.querySelectorAll("p")[4].textContent, false)],
         [[pm.res.CVPImportDialog_Ok, function (box) {
             if (!uploaded) { pm.alert(pm.res.ImportDialog_SelectOneFile); return; }
             pm.call("PermissionManager", "ImportPermissionSets", { serverFileName: uploaded, isReplace: pm.checked("ImportReplace"), items: JSON.stringify(items) })
