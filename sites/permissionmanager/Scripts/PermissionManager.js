@@ -126,8 +126,9 @@ pm.resolve = function (names, siteId) {
     return pm.call("SearchManager", "ResolvePrincipal", { webAppId: "", siteId: siteId, names: list.join("^_;_^"), principalType: 15 })
         .then(function (dtos) {
             var logins = [], unknown = [];
+            logins.entries = [];
             dtos.forEach(function (dto) {
-                if (dto.Entries && dto.Entries.length > 0) { logins.push(dto.Entries[0].LoginName); } else { unknown.push(dto.PassInName); }
+                if (dto.Entries && dto.Entries.length > 0) { logins.push(dto.Entries[0].LoginName); logins.entries.push(dto.Entries[0]); } else { unknown.push(dto.PassInName); }
             });
             if (unknown.length > 0) { pm.alert(pm.res.PeoplePicker_NoMatch + ": " + unknown.join("; ")); throw new Error("unresolved"); }
             return logins;
@@ -486,7 +487,7 @@ pm.pagChildNodes = function (entry) {
             [pm.res.CheckMembersGroupDialog_DomainGroups, Object.assign({ type: "DomainGroupChildNode" }, scope), entry.row]]);
     }
     if (node.type === "SharePointGroupsTitle") {
-        return pm.call("DataGrid", "GetUserAndGroupItems", { nodeJson: JSON.stringify(node) }).then(function (grid) {
+        return pm.allGroups(node).then(function (grid) {
             return grid.Items.map(function (group) {
                 var child = { type: "SharePointGroupChildNode", id: group.Id, siteId: node.siteId, webId: node.webId, urlZone: node.urlZone };
                 return [group.Name, Object.assign({ leaf: true }, child), group];
@@ -516,11 +517,22 @@ pm.showPeopleGrid = function () {
     var node = Object.assign({}, pm.pagNode.node); delete node.leaf;
     var filter = pm.value("PeopleFilter");
     var request = filter ? pm.call("DataGrid", "GetUserAndGroupFilterItems", { nodeJson: JSON.stringify(node), filter: filter })
-        : pm.call("DataGrid", "GetUserAndGroupItems", { nodeJson: JSON.stringify(node) });
+        : node.type === "SharePointGroupsTitle" ? pm.allGroups(node) : pm.call("DataGrid", "GetUserAndGroupItems", { nodeJson: JSON.stringify(node) });
+    if (node.type === "SharePointGroupsTitle" && pm.pagNode.loaded) {
+        // The groups under the node follow the grid.
+        pm.pagNode.loaded = false;
+        pm.pagNode.children.innerHTML = "";
+        pm.pagExpand(pm.pagNode);
+    }
     return request.then(function (grid) {
         pm.pagGridData = grid;
         if (grid) { host.appendChild(pm.grid(grid.Structure, grid.Items, true)); }
     });
+};
+
+// Every group of the site collection (the web's associated groups alone would leave out the groups made here).
+pm.allGroups = function (node) {
+    return pm.call("DataGrid", "GetSharePointGroups", { siteId: node.siteId, webId: node.webId, zone: node.urlZone, showAllGroups: true });
 };
 
 pm.pagScope = function () { var node = pm.pagNode.node; return { siteId: node.siteId, webId: node.webId }; };
@@ -532,18 +544,9 @@ pm.pagChecked = function () {
     return items;
 };
 
+// The operation's log, in the result detail dialog.
 pm.messageResult = function (title) {
-    return function (answer) {
-        var text = answer;
-        try { var parsed = typeof answer === "string" ? JSON.parse(answer) : answer; if (parsed !== null && typeof parsed === "object") { text = JSON.stringify(parsed); } } catch (e) { }
-        pm.dialog(title, [pm.el("p", { text: text === "" || text === null ? "OK" : String(text) })], [[pm.res.Dialog_ResultDetail_Close]]);
-        pm.reloadPeopleTree();
-    };
-};
-
-pm.reloadPeopleTree = function () {
-    var site = pm.pagNode && pm.pagNode.element.parentNode.parentNode;
-    pm.showPeopleGrid();
+    return function (id) { window.resultDetailDialog.ShowDetail(id, title); };
 };
 
 pm.groupDialog = function (group) {
@@ -565,7 +568,7 @@ pm.groupDialog = function (group) {
                 var chosenLevels = levels.filter(function (level) { return pm.checked("GroupLevel" + level.Id); }).map(function (level) { return { Id: String(level.Id), Text: level.DisplayName }; });
                 var members = group ? Promise.resolve([]) : (pm.value("GroupMembers").trim() ? pm.resolve(pm.value("GroupMembers"), scope.siteId) : Promise.resolve([]));
                 Promise.all([pm.resolve(pm.value("GroupOwner"), scope.siteId), members]).then(function (logins) {
-                    var owner = JSON.stringify({ LoginName: logins[0][0], Key: logins[0][0] });
+                    var owner = JSON.stringify({ LoginName: logins[0][0], PrincialType: String(logins[0].entries[0].PrincialType) });
                     if (group) {
                         return pm.call("PermissionManager", "EditSharePointGroup", { siteId: scope.siteId, webId: scope.webId, oldGroupName: group.Name, groupName: name,
                             groupDesc: pm.value("GroupDesc"), owner: owner, permissionLevelJsons: JSON.stringify(chosenLevels) }).then(pm.messageResult(pm.res.SharePointGroup_Edit_ResultTitle));
@@ -597,7 +600,7 @@ pm.deleteGroups = function () {
 
 pm.exportTree = function (type) {
     var node = pm.pagNode.node;
-    pm.post("Export/UserAndGroup.ManagerExportExcel.aspx", { paramJson: JSON.stringify({ type: type, siteId: node.siteId, webId: node.webId, urlZone: node.urlZone, id: node.id || "" }) });
+    pm.post("Export/UserAndGroup.ManagerExportExcel.aspx", { paramJson: JSON.stringify({ type: type, siteId: node.siteId, webId: node.webId, urlZone: node.urlZone, id: node.id || "" }), isShowAllGroups: "true" });
 };
 
 pm.removeUsers = function () {
