@@ -142,9 +142,14 @@ window.resultDetailDialog = {
             var body = [];
             ((detail && detail.Propertys) || []).forEach(function (property) { body.push(pm.el("div", { text: property.Key + ": " + property.Value })); });
             ((detail && detail.Messages) || []).forEach(function (message) { body.push(pm.el("p", { text: message })); });
-            if (detail && detail.Structure) { body.push(pm.grid(detail.Structure, detail.Items || detail.Details || [])); }
-            else { body.push(pm.el("pre", { text: JSON.stringify(detail, null, 1) })); }
-            pm.dialog(title, body, [[pm.res.Dialog_ResultDetail_Close, function (box) { box.close(); pm.refresh(); }]]);
+            var show = function () { pm.dialog(title, body, [[pm.res.Dialog_ResultDetail_Close, function (box) { box.close(); pm.refresh(); }]]); };
+            if (detail && detail.Structure && detail.Structure.length > 0) { body.push(pm.grid(detail.Structure, detail.Items)); show(); return; }
+            // Logs of other kinds (group members, ...): their detail rows as they are.
+            pm.call("LogManager", "GetOperationDetailLogInfos", { actionId: +id }).then(function (rows) {
+                var columns = Object.keys((rows && rows[0]) || {}).map(function (field) { return { name: field, field: field }; });
+                body.push(pm.grid(columns, rows));
+                show();
+            });
         });
     }
 };
