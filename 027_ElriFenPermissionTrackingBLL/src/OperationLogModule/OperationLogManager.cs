@@ -24,10 +24,11 @@ namespace ElriFen.PermissionTracking.BLL.OperationLogModule
             // Each row gets an HTML snippet that opens the detail dialog with the log Id and a
             // title chosen by log type; the dialog and resultDetailDialog object live on the
             // client page. Created is converted to server local time and formatted with the
-            // current culture.
+            // current culture. The title is escaped for the script string and the attribute (titles
+            // such as Delete SharePoint group "{0}" hold quotes, which ended the attribute early).
             List<PageItemInfo> pageItemList = (from OperationLogInfo operationLogInfo in OperationLogInfo.GetOperationLogInfos(pageIndex, pageItemCount)
                                                select new PageItemInfo(operationLogInfo.ActionName, operationLogInfo.Id, operationLogInfo.Created.ToLocalTime().ToString(), operationLogInfo.Operator,
-                                                   string.Format("<div onclick=\"window.resultDetailDialog.ShowDetail({0}, '{1}');\" style=\"text-decoration:underline;\">{2}</div>", operationLogInfo.Id, GetWindowTitle(operationLogInfo.OperationLogType), Resources.DomainResource.LogInfo_DetailValue))).ToList();
+                                                   string.Format("<div onclick=\"window.resultDetailDialog.ShowDetail({0}, '{1}');\" style=\"text-decoration:underline;\">{2}</div>", operationLogInfo.Id, System.Web.HttpUtility.HtmlAttributeEncode(System.Web.HttpUtility.JavaScriptStringEncode(GetWindowTitle(operationLogInfo.OperationLogType))), Resources.DomainResource.LogInfo_DetailValue))).ToList();
 
             // Column field names must match the PageItemInfo property names the client grid binds
             // to; the widths add up to 100%.
