@@ -97,7 +97,7 @@ pm.grid = function (structure, items, selectable) {
 
 // The rows a toolbar button works on: the ticked rows of the grid, else the row of the node picked in the tree.
 pm.selectedItems = function () {
-    var grid = document.getElementById(pm.section === "pag" ? "PeopleAndGroupsGrid" : "ScopeGrid").firstChild;
+    var grid = document.getElementById(pm.section === "pag" ? "PeopleAndGroupsGrid" : pm.section === "search" ? "SearchGrid" : "ScopeGrid").lastChild;
     var items = grid && grid.checkedItems ? grid.checkedItems() : [];
     var node = pm.section === "pag" ? pm.pagNode : pm.node;
     if (items.length === 0 && node && node.row) { items = [node.row]; }
@@ -456,7 +456,8 @@ pm.search = function () {
     }).then(function (page) {
         var host = document.getElementById("SearchGrid");
         host.innerHTML = "";
-        host.appendChild(pm.grid(page.Structure || page.Structures || [], page.Items || page.PageItemInfos || [], true));
+        if (page.Description) { host.appendChild(pm.el("p", { text: page.Description })); }
+        host.appendChild(pm.grid(page.Structures, page.SearchAccountPermissionItems, true));
     });
 };
 
