@@ -730,6 +730,32 @@ pm.showCVP = function () {
     frame.src = "CVP/PermissionPart/ColumnPermissionMainForm.aspx?Site=" + row.SiteId + "&Web=" + row.WebId + "&List=" + row.Id;
 };
 
+pm.cvpQuery = function () {
+    var row = pm.node && pm.node.row;
+    if (!row || (row.ItemType !== "List" && row.ItemType !== "Library")) { pm.alert(pm.res.Error_SelectAnOption); return null; }
+    return "Site=" + row.SiteId + "&Web=" + row.WebId + "&List=" + row.Id + "&Type=Column";
+};
+
+pm.exportCVP = function () {
+    var query = pm.cvpQuery();
+    if (query) { window.location.href = "CVP/Export/ExportPermission.aspx?" + query; }
+};
+
+// The import page in a frame; it says when it has imported, or was cancelled.
+pm.importCVP = function () {
+    var query = pm.cvpQuery();
+    if (!query) { return; }
+    var frame = pm.el("iframe", { id: "CVPImportFrame", src: "CVP/Import/ImportPermission.aspx?" + query, style: "width:100%;height:200px;border:0" });
+    var box = pm.dialog(pm.res.CVP_UploadFileTitle, [frame], []);
+    var listener = function (event) {
+        if (event.source !== frame.contentWindow) { return; }
+        window.removeEventListener("message", listener);
+        box.close();
+        pm.showCVP();
+    };
+    window.addEventListener("message", listener);
+};
+
 pm.buttons = {
     GrantPermissionButton: pm.grantDialog, RemoveAccountPermissionButton: pm.removeDialog, ClonePermissionButton: pm.cloneDialog,
     CleanDeadAccountButton: pm.deadAccountDialog, ViewPermissionButton: pm.viewPermissionDialog, ExportPermissionButton: pm.exportPermission,
@@ -749,6 +775,8 @@ pm.buttons = {
 require(["dojo/domReady!"], function () {
     pm.res = window.permissionManagerResources || {};
     Array.prototype.forEach.call(document.querySelectorAll("[data-text]"), function (element) { element.textContent = pm.res[element.getAttribute("data-text")]; });
+    document.getElementById("CVPExport").textContent = window.CVPResources.Export;
+    document.getElementById("CVPImport").textContent = window.CVPResources.Import;
     // The trial or licence message, with the purchase link.
     var licence = window.permissionManagerLicenseInfo;
     if (licence && licence.ShowMessage) {
