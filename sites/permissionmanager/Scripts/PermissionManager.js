@@ -2,7 +2,7 @@
 // toolbars' dialogs (their texts are window.permissionManagerResources, written by Main.aspx.cs) and the service calls
 // of their jobs, the operation logs' result detail (window.resultDetailDialog) and the licence message
 // (window.permissionManagerLicenseInfo). Dojo (the Dojo master loads it) does the requests; the page is plain DOM.
-var pm = { res: {}, node: null, gridData: null, section: null, pagNode: null, pagGridData: null, searchRows: [] };
+var pm = { res: {}, node: null, section: null, pagNode: null };
 
 // A call of a service method (JSON, as the services' ScriptService answers it): the answer's "d", a JSON text parsed.
 pm.call = function (service, method, params) {
@@ -228,7 +228,6 @@ pm.showGrid = function () {
     var filter = pm.value("ScopeFilter");
     var request = filter ? pm.call("DataGrid", "GetFilterItems", { nodeJson: JSON.stringify(pm.node.node), filter: filter }) : pm.items(pm.node.node);
     return request.then(function (grid) {
-        pm.gridData = grid;
         host.innerHTML = "";
         if (grid) { host.appendChild(pm.grid(grid.Structure, grid.Items, true)); }
     });
@@ -531,7 +530,6 @@ pm.showPeopleGrid = function () {
         pm.pagExpand(pm.pagNode);
     }
     return request.then(function (grid) {
-        pm.pagGridData = grid;
         if (grid) { host.appendChild(pm.grid(grid.Structure, grid.Items, true)); }
     });
 };
@@ -775,6 +773,8 @@ pm.buttons = {
 require(["dojo/domReady!"], function () {
     pm.res = window.permissionManagerResources || {};
     Array.prototype.forEach.call(document.querySelectorAll("[data-text]"), function (element) { element.textContent = pm.res[element.getAttribute("data-text")]; });
+    // The CVP section is offered where the farm has Column View Permission 4 (IsCVP4Existing).
+    if (document.getElementById("IsCVP4Existing").value !== "True") { document.querySelector("#Navigation a[onclick*=cvp]").style.display = "none"; }
     document.getElementById("CVPExport").textContent = window.CVPResources.Export;
     document.getElementById("CVPImport").textContent = window.CVPResources.Import;
     // The trial or licence message, with the purchase link.
