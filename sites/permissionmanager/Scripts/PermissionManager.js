@@ -375,8 +375,42 @@ pm.deadAccountDialog = function () {
 pm.viewPermissionDialog = function () {
     var items = pm.needItems(); if (items.length === 0) { return; }
     pm.call("PermissionManager", "GetPermissionSets", { items: JSON.stringify(items) }).then(function (view) {
-        var box = pm.dialog(pm.res.Dialog_EditPermission_UsersOrGroupsContentTitle, [pm.scopeNames(items), pm.grid(view.GridLayouts, view.PermissionSets)], [[pm.res.Dialog_ResultDetail_Close]]);
+        var grid = pm.grid(view.GridLayouts, view.PermissionSets);
+        // One scope: each account's permissions can be edited or deleted there.
+        if (items.length === 1) {
+            grid.rows[0].appendChild(pm.el("th", { text: pm.res.PermissionSettings_Actions }));
+            (view.PermissionSets || []).forEach(function (set, index) {
+                grid.rows[index + 1].appendChild(pm.el("td", {}, [
+                    pm.el("button", { type: "button", text: pm.res.PermissionSettings_Button_Edit, onclick: function () { box.close(); pm.editPermissionDialog(items[0], set); } }),
+                    pm.el("button", { type: "button", text: pm.res.PermissionSettings_Button_Delete, onclick: function () { box.close(); pm.deletePermission(items[0], set); } })]));
+            });
+        }
+        var box = pm.dialog(pm.res.Dialog_EditPermission_UsersOrGroupsContentTitle, [pm.scopeNames(items), grid], [[pm.res.Dialog_ResultDetail_Close]]);
         box.id = "ViewPermissionDialog";
+    });
+};
+
+pm.editPermissionDialog = function (item, set) {
+    var itemJson = JSON.stringify([item]);
+    pm.call("PermissionManager", "GetUserPermissionLevels", { item: itemJson, siteId: item.SiteId, loginName: set.PricipleName, isSPGroup: set.IsSPGroup }).then(function (levels) {
+        var boxes = levels.map(function (level) { return pm.check("EditLevel" + level.Id, level.DisplayName, level.IsChecked); });
+        pm.dialog(pm.res.Dialog_EditPermission_Title, [
+            [pm.res.Dialog_EditPermission_UsersOrGroups, pm.res.Dialog_EditPermission_UsersOrGroupsDesc, [pm.el("p", { text: set.PricipleName })]],
+            [pm.res.Dialog_EditPermission_ChoosePermissions, pm.res.Dialog_EditPermission_ChoosePermissionsDesc, boxes]
+        ], [[pm.res.Dialog_EditPermission_Ok, function (box) {
+            var chosen = levels.filter(function (level) { return pm.checked("EditLevel" + level.Id); }).map(function (level) { return { Id: String(level.Id), Text: level.DisplayName }; });
+            if (chosen.length === 0) { pm.alert(pm.res.EditPermission_UnselectPermissionLevel); return; }
+            pm.call("PermissionManager", "EditPermissionSets", { itemJson: itemJson, loginName: set.PricipleName, permissionLevelJsons: JSON.stringify(chosen), isSPGroup: set.IsSPGroup })
+                .then(function (id) { box.close(); window.resultDetailDialog.ShowDetail(id, pm.res.Dialog_ResultDetail_Title_EditPermission); });
+        }], [pm.res.Dialog_EditPermission_Cancel]]);
+    });
+};
+
+// Deleting an account's permissions on a scope that inherits breaks the inheritance first (the confirmation says so).
+pm.deletePermission = function (item, set) {
+    pm.confirm(item.HasUniquePermission === false ? pm.res.Confirm_DeletePermission_Break : pm.res.Confirm_DeletePermission_NoBreak, function () {
+        pm.call("PermissionManager", "DeletePermissionSet", { itemJson: JSON.stringify([item]), loginName: set.PricipleName, isSPGroup: set.IsSPGroup })
+            .then(function (id) { window.resultDetailDialog.ShowDetail(id, pm.res.Dialog_ResultDetail_Title_DeletePermission); });
     });
 };
 
