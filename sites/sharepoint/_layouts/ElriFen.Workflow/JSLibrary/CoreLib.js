@@ -211,7 +211,10 @@ $(function () {
     // A picker opened to edit: the value its opener holds (in the field gIdContainer names), posted to fill the page.
     if (typeof gIsPostBack != 'undefined' && !gIsPostBack && gIsEdit) {
         var openerId = document.getElementById(gIdContainer).value;
-        var frames = [window.parent].concat($.makeArray(window.top.frames));
+        var frames = [window.parent];
+        for (var f = 0; f < window.top.frames.length; f++) {
+            frames.push(window.top.frames[f]);
+        }
         for (var i = 0; i < frames.length; i++) {
             var field = frames[i].document.getElementById(openerId);
             if (field) {
