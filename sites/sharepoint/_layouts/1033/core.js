@@ -43,5 +43,52 @@
         if (SP.UI && SP.UI.Status) SP.UI.Status.removeStatus(id);
     };
 
+    // List items and documents (the links that 029's ItemUtility and DocumentUtility write).
+    window.STSNavigate = function (url) {
+        window.location.href = url;
+    };
+    // The new and edit forms open in the window.
+    window.NewItem2 = function (event, url) {
+        STSNavigate(url);
+        return false;
+    };
+    window.EditItem2 = function (event, url) {
+        STSNavigate(url);
+        return false;
+    };
+    // Opens a document: a form a server renders (the redirect given with a leading "1") or else the link itself.
+    window.DispEx = function (link, event, transformServiceOn, shouldTransformExtension, transformHandleUrl, htmlTrProgId,
+        defaultItemOpen, progId, htmlType, serverFileRedirect) {
+        if (event && event.preventDefault) event.preventDefault();
+        STSNavigate(serverFileRedirect && serverFileRedirect.charAt(0) === "1" ? serverFileRedirect.substring(1) : link.href);
+        return false;
+    };
+    // Edits a document's properties; where the library requires check-out and the document is not checked out, the
+    // user confirms first.
+    window.STSNavigateWithCheckoutAlert = function (url, requireCheckout, isCheckedOut, documentUrl, webUrl, currentUserId, checkedOutUserId) {
+        if (requireCheckout == 1 && isCheckedOut != "1"
+            && !confirm("You must check out this item before making changes. Do you want to continue?"))
+            return;
+        STSNavigate(url);
+    };
+    // "Alert me" on an item: SharePoint's new alert page for the list and item.
+    window.NavigateToSubNewAspxV4 = function (event, webUrl, query) {
+        STSNavigate(webUrl.replace(/\/$/, "") + "/_layouts/SubNew.aspx?" + query + "&Source=" + encodeURIComponent(window.location.href));
+        return false;
+    };
+    // A text box's builder button ("..."): shown while the box has the focus; it opens the builder page in a dialog
+    // with the box's text and puts back the text that the dialog returns on OK.
+    window.MSOPGrid_BuilderVisible = function (button) {
+        if (button) button.style.display = "";
+    };
+    window.MSOPGrid_doBuilder = function (url, editor, features) {
+        SP.UI.ModalDialog.showModalDialog({
+            url: url, args: editor.value, width: 430, height: 340,
+            dialogReturnValueCallback: function (result, value) {
+                if (result === SP.UI.DialogResult.OK) editor.value = value;
+            }
+        });
+    };
+
     NotifyScriptLoadedAndExecuteWaitingJobs("core.js");
 })();
