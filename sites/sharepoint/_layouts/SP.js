@@ -1,5 +1,6 @@
-// Stands in for SharePoint's SP.js: the status bar under the ribbon (SP.UI.Status) and the notices at the top right
-// (SP.UI.Notify), each showing its text.
+// Stands in for SharePoint's SP.js: the status bar under the ribbon (SP.UI.Status), the notices at the top right
+// (SP.UI.Notify), each showing its text, and the selected items of the page's list view (SP.ListOperation.Selection:
+// the ticked item check boxes of the host's list view).
 (function () {
     if (window.SP && SP.UI && SP.UI.Status) return; // loaded already
     window.SP = window.SP || {};
@@ -57,6 +58,27 @@
         removeNotification: function (id) {
             var notice = document.getElementById(id);
             if (notice) notice.parentNode.removeChild(notice);
+        }
+    };
+
+    function ticked() {
+        return document.querySelectorAll("table.ms-listviewtable input.s4-itm-cbx:checked");
+    }
+    SP.ListOperation = {
+        Selection: {
+            // The ticked items: [{ id, fsObjType }].
+            getSelectedItems: function () {
+                var items = [], boxes = ticked();
+                for (var i = 0; i < boxes.length; i++)
+                    items.push({ id: parseInt(boxes[i].value, 10), fsObjType: parseInt(boxes[i].getAttribute("data-fsobjtype"), 10) });
+                return items;
+            },
+            // The list of the ticked items, else the page's list.
+            getSelectedList: function () {
+                var boxes = ticked();
+                if (boxes.length) return boxes[0].closest("table.ms-listviewtable").getAttribute("data-list");
+                return window._spPageContextInfo ? _spPageContextInfo.pageListId : null;
+            }
         }
     };
 

@@ -1,5 +1,6 @@
 // Stand-in for Microsoft.SharePoint.WebControls.ListView, which no registry serves:
-// renders the items of a list view (ListId, ViewId) as a table of the view's fields.
+// renders the items of a list view (ListId, ViewId) as a table of the view's fields, each row with the item's check
+// box (its value the item's ID), whose ticked items are SP.ListOperation.Selection's (SP.js).
 using System;
 using System.Web;
 using System.Web.UI;
@@ -28,13 +29,14 @@ namespace Microsoft.SharePoint.WebControls
         {
             if (m_list == null || m_view == null)
                 return;
-            writer.Write("<table class=\"ms-listviewtable\" id=\"" + ClientID + "\"><tr class=\"ms-viewheadertr\">");
+            writer.Write("<table class=\"ms-listviewtable\" id=\"" + ClientID + "\" data-list=\"" + m_list.ID.ToString("B") + "\"><tr class=\"ms-viewheadertr\"><th></th>");
             foreach (string fieldName in m_view.ViewFields)
                 writer.Write("<th class=\"ms-vh2\">" + HttpUtility.HtmlEncode(m_list.Fields.GetFieldByInternalName(fieldName).Title) + "</th>");
             writer.Write("</tr>");
             foreach (SPListItem item in m_list.GetItems(m_view))
             {
-                writer.Write("<tr>");
+                writer.Write("<tr><td class=\"ms-vb-itmcbx\"><input type=\"checkbox\" class=\"s4-itm-cbx\" value=\"" + item.ID
+                    + "\" data-fsobjtype=\"" + (item.FileSystemObjectType == SPFileSystemObjectType.Folder ? 1 : 0) + "\" /></td>");
                 foreach (string fieldName in m_view.ViewFields)
                 {
                     SPField field = m_list.Fields.GetFieldByInternalName(fieldName);
