@@ -1,7 +1,8 @@
 // Stand-in for Microsoft.SharePoint.WebControls.SPRibbon, which no registry serves:
 // the page's ribbon (one per page, found by GetCurrent) with the extensions registered on it;
-// it renders its available tabs and extensions as plain HTML (their buttons as buttons), and takes the ribbon
-// extensions of the active features' custom actions too.
+// it renders its available tabs and extensions as plain HTML (their buttons as buttons, with the CommandAction and
+// EnabledScript of their command's CommandUIHandler, which SP.Ribbon.js runs), and takes the ribbon extensions of the
+// active features' custom actions too.
 using System;
 using System.Collections.Generic;
 using System.Web;
@@ -18,6 +19,7 @@ namespace Microsoft.SharePoint.WebControls
         private const string ItemKey = "Microsoft.SharePoint.WebControls.SPRibbon";
         private readonly List<KeyValuePair<string, XmlNode>> extensions = new List<KeyValuePair<string, XmlNode>>();
         private readonly Dictionary<string, string> handlers = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> enabledScripts = new Dictionary<string, string>();
 
         public static SPRibbon GetCurrent(Page page)
         {
@@ -83,8 +85,8 @@ namespace Microsoft.SharePoint.WebControls
             writer.Write("</div>");
         }
 
-        // The extension's buttons as plain buttons: the label, the command and, when a custom action gives it, the
-        // command's script.
+        // The extension's buttons as plain buttons: the label, the command and, when a custom action gives them, the
+        // command's script and enabled check.
         private void RenderButtons(XmlElement element, HtmlTextWriter writer)
         {
             List<XmlElement> buttons = new List<XmlElement>();
@@ -96,10 +98,12 @@ namespace Microsoft.SharePoint.WebControls
             {
                 string command = button.GetAttribute("Command");
                 string script;
-                writer.Write("<button type=\"button\" id=\"" + HttpUtility.HtmlAttributeEncode(button.GetAttribute("Id")) + "\" data-command=\"" + HttpUtility.HtmlAttributeEncode(command) + "\"");
+                writer.Write("<button type=\"button\" id=\"" + HttpUtility.HtmlAttributeEncode(button.GetAttribute("Id")) + "\"");
                 if (handlers.TryGetValue(command, out script))
-                    writer.Write(" onclick=\"" + HttpUtility.HtmlAttributeEncode(script) + "\"");
-                writer.Write(">" + HttpUtility.HtmlEncode(button.GetAttribute("LabelText")) + "</button>");
+                    writer.Write(" data-action=\"" + HttpUtility.HtmlAttributeEncode(script) + "\"");
+                if (enabledScripts.TryGetValue(command, out script) && !string.IsNullOrEmpty(script))
+                    writer.Write(" data-enabled=\"" + HttpUtility.HtmlAttributeEncode(script) + "\"");
+                writer.Write(" data-command=\"" + HttpUtility.HtmlAttributeEncode(command) + "\">" + HttpUtility.HtmlEncode(button.GetAttribute("LabelText")) + "</button>");
             }
         }
 
@@ -125,7 +129,10 @@ namespace Microsoft.SharePoint.WebControls
                         RegisterDataExtension(document.DocumentElement, (string)part.Attribute("Location"));
                     }
                     else if (part.Name.LocalName == "CommandUIHandler")
+                    {
                         handlers[(string)part.Attribute("Command") ?? string.Empty] = (string)part.Attribute("CommandAction");
+                        enabledScripts[(string)part.Attribute("Command") ?? string.Empty] = (string)part.Attribute("EnabledScript");
+                    }
                 }
             }
         }
