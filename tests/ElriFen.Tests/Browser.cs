@@ -1,0 +1,116 @@
+// Headless Chromium driven over its DevTools protocol, to use a page that the host serves as a user does: Open goes
+// to a URL, Run evaluates a script in the page (a click, a box ticked, a field typed in) and answers its value,
+// WaitFor waits until an expression in the page is true.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.WebSockets;
+using System.Text;
+using System.Threading;
+using System.Web.Script.Serialization;
+using Xunit;
+
+namespace ElriFen.Tests
+{
+    public sealed class Browser : IDisposable
+    {
+        readonly string profile;
+        readonly Process chromium;
+        readonly ClientWebSocket socket = new ClientWebSocket();
+        readonly JavaScriptSerializer json = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
+        int next;
+
+        public Browser()
+        {
+            profile = Path.Combine(Path.GetTempPath(), "chromium-" + Guid.NewGuid().ToString("N"));
+            chromium = Process.Start(new ProcessStartInfo("chromium", "--headless --no-sandbox --disable-gpu --disable-quic --no-first-run " +
+                "--disable-background-networking --disable-component-update --disable-sync --remote-debugging-port=0 --user-data-dir=" + profile + " about:blank")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            });
+            chromium.BeginOutputReadLine();
+            chromium.BeginErrorReadLine();
+            // Chromium writes the port it listens on into the profile.
+            string portFile = Path.Combine(profile, "DevToolsActivePort");
+            for (int i = 0; i < 300 && !(File.Exists(portFile) && new FileInfo(portFile).Length > 0); i++)
+                Thread.Sleep(100);
+            string port = File.ReadAllLines(portFile)[0];
+            var pages = (object[])json.DeserializeObject(new WebClient().DownloadString("http://127.0.0.1:" + port + "/json/list"));
+            var page = pages.Cast<Dictionary<string, object>>().First(p => (string)p["type"] == "page");
+            socket.ConnectAsync(new Uri((string)page["webSocketDebuggerUrl"]), CancellationToken.None).Wait();
+        }
+
+        public void Open(string url)
+        {
+            Run("window.browserLeaving = true");
+            Send("Page.navigate", new Dictionary<string, object> { { "url", url } });
+            WaitFor("!window.browserLeaving && document.readyState === 'complete'");
+        }
+
+        /// <summary>The value of the expression in the page (JSON's types); a script error fails the test.</summary>
+        public object Run(string expression)
+        {
+            var reply = (Dictionary<string, object>)Send("Runtime.evaluate", new Dictionary<string, object> { { "expression", expression }, { "returnByValue", true } })["result"];
+            Assert.False(reply.ContainsKey("exceptionDetails"), expression + "\n" + json.Serialize(reply));
+            object value;
+            ((Dictionary<string, object>)reply["result"]).TryGetValue("value", out value);
+            return value;
+        }
+
+        public void WaitFor(string condition)
+        {
+            for (int i = 0; i < 120; i++)
+            {
+                object value = null;
+                try
+                {
+                    value = Run(condition);
+                }
+                catch (Exception)
+                {
+                    // The page is being replaced (or its frame not there yet).
+                }
+                if (true.Equals(value))
+                    return;
+                Thread.Sleep(250);
+            }
+            Assert.True(false, "Waited in vain for " + condition);
+        }
+
+        Dictionary<string, object> Send(string method, Dictionary<string, object> parameters)
+        {
+            int id = ++next;
+            byte[] message = Encoding.UTF8.GetBytes(json.Serialize(new Dictionary<string, object> { { "id", id }, { "method", method }, { "params", parameters } }));
+            socket.SendAsync(new ArraySegment<byte>(message), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
+            while (true)
+            {
+                var text = new MemoryStream();
+                var buffer = new byte[65536];
+                WebSocketReceiveResult part;
+                do
+                {
+                    part = socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None).Result;
+                    text.Write(buffer, 0, part.Count);
+                }
+                while (!part.EndOfMessage);
+                var reply = (Dictionary<string, object>)json.DeserializeObject(Encoding.UTF8.GetString(text.ToArray()));
+                if (reply.ContainsKey("id") && (int)reply["id"] == id)
+                    return reply;
+            }
+        }
+
+        public void Dispose()
+        {
+            socket.Dispose();
+            if (!chromium.HasExited)
+                chromium.Kill();
+            chromium.WaitForExit();
+            Directory.Delete(profile, true);
+        }
+    }
+}

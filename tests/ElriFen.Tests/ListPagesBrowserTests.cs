@@ -1,0 +1,69 @@
+// The shipped farm's list view in Chromium, used by clicks through SharePoint's client library on the host's pages:
+// 007's ribbon Copy on ticked items, 022's settings entry on the current list and 023's one-by-one form in a dialog.
+using System;
+using System.IO;
+using Xunit;
+
+namespace ElriFen.Tests
+{
+    public class ListPagesBrowserTests : IDisposable
+    {
+        const string Projects = "{6f2c1a0e-1d4b-4c55-9a0e-3b1e2f0000a1}";
+        const string Copy = "document.getElementById('Ribbon.Items.SPBListTransfer.SplitButton.Menu.MenuSection.Controls.Copy')";
+        const string Dialog = "document.querySelector('iframe.ms-dlgFrame')";
+        readonly RunningHost host = new RunningHost(url => File.ReadAllText(Path.Combine(RunningHost.RepositoryRoot, "sites", "farm.xml"))
+            .Replace("http://127.0.0.1:8080", url.TrimEnd('/')));
+        readonly Browser browser = new Browser();
+
+        public ListPagesBrowserTests()
+        {
+            browser.Open(host.Url + "Lists/Projects/AllItems.aspx");
+        }
+
+        public void Dispose()
+        {
+            browser.Dispose();
+            host.Dispose();
+        }
+
+        [Fact]
+        public void TwoTickedItemsReachListTransfersCopyPageThroughItsRibbonButton()
+        {
+            Assert.Equal(true, browser.Run(Copy + ".disabled"));
+            browser.Run("var boxes = document.querySelectorAll('input.s4-itm-cbx'); boxes[0].click(); boxes[1].click()");
+            Assert.Equal(false, browser.Run(Copy + ".disabled"));
+
+            browser.Run(Copy + ".click()");
+            browser.WaitFor(Dialog + ".contentDocument.readyState === 'complete' && " + Dialog + ".contentDocument.body.innerText.indexOf('Column Mapping') >= 0");
+            Assert.Contains("/ElriFen.ListTransfer/CopyItem.aspx?List=" + Uri.EscapeDataString(Projects) + "&RootFolder=&ids=1|2&op=copy", (string)browser.Run(Dialog + ".src"));
+        }
+
+        [Fact]
+        public void ListManagementsSettingsEntryOpensTheSettingsOfTheViewsList()
+        {
+            browser.Run("document.querySelector('[id$=\"SettingsMenu_ElriFen.ListManagement.Basic.CustomActionSetting\"] a').click()");
+            browser.WaitFor("location.pathname.indexOf('/ElriFen.ListManagement.Basic/ListSetting.aspx') >= 0");
+            Assert.Equal("?List=" + Projects, browser.Run("decodeURIComponent(location.search)"));
+        }
+
+        [Fact]
+        public void TheOneByOneFormsLastSaveClosesItsDialogWithOKAndItsCancelWithCancel()
+        {
+            browser.Run("window.results = []; window.openForm = function () { SP.UI.ModalDialog.showModalDialog({ url: '/_layouts/15/ElriFen.ListManagement.BatchEdit/ListItemEditOneByOnePage.aspx?List="
+                + Projects + "&items=1|2&folders=&ID=1', dialogReturnValueCallback: function (result) { results.push(result); } }); }; openForm()");
+            for (int item = 1; item <= 2; item++)
+            {
+                browser.WaitFor(Dialog + ".contentDocument.body.innerText.indexOf('" + item + " of 2') >= 0");
+                browser.Run(Dialog + ".contentDocument.querySelector('input[id$=OKButton]').click()");
+            }
+            browser.WaitFor("results.length === 1 && !" + Dialog);
+            Assert.Equal(1, browser.Run("results[0]"));
+
+            browser.Run("openForm()");
+            browser.WaitFor(Dialog + ".contentDocument.body.innerText.indexOf('1 of 2') >= 0");
+            browser.Run(Dialog + ".contentDocument.querySelector('input[id$=CancelButton]').click()");
+            Assert.Equal("[1,0]", browser.Run("JSON.stringify(results)"));
+            Assert.Equal(false, browser.Run("!!" + Dialog));
+        }
+    }
+}
