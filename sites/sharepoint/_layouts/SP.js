@@ -1,6 +1,7 @@
 // Stands in for SharePoint's SP.js: the status bar under the ribbon (SP.UI.Status), the notices at the top right
 // (SP.UI.Notify), each showing its text, and the selected items of the page's list view (SP.ListOperation.Selection:
-// the ticked item check boxes of the host's list view).
+// the ticked item check boxes of the host's list view), and the client side of the MoreColorsPicker control
+// (SP.Application.UI.MoreColorsPicker: a colour chosen or typed goes to set_colorValue).
 (function () {
     if (window.SP && SP.UI && SP.UI.Status) return; // loaded already
     window.SP = window.SP || {};
@@ -80,6 +81,21 @@
                 return window._spPageContextInfo ? _spPageContextInfo.pageListId : null;
             }
         }
+    };
+
+    SP.Application = SP.Application || {};
+    SP.Application.UI = SP.Application.UI || {};
+    SP.Application.UI.MoreColorsPicker = function (chooser, box) {
+        var picker = this;
+        this.box = box;
+        chooser.addEventListener("input", function () { picker.set_colorValue(chooser.value); });
+        box.addEventListener("change", function () { picker.set_colorValue(box.value); });
+    };
+    // The chosen colour: into the value box and the new colour's swatch.
+    SP.Application.UI.MoreColorsPicker.prototype.set_colorValue = function (value) {
+        this.box.value = value;
+        var swatch = document.querySelector("div.new");
+        if (swatch) swatch.style.backgroundColor = value;
     };
 
     if (window.NotifyScriptLoadedAndExecuteWaitingJobs) NotifyScriptLoadedAndExecuteWaitingJobs("sp.js");

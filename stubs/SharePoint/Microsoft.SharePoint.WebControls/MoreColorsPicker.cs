@@ -1,5 +1,7 @@
 // Stand-in for Microsoft.SharePoint.WebControls.MoreColorsPicker, which no registry serves:
-// a colour input (hex value like #RRGGBB) whose value comes back on post back.
+// a colour input (hex value like #RRGGBB, its id the control's client ID + "_colorValue") whose value comes back on
+// post back, with a colour chooser, the old and new colours' swatches (div.old, div.new) and the old value
+// (#oldColorValue); a choice goes to the client picker's set_colorValue (SP.Application.UI.MoreColorsPicker, SP.js).
 using System;
 using System.Collections.Specialized;
 using System.Text.RegularExpressions;
@@ -36,9 +38,12 @@ namespace Microsoft.SharePoint.WebControls
 
         protected override void Render(HtmlTextWriter writer)
         {
-            writer.Write("<input type=\"text\" class=\"ms-input\" maxlength=\"7\" name=\"" + UniqueID + "\" id=\"" + ClientID + "\" value=\"");
+            writer.Write("<div class=\"old\"></div><div class=\"new\"></div><input type=\"hidden\" id=\"oldColorValue\" />");
+            writer.Write("<input type=\"color\" id=\"" + ClientID + "_chooser\" value=\"" + (ColorValue != null && HexColor.IsMatch(ColorValue) ? ColorValue : "#000000") + "\" />");
+            writer.Write("<input type=\"text\" class=\"ms-input\" maxlength=\"7\" name=\"" + UniqueID + "\" id=\"" + ClientID + "_colorValue\" value=\"");
             writer.Write(HttpUtility.HtmlAttributeEncode(ColorValue ?? string.Empty));
             writer.Write("\" />");
+            writer.Write("<script type=\"text/javascript\">new SP.Application.UI.MoreColorsPicker(document.getElementById('" + ClientID + "_chooser'), document.getElementById('" + ClientID + "_colorValue'));</script>");
         }
     }
 }
