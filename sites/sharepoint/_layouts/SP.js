@@ -98,5 +98,12 @@
         if (swatch) swatch.style.backgroundColor = value;
     };
 
+    // The dialogs' script comes with it, as SharePoint loads it on demand, on pages that include SP.js alone.
+    if (!SP.UI.ModalDialog) {
+        var dialogs = document.currentScript.src.replace(/[^\/]*$/, "sp.ui.dialog.js");
+        if (document.readyState === "loading") document.write("<script type=\"text/javascript\" src=\"" + dialogs + "\"></" + "script>");
+        else document.head.appendChild(document.createElement("script")).src = dialogs;
+    }
+
     if (window.NotifyScriptLoadedAndExecuteWaitingJobs) NotifyScriptLoadedAndExecuteWaitingJobs("sp.js");
 })();

@@ -53,7 +53,7 @@ namespace Microsoft.SharePoint.WebControls
 
         // SharePoint's client library, as its masters load it (core.js is localizable: /_layouts/1033/core.js).
         private static readonly string[] Library = { "/_layouts/1033/core.js", "/_layouts/SP.Core.js", "/_layouts/SP.Runtime.js",
-            "/_layouts/SP.js", "/_layouts/sp.ui.dialog.js", "/_layouts/CUI.js", "/_layouts/SP.Ribbon.js" };
+            "/_layouts/sp.ui.dialog.js", "/_layouts/SP.js", "/_layouts/CUI.js", "/_layouts/SP.Ribbon.js" };
 
         protected override void Render(HtmlTextWriter writer)
         {
