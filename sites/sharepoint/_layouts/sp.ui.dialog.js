@@ -1,7 +1,9 @@
 // Stands in for SharePoint's sp.ui.dialog.js: SP.UI.ModalDialog.showModalDialog opens the options' url in a framed
 // dialog over the page; the dialog page closes it through its frame (window.frameElement.commitPopup(value): OK,
 // cancelPopUp(): Cancel, commonModalDialogClose(result, value)) or SP.UI.ModalDialog.commonModalDialogClose, and the
-// result and value go to the options' dialogReturnValueCallback. SP.UI.DialogResult names the results.
+// result and value go to the options' dialogReturnValueCallback. SP.UI.DialogResult names the results;
+// SP.UI.ModalDialog.get_childDialog answers the dialog on top (its title set by set_title) and RefreshPage, a
+// callback, reloads the page after OK.
 (function () {
     if (window.SP && SP.UI && SP.UI.ModalDialog) return; // loaded already
     window.SP = window.SP || {};
@@ -50,6 +52,8 @@
         frame.commitPopup = function (value) { close(SP.UI.DialogResult.OK, value); };
         frame.cancelPopUp = function () { close(SP.UI.DialogResult.cancel, null); };
         frame.commonModalDialogClose = function (result, value) { close(result, value); };
+        var titled = !!options.title;
+        frame.spDialog = { set_title: function (text) { titled = true; title.textContent = text; } };
 
         if (options.showClose !== false) {
             var x = doc.createElement("button");
@@ -61,8 +65,8 @@
             x.onclick = function () { frame.cancelPopUp(); };
             bar.appendChild(x);
         }
-        // Each page the dialog shows: its title when the options give none, and its size when autoSize is set (or
-        // no size is given).
+        // Each page the dialog shows: its title when neither the options nor set_title give one, and its size when
+        // autoSize is set (or no size is given).
         frame.addEventListener("load", function () {
             var page;
             try {
@@ -70,7 +74,7 @@
             } catch (e) {
                 return;
             }
-            if (!options.title) title.textContent = page.title;
+            if (!titled) title.textContent = page.title;
             if (options.autoSize || (!options.width && !options.height)) {
                 var root = page.documentElement;
                 frame.style.width = Math.min(Math.max(root.scrollWidth, 300) + 20, win.innerWidth - 40) + "px";
@@ -83,7 +87,7 @@
         doc.body.appendChild(box);
         dialogs.push(frame);
         frame.src = options.url;
-        return frame;
+        return frame.spDialog;
     }
 
     SP.UI.ModalDialog = {
@@ -96,6 +100,13 @@
                 frame = dialogs[dialogs.length - 1];
             }
             if (frame) frame.commonModalDialogClose(result, value);
+        },
+        get_childDialog: function () {
+            var dialogs = host()._spStandInDialogs || [];
+            return dialogs.length ? dialogs[dialogs.length - 1].spDialog : null;
+        },
+        RefreshPage: function (result) {
+            if (result === SP.UI.DialogResult.OK) window.location.reload();
         }
     };
 

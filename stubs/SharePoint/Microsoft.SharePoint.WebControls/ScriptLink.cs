@@ -75,7 +75,7 @@ namespace Microsoft.SharePoint.WebControls
                     + "webAbsoluteUrl: \"" + HttpUtility.JavaScriptStringEncode(context.Web.Url) + "\", "
                     + "siteServerRelativeUrl: \"" + HttpUtility.JavaScriptStringEncode(context.Site.ServerRelativeUrl) + "\", "
                     + "siteAbsoluteUrl: \"" + HttpUtility.JavaScriptStringEncode(context.Site.Url) + "\", "
-                    + (list == null ? string.Empty : "pageListId: \"" + list.ID.ToString("B") + "\", ")
+                    + (list == null ? string.Empty : "pageListId: \"" + list.ID.ToString("B") + "\", listBaseTemplate: " + (int)list.BaseTemplate + ", ")
                     + (list == null || context.ItemId <= 0 ? string.Empty : "pageItemId: " + context.ItemId + ", ")
                     + "userId: " + context.Web.CurrentUser.ID + "};</script>");
             }
