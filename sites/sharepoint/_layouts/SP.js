@@ -1,5 +1,7 @@
-// Stands in for SharePoint's SP.js: the status bar under the ribbon (SP.UI.Status) and the notices at the top right
-// (SP.UI.Notify), each showing its text.
+// Stands in for SharePoint's SP.js: the status bar under the ribbon (SP.UI.Status), the notices at the top right
+// (SP.UI.Notify), each showing its text, and the selected items of the page's list view (SP.ListOperation.Selection:
+// the ticked item check boxes of the host's list view), and the client side of the MoreColorsPicker control
+// (SP.Application.UI.MoreColorsPicker: a colour chosen or typed goes to set_colorValue).
 (function () {
     if (window.SP && SP.UI && SP.UI.Status) return; // loaded already
     window.SP = window.SP || {};
@@ -59,6 +61,49 @@
             if (notice) notice.parentNode.removeChild(notice);
         }
     };
+
+    function ticked() {
+        return document.querySelectorAll("table.ms-listviewtable input.s4-itm-cbx:checked");
+    }
+    SP.ListOperation = {
+        Selection: {
+            // The ticked items: [{ id, fsObjType }].
+            getSelectedItems: function () {
+                var items = [], boxes = ticked();
+                for (var i = 0; i < boxes.length; i++)
+                    items.push({ id: parseInt(boxes[i].value, 10), fsObjType: parseInt(boxes[i].getAttribute("data-fsobjtype"), 10) });
+                return items;
+            },
+            // The list of the ticked items, else the page's list.
+            getSelectedList: function () {
+                var boxes = ticked();
+                if (boxes.length) return boxes[0].closest("table.ms-listviewtable").getAttribute("data-list");
+                return window._spPageContextInfo ? _spPageContextInfo.pageListId : null;
+            }
+        }
+    };
+
+    SP.Application = SP.Application || {};
+    SP.Application.UI = SP.Application.UI || {};
+    SP.Application.UI.MoreColorsPicker = function (chooser, box) {
+        var picker = this;
+        this.box = box;
+        chooser.addEventListener("input", function () { picker.set_colorValue(chooser.value); });
+        box.addEventListener("change", function () { picker.set_colorValue(box.value); });
+    };
+    // The chosen colour: into the value box and the new colour's swatch.
+    SP.Application.UI.MoreColorsPicker.prototype.set_colorValue = function (value) {
+        this.box.value = value;
+        var swatch = document.querySelector("div.new");
+        if (swatch) swatch.style.backgroundColor = value;
+    };
+
+    // The dialogs' script comes with it, as SharePoint loads it on demand, on pages that include SP.js alone.
+    if (!SP.UI.ModalDialog) {
+        var dialogs = document.currentScript.src.replace(/[^\/]*$/, "sp.ui.dialog.js");
+        if (document.readyState === "loading") document.write("<script type=\"text/javascript\" src=\"" + dialogs + "\"></" + "script>");
+        else document.head.appendChild(document.createElement("script")).src = dialogs;
+    }
 
     if (window.NotifyScriptLoadedAndExecuteWaitingJobs) NotifyScriptLoadedAndExecuteWaitingJobs("sp.js");
 })();
