@@ -73,50 +73,25 @@ namespace ElriFen.Tests
         }
 
         [Fact]
-        public void InABrowserTheDesignersCanvasGivesTheStepsTheHandlersCommandsAndANewWorkflowAsksItsName()
+        public void InABrowserANewWorkflowIsNamedInItsDialogAndAToolboxStepDroppedOnItsCanvasJoinsItsDraft()
         {
-            string designer = "_layouts/ElriFen.Workflow/WorkflowDesigner.aspx?listID={" + ListId + "}";
-            host.Get(designer); // the designer makes the web's workflow task list
-            string workflowId = "{" + Guid.NewGuid().ToString().ToUpper() + "}";
-            Func<string, string> ajax = fields => host.Post("_layouts/ElriFen.Workflow/AjaxHandler.aspx", "application/x-www-form-urlencoded",
-                fields + "&workflowID=" + Uri.EscapeDataString(workflowId) + "&listID=" + Uri.EscapeDataString("{" + ListId + "}"), r => { });
-            ajax("_method=AddWorkflow&workflowName=Order+notice&workflowDescription=");
-            ajax("_method=AddActivity&relativeIDs=&typeId=SendEmail&relation=&activityID=");
-            ajax("_method=SaveWorkflow");
-
-            // Ribbon.js, once the page has loaded, gives the step its links with AjaxHandler's texts.
-            string canvas = BrowserView(designer + "&workflowID=" + Uri.EscapeDataString(workflowId));
-            Assert.Contains("<a href=\"javascript:void(0)\" wfcommand=\"delete\">Delete</a>", canvas);
-            Assert.Contains("wfcommand=\"labels\">Edit labels</a>", canvas);
-
-            // A new workflow's designer opens the dialog that names it.
-            Assert.Contains("SetBasicInfo.aspx?listID=%7B" + ListId + "%7D", BrowserView(designer));
-        }
-
-        // The page as Chromium shows it once its scripts have run.
-        private string BrowserView(string path)
-        {
-            string profile = Path.Combine(Path.GetTempPath(), "chromium-" + Guid.NewGuid().ToString("N"));
-            var start = new ProcessStartInfo("chromium", "--headless --no-sandbox --disable-gpu --no-first-run --disable-background-networking " +
-                "--user-data-dir=" + profile + " --virtual-time-budget=10000 --dump-dom \"" + host.Url + path + "\"")
+            using (var browser = new Browser())
             {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            try
-            {
-                using (Process browser = Process.Start(start))
-                {
-                    browser.BeginErrorReadLine();
-                    string dom = browser.StandardOutput.ReadToEnd();
-                    browser.WaitForExit();
-                    return dom;
-                }
-            }
-            finally
-            {
-                Directory.Delete(profile, true);
+                // A new workflow's designer opens the dialog that names it; its OK creates the workflow and opens it.
+                browser.Open(host.Url + "_layouts/ElriFen.Workflow/WorkflowDesigner.aspx?listID={" + ListId + "}");
+                browser.WaitFor("!!document.querySelector('iframe') && !!document.querySelector('iframe').contentDocument.querySelector('[id$=txtName]')");
+                browser.Run("var d = document.querySelector('iframe').contentDocument; d.querySelector('[id$=txtName]').value = 'Order notice'; d.querySelector('[id$=btnOk]').click()");
+                browser.WaitFor("/workflowID=/.test(location.search) && typeof wf_texts === 'object' && !!wf_texts.WorkflowDesigner_Delete");
+
+                // The toolbox's send-mail activity dropped on the empty canvas.
+                browser.Run("var data = new DataTransfer(); document.querySelector('.ToolBox .Activity[activityType=SendEmail]').dispatchEvent(new DragEvent('dragstart', { dataTransfer: data, bubbles: true }));"
+                    + "document.querySelector('.WorkSpace').dispatchEvent(new DragEvent('drop', { dataTransfer: data, bubbles: true, cancelable: true }))");
+                browser.WaitFor("!!document.querySelector('.WorkSpace table.ActivityZone a[wfcommand=delete]')");
+                string step = (string)browser.Run("document.querySelector('.WorkSpace table.ActivityZone').getAttribute('activityID')");
+                string workflowId = (string)browser.Run("workflowID");
+
+                Assert.Contains("\"result\":true", host.Post("_layouts/ElriFen.Workflow/AjaxHandler.aspx", "application/x-www-form-urlencoded",
+                    "_method=IsActivityExist&sequenceActivityID=" + step + "&workflowID=" + Uri.EscapeDataString(workflowId), r => { }));
             }
         }
 
