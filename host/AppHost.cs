@@ -20,6 +20,7 @@ namespace ElriFen.Host
             Environment.SetEnvironmentVariable("SHAREPOINT_SETUP_PATH", setupPath);
             HostingEnvironment.RegisterVirtualPathProvider(new SharedFolderPathProvider());
             HttpApplication.RegisterModule(typeof(UserModule));
+            HttpApplication.RegisterModule(typeof(ListFolderModule));
             SPFarm.Open(farmPath);
         }
 

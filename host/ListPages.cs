@@ -1,7 +1,8 @@
 // SharePoint's list pages: a list's view pages (<web>/Lists/<list>/AllItems.aspx, <web>/<library>/Forms/AllItems.aspx,
 // each view's URL) and forms (DispForm, EditForm, NewForm.aspx) are served from the web root's template pages
 // _catalogs/pages/viewpage.aspx and form.aspx; the page's list and view come from its URL. A page file stored in the
-// farm (with its web parts) is served from _catalogs/pages/webpartpage.aspx.
+// farm (with its web parts) is served from _catalogs/pages/webpartpage.aspx. A list's folder URL (its root folder or a
+// folder in it) goes to the list's default view, as SharePoint's does (a folder as ?RootFolder=).
 using System;
 using System.IO;
 using System.Web;
@@ -14,6 +15,35 @@ namespace ElriFen.Host
         public const string ViewTemplate = "/_catalogs/pages/viewpage.aspx";
         public const string FormTemplate = "/_catalogs/pages/form.aspx";
         public const string WebPartPageTemplate = "/_catalogs/pages/webpartpage.aspx";
+
+        /// <summary>The default view's URL for a list folder at that server-relative path, or null when it is none.</summary>
+        public static string FolderViewUrl(string path)
+        {
+            HttpContext http = HttpContext.Current;
+            if (http == null || Path.HasExtension(path) || path.IndexOf("/_", StringComparison.Ordinal) >= 0)
+                return null;
+            path = path.TrimEnd('/');
+            SPSite site;
+            try
+            {
+                site = new SPSite(http.Request.Url.GetLeftPart(UriPartial.Authority) + path);
+            }
+            catch (FileNotFoundException)
+            {
+                return null;
+            }
+            using (site)
+            using (SPWeb web = site.OpenWeb())
+            {
+                SPFolder folder = web.GetFolder(path);
+                if (!folder.Exists || folder.ParentListId == Guid.Empty)
+                    return null;
+                SPList list = web.Lists[folder.ParentListId];
+                string view = list.DefaultView.ServerRelativeUrl;
+                return string.Equals(folder.ServerRelativeUrl, list.RootFolder.ServerRelativeUrl, StringComparison.OrdinalIgnoreCase)
+                    ? view : view + "?RootFolder=" + HttpUtility.UrlEncode(folder.ServerRelativeUrl);
+            }
+        }
 
         /// <summary>The template for the list page at that server-relative path, or null when it is none.</summary>
         public static string TemplateFor(string path)
@@ -49,5 +79,21 @@ namespace ElriFen.Host
             }
             return null;
         }
+    }
+
+    /// <summary>Sends a request for a list folder's URL to the list's default view.</summary>
+    public class ListFolderModule : IHttpModule
+    {
+        public void Init(HttpApplication application)
+        {
+            application.PostAuthenticateRequest += delegate
+            {
+                string url = ListPages.FolderViewUrl(application.Context.Request.Path);
+                if (url != null)
+                    application.Context.Response.Redirect(url);
+            };
+        }
+
+        public void Dispose() { }
     }
 }

@@ -4,9 +4,10 @@
 <%@ Register TagPrefix="ListTransfer" Namespace="ElriFen.ListTransfer.WebControls" Assembly="ElriFen" %>
 <%-- List Transfer's copy and move dialog (?List={list}&RootFolder=&ids=1|2&op=copy|move): the target (by tree or by
      URL), the column mapping (automatic, or manual through the posted field columnmappingresult: "source target ..."),
-     what to keep; Copy starts the transfer in the background and goes to Progress.aspx. --%>
+     what to keep; its script is CopyItem.js; Copy starts the transfer in the background and goes to Progress.aspx. --%>
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
   <ElriFenWeb:ClientObjectRegister ID="ClientScriptRegister" runat="server" />
+  <script type="text/javascript" src="/_layouts/15/ElriFen.ListTransfer/CopyItem.js"></script>
   <asp:HiddenField ID="ProgressIdControl" runat="server" />
   <input type="hidden" id="SelectTargetType" runat="server" />
   <input type="hidden" id="CopyTargetUrl" runat="server" />
@@ -29,8 +30,10 @@
     <tr><td colspan="2">
       <asp:RadioButton ID="ColumnMapAuto" runat="server" GroupName="ColumnMap" Checked="true" />
       <asp:RadioButton ID="ColumnMapManually" runat="server" GroupName="ColumnMap" />
-      <SharePoint:EncodedLiteral ID="EncodedLiteralSourceColumn" runat="server" />
-      <SharePoint:EncodedLiteral ID="EncodedLiteralTargetColumn" runat="server" />
+      <table id="SPBColumnMappingTable" style="display:none">
+        <tr><th><SharePoint:EncodedLiteral ID="EncodedLiteralSourceColumn" runat="server" /></th>
+          <th><SharePoint:EncodedLiteral ID="EncodedLiteralTargetColumn" runat="server" /></th></tr>
+      </table>
     </td></tr>
     <SharePoint:InputFormSection ID="PreserveInfoSection" runat="server" />
     <tr><td colspan="2">

@@ -59,7 +59,7 @@ var ElriFen_ListTransfer_Ribbon = (function () {
         var ids = selectedIds();
         if (ids.length === 0) { alert(res("Message_NoItemsCopied")); return; }
         document.cookie = clipboardCookie + "=" + encodeURIComponent(webUrl() + "||" + listId() + "||" + op + "||" + ids.join("|")) + "; path=/";
-        alert(res(op === "Move" ? "Message_CuttoClipboard" : "Message_CopiedToClipBoard"));
+        alert(res(op === "Move" ? "Message_CuttoClipboard" : "Message_CopiedToClipBoard").replace("{0}", ids.length));
     }
     function clipboard() {
         var match = new RegExp("(?:^|; )" + clipboardCookie + "=([^;]*)").exec(document.cookie);
