@@ -1,6 +1,7 @@
 // Stand-in for Microsoft.SharePoint.WebControls.BaseFieldControl, which no registry serves:
 // edits or shows one field of the context item: a text box in New/Edit mode, the field's HTML in Display mode.
-// It reads the item's value through ItemFieldValue and writes it back with UpdateFieldValueInItem.
+// It reads the item's value through ItemFieldValue and writes it back with UpdateFieldValueInItem. Its text box has
+// SharePoint's client id, "<InternalName>_<FieldId>_$TextField" (the posted name stays the control's UniqueID).
 using System;
 using System.Web;
 using System.Web.UI;
@@ -12,6 +13,20 @@ namespace Microsoft.SharePoint.WebControls
     {
         private bool isValid = true;
         private TextBox textBox;
+
+        private sealed class FieldTextBox : TextBox
+        {
+            internal BaseFieldControl Owner;
+
+            public override string ClientID
+            {
+                get
+                {
+                    SPField field = Owner.Field;
+                    return field == null ? base.ClientID : field.InternalName + "_" + field.Id + "_$" + ID;
+                }
+            }
+        }
 
         public string ErrorMessage { get; set; }
 
@@ -106,7 +121,7 @@ namespace Microsoft.SharePoint.WebControls
             base.CreateChildControls();
             if (Controls.Count > 0 || ControlMode == SPControlMode.Display || Field == null)
                 return;
-            textBox = new TextBox();
+            textBox = new FieldTextBox { Owner = this };
             textBox.ID = "TextField";
             if (!string.IsNullOrEmpty(InputFieldLabel))
                 textBox.ToolTip = InputFieldLabel;
