@@ -1,6 +1,7 @@
 // Cross-Site Lookup (013) and Cascaded Lookup (010) on SharePoint's own pages, through the host: a column created on
 // FldNew.aspx with the Cross-Site Lookup editor, a cascaded column's filter set on FldEdit.aspx with its editor, a
-// value chosen on a list's EditForm.aspx with the column's field control, and 013's Site Actions entry on the list
+// value chosen on a list's EditForm.aspx with the column's field control, a cascaded column's parent box found on
+// NewForm.aspx by SharePoint's client id, a column deleted on FldEdit.aspx, and 013's Site Actions entry on the list
 // pages of the site collection where its feature is active. Forms are posted as a browser posts them, with the values
 // the editors' scripts would put in from the product's own services.
 using System;
@@ -105,6 +106,28 @@ namespace ElriFen.Tests
                 Assert.True(city.ShowEmptyWhenNoItemsMatch);
                 Assert.Equal(new Guid(CitiesId), city.SourceList.ID);
             }
+        }
+
+        [Fact]
+        public void CascadedColumnOnNewFormFindsItsParentsBoxBySharePointsId()
+        {
+            string form = host.Get("Lists/Addresses/NewForm.aspx");
+            string parent = Regex.Match(form, "\"FieldInternalName\":\"Country\",\"FieldType\":\"choice\",\"FieldControlId\":\"([^\"]+)\"").Groups[1].Value;
+            Assert.Equal("Country_" + AddressCountryId + "_", parent);
+            // The form script narrows the choices when the box whose id starts so changes.
+            Assert.Matches("<input[^>]*name=\"[^\"]*CompositeField_Country\\$[^\"]*\" id=\"" + Regex.Escape(parent), form);
+        }
+
+        [Fact]
+        public void CrossSiteLookupColumnDeletedOnFldEdit()
+        {
+            string page = "team/_layouts/FldEdit.aspx?List=" + OrdersId + "&Field=OrderedProduct";
+            string form = host.Get(page);
+            Dictionary<string, string> fields = FormFields(form);
+            Assert.Contains("if (!DeleteFieldConfirmation(0)) return false;", form);
+            fields[Name(form, "BtnDelete")] = "Delete";
+            Post(page, fields);
+            Assert.DoesNotContain(XDocument.Load(host.FarmPath).Descendants("Field"), f => (string)f.Attribute("Name") == "OrderedProduct");
         }
 
         [Fact]
@@ -257,7 +280,8 @@ namespace ElriFen.Tests
         <List Id=""" + AddressesId + @""" Title=""Addresses"" Url=""Lists/Addresses"" BaseTemplate=""100"" BaseType=""0"" NextId=""2"">
           <Fields>" + title + @"
             <Field ID=""{" + AddressCountryId + @"}"" Name=""Country"" StaticName=""Country"" DisplayName=""Country"" Type=""Choice""><CHOICES><CHOICE>France</CHOICE><CHOICE>Germany</CHOICE></CHOICES></Field>
-            <Field ID=""{0b0b0b0b-0000-4000-8000-000000004004}"" Name=""City"" StaticName=""City"" DisplayName=""City"" Type=""Rentanor.SharePoint.LookupPro.CascadedLookup"" List=""{" + CitiesId + @"}"" WebId=""" + RootWebId + @""" ShowField=""Title"" />
+            <Field ID=""{0b0b0b0b-0000-4000-8000-000000004004}"" Name=""City"" StaticName=""City"" DisplayName=""City"" Type=""Rentanor.SharePoint.LookupPro.CascadedLookup"" List=""{" + CitiesId + @"}"" WebId=""" + RootWebId + @""" ShowField=""Title""
+              Customization=""ParentFilterFields;" + CityCountryId + @"\;" + AddressCountryId + @""" />
           </Fields>
           <Items><Item ID=""1""><Value Name=""Title"">Home</Value><Value Name=""Country"">France</Value><Value Name=""City"">1;#Lyon</Value></Item></Items>
           " + string.Format(views, "6f2c1a0e-1d4b-4c55-9a0e-3b1e2f0040e") + @"
