@@ -73,6 +73,29 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void InABrowserANewWorkflowIsNamedInItsDialogAndAToolboxStepDroppedOnItsCanvasJoinsItsDraft()
+        {
+            using (var browser = new Browser())
+            {
+                // A new workflow's designer opens the dialog that names it; its OK creates the workflow and opens it.
+                browser.Open(host.Url + "_layouts/ElriFen.Workflow/WorkflowDesigner.aspx?listID={" + ListId + "}");
+                browser.WaitFor("!!document.querySelector('iframe') && !!document.querySelector('iframe').contentDocument.querySelector('[id$=txtName]')");
+                browser.Run("var d = document.querySelector('iframe').contentDocument; d.querySelector('[id$=txtName]').value = 'Order notice'; d.querySelector('[id$=btnOk]').click()");
+                browser.WaitFor("/workflowID=/.test(location.search) && typeof wf_texts === 'object' && !!wf_texts.WorkflowDesigner_Delete");
+
+                // The toolbox's send-mail activity dropped on the empty canvas.
+                browser.Run("var data = new DataTransfer(); document.querySelector('.ToolBox .Activity[activityType=SendEmail]').dispatchEvent(new DragEvent('dragstart', { dataTransfer: data, bubbles: true }));"
+                    + "document.querySelector('.WorkSpace').dispatchEvent(new DragEvent('drop', { dataTransfer: data, bubbles: true, cancelable: true }))");
+                browser.WaitFor("!!document.querySelector('.WorkSpace table.ActivityZone a[wfcommand=delete]')");
+                string step = (string)browser.Run("document.querySelector('.WorkSpace table.ActivityZone').getAttribute('activityID')");
+                string workflowId = (string)browser.Run("workflowID");
+
+                Assert.Contains("\"result\":true", host.Post("_layouts/ElriFen.Workflow/AjaxHandler.aspx", "application/x-www-form-urlencoded",
+                    "_method=IsActivityExist&sequenceActivityID=" + step + "&workflowID=" + Uri.EscapeDataString(workflowId), r => { }));
+            }
+        }
+
+        [Fact]
         public void TheTimerJobHasEachWebsAjaxHandlerEndTheTimeEventsThatAreDue()
         {
             RunJob();

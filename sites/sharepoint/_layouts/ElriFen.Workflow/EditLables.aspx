@@ -6,7 +6,7 @@
 <%-- A step's title and labels on the canvas (?workflowID={workflow}&sequenceActivityID={activity}). --%>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Labels</title></head>
+<head runat="server"><title>Labels</title><SharePoint:ScriptLink ID="ScriptLinks" runat="server" /></head>
 <body>
 <form id="form1" runat="server">
   <lic:LicenseControl ID="spbLicenseControl" runat="server" />
@@ -15,7 +15,7 @@
   <SharePoint:InputFormTextBox ID="txtRightLabel" runat="server" />
   <SharePoint:InputFormTextBox ID="txtBottomLabel" runat="server" />
   <asp:Button ID="btnSave" runat="server" Text="OK" OnClick="btnOK_Click" />
-  <asp:Button ID="btnCancel" runat="server" Text="Cancel" OnClientClick="window.close(); return false;" />
+  <asp:Button ID="btnCancel" runat="server" Text="Cancel" OnClientClick="SP.UI.ModalDialog.commonModalDialogClose(SP.UI.DialogResult.cancel); return false;" />
 </form>
 </body>
 </html>

@@ -6,7 +6,7 @@
 <%-- One list of the query-data step's chain and the condition its items meet (opened from QueryDataActivity.aspx). --%>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Query condition</title></head>
+<head runat="server"><title>Query condition</title><SharePoint:ScriptLink ID="ScriptLinks" runat="server" /></head>
 <body>
 <form id="form1" runat="server">
   <asp:Label ID="LbMatchType" runat="server" Text="Match" />
@@ -21,7 +21,7 @@
   <ElriFen:BasicConditionEditor ID="BasicConditionEditor" runat="server" />
   <ElriFen:AdvancedConditionEditor ID="AdvancedControl" runat="server" />
   <asp:Button ID="btnOk" runat="server" Text="OK" OnClick="btnOk_Click" />
-  <asp:Button ID="btnCancel" runat="server" Text="Cancel" OnClientClick="window.close(); return false;" />
+  <asp:Button ID="btnCancel" runat="server" Text="Cancel" OnClientClick="SP.UI.ModalDialog.commonModalDialogClose(SP.UI.DialogResult.cancel); return false;" />
 </form>
 </body>
 </html>

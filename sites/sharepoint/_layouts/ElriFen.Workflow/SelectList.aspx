@@ -6,7 +6,7 @@
 <%-- Picks a site and one of its lists (for the query-data step). --%>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Select a list</title></head>
+<head runat="server"><title>Select a list</title><SharePoint:ScriptLink ID="ScriptLinks" runat="server" /></head>
 <body>
 <form id="form1" runat="server">
   <lic:LicenseControl ID="spbLicenseControl" runat="server" />
@@ -16,7 +16,7 @@
   <div id="ListPanel" runat="server"><asp:Label ID="ListLabel" runat="server" Text="List" /><asp:DropDownList ID="dplistSelectList" runat="server" /></div>
   <input type="hidden" id="hidderList" runat="server" />
   <asp:Button ID="btnOk" runat="server" Text="OK" OnClick="btnOK_Click" />
-  <asp:Button ID="btnCancel" runat="server" Text="Cancel" OnClientClick="window.close(); return false;" />
+  <asp:Button ID="btnCancel" runat="server" Text="Cancel" OnClientClick="SP.UI.ModalDialog.commonModalDialogClose(SP.UI.DialogResult.cancel); return false;" />
 </form>
 </body>
 </html>
