@@ -66,6 +66,12 @@ window.spbCR = window.spbCR || function () {
         if (results) results.options.length = 0;
         var data = document.getElementById(context.itemPickerId + '_data');
         if (data) data.value = '';
+        // SharePoint's picker (<picker id>_m) set up again over the new choices, its Add and Remove with them.
+        var picker = window[context.itemPickerId + '_m'];
+        if (picker && candidates && results) {
+            GipInitializeGroup(picker, '', candidates.id, results.id, '', context.addControlId, context.removeControlId,
+                context.itemPickerId + '_data', context.itemPickerId + '_initial', context.itemPickerId, 0, true, true);
+        }
     }
 
     // The reply to a save: to the settings page, or the message under the name.
