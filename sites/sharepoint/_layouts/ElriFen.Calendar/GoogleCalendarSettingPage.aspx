@@ -34,4 +34,22 @@
   <CalendarUC:DisplayFieldPickerControl ID="FieldPicker" runat="server" />
   <CalendarUC:PermissionSettingControl ID="PermissionSettingControl" runat="server" />
   <asp:HiddenField ID="PrivateKeyFileHiddenField" runat="server" />
+  <%-- The service account's P12 key: uploaded by AJAX Upload to AjaxHandlerPage.aspx, whose reply (the key's JSON) is the
+       hidden field the page posts; the key's file name shown. --%>
+  <button type="button" id="PrivateKeyUploadButton"><%= UploadFileButtonTitle %></button>
+  <span id="PrivateKeyFileTitle"></span>
+  <script type="text/javascript">
+    (function () {
+      var field = document.getElementById('<%= PrivateKeyFileHiddenField.ClientID %>'), title = document.getElementById('PrivateKeyFileTitle');
+      if (field.value) title.textContent = JSON.parse(field.value).Title;
+      new AjaxUpload('PrivateKeyUploadButton', {
+        action: 'AjaxHandlerPage.aspx?action=uploadP12Key',
+        name: 'PrivateKeyFile',
+        onComplete: function (file, response) {
+          field.value = response;
+          title.textContent = JSON.parse(response).Title;
+        }
+      });
+    })();
+  </script>
 </asp:Content>

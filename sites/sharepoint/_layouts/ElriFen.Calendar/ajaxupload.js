@@ -1,0 +1,1 @@
+../../../../stubs/ajaxupload/ajaxupload.js
