@@ -32,7 +32,7 @@ namespace Microsoft.SharePoint.WebControls
         // Whether entries may be typed into the box (otherwise only picked from the dialog).
         public bool AllowTypeIn { get; set; }
 
-        // Client script run after the editor's call back has resolved the entries.
+        // Client script run after the editor's call back has resolved the entries (a pick), not as the page loads.
         public string AfterCallbackClientScript { get; set; }
 
         public bool IsValid
@@ -179,8 +179,6 @@ namespace Microsoft.SharePoint.WebControls
             if (!isValid && !string.IsNullOrEmpty(ErrorMessage))
                 writer.Write("<br/><span class=\"ms-error\">" + HttpUtility.HtmlEncode(ErrorMessage) + "</span>");
             writer.Write("</span>");
-            if (!string.IsNullOrEmpty(AfterCallbackClientScript))
-                writer.Write("<script type=\"text/javascript\">" + AfterCallbackClientScript + "</script>");
         }
     }
 }
