@@ -1,6 +1,6 @@
 // Calendar Rollup (009) through the host, for a web part on the web's page Rollup.aspx: its settings page, an Exchange
-// event saved on the edit page and shown on the view page, the print page, and the PDF export of the month, drawn by
-// Chromium and opened back with PDFsharp.
+// event saved on the edit page and shown on the view page, an external content type source saved, the print page, and
+// the PDF export of the month, drawn by Chromium and opened back with PDFsharp.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -65,7 +65,13 @@ namespace ElriFen.Tests
                 "<Property Name=\"Title\">Team rollup</Property>" +
                 "<Property Name=\"ProfileInfo\">" + SecurityElement.Escape(ElriFen.Common.Xml.XmlSerializerT<CalendarProfile>.Serialize(profile)) + "</Property>" +
                 "</WebPart></File>";
-            return CalendarRollupTests.Farm(url, logs, page).Replace("</Users>",
+            // The Business Data Connectivity service with one external content type, the fleet's bookings.
+            string fleet = "<Services><Service Id=\"" + Guid.NewGuid() + "\" Name=\"\" TypeName=\"Microsoft.SharePoint.BusinessData.SharedService.BdcService, Microsoft.SharePoint\" /></Services>" +
+                "<BusinessData><LobSystem Name=\"Fleet\"><LobSystemInstance Name=\"FleetStore\" Store=\"bookings.xml\" />" +
+                "<Entity Id=\"1\" Namespace=\"http://contoso/fleet\" Name=\"Booking\"><Method Name=\"ReadList\" Type=\"IdEnumerator\" />" +
+                "<Field Name=\"BookingId\" TypeName=\"System.Int32\" Identifier=\"true\" /><Field Name=\"Vehicle\" TypeName=\"System.String\" />" +
+                "<Field Name=\"From\" TypeName=\"System.DateTime\" /><Field Name=\"To\" TypeName=\"System.DateTime\" /></Entity></LobSystem></BusinessData>";
+            return CalendarRollupTests.Farm(url, logs, page, fleet).Replace("</Users>",
                 "<User ID=\"2\" LoginName=\"ELRIFEN\\alice\" Name=\"alice\" /><User ID=\"3\" LoginName=\"ELRIFEN\\bob\" Name=\"bob\" /></Users>");
         }
 
@@ -171,7 +177,8 @@ namespace ElriFen.Tests
 
         internal static string Form(Dictionary<string, string> fields)
         {
-            return string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)));
+            // WebUtility.UrlEncode: Mono's Uri.EscapeDataString refuses a field (the view state) of 32K characters or more.
+            return string.Join("&", fields.Select(f => WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value)));
         }
 
         [Fact]
@@ -330,6 +337,28 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void AnExternalContentTypeSourceIsSavedWithTheTypePickedOnItsSettingsPage()
+        {
+            Assert.Contains("True=$=", SaveSettings("ECTCalendarSettingPage.aspx", new Dictionary<string, string>
+            {
+                { "CalendarNameTextBox", "Fleet bookings" },
+                { "EnabledCheckBox", "on" },
+                { "ExternalContentTypePicker", "http://contoso/fleet#Booking" },
+                { "IdentifierDropDownList", "BookingId" },
+                { "ColumnTitleDropDownList", "Vehicle" },
+                { "ColumnStartTimeDropDownList", "From" },
+                { "ColumnEndTimeDropDownList", "To" },
+                { "PermissionSettingControl$AddUserAssignControl$AssignTypeRDBList", "0" },
+                { "PermissionSettingControl$EditUserAssignControl$AssignTypeRDBList", "0" },
+                { "PermissionSettingControl$DeleteUserAssignControl$AssignTypeRDBList", "0" },
+            }));
+            var saved = (ECTAccessorProfile)StoredProfile().AccessorProfiles.Single(a => a.Title == "Fleet bookings");
+            Assert.Equal("http://contoso/fleet", saved.ExternalContentTypeNamespace);
+            Assert.Equal("Booking", saved.ExternalContentTypeName);
+            Assert.Equal("From", saved.StartDateColumnName);
+        }
+
+        [Fact]
         public void ThePermissionAndBasicSettingsAreSavedOnOKAndShownAgain()
         {
             string query = "?crollupId=" + WebPartId + "&crollupUrl=/Rollup.aspx";
@@ -436,6 +465,25 @@ namespace ElriFen.Tests
             {
                 Directory.Delete(profile, true);
             }
+        }
+
+        [Fact]
+        public void TheListSourcesShownFieldsArePickedAndOrderedByClicksAndSaved()
+        {
+            using (var browser = new Browser())
+            {
+                browser.Open(host.Url + "_layouts/15/ElriFen.Calendar/SPListCalendarSettingPage.aspx" + Rollup + "&accessorId=d7d957b2-0000-4000-8000-0000000000a3");
+                // Title removed, Description added and moved up above Location, then OK.
+                browser.Run("var byId = function (id) { return document.getElementById('ctl00_PlaceHolderMain_' + id); };" +
+                    "var choose = function (list, value) { Array.prototype.forEach.call(byId(list).options, function (o) { o.selected = o.value === value; }); byId(list).onchange(); };" +
+                    "choose('FieldPicker_ResultSelect', 'Title'); byId('FieldPicker_RemoveButton').click();" +
+                    "choose('FieldPicker_CandidateSelect', 'Description'); byId('FieldPicker_AddButton').click();" +
+                    "choose('FieldPicker_ResultSelect', 'Description'); byId('FieldPicker_MoveUpButton').click(); byId('BottomOKButton').click()");
+                browser.WaitFor("location.pathname.indexOf('MainSettingPage.aspx') >= 0");
+            }
+            XElement webPart = XDocument.Load(host.FarmPath).Descendants("WebPart").Single(w => (string)w.Attribute("ID") == "g_calendarrollup");
+            var profile = ElriFen.Common.Xml.XmlSerializerT<CalendarProfile>.Deserialize(webPart.Elements("Property").Single(p => (string)p.Attribute("Name") == "ProfileInfo").Value);
+            Assert.Equal(new[] { "EventDate", "EndDate", "Description", "Location" }, profile.AccessorProfiles.Single().ViewFields);
         }
 
         [Fact]
