@@ -1,6 +1,7 @@
 // The host's object in the web application's domain (made by ApplicationHost.CreateApplicationHost): opens the
 // farm there and runs each request through ASP.NET.
 using System;
+using System.Threading;
 using System.Web;
 using System.Web.Hosting;
 using Microsoft.SharePoint.Administration;
@@ -27,6 +28,11 @@ namespace ElriFen.Host
         {
             WorkerRequest worker = new WorkerRequest(request);
             HttpRuntime.ProcessRequest(worker);
+            // A catch-all that caught a page's Response.End (a redirect's ThreadAbortException) leaves Mono's thread
+            // with the abort pending (Mono does not raise it again at the catch's end). It is cancelled here: left, it
+            // ends this thread's next request (an empty page) or, on its way back to the listener's domain, the host.
+            if ((Thread.CurrentThread.ThreadState & ThreadState.AbortRequested) != 0)
+                Thread.ResetAbort();
             return worker.WaitForResponse();
         }
     }
