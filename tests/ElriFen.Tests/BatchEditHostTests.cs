@@ -249,6 +249,19 @@ namespace ElriFen.Tests
             Assert.Equal("Paper 4", Stored(4, "Title", LibraryId));
         }
 
+        [Fact]
+        public void TheOneByOneEditOpenedWithNoItemAsTheUploadsActionPageOpensItGoesToTheFirstItem()
+        {
+            string reopen = host.Get("_layouts/15/ElriFen.ListManagement.BatchEdit/EditOneByOne.aspx?List=" + LibraryId + "&items=%7c3%7c4&folders=");
+            string action = WebUtility.HtmlDecode(Regex.Match(reopen, "<form action='([^']*)' method='post'>").Groups[1].Value);
+            Assert.Contains("ID=3", action);
+            var fields = new Dictionary<string, string> { { "items", "3|4" }, { "folders", "" } };
+            string page = host.Post(action.Substring(host.Url.Length), "application/x-www-form-urlencoded", Encoded(fields), request => { });
+
+            Assert.Contains("value=\"Paper 3\"", page);
+            Assert.DoesNotContain("Paper 4", page);
+        }
+
         const string EditAll = "id=\"ListManagementButton.SharePoint.Ribbon.CustomTabDocLib.CommonGroup.Controls.EditAllRibbonButton\"";
 
         [Fact]

@@ -65,7 +65,7 @@ namespace ElriFen.ListManagement.BatchEdit.WebControls
         else
         {
           //default case
-          if (this.ListItem.ContentType == null)
+          if (this.ListItem == null || this.ListItem.ContentType == null)
             return base.List.ContentTypes[0].Id.ToString();
           return this.ListItem.ContentType.Id.ToString();
         }
