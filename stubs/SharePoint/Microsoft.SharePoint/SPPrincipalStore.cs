@@ -72,7 +72,8 @@ namespace Microsoft.SharePoint
                 string plain = PlainLogin(login);
                 e = new XElement("User",
                     new XAttribute("ID", system ? SystemAccountId : NextPrincipalId(web)),
-                    new XAttribute("LoginName", plain),
+                    // A forms user keeps his claim (i:0#.f|provider|name), by which the product tells forms users apart.
+                    new XAttribute("LoginName", login.StartsWith("i:0#.f|", StringComparison.OrdinalIgnoreCase) ? login : plain),
                     new XAttribute("Name", name ?? (system ? "System Account" : plain.Substring(plain.IndexOf('\\') + 1))),
                     new XAttribute("Email", email ?? string.Empty),
                     new XAttribute("Notes", notes ?? string.Empty));
