@@ -1,0 +1,1 @@
+../ElriFen.CrossSiteLookup/jquery.js
