@@ -5,9 +5,10 @@ SPB.createImageContainer = function () {
     function set(container, head, repeat, tail) {
         var parts = container.children;
         if (parts.length < 3) return;
-        parts[0].style.backgroundImage = head;
-        parts[1].style.backgroundImage = repeat;
-        parts[2].style.backgroundImage = tail;
+        // The images are the web resources' URLs, as init gets them.
+        parts[0].style.backgroundImage = 'url(' + head + ')';
+        parts[1].style.backgroundImage = 'url(' + repeat + ')';
+        parts[2].style.backgroundImage = 'url(' + tail + ')';
     }
     return {
         init: function (settings) { images = settings; },

@@ -1,8 +1,21 @@
 // The licence centre's client side: product rows, their licence details loaded by callback (getLargeSiteData), the
-// register dialog.
+// register dialog, the licence rows' download and server activation.
 var SPB = window.SPB || {};
 SPB.LC = SPB.LC || {};
-(function (lc) {
+// The licence rows' buttons: a site collection's licence users as a file, a server licence's web front ends.
+var PRIBENIX = window.PRIBENIX || {};
+PRIBENIX.LC = PRIBENIX.LC || {};
+(function (lc, rows) {
+    var centre = '/_admin/elrifen.foundation/licensemanagement/';
+
+    rows.downloadUserDetail = function (siteId) {
+        window.location.href = centre + 'DownLoadUserDetail.aspx?GetUserDetail=true&SiteId=' + encodeURIComponent(siteId);
+    };
+
+    rows.activateServer = function (featureId) {
+        window.location.href = centre + 'ActivateServer.aspx?featureId=' + encodeURIComponent(featureId);
+    };
+
     lc.featureIds = lc.featureIds || [];
     lc.selectedRow = null;
 
@@ -21,8 +34,13 @@ SPB.LC = SPB.LC || {};
         return node;
     }
 
+    // The register page opens in SharePoint's dialog (its result page, MessageForm.aspx, closes it); the centre then
+    // shows the licences anew.
     lc.showVerifyLicenseForm = function (featureId) {
-        window.location.href = 'VerifyLicenseForm.aspx?FeatureId=' + encodeURIComponent(featureId);
+        SP.UI.ModalDialog.showModalDialog({
+            url: centre + 'VerifyLicenseForm.aspx?FeatureId=' + encodeURIComponent(featureId),
+            dialogReturnValueCallback: function () { window.location.reload(); }
+        });
     };
 
     lc.selectProductRow = function (row) {
@@ -78,5 +96,6 @@ SPB.LC = SPB.LC || {};
             }
         }
     });
-})(SPB.LC);
+})(SPB.LC, PRIBENIX.LC);
 window.SPB = SPB;
+window.PRIBENIX = PRIBENIX;

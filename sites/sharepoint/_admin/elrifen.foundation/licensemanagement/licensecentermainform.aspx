@@ -24,7 +24,7 @@
     <asp:Label ID="LargestSiteCollectionUserNumberTitleLabel" runat="server" />
     </td><td>
     <asp:Label ID="LargestSiteCollectionUserNumberLabel" runat="server" />
-    <LicenseManagement:ImageContainer ID="LargetSiteCollectionUserNumberLinkButton" runat="server" />
+    <LicenseManagement:ImageContainer ID="LargetSiteCollectionUserNumberLinkButton" runat="server" onclick="window.open('/_admin/elrifen.foundation/licensemanagement/LargestSiteCollectionForm.aspx');" />
     <asp:HyperLink ID="UserDetailHyperLink" runat="server" />
     </td></tr>
     <tr><td>
@@ -39,7 +39,7 @@
     </td></tr>
     </table>
     <asp:Label ID="ServerSelectionDescriptionLabel" runat="server" />
-    <LicenseManagement:GenerateImageContainer ID="ServerGenerateLicenseButton" runat="server" />
+    <LicenseManagement:GenerateImageContainer ID="ServerGenerateLicenseButton" runat="server" onclick="window.open('/_admin/elrifen.foundation/licensemanagement/GenerateLicenseForm.aspx');" />
     <asp:Label ID="DownloadLicenseDesc" runat="server" />
     <ElriFen:GridControl ID="LicenseGridControl" runat="server" />
   </asp:Panel>
