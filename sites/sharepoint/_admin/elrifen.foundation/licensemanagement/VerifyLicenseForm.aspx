@@ -17,6 +17,6 @@
   <asp:Label ID="LicenseCodeLabel" runat="server" AssociatedControlID="LicenseCodeTextBox" />
   <asp:TextBox ID="LicenseCodeTextBox" runat="server" TextMode="MultiLine" Rows="8" Columns="80" />
   <br />
-  <iframe id="hiddenframe" src="LicenseCodeForm.aspx" style="width:0;height:0;border:0"></iframe>
+  <iframe id="hiddenframe" src="LicenseCodeForm.aspx" style="width:600px;height:32px;border:0"></iframe>
   <asp:Button ID="VerifyButton" runat="server" OnClick="VerifyButton_Click" />
 </asp:Content>
