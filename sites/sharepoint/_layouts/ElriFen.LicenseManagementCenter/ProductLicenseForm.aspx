@@ -69,7 +69,7 @@
   <asp:RequiredFieldValidator ID="LicenseRequiredValidator" runat="server" ControlToValidate="LicenseTextBox" Display="Dynamic" />
   <asp:CustomValidator ID="LicenseCustomValidator" runat="server" ControlToValidate="LicenseTextBox" Display="Dynamic" />
   <asp:Label ID="LicenseMessageLabel" runat="server" Visible="false" />
-  <iframe id="hiddenframe" src="LicenseCodeForm.aspx" style="display:none"></iframe>
+  <iframe id="hiddenframe" src="LicenseCodeForm.aspx" style="display:none" onload="frameload()"></iframe>
   <asp:Button ID="BrowseButton" runat="server" CausesValidation="false" />
   <asp:Button ID="ValidateButton" runat="server" OnClick="ValidateButton_Click" />
 </asp:Content>
