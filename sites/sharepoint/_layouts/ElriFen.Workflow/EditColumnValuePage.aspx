@@ -8,11 +8,11 @@
      with column and variable tokens. --%>
 <!DOCTYPE html>
 <html>
-<head runat="server"><title>Column value</title></head>
+<head runat="server"><title>Column value</title><SharePoint:ScriptLink ID="ScriptLinks" runat="server" /></head>
 <body>
 <form id="form1" runat="server">
   <lic:LicenseControl ID="spbLicenseControl" runat="server" />
-  <asp:Panel ID="panel1" runat="server"><asp:HiddenField ID="sctl" runat="server" /><asp:LinkButton ID="Button1" runat="server" style="display:none" /></asp:Panel>
+  <asp:Panel ID="panel1" runat="server"><asp:HiddenField ID="sctl" runat="server" /><asp:LinkButton ID="Button1" runat="server" style="display:none" OnClick="Button1_Click" /></asp:Panel>
   <asp:Panel ID="panel2" runat="server">
     <asp:Label ID="Label_inputType" runat="server" Text="Value" />
     <asp:RadioButtonList ID="RadioButtonList1" runat="server" AutoPostBack="true" />
@@ -21,7 +21,7 @@
     <wfe:TextEditControl ID="TextField1" runat="server" />
   </asp:Panel>
   <asp:Button ID="AssociateWorkflow" runat="server" Text="OK" OnClick="AssociateWorkflow_Click" />
-  <asp:Button ID="Cancel" runat="server" Text="Cancel" OnClientClick="window.close(); return false;" />
+  <asp:Button ID="Cancel" runat="server" Text="Cancel" OnClientClick="SP.UI.ModalDialog.commonModalDialogClose(SP.UI.DialogResult.cancel); return false;" />
   <asp:HiddenField ID="ctl_returnvalue" runat="server" /><asp:HiddenField ID="ctl_returntext" runat="server" /><asp:HiddenField ID="ctl_FieldEditValueType" runat="server" />
 </form>
 </body>
