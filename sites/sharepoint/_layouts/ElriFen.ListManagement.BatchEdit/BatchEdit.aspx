@@ -5,6 +5,7 @@
      RootFolder for the whole folder): the columns ticked on the form are written to every item, optionally with a check-in;
      the run goes on in ProgressPage.aspx. Its class is BatchEdit, in Layouts/BatchEdit.2.aspx.cs. --%>
 <asp:Content ContentPlaceHolderID="PlaceHolderPageTitle" runat="server"><%= labFormTitle %></asp:Content>
+<asp:Content ContentPlaceHolderID="PlaceHolderAdditionalPageHead" runat="server"><script type="text/javascript" src="/_layouts/ElriFen.ListManagement.Basic/js/jquery.js"></script></asp:Content>
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
   <SharePoint:SPRibbon ID="Ribbon" runat="server" />
   <SharePoint:CssRegistration ID="CssRegistration1" runat="server" Name="forms.css" />

@@ -5,6 +5,7 @@
      is saved (and checked in when CheckIn is ticked), then the page goes on to the next one. --%>
 <asp:Content ContentPlaceHolderID="PlaceHolderPageTitle" runat="server"><SharePoint:EncodedLiteral ID="labFormTitle" runat="server" /></asp:Content>
 <asp:Content ContentPlaceHolderID="PlaceHolderPageTitleInTitleArea" runat="server"><asp:Label ID="labPageTitle" runat="server" /></asp:Content>
+<asp:Content ContentPlaceHolderID="PlaceHolderAdditionalPageHead" runat="server"><script type="text/javascript" src="/_layouts/ElriFen.ListManagement.Basic/js/jquery.js"></script></asp:Content>
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
   <SharePoint:SPRibbon ID="Ribbon" runat="server" />
   <SharePoint:CssRegistration ID="CssRegistration1" runat="server" Name="forms.css" />

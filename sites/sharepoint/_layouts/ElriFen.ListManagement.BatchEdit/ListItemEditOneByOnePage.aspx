@@ -5,6 +5,7 @@
      saved, then the page goes on to the next one (ImagePrev and ImageNext step without saving). --%>
 <asp:Content ContentPlaceHolderID="PlaceHolderPageTitle" runat="server"><SharePoint:EncodedLiteral ID="labFormTitle" runat="server" /></asp:Content>
 <asp:Content ContentPlaceHolderID="PlaceHolderPageTitleInTitleArea" runat="server"><asp:Label ID="labPageTitle" runat="server" /></asp:Content>
+<asp:Content ContentPlaceHolderID="PlaceHolderAdditionalPageHead" runat="server"><script type="text/javascript" src="/_layouts/ElriFen.ListManagement.Basic/js/jquery.js"></script></asp:Content>
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
   <SharePoint:SPRibbon ID="Ribbon" runat="server" />
   <BatchEdit:EditOneByOneForm ID="PropertyEditForm" runat="server" />

@@ -5,4 +5,13 @@
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
   <asp:DropDownList ID="FieldDropDownList" runat="server" />
   <asp:Label ID="NoFieldLabel" runat="server" Visible="false" Text="No column to copy from" />
+  <script type="text/javascript">
+    // The dialog's OK (SelectColumnPage: "return selectColumn(list id)"): the chosen column goes back to the edit form.
+    function selectColumn(listId) {
+      var list = document.getElementById(listId);
+      if (list.value == '-1') { alert(warningMsg); return false; }
+      SP.UI.ModalDialog.commonModalDialogClose(SP.UI.DialogResult.OK, { internalName: list.value, title: list.options[list.selectedIndex].text });
+      return false;
+    }
+  </script>
 </asp:Content>
