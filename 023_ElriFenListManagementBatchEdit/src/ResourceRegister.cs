@@ -38,10 +38,9 @@ namespace ElriFen.ListManagement.BatchEdit
 
         private static string MakeResourceUrl(string webUrl, string resourceName)
         {
-            // The format string starts with a space, and the result is joined to webUrl with "/".
-            // That yields a URL like "webUrl/ /_layouts/15/...", so webUrl and this path must be
-            // kept in step.
-            string resourcePath = string.Format(" /_layouts/15/{0}/{1}", ProjectGlobal.ProjectName, resourceName);
+            // The result is joined to webUrl with "/", giving "webUrl/_layouts/15/..." (the path
+            // started with " /", which made "webUrl/ /_layouts/15/...", a URL the browser cannot load).
+            string resourcePath = string.Format("_layouts/15/{0}/{1}", ProjectGlobal.ProjectName, resourceName);
 
             // append file version to js url to prevent browser use the old one
             resourcePath = ElriFen.Web.UrlUtility.MakeSuffixedJavascriptUrl(resourcePath, Assembly.GetExecutingAssembly());

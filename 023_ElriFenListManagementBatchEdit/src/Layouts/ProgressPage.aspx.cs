@@ -47,6 +47,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
 
             processFormTitle.Text = Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.ProgressPage_FormTitle;
             processPageTitle.Text = Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.ProgressPage_PageTitle;
+            ResourceRegister.RegisterProgressPageJs(this, this.Web.Url);
         }
 
         #endregion

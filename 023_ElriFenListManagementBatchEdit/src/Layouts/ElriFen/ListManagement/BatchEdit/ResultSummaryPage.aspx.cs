@@ -54,6 +54,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts.ElriFen.ListManagement.BatchE
             ClientObjRegister.AddResource("showTimeNow", dateTimeNow);
             finishFormTitle.Text = SPB_ElriFen_ListManagement_BatchEdit_Core.ResultSummaryPage_FinishFormTitle;
             finishPageTitle.Text = SPB_ElriFen_ListManagement_BatchEdit_Core.ResultSummaryPage_FinishPageTitle;
+            ResourceRegister.RegisterResultSummaryPageJs(this, this.Web.Url);
             string script = "window.parent.dialogstatus = 'closed';";
             ClientScript.RegisterStartupScript(this.GetType(), this.ClientID, script, true);
         }
