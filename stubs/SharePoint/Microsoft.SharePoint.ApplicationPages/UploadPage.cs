@@ -115,9 +115,10 @@ namespace Microsoft.SharePoint.ApplicationPages
 
         protected virtual void OnSubmit(object o, EventArgs e)
         {
-            if (CurrentList == null || InputFile == null || InputFile.PostedFile == null || InputFile.PostedFile.ContentLength == 0)
+            // An AJAX upload (IsAjax=1) is no postback, and Mono's HtmlInputFile gives its file only on a postback.
+            HttpPostedFile posted = InputFile == null ? null : InputFile.PostedFile ?? Request.Files[InputFile.UniqueID];
+            if (CurrentList == null || posted == null || posted.ContentLength == 0)
                 return;
-            HttpPostedFile posted = InputFile.PostedFile;
             byte[] content = new byte[posted.ContentLength];
             posted.InputStream.Read(content, 0, content.Length);
             bool overwrite = OverwriteSingle == null || OverwriteSingle.Checked;

@@ -76,7 +76,11 @@ namespace Microsoft.SharePoint
                 SPListItem item = folder.List.AddItem(folder.ServerRelativeUrl, SPFileSystemObjectType.File, name);
                 SPXml.Child(item.Element, "File").Add(new XElement("Content", Convert.ToBase64String(file ?? new byte[0])));
                 item.Update();
-                return new SPFile(folder.ParentWeb, folder.List, item.Element);
+                var added = new SPFile(folder.ParentWeb, folder.List, item.Element);
+                // A library that requires check-out keeps a new file checked out to the one who added it.
+                if (folder.List.ForceCheckout)
+                    added.CheckOut();
+                return added;
             }
             var created = new XElement("File", new XAttribute("Name", name), new XAttribute("UniqueId", Guid.NewGuid()),
                 new XElement("Content", Convert.ToBase64String(file ?? new byte[0])));

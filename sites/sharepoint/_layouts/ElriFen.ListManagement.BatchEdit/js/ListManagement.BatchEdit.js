@@ -87,9 +87,10 @@ ElriFen.ListManagement.resetDialogTitle = function (title) {
         openDialog(pageUrl(isLibrary() ? 'BatchEdit.aspx' : 'ListItemEditPage.aspx', '&ClassifyAll=true&RootFolder=' + rootFolder()));
     };
 
-    // Upload documents, then edit them (RibbonDelegateControl's BatchEditUploadPageUrl).
+    // Upload documents, then edit them (RibbonDelegateControl's BatchEditUploadPageUrl); a browser that sends files
+    // itself gets the page of several files at once (Upload.aspx: SupportHtml5=1).
     BatchEdit.PictureUploadAndEditHandler = function () {
-        openDialog(BatchEditUploadPageUrl);
+        openDialog(BatchEditUploadPageUrl + (window.FormData ? '&SupportHtml5=1' : ''));
     };
 
     // Tags and notes of the ticked items.
