@@ -1,5 +1,6 @@
 // Stand-in for Microsoft.SharePoint.WebControls.CompositeField, which no registry serves:
 // one row of a list form: the field's label, its FormField (ID "FormField") and its description.
+using System.Web;
 using System.Web.UI;
 
 namespace Microsoft.SharePoint.WebControls
@@ -40,6 +41,10 @@ namespace Microsoft.SharePoint.WebControls
             output.Write("<tr><td class=\"ms-formlabel\" valign=\"top\">");
             container.Controls[0].RenderControl(output);
             output.Write("</td><td class=\"ms-formbody\" valign=\"top\">");
+            // SharePoint's CompositeField template names the row's field for the page's scripts.
+            if (Field != null)
+                output.Write("<!-- FieldName=\"" + HttpUtility.HtmlEncode(Field.Title) + "\" FieldInternalName=\"" + HttpUtility.HtmlEncode(Field.InternalName)
+                    + "\" FieldType=\"SPField" + Field.TypeAsString + "\" -->");
             for (int i = 1; i < container.Controls.Count; i++)
                 container.Controls[i].RenderControl(output);
             output.Write("</td></tr>");

@@ -48,15 +48,23 @@ namespace Microsoft.SharePoint.WebControls
             return localizable ? "/_layouts/1033/" + name : "/_layouts/" + name;
         }
 
-        protected override void OnPreRender(EventArgs e)
+        // The features' scripts come before those that the page's controls register as they render, as SharePoint's
+        // master page has them in its head.
+        protected override void OnLoad(EventArgs e)
         {
-            base.OnPreRender(e);
+            base.OnLoad(e);
             if (string.IsNullOrEmpty(Name) && SPContext.Current != null)
             {
                 foreach (XElement action in FeatureElements.CustomActions(SPContext.Current.Web, SPContext.Current.List, "ScriptLink", null))
                     Register(Page, (string)action.Attribute("ScriptSrc"), false);
-                return;
             }
+        }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            if (string.IsNullOrEmpty(Name))
+                return;
             if (LoadAfterUI)
                 RegisterScriptAfterUI(Page, Name, Localizable, false);
             else
