@@ -2,7 +2,8 @@
 <%@ Register TagPrefix="SharePoint" Assembly="Microsoft.SharePoint" Namespace="Microsoft.SharePoint.WebControls" %>
 <%@ Register TagPrefix="ListManagement" Assembly="ElriFen" Namespace="ElriFen.ListManagement.Core.License" %>
 <%-- Batch Edit (023): the metadata-edit settings of a list, a site or the site collection (Settings.aspx): inheritance,
-     the edit form's options, who may edit and who may keep the system information (Modified, Modified By). --%>
+     the edit form's options, who may edit and who may keep the system information (Modified, Modified By); its script
+     puts the people choices where the code-behind reads them (HiddenPeopleChecked, HiddenPreserve). --%>
 <ListManagement:LicenseControl ID="LicenseStatusControl" runat="server" />
 <asp:Panel ID="InheriteSettingPanel" runat="server">
   <SharePoint:InputFormSection ID="InheritingSettingSection" runat="server" Title="Inheritance" />
@@ -39,5 +40,29 @@
 <div id="PreserveSpecifiedUsersDiv" runat="server"><SharePoint:PeopleEditor ID="PreserveSpecifiedUsers" runat="server" /></div>
 <asp:RadioButton ID="PreserveBlock" runat="server" GroupName="PreserveUsers" Text="Block users"/>
 <div id="PreserveBlockUsersDiv" runat="server"><SharePoint:PeopleEditor ID="PreserveBlockUsers" runat="server" /></div>
+<script type="text/javascript">
+  // The people choices: the chosen radio button goes to the hidden field that the server reads (Everyone, Specified,
+  // Block), and only the chosen choice's people box shows.
+  (function () {
+    function bind(hiddenId, choices) {
+      var hidden = document.getElementById(hiddenId);
+      function update() {
+        for (var i = 0; i < choices.length; i++) {
+          var radio = document.getElementById(choices[i][0]);
+          if (radio.checked) hidden.value = choices[i][1];
+          if (choices[i][2]) document.getElementById(choices[i][2]).style.display = radio.checked ? 'block' : 'none';
+        }
+      }
+      for (var i = 0; i < choices.length; i++) document.getElementById(choices[i][0]).addEventListener('click', update);
+      update();
+    }
+    bind('<%= HiddenPeopleChecked.ClientID %>', [['<%= RadioButtonEveryOne.ClientID %>', 'Everyone'],
+      ['<%= RadioButtonSpecifiedUsers.ClientID %>', 'Specified', '<%= PeopleEditorSpecifiedUsersDiv.ClientID %>'],
+      ['<%= RadioButtonBlockUsers.ClientID %>', 'Block', '<%= PeopleEditorBlockUsersDiv.ClientID %>']]);
+    bind('<%= HiddenPreserve.ClientID %>', [['<%= PreserveEveryOne.ClientID %>', 'Everyone'],
+      ['<%= PreserveSpecified.ClientID %>', 'Specified', '<%= PreserveSpecifiedUsersDiv.ClientID %>'],
+      ['<%= PreserveBlock.ClientID %>', 'Block', '<%= PreserveBlockUsersDiv.ClientID %>']]);
+  })();
+</script>
 <asp:Button ID="OKButton" runat="server" />
 <asp:Button ID="CancelButton" runat="server" />
