@@ -100,6 +100,44 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void FilesSentAsAjaxUploadsLandInTheLibrary()
+        {
+            // As Html5Upload.aspx's script sends each chosen file: SharePoint's AJAX upload, no postback, the file as InputFile.
+            string upload = "_layouts/15/ElriFen.ListManagement.BatchEdit/UploadEx.aspx?List=" + LibraryId + "&RootFolder=%2FPapers&IsAjax=1";
+            foreach (string name in new[] { "one.txt", "two.txt" })
+            {
+                string boundary = "----upload" + Guid.NewGuid().ToString("N");
+                string body = "--" + boundary + "\r\nContent-Disposition: form-data; name=\"ctl00$PlaceHolderMain$InputFile\"; filename=\"" + name +
+                    "\"\r\nContent-Type: text/plain\r\n\r\nminutes\r\n--" + boundary + "--\r\n";
+                host.Post(upload, "multipart/form-data; boundary=" + boundary, body, request => request.AllowAutoRedirect = false);
+            }
+            var added = XDocument.Load(host.FarmPath).Descendants("List").Single(l => (string)l.Attribute("Id") == LibraryId)
+                .Descendants("Item").Where(i => new[] { "one.txt", "two.txt" }.Contains((string)i.Attribute("Name"))).ToList();
+            Assert.Equal(new[] { "one.txt", "two.txt" }, added.Select(i => (string)i.Attribute("Name")));
+        }
+
+        [Fact]
+        public void TheEditFormsRowsCarryTheMarkersOfTheirColumnAndLoadTheScriptThatSetsThem()
+        {
+            string form = host.Get("_layouts/15/ElriFen.ListManagement.BatchEdit/ListItemEditPage.aspx?List=" + ListId + "&items=1|2");
+            Assert.Contains("id=\"hid_manual_Remark\" name=\"hid_manual_Remark\" value=\"1\"", form);
+            Assert.Contains("id=\"map_btn_Remark\"", form);
+            string script = Regex.Match(form, "src=\"([^\"]*/ListManagement\\.Classify\\.PageComponent\\.js[^\"]*)\"").Groups[1].Value;
+            Assert.Contains("SPB.Classifier.showInsertMode = function", host.Get(Local(script)));
+        }
+
+        [Fact]
+        public void TheProgressAndSummaryPagesLoadTheirScripts()
+        {
+            foreach (string page in new[] { "ProgressPage", "ResultSummaryPage" })
+            {
+                string html = host.Get("_layouts/15/ElriFen.ListManagement.BatchEdit/" + page + ".aspx?isEmptyFolder=false&statusId=" + Guid.NewGuid());
+                string script = Regex.Match(html, "src=\"([^\"]*/" + page + "\\.js[^\"]*)\"").Groups[1].Value;
+                Assert.Contains("command=QueryStatus", host.Get(Local(script)));
+            }
+        }
+
+        [Fact]
         public void SelectedItemsAreTaggedAndGetTheNote()
         {
             string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/TagAndNotePage.aspx?listId=" + ListId + "&id=1,2";
@@ -220,7 +258,7 @@ namespace ElriFen.Tests
                 form = reader.ReadToEnd();
             Assert.NotNull(cookies.GetCookies(new Uri(host.Url))["lockSession"]);
             var fields = HiddenFields(form);
-            fields[Regex.Match(form, "name=\"([^\"]+CompositeField_" + column + "[^\"]+TextField)\"").Groups[1].Value] = value;
+            fields[Regex.Match(form, "id=\"editctl_" + column + "\"><input type=\"text\"[^>]* name=\"([^\"]+)\"").Groups[1].Value] = value;
             fields["hid_manual_" + column] = "1";
             fields["ctl00$PlaceHolderMain$OKButton"] = "Save";
             return host.Post(page, "application/x-www-form-urlencoded", Encoded(fields), post => post.CookieContainer = cookies);

@@ -28,5 +28,12 @@
   <asp:Literal ID="Destination" runat="server" />
   <asp:Literal ID="PostURL" runat="server" Visible="false" />
   <asp:Literal ID="ConfirmationURL" runat="server" Visible="false" />
+  <script type="text/javascript">
+    // With the folder picker (UploadEx.aspx.cs registers it on submit): the folder chosen under the library's root
+    // (uplocid's box, filled with folderPath) is where the file goes.
+    function updateDestination() {
+      document.getElementById('<%= uploadLocation.ClientID %>').value = document.getElementById(uplocid).value;
+    }
+  </script>
   <input type="submit" id="btnOK" runat="server" value="OK" onserverclick="OnSubmit" />
 </asp:Content>
