@@ -5,7 +5,8 @@
 // on TagAndNotePage.aspx (kept in the farm file's SocialData); the list's switches on SettingPage.aspx and its
 // metadata-edit settings on Settings.aspx, shown again when the page is opened anew; the edit of many items on
 // BatchEdit.aspx (the ticked column written, or another column copied, to the selected items only) and one by one on ListItemEditOneByOnePage.aspx
-// and EditOneByOne.aspx from a browser's first visit; the ribbon on the list pages and the auto-complete on their forms.
+// and EditOneByOne.aspx from a browser's first visit; the ribbon on the list pages and the auto-complete on their forms;
+// the edit form's column markers and their script, files sent as AJAX uploads, an edit run's summary in a browser.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -127,13 +128,52 @@ namespace ElriFen.Tests
         }
 
         [Fact]
-        public void TheProgressAndSummaryPagesLoadTheirScripts()
+        public void TheResultSummaryOfAnEditRunShowsItsCountsInABrowser()
         {
-            foreach (string page in new[] { "ProgressPage", "ResultSummaryPage" })
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/BatchEdit.aspx?List=" + ListId + "&items=1|3&folders=";
+            string form = host.Get(page);
+            var fields = HiddenFields(form);
+            string row = Regex.Match(form, "name=\"([^\"]+)\\$FormField\\$ctl00\\$TextField\"[^>]*title=\"Remark\"").Groups[1].Value;
+            fields[row + "$FieldCheckBox"] = "on";
+            fields[row + "$FormField$ctl00$TextField"] = "Checked";
+            fields["hid_manual_Remark"] = "1";
+            fields["ctl00$PlaceHolderMain$OKButton"] = "OK";
+            string progress = Local(PostForm(page, fields));
+            for (int i = 0; i < 100 && Stored(3, "Remark") != "Checked"; i++)
+                System.Threading.Thread.Sleep(100);
+
+            // ProgressPage.js goes on to the summary, whose ResultSummaryPage.js shows the run's counts and its log's link.
+            Assert.Contains("command=QueryStatus", host.Get(Local(Regex.Match(host.Get(progress), "src=\"([^\"]*/ProgressPage\\.js[^\"]*)\"").Groups[1].Value)));
+            string dom = BrowserView(progress.Replace("ProgressPage.aspx", "ResultSummaryPage.aspx"));
+            Assert.Contains("Result summary page success description: 2 / 2</p>", dom);
+            Assert.Matches("<a href=\"[^\"]*/ViewLogPage\\.aspx\\?IsDlg=0&amp;statusId=", dom);
+        }
+
+        // The page as a browser shows it once its scripts have run.
+        string BrowserView(string path)
+        {
+            string profile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "chromium-" + Guid.NewGuid().ToString("N"));
+            var start = new System.Diagnostics.ProcessStartInfo("chromium", "--headless --no-sandbox --disable-gpu --no-first-run " +
+                "--disable-background-networking --disable-component-update --disable-sync --user-data-dir=" + profile +
+                " --virtual-time-budget=10000 --dump-dom " + host.Url + path)
             {
-                string html = host.Get("_layouts/15/ElriFen.ListManagement.BatchEdit/" + page + ".aspx?isEmptyFolder=false&statusId=" + Guid.NewGuid());
-                string script = Regex.Match(html, "src=\"([^\"]*/" + page + "\\.js[^\"]*)\"").Groups[1].Value;
-                Assert.Contains("command=QueryStatus", host.Get(Local(script)));
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            try
+            {
+                using (var browser = System.Diagnostics.Process.Start(start))
+                {
+                    browser.BeginErrorReadLine();
+                    string dom = browser.StandardOutput.ReadToEnd();
+                    browser.WaitForExit();
+                    return dom;
+                }
+            }
+            finally
+            {
+                System.IO.Directory.Delete(profile, true);
             }
         }
 
