@@ -21,10 +21,10 @@ ElriFen.ListManagement.getIsIE64 = function () {
     return /Win64; x64/.test(navigator.userAgent);
 };
 
-// The open dialog (the last of SharePoint's dialog titles on this page) takes the title of the page it shows.
+// The open dialog takes the title of the page it shows.
 ElriFen.ListManagement.resetDialogTitle = function (title) {
-    var titles = document.querySelectorAll('.ms-dlgTitleText');
-    if (titles.length) titles[titles.length - 1].textContent = title;
+    var dialog = SP.UI.ModalDialog.get_childDialog();
+    if (dialog) dialog.set_title(title);
 };
 
 (function (BatchEdit) {
@@ -58,9 +58,7 @@ ElriFen.ListManagement.resetDialogTitle = function (title) {
     function openDialog(url) {
         SP.UI.ModalDialog.showModalDialog({
             url: url,
-            dialogReturnValueCallback: function (result) {
-                if (result == SP.UI.DialogResult.OK) location.reload();
-            }
+            dialogReturnValueCallback: function (result) { SP.UI.ModalDialog.RefreshPage(result); }
         });
     }
 
