@@ -2,11 +2,13 @@
 // product's jQuery alias bpe$ (CustomRibbonTagsAndNotes), the Actions menu entries (CustomEditMetadata,
 // CustomUploadAndEdit, CustomTagsAndNotes) and the commands of the library tab (Ribbon.xml), which act on the items
 // ticked in the list view and open Batch Edit's pages in a dialog; ElriFen.ListManagement.resetDialogTitle, which the
-// edit forms call on the page that opened them.
+// edit forms call on the page that opened them. The entries open nothing while the licence (jeRender.aspx) is invalid.
 if (!window.jQuery) {
     document.write('<script type="text/javascript" src="/_layouts/ElriFen.ListManagement.Basic/js/jquery.js"><\/script>');
 }
 document.write('<script type="text/javascript">var bpe$ = window.bpe$ || jQuery;<\/script>');
+// The licence state for these entries (ElriFen.ListManagement.BatchEdit.LicenseValid, InvalidLicenseMessage).
+document.write('<script type="text/javascript" src="/_layouts/15/ElriFen.ListManagement.BatchEdit/jeRender.aspx"><\/script>');
 
 window.ElriFen = window.ElriFen || {};
 ElriFen.ListManagement = ElriFen.ListManagement || {};
@@ -56,6 +58,10 @@ ElriFen.ListManagement.resetDialogTitle = function (title) {
     }
 
     function openDialog(url) {
+        if (BatchEdit.LicenseValid == 'False') {
+            alert(BatchEdit.InvalidLicenseMessage);
+            return;
+        }
         SP.UI.ModalDialog.showModalDialog({
             url: url,
             dialogReturnValueCallback: function (result) { SP.UI.ModalDialog.RefreshPage(result); }
