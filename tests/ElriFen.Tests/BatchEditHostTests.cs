@@ -128,7 +128,34 @@ namespace ElriFen.Tests
         }
 
         [Fact]
-        public void TheResultSummaryOfAnEditRunShowsItsCountsInABrowser()
+        public void ThreeTickedItemsAreEditedAtOnceFromTheActionsMenuInABrowser()
+        {
+            const string Dialog = "document.querySelectorAll('iframe.ms-dlgFrame')";
+            using (var browser = new Browser())
+            {
+                browser.Open(host.Url + "Lists/Claims/AllItems.aspx");
+                browser.Run("document.querySelectorAll('input.s4-itm-cbx').forEach(function (box) { box.click(); })");
+                browser.Run("document.querySelector('[onclick*=PictureClassifyHandler]').click()");
+                string form = Dialog + "[0].contentDocument";
+                browser.WaitFor(form + ".readyState === 'complete' && " + form + ".querySelector('#hid_manual_Remark') !== null");
+                // Title typed, Remark copied from it through SelectColumnPage in a second dialog.
+                browser.Run(form + ".querySelector('#map_btn_Remark').click()");
+                browser.WaitFor(Dialog + ".length === 2 && " + Dialog + "[1].contentDocument.querySelector('select') !== null");
+                browser.Run("var choice = " + Dialog + "[1].contentDocument; choice.querySelector('select').value = 'Title'; choice.querySelector('input[value=OK]').click()");
+                browser.WaitFor(Dialog + ".length === 1 && " + form + ".querySelector('#hid_fld_Remark').value === 'Title'");
+                Assert.Equal("0", browser.Run(form + ".querySelector('#hid_manual_Remark').value"));
+                browser.Run(form + ".querySelector('#editctl_Title input').value = 'Reviewed'; " + form + ".querySelector('input[value=OK]').click()");
+                browser.WaitFor(form + ".body.innerText.indexOf(': 3 / 3') >= 0");
+            }
+            for (int id = 1; id <= 3; id++)
+            {
+                Assert.Equal("Reviewed", Stored(id, "Title"));
+                Assert.Equal("Reviewed", Stored(id, "Remark"));
+            }
+        }
+
+        [Fact]
+        public void AnEditRunsProgressGoesOnToItsSummaryWithItsCountsInABrowser()
         {
             string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/BatchEdit.aspx?List=" + ListId + "&items=1|3&folders=";
             string form = host.Get(page);
@@ -143,37 +170,11 @@ namespace ElriFen.Tests
                 System.Threading.Thread.Sleep(100);
 
             // ProgressPage.js goes on to the summary, whose ResultSummaryPage.js shows the run's counts and its log's link.
-            Assert.Contains("command=QueryStatus", host.Get(Local(Regex.Match(host.Get(progress), "src=\"([^\"]*/ProgressPage\\.js[^\"]*)\"").Groups[1].Value)));
-            string dom = BrowserView(progress.Replace("ProgressPage.aspx", "ResultSummaryPage.aspx"));
-            Assert.Contains("Result summary page success description: 2 / 2</p>", dom);
-            Assert.Matches("<a href=\"[^\"]*/ViewLogPage\\.aspx\\?IsDlg=0&amp;statusId=", dom);
-        }
-
-        // The page as a browser shows it once its scripts have run.
-        string BrowserView(string path)
-        {
-            string profile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "chromium-" + Guid.NewGuid().ToString("N"));
-            var start = new System.Diagnostics.ProcessStartInfo("chromium", "--headless --no-sandbox --disable-gpu --no-first-run " +
-                "--disable-background-networking --disable-component-update --disable-sync --user-data-dir=" + profile +
-                " --virtual-time-budget=10000 --dump-dom " + host.Url + path)
+            using (var browser = new Browser())
             {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            try
-            {
-                using (var browser = System.Diagnostics.Process.Start(start))
-                {
-                    browser.BeginErrorReadLine();
-                    string dom = browser.StandardOutput.ReadToEnd();
-                    browser.WaitForExit();
-                    return dom;
-                }
-            }
-            finally
-            {
-                System.IO.Directory.Delete(profile, true);
+                browser.Open(host.Url + progress);
+                browser.WaitFor("location.pathname.indexOf('/ResultSummaryPage.aspx') >= 0 && document.body.innerText.indexOf(': 2 / 2') >= 0");
+                Assert.Equal(true, browser.Run("document.querySelector('a[href*=\"/ViewLogPage.aspx?IsDlg=0&statusId=\"]') !== null"));
             }
         }
 
@@ -477,7 +478,11 @@ namespace ElriFen.Tests
           <Properties><Property Key='SPBClassifier_AutoComplete_Setting' Value='&lt;Setting&gt;&lt;Fields&gt;&lt;string&gt;Title&lt;/string&gt;&lt;/Fields&gt;&lt;/Setting&gt;' /></Properties>
           <Fields><Field ID='{1d22ea11-1e32-424e-89ab-9fedbadb6ce1}' Name='ID' StaticName='ID' DisplayName='ID' Type='Counter' ReadOnly='TRUE' />
             <Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text' />
-            <Field ID='{0a0c2b1e-2d4b-4c55-9a0e-3b1e2f002302}' Name='Remark' StaticName='Remark' DisplayName='Remark' Type='Text' /></Fields>
+            <Field ID='{0a0c2b1e-2d4b-4c55-9a0e-3b1e2f002302}' Name='Remark' StaticName='Remark' DisplayName='Remark' Type='Text' />
+            <Field ID='{8c06beca-0777-48f7-91c7-6da68bc07b69}' Name='Created' StaticName='Created' DisplayName='Created' Type='DateTime' ReadOnly='TRUE' />
+            <Field ID='{28cf69c5-fa48-462a-b5cd-27b6f9d2bd5f}' Name='Modified' StaticName='Modified' DisplayName='Modified' Type='DateTime' ReadOnly='TRUE' />
+            <Field ID='{1df5e554-ec7e-46a6-901d-d85a3881cb18}' Name='Author' StaticName='Author' DisplayName='Created By' Type='User' ReadOnly='TRUE' List='UserInfo' />
+            <Field ID='{d31655d1-1d5b-4511-95a1-7a09e9b75bf2}' Name='Editor' StaticName='Editor' DisplayName='Modified By' Type='User' ReadOnly='TRUE' List='UserInfo' /></Fields>
           <ContentTypes><ContentType ID='0x0100A7C0' Name='Claim'><FieldRefs><FieldRef Name='Title' /><FieldRef Name='Remark' /></FieldRefs></ContentType></ContentTypes>
           <Views><View ID='7a0c2b1e-2d4b-4c55-9a0e-3b1e2f002305' DisplayName='All Items' Url='AllItems.aspx' DefaultView='TRUE' Type='HTML'><ViewFields><FieldRef Name='Title' /></ViewFields></View></Views>
           <Items>" + items + @"</Items>
