@@ -5,7 +5,8 @@
 // on TagAndNotePage.aspx (kept in the farm file's SocialData); the list's switches on SettingPage.aspx and its
 // metadata-edit settings on Settings.aspx, shown again when the page is opened anew; the edit of many items on
 // BatchEdit.aspx (the ticked column written, or another column copied, to the selected items only) and one by one on ListItemEditOneByOnePage.aspx
-// and EditOneByOne.aspx from a browser's first visit; the ribbon on the list pages and the auto-complete on their forms.
+// and EditOneByOne.aspx from a browser's first visit; the ribbon on the list pages and the auto-complete on their forms;
+// the edit form's column markers and their script, files sent as AJAX uploads, an edit run's summary in a browser.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -97,6 +98,84 @@ namespace ElriFen.Tests
             Assert.Contains("/_layouts/15/ElriFen.ListManagement.BatchEdit/BatchEdit.aspx?", classify);
             Assert.Contains("&items=%7c5&", classify);
             Assert.Contains("&BatchClassify=true", classify);
+        }
+
+        [Fact]
+        public void FilesSentAsAjaxUploadsLandInTheLibrary()
+        {
+            // As Html5Upload.aspx's script sends each chosen file: SharePoint's AJAX upload, no postback, the file as InputFile.
+            string upload = "_layouts/15/ElriFen.ListManagement.BatchEdit/UploadEx.aspx?List=" + LibraryId + "&RootFolder=%2FPapers&IsAjax=1";
+            foreach (string name in new[] { "one.txt", "two.txt" })
+            {
+                string boundary = "----upload" + Guid.NewGuid().ToString("N");
+                string body = "--" + boundary + "\r\nContent-Disposition: form-data; name=\"ctl00$PlaceHolderMain$InputFile\"; filename=\"" + name +
+                    "\"\r\nContent-Type: text/plain\r\n\r\nminutes\r\n--" + boundary + "--\r\n";
+                host.Post(upload, "multipart/form-data; boundary=" + boundary, body, request => request.AllowAutoRedirect = false);
+            }
+            var added = XDocument.Load(host.FarmPath).Descendants("List").Single(l => (string)l.Attribute("Id") == LibraryId)
+                .Descendants("Item").Where(i => new[] { "one.txt", "two.txt" }.Contains((string)i.Attribute("Name"))).ToList();
+            Assert.Equal(new[] { "one.txt", "two.txt" }, added.Select(i => (string)i.Attribute("Name")));
+        }
+
+        [Fact]
+        public void TheEditFormsRowsCarryTheMarkersOfTheirColumnAndLoadTheScriptThatSetsThem()
+        {
+            string form = host.Get("_layouts/15/ElriFen.ListManagement.BatchEdit/ListItemEditPage.aspx?List=" + ListId + "&items=1|2");
+            Assert.Contains("id=\"hid_manual_Remark\" name=\"hid_manual_Remark\" value=\"1\"", form);
+            Assert.Contains("id=\"map_btn_Remark\"", form);
+            string script = Regex.Match(form, "src=\"([^\"]*/ListManagement\\.Classify\\.PageComponent\\.js[^\"]*)\"").Groups[1].Value;
+            Assert.Contains("SPB.Classifier.showInsertMode = function", host.Get(Local(script)));
+        }
+
+        [Fact]
+        public void ThreeTickedItemsAreEditedAtOnceFromTheActionsMenuInABrowser()
+        {
+            const string Dialog = "document.querySelectorAll('iframe.ms-dlgFrame')";
+            using (var browser = new Browser())
+            {
+                browser.Open(host.Url + "Lists/Claims/AllItems.aspx");
+                browser.Run("document.querySelectorAll('input.s4-itm-cbx').forEach(function (box) { box.click(); })");
+                browser.Run("document.querySelector('[onclick*=PictureClassifyHandler]').click()");
+                string form = Dialog + "[0].contentDocument";
+                browser.WaitFor(form + ".readyState === 'complete' && " + form + ".querySelector('#hid_manual_Remark') !== null");
+                // Title typed, Remark copied from it through SelectColumnPage in a second dialog.
+                browser.Run(form + ".querySelector('#map_btn_Remark').click()");
+                browser.WaitFor(Dialog + ".length === 2 && " + Dialog + "[1].contentDocument.querySelector('select') !== null");
+                browser.Run("var choice = " + Dialog + "[1].contentDocument; choice.querySelector('select').value = 'Title'; choice.querySelector('input[value=OK]').click()");
+                browser.WaitFor(Dialog + ".length === 1 && " + form + ".querySelector('#hid_fld_Remark').value === 'Title'");
+                Assert.Equal("0", browser.Run(form + ".querySelector('#hid_manual_Remark').value"));
+                browser.Run(form + ".querySelector('#editctl_Title input').value = 'Reviewed'; " + form + ".querySelector('input[value=OK]').click()");
+                browser.WaitFor(form + ".body.innerText.indexOf(': 3 / 3') >= 0");
+            }
+            for (int id = 1; id <= 3; id++)
+            {
+                Assert.Equal("Reviewed", Stored(id, "Title"));
+                Assert.Equal("Reviewed", Stored(id, "Remark"));
+            }
+        }
+
+        [Fact]
+        public void AnEditRunsProgressGoesOnToItsSummaryWithItsCountsInABrowser()
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/BatchEdit.aspx?List=" + ListId + "&items=1|3&folders=";
+            string form = host.Get(page);
+            var fields = HiddenFields(form);
+            string row = Regex.Match(form, "name=\"([^\"]+)\\$FormField\\$ctl00\\$TextField\"[^>]*title=\"Remark\"").Groups[1].Value;
+            fields[row + "$FieldCheckBox"] = "on";
+            fields[row + "$FormField$ctl00$TextField"] = "Checked";
+            fields["hid_manual_Remark"] = "1";
+            fields["ctl00$PlaceHolderMain$OKButton"] = "OK";
+            string progress = Local(PostForm(page, fields));
+            for (int i = 0; i < 100 && Stored(3, "Remark") != "Checked"; i++)
+                System.Threading.Thread.Sleep(100);
+
+            // ProgressPage.js goes on to the summary, whose ResultSummaryPage.js shows the run's counts and its log's link.
+            using (var browser = new Browser())
+            {
+                browser.Open(host.Url + progress);
+                browser.WaitFor("location.pathname.indexOf('/ResultSummaryPage.aspx') >= 0 && document.body.innerText.indexOf(': 2 / 2') >= 0");
+                Assert.Equal(true, browser.Run("document.querySelector('a[href*=\"/ViewLogPage.aspx?IsDlg=0&statusId=\"]') !== null"));
+            }
         }
 
         [Fact]
@@ -220,7 +299,7 @@ namespace ElriFen.Tests
                 form = reader.ReadToEnd();
             Assert.NotNull(cookies.GetCookies(new Uri(host.Url))["lockSession"]);
             var fields = HiddenFields(form);
-            fields[Regex.Match(form, "name=\"([^\"]+CompositeField_" + column + "[^\"]+TextField)\"").Groups[1].Value] = value;
+            fields[Regex.Match(form, "id=\"editctl_" + column + "\"><input type=\"text\"[^>]* name=\"([^\"]+)\"").Groups[1].Value] = value;
             fields["hid_manual_" + column] = "1";
             fields["ctl00$PlaceHolderMain$OKButton"] = "Save";
             return host.Post(page, "application/x-www-form-urlencoded", Encoded(fields), post => post.CookieContainer = cookies);
@@ -412,7 +491,11 @@ namespace ElriFen.Tests
           <Properties><Property Key='SPBClassifier_AutoComplete_Setting' Value='&lt;Setting&gt;&lt;Fields&gt;&lt;string&gt;Title&lt;/string&gt;&lt;/Fields&gt;&lt;/Setting&gt;' /></Properties>
           <Fields><Field ID='{1d22ea11-1e32-424e-89ab-9fedbadb6ce1}' Name='ID' StaticName='ID' DisplayName='ID' Type='Counter' ReadOnly='TRUE' />
             <Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text' />
-            <Field ID='{0a0c2b1e-2d4b-4c55-9a0e-3b1e2f002302}' Name='Remark' StaticName='Remark' DisplayName='Remark' Type='Text' /></Fields>
+            <Field ID='{0a0c2b1e-2d4b-4c55-9a0e-3b1e2f002302}' Name='Remark' StaticName='Remark' DisplayName='Remark' Type='Text' />
+            <Field ID='{8c06beca-0777-48f7-91c7-6da68bc07b69}' Name='Created' StaticName='Created' DisplayName='Created' Type='DateTime' ReadOnly='TRUE' />
+            <Field ID='{28cf69c5-fa48-462a-b5cd-27b6f9d2bd5f}' Name='Modified' StaticName='Modified' DisplayName='Modified' Type='DateTime' ReadOnly='TRUE' />
+            <Field ID='{1df5e554-ec7e-46a6-901d-d85a3881cb18}' Name='Author' StaticName='Author' DisplayName='Created By' Type='User' ReadOnly='TRUE' List='UserInfo' />
+            <Field ID='{d31655d1-1d5b-4511-95a1-7a09e9b75bf2}' Name='Editor' StaticName='Editor' DisplayName='Modified By' Type='User' ReadOnly='TRUE' List='UserInfo' /></Fields>
           <ContentTypes><ContentType ID='0x0100A7C0' Name='Claim'><FieldRefs><FieldRef Name='Title' /><FieldRef Name='Remark' /></FieldRefs></ContentType></ContentTypes>
           <Views><View ID='7a0c2b1e-2d4b-4c55-9a0e-3b1e2f002305' DisplayName='All Items' Url='AllItems.aspx' DefaultView='TRUE' Type='HTML'><ViewFields><FieldRef Name='Title' /></ViewFields></View></Views>
           <Items>" + items + @"</Items>
