@@ -679,8 +679,9 @@ namespace ElriFen.Tests
             private static void Copy(string from, string to)
             {
                 Directory.CreateDirectory(to);
+                // A folder linked under another letter case (the names the code uses) is the same folder under MONO_IOMAP.
                 foreach (string file in Directory.GetFiles(from))
-                    File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+                    File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
                 foreach (string dir in Directory.GetDirectories(from))
                     if (Path.GetFileName(dir) != "bin")
                         Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
