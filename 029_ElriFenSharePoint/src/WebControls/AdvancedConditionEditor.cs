@@ -200,7 +200,10 @@ namespace ElriFen.SharePoint.WebControls
             }
         }
 
-        /// <summary>The list whose columns the condition reads (site, web and list ids), as a picker list tag.</summary>
+        /// <summary>
+        /// The lists whose columns the condition reads, as picker list tags: the editor's list, and the other lists
+        /// of the picker's groups with their prefixes (as the basic editor's DataSource.GetDataSourceListTags).
+        /// </summary>
         public ColumnPickerListTagCollection SourceListTags
         {
             get
@@ -209,6 +212,10 @@ namespace ElriFen.SharePoint.WebControls
                 if (ListID != Guid.Empty)
                 {
                     tags.Add(new ColumnPickerListTag { SiteID = SiteID.ToString(), WebID = WebID.ToString(), ListID = ListID.ToString() });
+                }
+                if (DataSource != null)
+                {
+                    tags.AddRange(DataSource.GetDataSourceListTags());
                 }
                 return tags;
             }

@@ -36,13 +36,17 @@ namespace ElriFen.SharePoint.WebControls
 
         public KeyWords KeyWords { get; set; }
 
-        /// <summary>The usable columns, their text and value written by the formatter.</summary>
+        /// <summary>
+        /// The usable columns, their text and value written by the formatter; each carries its list and the formatter's
+        /// prefix, from which a picker's data source takes its list tags (GetDataSourceListTags).
+        /// </summary>
         public List<PickerItem> GetColumnList(PickerItemFormater formater)
         {
             List<PickerItem> itemList = new List<PickerItem>();
             foreach (SPField field in GetOfferedFields())
             {
-                PickerItem item = new PickerItem();
+                ColumnPickerItem item = new ColumnPickerItem { Prefix = formater.NodePrefix, SiteID = this.List.ParentWeb.Site.ID.ToString(),
+                    WebID = this.List.ParentWeb.ID.ToString(), ListID = this.List.ID.ToString(), FieldID = field.Id.ToString(), FieldTitle = field.Title, FieldType = field.Type.ToString() };
                 item.Text = string.Format("{0} ({1})", formater.FormatText(field.Title), FieldNode.GetFieldTypeDisplayName(field));
                 item.Value = formater.FormatValue(field.Title);
                 itemList.Add(item);

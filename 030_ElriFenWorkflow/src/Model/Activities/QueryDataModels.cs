@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Web.Script.Serialization;
 using ElriFen.SharePoint.WebControls;
 using ElriFen.Workflow.Common;
 using ElriFen.Workflow.Controls.Data;
@@ -23,9 +24,18 @@ namespace ElriFen.Workflow.Model.Activities
 
         public string ListTitle { get; set; }
 
+        /// <summary>Not in the dialogs' JSON (its reference tags are abstract): ConditionStr carries it there.</summary>
+        [ScriptIgnore]
         public Condition Condition { get; set; }
 
-        public string ConditionStr { get; set; }
+        private string conditionStr;
+
+        /// <summary>The condition as XML: the one set, or else Condition's (so the condition dialog's JSON carries it).</summary>
+        public string ConditionStr
+        {
+            get { return conditionStr ?? (Condition == null ? null : SerializeUtil.Seralize(Condition)); }
+            set { conditionStr = value; }
+        }
 
         public string MatchType { get; set; }
 

@@ -189,6 +189,92 @@ function closePage() {
     });
 }
 
+// QueryDataActivity and QueryCondition (their page writes g_activityBase): a list chosen on SelectList.aspx
+// (?CurrentList=&selectedWeb=&selectedList=; it hands back {siteId, webId, listId}) goes into the page's returnWebId and
+// returnListId fields and is posted with the page's list event.
+function qd_dialog(page, query, args, onOk) {
+    SP.UI.ModalDialog.showModalDialog({
+        url: webUrl + '/_layouts/ElriFen.Workflow/' + page + '?workflowID=' + encodeURIComponent(g_activityBase.workflowId) +
+            '&sequenceActivityID=' + encodeURIComponent(g_activityBase.sequenceActivityID) + query,
+        args: args, width: 700, height: 500, showClose: true,
+        dialogReturnValueCallback: function (result, value) {
+            if (result == SP.UI.DialogResult.OK) {
+                onOk(value);
+            }
+        }
+    });
+}
+
+function qd_selectList(eventTarget) {
+    var web = $("input[id$='returnWebId']"), list = $("input[id$='returnListId']");
+    qd_dialog('SelectList.aspx', '&CurrentList=' + encodeURIComponent(g_activityBase.listId) + '&selectedWeb=' + encodeURIComponent(web.val()) +
+        '&selectedList=' + encodeURIComponent(list.val()), null, function (value) {
+        var chosen = JSON.parse(value);
+        if (!chosen.listId) {
+            return;
+        }
+        web.val(chosen.webId);
+        list.val(chosen.listId);
+        __doPostBack(eventTarget, '');
+    });
+}
+
+// QueryDataActivity: the chain of the lists' conditions, kept in hfCondition (one QueryCondition JSON per '$$__$$') and
+// posted as the queryCondition fields. An entry's condition is set on QueryCondition.aspx, opened on the list before it
+// (the step's list for the first, else the list the entry before names); an entry on that list alone names that list.
+var qd_splitter = '$$__$$';
+
+function qd_entries() {
+    var text = $("input[id$='hfCondition']").val();
+    return text ? text.split(qd_splitter) : [];
+}
+
+function qd_previousList(entries, index) {
+    if (index == 0) {
+        return { web: $("input[id$='returnWebId']").val(), list: $("input[id$='returnListId']").val(), title: $("span[id$='listName']").text() };
+    }
+    var before = JSON.parse(entries[index - 1]);
+    return { web: before.WebId, list: before.ListId, title: before.ListTitle };
+}
+
+function qd_editCondition(index) {
+    var entries = qd_entries();
+    var previous = qd_previousList(entries, index);
+    qd_dialog('QueryCondition.aspx', '&selectedWeb=' + encodeURIComponent(previous.web) + '&selectedList=' + encodeURIComponent(previous.list),
+        index < entries.length ? entries[index] : null, function (value) {
+        var entry = JSON.parse(value);
+        if (!entry.ListId) {
+            entry.WebId = previous.web;
+            entry.ListId = previous.list;
+            entry.ListTitle = previous.title;
+        }
+        entries[index] = JSON.stringify(entry);
+        qd_showEntries(entries);
+    });
+}
+
+function qd_showEntries(entries) {
+    var hidden = $("input[id$='hfCondition']").val(entries.join(qd_splitter));
+    $("input[name='queryCondition']").remove();
+    var box = $('#qd_entries');
+    if (box.length == 0) {
+        box = $("<div id='qd_entries'></div>").insertAfter(hidden);
+    }
+    box.empty();
+    $.each(entries, function (index, text) {
+        $("<input type='hidden' name='queryCondition' />").val(text).insertAfter(hidden);
+        var entry = JSON.parse(text);
+        var condition = entry.ConditionStr ? $($.parseXML(entry.ConditionStr)).find('AdvancedContent').text() : '';
+        var row = $('<div></div>').text((index + 1) + '. ' + $('<div/>').html(entry.ListTitle || '').text() + ': ' + condition + ' ').appendTo(box);
+        $("<a href='#'>Edit</a>").click(function () { qd_editCondition(index); return false; }).appendTo(row);
+        row.append(' ');
+        $("<a href='#'>Delete</a>").click(function () { entries.splice(index, 1); qd_showEntries(entries); return false; }).appendTo(row);
+    });
+    if ($("input[id$='returnListId']").val()) {
+        $("<a href='#'>Add condition</a>").click(function () { qd_editCondition(entries.length); return false; }).appendTo(box);
+    }
+}
+
 $(function () {
     // A picker whose OK succeeded defined closepage(): it hands its value back.
     if (typeof closepage == 'function') {
@@ -226,6 +312,34 @@ $(function () {
     }
 
     var page = location.pathname.substring(location.pathname.lastIndexOf('/') + 1).toLowerCase();
+
+    // QueryDataActivity: the list (its columns come back with the page) and the chain of conditions.
+    if (page == 'querydataactivity.aspx') {
+        $("<a href='#'>Select list</a>").click(function () { qd_selectList('__changelist__'); return false; }).insertAfter($("span[id$='listName']")).before(' ');
+        qd_showEntries(qd_entries());
+    }
+
+    // QueryCondition: the entry being edited (the dialog's argument) is posted to fill the page once; matching with
+    // another list asks for that list, and matching the list alone drops it (each clears the editors).
+    if (page == 'querycondition.aspx') {
+        var entry = window.frameElement ? window.frameElement.dialogArgs : null;
+        if (entry && $("input[id$='HFDataLoaded']").val() != 'true') {
+            var loaded = JSON.parse(entry);
+            $('#_returnValue').val(entry);
+            $("input[id$='returnWebId']").val(loaded.MatchType == '1' ? String(loaded.WebId) : '');
+            $("input[id$='returnListId']").val(loaded.MatchType == '1' ? String(loaded.ListId) : '');
+            __doPostBack('__loadcondition__', '');
+            return;
+        }
+        $("select[id$='DDLMatchType']").change(function () {
+            if (this.value == '1') {
+                qd_selectList('__changematchconditionlist__');
+            } else {
+                $("input[id$='returnWebId'], input[id$='returnListId']").val('');
+                __doPostBack('__changematchconditionlist__', '');
+            }
+        });
+    }
     var ok = $("input[id$='btnOk']");
     $("input[id$='btnCancel']").filter(function () { return !this.getAttribute('onclick'); }).click(function () {
         SP.UI.ModalDialog.commonModalDialogClose(SP.UI.DialogResult.cancel);
