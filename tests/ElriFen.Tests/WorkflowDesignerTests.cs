@@ -281,6 +281,43 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void AConditionSetOnQueryConditionAspxIsSavedByTheQueryDataDialogAndItsPublishedStepFillsTheVariable()
+        {
+            web.AddCustomer("Fabrikam", "South");
+            web.AddCustomer("Contoso", "North");
+            string workflowId = Guid.NewGuid().ToString("B");
+            ActivityNode query = Node("QueryData", new QueryDataParameter { WorkflowId = workflowId });
+            WorkflowModel workflow = NewWorkflow(workflowId, "Order region", query, Mail(workflowId, "clerk@contoso.test", "[Title] in [Variable.Region]"));
+            workflow.Variables.Add(new Variable { Name = "Region", VariableType = VariableType.Text, DefaultValue = "none" });
+            web.SaveDraft(SerializeUtil.Seralize(workflow));
+            string dialogQuery = "workflowID=" + HttpUtility.UrlEncode(workflowId) + "&sequenceActivityID=" + query.ActivityID;
+            string listFields = "&ctl00%24PlaceHolderMain%24returnWebId=" + web.WebId() + "&ctl00%24PlaceHolderMain%24returnListId=" + customersId;
+
+            // The condition on the chosen list, as QueryCondition.aspx hands it back (the dialog's script then names that list).
+            string conditionQuery = dialogQuery + "&selectedWeb=" + web.WebId() + "&selectedList=" + customersId;
+            string closed = web.Post("_layouts/ElriFen.Workflow/QueryCondition.aspx", conditionQuery, web.Get("_layouts/ElriFen.Workflow/QueryCondition.aspx", conditionQuery),
+                "RBLCategory=advanced&AdvancedControl%24ConditionTextBox=" + HttpUtility.UrlEncode("[(Customers).Title] == [Title]") + "&btnOk=OK");
+            string entry = HttpUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Match(closed, "id=\"_returnValue\" value=\"([^\"]*)\"").Groups[1].Value);
+            Assert.Contains("ConditionStr", entry);
+            entry = entry.Replace("\"ListId\":null", "\"ListId\":\"" + customersId + "\"");
+
+            // The list chosen, its column chosen, the variable and the condition saved, each a postback of the dialog.
+            string page = web.Get("_layouts/ElriFen.Workflow/QueryDataActivity.aspx", dialogQuery);
+            page = web.Post("_layouts/ElriFen.Workflow/QueryDataActivity.aspx", dialogQuery, page, "__EVENTTARGET=__changelist__" + listFields);
+            page = web.Post("_layouts/ElriFen.Workflow/QueryDataActivity.aspx", dialogQuery, page,
+                "__EVENTTARGET=ctl00%24PlaceHolderMain%24dpListSelectColumn&ctl00%24PlaceHolderMain%24dpListSelectColumn=" + regionFieldId + listFields);
+            page = web.Post("_layouts/ElriFen.Workflow/QueryDataActivity.aspx", dialogQuery, page, "ctl00%24PlaceHolderMain%24dpListSelectColumn=" + regionFieldId
+                + "&ctl00%24PlaceHolderMain%24dplistVarliable=Region&queryCondition=" + HttpUtility.UrlEncode(entry) + listFields + "&ctl00%24OkButton=OK");
+            Assert.Contains("id=\"_closeWindow\" value=\"true\"", page);
+
+            string common = "&workflowID=" + HttpUtility.UrlEncode(workflowId) + "&listID=" + HttpUtility.UrlEncode(ordersId.ToString("B"));
+            Assert.Contains("\"result\":true", web.Post("_layouts/ElriFen.Workflow/AjaxHandler.aspx", string.Empty, string.Empty, "_method=SaveWorkflow" + common));
+            Assert.Contains("\"result\":true", web.Post("_layouts/ElriFen.Workflow/AjaxHandler.aspx", string.Empty, string.Empty, "_method=PublishWorkflow" + common));
+            Assert.Equal("Completed", web.AddItem(ordersId, "Contoso", 5));
+            Assert.Contains("Subject: Contoso in North", Mails().Single());
+        }
+
+        [Fact]
         public void TheDesignerShowsTheToolboxAndAPublishedWorkflowsStepsWithTheirBranches()
         {
             string workflowId = Guid.NewGuid().ToString("B");
