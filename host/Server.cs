@@ -123,8 +123,9 @@ namespace ElriFen.Host
             foreach (string[] header in data.Headers)
             {
                 string name = header[0].ToLowerInvariant();
+                // Mono's HttpResponse names no charset unless the page read Response.Charset; ASP.NET's text is UTF-8.
                 if (name == "content-type")
-                    response.ContentType = header[1];
+                    response.ContentType = header[1].StartsWith("text/") && !header[1].Contains("charset=") ? header[1] + "; charset=utf-8" : header[1];
                 else if (name != "content-length" && name != "transfer-encoding" && name != "connection" && name != "keep-alive")
                     response.Headers.Add(header[0], header[1]);
             }
