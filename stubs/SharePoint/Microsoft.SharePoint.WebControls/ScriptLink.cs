@@ -83,11 +83,11 @@ namespace Microsoft.SharePoint.WebControls
                 writer.Write("<script type=\"text/javascript\" src=\"" + url + "\"></script>");
         }
 
-        // The features' scripts come before those that the page's controls register as they render, as SharePoint's
-        // master page has them in its head.
-        protected override void OnLoad(EventArgs e)
+        // The features' scripts come before those that the page's controls register (from their OnInit on: the
+        // master's head is initialised before the page's controls), as SharePoint's master page has them in its head.
+        protected override void OnInit(EventArgs e)
         {
-            base.OnLoad(e);
+            base.OnInit(e);
             if (string.IsNullOrEmpty(Name) && SPContext.Current != null)
             {
                 foreach (XElement action in FeatureElements.CustomActions(SPContext.Current.Web, SPContext.Current.List, "ScriptLink", null))

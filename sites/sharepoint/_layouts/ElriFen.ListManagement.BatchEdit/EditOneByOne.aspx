@@ -12,7 +12,7 @@
   <SharePoint:ScriptLink ID="ScriptLink1" runat="server" Name="SP.js" />
   <SharePoint:ScriptLink ID="ScriptLink2" runat="server" Name="SP.Runtime.js" />
   <SharePoint:ScriptLink ID="ScriptLink11" runat="server" Name="SP.Ribbon.js" />
-  <BatchEdit:EditOneByOneForm ID="PropertyEditForm" runat="server" />
+  <BatchEdit:EditOneByOneForm ID="PropertyEditForm" runat="server" TemplateName="PRIBENIX_LM_BathEdit_OneByOne_Template" />
   <table>
     <tr id="CheckInSection" runat="server"><td><asp:Literal ID="CheckInDes" runat="server" /><asp:CheckBox ID="CheckIn" runat="server" /></td></tr>
     <tr id="VersionSection" runat="server"><td><asp:Literal ID="Literal1" runat="server" /><asp:Literal ID="Literal5" runat="server" />

@@ -8,7 +8,7 @@
 <asp:Content ContentPlaceHolderID="PlaceHolderAdditionalPageHead" runat="server"><script type="text/javascript" src="/_layouts/ElriFen.ListManagement.Basic/js/jquery.js"></script></asp:Content>
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
   <SharePoint:SPRibbon ID="Ribbon" runat="server" />
-  <BatchEdit:EditOneByOneForm ID="PropertyEditForm" runat="server" />
+  <BatchEdit:EditOneByOneForm ID="PropertyEditForm" runat="server" TemplateName="SPB_LM_BathEdit_OneByOne_Template" />
   <asp:Label ID="Message" runat="server" />
   <SharePoint:FormDigest runat="server" />
   <asp:Button ID="ImagePrev" runat="server" Text="Previous" OnClick="Prev_Click" />
