@@ -24,7 +24,7 @@
 <SharePoint:RenderingTemplate ID="PRIBENIX_LM_BathEdit_OneByOne_Template" runat="server">
   <Template>
     <table id="spb_lm_BatchEdit_Form">
-      <tr><td><asp:DropDownList ID="ContentTypeChoice" runat="server" /> <a id="lckbt_ContentTypeLock" href="javascript:;">Lock</a><input type="hidden" id="hid_lck_ContentTypeLock" name="hid_lck_ContentTypeLock" value="0" /></td></tr>
+      <tr><td><SharePoint:ChangeContentType runat="server" /> <a id="lckbt_ContentTypeLock" href="javascript:;">Lock</a><input type="hidden" id="hid_lck_ContentTypeLock" name="hid_lck_ContentTypeLock" value="0" /></td></tr>
       <tr id="PreservTr" runat="server"><td><input type="checkbox" name="Preserve_851FD120_C942_440E_AB94_5A14A42FFA88" /> Keep Modified and Modified By</td></tr>
       <tr><td><asp:Label ID="LabelNoEditableProperty" runat="server" Visible="false" Text="No property can be edited" /></td></tr>
     </table>
@@ -34,7 +34,7 @@
 <SharePoint:RenderingTemplate ID="SPB_LM_BathEdit_OneByOne_Template" runat="server">
   <Template>
     <table id="spb_lm_BatchEdit_Form">
-      <tr><td><asp:DropDownList ID="ContentTypeChoice" runat="server" /> <a id="lckbt_ContentTypeLock" href="javascript:;">Lock</a><input type="hidden" id="hid_lck_ContentTypeLock" name="hid_lck_ContentTypeLock" value="0" /></td></tr>
+      <tr><td><SharePoint:ChangeContentType runat="server" /> <a id="lckbt_ContentTypeLock" href="javascript:;">Lock</a><input type="hidden" id="hid_lck_ContentTypeLock" name="hid_lck_ContentTypeLock" value="0" /></td></tr>
       <tr id="PreservTr" runat="server"><td><input type="checkbox" name="Preserve_851FD120_C942_440E_AB94_5A14A42FFA88" /> Keep Modified and Modified By</td></tr>
       <tr><td><asp:Label ID="LabelNoEditableProperty" runat="server" Visible="false" Text="No property can be edited" /></td></tr>
     </table>

@@ -77,12 +77,12 @@ function setLockStatus(name, status) {
     }
 }
 
-// The content type's lock; a locked content type other than the item's is chosen again.
+// The content type's lock; a locked content type other than the item's is chosen again (the form opens in it).
 function setContentTypeLockStatus(name, status, contentTypeId, choiceId) {
     bpe$('input#hid_lck_' + name).val(status);
     bpe$('a#lckbt_' + name).text(status == 1 ? 'Unlock' : 'Lock');
     if (contentTypeId && choiceId) {
-        bpe$('#' + choiceId).val(contentTypeId);
+        bpe$('#' + choiceId).val(contentTypeId).change();
     }
 }
 
