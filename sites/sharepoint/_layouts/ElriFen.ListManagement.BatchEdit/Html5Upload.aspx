@@ -20,6 +20,21 @@
       var ok = document.getElementById(this.UploadBtnId);
       this.submit = ok.onclick;
       ok.onclick = function () { self.upload(); return false; };
+      document.getElementById(this.LocationpickerBtnId).onclick = function () { self.pickFolder(); return false; };
+    };
+    // The folder picker: SharePoint's (PickerTreeDialog.js, which the page loads where the library has folders), opened
+    // on the library (currAnchor); the URL of the folder chosen (its answer's fourth value) goes into the folder box,
+    // under the library.
+    SPB.ListManagement.Html5Upload.prototype.pickFolder = function () {
+      if (!window.LaunchPickerTreeDialog) return;
+      var self = this;
+      LaunchPickerTreeDialog('CbqPickerSelectFolderTitle', 'CbqPickerSelectFolderText', 'websListsFolders', this.currAnchor,
+        _spPageContextInfo.webServerRelativeUrl, '', '', '', '/_layouts/images/smt_icon.gif', '', function (dest) {
+          if (!dest || !dest[3]) return;
+          var url = decodeURIComponent(dest[3]).replace(/^https?:\/\/[^\/]+/i, '');
+          if (url.toLowerCase().indexOf(self.libraryUrl.toLowerCase()) != 0) return;
+          document.getElementById(self.FolderInputId).value = url.substring(self.libraryUrl.length).replace(/^\/+/, '');
+        });
     };
     SPB.ListManagement.Html5Upload.prototype.showFiles = function () {
       this.list.innerHTML = '';
