@@ -207,14 +207,14 @@ namespace ElriFen.Tests
             string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/SettingPage.aspx?List=" + LibraryId;
             Assert.Contains("/_layouts/15/ElriFen.ListManagement.BatchEdit/SettingPage.aspx?List={" + LibraryId + "}\"", host.Get("_layouts/listedit.aspx?List=" + LibraryId));
             var fields = HiddenFields(host.Get(page));
-            fields["ctl00$PlaceHolderMain$FunctionSwitchRadioButtonList"] = "True";
-            fields["ctl00$PlaceHolderMain$UploadSwitchCheckBox"] = "on";
-            fields["ctl00$PlaceHolderMain$HideTitleFieldCheckBox"] = "on";
+            fields["ctl00$PlaceHolderMain$GeneralSection$controls$FunctionSwitchRadioButtonList"] = "True";
+            fields["ctl00$PlaceHolderMain$GeneralSection$controls$UploadSwitchCheckBox"] = "on";
+            fields["ctl00$PlaceHolderMain$PropertyEditionSettingSection$controls$HideTitleFieldCheckBox"] = "on";
             fields["ctl00$PlaceHolderMain$OKButton"] = "OK";
             Assert.Contains("listedit.aspx?List=" + LibraryId, PostForm(page, fields));
 
             string again = host.Get(page);
-            Func<string, bool> isChecked = id => Regex.IsMatch(again, "<input id=\"ctl00_PlaceHolderMain_" + id + "\" type=\"checkbox\"[^>]* checked=\"checked\"");
+            Func<string, bool> isChecked = id => Regex.IsMatch(again, "<input id=\"ctl00_PlaceHolderMain_\\w+Section_controls_" + id + "\" type=\"checkbox\"[^>]* checked=\"checked\"");
             Assert.True(isChecked("UploadSwitchCheckBox"));
             Assert.True(isChecked("HideTitleFieldCheckBox"));
             Assert.False(isChecked("CheckInSwitchCheckBox"));

@@ -19,13 +19,22 @@ namespace Microsoft.SharePoint.WebControls
         [TemplateContainer(typeof(TemplateContainer))]
         public ITemplate Template_Description { get; set; }
 
+        // One instance, as SharePoint's: the page's code reaches the controls in it by their IDs.
         [PersistenceMode(PersistenceMode.InnerProperty)]
         [TemplateContainer(typeof(TemplateContainer))]
+        [TemplateInstance(TemplateInstance.Single)]
         public ITemplate Template_InputFormControls { get; set; }
 
         private TemplateContainer titleContainer;
         private TemplateContainer descriptionContainer;
         private TemplateContainer controlsContainer;
+
+        // The controls are made as the section is initialised, so that the page finds them from its own OnInit on.
+        protected override void OnInit(System.EventArgs e)
+        {
+            base.OnInit(e);
+            EnsureChildControls();
+        }
 
         protected override void CreateChildControls()
         {

@@ -16,18 +16,29 @@
 </asp:Content>
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
   <Licence:LicenseControl ID="LicenseStatusControl" runat="server" />
-  <SharePoint:InputFormSection ID="GeneralSection" runat="server" Title="General" />
-  <asp:RadioButtonList ID="FunctionSwitchRadioButtonList" runat="server" />
-  <asp:CheckBox ID="CheckInSwitchCheckBox" runat="server" Text="Check in" />
-  <asp:CheckBox ID="DiscardCheckOutSwitchCheckBox" runat="server" Text="Discard check out" />
-  <asp:CheckBox ID="UploadSwitchCheckBox" runat="server" Text="Upload and edit" />
-  <asp:CheckBox ID="ReplaceSwitchCheckBox" runat="server" Text="Replace the upload multiple documents menu" />
-  <SharePoint:InputFormSection ID="PropertyEditionSettingSection" runat="server" Title="Properties" />
-  <asp:CheckBox ID="EnableEditDocumentPropertiesCheckBox" runat="server" Text="Edit document properties" />
-  <asp:CheckBox ID="ForceToInputRequiredFieldCheckBox" runat="server" Text="Force to input required fields" />
-  <asp:CheckBox ID="HideTitleFieldCheckBox" runat="server" Text="Hide the Title field" />
-  <SharePoint:InputFormSection ID="LicenseManagementSection" runat="server" Title="Licence" />
-  <asp:HyperLink ID="LicenseManagementHyperLink" runat="server" Text="Licence management" />
+  <table class="ms-propertysheet" width="100%" cellspacing="0" cellpadding="0">
+  <SharePoint:InputFormSection ID="GeneralSection" runat="server" Title="General">
+    <Template_InputFormControls>
+      <tr><td><asp:RadioButtonList ID="FunctionSwitchRadioButtonList" runat="server" /></td></tr>
+      <tr><td><asp:CheckBox ID="CheckInSwitchCheckBox" runat="server" Text="Check in" /></td></tr>
+      <tr><td><asp:CheckBox ID="DiscardCheckOutSwitchCheckBox" runat="server" Text="Discard check out" /></td></tr>
+      <tr><td><asp:CheckBox ID="UploadSwitchCheckBox" runat="server" Text="Upload and edit" /></td></tr>
+      <tr><td><asp:CheckBox ID="ReplaceSwitchCheckBox" runat="server" Text="Replace the upload multiple documents menu" /></td></tr>
+    </Template_InputFormControls>
+  </SharePoint:InputFormSection>
+  <SharePoint:InputFormSection ID="PropertyEditionSettingSection" runat="server" Title="Properties">
+    <Template_InputFormControls>
+      <tr><td><asp:CheckBox ID="EnableEditDocumentPropertiesCheckBox" runat="server" Text="Edit document properties" /></td></tr>
+      <tr><td><asp:CheckBox ID="ForceToInputRequiredFieldCheckBox" runat="server" Text="Force to input required fields" /></td></tr>
+      <tr><td><asp:CheckBox ID="HideTitleFieldCheckBox" runat="server" Text="Hide the Title field" /></td></tr>
+    </Template_InputFormControls>
+  </SharePoint:InputFormSection>
+  <SharePoint:InputFormSection ID="LicenseManagementSection" runat="server" Title="Licence">
+    <Template_InputFormControls>
+      <tr><td><asp:HyperLink ID="LicenseManagementHyperLink" runat="server" Text="Licence management" /></td></tr>
+    </Template_InputFormControls>
+  </SharePoint:InputFormSection>
+  </table>
   <asp:Button ID="OKButton" runat="server" Text="OK" OnClick="OKButton_Click" />
   <asp:Button ID="CancelButton" runat="server" Text="Cancel" OnClick="CancelButton_Click" />
 </asp:Content>
