@@ -1,5 +1,6 @@
 // The shipped farm's list view in Chromium, used by clicks through SharePoint's client library on the host's pages:
-// 007's ribbon Copy on ticked items, 022's settings entry on the current list and 023's one-by-one form in a dialog.
+// 007's ribbon Copy on ticked items, 022's settings entry on the current list and 023's one-by-one form in a dialog (and
+// a value it keeps for the next item).
 using System;
 using System.IO;
 using Xunit;
@@ -64,6 +65,16 @@ namespace ElriFen.Tests
             browser.Run(Dialog + ".contentDocument.querySelector('input[id$=CancelButton]').click()");
             Assert.Equal("[1,0]", browser.Run("JSON.stringify(results)"));
             Assert.Equal(false, browser.Run("!!" + Dialog));
+        }
+
+        [Fact]
+        public void AValueKeptOnTheOneByOneFormFillsTheNextItemsFormStillKept()
+        {
+            browser.Open(host.Url + "_layouts/15/ElriFen.ListManagement.BatchEdit/ListItemEditOneByOnePage.aspx?List=" + Projects + "&items=1|2&folders=&ID=1");
+            browser.Run("document.getElementById('lckbt_Title').click(); document.querySelector('input[id^=Title_]').value = 'Kept'; document.querySelector('input[id$=OKButton]').click()");
+            browser.WaitFor("location.search.indexOf('ID=2') >= 0 && document.readyState === 'complete'");
+            Assert.Equal("Kept", browser.Run("document.querySelector('input[id^=Title_]').value"));
+            Assert.Equal("1", browser.Run("document.getElementById('hid_lck_Title').value"));
         }
     }
 }
