@@ -1,6 +1,6 @@
 // The shipped farm's list view in Chromium, used by clicks through SharePoint's client library on the host's pages:
 // 007's ribbon Copy on ticked items, 022's settings entry on the current list and 023's one-by-one form in a dialog (and
-// a value it keeps for the next item).
+// a value it keeps for the next item), and 023's upload page's folder picker on Shared Documents, given two folders.
 using System;
 using System.IO;
 using Xunit;
@@ -10,10 +10,14 @@ namespace ElriFen.Tests
     public class ListPagesBrowserTests : IDisposable
     {
         const string Projects = "{6f2c1a0e-1d4b-4c55-9a0e-3b1e2f0000a1}";
+        const string SharedDocuments = "{6f2c1a0e-1d4b-4c55-9a0e-3b1e2f0000a2}";
+        const string Welcome = "<Item ID=\"1\" UniqueId=\"b9bc1f70-2791-4075-9762-d96ece9ad319\"";
         const string Copy = "document.getElementById('Ribbon.Items.SPBListTransfer.SplitButton.Menu.MenuSection.Controls.Copy')";
         const string Dialog = "document.querySelector('iframe.ms-dlgFrame')";
         readonly RunningHost host = new RunningHost(url => File.ReadAllText(Path.Combine(RunningHost.RepositoryRoot, "sites", "farm.xml"))
-            .Replace("http://127.0.0.1:8080", url.TrimEnd('/')));
+            .Replace("http://127.0.0.1:8080", url.TrimEnd('/'))
+            .Replace(Welcome, "<Item ID='2' UniqueId='" + Guid.NewGuid() + "' FSObjType='1' Folder='' Name='Contracts' /><Item ID='3' UniqueId='"
+                + Guid.NewGuid() + "' FSObjType='1' Folder='' Name='Archive' />" + Welcome));
         readonly Browser browser = new Browser();
 
         public ListPagesBrowserTests()
@@ -75,6 +79,16 @@ namespace ElriFen.Tests
             browser.WaitFor("location.search.indexOf('ID=2') >= 0 && document.readyState === 'complete'");
             Assert.Equal("Kept", browser.Run("document.querySelector('input[id^=Title_]').value"));
             Assert.Equal("1", browser.Run("document.getElementById('hid_lck_Title').value"));
+        }
+
+        [Fact]
+        public void TheUploadPagesFolderButtonPutsTheFolderChosenInSharePointsPickerIntoTheFolderBox()
+        {
+            browser.Open(host.Url + "_layouts/15/ElriFen.ListManagement.BatchEdit/Html5Upload.aspx?List=" + SharedDocuments + "&SupportHtml5=1");
+            browser.Run("document.querySelector('input[id$=Locationpicker]').click()");
+            browser.WaitFor("!!" + Dialog + " && " + Dialog + ".contentDocument.querySelector('input[value*=Archive]') !== null");
+            browser.Run(Dialog + ".contentDocument.querySelector('input[value*=Archive]').click(); " + Dialog + ".contentDocument.querySelector('input[id$=OkButton]').click()");
+            Assert.Equal("Archive", browser.Run("document.querySelector('input[id$=Folderpath]').value"));
         }
     }
 }
