@@ -16,6 +16,19 @@ namespace ElriFen.Host
         public const string FormTemplate = "/_catalogs/pages/form.aspx";
         public const string WebPartPageTemplate = "/_catalogs/pages/webpartpage.aspx";
 
+        /// <summary>The site collection at that server-relative path of the request's host, or null when there is none.</summary>
+        private static SPSite SiteAt(HttpContext http, string path)
+        {
+            try
+            {
+                return new SPSite(http.Request.Url.GetLeftPart(UriPartial.Authority) + path);
+            }
+            catch (FileNotFoundException)
+            {
+                return null;
+            }
+        }
+
         /// <summary>The default view's URL for a list folder at that server-relative path, or null when it is none.</summary>
         public static string FolderViewUrl(string path)
         {
@@ -23,15 +36,9 @@ namespace ElriFen.Host
             if (http == null || Path.HasExtension(path) || path.IndexOf("/_", StringComparison.Ordinal) >= 0)
                 return null;
             path = path.TrimEnd('/');
-            SPSite site;
-            try
-            {
-                site = new SPSite(http.Request.Url.GetLeftPart(UriPartial.Authority) + path);
-            }
-            catch (FileNotFoundException)
-            {
+            SPSite site = SiteAt(http, path);
+            if (site == null)
                 return null;
-            }
             using (site)
             using (SPWeb web = site.OpenWeb())
             {
@@ -51,15 +58,9 @@ namespace ElriFen.Host
             HttpContext http = HttpContext.Current;
             if (http == null || !path.EndsWith(".aspx", StringComparison.OrdinalIgnoreCase) || path.IndexOf("/_", StringComparison.Ordinal) >= 0)
                 return null;
-            SPSite site;
-            try
-            {
-                site = new SPSite(http.Request.Url.GetLeftPart(UriPartial.Authority) + path);
-            }
-            catch (FileNotFoundException)
-            {
+            SPSite site = SiteAt(http, path);
+            if (site == null)
                 return null;
-            }
             using (site)
             using (SPWeb web = site.OpenWeb())
             {

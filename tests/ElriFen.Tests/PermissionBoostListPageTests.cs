@@ -160,6 +160,19 @@ namespace ElriFen.Tests
             Assert.DoesNotContain("4321", sent);
         }
 
+        // A view rule's redirect (Response.End, caught by 008's catch-all) after the rule was saved in the host's life
+        // leaves the host answering the next pages, for anyone.
+        [Fact]
+        public void TheHostAnswersEveryPageAfterAViewRulesRedirect()
+        {
+            string main = host.Get(PermissionBoostForms.Layouts + "ViewPermissionMainForm.aspx?List=" + ListId);
+            Assert.Equal("/_layouts/listedit.aspx?List=" + ListId, PermissionBoostForms.PostBack(host, main, "OKButton", "OK"));
+            Assert.StartsWith("302 ", Get("Lists/Staff/Payroll.aspx", @"CONTOSO\ann"));
+
+            Assert.Contains("Dana", Get("Lists/Staff/Payroll.aspx", @"CONTOSO\bob"));
+            Assert.Contains("Dana", Get("Lists/Staff/AllItems.aspx", @"CONTOSO\ann"));
+        }
+
         [Fact]
         public void TheEditFormShowsAReadOnlyColumnAsTextToThePersonTheRuleNamesOnly()
         {
