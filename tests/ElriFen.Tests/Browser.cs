@@ -1,6 +1,6 @@
 // Headless Chromium driven over its DevTools protocol, to use a page that the host serves as a user does: Open goes
 // to a URL, Run evaluates a script in the page (a click, a box ticked, a field typed in) and answers its value,
-// WaitFor waits until an expression in the page is true.
+// WaitFor waits until an expression in the page is true; Click and Type use the mouse and the keyboard, as a user does.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -60,6 +60,29 @@ namespace ElriFen.Tests
             object value;
             ((Dictionary<string, object>)reply["result"]).TryGetValue("value", out value);
             return value;
+        }
+
+        /// <summary>Clicks with the mouse at the centre of the element the expression gives; fails where a user couldn't
+        /// (no element, 0 x 0, covered by another); an element in a frame is clicked where it shows on the page.</summary>
+        public void Click(string element)
+        {
+            object answer = Run("(function(){var e=(" + element + ");if(!e)return 'no element';e.scrollIntoView({block:'center'});" +
+                "var b=e.getBoundingClientRect();if(!b.width||!b.height)return 'not visible (0 x 0)';var x=b.left+b.width/2,y=b.top+b.height/2;" +
+                "var h=e.ownerDocument.elementFromPoint(x,y);if(h!==e&&!e.contains(h))return 'covered by '+(h?h.tagName+'#'+h.id:'nothing');" +
+                // An element of a dialog's frame: the frames' offsets on the page.
+                "for(var f=e.ownerDocument.defaultView.frameElement;f;f=f.ownerDocument.defaultView.frameElement){var r=f.getBoundingClientRect();x+=r.left+f.clientLeft;y+=r.top+f.clientTop;}" +
+                "return[x,y];})()");
+            var point = answer as object[];
+            Assert.True(point != null, "Can't click " + element + ": " + answer);
+            foreach (string type in new[] { "mouseMoved", "mousePressed", "mouseReleased" })
+                Send("Input.dispatchMouseEvent", new Dictionary<string, object> { { "type", type }, { "x", point[0] }, { "y", point[1] }, { "button", "left" }, { "clickCount", 1 } });
+        }
+
+        /// <summary>Focuses the element the expression gives and types the text with the keyboard.</summary>
+        public void Type(string element, string text)
+        {
+            Run("(" + element + ").focus()");
+            Send("Input.insertText", new Dictionary<string, object> { { "text", text } });
         }
 
         public void WaitFor(string condition)
