@@ -17,7 +17,7 @@
   <table>
     <tr>
       <td><div id="DivToolBox" runat="server" class="ToolBox"></div></td>
-      <td><div class="WorkSpace"><wf:GenericContainer ID="workflowContainer" runat="server" /></div></td>
+      <td><div class="WorkSpace" style="min-width:400px;min-height:300px"><wf:GenericContainer ID="workflowContainer" runat="server" /></div></td>
     </tr>
   </table>
 </form>
