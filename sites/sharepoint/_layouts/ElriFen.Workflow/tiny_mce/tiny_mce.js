@@ -1,1 +1,1 @@
-../../../../../node_modules/tinymce/tinymce.min.js
+../../../../../stubs/tinymce/tiny_mce.js
