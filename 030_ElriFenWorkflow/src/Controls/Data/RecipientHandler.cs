@@ -9,7 +9,7 @@ namespace ElriFen.Workflow.Controls.Data
     /// <summary>
     /// Resolves a Recipient on a running workflow's item: the people chosen by name, the person
     /// columns of the item and the workflow variables ("[Variable.X]") that hold names or e-mail
-    /// addresses, plus the typed addresses.
+    /// addresses, plus the typed addresses with their tokens replaced.
     /// </summary>
     public class RecipientHandler
     {
@@ -38,7 +38,8 @@ namespace ElriFen.Workflow.Controls.Data
             return logins;
         }
 
-        /// <summary>E-mail addresses of everyone the recipient names, and the typed addresses, each once.</summary>
+        /// <summary>E-mail addresses of everyone the recipient names, and the typed addresses (their tokens replaced by
+        /// the item's values), each once.</summary>
         public List<string> GetEmailRecipient()
         {
             List<string> emails = new List<string>();
@@ -48,7 +49,8 @@ namespace ElriFen.Workflow.Controls.Data
             }
             foreach (string email in Recipient.Emails)
             {
-                AddOnce(emails, email);
+                // A typed address may hold column or variable tokens (the picker beside the box puts them in).
+                AddOnce(emails, ListItem == null ? email : TokenHandler.AnalyseToken(ListItem, email, NodeParsers));
             }
             foreach (SPPrincipal principal in GetPrincipals())
             {

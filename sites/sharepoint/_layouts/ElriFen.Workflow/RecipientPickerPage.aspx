@@ -15,7 +15,7 @@
         <asp:Panel ID="ExternalColumnPanel" runat="server"><div id="Div1" runat="server"><asp:Table ID="ExternalColumnTable" runat="server" /></div>
           <asp:HyperLink ID="AddExternalColumnHyperLink" runat="server" Text="Add" /><asp:HiddenField ID="ExternalHiddenValue" runat="server" /></asp:Panel></td></tr>
     <tr><td><asp:Label ID="EmailAddressTitleLabel" runat="server" Text="E-mail addresses" /><asp:Label ID="EmailAddressDescLabel" runat="server" /></td>
-      <td><asp:Label ID="EmailAddressLabel" runat="server" /><asp:TextBox ID="EmailTextBox" runat="server" /><ElriFen:ColumnPicker ID="FieldDropDownList" runat="server" /><asp:Label ID="ErrorMessageLabel" runat="server" Visible="false" /></td></tr>
+      <td><asp:Label ID="EmailAddressLabel" runat="server" /><asp:TextBox ID="EmailTextBox" runat="server" /><ElriFen:ColumnPicker ID="FieldDropDownList" runat="server" TargetControlID="EmailTextBox" EnableGroup="true" /><asp:Label ID="ErrorMessageLabel" runat="server" Visible="false" /></td></tr>
     <tr><td><asp:Label ID="LbWorflowVariableTitle" runat="server" Text="Variables" /><asp:Label ID="LbVariableDesc" runat="server" /></td><td><asp:Label ID="LbWorflowVariable" runat="server" /><asp:CheckBoxList ID="CheckBoxListWorkflowVariables" runat="server" /></td></tr>
   </table>
   <asp:HiddenField ID="hfRecipientID" runat="server" /><asp:HiddenField ID="hfRecipientValue" runat="server" /><asp:HiddenField ID="CanSetAgain" runat="server" />

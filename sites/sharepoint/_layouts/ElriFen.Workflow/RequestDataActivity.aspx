@@ -16,7 +16,7 @@
         <asp:Image ID="ImgAddContentType" runat="server" ImageUrl="/_layouts/images/newitem.gif" /><asp:HyperLink ID="LinkAddContentType" runat="server" NavigateUrl="javascript:showFieldDialog()" Text="Add data" /></td></tr>
     <tr><td colspan="2"><asp:CheckBox ID="chbEnableSendEmail" runat="server" /><asp:Label ID="EmailSettingLabel" runat="server" Text="Send an e-mail" /></td></tr>
     <tr><td><asp:Label ID="LbEmailSubject" runat="server" Text="Subject" /></td><td><wf:FieldEditControl ID="EmailSubjectPicker" runat="server" /><asp:Label ID="ErrorRequiredEmailSubject" runat="server" Visible="false" Text="A subject is required." /></td></tr>
-    <tr><td><asp:Label ID="LbEmailBody" runat="server" Text="Body" /></td><td><ElriFen:ColumnPicker ID="EmailBodyPicker" runat="server" /><asp:TextBox ID="TxtEmailBody" runat="server" TextMode="MultiLine" CssClass="mce_editable" /></td></tr>
+    <tr><td><asp:Label ID="LbEmailBody" runat="server" Text="Body" /></td><td><ElriFen:ColumnPicker ID="EmailBodyPicker" runat="server" TargetControlID="TxtEmailBody" /><asp:TextBox ID="TxtEmailBody" runat="server" TextMode="MultiLine" CssClass="mce_editable" /></td></tr>
   </table>
   <SharePoint:EncodedLiteral ID="EncodedLiteral1" runat="server" Text="" />
 </asp:Content>

@@ -7,6 +7,6 @@
 <asp:Panel ID="panel1" runat="server"><wf:ColumnPicker ID="ColumnPicker1" runat="server" /></asp:Panel>
 <asp:Panel ID="panel2" runat="server">
   <wf:TinyMceEditor ID="TinyMCE" runat="server" />
-  <ElriFen:ColumnPicker ID="spbColumnPicker" runat="server" />
+  <ElriFen:ColumnPicker ID="spbColumnPicker" runat="server" TargetControlID="txtBody" />
   <asp:TextBox ID="txtBody" runat="server" TextMode="MultiLine" CssClass="mce_editable" />
 </asp:Panel>
