@@ -1,6 +1,6 @@
 // Headless Chromium driven over its DevTools protocol, to use a page that the host serves as a user does: Open goes
 // to a URL, Run evaluates a script in the page (a click, a box ticked, a field typed in) and answers its value,
-// WaitFor waits until an expression in the page is true; Click and Type use the mouse and the keyboard, as a user does.
+// WaitFor waits until an expression in the page is true; Click, Drag and Type use the mouse and the keyboard, as a user does.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -22,6 +22,7 @@ namespace ElriFen.Tests
         readonly ClientWebSocket socket = new ClientWebSocket();
         readonly JavaScriptSerializer json = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
         int next;
+        object dragged;
 
         public Browser()
         {
@@ -66,6 +67,33 @@ namespace ElriFen.Tests
         /// (no element, 0 x 0, covered by another); an element in a frame is clicked where it shows on the page.</summary>
         public void Click(string element)
         {
+            object[] point = PointOf(element, "click");
+            foreach (string type in new[] { "mouseMoved", "mousePressed", "mouseReleased" })
+                Send("Input.dispatchMouseEvent", new Dictionary<string, object> { { "type", type }, { "x", point[0] }, { "y", point[1] }, { "button", "left" }, { "clickCount", 1 } });
+        }
+
+        /// <summary>Drags the source element with the mouse (HTML5 drag and drop) and drops it at the centre of the
+        /// target; fails where a user couldn't reach either (as Click).</summary>
+        public void Drag(string source, string target)
+        {
+            object[] from = PointOf(source, "drag"), to = PointOf(target, "drop on");
+            dragged = null;
+            Send("Input.setInterceptDrags", new Dictionary<string, object> { { "enabled", true } });
+            Send("Input.dispatchMouseEvent", new Dictionary<string, object> { { "type", "mouseMoved" }, { "x", from[0] }, { "y", from[1] } });
+            Send("Input.dispatchMouseEvent", new Dictionary<string, object> { { "type", "mousePressed" }, { "x", from[0] }, { "y", from[1] }, { "button", "left" }, { "clickCount", 1 } });
+            Send("Input.dispatchMouseEvent", new Dictionary<string, object> { { "type", "mouseMoved" }, { "x", to[0] }, { "y", to[1] }, { "button", "left" } });
+            // Chromium hands the drag that the page started (its dragstart's data) over as an event.
+            for (int i = 0; i < 20 && dragged == null; i++)
+                Run("0");
+            Assert.True(dragged != null, "No drag started from " + source);
+            foreach (string type in new[] { "dragEnter", "dragOver", "drop" })
+                Send("Input.dispatchDragEvent", new Dictionary<string, object> { { "type", type }, { "x", to[0] }, { "y", to[1] }, { "data", dragged } });
+            Send("Input.dispatchMouseEvent", new Dictionary<string, object> { { "type", "mouseReleased" }, { "x", to[0] }, { "y", to[1] }, { "button", "left" }, { "clickCount", 1 } });
+            Send("Input.setInterceptDrags", new Dictionary<string, object> { { "enabled", false } });
+        }
+
+        object[] PointOf(string element, string job)
+        {
             object answer = Run("(function(){var e=(" + element + ");if(!e)return 'no element';e.scrollIntoView({block:'center'});" +
                 "var b=e.getBoundingClientRect();if(!b.width||!b.height)return 'not visible (0 x 0)';var x=b.left+b.width/2,y=b.top+b.height/2;" +
                 "var h=e.ownerDocument.elementFromPoint(x,y);if(h!==e&&!e.contains(h))return 'covered by '+(h?h.tagName+'#'+h.id:'nothing');" +
@@ -73,9 +101,8 @@ namespace ElriFen.Tests
                 "for(var f=e.ownerDocument.defaultView.frameElement;f;f=f.ownerDocument.defaultView.frameElement){var r=f.getBoundingClientRect();x+=r.left+f.clientLeft;y+=r.top+f.clientTop;}" +
                 "return[x,y];})()");
             var point = answer as object[];
-            Assert.True(point != null, "Can't click " + element + ": " + answer);
-            foreach (string type in new[] { "mouseMoved", "mousePressed", "mouseReleased" })
-                Send("Input.dispatchMouseEvent", new Dictionary<string, object> { { "type", type }, { "x", point[0] }, { "y", point[1] }, { "button", "left" }, { "clickCount", 1 } });
+            Assert.True(point != null, "Can't " + job + " " + element + ": " + answer);
+            return point;
         }
 
         /// <summary>Focuses the element the expression gives and types the text with the keyboard.</summary>
@@ -122,6 +149,8 @@ namespace ElriFen.Tests
                 }
                 while (!part.EndOfMessage);
                 var reply = (Dictionary<string, object>)json.DeserializeObject(Encoding.UTF8.GetString(text.ToArray()));
+                if (reply.ContainsKey("method") && (string)reply["method"] == "Input.dragIntercepted")
+                    dragged = ((Dictionary<string, object>)reply["params"])["data"];
                 if (reply.ContainsKey("id") && (int)reply["id"] == id)
                     return reply;
             }

@@ -34,6 +34,7 @@ namespace ElriFen.Tests
             <Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>
           </Fields>
         </List>
+        <List Id='" + Guid.NewGuid() + @"' Title='Tasks' Url='Lists/Tasks' BaseTemplate='107' BaseType='0' NextId='1'/>
         <List Id='" + Guid.NewGuid() + @"' Title='ElriFenTimeEventGeneratorJob' Url='Lists/ElriFenTimeEventGeneratorJob' BaseTemplate='100' BaseType='0' Hidden='TRUE' NextId='3'>
           <Fields>
             <Field ID='{fa564e0f-0c70-4ab9-b863-0177e6ddd247}' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>
@@ -83,15 +84,35 @@ namespace ElriFen.Tests
                 browser.Run("var d = document.querySelector('iframe').contentDocument; d.querySelector('[id$=txtName]').value = 'Order notice'; d.querySelector('[id$=btnOk]').click()");
                 browser.WaitFor("/workflowID=/.test(location.search) && typeof wf_texts === 'object' && !!wf_texts.WorkflowDesigner_Delete");
 
-                // The toolbox's send-mail activity dropped on the empty canvas.
-                browser.Run("var data = new DataTransfer(); document.querySelector('.ToolBox .Activity[activityType=SendEmail]').dispatchEvent(new DragEvent('dragstart', { dataTransfer: data, bubbles: true }));"
-                    + "document.querySelector('.WorkSpace').dispatchEvent(new DragEvent('drop', { dataTransfer: data, bubbles: true, cancelable: true }))");
+                // The toolbox's send-mail activity (on its Tasks tab) dragged by the mouse onto the empty canvas.
+                browser.Click("document.querySelectorAll('.ToolBox a.Tab')[2]");
+                browser.Drag("document.querySelector('.ToolBox .Activity[activityType=SendEmail]')", "document.querySelector('.WorkSpace')");
                 browser.WaitFor("!!document.querySelector('.WorkSpace table.ActivityZone a[wfcommand=delete]')");
                 string step = (string)browser.Run("document.querySelector('.WorkSpace table.ActivityZone').getAttribute('activityID')");
                 string workflowId = (string)browser.Run("workflowID");
 
                 Assert.Contains("\"result\":true", host.Post("_layouts/ElriFen.Workflow/AjaxHandler.aspx", "application/x-www-form-urlencoded",
                     "_method=IsActivityExist&sequenceActivityID=" + step + "&workflowID=" + Uri.EscapeDataString(workflowId), r => { }));
+            }
+        }
+
+        [Fact]
+        public void InABrowserTheSendMailStepsColumnPickerPutsTheColumnsTokenInTheBodyAtTheCaret()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            string fields = "&listID={" + ListId + "}&workflowID=" + Uri.EscapeDataString(workflowId);
+            host.Post("_layouts/ElriFen.Workflow/AjaxHandler.aspx", "application/x-www-form-urlencoded", "_method=AddWorkflow&workflowName=Notice&workflowDescription=" + fields, r => { });
+            string added = host.Post("_layouts/ElriFen.Workflow/AjaxHandler.aspx", "application/x-www-form-urlencoded", "_method=AddActivity&relativeIDs=&typeId=SendEmail&relation=&activityID=" + fields, r => { });
+            string step = System.Text.RegularExpressions.Regex.Match(added, @"activityID=\\u0027([0-9a-f-]+)").Groups[1].Value;
+
+            using (var browser = new Browser())
+            {
+                browser.Open(host.Url + "_layouts/ElriFen.Workflow/SendEmailActivity.aspx?workflowID=" + Uri.EscapeDataString(workflowId) + "&listID={" + ListId + "}&sequenceActivityID=" + step);
+                browser.Click("document.querySelector('[id$=txtBody]')");
+                browser.Click("document.querySelector('[id$=spbColumnPicker]')");
+                browser.Run("var picker = document.querySelector('[id$=spbColumnPicker]'); picker.value = '[Title]'; picker.dispatchEvent(new Event('change'))");
+                browser.Type("document.querySelector('[id$=txtBody]')", " arrived.");
+                Assert.Equal("[Title] arrived.", browser.Run("document.querySelector('[id$=txtBody]').value"));
             }
         }
 
