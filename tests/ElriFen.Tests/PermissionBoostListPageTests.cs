@@ -1,9 +1,10 @@
 // Permission Boost (008) on SharePoint's list pages served by the host, with its feature ElriFen.PermissionBoost.ColumnViewPermission
 // active (SiteActionAddPoint in the site actions menu, ViewSelectorAddPoint in the view selector): a column rule hides
 // a field on the display form from the person it names and shows it read-only on her edit form, a view rule hides a view
-// from the view selector (and sends her from its page to the next view, with none of the view in the reply); others see
-// both. The version history hides the column's values in every version from her, and the new view page does not offer
-// the column to her. A column rule made on the column permission pages hides the column from the person it names; the
+// from the view selector (and sends her from its page to the next view, with none of the view in the reply), and a
+// read-only view with hidden action menu entries shows her its toolbar without New and those entries; others see all.
+// The version history hides the column's values in every version from her, and the new view page does not offer the
+// column to her. A column rule made on the column permission pages hides the column from the person it names; the
 // rule form serves the scripts it includes and sets up its column pickers, which keep the columns a browser posts.
 using System;
 using System.IO;
@@ -82,6 +83,11 @@ namespace ElriFen.Tests
                 payroll.ViewName = "Payroll";
                 payroll.PermissionLevel = PermissionLevel.Invisible;
                 view.PermissionGrantSetting.ViewPermissionSetting.ViewPermissionUnits.Add(payroll);
+                ViewPermissionSettingUnit all = new ViewPermissionSettingUnit();
+                all.ViewName = "All Items";
+                all.HideActionSetting.HideExportToSpreadsheetMenuItem = true;
+                all.HideActionSetting.HideViewRssFeedMenuItem = true;
+                view.PermissionGrantSetting.ViewPermissionSetting.ViewPermissionUnits.Add(all);
 
                 list.RootFolder.Properties[PermissionAssociationDataV1.ELRIFEN_PERMISSIONBOOST_PERMISSION_SETTING] = Data(column);
                 list.RootFolder.Properties[PermissionAssociationDataV1.ELRIFEN_PERMISSIONBOOST_VIEW_PERMISSION_SETTING] = Data(view);
@@ -158,6 +164,20 @@ namespace ElriFen.Tests
             Assert.StartsWith("302 ", sent);
             Assert.Contains("/Lists/Staff/AllItems.aspx", sent.Split('\n')[0]);
             Assert.DoesNotContain("4321", sent);
+        }
+
+        [Fact]
+        public void TheToolbarLacksTheActionsAViewRuleHidesAndAReadOnlyViewsNewForThePersonItNamesOnly()
+        {
+            string ann = Get("Lists/Staff/AllItems.aspx", @"CONTOSO\ann");
+            string bob = Get("Lists/Staff/AllItems.aspx", @"CONTOSO\bob");
+
+            foreach (string entry in new[] { "_NewMenu\"", "_ActionsMenu_ExportToSpreadsheet\"", "_ActionsMenu_ViewRSS\"" })
+            {
+                Assert.DoesNotContain(entry, ann);
+                Assert.Contains(entry, bob);
+            }
+            Assert.Contains("_ActionsMenu_SubscribeButton\"", ann);
         }
 
         // A view rule's redirect (Response.End, caught by 008's catch-all) after the rule was saved in the host's life
