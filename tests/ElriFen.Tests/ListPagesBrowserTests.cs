@@ -1,6 +1,7 @@
 // The shipped farm's list view in Chromium, used by clicks through SharePoint's client library on the host's pages:
 // 007's ribbon Copy on ticked items, 022's settings entry on the current list and 023's one-by-one form in a dialog (and
-// a value it keeps for the next item), and 023's upload page's folder picker on Shared Documents, given two folders.
+// a value it keeps for the next item), 023's upload page's folder picker on Shared Documents, given two folders, and
+// 023's auto-complete on the new form of Projects, whose Title it is switched on for.
 using System;
 using System.IO;
 using Xunit;
@@ -14,10 +15,12 @@ namespace ElriFen.Tests
         const string Welcome = "<Item ID=\"1\" UniqueId=\"b9bc1f70-2791-4075-9762-d96ece9ad319\"";
         const string Copy = "document.getElementById('Ribbon.Items.SPBListTransfer.SplitButton.Menu.MenuSection.Controls.Copy')";
         const string Dialog = "document.querySelector('iframe.ms-dlgFrame')";
+        const string ProjectsList = "Url=\"Lists/Projects\" BaseTemplate=\"100\" BaseType=\"0\" Created=\"2020-01-06T08:00:00Z\" NextId=\"3\">";
         readonly RunningHost host = new RunningHost(url => File.ReadAllText(Path.Combine(RunningHost.RepositoryRoot, "sites", "farm.xml"))
             .Replace("http://127.0.0.1:8080", url.TrimEnd('/'))
             .Replace(Welcome, "<Item ID='2' UniqueId='" + Guid.NewGuid() + "' FSObjType='1' Folder='' Name='Contracts' /><Item ID='3' UniqueId='"
-                + Guid.NewGuid() + "' FSObjType='1' Folder='' Name='Archive' />" + Welcome));
+                + Guid.NewGuid() + "' FSObjType='1' Folder='' Name='Archive' />" + Welcome)
+            .Replace(ProjectsList, ProjectsList + "<Properties><Property Key='SPBClassifier_AutoComplete_Setting' Value='&lt;Setting&gt;&lt;Fields&gt;&lt;string&gt;Title&lt;/string&gt;&lt;/Fields&gt;&lt;/Setting&gt;' /></Properties>"));
         readonly Browser browser = new Browser();
 
         public ListPagesBrowserTests()
@@ -41,6 +44,19 @@ namespace ElriFen.Tests
             browser.Run(Copy + ".click()");
             browser.WaitFor(Dialog + ".contentDocument.readyState === 'complete' && " + Dialog + ".contentDocument.body.innerText.indexOf('Column Mapping') >= 0");
             Assert.Contains("/ElriFen.ListTransfer/CopyItem.aspx?List=" + Uri.EscapeDataString(Projects) + "&RootFolder=&ids=1|2&op=copy", (string)browser.Run(Dialog + ".src"));
+        }
+
+        [Fact]
+        public void TypingTheStartOfAStoredTitleInTheNewFormSuggestsItAndAClickFillsTheBox()
+        {
+            const string Box = "document.querySelector('input[id^=Title_]')";
+            const string Suggestion = "document.querySelector('.ui-autocomplete li')";
+            browser.Open(host.Url + "Lists/Projects/NewForm.aspx");
+            browser.Type(Box, "Web");
+            browser.WaitFor(Suggestion + " !== null && " + Suggestion + ".offsetParent !== null");
+            Assert.Equal("Website relaunch", browser.Run(Suggestion + ".innerText"));
+            browser.Click(Suggestion);
+            Assert.Equal("Website relaunch", browser.Run(Box + ".value"));
         }
 
         [Fact]

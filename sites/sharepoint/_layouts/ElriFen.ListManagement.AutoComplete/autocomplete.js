@@ -5,6 +5,9 @@
 window.ElriFen = window.ElriFen || {};
 ElriFen.ListManagement = ElriFen.ListManagement || {};
 ElriFen.ListManagement.AutoComplete = ElriFen.ListManagement.AutoComplete || {};
+// The jQuery that jQuery UI extended (AutoCompleteMetadata includes it just before this file); a script included later
+// (006's ElriFen.Web/jquery.js) puts another jQuery in window.jQuery.
+ElriFen.ListManagement.AutoComplete.jQuery = window.jQuery;
 
 ElriFen.ListManagement.AutoComplete.findBox = function (info) {
     var box = document.getElementById(info.UIClientID.replace(/\\/g, ''));
@@ -19,7 +22,7 @@ ElriFen.ListManagement.AutoComplete.findBox = function (info) {
 };
 
 ElriFen.ListManagement.AutoComplete.init = function (info) {
-    var $ = window.jQuery;
+    var $ = ElriFen.ListManagement.AutoComplete.jQuery;
     $(function () {
         var box = ElriFen.ListManagement.AutoComplete.findBox(info);
         if (!box) return;
