@@ -295,6 +295,7 @@ namespace ElriFen.EnterpriseSolution
                 resource.Add("RemovePermission_Validate_Members_Form_NoLocal", Resources.UIResource.RemovePermission_Validate_Members_Form_NoLocal);
                 resource.Add("ClonePermission_Validate_Members_Form_NoLocal", Resources.UIResource.ClonePermission_Validate_Members_Form_NoLocal);
                 resource.Add("Search_Validate_Members_Form_NoLocal", Resources.UIResource.Search_Validate_Members_Form_NoLocal);
+                resource.Add("Search_OnlyShowUniquePermission", Resources.UIResource.Search_OnlyShowUniquePermission);
 
                 // These are the dialog texts for copying and moving users between groups.
                 resource.Add("CAMDialog_SelectUsers_Title", Resources.UIResource.CAMDialog_SelectUsers_Title);

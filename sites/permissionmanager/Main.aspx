@@ -72,7 +72,7 @@
       <div id="ScopeSection">
         <div id="ScopeTree" style="float:left;width:25%"></div>
         <div style="margin-left:27%">
-          <div id="SearchSection"><span data-text="GrantDialog_AccountName_UserName"></span> <input type="text" id="SearchAccount" /> <button type="button" onclick="pm.search()" data-text="Navigation_SearchPermssion"></button><div id="SearchGrid"></div></div>
+          <div id="SearchSection"><span data-text="GrantDialog_AccountName_UserName"></span> <input type="text" id="SearchAccount" /> <input type="checkbox" id="SearchUniqueOnly" /><label for="SearchUniqueOnly" data-text="Search_OnlyShowUniquePermission"></label> <button type="button" onclick="pm.search()" data-text="Navigation_SearchPermssion"></button><div id="SearchGrid"></div></div>
           <div id="CVPSection"><a href="javascript:void(0)" id="CVPExport" onclick="pm.exportCVP()"></a> | <a href="javascript:void(0)" id="CVPImport" onclick="pm.importCVP()"></a><iframe id="CVPFrame" style="width:100%;height:500px;border:0"></iframe></div>
           <input type="text" id="ScopeFilter" onchange="pm.showGrid()" />
           <div id="ScopeGrid"></div>

@@ -717,7 +717,7 @@ namespace ElriFen.PermissionTracking.BLL.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error Message.
+        ///   Looks up a localized string similar to Detail.
         /// </summary>
         internal static string LogInfo_DetailValue {
             get {

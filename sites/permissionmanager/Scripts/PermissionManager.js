@@ -207,7 +207,11 @@ pm.rowNode = function (row) {
 pm.childNodes = function (entry) {
     var node = entry.node;
     var toNodes = function (grid) {
-        return ((grid && grid.Items) || []).map(function (row) { return [row.Title || row.Name, pm.rowNode(row), row]; });
+        return ((grid && grid.Items) || []).map(function (row) {
+            // A folder's row names no list: it is the list (or the folder's list) it was reached from.
+            if (!row.ListId && /Folder|DocumentSet/.test(row.ItemType)) { row.ListId = entry.row.ListId || entry.row.Id; }
+            return [row.Title || row.Name, pm.rowNode(row), row];
+        });
     };
     if (node.type === "ListTitle") {
         // A web: its sub-webs, then its lists.
@@ -219,6 +223,7 @@ pm.childNodes = function (entry) {
 
 pm.pickScope = function (entry) {
     pm.node = entry;
+    if (pm.section === "cvp") { pm.showCVP(); }
     pm.showGrid();
 };
 
@@ -341,8 +346,12 @@ pm.inheritanceDialog = function () {
         [pm.res.Dialog_BreakInheritance_Operations, pm.res.Dialog_BreakInheritance_OperationsDescription,
             [pm.check("BreakInherit", pm.res.Dialog_BreakInheritance_BreakInheritOption, true, "Inheritance"), pm.check("Inherit", pm.res.Dialog_BreakInheritance_InheritOption, false, "Inheritance")]]
     ], [[pm.res.Dialog_BreakInheritance_Yes, function (box) {
-        pm.call("PermissionManager", "BreakInheritedPermission", { json: JSON.stringify(items), bBreakPermission: pm.checked("BreakInherit") })
-            .then(function (id) { box.close(); window.resultDetailDialog.ShowDetail(id, pm.res.Dialog_ResultDetail_Title_Inheritance); });
+        var broken = pm.checked("BreakInherit");
+        pm.call("PermissionManager", "BreakInheritedPermission", { json: JSON.stringify(items), bBreakPermission: broken }).then(function (id) {
+            // The rows (the picked node's among them) follow what was done, as after the grant's own break.
+            items.forEach(function (item) { item.HasUniquePermission = broken; });
+            box.close(); window.resultDetailDialog.ShowDetail(id, pm.res.Dialog_ResultDetail_Title_Inheritance);
+        });
     }], [pm.res.Dialog_BreakInheritance_No]]);
 };
 
@@ -482,15 +491,21 @@ pm.viewGroupsDialog = function () {
 pm.search = function () {
     var node = pm.node && pm.node.row;
     if (!node) { pm.alert(pm.res.Error_SelectAnOption); return; }
+    // The node's level as SearchLevel names it (a web's is Site; others have none) and its list and folder.
+    var empty = "00000000-0000-0000-0000-000000000000", level = (pm.rowNode(node) || {}).type === "ListTitle" ? "Site"
+        : { List: "List", RootList: "List", Library: "List", DocumentLibrary: "List", Folder: "Folder", RootFolder: "Folder", DocumentSet: "Folder" }[node.ItemType] || "None";
     pm.resolve(pm.value("SearchAccount"), node.SiteId).then(function (logins) {
-        pm.searchParameter = { SiteId: node.SiteId, WebId: node.WebId, ListId: node.ItemType === "List" || node.ItemType === "Library" ? node.Id : "00000000-0000-0000-0000-000000000000",
-            FolderId: "00000000-0000-0000-0000-000000000000", AccountName: logins[0], StartIndex: 0, EndIndex: 100, IsContainItems: true, ScopeName: node.Title || node.Url };
+        pm.searchParameter = { SiteId: node.SiteId, WebId: node.WebId, ListId: level === "List" ? node.Id : level === "Folder" ? node.ListId : empty,
+            FolderId: level === "Folder" ? node.Id : empty, AccountName: logins[0], StartIndex: 0, EndIndex: 100, IsContainItems: true, ScopeName: node.Title || node.Url,
+            SearchPermissionLevel: level, PermissionType: pm.checked("SearchUniqueOnly") ? "OnlyUniquePermission" : "AllPermission" };
         return pm.call("SearchManager", "GetSearchPageInfo", { searchParemeterForJson: JSON.stringify(pm.searchParameter) });
     }).then(function (page) {
+        // A search that failed (without SharePoint's content database, here) answers null: no rows.
+        page = typeof page === "object" && page || {};
         var host = document.getElementById("SearchGrid");
         host.innerHTML = "";
         if (page.Description) { host.appendChild(pm.el("p", { text: page.Description })); }
-        host.appendChild(pm.grid(page.Structures, page.SearchAccountPermissionItems, true));
+        host.appendChild(pm.grid(page.Structures || [], page.SearchAccountPermissionItems, true));
     });
 };
 

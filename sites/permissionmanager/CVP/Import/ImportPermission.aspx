@@ -7,7 +7,7 @@
     <p><asp:Label ID="FileNameLabel" runat="server" AssociatedControlID="ConfigFileUpload" /><asp:FileUpload ID="ConfigFileUpload" runat="server" /></p>
     <p><asp:Label ID="ErrorLabel" runat="server" /></p>
     <p><asp:Label ID="ImportNote" runat="server" /></p>
-    <asp:Button ID="OKButton" runat="server" OnClientClick="return importPermissionCheckFile();" />
+    <asp:Button ID="OKButton" runat="server" />
     <asp:Button ID="CancelButton" runat="server" OnClientClick="window.parent.postMessage({ cancel: true }, '*'); window.close(); return false;" />
   </form>
 </body>
