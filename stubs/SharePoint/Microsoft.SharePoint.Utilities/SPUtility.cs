@@ -246,13 +246,25 @@ namespace Microsoft.SharePoint.Utilities
             return found.Take(maxCount).ToList();
         }
 
-        /// <summary>The members of a SharePoint group, or of a domain group (its &lt;Member ID/LoginName&gt; children in the farm file).</summary>
+        /// <summary>
+        /// The members of a SharePoint group, or of a domain group: as SharePoint asks Active Directory, the directory that
+        /// the setting ELRIFEN_LDAP names for the group's domain ("DOMAIN=host:port/naming context", several separated by
+        /// ';'), else the group's &lt;Member ID/LoginName&gt; children in the farm file.
+        /// </summary>
         public static SPPrincipalInfo[] GetPrincipalsInGroup(SPWeb web, string input, int maxCount, out bool reachedMaxCount)
         {
-            XElement group = SPPrincipalStore.GroupElements(web).FirstOrDefault(g => string.Equals(SecurityXml.Get(g, "Name"), input, StringComparison.OrdinalIgnoreCase))
-                ?? SPPrincipalStore.UserElement(web, input);
+            XElement group = SPPrincipalStore.GroupElements(web).FirstOrDefault(g => string.Equals(SecurityXml.Get(g, "Name"), input, StringComparison.OrdinalIgnoreCase));
+            // A domain group's account (DOMAIN\name; of a claim, the part after its last '|') and its domain's directory.
+            string account = (input ?? string.Empty).Substring((input ?? string.Empty).LastIndexOf('|') + 1);
+            int slash = account.IndexOf('\\');
+            string directory = group == null && slash > 0 ? DirectoryOf(account.Substring(0, slash)) : null;
+            group = group ?? SPPrincipalStore.UserElement(web, input);
             var members = new List<SPPrincipalInfo>();
-            if (group != null)
+            if (directory != null)
+            {
+                members.AddRange(DirectoryMembers(directory, account.Substring(0, slash), account.Substring(slash + 1)));
+            }
+            else if (group != null)
             {
                 foreach (XElement m in group.Elements("Member"))
                 {
@@ -264,6 +276,41 @@ namespace Microsoft.SharePoint.Utilities
             }
             reachedMaxCount = members.Count > maxCount;
             return members.Take(maxCount).ToArray();
+        }
+
+        /// <summary>The directory ("host:port/naming context") that ELRIFEN_LDAP names for a domain, or null.</summary>
+        static string DirectoryOf(string domain)
+        {
+            foreach (string entry in (Environment.GetEnvironmentVariable("ELRIFEN_LDAP") ?? string.Empty).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int equals = entry.IndexOf('=');
+                if (equals > 0 && string.Equals(entry.Substring(0, equals).Trim(), domain, StringComparison.OrdinalIgnoreCase)) return entry.Substring(equals + 1).Trim();
+            }
+            return null;
+        }
+
+        /// <summary>The members of the directory's group of that account name (sAMAccountName): its member entries, as DOMAIN\account.</summary>
+        static IEnumerable<SPPrincipalInfo> DirectoryMembers(string directory, string domain, string name)
+        {
+            string server = directory.Split('/')[0];
+            string filter = "(&(objectClass=group)(sAMAccountName=" + Regex.Replace(name, @"[*()\\\x00]", c => "\\" + ((int)c.Value[0]).ToString("x2")) + "))";
+            using (var root = new System.DirectoryServices.DirectoryEntry("LDAP://" + directory))
+            using (var searcher = new System.DirectoryServices.DirectorySearcher(root, filter, new[] { "member" }))
+            {
+                System.DirectoryServices.SearchResult found = searcher.FindOne();
+                // Mono gives null, not an empty collection, for an attribute the entry lacks.
+                var dns = found == null ? null : found.Properties["member"];
+                foreach (object dn in dns ?? (System.Collections.IEnumerable)new object[0])
+                {
+                    using (var entry = new System.DirectoryServices.DirectoryEntry("LDAP://" + server + "/" + dn))
+                    {
+                        string account = (string)entry.Properties["sAMAccountName"].Value;
+                        string display = (string)(entry.Properties["displayName"].Value ?? entry.Properties["cn"].Value ?? account);
+                        bool isGroup = entry.Properties["objectClass"].Cast<object>().Any(c => string.Equals((string)c, "group", StringComparison.OrdinalIgnoreCase));
+                        yield return new SPPrincipalInfo(domain + "\\" + account, display, -1, isGroup ? SPPrincipalType.SecurityGroup : SPPrincipalType.User);
+                    }
+                }
+            }
         }
 
         // ---- resources ----
