@@ -89,6 +89,8 @@ namespace ElriFen.Tests
             Assert.Matches("overflow:hidden;\">\\s*Grant Permission\\s*</div>", main);
             Assert.Contains("Logon User: ELRIFEN\\administrator", main);
             Assert.Contains("window.permissionManagerLicenseInfo = {\"IsValid\":true,", main);
+            // The farm has Column View Permission 4: the console offers its CVP section.
+            Assert.Contains("id=\"IsCVP4Existing\" value=\"True\"", main);
             string token = Regex.Match(main, "id=\"SecurableSid\" value=\"([^\"]*)\"").Groups[1].Value;
             Assert.StartsWith(@"ELRIFEN\administrator|", Encoding.UTF8.GetString(Convert.FromBase64String(token)));
 
