@@ -247,6 +247,13 @@ namespace ElriFen.Calendar
                     EventEditorPanel.CssClass = "spb-eventeditor";
                     OutterPanel.Controls.Add(EventEditorPanel);
 
+                    // The event editor that the renderEventEditor and saveEvent callbacks draw and read, offering the
+                    // calendars the user may add events to.
+                    EventEditor = new EventEditControl();
+                    EventEditor.ID = "EventEditor";
+                    EventEditor.SetCalendarAccessors(availableAccessorProfiles);
+                    EventEditorPanel.Controls.Add(EventEditor);
+
                     NewItemMark = new EventCreationMark();
                     OutterPanel.Controls.Add(NewItemMark);
 

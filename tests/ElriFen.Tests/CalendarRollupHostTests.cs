@@ -496,6 +496,26 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void AnEventAddedThroughTheRollupsAddLinkAndEditorIsShownOnItsDay()
+        {
+            string day = "document.querySelector('.ms-acal-rootdiv div[date=\"" + new DateTime(DateTime.Today.Year, DateTime.Today.Month, 20).ToString("yyyy-MM-dd") + "\"]')";
+            const string title = "document.querySelector('.spb-eventeditor input[id$=EventTitleTextBox]')";
+            using (var browser = new Browser())
+            {
+                browser.Open(host.Url + "CalendarRollup.aspx");
+                browser.WaitFor("!!document.querySelector('.ms-acal-rootdiv .defaultEvents[data]')");
+                // The pointer on the day shows its add link, which opens the editor; Save adds the event.
+                browser.Click(day);
+                browser.Click("document.querySelector('a[evtid=new_item]')");
+                browser.WaitFor("document.querySelector('.spb-eventeditor').style.display === 'block'");
+                browser.Type(title, "Budget review");
+                browser.Click("document.querySelector('.spb-eventeditor input[type=submit]')");
+                browser.WaitFor(day + ".textContent.indexOf('Budget review') >= 0");
+            }
+            Assert.Contains("<Value Name=\"Title\">Budget review</Value>", File.ReadAllText(host.FarmPath));
+        }
+
+        [Fact]
         public void TheRollupPageShowsTheMonthsEventsOfTheCalendarListInABrowser()
         {
             DateTime today = DateTime.Today;

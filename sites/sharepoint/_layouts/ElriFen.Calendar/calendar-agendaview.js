@@ -26,12 +26,7 @@ SPB.CalendarRollup.AgendaView.prototype.radioButtonListClick = function (list, c
 
 function SPB_AgenderShowItem(calendar, id, accessorId) {
     var options = SPB.CalendarWebPartOf(calendar);
-    var profiles = options ? options.context.AccessorProfiles : [];
-    for (var i = 0; i < profiles.length; i++) {
-        var url = profiles[i].ViewItemUrl;
-        if (profiles[i].ID === accessorId && url) {
-            window.location.href = url + (url.indexOf('?') < 0 ? '?' : '&') + 'ID=' + encodeURIComponent(id) + '&accessorId=' + accessorId;
-        }
-    }
+    var url = options && SPB.CalendarEventUrl(options.context.AccessorProfiles, accessorId, id, 'ViewItemUrl');
+    if (url) window.location.href = url;
     return false;
 }

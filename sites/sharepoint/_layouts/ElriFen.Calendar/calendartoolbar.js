@@ -126,7 +126,12 @@ function SPB_RegisterToolBar(id, options) {
     }
 }
 
-// The toolbar's config and calendars buttons: show or hide their menu (the button's next sibling).
+// The toolbar's config and calendars buttons: show or hide their menu (the button's next sibling), the toolbar's other
+// menu closed.
 SPB.ShowMenu = function (menu) {
-    if (menu) menu.style.display = menu.style.display === 'none' ? 'block' : 'none';
+    if (!menu) return;
+    var shown = menu.style.display !== 'none', bar = menu.closest('.spb-calendarrollup-toolbars');
+    var menus = bar ? bar.querySelectorAll('.popup') : [menu];
+    for (var i = 0; i < menus.length; i++) menus[i].style.display = 'none';
+    menu.style.display = shown ? 'none' : 'block';
 };
