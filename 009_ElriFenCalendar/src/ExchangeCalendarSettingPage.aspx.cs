@@ -594,6 +594,8 @@ namespace ElriFen.Calendar
             clickScript = string.Format("if (SPB_ExchangeCalendarSetting_Validate({0}) && this.getAttribute('disabled') !== 'disabled'){{this.value='{4}'; this.setAttribute('disabled', 'disabled');__theFormPostData = '';__theFormPostCollection = new Array();WebForm_InitCallback();{1}CallServer('{2}', {3});}} return false;", validateJS, clientId, "Test", string.Format(testButtonClientFunction, "Test"), ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.CalendarSettingPageDataSourceSettingTestingInfoText));
             this.CustomizeColorSettingSection_Column.Attributes["onchange"] = string.Format("__theFormPostData = '';__theFormPostCollection = new Array();WebForm_InitCallback();{0}CallServer('{1}', {2});", clientId, "ColumnChanged", string.Format(testButtonClientFunction, "ColumnChanged"));
             this.TestButton.OnClientClick = clickScript;
+            // The button's text, which its reply puts back after a test.
+            this.TestButton.Text = ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.CalendarSettingPageDataSourceSettingTestButtonText);
         }
 
         private void BuildPageNavigator()

@@ -443,6 +443,8 @@ namespace ElriFen.Calendar
             //Register Test button click script
             okClientClick = string.Format("if (Page_ClientValidate('Test') && this.getAttribute('disabled') !== 'disabled'){{this.value='{4}'; this.setAttribute('disabled', 'disabled');__theFormPostData = '';__theFormPostCollection = new Array();WebForm_InitCallback();{1}CallServer('{2}', {3});}} return false;", getParmsJSON, id, "Test", string.Format(sendParmsJSON, "Test"), ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.CalendarSettingPageDataSourceSettingTestingInfoText));
             this.TestButton.OnClientClick = okClientClick;
+            // The button's text, which its reply puts back after a test.
+            this.TestButton.Text = ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.CalendarSettingPageDataSourceSettingTestButtonText);
         }
 
         private void BuildPageNavigator()

@@ -6,24 +6,16 @@
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
   <ElriFen:SiteNavigatorControl ID="NavigatorControl" runat="server" />
   <SharePoint:EncodedLiteral ID="TitleEncodedLiteral" runat="server" />
-  <a id="SPListCalendarImgLink" runat="server"></a>
-  <img id="SPListCalendarImg" runat="server" />
-  <a id="SPListCalendarLink" runat="server"></a>
-  <SharePoint:EncodedLiteral ID="SPListCalendarLinkEncodedLiteral" runat="server" />
-  <SharePoint:EncodedLiteral ID="SPListCalendarDescEncodedLiteral" runat="server" />
-  <a id="ExchangeCalendarImgLink" runat="server"></a>
-  <img id="ExchangeCalendarImg" runat="server" />
-  <a id="ExchangeCalendarLink" runat="server"></a>
-  <SharePoint:EncodedLiteral ID="ExchangeCalendarLinkEncodedLiteral" runat="server" />
-  <SharePoint:EncodedLiteral ID="ExchangeCalendarDescEncodedLiteral" runat="server" />
-  <a id="GoogleCalendarImgLink" runat="server"></a>
-  <img id="GoogleCalendarImg" runat="server" />
-  <a id="GoogleCalendarLink" runat="server"></a>
-  <SharePoint:EncodedLiteral ID="GoogleCalendarLinkEncodedLiteral" runat="server" />
-  <SharePoint:EncodedLiteral ID="GoogleCalendarDescEncodedLiteral" runat="server" />
-  <a id="ExternalListCalendarImgLink" runat="server"></a>
-  <img id="ExternalListCalendarImg" runat="server" />
-  <a id="ExternalListCalendarLink" runat="server"></a>
-  <SharePoint:EncodedLiteral ID="ExternalListCalendarLinkEncodedLiteral" runat="server" />
-  <SharePoint:EncodedLiteral ID="ExternalListCalendarDescEncodedLiteral" runat="server" />
+  <p><a id="SPListCalendarImgLink" runat="server"><img id="SPListCalendarImg" runat="server" /></a>
+  <a id="SPListCalendarLink" runat="server"><SharePoint:EncodedLiteral ID="SPListCalendarLinkEncodedLiteral" runat="server" Text="SharePoint list calendar" /></a>
+  <SharePoint:EncodedLiteral ID="SPListCalendarDescEncodedLiteral" runat="server" /></p>
+  <p><a id="ExchangeCalendarImgLink" runat="server"><img id="ExchangeCalendarImg" runat="server" /></a>
+  <a id="ExchangeCalendarLink" runat="server"><SharePoint:EncodedLiteral ID="ExchangeCalendarLinkEncodedLiteral" runat="server" Text="Exchange calendar" /></a>
+  <SharePoint:EncodedLiteral ID="ExchangeCalendarDescEncodedLiteral" runat="server" /></p>
+  <p><a id="GoogleCalendarImgLink" runat="server"><img id="GoogleCalendarImg" runat="server" /></a>
+  <a id="GoogleCalendarLink" runat="server"><SharePoint:EncodedLiteral ID="GoogleCalendarLinkEncodedLiteral" runat="server" Text="Google calendar" /></a>
+  <SharePoint:EncodedLiteral ID="GoogleCalendarDescEncodedLiteral" runat="server" /></p>
+  <p><a id="ExternalListCalendarImgLink" runat="server"><img id="ExternalListCalendarImg" runat="server" /></a>
+  <a id="ExternalListCalendarLink" runat="server"><SharePoint:EncodedLiteral ID="ExternalListCalendarLinkEncodedLiteral" runat="server" Text="External list calendar" /></a>
+  <SharePoint:EncodedLiteral ID="ExternalListCalendarDescEncodedLiteral" runat="server" /></p>
 </asp:Content>

@@ -15,5 +15,5 @@
   <SharePoint:EncodedLiteral ID="AllDayEventEncodedLiteral" runat="server" />
   <SharePoint:EncodedLiteral ID="AllDayEventContentEncodedLiteral" runat="server" />
   <table><tr id="AllDayEventRow" runat="server"><td></td></tr></table>
-  <input type="button" id="CloseButton" runat="server" />
+  <input type="button" id="CloseButton" runat="server" value="Close" onclick="CloseDialog(false, 0)" />
 </asp:Content>

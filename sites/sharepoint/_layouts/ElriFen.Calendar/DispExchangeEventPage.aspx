@@ -22,5 +22,5 @@
   <SharePoint:EncodedLiteral ID="RecurrenceEncodedLiteral" runat="server" />
   <SharePoint:EncodedLiteral ID="RecurrenceContentEncodedLiteral" runat="server" />
   <SharePoint:EncodedLiteral ID="ModificationStatusEncodedLiteral" runat="server" />
-  <input type="button" id="CloseButton" runat="server" />
+  <input type="button" id="CloseButton" runat="server" value="Close" onclick="CloseDialog(false, 0)" />
 </asp:Content>

@@ -24,5 +24,5 @@
   <SharePoint:EncodedLiteral ID="RecurrenceContentEncodedLiteral" runat="server" />
   <SharePoint:EncodedLiteral ID="ModificationStatusEncodedLiteral" runat="server" />
   <table id="EventContentTable" runat="server"><tr><td></td></tr></table>
-  <input type="button" id="CloseButton" runat="server" />
+  <input type="button" id="CloseButton" runat="server" value="Close" onclick="CloseDialog(false, 0)" />
 </asp:Content>

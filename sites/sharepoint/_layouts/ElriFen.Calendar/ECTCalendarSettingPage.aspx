@@ -8,11 +8,11 @@
 <%-- Calendar Rollup (009): An external content type (BCS) source. The controls its code-behind uses, by ID. --%>
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
   <ElriFen:SiteNavigatorControl ID="NavigatorControl" runat="server" />
-  <asp:Button ID="BottomOKButton" runat="server" />
+  <asp:Button ID="BottomOKButton" runat="server" Text="OK" />
   <asp:Button ID="BottomDeleteButton" runat="server" Text="Delete" OnClick="DeleteButton_Click" CausesValidation="false" />
   <asp:Button ID="BottomCancelButton" runat="server" Text="Cancel" OnClick="CancelButton_Click" CausesValidation="false" />
   <SharePoint:InputFormTextBox ID="CalendarNameTextBox" runat="server" />
-  <SharePoint:InputFormRequiredFieldValidator ID="CalendarNameRequiredFieldValidator" runat="server" ControlToValidate="CalendarNameTextBox" />
+  <SharePoint:InputFormRequiredFieldValidator ID="CalendarNameRequiredFieldValidator" runat="server" ControlToValidate="CalendarNameTextBox" ValidationGroup="Submit" ErrorMessage="You must specify a value for this required field." />
   <asp:Label ID="ExistNameErrorMessageLabel" runat="server" />
   <asp:CheckBox ID="EnabledCheckBox" runat="server" />
   <asp:CheckBox ID="ReadOnlyCheckBox" runat="server" />

@@ -8,11 +8,11 @@
 <%-- Calendar Rollup (009): An Exchange source. The controls its code-behind uses, by ID. --%>
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
   <ElriFen:SiteNavigatorControl ID="NavigatorControl" runat="server" />
-  <asp:Button ID="BottomOKButton" runat="server" />
+  <asp:Button ID="BottomOKButton" runat="server" Text="OK" />
   <asp:Button ID="BottomDeleteButton" runat="server" Text="Delete" OnClick="DeleteButton_Click" CausesValidation="false" />
   <asp:Button ID="BottomCancelButton" runat="server" Text="Cancel" OnClick="CancelButton_Click" CausesValidation="false" />
   <SharePoint:InputFormTextBox ID="CalendarNameTextBox" runat="server" />
-  <SharePoint:InputFormRequiredFieldValidator ID="CalendarNameRequiredFieldValidator" runat="server" ControlToValidate="CalendarNameTextBox" />
+  <SharePoint:InputFormRequiredFieldValidator ID="CalendarNameRequiredFieldValidator" runat="server" ControlToValidate="CalendarNameTextBox" ValidationGroup="Submit" ErrorMessage="You must specify a value for this required field." />
   <asp:Label ID="ExistNameErrorMessageLabel" runat="server" />
   <asp:CheckBox ID="EnabledCheckBox" runat="server" />
   <asp:CheckBox ID="ReadOnlyCheckBox" runat="server" />
@@ -40,11 +40,11 @@
   <asp:TextBox ID="CustomizeColorSettingSection_Input" runat="server" />
   <SharePoint:DateTimeControl ID="CustomizeColorSettingSection_DateTime" runat="server" />
   <asp:HiddenField ID="StyleRulesField" runat="server" />
-  <SharePoint:InputFormRequiredFieldValidator ID="ServiceUrlRequiredFieldValidator" runat="server" ControlToValidate="ServiceUrlTextBox" />
+  <SharePoint:InputFormRequiredFieldValidator ID="ServiceUrlRequiredFieldValidator" runat="server" ControlToValidate="ServiceUrlTextBox" ValidationGroup="Submit" ErrorMessage="You must specify a value for this required field." />
   <SharePoint:InputFormRegularExpressionValidator ID="ServiceUrlRegularExpressionValidator" runat="server" ControlToValidate="ServiceUrlTextBox" />
-  <SharePoint:InputFormRequiredFieldValidator ID="UserNameRequiredFieldValidator" runat="server" ControlToValidate="UserNameTextBox" />
+  <SharePoint:InputFormRequiredFieldValidator ID="UserNameRequiredFieldValidator" runat="server" ControlToValidate="UserNameTextBox" ValidationGroup="Submit" ErrorMessage="You must specify a value for this required field." />
   <SharePoint:InputFormRegularExpressionValidator ID="UserNameRegularExpressionValidator" runat="server" ControlToValidate="UserNameTextBox" />
-  <SharePoint:InputFormRequiredFieldValidator ID="PasswordRequiredFieldValidator" runat="server" ControlToValidate="PasswordTextBox" />
+  <SharePoint:InputFormRequiredFieldValidator ID="PasswordRequiredFieldValidator" runat="server" ControlToValidate="PasswordTextBox" ValidationGroup="Submit" ErrorMessage="You must specify a value for this required field." />
   <asp:Panel ID="FieldPickerPanel" runat="server" />
   <CalendarUC:DisplayFieldPickerControl ID="FieldPicker" runat="server" />
   <asp:CheckBoxList ID="AdditionalInfoOptCheckBoxList" runat="server"><asp:ListItem>Location</asp:ListItem><asp:ListItem>Organizer</asp:ListItem></asp:CheckBoxList>

@@ -8,7 +8,7 @@
 <%-- Calendar Rollup (009): A SharePoint list source (&accessorId= to edit one). The controls its code-behind uses, by ID. --%>
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
   <ElriFen:SiteNavigatorControl ID="NavigatorControl" runat="server" />
-  <asp:Button ID="BottomOKButton" runat="server" />
+  <asp:Button ID="BottomOKButton" runat="server" Text="OK" />
   <asp:Button ID="BottomDeleteButton" runat="server" Text="Delete" OnClick="DeleteButton_Click" CausesValidation="false" />
   <asp:Button ID="BottomCancelButton" runat="server" Text="Cancel" OnClick="CancelButton_Click" CausesValidation="false" />
   <SharePoint:InputFormTextBox ID="CalendarNameTextBox" runat="server" />
@@ -32,7 +32,7 @@
   <asp:DropDownList ID="CustomizeColorSettingSection_Column" runat="server" />
   <asp:DropDownList ID="CustomizeColorSettingSection_Value" runat="server" />
   <asp:TextBox ID="CustomizeColorSettingSection_Input" runat="server" />
-  <SharePoint:InputFormRequiredFieldValidator ID="CalendarNameRequiredFieldValidator" runat="server" ControlToValidate="CalendarNameTextBox" />
+  <SharePoint:InputFormRequiredFieldValidator ID="CalendarNameRequiredFieldValidator" runat="server" ControlToValidate="CalendarNameTextBox" ValidationGroup="Submit" ErrorMessage="You must specify a value for this required field." />
   <asp:Label ID="ExistNameErrorMessageLabel" runat="server" />
   <asp:Label ID="SourceListErrorMessageLabel" runat="server" />
   <asp:Label ID="ColumnTitleErrorMessageLabel" runat="server" />
