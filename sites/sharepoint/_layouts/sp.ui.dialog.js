@@ -1,9 +1,9 @@
 // Stands in for SharePoint's sp.ui.dialog.js: SP.UI.ModalDialog.showModalDialog opens the options' url in a framed
-// dialog over the page; the dialog page closes it through its frame (window.frameElement.commitPopup(value): OK,
-// cancelPopUp(): Cancel, commonModalDialogClose(result, value)) or SP.UI.ModalDialog.commonModalDialogClose, and the
-// result and value go to the options' dialogReturnValueCallback. SP.UI.DialogResult names the results;
-// SP.UI.ModalDialog.get_childDialog answers the dialog on top (its title set by set_title) and RefreshPage, a
-// callback, reloads the page after OK.
+// dialog over the page, with IsDlg=1 added to its query as SharePoint's dialog does (the page's IsDialogMode); the
+// dialog page closes it through its frame (window.frameElement.commitPopup(value): OK, cancelPopUp(): Cancel,
+// commonModalDialogClose(result, value)) or SP.UI.ModalDialog.commonModalDialogClose, and the result and value go to
+// the options' dialogReturnValueCallback. SP.UI.DialogResult names the results; SP.UI.ModalDialog.get_childDialog
+// answers the dialog on top (its title set by set_title) and RefreshPage, a callback, reloads the page after OK.
 (function () {
     if (window.SP && SP.UI && SP.UI.ModalDialog) return; // loaded already
     window.SP = window.SP || {};
@@ -86,7 +86,8 @@
         doc.body.appendChild(cover);
         doc.body.appendChild(box);
         dialogs.push(frame);
-        frame.src = options.url;
+        frame.src = /[?&]IsDlg=/i.test(options.url) ? options.url
+            : options.url.replace(/^([^?#]*)(\?[^#]*)?/, function (all, path, query) { return path + (query ? query + "&" : "?") + "IsDlg=1"; });
         return frame.spDialog;
     }
 
