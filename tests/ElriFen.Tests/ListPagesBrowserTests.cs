@@ -1,8 +1,10 @@
 // The shipped farm's list view in Chromium, used by clicks through SharePoint's client library on the host's pages:
 // 007's ribbon Copy on ticked items, 022's settings entry on the current list and 023's one-by-one form in a dialog (and
-// a value it keeps for the next item), and 023's upload page's folder picker on Shared Documents, given two folders.
+// a value it keeps for the next item), and 023's upload page's folder picker on Shared Documents, given one folder.
 using System;
 using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using Xunit;
 
 namespace ElriFen.Tests
@@ -16,8 +18,7 @@ namespace ElriFen.Tests
         const string Dialog = "document.querySelector('iframe.ms-dlgFrame')";
         readonly RunningHost host = new RunningHost(url => File.ReadAllText(Path.Combine(RunningHost.RepositoryRoot, "sites", "farm.xml"))
             .Replace("http://127.0.0.1:8080", url.TrimEnd('/'))
-            .Replace(Welcome, "<Item ID='2' UniqueId='" + Guid.NewGuid() + "' FSObjType='1' Folder='' Name='Contracts' /><Item ID='3' UniqueId='"
-                + Guid.NewGuid() + "' FSObjType='1' Folder='' Name='Archive' />" + Welcome));
+            .Replace(Welcome, "<Item ID='2' UniqueId='" + Guid.NewGuid() + "' FSObjType='1' Folder='' Name='Archive' />" + Welcome));
         readonly Browser browser = new Browser();
 
         public ListPagesBrowserTests()
@@ -82,13 +83,24 @@ namespace ElriFen.Tests
         }
 
         [Fact]
-        public void TheUploadPagesFolderButtonPutsTheFolderChosenInSharePointsPickerIntoTheFolderBox()
+        public void TheUploadPagesFolderButtonPicksTheLibrarysOneFolderAndTwoFilesLandThere()
         {
             browser.Open(host.Url + "_layouts/15/ElriFen.ListManagement.BatchEdit/Html5Upload.aspx?List=" + SharedDocuments + "&SupportHtml5=1");
-            browser.Run("document.querySelector('input[id$=Locationpicker]').click()");
+            Assert.Equal("Choose Folder...", browser.Run("document.querySelector('input[id$=Locationpicker]').value"));
+            browser.Click("document.querySelector('input[id$=Locationpicker]')");
             browser.WaitFor("!!" + Dialog + " && " + Dialog + ".contentDocument.querySelector('input[value*=Archive]') !== null");
-            browser.Run(Dialog + ".contentDocument.querySelector('input[value*=Archive]').click(); " + Dialog + ".contentDocument.querySelector('input[id$=OkButton]').click()");
+            Assert.Equal(2, browser.Run(Dialog + ".contentDocument.querySelectorAll('input[name=PickerTreeFolder]').length"));
+            browser.Click(Dialog + ".contentDocument.querySelector('input[value*=Archive]')");
+            browser.Click(Dialog + ".contentDocument.querySelector('input[id$=OkButton]')");
             Assert.Equal("Archive", browser.Run("document.querySelector('input[id$=Folderpath]').value"));
+
+            browser.Run("var chosen = new DataTransfer(); chosen.items.add(new File(['one'], 'one.txt')); chosen.items.add(new File(['two'], 'two.txt'));" +
+                "var input = document.querySelector('input[type=file]'); input.files = chosen.files; input.dispatchEvent(new Event('change'))");
+            browser.Click("document.querySelector('input[id$=btnOK]')");
+            browser.WaitFor("location.pathname.indexOf('/SelectActionPage.aspx') >= 0");
+            XElement library = XDocument.Load(host.FarmPath).Descendants("List").Single(l => (string)l.Attribute("Title") == "Shared Documents");
+            Assert.Equal(new[] { "one.txt", "two.txt" }, library.Descendants("Item").Where(i => (string)i.Attribute("Folder") == "Archive")
+                .Select(i => (string)i.Attribute("Name")).OrderBy(n => n).ToArray());
         }
     }
 }

@@ -2,7 +2,8 @@
 <%@ Import Namespace="Microsoft.SharePoint" %>
 <%-- Stands in for SharePoint's picker tree page (_layouts/PickerTreeView.aspx), which LaunchPickerTreeDialog opens: the
      folders of the list (?List={id}), its root folder and the folders under it, one to choose; OK hands the chosen one
-     back: [web id, list id, folder's URL in the web, its full URL, its name]. --%>
+     back: [web id, list id, folder's URL in the web, its full URL, its name]. A library's Forms folder (no list item)
+     is not offered. --%>
 <script runat="server">
   protected override void OnLoad(EventArgs e)
   {
@@ -22,7 +23,8 @@
           + HttpUtility.HtmlAttributeEncode(value) + "\"" + (depth == 0 ? " checked=\"checked\"" : "") + " /> "
           + HttpUtility.HtmlEncode(depth == 0 ? SPContext.Current.List.Title : folder.Name) + "</label></div>";
       foreach (SPFolder sub in folder.SubFolders)
-          html += Folders(sub, depth + 1);
+          if (sub.Item != null)
+              html += Folders(sub, depth + 1);
       return html;
   }
 </script>

@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.SharePoint.SPFolder, which no registry serves: a folder of a web, the root folder of a
-// list, or a folder item of a list.
+// list, a folder item of a list, or a library's Forms folder.
 using System;
 using System.Collections;
 using System.Linq;
@@ -11,6 +11,7 @@ namespace Microsoft.SharePoint
     public partial class SPFolder
     {
         private readonly string missingUrl;
+        private bool forms;
 
         private SPFolder(SPWeb web, SPList list, XElement xml, string missingUrl)
         {
@@ -24,6 +25,9 @@ namespace Microsoft.SharePoint
         internal static SPFolder ForWeb(SPWeb web, XElement xml) { return new SPFolder(web, null, xml, null); }
 
         internal static SPFolder ForList(SPList list) { return new SPFolder(list.ParentWeb, list, list.Xml, null); }
+
+        /// <summary>A library's Forms folder (its forms' and views' pages), which has no list item.</summary>
+        internal static SPFolder ForForms(SPList list) { return new SPFolder(list.ParentWeb, list, list.Xml, null) { forms = true }; }
 
         internal static SPFolder ForItem(SPList list, XElement item) { return new SPFolder(list.ParentWeb, list, item, null); }
 
@@ -66,14 +70,14 @@ namespace Microsoft.SharePoint
 
         public bool Exists { get { return Xml != null; } }
 
-        private bool IsListRoot { get { return List != null && Xml == List.Xml; } }
+        internal bool IsListRoot { get { return List != null && Xml == List.Xml && !forms; } }
 
         private bool IsItem { get { return List != null && Xml != null && Xml.Name == "Item"; } }
 
         /// <summary>The folder's path inside its list ("" for the root folder).</summary>
         internal string ListPath
         {
-            get { return IsItem ? SPXml.CombineUrl(SPXml.Get(Xml, "Folder", string.Empty), SPXml.Get(Xml, "Name", string.Empty)).Trim('/') : string.Empty; }
+            get { return forms ? "Forms" : IsItem ? SPXml.CombineUrl(SPXml.Get(Xml, "Folder", string.Empty), SPXml.Get(Xml, "Name", string.Empty)).Trim('/') : string.Empty; }
         }
 
         public string Name
@@ -115,11 +119,12 @@ namespace Microsoft.SharePoint
                         Xml.SetAttributeValue("UniqueId", Guid.NewGuid());
                     return SPXml.GetGuid(Xml, "UniqueId");
                 }
-                if (IsListRoot)
+                if (IsListRoot || forms)
                 {
-                    if (Xml.Attribute("RootFolderId") == null)
-                        Xml.SetAttributeValue("RootFolderId", Guid.NewGuid());
-                    return SPXml.GetGuid(Xml, "RootFolderId");
+                    string id = forms ? "FormsFolderId" : "RootFolderId";
+                    if (Xml.Attribute(id) == null)
+                        Xml.SetAttributeValue(id, Guid.NewGuid());
+                    return SPXml.GetGuid(Xml, id);
                 }
                 return SPXml.GetGuid(Xml, "Id");
             }
@@ -170,7 +175,7 @@ namespace Microsoft.SharePoint
 
         public Hashtable Properties
         {
-            get { return new SPXmlHashtable(Xml); }
+            get { return forms ? new Hashtable() : new SPXmlHashtable(Xml); }
         }
 
         public void Update()

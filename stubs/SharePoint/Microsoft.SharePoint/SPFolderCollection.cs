@@ -20,9 +20,15 @@ namespace Microsoft.SharePoint
         private List<SPFolder> All()
         {
             if (folder.List != null)
-                return folder.List.ItemElements()
+            {
+                var items = folder.List.ItemElements()
                     .Where(i => SPXml.GetInt(i, "FSObjType") == 1 && SPXml.Get(i, "Folder", string.Empty) == folder.ListPath)
                     .Select(i => SPFolder.ForItem(folder.List, i)).ToList();
+                // A library's root folder holds its Forms folder too (no list item), as SharePoint's does.
+                if (folder.IsListRoot && folder.List.BaseType == SPBaseType.DocumentLibrary)
+                    items.Add(SPFolder.ForForms(folder.List));
+                return items;
+            }
             var folders = folder.Xml.Elements("Folder").Select(f => SPFolder.ForWeb(folder.ParentWeb, f)).ToList();
             if (folder.Xml == folder.ParentWeb.Xml)
                 folders.AddRange(folder.ParentWeb.Lists.Cast<SPList>().Select(l => l.RootFolder));
