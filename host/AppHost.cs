@@ -4,6 +4,7 @@ using System;
 using System.Threading;
 using System.Web;
 using System.Web.Hosting;
+using System.Web.UI;
 using Microsoft.SharePoint.Administration;
 
 namespace ElriFen.Host
@@ -22,6 +23,7 @@ namespace ElriFen.Host
             HostingEnvironment.RegisterVirtualPathProvider(new SharedFolderPathProvider());
             HttpApplication.RegisterModule(typeof(UserModule));
             HttpApplication.RegisterModule(typeof(ListFolderModule));
+            HttpApplication.RegisterModule(typeof(AbortModule));
             SPFarm.Open(farmPath);
         }
 
@@ -36,5 +38,33 @@ namespace ElriFen.Host
                 Thread.ResetAbort();
             return worker.WaitForResponse();
         }
+    }
+
+    /// <summary>Response.End (Server.Transfer's, a redirect's) ends a request by aborting its thread. Where a page's code
+    /// catches that abort, .NET raises it again at the catch's end; Mono at times leaves it pending and the page goes on
+    /// (its output after the transferred page's). A page whose abort is still pending after its events, or before it
+    /// renders, ends there, as on .NET.</summary>
+    public class AbortModule : IHttpModule
+    {
+        public void Init(HttpApplication application)
+        {
+            application.PreRequestHandlerExecute += delegate
+            {
+                Page page = application.Context.Handler as Page;
+                if (page == null)
+                    return;
+                EventHandler end = delegate
+                {
+                    if ((Thread.CurrentThread.ThreadState & ThreadState.AbortRequested) == 0)
+                        return;
+                    Thread.ResetAbort();
+                    application.Context.Response.End();
+                };
+                page.LoadComplete += end;
+                page.PreRenderComplete += end;
+            };
+        }
+
+        public void Dispose() { }
     }
 }
