@@ -6,13 +6,17 @@
 // metadata-edit settings on Settings.aspx, shown again when the page is opened anew; the edit of many items on
 // BatchEdit.aspx (the ticked column written, or another column copied, to the selected items only) and one by one on ListItemEditOneByOnePage.aspx
 // and EditOneByOne.aspx from a browser's first visit; the ribbon on the list pages and the auto-complete on their forms;
-// the edit form's column markers and their script, files sent as AJAX uploads, an edit run's summary in a browser.
+// the edit form's column markers and their script, files sent as AJAX uploads, an edit run's summary in a browser;
+// two items approved in the ribbon's approve dialog, which closes with its counts; the licence message after the trial.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using ElriFen.License;
+using Microsoft.SharePoint.Administration;
 using Xunit;
 
 namespace ElriFen.Tests
@@ -393,6 +397,52 @@ namespace ElriFen.Tests
             Assert.Equal("0", Stored(2, "_ModerationStatus"));
             Assert.Equal("fine", Stored(2, "_ModerationComments"));
             Assert.Equal("2", Stored(3, "_ModerationStatus"));
+        }
+
+        [Fact]
+        public void TwoItemsApprovedInTheRibbonsDialogCloseItWithItsCounts()
+        {
+            const string Dialog = "document.querySelector('iframe.ms-dlgFrame')";
+            using (var browser = new Browser())
+            {
+                browser.Open(host.Url + "Lists/Claims/AllItems.aspx");
+                browser.Click("document.querySelectorAll('input.s4-itm-cbx')[0]");
+                browser.Click("document.querySelectorAll('input.s4-itm-cbx')[1]");
+                browser.Click("document.querySelector('[data-command=\"ElriFen.ListManagement.BatchEdit.BatchApprovalReject\"]')");
+                browser.WaitFor("!!" + Dialog + " && " + Dialog + ".contentDocument.querySelector('input[id$=RadioBtnApprovalStatus_0]') !== null");
+                // The value the dialog closes with, kept over the page's reload.
+                browser.Run("var frame = " + Dialog + ", close = frame.commonModalDialogClose; frame.commonModalDialogClose = function (result, value) { sessionStorage.closed = value; close(result, value); }");
+                browser.Click(Dialog + ".contentDocument.querySelector('input[id$=RadioBtnApprovalStatus_0]')");
+                browser.Click(Dialog + ".contentDocument.querySelector('input[id$=BtnSubmit]')");
+                browser.WaitFor("document.readyState === 'complete' && !" + Dialog + " && sessionStorage.closed !== undefined");
+                Assert.Equal("Batch approval page dealing success: 2||", browser.Run("sessionStorage.closed"));
+            }
+            Assert.Equal("0", Stored(1, "_ModerationStatus"));
+            Assert.Equal("0", Stored(2, "_ModerationStatus"));
+            Assert.Equal("2", Stored(3, "_ModerationStatus"));
+        }
+
+        [Fact]
+        public void AfterTheTrialTheSettingPageShowsTheLicenceMessage()
+        {
+            using (var expired = new RunningHost(url => TrialOver(Farm(url))))
+                Assert.Contains("Trial version of Bulk Properties Editor has been expired",
+                    expired.Get("_layouts/15/ElriFen.ListManagement.BatchEdit/SettingPage.aspx?List=" + LibraryId));
+        }
+
+        // The farm with Batch Edit's installation date, which the licence engine keeps with the farm, 31 days back.
+        static string TrialOver(string farm)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "batch-edit-trial-" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, farm);
+            SPFarm.Open(path);
+            FeatureLicenseCollection farmData = FeatureLicenseManager.GetLicenseCollectionFromFarm(new Guid("136bda4d-b10d-4502-b72c-dd586155b12b"));
+            farmData.ProductInstallationDate = DateTime.Today.AddDays(-31);
+            farmData.SaveToFarm();
+            SPFarm.Local.Update();
+            string text = File.ReadAllText(path);
+            File.Delete(path);
+            return text;
         }
 
         [Fact]
