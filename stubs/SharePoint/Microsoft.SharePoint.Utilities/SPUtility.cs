@@ -97,7 +97,8 @@ namespace Microsoft.SharePoint.Utilities
             return Uri.TryCreate(url, UriKind.Absolute, out uri) && string.Equals(uri.Host, context.Request.Url.Host, StringComparison.OrdinalIgnoreCase);
         }
 
-        /// <summary>Shows SharePoint's error page (_layouts/error.aspx) with the message in its ErrorText parameter; a
+        /// <summary>Shows SharePoint's error page (_layouts/error.aspx) with the message, which the server keeps for it
+        /// (its ErrorId parameter names it: the page writes the product's HTML, and no request's text of its own); a
         /// response already being redirected ends with that redirect: it is sent, and nothing the page writes after
         /// it (Mono loses the redirect's abort once a catch-all has caught it, and the page renders on).</summary>
         public static void TransferToErrorPage(string message)
@@ -111,7 +112,9 @@ namespace Microsoft.SharePoint.Utilities
                 context.Response.End();
                 return;
             }
-            context.Response.Redirect(RequestWebUrl(context) + "/_layouts/error.aspx?ErrorText=" + SPHttpUtility.UrlKeyValueEncode(message), true);
+            string id = Guid.NewGuid().ToString("N");
+            HttpRuntime.Cache.Insert("ErrorText" + id, message, null, DateTime.UtcNow.AddMinutes(10), System.Web.Caching.Cache.NoSlidingExpiration);
+            context.Response.Redirect(RequestWebUrl(context) + "/_layouts/error.aspx?ErrorId=" + id, true);
         }
 
         /// <summary>A posted request must carry the form digest (__REQUESTDIGEST) that the page's FormDigest control writes.</summary>
