@@ -20,22 +20,9 @@ namespace ElriFen.Tests
         {
             using (var browser = new Browser())
             {
-                browser.Open(site.Host.Url + "Default.aspx");
-                browser.WaitFor("!!document.querySelector('[id$=SignInButton]')");
-                browser.Run("document.querySelector('[id$=UserNameTextBox]').value = 'ELRIFEN\\\\administrator';" +
-                    "document.querySelector('[id$=PasswordTextBox]').value = 'pw';" +
-                    "document.querySelector('[id$=SignInButton]').click()");
-                browser.WaitFor("location.pathname.endsWith('/Main.aspx') && !!window.pm && !!document.querySelector('.pmTreeLabel')");
-                browser.Run("window.label = t => Array.prototype.find.call(document.querySelectorAll('.pmTreeLabel'), a => a.textContent === t)");
-                foreach (string node in new[] { "pm.res.Navigation_ManagePermission", "'SharePoint - 8080'", "'ElriFen'" })
-                {
-                    browser.WaitFor("!!label(" + node + ")");
-                    browser.Run("label(" + node + ").previousSibling.click()");
-                }
-                browser.WaitFor("!!label('Tasks')");
-                browser.Run("label('Tasks').click()");
+                PickTasks(browser, "manage");
                 browser.WaitFor("!!document.querySelector('#ScopeGrid tr')");
-                browser.Run("document.querySelector('[id$=_ViewPermissionButton]').click()");
+                browser.Click("document.querySelector('[id$=_ViewPermissionButton]')");
                 browser.WaitFor("!!document.getElementById('ViewPermissionDialog')");
                 string permissions = (string)browser.Run("document.getElementById('ViewPermissionDialog').innerText");
 
