@@ -7,12 +7,14 @@
 // BatchEdit.aspx (the ticked column written, or another column copied, to the selected items only) and one by one on ListItemEditOneByOnePage.aspx
 // and EditOneByOne.aspx from a browser's first visit; the ribbon on the list pages and the auto-complete on their forms;
 // the edit form's column markers and their script, files sent as AJAX uploads, an edit run's summary in a browser;
-// two items approved in the ribbon's approve dialog, which closes with its counts; the licence message after the trial.
+// two items approved in the ribbon's approve dialog, which closes with its counts; the licence message after the trial;
+// SharePoint's access-denied page, with its link back, for a user without rights on the setting page.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using ElriFen.License;
@@ -223,6 +225,17 @@ namespace ElriFen.Tests
             Assert.True(isChecked("HideTitleFieldCheckBox"));
             Assert.False(isChecked("CheckInSwitchCheckBox"));
             Assert.False(isChecked("DiscardCheckOutSwitchCheckBox"));
+        }
+
+        [Fact]
+        public void AUserWithoutRightsOnTheSettingPageIsToldAccessIsDeniedWithALinkBack()
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/SettingPage.aspx?List=" + LibraryId;
+            var client = new WebClient();
+            client.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("ELRIFEN\\guest:any"));
+            string denied = client.DownloadString(host.Url + page);
+            Assert.Contains("Access denied. You do not have permission", denied);
+            Assert.Contains("<a id=\"GoBack\" href=\"" + host.Url + page + "\"", denied);
         }
 
         [Fact]
