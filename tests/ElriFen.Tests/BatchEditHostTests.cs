@@ -7,7 +7,8 @@
 // BatchEdit.aspx (the ticked column written, or another column copied, to the selected items only) and one by one on ListItemEditOneByOnePage.aspx
 // and EditOneByOne.aspx from a browser's first visit; the ribbon on the list pages and the auto-complete on their forms;
 // the edit form's column markers and their script, files sent as AJAX uploads, an edit run's summary in a browser;
-// two items approved in the ribbon's approve dialog, which closes with its counts; the licence message after the trial.
+// two items approved in the ribbon's approve dialog, which closes with its counts, and with none ticked its message and
+// no dialog; the licence message after the trial.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -420,6 +421,20 @@ namespace ElriFen.Tests
             Assert.Equal("0", Stored(1, "_ModerationStatus"));
             Assert.Equal("0", Stored(2, "_ModerationStatus"));
             Assert.Equal("2", Stored(3, "_ModerationStatus"));
+        }
+
+        [Fact]
+        public void ApproveWithNothingTickedAlertsTheHandlersMessageAndOpensNoDialog()
+        {
+            using (var browser = new Browser())
+            {
+                browser.Open(host.Url + "Lists/Claims/AllItems.aspx");
+                browser.Run("window.alert = function (message) { window.alerted = message; }");
+                browser.Click("document.querySelector('[data-command=\"ElriFen.ListManagement.BatchEdit.BatchApprovalReject\"]')");
+                browser.WaitFor("window.alerted !== undefined");
+                Assert.Equal("Batch approval page has no item to approval", browser.Run("window.alerted"));
+                Assert.Equal(false, browser.Run("!!document.querySelector('iframe.ms-dlgFrame')"));
+            }
         }
 
         [Fact]

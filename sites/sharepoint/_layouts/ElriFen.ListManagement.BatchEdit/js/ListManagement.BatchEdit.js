@@ -119,8 +119,21 @@ ElriFen.ListManagement.resetDialogTitle = function (title) {
         'ElriFen.ListManagement.BatchEdit.BulkCheckIn': function () {
             openForSelection('CheckinPage.aspx', 'CheckinPage.aspx', '|');
         },
+        // The ActionHandler first says whether the list has content approval on and one of the ticked items to approve.
         'ElriFen.ListManagement.BatchEdit.BatchApprovalReject': function () {
-            openDialog(pageUrl('BatchApprovalPage.aspx', '&ID=' + selected().items.join(',')));
+            var ids = selected().items.join(',');
+            var request = new XMLHttpRequest();
+            request.open('POST', pageUrl('ActionHandler.aspx', ''));
+            request.setRequestHeader('Content-Type', 'application/x-www-form-urlencoded');
+            request.onload = function () {
+                var result = JSON.parse(request.responseText);
+                if (!result.Succeed) {
+                    alert(result.Message);
+                    return;
+                }
+                openDialog(pageUrl('BatchApprovalPage.aspx', '&ID=' + ids));
+            };
+            request.send('command=BatchApprovalReject&param=' + encodeURIComponent(ids));
         },
         'ListManagementButton.SharePoint.Ribbon.CustomTabDocLib.TagsAndNotesGroup.Controls.TagAndNoteActivity': BatchEdit.TagAndNoteActivity
     };
