@@ -1,6 +1,6 @@
 // Calendar Rollup (009) through the host, for a web part on the web's page Rollup.aspx: its settings page, an Exchange
-// event saved on the edit page and shown on the view page, an external content type source saved, the print page, and
-// the PDF export of the month, drawn by Chromium and opened back with PDFsharp.
+// event saved on the edit page and shown on the view page, then edited there in a browser, an external content type
+// source saved, the print page, and the PDF export of the month, drawn by Chromium and opened back with PDFsharp.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -211,6 +211,27 @@ namespace ElriFen.Tests
             string view = host.Get("_layouts/15/ElriFen.Calendar/DispExchangeEventPage.aspx?" + source + "&ID=" + Uri.EscapeDataString(saved.Groups[1].Value) + "&IsDlg=1");
             Assert.Contains("Design review", view);
             Assert.Contains("Second round", view);
+        }
+
+        [Fact]
+        public void AnExchangeEventIsChangedByTheEditPagesSaveAndItsCancelLeavesThePage()
+        {
+            SaveEvent("EditExchangeEventPage.aspx", mailbox.ID, "Design review", "2027-02-24", null);
+            const string print = "_layouts/15/ElriFen.Calendar/PrintDialog.aspx?crollupId=" + WebPartId + "&crollupUrl=/Rollup.aspx&viewType=Month&date=2027-02-12&accessors=";
+            string id = Regex.Match(WebUtility.HtmlDecode(host.Get(print + mailbox.ID)), "\"ID\":\"([^\"]+)\",\"Title\":\"Design review\"").Groups[1].Value;
+            string edit = host.Url + "_layouts/15/ElriFen.Calendar/EditExchangeEventPage.aspx?crollupId=" + WebPartId + "&crollupUrl=/Rollup.aspx&accessorId=" + mailbox.ID + "&ID=" + id;
+            using (var browser = new Browser())
+            {
+                browser.Open(edit);
+                browser.Type("document.getElementById('ctl00_PlaceHolderMain_LocationTextBox')", "Lab");
+                browser.Click("document.getElementById('ctl00_PlaceHolderMain_SaveButton')");
+                browser.WaitFor("location.pathname === '/Rollup.aspx'");
+                // Cancel leaves the page for the rollup, as the view page's Close does.
+                browser.Open(edit);
+                browser.Click("document.getElementById('ctl00_PlaceHolderMain_CancelButton')");
+                browser.WaitFor("location.pathname === '/Rollup.aspx'");
+            }
+            Assert.Contains("\"ID\":\"" + id + "\",\"Title\":\"Design review\",\"Location\":\"Lab\"", WebUtility.HtmlDecode(host.Get(print + mailbox.ID)));
         }
 
         const string Main = "ctl00$PlaceHolderMain$";

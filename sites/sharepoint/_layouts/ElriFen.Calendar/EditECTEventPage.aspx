@@ -7,7 +7,7 @@
   <SharePoint:SPLinkButton ID="DeleteSPLinkButton" runat="server" />
   <SharePoint:SPLinkButton ID="EditSeriesSPLinkButton" runat="server" />
   <asp:RequiredFieldValidator ID="TitleRequiredFieldValidator" runat="server" ControlToValidate="TitleTextBox" />
-  <input type="button" id="CancelButton" runat="server" />
+  <input type="button" id="CancelButton" runat="server" value="Cancel" onclick="CloseDialog(false, 0)" />
   <ElriFen:DatePicker ID="EndDatePicker" runat="server" />
   <input type="text" id="LocationTextBox" runat="server" />
   <textarea id="DescriptionTextArea" runat="server"></textarea>
@@ -16,6 +16,6 @@
   <table><tr id="EndTimeRow" runat="server"><td></td></tr></table>
   <ElriFen:DatePicker ID="StartDatePicker" runat="server" />
   <table><tr id="StartTimeRow" runat="server"><td></td></tr></table>
-  <asp:Button ID="SaveButton" runat="server" />
+  <asp:Button ID="SaveButton" runat="server" Text="Save" />
   <input type="text" id="TitleTextBox" runat="server" />
 </asp:Content>

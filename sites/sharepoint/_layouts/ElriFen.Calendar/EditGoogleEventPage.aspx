@@ -43,7 +43,7 @@
   <asp:RadioButton ID="DateRangeEndType2RadioButton" GroupName="DateRangeEndType" runat="server" />
   <input type="text" id="RepeatInstancesTextBox" runat="server" />
   <table id="EventContentTable" runat="server"><tr><td></td></tr></table>
-  <input type="button" id="CancelButton" runat="server" />
-  <asp:Button ID="SaveButton" runat="server" />
+  <input type="button" id="CancelButton" runat="server" value="Cancel" onclick="CloseDialog(false, 0)" />
+  <asp:Button ID="SaveButton" runat="server" Text="Save" />
   <asp:RequiredFieldValidator ID="TitleRequiredFieldValidator" runat="server" ControlToValidate="TitleTextBox" />
 </asp:Content>
