@@ -1,7 +1,8 @@
 // The shipped farm's list view in Chromium, used by clicks through SharePoint's client library on the host's pages:
-// 007's ribbon Copy on ticked items, 022's settings entry on the current list and 023's one-by-one form in a dialog (and
-// a value it keeps for the next item), 023's upload page's folder picker on Shared Documents, given one folder, and
-// 023's auto-complete on the new form of Projects, whose Title it is switched on for.
+// 007's ribbon Copy on ticked items (in the root and in a folder of Projects), 022's settings entry on the current
+// list and 023's one-by-one form in a dialog (and a value it keeps for the next item), 023's upload page's folder
+// picker on Shared Documents, given one folder, and 023's auto-complete on the new form of Projects, whose Title it is
+// switched on for.
 using System;
 using System.IO;
 using System.Linq;
@@ -18,9 +19,12 @@ namespace ElriFen.Tests
         const string Copy = "document.getElementById('Ribbon.Items.SPBListTransfer.SplitButton.Menu.MenuSection.Controls.Copy')";
         const string Dialog = "document.querySelector('iframe.ms-dlgFrame')";
         const string ProjectsList = "Url=\"Lists/Projects\" BaseTemplate=\"100\" BaseType=\"0\" Created=\"2020-01-06T08:00:00Z\" NextId=\"3\">";
+        const string OfficeMove = "<Item ID=\"2\" UniqueId=\"6eaa29cb-58fe-41f4-817d-5074911e9b17\"";
         readonly RunningHost host = new RunningHost(url => File.ReadAllText(Path.Combine(RunningHost.RepositoryRoot, "sites", "farm.xml"))
             .Replace("http://127.0.0.1:8080", url.TrimEnd('/'))
             .Replace(Welcome, "<Item ID='2' UniqueId='" + Guid.NewGuid() + "' FSObjType='1' Folder='' Name='Archive' />" + Welcome)
+            .Replace(OfficeMove, "<Item ID='3' UniqueId='" + Guid.NewGuid() + "' FSObjType='1' Folder='' Name='Done' /><Item ID='4' UniqueId='" + Guid.NewGuid()
+                + "' FSObjType='0' Folder='Done'><Value Name='Title'>Old site</Value></Item>" + OfficeMove)
             .Replace(ProjectsList, ProjectsList + "<Properties><Property Key='SPBClassifier_AutoComplete_Setting' Value='&lt;Setting&gt;&lt;Fields&gt;&lt;string&gt;Title&lt;/string&gt;&lt;/Fields&gt;&lt;/Setting&gt;' /></Properties>"));
         readonly Browser browser = new Browser();
 
@@ -45,6 +49,17 @@ namespace ElriFen.Tests
             browser.Run(Copy + ".click()");
             browser.WaitFor(Dialog + ".contentDocument.readyState === 'complete' && " + Dialog + ".contentDocument.body.innerText.indexOf('Column Mapping') >= 0");
             Assert.Contains("/ElriFen.ListTransfer/CopyItem.aspx?List=" + Uri.EscapeDataString(Projects) + "&RootFolder=&ids=1|2&op=copy", (string)browser.Run(Dialog + ".src"));
+        }
+
+        [Fact]
+        public void AFoldersViewListsTheFoldersItemsAndOneTickedThereGoesToListTransfersCopyPageWithTheFolder()
+        {
+            browser.Open(host.Url + "Lists/Projects/Done");
+            Assert.Equal("4", browser.Run("Array.from(document.querySelectorAll('input.s4-itm-cbx')).map(function (box) { return box.value; }).join()"));
+            browser.Click("document.querySelector('input.s4-itm-cbx')");
+            browser.Click(Copy);
+            browser.WaitFor("!!" + Dialog);
+            Assert.Contains("&RootFolder=" + Uri.EscapeDataString("/Lists/Projects/Done") + "&ids=4&op=copy", (string)browser.Run(Dialog + ".src"));
         }
 
         [Fact]

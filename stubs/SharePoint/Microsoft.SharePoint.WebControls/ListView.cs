@@ -1,5 +1,6 @@
 // Stand-in for Microsoft.SharePoint.WebControls.ListView, which no registry serves:
-// renders the items of a list view (ListId, ViewId) as a table of the view's fields, each row with the item's check
+// renders the items of a list view (ListId, ViewId), those of the folder that the request's RootFolder names on the
+// request's list (else the root folder's), as a table of the view's fields, each row with the item's check
 // box (its value the item's ID), whose ticked items are SP.ListOperation.Selection's (SP.js).
 using System;
 using System.Web;
@@ -33,7 +34,11 @@ namespace Microsoft.SharePoint.WebControls
             foreach (string fieldName in m_view.ViewFields)
                 writer.Write("<th class=\"ms-vh2\">" + HttpUtility.HtmlEncode(m_list.Fields.GetFieldByInternalName(fieldName).Title) + "</th>");
             writer.Write("</tr>");
-            foreach (SPListItem item in m_list.GetItems(m_view))
+            SPContext context = SPContext.GetContext(Context);
+            SPQuery query = new SPQuery(m_view);
+            if (m_list.ID == context.ListId)
+                query.Folder = m_list.ParentWeb.GetFolder(context.RootFolderUrl);
+            foreach (SPListItem item in m_list.GetItems(query))
             {
                 writer.Write("<tr><td class=\"ms-vb-itmcbx\"><input type=\"checkbox\" class=\"s4-itm-cbx\" value=\"" + item.ID
                     + "\" data-fsobjtype=\"" + (item.FileSystemObjectType == SPFileSystemObjectType.Folder ? 1 : 0) + "\" /></td>");
