@@ -19,7 +19,7 @@ namespace ElriFen.Tests
     /// (_layouts/15/ElriFen.ListTransfer/ListTransferHandler.ashx) that the ribbon's paste and duplicate and the pages
     /// call, the copy dialog, progress page, item picker and site tree, and the ribbon on a list page; on a farm that
     /// the test writes: items with attachments, a column mapped onto another internal name, unique permissions,
-    /// a document with versions.</summary>
+    /// a document with versions, a folder with a sub-folder.</summary>
     public class ListTransferTests : IDisposable, IClassFixture<ListTransferTests.Web>
     {
         private const string ContributeId = "1073741827";
@@ -121,11 +121,14 @@ namespace ElriFen.Tests
             </Item>
           </Items>
         </List>
-        <List Id='" + oldDocsId + @"' Title='Old Docs' Url='OldDocs' BaseTemplate='101' BaseType='1' EnableVersioning='TRUE' NextId='1'>
-          <Fields>
+        <List Id='" + oldDocsId + @"' Title='Old Docs' Url='OldDocs' BaseTemplate='101' BaseType='1' EnableVersioning='TRUE' NextId='3'>
+          <Fields>" + Field(SPBuiltInFieldId.ID, "ID", "Counter", "ID") + @"
             <Field ID='" + title + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>" + contentType + library + @"
           </Fields>
-          <Items/>
+          <Items>
+            <Item ID='1' UniqueId='" + Guid.NewGuid() + @"' FSObjType='1' Folder='' Name='Minutes'/>
+            <Item ID='2' UniqueId='" + Guid.NewGuid() + @"' FSObjType='1' Folder='Minutes' Name='2024'/>
+          </Items>
         </List>
         <List Id='" + boardId + @"' Title='Board' Url='Lists/Board' BaseTemplate='108' BaseType='0' NextId='1'>
           <Fields><Field ID='" + title + @"' Name='Title' StaticName='Title' DisplayName='Subject' Type='Text'/></Fields>
@@ -369,6 +372,16 @@ namespace ElriFen.Tests
                 Assert.Equal(new[] { "plan v1", "plan v2" }, versions.Select(v => Encoding.UTF8.GetString(v.OpenBinary())).ToArray());
                 Assert.Equal(new[] { "first", "second" }, versions.Select(v => v.CheckInComment).ToArray());
             }
+        }
+
+        [Fact]
+        public void PastedMoveOfAFolderIntoItsOwnSubFolderIsRefusedNamingBoth()
+        {
+            string clipboard = "http://lt.test/||" + oldDocsId + "||Move||1";
+            string answer = Request("Type=CopyToClipBoard&List=" + oldDocsId + "&RootFolder=" + HttpUtility.UrlEncode("/OldDocs/Minutes/2024"),
+                "copyToClipBoardCookie=" + HttpUtility.UrlEncode(clipboard));
+
+            Assert.Equal("Cannot move the item 'Minutes' to its sub-folder '2024'.", new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(answer)["ResultMsg"]);
         }
 
         [Fact]

@@ -147,7 +147,11 @@ namespace ElriFen.ListTransfer.ItemCopy
             // Applies only to a move; copying a folder into itself is allowed.
             if (setting.DeleteSourceItem && this.IsSubOrSelectFolder(ids.ToArray()))
             {
-                pd.Status = ElriFenListTransferRes.MoveItem_ToSubFolder;
+                SPFolder subFolder = this.TargetWeb.GetFolder(setting.TargetListFolderServerRelativeUrl);
+                SPListItem movedItem = this.sourceItemIds.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries)
+                    .Select(id => this.SourceList.GetItemById(Convert.ToInt32(id)))
+                    .First(item => (subFolder.Url + "/").StartsWith(item.Url + "/", StringComparison.OrdinalIgnoreCase));
+                pd.Status = string.Format(ElriFenListTransferRes.MoveItem_ToSubFolder, movedItem.Name, subFolder.Name);
                 pd.Complete = true;
                 return;
             }
