@@ -79,7 +79,10 @@ var wf_variableBoxes = {
 function ChangePanel(radio) {
     for (var type in wf_variableBoxes) {
         for (var i = 0; i < wf_variableBoxes[type].length; i++) {
-            $("[id$='" + wf_variableBoxes[type][i] + "']").toggle(type == radio.value);
+            // A message (ErrorMsg) shows only as the server showed it, after OK refused the value; another type hides it.
+            if (type != radio.value || !/ErrorMsg$/.test(wf_variableBoxes[type][i])) {
+                $("[id$='" + wf_variableBoxes[type][i] + "']").toggle(type == radio.value);
+            }
         }
     }
     if (radio.value == 'DateTime') {
