@@ -117,6 +117,33 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void InABrowserCreateVariableShowsWhyItRefusesAValueOrANameAndSavesACorrectOne()
+        {
+            string workflowId = Uri.EscapeDataString(Guid.NewGuid().ToString("B"));
+            host.Post("_layouts/ElriFen.Workflow/AjaxHandler.aspx", "application/x-www-form-urlencoded", "_method=AddWorkflow&workflowName=Costs&workflowDescription=&listID={" + ListId + "}&workflowID=" + workflowId, r => { });
+            const string Dialog = "document.querySelector('iframe').contentDocument";
+
+            using (var browser = new Browser())
+            {
+                browser.Open(host.Url + "_layouts/ElriFen.Workflow/WorkflowDesigner.aspx?listID={" + ListId + "}&workflowID=" + workflowId);
+                browser.Click("document.getElementById('Ribbon.ElriFen.Workflow.Variables.CreateVariables')");
+                browser.WaitFor("!!document.querySelector('iframe') && !!" + Dialog + ".querySelector('[id$=btnSubmit]')");
+                browser.Click(Dialog + ".querySelector('input[value=Integer]')");
+                browser.Type(Dialog + ".querySelector('[id$=tbInteger]')", "five");
+                Assert.Equal(-1, browser.Run(Dialog + ".body.innerText.indexOf('Enter a whole number.')"));
+                browser.Click(Dialog + ".querySelector('[id$=btnSubmit]')");
+                browser.WaitFor(Dialog + ".body.innerText.indexOf('Enter a whole number.') >= 0");
+                browser.Click(Dialog + ".querySelector('input[value=Text]')");
+                browser.Click(Dialog + ".querySelector('[id$=btnSubmit]')");
+                browser.WaitFor(Dialog + ".body.innerText.indexOf('Variable name error') >= 0");
+                browser.Type(Dialog + ".querySelector('[id$=tbName]')", "Budget");
+                browser.Click(Dialog + ".querySelector('[id$=btnSubmit]')");
+                browser.WaitFor("!document.querySelector('iframe')");
+            }
+            Assert.Contains(">Budget</a>", host.Get("_layouts/ElriFen.Workflow/VariablesSettings.aspx?listID={" + ListId + "}&workflowID=" + workflowId));
+        }
+
+        [Fact]
         public void TheTimerJobHasEachWebsAjaxHandlerEndTheTimeEventsThatAreDue()
         {
             RunJob();
