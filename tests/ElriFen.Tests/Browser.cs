@@ -112,6 +112,21 @@ namespace ElriFen.Tests
             Send("Input.insertText", new Dictionary<string, object> { { "text", text } });
         }
 
+        /// <summary>Presses keys one after another where the focus is: a character (in an open drop-down list it goes
+        /// to the option whose text starts so), ArrowLeft or Enter.</summary>
+        public void Press(params string[] keys)
+        {
+            foreach (string key in keys)
+            {
+                int code = key == "ArrowLeft" ? 37 : key == "Enter" ? 13 : 0;
+                var down = new Dictionary<string, object> { { "type", "keyDown" }, { "key", key }, { "code", key }, { "windowsVirtualKeyCode", code } };
+                if (code != 37)
+                    down["text"] = code == 13 ? "\r" : key;
+                Send("Input.dispatchKeyEvent", down);
+                Send("Input.dispatchKeyEvent", new Dictionary<string, object> { { "type", "keyUp" }, { "key", key }, { "code", key }, { "windowsVirtualKeyCode", code } });
+            }
+        }
+
         public void WaitFor(string condition)
         {
             for (int i = 0; i < 120; i++)

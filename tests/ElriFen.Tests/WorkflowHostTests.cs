@@ -108,11 +108,13 @@ namespace ElriFen.Tests
             using (var browser = new Browser())
             {
                 browser.Open(host.Url + "_layouts/ElriFen.Workflow/SendEmailActivity.aspx?workflowID=" + Uri.EscapeDataString(workflowId) + "&listID={" + ListId + "}&sequenceActivityID=" + step);
-                browser.Click("document.querySelector('[id$=txtBody]')");
+                // The caret put between the typed words with the keyboard; the picker opened by the mouse, Title
+                // (its text "Title (Single line of text)") chosen by typing its start and Enter.
+                browser.Type("document.querySelector('[id$=txtBody]')", "Crane for  booked.");
+                browser.Press(Enumerable.Repeat("ArrowLeft", 8).ToArray());
                 browser.Click("document.querySelector('[id$=spbColumnPicker]')");
-                browser.Run("var picker = document.querySelector('[id$=spbColumnPicker]'); picker.value = '[Title]'; picker.dispatchEvent(new Event('change'))");
-                browser.Type("document.querySelector('[id$=txtBody]')", " arrived.");
-                Assert.Equal("[Title] arrived.", browser.Run("document.querySelector('[id$=txtBody]').value"));
+                browser.Press("T", "i", "Enter");
+                Assert.Equal("Crane for [Title] booked.", browser.Run("document.querySelector('[id$=txtBody]').value"));
             }
         }
 
