@@ -1,6 +1,6 @@
 // Headless Chromium driven over its DevTools protocol, to use a page that the host serves as a user does: Open goes
 // to a URL, Run evaluates a script in the page (a click, a box ticked, a field typed in) and answers its value,
-// WaitFor waits until an expression in the page is true; Click, Drag and Type use the mouse and the keyboard, as a user does.
+// WaitFor waits until an expression in the page is true; Click, Drag, Type and Press use the mouse and the keyboard, as a user does.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
