@@ -1,6 +1,6 @@
 // Headless Chromium driven over its DevTools protocol, to use a page that the host serves as a user does: Open goes
 // to a URL, Run evaluates a script in the page (a click, a box ticked, a field typed in) and answers its value,
-// WaitFor waits until an expression in the page is true; Click, Drag and Type use the mouse and the keyboard, as a user does.
+// WaitFor waits until an expression in the page is true; Click, Drag, Type and Press use the mouse and the keyboard, as a user does.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -110,6 +110,21 @@ namespace ElriFen.Tests
         {
             Run("(" + element + ").focus()");
             Send("Input.insertText", new Dictionary<string, object> { { "text", text } });
+        }
+
+        /// <summary>Presses keys one after another where the focus is: a character (in an open drop-down list it goes
+        /// to the option whose text starts so), ArrowLeft or Enter.</summary>
+        public void Press(params string[] keys)
+        {
+            foreach (string key in keys)
+            {
+                int code = key == "ArrowLeft" ? 37 : key == "Enter" ? 13 : 0;
+                var down = new Dictionary<string, object> { { "type", "keyDown" }, { "key", key }, { "code", key }, { "windowsVirtualKeyCode", code } };
+                if (code != 37)
+                    down["text"] = code == 13 ? "\r" : key;
+                Send("Input.dispatchKeyEvent", down);
+                Send("Input.dispatchKeyEvent", new Dictionary<string, object> { { "type", "keyUp" }, { "key", key }, { "code", key }, { "windowsVirtualKeyCode", code } });
+            }
         }
 
         public void WaitFor(string condition)

@@ -108,12 +108,41 @@ namespace ElriFen.Tests
             using (var browser = new Browser())
             {
                 browser.Open(host.Url + "_layouts/ElriFen.Workflow/SendEmailActivity.aspx?workflowID=" + Uri.EscapeDataString(workflowId) + "&listID={" + ListId + "}&sequenceActivityID=" + step);
-                browser.Click("document.querySelector('[id$=txtBody]')");
+                // The caret put between the typed words with the keyboard; the picker opened by the mouse, Title
+                // (its text "Title (Single line of text)") chosen by typing its start and Enter.
+                browser.Type("document.querySelector('[id$=txtBody]')", "Crane for  booked.");
+                browser.Press(Enumerable.Repeat("ArrowLeft", 8).ToArray());
                 browser.Click("document.querySelector('[id$=spbColumnPicker]')");
-                browser.Run("var picker = document.querySelector('[id$=spbColumnPicker]'); picker.value = '[Title]'; picker.dispatchEvent(new Event('change'))");
-                browser.Type("document.querySelector('[id$=txtBody]')", " arrived.");
-                Assert.Equal("[Title] arrived.", browser.Run("document.querySelector('[id$=txtBody]').value"));
+                browser.Press("T", "i", "Enter");
+                Assert.Equal("Crane for [Title] booked.", browser.Run("document.querySelector('[id$=txtBody]').value"));
             }
+        }
+
+        [Fact]
+        public void InABrowserCreateVariableShowsWhyItRefusesAValueOrANameAndSavesACorrectOne()
+        {
+            string workflowId = Uri.EscapeDataString(Guid.NewGuid().ToString("B"));
+            host.Post("_layouts/ElriFen.Workflow/AjaxHandler.aspx", "application/x-www-form-urlencoded", "_method=AddWorkflow&workflowName=Costs&workflowDescription=&listID={" + ListId + "}&workflowID=" + workflowId, r => { });
+            const string Dialog = "document.querySelector('iframe').contentDocument";
+
+            using (var browser = new Browser())
+            {
+                browser.Open(host.Url + "_layouts/ElriFen.Workflow/WorkflowDesigner.aspx?listID={" + ListId + "}&workflowID=" + workflowId);
+                browser.Click("document.getElementById('Ribbon.ElriFen.Workflow.Variables.CreateVariables')");
+                browser.WaitFor("!!document.querySelector('iframe') && !!" + Dialog + ".querySelector('[id$=btnSubmit]')");
+                browser.Click(Dialog + ".querySelector('input[value=Integer]')");
+                browser.Type(Dialog + ".querySelector('[id$=tbInteger]')", "five");
+                Assert.Equal(-1, browser.Run(Dialog + ".body.innerText.indexOf('Enter a whole number.')"));
+                browser.Click(Dialog + ".querySelector('[id$=btnSubmit]')");
+                browser.WaitFor(Dialog + ".body.innerText.indexOf('Enter a whole number.') >= 0");
+                browser.Click(Dialog + ".querySelector('input[value=Text]')");
+                browser.Click(Dialog + ".querySelector('[id$=btnSubmit]')");
+                browser.WaitFor(Dialog + ".body.innerText.indexOf('Variable name error') >= 0");
+                browser.Type(Dialog + ".querySelector('[id$=tbName]')", "Budget");
+                browser.Click(Dialog + ".querySelector('[id$=btnSubmit]')");
+                browser.WaitFor("!document.querySelector('iframe')");
+            }
+            Assert.Contains(">Budget</a>", host.Get("_layouts/ElriFen.Workflow/VariablesSettings.aspx?listID={" + ListId + "}&workflowID=" + workflowId));
         }
 
         [Fact]
