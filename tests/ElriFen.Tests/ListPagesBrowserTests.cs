@@ -1,8 +1,8 @@
 // The shipped farm's list view in Chromium, used by clicks through SharePoint's client library on the host's pages:
-// 007's ribbon Copy on ticked items (in the root and in a folder of Projects), 022's settings entry on the current
-// list and 023's one-by-one form in a dialog (and a value it keeps for the next item), 023's upload page's folder
-// picker on Shared Documents, given one folder, and 023's auto-complete on the new form of Projects, whose Title it is
-// switched on for.
+// 007's ribbon Copy on ticked items (in the root and in a folder of Projects, opened by its name), 022's settings entry
+// on the current list and 023's one-by-one form in a dialog (and a value it keeps for the next item), 023's upload
+// page's folder picker on Shared Documents, given one folder, and 023's auto-complete on the new form of Projects,
+// whose Title it is switched on for.
 using System;
 using System.IO;
 using System.Linq;
@@ -23,7 +23,7 @@ namespace ElriFen.Tests
         readonly RunningHost host = new RunningHost(url => File.ReadAllText(Path.Combine(RunningHost.RepositoryRoot, "sites", "farm.xml"))
             .Replace("http://127.0.0.1:8080", url.TrimEnd('/'))
             .Replace(Welcome, "<Item ID='2' UniqueId='" + Guid.NewGuid() + "' FSObjType='1' Folder='' Name='Archive' />" + Welcome)
-            .Replace(OfficeMove, "<Item ID='3' UniqueId='" + Guid.NewGuid() + "' FSObjType='1' Folder='' Name='Done' /><Item ID='4' UniqueId='" + Guid.NewGuid()
+            .Replace(OfficeMove, "<Item ID='3' UniqueId='" + Guid.NewGuid() + "' FSObjType='1' Folder='' Name='Done'><Value Name='Title'>Done</Value></Item><Item ID='4' UniqueId='" + Guid.NewGuid()
                 + "' FSObjType='0' Folder='Done'><Value Name='Title'>Old site</Value></Item>" + OfficeMove)
             .Replace(ProjectsList, ProjectsList + "<Properties><Property Key='SPBClassifier_AutoComplete_Setting' Value='&lt;Setting&gt;&lt;Fields&gt;&lt;string&gt;Title&lt;/string&gt;&lt;/Fields&gt;&lt;/Setting&gt;' /></Properties>"));
         readonly Browser browser = new Browser();
@@ -52,9 +52,10 @@ namespace ElriFen.Tests
         }
 
         [Fact]
-        public void AFoldersViewListsTheFoldersItemsAndOneTickedThereGoesToListTransfersCopyPageWithTheFolder()
+        public void AFolderOpenedByItsNameListsItsItemsAndOneTickedThereGoesToListTransfersCopyPageWithTheFolder()
         {
-            browser.Open(host.Url + "Lists/Projects/Done");
+            browser.Click("Array.from(document.querySelectorAll('td.ms-vb2 a')).find(function (link) { return link.innerText === 'Done'; })");
+            browser.WaitFor("location.search.indexOf('RootFolder=') >= 0 && document.readyState === 'complete'");
             Assert.Equal("4", browser.Run("Array.from(document.querySelectorAll('input.s4-itm-cbx')).map(function (box) { return box.value; }).join()"));
             browser.Click("document.querySelector('input.s4-itm-cbx')");
             browser.Click(Copy);

@@ -1,7 +1,8 @@
 // Stand-in for Microsoft.SharePoint.WebControls.ListView, which no registry serves:
 // renders the items of a list view (ListId, ViewId), those of the folder that the request's RootFolder names on the
 // request's list (else the root folder's), as a table of the view's fields, each row with the item's check
-// box (its value the item's ID), whose ticked items are SP.ListOperation.Selection's (SP.js).
+// box (its value the item's ID), whose ticked items are SP.ListOperation.Selection's (SP.js); a folder's name column
+// is a link to the same view on that folder.
 using System;
 using System.Web;
 using System.Web.UI;
@@ -46,7 +47,10 @@ namespace Microsoft.SharePoint.WebControls
                 {
                     SPField field = m_list.Fields.GetFieldByInternalName(fieldName);
                     object value = item[field.InternalName];
-                    writer.Write("<td class=\"ms-vb2\">" + (value == null ? string.Empty : field.GetFieldValueAsHtml(value)) + "</td>");
+                    string html = value == null ? string.Empty : field.GetFieldValueAsHtml(value);
+                    if (item.FileSystemObjectType == SPFileSystemObjectType.Folder && (fieldName.StartsWith("LinkFilename") || fieldName.StartsWith("LinkTitle")))
+                        html = "<a href=\"" + HttpUtility.HtmlAttributeEncode(m_view.ServerRelativeUrl + "?RootFolder=" + HttpUtility.UrlEncode(item.Folder.ServerRelativeUrl)) + "\">" + html + "</a>";
+                    writer.Write("<td class=\"ms-vb2\">" + html + "</td>");
                 }
                 writer.Write("</tr>");
             }
