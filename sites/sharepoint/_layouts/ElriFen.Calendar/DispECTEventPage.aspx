@@ -4,8 +4,8 @@
 <%@ Register TagPrefix="Calendar" Assembly="ElriFen" Namespace="ElriFen.Calendar.WebControls" %>
 <%-- Calendar Rollup (009): One external-list event. The controls its code-behind uses, by ID. --%>
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
-  <SharePoint:SPLinkButton ID="EditSPLinkButton" runat="server" />
-  <SharePoint:SPLinkButton ID="DeleteSPLinkButton" runat="server" OnClick="DeleteSPLinkButton_Click" />
+  <SharePoint:SPLinkButton ID="EditSPLinkButton" runat="server" Text="Edit" />
+  <SharePoint:SPLinkButton ID="DeleteSPLinkButton" runat="server" Text="Delete" OnClick="DeleteSPLinkButton_Click" />
   <SharePoint:EncodedLiteral ID="TitleEncodedLiteral" runat="server" />
   <SharePoint:EncodedLiteral ID="TitleContentEncodedLiteral" runat="server" />
   <SharePoint:EncodedLiteral ID="StartTimeEncodedLiteral" runat="server" />

@@ -5,9 +5,10 @@
 <%-- Calendar Rollup (009): One Google event. The controls its code-behind uses, by ID. --%>
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
   <SharePoint:ToolBar ID="ViewAlertPartToolbar" runat="server" />
-  <SharePoint:SPLinkButton ID="EditSPLinkButton" runat="server" />
-  <SharePoint:SPLinkButton ID="EditSeriesSPLinkButton" runat="server" />
-  <SharePoint:SPLinkButton ID="DeleteSPLinkButton" runat="server" OnClick="DeleteSPLinkButton_Click" />
+  <SharePoint:SPLinkButton ID="EditSPLinkButton" runat="server" Text="Edit" OnClientClick="window.location = EditEventItemUrl; return false;" />
+  <SharePoint:SPLinkButton ID="EditSeriesSPLinkButton" runat="server" Text="Edit series" />
+  <SharePoint:SPLinkButton ID="DeleteSPLinkButton" runat="server" Text="Delete" OnClick="DeleteSPLinkButton_Click" OnClientClick="return confirm(DeleteEventConfirmText);" />
+  <script type="text/javascript">var EditEventItemUrl = '<%= EditEventItemUrl %>', DeleteEventConfirmText = '<%= DeleteEventConfirmText %>';</script>
   <SharePoint:EncodedLiteral ID="TitleEncodedLiteral" runat="server" />
   <SharePoint:EncodedLiteral ID="TitleContentEncodedLiteral" runat="server" />
   <SharePoint:EncodedLiteral ID="LocationEncodedLiteral" runat="server" />

@@ -4,8 +4,8 @@
 <%@ Register TagPrefix="Calendar" Assembly="ElriFen" Namespace="ElriFen.Calendar.WebControls" %>
 <%-- Calendar Rollup (009): New or edited Exchange event. The controls its code-behind uses, by ID. --%>
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
-  <SharePoint:SPLinkButton ID="EditSeriesSPLinkButton" runat="server" />
-  <SharePoint:SPLinkButton ID="DeleteSPLinkButton" runat="server" />
+  <SharePoint:SPLinkButton ID="EditSeriesSPLinkButton" runat="server" Text="Edit series" />
+  <SharePoint:SPLinkButton ID="DeleteSPLinkButton" runat="server" Text="Delete" />
   <input type="text" id="TitleTextBox" runat="server" />
   <input type="text" id="LocationTextBox" runat="server" />
   <ElriFen:DatePicker ID="StartDatePicker" runat="server" />
@@ -26,21 +26,7 @@
   <input type="text" id="WeekFrequencyTextBox" runat="server" />
   <asp:CheckBoxList ID="WeeklyMultiDaysCheckBoxList" runat="server" RepeatDirection="Horizontal"><asp:ListItem Value="Sunday">Sunday</asp:ListItem><asp:ListItem Value="Monday">Monday</asp:ListItem><asp:ListItem Value="Tuesday">Tuesday</asp:ListItem><asp:ListItem Value="Wednesday">Wednesday</asp:ListItem><asp:ListItem Value="Thursday">Thursday</asp:ListItem><asp:ListItem Value="Friday">Friday</asp:ListItem><asp:ListItem Value="Saturday">Saturday</asp:ListItem></asp:CheckBoxList>
   <div id="MonthlyPanel" runat="server"></div>
-  <asp:RadioButton ID="MonthlyType0RadioButton" runat="server" />
-  <input type="text" id="MonthDayTextBox" runat="server" />
-  <input type="text" id="MonthFrequencyTextBox" runat="server" />
-  <asp:RadioButton ID="MonthlyType1RadioButton" runat="server" />
-  <asp:DropDownList ID="MonthlyByDayWeekOfMonthSelect" runat="server" />
-  <asp:DropDownList ID="MonthlyByDayDaySelect" runat="server" />
-  <input type="text" id="MonthlyByDayMonthFrequencyTextBox" runat="server" />
   <div id="YearlyPanel" runat="server"></div>
-  <asp:RadioButton ID="YearlyType0RadioButton" runat="server" />
-  <asp:DropDownList ID="YearlyMonthSelect" runat="server" />
-  <input type="text" id="YearlyDayTextBox" runat="server" />
-  <asp:RadioButton ID="YearlyType1RadioButton" runat="server" />
-  <asp:DropDownList ID="YearlyByDayWeekOfMonthSelect" runat="server" />
-  <asp:DropDownList ID="YearlyByDayDaySelect" runat="server" />
-  <asp:DropDownList ID="YearlyByDayMonthSelect" runat="server" />
   <ElriFen:DatePicker ID="DateRangeStartDatePicker" runat="server" />
   <ElriFen:DatePicker ID="DateRangeEndDatePicker" runat="server" />
   <asp:RadioButton ID="DateRangeEndType0RadioButton" GroupName="DateRangeEndType" runat="server" Checked="true" />

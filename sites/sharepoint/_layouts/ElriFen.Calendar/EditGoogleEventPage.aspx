@@ -5,8 +5,8 @@
 <%-- Calendar Rollup (009): New or edited Google event. The controls its code-behind uses, by ID. --%>
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
   <SharePoint:ToolBar ID="ViewAlertPartToolbar" runat="server" />
-  <SharePoint:SPLinkButton ID="EditSeriesSPLinkButton" runat="server" />
-  <SharePoint:SPLinkButton ID="DeleteSPLinkButton" runat="server" />
+  <SharePoint:SPLinkButton ID="EditSeriesSPLinkButton" runat="server" Text="Edit series" />
+  <SharePoint:SPLinkButton ID="DeleteSPLinkButton" runat="server" Text="Delete" />
   <input type="text" id="TitleTextBox" runat="server" />
   <input type="text" id="LocationTextBox" runat="server" />
   <ElriFen:DatePicker ID="StartDatePicker" runat="server" />
@@ -27,13 +27,6 @@
   <input type="text" id="WeekFrequencyTextBox" runat="server" />
   <asp:CheckBoxList ID="WeeklyMultiDaysCheckBoxList" runat="server" RepeatDirection="Horizontal"><asp:ListItem Value="SU">Sunday</asp:ListItem><asp:ListItem Value="MO">Monday</asp:ListItem><asp:ListItem Value="TU">Tuesday</asp:ListItem><asp:ListItem Value="WE">Wednesday</asp:ListItem><asp:ListItem Value="TH">Thursday</asp:ListItem><asp:ListItem Value="FR">Friday</asp:ListItem><asp:ListItem Value="SA">Saturday</asp:ListItem></asp:CheckBoxList>
   <div id="MonthlyPanel" runat="server"></div>
-  <asp:RadioButton ID="MonthlyType0RadioButton" runat="server" />
-  <input type="text" id="MonthDayTextBox" runat="server" />
-  <input type="text" id="MonthFrequencyTextBox" runat="server" />
-  <asp:RadioButton ID="MonthlyType1RadioButton" runat="server" />
-  <asp:DropDownList ID="MonthlyByDayWeekOfMonthSelect" runat="server" />
-  <asp:DropDownList ID="MonthlyByDayDaySelect" runat="server" />
-  <input type="text" id="MonthlyByDayMonthFrequencyTextBox" runat="server" />
   <div id="YearlyPanel" runat="server"></div>
   <select id="YearlyIntervalSelect" runat="server"><option>1</option><option>2</option><option>3</option><option>4</option><option>5</option><option>6</option><option>7</option><option>8</option><option>9</option><option>10</option></select>
   <ElriFen:DatePicker ID="DateRangeStartDatePicker" runat="server" />
