@@ -8,8 +8,8 @@
   <asp:Label ID="WebPartNameLabel" runat="server" />
   <asp:HyperLink ID="WebPartAddressHyperLink" runat="server" />
   <asp:Label ID="WebPartDescriptionLabel" runat="server" />
-  <asp:HyperLink ID="BasicSettingHyperLink" runat="server" />
-  <asp:HyperLink ID="PermissionSettingHyperLink" runat="server" />
+  <asp:HyperLink ID="BasicSettingHyperLink" runat="server" Text="Basic settings" />
+  <asp:HyperLink ID="PermissionSettingHyperLink" runat="server" Text="Permission settings" />
   <SharePoint:MenuTemplate ID="ManageCalendarMenuTemplate" runat="server">
     <SharePoint:MenuItemTemplate ID="EditMenuItem" Text="Edit" runat="server" />
     <SharePoint:MenuItemTemplate ID="DeleteMenuItem" Text="Delete" runat="server" />
@@ -18,5 +18,5 @@
   </SharePoint:MenuTemplate>
   <SharePoint:SPGridView ID="CalendarAccessorSPGridView" runat="server" />
   <asp:Label ID="NoAccessorDescLabel" runat="server" />
-  <asp:HyperLink ID="AddDataSourceHyperLink" runat="server" />
+  <asp:HyperLink ID="AddDataSourceHyperLink" runat="server" Text="Add data source" />
 </asp:Content>
