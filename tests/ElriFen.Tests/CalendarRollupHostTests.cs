@@ -1,6 +1,7 @@
 // Calendar Rollup (009) through the host, for a web part on the web's page Rollup.aspx: its settings page, an Exchange
-// event saved on the edit page and shown on the view page, then edited there in a browser, an external content type
-// source saved, the print page, and the PDF export of the month, drawn by Chromium and opened back with PDFsharp.
+// event saved on the edit page and shown on the view page, then edited there in a browser, the view pages' Edit, Delete
+// and Edit series links, a monthly recurrence picked on the edit page, an external content type source saved, the print
+// page, and the PDF export of the month, drawn by Chromium and opened back with PDFsharp.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -59,6 +60,8 @@ namespace ElriFen.Tests
                 source.BorderColor = source.Color;
             }
             mailbox = CalendarRollupTests.MailboxSource();
+            // The source's edit page, as its settings page saves it (the view page's Edit link opens it).
+            mailbox.EditItemUrl = url + "_layouts/15/ElriFen.Calendar/EditExchangeEventPage.aspx?crollupId=" + WebPartId + "&crollupUrl=/Rollup.aspx";
             var profile = new CalendarProfile { AccessorProfiles = new List<CalendarAccessorProfileBase> { team, holidays, mailbox } };
             string page = "<File Name=\"Rollup.aspx\" UniqueId=\"" + Guid.NewGuid() + "\">" +
                 "<WebPart ID=\"" + WebPartId + "\" Type=\"ElriFen.Calendar.CalendarWebPart, ElriFen\">" +
@@ -224,14 +227,113 @@ namespace ElriFen.Tests
             {
                 browser.Open(edit);
                 browser.Type("document.getElementById('ctl00_PlaceHolderMain_LocationTextBox')", "Lab");
-                browser.Click("document.getElementById('ctl00_PlaceHolderMain_SaveButton')");
+                browser.Click(Labelled("Save"));
                 browser.WaitFor("location.pathname === '/Rollup.aspx'");
-                // Cancel leaves the page for the rollup, as the view page's Close does.
+                // Cancel leaves the page for the rollup, as the view page's Close does, and keeps what was typed unsaved.
                 browser.Open(edit);
-                browser.Click("document.getElementById('ctl00_PlaceHolderMain_CancelButton')");
+                browser.Type("document.getElementById('ctl00_PlaceHolderMain_LocationTextBox')", "Hall");
+                browser.Click(Labelled("Cancel"));
                 browser.WaitFor("location.pathname === '/Rollup.aspx'");
             }
             Assert.Contains("\"ID\":\"" + id + "\",\"Title\":\"Design review\",\"Location\":\"Lab\"", WebUtility.HtmlDecode(host.Get(print + mailbox.ID)));
+        }
+
+        // A link or button as a user finds it: by its label.
+        static string Labelled(string label)
+        {
+            return "Array.prototype.find.call(document.querySelectorAll('a, input'), function (e) { return (e.textContent || e.value) === '" + label + "'; })";
+        }
+
+        // An event page (view or edit) of a source's event.
+        string EventPage(string page, Guid source, string id)
+        {
+            return host.Url + "_layouts/15/ElriFen.Calendar/" + page + "?crollupId=" + WebPartId + "&crollupUrl=/Rollup.aspx&accessorId=" + source + "&ID=" + Uri.EscapeDataString(id);
+        }
+
+        // On an event's view page the Edit link opens the event on its edit page, and Delete asks first: Cancel there keeps
+        // the event, OK deletes it (the browser here can't press a dialog's buttons, so the page's confirm answers so).
+        void EditAndDeleteOnTheViewPage(string viewPage, string editPage, Guid source, string title)
+        {
+            string view = EventPage(viewPage, source, PrintedIds(source, title)[0]);
+            using (var browser = new Browser())
+            {
+                browser.Open(view);
+                browser.Click(Labelled("Edit"));
+                browser.WaitFor("location.pathname.indexOf('/" + editPage + "') > 0 && document.getElementById('ctl00_PlaceHolderMain_TitleTextBox').value === '" + title + "'");
+                browser.Open(view);
+                browser.Run("window.confirm = function (text) { window.asked = text; return false; }");
+                browser.Click(Labelled("Delete"));
+                browser.WaitFor("!!window.asked");
+                Assert.Single(PrintedIds(source, title));
+                browser.Run("window.confirm = function () { return true; }");
+                browser.Click(Labelled("Delete"));
+                browser.WaitFor("location.pathname === '/Rollup.aspx'");
+            }
+            Assert.Empty(PrintedIds(source, title));
+        }
+
+        [Fact]
+        public void AnExchangeEventsViewPageOpensItsEditPageByItsEditLinkAndDeletesItAfterTheConfirmation()
+        {
+            SaveEvent("EditExchangeEventPage.aspx", mailbox.ID, "Design review", "2027-02-24", null);
+            EditAndDeleteOnTheViewPage("DispExchangeEventPage.aspx", "EditExchangeEventPage.aspx", mailbox.ID, "Design review");
+        }
+
+        [Fact]
+        public void AGoogleEventsViewPageOpensItsEditPageByItsEditLinkAndDeletesItAfterTheConfirmation()
+        {
+            Guid google = SaveGoogleSource();
+            SaveEvent("EditGoogleEventPage.aspx", google, "Pairing", "2027-02-24", null);
+            EditAndDeleteOnTheViewPage("DispGoogleEventPage.aspx", "EditGoogleEventPage.aspx", google, "Pairing");
+        }
+
+        [Fact]
+        public void ARecurringExchangeEventsEditSeriesOpensTheSeriesWhoseChangeShowsOnEveryOccurrence()
+        {
+            SaveEvent("EditExchangeEventPage.aspx", mailbox.ID, "Yoga", "2027-02-01", null, new Dictionary<string, string>
+            {
+                { "RecurrenceCheckBox", "on" },
+                { "RecurrenceTypeRadioButtonList", "0" },
+                { "DailyType", "DailyType0RadioButton" },
+                { "DailyDayFrequencyTextBox", "1" },
+                { "DateRangeEndType", "DateRangeEndType1RadioButton" },
+                { "RepeatInstancesTextBox", "3" },
+            });
+            using (var browser = new Browser())
+            {
+                browser.Open(EventPage("DispExchangeEventPage.aspx", mailbox.ID, PrintedIds(mailbox.ID, "Yoga")[1]));
+                browser.Click(Labelled("Edit series"));
+                browser.WaitFor("location.pathname.indexOf('/EditExchangeEventPage.aspx') > 0 && document.getElementById('ctl00_PlaceHolderMain_StartDatePicker_StartDatePickerDate').value !== ''");
+                browser.Type("document.getElementById('ctl00_PlaceHolderMain_LocationTextBox')", "Gym");
+                browser.Click(Labelled("Save"));
+                browser.WaitFor("location.pathname === '/Rollup.aspx'");
+            }
+            string month = WebUtility.HtmlDecode(host.Get("_layouts/15/ElriFen.Calendar/PrintDialog.aspx?crollupId=" + WebPartId +
+                "&crollupUrl=/Rollup.aspx&viewType=Month&date=2027-02-12&accessors=" + mailbox.ID));
+            Assert.Equal(3, Regex.Matches(month, "\"Title\":\"Yoga\",\"Location\":\"Gym\"").Count);
+        }
+
+        [Fact]
+        public void TheExchangeEditPageShowsOneSetOfMonthlyAndYearlyControlsAndSavesTheMonthlyRecurrencePickedThere()
+        {
+            SaveEvent("EditExchangeEventPage.aspx", mailbox.ID, "Board meeting", "2027-02-04", null);
+            using (var browser = new Browser())
+            {
+                browser.Open(EventPage("EditExchangeEventPage.aspx", mailbox.ID, PrintedIds(mailbox.ID, "Board meeting")[0]));
+                Assert.Equal(2, browser.Run("document.querySelectorAll('[id$=MonthlyType1RadioButton], [id$=YearlyType1RadioButton]').length"));
+                // The first Thursday of every month, three times.
+                browser.Click("document.getElementById('ctl00_PlaceHolderMain_RecurrenceCheckBox')");
+                browser.Click("document.getElementById('ctl00_PlaceHolderMain_RecurrenceTypeRadioButtonList_2')");
+                browser.Click("document.querySelector('[id$=MonthlyType1RadioButton]')");
+                browser.Click("document.querySelector('[id$=MonthlyByDayDaySelect]')");
+                browser.Press("t", "h", "Enter");
+                browser.Type("document.querySelector('[id$=MonthlyByDayMonthFrequencyTextBox]')", "1");
+                browser.Click("document.getElementById('ctl00_PlaceHolderMain_DateRangeEndType1RadioButton')");
+                browser.Type("document.getElementById('ctl00_PlaceHolderMain_RepeatInstancesTextBox')", "3");
+                browser.Click(Labelled("Save"));
+                browser.WaitFor("location.pathname === '/Rollup.aspx'");
+            }
+            Assert.Equal(new[] { "02/04/2027", "03/04/2027" }, PrintedStarts(mailbox.ID, "Board meeting"));
         }
 
         const string Main = "ctl00$PlaceHolderMain$";
@@ -280,6 +382,36 @@ namespace ElriFen.Tests
             return Regex.Matches(month, "\"Title\":\"" + title + "\".*?\"StartDate\":\"([^ ]+) ").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
         }
 
+        // The ids of a source's events of a title in February 2027's month, as the print page has them.
+        string[] PrintedIds(Guid source, string title)
+        {
+            string month = WebUtility.HtmlDecode(host.Get("_layouts/15/ElriFen.Calendar/PrintDialog.aspx?crollupId=" + WebPartId +
+                "&crollupUrl=/Rollup.aspx&viewType=Month&date=2027-02-12&accessors=" + source));
+            return Regex.Matches(month, "\"ID\":\"([^\"]+)\",\"Title\":\"" + title + "\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+        }
+
+        // A Google source saved through its settings page with the service account's key uploaded there.
+        Guid SaveGoogleSource()
+        {
+            string key;
+            using (var client = new WebClient())
+                key = System.Text.Encoding.UTF8.GetString(client.UploadFile(host.Url + "_layouts/15/ElriFen.Calendar/AjaxHandlerPage.aspx?action=uploadP12Key",
+                    Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Fixtures", "google-service-account.p12")));
+            Assert.Contains("True=$=", SaveSettings("GoogleCalendarSettingPage.aspx", new Dictionary<string, string>
+            {
+                { "CalendarNameTextBox", "Alice's Google calendar" },
+                { "EnabledCheckBox", "on" },
+                { "ServiceAccountTextBox", "calendar-rollup@elrifen-test.iam.gserviceaccount.com" },
+                { "UserAccountTextBox", "alice@contoso.test" },
+                { "AvailableCalendarDropDownList", "alice@contoso.test" },
+                { "PrivateKeyFileHiddenField", key },
+                { "PermissionSettingControl$AddUserAssignControl$AssignTypeRDBList", "0" },
+                { "PermissionSettingControl$EditUserAssignControl$AssignTypeRDBList", "0" },
+                { "PermissionSettingControl$DeleteUserAssignControl$AssignTypeRDBList", "0" },
+            }));
+            return StoredProfile().AccessorProfiles.Single(a => a.Title == "Alice's Google calendar").ID;
+        }
+
         [Fact]
         public void AnExchangeSourceSavedOnItsSettingsPageKeepsItsOptionsAndOnlyItsNamedPeopleAddEvents()
         {
@@ -317,24 +449,7 @@ namespace ElriFen.Tests
         [Fact]
         public void AWeeklySeriesOnTwoWeekdaysMadeOnTheExchangeAndGoogleEventPagesIsShownOnThoseDays()
         {
-            // A Google source saved through its settings page with the service account's key uploaded there.
-            string key;
-            using (var client = new WebClient())
-                key = System.Text.Encoding.UTF8.GetString(client.UploadFile(host.Url + "_layouts/15/ElriFen.Calendar/AjaxHandlerPage.aspx?action=uploadP12Key",
-                    Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Fixtures", "google-service-account.p12")));
-            Assert.Contains("True=$=", SaveSettings("GoogleCalendarSettingPage.aspx", new Dictionary<string, string>
-            {
-                { "CalendarNameTextBox", "Alice's Google calendar" },
-                { "EnabledCheckBox", "on" },
-                { "ServiceAccountTextBox", "calendar-rollup@elrifen-test.iam.gserviceaccount.com" },
-                { "UserAccountTextBox", "alice@contoso.test" },
-                { "AvailableCalendarDropDownList", "alice@contoso.test" },
-                { "PrivateKeyFileHiddenField", key },
-                { "PermissionSettingControl$AddUserAssignControl$AssignTypeRDBList", "0" },
-                { "PermissionSettingControl$EditUserAssignControl$AssignTypeRDBList", "0" },
-                { "PermissionSettingControl$DeleteUserAssignControl$AssignTypeRDBList", "0" },
-            }));
-            Guid google = StoredProfile().AccessorProfiles.Single(a => a.Title == "Alice's Google calendar").ID;
+            Guid google = SaveGoogleSource();
 
             // Weekly on Tuesday and Thursday from Monday 1 February with no end; the week days' boxes post their values.
             var weekly = new Dictionary<string, string>
