@@ -43,7 +43,7 @@ namespace ElriFen.Calendar
         {
             get
             {
-                return GoogleEvent != null && GoogleEvent.Recurrence != null;
+                return GoogleEvent != null && GoogleEvent.RecurringEventId != null;
             }
         }
 

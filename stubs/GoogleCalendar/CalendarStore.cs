@@ -193,7 +193,7 @@ namespace Google.Apis.CalendarV3
         }
 
         /// <summary>The days of a series' occurrences up to the last day asked for, from its RRULE (FREQ DAILY, WEEKLY
-        /// with BYDAY, MONTHLY with BYMONTHDAY or the start's day, YEARLY; INTERVAL, COUNT, UNTIL).</summary>
+        /// with BYDAY, MONTHLY with BYMONTHDAY, an ordinal BYDAY or the start's day, YEARLY; INTERVAL, COUNT, UNTIL).</summary>
         private static IEnumerable<DateTime> Days(Event series, DateTime lastDay)
         {
             string rule = (series.Recurrence ?? new List<string>()).FirstOrDefault(r => r.StartsWith("RRULE:", StringComparison.Ordinal));
@@ -219,6 +219,18 @@ namespace Google.Apis.CalendarV3
                         break;
                     case "MONTHLY":
                         DateTime month = new DateTime(first.Year, first.Month, 1).AddMonths(interval * step);
+                        if (parts.ContainsKey("BYDAY"))
+                        {
+                            // "2TU": the month's second Tuesday; "-1FR": its last Friday.
+                            string code = byDay[0].Substring(byDay[0].Length - 2);
+                            int ordinal = int.Parse(byDay[0].Substring(0, byDay[0].Length - 2), CultureInfo.InvariantCulture);
+                            var days = Enumerable.Range(0, DateTime.DaysInMonth(month.Year, month.Month)).Select(d => month.AddDays(d))
+                                .Where(d => weekDays[(int)d.DayOfWeek] == code).ToList();
+                            int index = ordinal > 0 ? ordinal - 1 : days.Count + ordinal;
+                            if (index >= 0 && index < days.Count)
+                                candidates.Add(days[index]);
+                            break;
+                        }
                         int monthDay = parts.ContainsKey("BYMONTHDAY") ? int.Parse(parts["BYMONTHDAY"], CultureInfo.InvariantCulture) : first.Day;
                         if (monthDay <= DateTime.DaysInMonth(month.Year, month.Month))
                             candidates.Add(new DateTime(month.Year, month.Month, monthDay));
