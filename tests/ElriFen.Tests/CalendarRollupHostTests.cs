@@ -303,7 +303,7 @@ namespace ElriFen.Tests
             {
                 browser.Open(EventPage("DispExchangeEventPage.aspx", mailbox.ID, PrintedIds(mailbox.ID, "Yoga")[1]));
                 browser.Click(Labelled("Edit series"));
-                browser.WaitFor("location.pathname.indexOf('/EditExchangeEventPage.aspx') > 0 && document.getElementById('ctl00_PlaceHolderMain_StartDatePicker_StartDatePickerDate').value !== ''");
+                browser.WaitFor("location.pathname.indexOf('/EditExchangeEventPage.aspx') > 0 && document.getElementById('ctl00_PlaceHolderMain_StartDatePicker_StartDatePickerDate').value !== '' && document.readyState === 'complete'");
                 browser.Type("document.getElementById('ctl00_PlaceHolderMain_LocationTextBox')", "Gym");
                 browser.Click(Labelled("Save"));
                 browser.WaitFor("location.pathname === '/Rollup.aspx'");
