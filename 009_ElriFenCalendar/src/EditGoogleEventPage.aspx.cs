@@ -458,11 +458,11 @@ namespace ElriFen.Calendar
                         else
                         {
                             string monthYear;
-                            // Index 5 in the week-of-month list is saved as "-1", meaning the last
+                            // Index 4 in the week-of-month list ("last") is saved as "-1", meaning the last
                             // such weekday in the month; any other index n is saved as n+1, so
                             // index 0 becomes "1" (first). For example, index 1 with "TU" gives
                             // BYDAY=2TU.
-                            if (this.MonthlyByDayWeekOfMonthSelect.SelectedIndex == 5)
+                            if (this.MonthlyByDayWeekOfMonthSelect.SelectedIndex == 4)
                             {
                                 monthYear = "-1";
                             }

@@ -336,32 +336,35 @@ namespace ElriFen.Tests
             Assert.Equal(new[] { "02/04/2027", "03/04/2027" }, PrintedStarts(mailbox.ID, "Board meeting"));
         }
 
-        [Fact]
-        public void ARecurringGoogleEventsEditSeriesOpensTheSeriesWithTheMonthlyRulePickedOnItsEditPage()
+        // The second Tuesday, and the last Friday (the week list's last entry), of every month, three times.
+        [Theory]
+        [InlineData("s", "t", "02/09/2027", "1 TU")]
+        [InlineData("l", "f", "02/26/2027", "4 FR")]
+        public void ARecurringGoogleEventsEditSeriesOpensTheSeriesWithTheMonthlyRulePickedOnItsEditPage(string week, string day, string february, string shown)
         {
             Guid google = SaveGoogleSource();
             SaveEvent("EditGoogleEventPage.aspx", google, "Sprint review", "2027-02-09", null);
             using (var browser = new Browser())
             {
-                // The second Tuesday of every month, three times.
                 browser.Open(EventPage("EditGoogleEventPage.aspx", google, PrintedIds(google, "Sprint review")[0]));
                 browser.Click("document.getElementById('ctl00_PlaceHolderMain_RecurrenceCheckBox')");
                 browser.Click("document.getElementById('ctl00_PlaceHolderMain_RecurrenceTypeRadioButtonList_2')");
                 browser.Click("document.querySelector('[id$=MonthlyType1RadioButton]')");
                 browser.Click("document.querySelector('[id$=MonthlyByDayWeekOfMonthSelect]')");
-                browser.Press("s", "Enter");
+                browser.Press(week, "Enter");
                 browser.Click("document.querySelector('[id$=MonthlyByDayDaySelect]')");
-                browser.Press("t", "Enter");
+                browser.Press(day, "Enter");
                 browser.Type("document.querySelector('[id$=MonthlyByDayMonthFrequencyTextBox]')", "1");
                 browser.Click("document.getElementById('ctl00_PlaceHolderMain_DateRangeEndType1RadioButton')");
                 browser.Type("document.getElementById('ctl00_PlaceHolderMain_RepeatInstancesTextBox')", "3");
                 browser.Click(Labelled("Save"));
                 browser.WaitFor("location.pathname === '/Rollup.aspx'");
 
+                Assert.Equal(new[] { february }, PrintedStarts(google, "Sprint review"));
                 browser.Open(EventPage("DispGoogleEventPage.aspx", google, PrintedIds(google, "Sprint review").Single()));
                 browser.Click(Labelled("Edit series"));
                 browser.WaitFor("location.pathname.indexOf('/EditGoogleEventPage.aspx') > 0 && document.readyState === 'complete'");
-                Assert.Equal("true 1 TU", browser.Run("document.querySelector('[id$=MonthlyType1RadioButton]').checked + ' ' + " +
+                Assert.Equal("true " + shown, browser.Run("document.querySelector('[id$=MonthlyType1RadioButton]').checked + ' ' + " +
                     "document.querySelector('[id$=MonthlyByDayWeekOfMonthSelect]').selectedIndex + ' ' + document.querySelector('[id$=MonthlyByDayDaySelect]').value"));
             }
         }

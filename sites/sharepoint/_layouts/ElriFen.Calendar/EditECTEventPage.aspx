@@ -5,7 +5,7 @@
 <%-- Calendar Rollup (009): New or edited external-list event. The controls its code-behind uses, by ID. --%>
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
   <SharePoint:SPLinkButton ID="DeleteSPLinkButton" runat="server" Text="Delete" />
-  <SharePoint:SPLinkButton ID="EditSeriesSPLinkButton" runat="server" Text="Edit series" />
+  <SharePoint:SPLinkButton ID="EditSeriesSPLinkButton" runat="server" Text="Edit series" Visible="false" />
   <asp:RequiredFieldValidator ID="TitleRequiredFieldValidator" runat="server" ControlToValidate="TitleTextBox" />
   <input type="button" id="CancelButton" runat="server" value="Cancel" onclick="CloseDialog(false, 0)" />
   <ElriFen:DatePicker ID="EndDatePicker" runat="server" />
