@@ -55,16 +55,25 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                         }
                         else
                         {
-                            SPGroup group;
-                            // If the name is neither a user nor a group, this throws outside the
-                            // try and aborts the analysis.
-                            group = partValidationContext.RelateList.ParentWeb.SiteGroups[account];
+                            SPGroup group = null;
+                            // If the name is neither a user nor a group, it is skipped.
+                            try
+                            {
+                                group = partValidationContext.RelateList.ParentWeb.SiteGroups[account];
+                            }
+                            catch
+                            {
+                            }
+                            if (group == null)
+                            {
+                                continue;
+                            }
                             try
                             {
                                 bool isEmpty = false;
-                                // Members are enumerated elevated; any error inside, including a
-                                // null group, falls into the empty catch and the exclusion does
-                                // not apply.
+                                // Members are enumerated elevated; any error inside falls into
+                                // the empty catch and the exclusion does not apply, so the part's
+                                // settings still hold for the user.
                                 SecurityUtility.RunWithElevatedPrivileges(delegate ()
                                 {
                                     foreach (SPUser shadowUser in group.Users)

@@ -65,11 +65,11 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                             SPGroup group;
                             SPSecurity.CodeToRunElevated elevate = null;
                             bool isNotEmpty = false;
-                            // This lookup runs outside the try, so a name that is neither a user
-                            // nor a group throws out of the handler.
-                            group = partValidationContext.RelateList.ParentWeb.SiteGroups[account];
                             try
                             {
+                                // A name that is neither a user nor a group throws here and is
+                                // skipped.
+                                group = partValidationContext.RelateList.ParentWeb.SiteGroups[account];
                                 // elevate is always null here; the delegate is built once per
                                 // account.
                                 if (elevate == null)
