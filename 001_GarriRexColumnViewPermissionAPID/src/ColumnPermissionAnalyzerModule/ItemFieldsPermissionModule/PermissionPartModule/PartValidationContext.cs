@@ -129,13 +129,15 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
         }
 
         private List<string> externalListExcludeUserFiledInternalNames = null;
+        private Guid externalListExcludeListId = Guid.Empty;
         public List<string> GetExternalListExcludeUserFiledInternalNames(SPList list)
         {
-            // The cache has no list key: the first list passed decides the result for every later
-            // call, and a list with no matching section leaves it null, so the next call searches
-            // again and null is returned.
-            if (externalListExcludeUserFiledInternalNames == null)
+            // The cache is kept for the last list passed, and a list with no matching section
+            // leaves it null, so the next call searches again and null is returned.
+            if (externalListExcludeUserFiledInternalNames == null || externalListExcludeListId != list.ID)
             {
+                externalListExcludeUserFiledInternalNames = null;
+                externalListExcludeListId = list.ID;
                 UserFieldsSection userFieldsSection =
                     PermissionPart.ExcludeUserSection.ExternalListsUserFieldsSection.Cast<
                         ExternalListUserField>().Where(
@@ -216,14 +218,17 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
         }
 
         private List<string> externalListIncludeUserFiledInternalNames = null;
+        private Guid externalListIncludeListId = Guid.Empty;
         /// <summary>
-        /// Same caching rule as the exclude version: the first list passed fixes the answer, and
-        /// null means no section is set up for that list.
+        /// Same caching rule as the exclude version: the answer is kept for the last list passed,
+        /// and null means no section is set up for that list.
         /// </summary>
         public List<string> GetExternalListIncludeUserFiledInternalNames(SPList list)
         {
-            if (externalListIncludeUserFiledInternalNames == null)
+            if (externalListIncludeUserFiledInternalNames == null || externalListIncludeListId != list.ID)
             {
+                externalListIncludeUserFiledInternalNames = null;
+                externalListIncludeListId = list.ID;
                 UserFieldsSection userFieldsSection =
                     PermissionPart.IncludeUserSection.ExternalListsUserFieldsSection.Cast<
                         ExternalListUserField>().Where(
@@ -549,7 +554,10 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                             adOperator,
                             groupSid))
                         {
-                            userADGroupNames.Add(string.Format("{0}\\{1}", domainName, group.Name));
+                            if (group != null)
+                            {
+                                userADGroupNames.Add(string.Format("{0}\\{1}", domainName, group.Name));
+                            }
                         }
                     }
                 }
