@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Security;
 using System.Text;
 
 namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzerModule.ItemFieldsPermissionModule.PermissionPartModule.QueryModule
@@ -31,11 +32,11 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
 
         public void Visit(PeopleGroupExpression peopleGroupExpression)
         {
-            // The display name goes in as written, with no XML escaping.
+            // The display name goes in with XML special characters escaped.
             QueryString.AppendFormat(
                 "<Eq><FieldRef Name='{0}' /><Value Type='User'>{1}</Value></Eq>",
                 GetFieldRefName(peopleGroupExpression.FieldInternalName),
-                peopleGroupExpression.PrincipalDisplayName
+                SecurityElement.Escape(peopleGroupExpression.PrincipalDisplayName)
                 );
         }
 
