@@ -497,21 +497,27 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
         private int GetMaxLevelIndex()
         {
             
+            return GetMaxLevelIndex(this.PartValidationContext.PermissionPart.ExcludeUserSection.CurrentListUserFieldsSection.FieldNames.Count);
+        }
+
+        private int GetMaxLevelIndex(int fieldCount)
+        {
             int index = 0;
             // The do/while runs at least once, so the depth is never 0 and the tree always has at
             // least one Or with two leaves.
             do
             {
                 index++;
-            } while (Math.Pow(2, index) < this.PartValidationContext.PermissionPart.ExcludeUserSection.CurrentListUserFieldsSection.FieldNames.Count);
+            } while (Math.Pow(2, index) < fieldCount);
             return index;
         }
 
         /// <summary>
-        /// Recursively fills a full binary Or tree of depth maxLevelIndex. Leaves take fieldNames
-        /// in order from left to right, and each empty slot repeats the last field. Example: fields
-        /// a, b, c with depth 2 give Or(Or(a,b), Or(c,c)). A repeated leaf in an Or does not change
-        /// the result, and it keeps every Or at the two children that CAML requires.
+        /// Recursively fills a full binary Or tree of depth maxLevelIndex, or deeper when fieldNames
+        /// need more leaves. Leaves take fieldNames in order from left to right, and each empty slot
+        /// repeats the last field. Example: fields a, b, c with depth 2 give Or(Or(a,b), Or(c,c)). A
+        /// repeated leaf in an Or does not change the result, and it keeps every Or at the two
+        /// children that CAML requires.
         /// </summary>
         private void InitListExpression(OrCamlExpression orCamlExpression, int maxLevelIndex, int currentLevelIndex, List<string> fieldNames, string principalDisplayName)
         {
@@ -520,6 +526,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
             if (currentLevelIndex == 0)
             {
                 this.FieldNameIndex = 0;
+                maxLevelIndex = Math.Max(maxLevelIndex, GetMaxLevelIndex(fieldNames.Count));
             }
             currentLevelIndex++;
             // Inner levels get two Or children. Left is built fully before right, so fields are
