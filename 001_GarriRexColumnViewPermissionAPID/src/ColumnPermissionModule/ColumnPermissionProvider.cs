@@ -121,7 +121,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionModule
             {
                 // The feature counts as activated when the site's active feature collection
                 // contains this ID.
-                featureActivated = site.Features[new Guid("1D27901A-6A24-42c2-A743-BC0CD187002C")] != null;
+                featureActivated = delegateSite.Features[new Guid("1D27901A-6A24-42c2-A743-BC0CD187002C")] != null;
             });
             return featureActivated;
         }
