@@ -25,6 +25,7 @@ namespace ElriFen.ListTransfer.Data
         /// </summary>
         public DefaultTarget(string encode)
         {
+            this.targetSelectFormat = TargetSelectType.Dropdown;
             if (!String.IsNullOrEmpty(encode))
             {
                 string[] keyValues = encode.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
