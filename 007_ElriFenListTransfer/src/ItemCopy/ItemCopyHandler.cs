@@ -162,10 +162,11 @@ namespace ElriFen.ListTransfer.ItemCopy
             foreach (int id in ids)
             {
 
-                SPListItem sourceItem = this.SourceList.GetItemById(id);
+                SPListItem sourceItem = null;
 
                 try
                 {
+                    sourceItem = this.SourceList.GetItemById(id);
                     // A cancel request stops the loop, but folders already queued are still
                     // processed below.
                     if (pd.Cancel) break;
@@ -206,9 +207,8 @@ namespace ElriFen.ListTransfer.ItemCopy
                 }
                 catch (Exception ex)
                 {
-                    // Uses sourceItem from outside the try, so a failure in GetItemById is not
-                    // caught here.
-                    setting.Logger.Write(LogSeverity.Error, id, ex.Message + "  " + sourceItem.Name);
+                    // sourceItem is null when GetItemById itself failed.
+                    setting.Logger.Write(LogSeverity.Error, id, ex.Message + "  " + (sourceItem != null ? sourceItem.Name : string.Empty));
                     pd.CurrentUploadFile = pd.CurrentUploadFile + 1;
                 }
 
