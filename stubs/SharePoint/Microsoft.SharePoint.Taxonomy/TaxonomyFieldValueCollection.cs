@@ -8,7 +8,7 @@ namespace Microsoft.SharePoint.Taxonomy
 {
     public partial class TaxonomyFieldValueCollection : List<TaxonomyFieldValue>
     {
-        public TaxonomyFieldValueCollection(TaxonomyField field)
+        public TaxonomyFieldValueCollection(SPField field)
         {
         }
 

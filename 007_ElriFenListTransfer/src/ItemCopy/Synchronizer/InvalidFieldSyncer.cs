@@ -189,9 +189,8 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
                     TaxonomyFieldValue sourceValue = base.SourceItem[base.SourceField.Id] as TaxonomyFieldValue;
                     if (sourceValue != null)
                     {
-                        // This relies on the target holding a value collection; a null one would
-                        // throw on Clear.
-                        TaxonomyFieldValueCollection tcollection = base.TargetItem[base.TargetField.InternalName] as TaxonomyFieldValueCollection;
+                        // An empty target starts from a new value collection for the target field.
+                        TaxonomyFieldValueCollection tcollection = base.TargetItem[base.TargetField.InternalName] as TaxonomyFieldValueCollection ?? new TaxonomyFieldValueCollection(base.TargetField);
                         tcollection.Clear();
                         tcollection.Add(base.SourceItem[base.SourceField.Id] as TaxonomyFieldValue);
                         SetValueForTaxonomyField(base.TargetItem, base.TargetField, tcollection);
@@ -209,9 +208,9 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
         {
             TaxonomyField sourceManagedField = source as TaxonomyField;
             TaxonomyField targetManagedField = target as TaxonomyField;
-            // A target that is not a taxonomy field passes; otherwise the term set and the lookup
+            // A target that is not a taxonomy field does not match; otherwise the term set and the lookup
             // settings must both match.
-            return targetManagedField == null || (sourceManagedField.TermSetId == targetManagedField.TermSetId && this.MatchLookupField(source, target));
+            return targetManagedField != null && (sourceManagedField.TermSetId == targetManagedField.TermSetId && this.MatchLookupField(source, target));
         }
         private bool MatchLookupField(SPField source, SPField target)
         {
