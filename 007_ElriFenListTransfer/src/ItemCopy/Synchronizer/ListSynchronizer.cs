@@ -161,10 +161,10 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
                         // allows minor versions.
                         bool versioningEnabled = targetList.EnableVersioning && sourceList.EnableVersioning;
                         bool minorVersioningEnabled = !targetList.EnableMinorVersions ? false : versioningEnabled;
-                        // The UI label tells the state apart: a label ending in "0", for example
+                        // The UI label tells the state apart: a label ending in ".0", for example
                         // "3.0", is a major version, which the target copy must match by being
                         // published.
-                        bool asMinorVersion = sourceItem.File.UIVersionLabel.EndsWith("0");
+                        bool asMinorVersion = sourceItem.File.UIVersionLabel.EndsWith(".0");
                         // Publishing changes the metadata that the item sync just wrote, so when
                         // metadata sync is on the loss is logged with the path relative to the
                         // library root.
@@ -627,7 +627,7 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
                     // version must overwrite the file the earlier pass created.
                     allowOverwrite = true;
                     //Update file version
-                    bool asMinorVersion = fileVersion.VersionLabel.EndsWith("0");
+                    bool asMinorVersion = fileVersion.VersionLabel.EndsWith(".0");
                     fileTo.Item[SPBuiltInFieldId.Created] = itemVersionFrom.Created.ToLocalTime();
                     fileTo.Item[SPBuiltInFieldId.Modified] = itemVersionFrom.Created.ToLocalTime();
                     fileTo.Item[SPBuiltInFieldId.Modified_x0020_By] = UserInfoOperation.GetFieldUserValue(createUser);
@@ -701,7 +701,14 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
             // Zero means no mapping was recorded for this profile.
             if (itemId > 0)
             {
-                targetItem = targetList.GetItemById(itemId);
+                try
+                {
+                    targetItem = targetList.GetItemById(itemId);
+                }
+                catch (ArgumentException)
+                {
+                    targetItem = null;
+                }
             }
             if (targetItem == null)
             {
