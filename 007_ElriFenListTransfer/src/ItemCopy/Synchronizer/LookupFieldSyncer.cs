@@ -99,7 +99,7 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
                         lookupValue = new SPFieldLookupValue(Convert.ToString(sourceItem[sourceLookupField.Id]));
                         // The link points to the lookup item's display form in the web that owns
                         // the lookup list.
-                        using (SPSite oSite = sourceItem.Web.Site)
+                        SPSite oSite = sourceItem.Web.Site;
                         {
                             using (SPWeb oWeb = oSite.OpenWeb(sourceLookupField.LookupWebId))
                             {
@@ -139,7 +139,7 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
                     // plain text.
                     if (textType == Model.MultipleLineTextType.EnhancedRichText)
                     {
-                        using (SPSite siteCollection = sourceItem.Web.Site)
+                        SPSite siteCollection = sourceItem.Web.Site;
                         {
                             using (SPWeb web = siteCollection.OpenWeb(sourceLookupField.LookupWebId))
                             {
@@ -199,7 +199,7 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
                     StringBuilder builder = new StringBuilder();
                     if (textType == Model.MultipleLineTextType.EnhancedRichText)
                     {
-                        using (SPSite siteCollection = sourceItem.Web.Site)
+                        SPSite siteCollection = sourceItem.Web.Site;
                         {
                             using (SPWeb web = siteCollection.OpenWeb(sourceLookupField.LookupWebId))
                             {
