@@ -226,9 +226,9 @@ namespace ElriFen.ListTransfer.Logging
 
         private bool ShouldLog(TraceSeverity level)
         {
-            // A level of None logs everything instead of nothing; otherwise a message is logged
+            // A level of None logs nothing; otherwise a message is logged
             // when its severity is at or below the configured level.
-            return DefaultLogLevel == TraceSeverity.None ? true : (DefaultLogLevel >= level);
+            return DefaultLogLevel == TraceSeverity.None ? false : (DefaultLogLevel >= level);
         }
 
         /// <summary>
