@@ -46,11 +46,11 @@ namespace ElriFen.ListTransfer.Pages
 
             JavaScriptSerializer srializer = new JavaScriptSerializer();
 
-            // The serialized JSON is placed inside single quotes, so the client receives a string
+            // The serialized JSON is emitted as a script string literal, so the client receives a string
             // and must parse it again.
-            sb.AppendFormat(" {0}:'{1}',",
+            sb.AppendFormat(" {0}:{1},",
                     "SiteTreeContent",
-                    srializer.Serialize(rootNode));
+                    srializer.Serialize(srializer.Serialize(rootNode)));
 
             // Trailing dummy member so every earlier entry can end with a comma without breaking
             // the object literal.
