@@ -27,15 +27,21 @@ namespace ElriFen.ListTransfer.Progress
 
         public bool Contains(Guid id)
         {
-            return ProgressCollection.ContainsKey(id);
+            lock (this)
+            {
+                return ProgressCollection.ContainsKey(id);
+            }
         }
 
         public ProgressData Get(Guid id)
         {
             ProgressData data = null;
-            if (Contains(id))
+            lock (this)
             {
-                data = ProgressCollection[id];
+                if (Contains(id))
+                {
+                    data = ProgressCollection[id];
+                }
             }
             return data;
         }
@@ -43,24 +49,20 @@ namespace ElriFen.ListTransfer.Progress
         public ProgressData New(Guid id)
         {
             ProgressData data = new ProgressData(id);
-            // Calling New for an existing id replaces its entry with a fresh one.
-            if (Contains(id))
+            lock (this)
             {
-                ProgressCollection[id] = data;
-            }
-            else
-            {
-                ProgressCollection.Add(id, data);
-                if (ProgressCollection.Count > currentMaxProgressData)
+                // Calling New for an existing id replaces its entry with a fresh one.
+                if (Contains(id))
                 {
-                    lock (this)
+                    ProgressCollection[id] = data;
+                }
+                else
+                {
+                    ProgressCollection.Add(id, data);
+                    // Swept under the same lock, so no entry added meanwhile is lost.
+                    if (ProgressCollection.Count > currentMaxProgressData)
                     {
-                        // Checked again under the lock so that only one caller sweeps when several
-                        // pass the first check together.
-                        if (ProgressCollection.Count > currentMaxProgressData)
-                        {
-                            ClearInvalidProgressData();
-                        }
+                        ClearInvalidProgressData();
                     }
                 }
             }
@@ -70,10 +72,13 @@ namespace ElriFen.ListTransfer.Progress
         public ProgressData Delete(Guid id)
         {
             ProgressData data = null;
-            if (Contains(id))
+            lock (this)
             {
-                data = ProgressCollection[id];
-                ProgressCollection.Remove(id);
+                if (Contains(id))
+                {
+                    data = ProgressCollection[id];
+                    ProgressCollection.Remove(id);
+                }
             }
             return data;
         }
