@@ -286,8 +286,8 @@ namespace ElriFen.ListTransfer.Service
 		}
 
 		/// <summary>
-		/// When the web has child webs, only readable webs are considered and its lists are not
-		/// checked at all. Compatible lists count only when the web has no child webs.
+		/// Readable child webs are checked first. Compatible readable lists are checked when no
+		/// child web can be opened by the user.
 		/// </summary>
 		private static bool WebContainsSubNodes(SPWeb web, SPList sourceList, SPUser user)
 		{
@@ -306,7 +306,7 @@ namespace ElriFen.ListTransfer.Service
 					}
 				}
 			}
-			else
+			if (!result)
 			{
 				foreach (SPList current2 in web.Lists)
 				{
