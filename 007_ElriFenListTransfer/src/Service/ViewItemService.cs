@@ -216,11 +216,11 @@ namespace ElriFen.ListTransfer.Service
                 collection = list.GetItems(query);
                 if (collection.ListItemCollectionPosition != null)
                 {
-                    // The new query copies only Query and ViewFields from the view query; the
-                    // folder setting is not carried over.
+                    // The new query copies only Query, ViewFields and Folder from the view query.
                     SPQuery nextQuery = new SPQuery();
                     nextQuery.Query = query.Query;
                     nextQuery.ViewFields = query.ViewFields;
+                    nextQuery.Folder = query.Folder;
                     nextQuery.ListItemCollectionPosition = collection.ListItemCollectionPosition;
                     nextQuery.RowLimit = pageLimit;
                     collection = list.GetItems(nextQuery);
