@@ -59,12 +59,11 @@ namespace ElriFen.ListTransfer.Utilities
         }
 
         /// <summary>
-        /// Checked against the identity the web was opened with, which is the elevated one, not the
-        /// calling user.
+        /// Checked against the given user, not the elevated identity the web was opened with.
         /// </summary>
-        public bool HaveBrowseUserInfoPermission()
+        public bool HaveBrowseUserInfoPermission(SPUser user)
         {
-            return this.web.DoesUserHavePermissions(SPBasePermissions.BrowseUserInfo);
+            return this.web.DoesUserHavePermissions(user.LoginName, SPBasePermissions.BrowseUserInfo);
         }
 
         /// <summary>

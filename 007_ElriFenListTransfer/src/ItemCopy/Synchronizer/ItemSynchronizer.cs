@@ -282,7 +282,7 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
                             }
                             else
                             {
-                                if (userInfoOperation.HaveBrowseUserInfoPermission())
+                                if (userInfoOperation.HaveBrowseUserInfoPermission(targetItem.Web.CurrentUser))
                                 {
                                     syncer = new UserFieldSyncer(sourceItem, sourceField, targetItem, targetField, userInfoOperation);
                                 }
