@@ -53,9 +53,10 @@ namespace ElriFen.ListTransfer.WebControls
             string url = string.Empty;
             if (base.Web != null && base.List != null)
             {
-                // Webs with UI version above 3 use the ribbon selection, except picture libraries,
-                // which open the item picker.
-                if (base.Web.UIVersion > 3 && base.List.BaseTemplate != SPListTemplateType.PictureLibrary)
+                // Webs with UI version above 3 use the ribbon selection, except picture libraries
+                // and surveys, which open the item picker.
+                if (base.Web.UIVersion > 3 && base.List.BaseTemplate != SPListTemplateType.PictureLibrary
+                    && base.List.BaseTemplate != SPListTemplateType.Survey)
                 {
                     url = "javascript:ElriFen_ListTransfer_Ribbon.moveItems();";
                 }
