@@ -64,7 +64,7 @@ namespace ElriFen.PermissionBoost
 
         private void DisplayMessage(string message)
         {
-            string htmlStr = message.Replace("\r\n", "<br>").Replace("\n", "<br>").Replace(" ", "&nbsp;");
+            string htmlStr = SPHttpUtility.HtmlEncode(message).Replace("\r\n", "<br>").Replace("\n", "<br>").Replace(" ", "&nbsp;");
             this.Response.Write(string.Format("<span style=\"font-size: 8pt\">{0}</span><br>", htmlStr));
             this.Response.Flush();
             Server.ScriptTimeout += 1;
