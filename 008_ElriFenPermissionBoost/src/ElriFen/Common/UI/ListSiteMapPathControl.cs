@@ -16,8 +16,8 @@ namespace ElriFen.Common.UI
     public class ListSiteMapPathControl : ListSiteMapPath
     {
         /// <summary>
-        /// Counts every non-separator item passed through InitializeItem, including the base
-        /// class's items; it sets how many closing tags are written at the end.
+        /// Counts every non-separator item passed through InitializeItem for the custom
+        /// hierarchy; it sets how many closing tags are written at the end.
         /// </summary>
         int nodeCount = 0;
         List<SiteMapNodeData> nodeDataList;
@@ -80,6 +80,7 @@ namespace ElriFen.Common.UI
             }
 
             Controls.Clear();
+            nodeCount = 0;
 
             int index = 0;
 
@@ -91,8 +92,11 @@ namespace ElriFen.Common.UI
             {
                 currentNode = Provider.FindSiteMapNode(Context);
             }
-            // currentNode is dereferenced here without a check, so a page with no entry point and
-            // no site map node throws.
+            // A page with no entry point and no site map node renders no breadcrumb.
+            if (currentNode == null)
+            {
+                return;
+            }
             SiteMapNode parentNode = currentNode.ParentNode;
             if (parentNode != null)
             {
