@@ -2,6 +2,7 @@ using ElriFen.SharePoint.Security;
 using System;
 using System.Web.UI.WebControls;
 using Microsoft.SharePoint;
+using Microsoft.SharePoint.Utilities;
 using System.Web.UI;
 
 namespace ElriFen.SharePoint.WebControls
@@ -101,8 +102,8 @@ namespace ElriFen.SharePoint.WebControls
             });
 
             // This web is appended after its ancestors, with the caller's web object rather than
-            // the elevated one.
-            AppendNavigatorItem(web.Title, web.Url);
+            // the elevated one; an item's text goes into the page as markup, so the title is encoded.
+            AppendNavigatorItem(SPHttpUtility.HtmlEncode(web.Title), web.Url);
         }
 
         /// <summary>
@@ -112,7 +113,7 @@ namespace ElriFen.SharePoint.WebControls
         {
             // The list's web chain goes in first, then the list is linked to its default view.
             this.AppendWebNavigatorItem(list.ParentWeb);
-            this.AppendNavigatorItem(list.Title, list.DefaultViewUrl);
+            this.AppendNavigatorItem(SPHttpUtility.HtmlEncode(list.Title), list.DefaultViewUrl);
         }
     }
 }

@@ -155,7 +155,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         {
             base.BuildPageNavigator();
 
-            NavigatorControl.AppendNavigatorItem(Web.Title, Web.Url);
+            NavigatorControl.AppendNavigatorItem(SPHttpUtility.HtmlEncode(Web.Title), Web.Url);
             NavigatorControl.AppendNavigatorItem(ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.NavigationTitle_SiteSettings), string.Format("{0}/_layouts/settings.aspx", Web.Url));
         }
         #endregion

@@ -429,7 +429,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         private void FillSiteMap()
         {
             SiteMapControl.EntryPointUrl = SPContext.Current.Web.ServerRelativeUrl;
-            SiteMapControl.AddNode(List.Title, List.DefaultViewUrl);
+            SiteMapControl.AddNode(SPHttpUtility.HtmlEncode(List.Title), List.DefaultViewUrl);
             string td = "{0}/_layouts/ElriFen.Workflow/WorkflowSettings.aspx?ListID={1}";
             string siteUrl = Web.Url.TrimEnd('\\');
             string url = String.Format(td, siteUrl, List.ID.ToString("B"));
@@ -442,7 +442,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         /// </summary>
         private void FillPageNavigator()
         {
-            NavigatorControl.AppendNavigatorItem(List.Title, SPHttpUtility.UrlPathEncode(List.DefaultViewUrl, true));
+            NavigatorControl.AppendNavigatorItem(SPHttpUtility.HtmlEncode(List.Title), SPHttpUtility.UrlPathEncode(List.DefaultViewUrl, true));
             NavigatorControl.AppendNavigatorItem(ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.PageTitle), string.Empty);
         }
 

@@ -174,7 +174,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 
             this.SiteMapControl.EntryPointUrl = SPContext.Current.Web.ServerRelativeUrl;
             // Depends on OnInit having resolved list.
-            this.SiteMapControl.AddNode(list.Title, list.DefaultViewUrl);
+            this.SiteMapControl.AddNode(SPHttpUtility.HtmlEncode(list.Title), list.DefaultViewUrl);
             string pageTitle = ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.WorkflowSettingsPageTitle);
             this.SiteMapControl.AddNode(pageTitle, string.Empty);
         }

@@ -1,3 +1,4 @@
+using System.Web;
 using System.Web.UI.WebControls;
 using Microsoft.SharePoint;
 using System.Web.UI;
@@ -27,12 +28,13 @@ namespace ElriFen.Common.UI
             if (!string.IsNullOrEmpty(link.NavigateUrl))
             {
                 link.CssClass = "ms-sitemapdirectional";
+                link.Text = HttpUtility.HtmlEncode(link.Text);
                 this.Controls.Add(link);
             }
             else
             {
                 Label spanText = new Label();
-                spanText.Text = link.Text;
+                spanText.Text = HttpUtility.HtmlEncode(link.Text);
                 this.Controls.Add(spanText);
             }
         }

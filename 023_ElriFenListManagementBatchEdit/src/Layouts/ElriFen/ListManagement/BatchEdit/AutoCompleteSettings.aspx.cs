@@ -54,7 +54,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts.ElriFen.ListManagement.BatchE
         {
             AppendNavigateorWebItem(Web);
             var currentList = SPContext.Current.List;
-            this.NavigatorControl.AppendNavigatorItem(currentList.Title, currentList.DefaultViewUrl);
+            this.NavigatorControl.AppendNavigatorItem(SPHttpUtility.HtmlEncode(currentList.Title), currentList.DefaultViewUrl);
             // Links to the standard list settings page for the current list, with the list ID
             // URL-encoded.
             string url = SPContext.Current.Web.Url + "/_layouts/15/listedit.aspx?List=" + Server.UrlEncode(SPContext.Current.List.ID.ToString());
@@ -76,7 +76,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts.ElriFen.ListManagement.BatchE
                 });
             }
 
-            this.NavigatorControl.AppendNavigatorItem(web.Title, web.Url);
+            this.NavigatorControl.AppendNavigatorItem(SPHttpUtility.HtmlEncode(web.Title), web.Url);
         }
         #endregion
 
