@@ -337,7 +337,8 @@ namespace ElriFen.PermissionBoost
             {
                 try
                 {
-                    using (SPWeb web = site.OpenWeb(this.WebID))
+                    // The web stays open for the returned list and is released with the site.
+                    SPWeb web = site.OpenWeb(this.WebID);
                     {
                         result = web.Lists[this.ListID];
                     }
