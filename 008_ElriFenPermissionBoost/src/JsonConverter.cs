@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Reflection;
+using System.Collections;
 
 namespace ElriFen.PermissionBoost
 {
@@ -91,9 +92,8 @@ namespace ElriFen.PermissionBoost
         /// <returns>JSON形式の文字列</returns>
         internal static string ToJSON(object o)
         {
-            // Uses a shared static builder, so concurrent calls on different threads would
-            // interleave their output.
-            sb = new StringBuilder();
+            // Uses a builder local to this call, so concurrent calls do not share output.
+            StringBuilder sb = new StringBuilder();
             ToJSON(ref sb, o);
             return sb.ToString();
         }
@@ -165,7 +165,19 @@ namespace ElriFen.PermissionBoost
                 // Enums are written by name, not by number.
                 sb.Append(@"'" + o.ToString() + @"'");
             }
-            else if (t.IsSerializable)
+            else if (t.IsSerializable && o is IEnumerable)
+            {
+                sb.Append(@"[");
+                bool first = true;
+                foreach (object item in (IEnumerable)o)
+                {
+                    if (!first) sb.Append(",");
+                    first = false;
+                    ToJSON(ref sb, item);
+                }
+                sb.Append(@"]");
+            }
+            else if (t.IsSerializable && t != typeof(DateTime))
             {
                 sb.Append("{");
                 PropsFieldsToJSON(ref sb, o);
@@ -176,8 +188,6 @@ namespace ElriFen.PermissionBoost
                 sb.Append(@"'" + o.ToString().Replace(@"\", @"\\").Replace("\r", @"\r").Replace("\n", @"\n").Replace(@"'", @"\'") + @"'");
             }
         }
-
-        internal static StringBuilder sb;
     }
 
 }
