@@ -384,6 +384,7 @@ namespace ElriFen.PermissionBoost
                 // Children are added straight after their parent, so each site is followed by its
                 // own sub-tree sorted by title.
                 GetWebListItem(web, prefix + "　", ref listItems);
+                web.Dispose();
             }
         }
 
@@ -559,7 +560,8 @@ namespace ElriFen.PermissionBoost
             currentListFieldsUnit.EnableCondition = false;
             currentListFieldsUnit.Condition = string.Empty;
 
-            SetData(currentListFieldsUnit);
+            SetSelectWebDropDown(currentListFieldsUnit);
+            DataField.Value = XmlSerializerT<ListFieldsUnit>.Serialize(currentListFieldsUnit);
         }
 
         protected void SelectListList_SelectedIndexChanged(object sender, EventArgs e)
@@ -575,7 +577,8 @@ namespace ElriFen.PermissionBoost
                 currentListFieldsUnit.EnableCondition = false;
                 currentListFieldsUnit.Condition = string.Empty;
 
-                SetData(currentListFieldsUnit);
+                SetSelectWebDropDown(currentListFieldsUnit);
+                DataField.Value = XmlSerializerT<ListFieldsUnit>.Serialize(currentListFieldsUnit);
             }
         }
 
