@@ -104,7 +104,7 @@ namespace ElriFen.PermissionBoost
             this.pageTitle = ColumnPermissionMainFormRes.PageTitle;
             // PageTitleInArea is a format string that takes the default view URL as {0} and the
             // list title as {1}.
-            PageTitleInAreaLabel.Text = string.Format(ColumnPermissionMainFormRes.PageTitleInArea, this.list.DefaultViewUrl, this.list.Title);
+            PageTitleInAreaLabel.Text = string.Format(ColumnPermissionMainFormRes.PageTitleInArea, this.list.DefaultViewUrl, SPHttpUtility.HtmlEncode(this.list.Title));
             pageDescription = ColumnPermissionMainFormRes.PageDescription;
             OKButtonLabel.Text = PermissionMainFormRes.OKButtonLabelText;
             OKButton.Text = PermissionMainFormRes.OKButtonText;

@@ -49,7 +49,7 @@ namespace ElriFen.PermissionBoost
            base.OnPreRender(e);
 
            pageTitle = PermissionBatchFormRes.PageTitle;
-           PageTitleInAreaLabel.Text = String.Format(PermissionBatchFormRes.PageTitleInArea, this.List.DefaultViewUrl, this.List.Title);
+           PageTitleInAreaLabel.Text = String.Format(PermissionBatchFormRes.PageTitleInArea, this.List.DefaultViewUrl, SPHttpUtility.HtmlEncode(this.List.Title));
            pageDescription = PermissionBatchFormRes.PageDescription;
            
            LicenseTitleLabel.Text = PermissionBatchFormRes.LicenseTitle;

@@ -115,7 +115,7 @@ namespace ElriFen.PermissionBoost {
 			this.pageTitle = PermissionMainFormRes.PageTitle;
 			this.pageDescription = string.Format(PermissionMainFormRes.PageDescription, this.workflowAssociationName);
 
-			this.PageTitleInAreaLabel.Text = string.Format(PermissionMainFormRes.PageTitleInArea, this.list.DefaultViewUrl, this.list.Title);
+			this.PageTitleInAreaLabel.Text = string.Format(PermissionMainFormRes.PageTitleInArea, this.list.DefaultViewUrl, SPHttpUtility.HtmlEncode(this.list.Title));
 
 			this.OKButtonLabel.Text = PermissionMainFormRes.OKButtonLabelText;
 			this.OKButton.Text = PermissionMainFormRes.OKButtonText;
