@@ -92,16 +92,30 @@ namespace ElriFen.PermissionBoost
                 PermissionSetting permissionSetting = ProjectGlobal.GetItemPermissionSetting(list);
                 if (permissionSetting != null)
                 {
+                    bool failed = false;
                     SPListItemCollection items = list.Items;
                     for (int itemCounter = items.Count, count = 0; count < itemCounter; count++)
                     {
-                        SPListItem item = items[count];
-                        if (permissionSetting.NeedUpdateItemPermission(item))
+                        try
                         {
-                            permissionSetting.AssignPermissionToItem(item);
+                            SPListItem item = items[count];
+                            if (permissionSetting.NeedUpdateItemPermission(item))
+                            {
+                                permissionSetting.AssignPermissionToItem(item);
+                            }
+                        }
+                        catch (Exception)
+                        {
+                            // The other items still get theirs; the list is flagged again below,
+                            // so a later run tries the failed items once more.
+                            failed = true;
                         }
 
                         Thread.Sleep(1);
+                    }
+                    if (failed)
+                    {
+                        ItemPermissionEventHandler.SetToNeedBeUpdatedList(list, true);
                     }
                 }
             }
