@@ -398,7 +398,8 @@ namespace ElriFen.PermissionBoost
             {
                 for (int i = 0; i < displayPermissionParts.Count; ++i)
                 {
-                    PermissionSettingPart permissionPart = this.permissionSetting.PermissionParts[i];
+                    PermissionSettingPart permissionPart = displayPermissionParts[i];
+                    int partIndex = this.permissionSetting.PermissionParts.IndexOf(permissionPart);
 
                     #region Permission Part Row
                     TableRow permissionPartRow = new TableRow();
@@ -419,9 +420,10 @@ namespace ElriFen.PermissionBoost
                     #region Render part name to a linkbutton
                     LinkButton partNameLinkButton = new LinkButton();
                     partNameCell.Controls.Add(partNameLinkButton);
-                    // The ID encodes the index as the key plus i. EditPermissionButton_Click
-                    // parses it back, so the ID must be unique and stable across postbacks.
-                    partNameLinkButton.ID = string.Format("{0}{1}", EditPermissionButtonKey, i.ToString());
+                    // The ID encodes the index as the key plus the part's index in the full list.
+                    // EditPermissionButton_Click parses it back, so the ID must be unique and
+                    // stable across postbacks.
+                    partNameLinkButton.ID = string.Format("{0}{1}", EditPermissionButtonKey, partIndex.ToString());
                     partNameLinkButton.Text = permissionPart.Name;
                     partNameLinkButton.Click += new EventHandler(EditPermissionButton_Click);
                     // With an invalid license the link renders disabled and cannot post back.
@@ -437,7 +439,7 @@ namespace ElriFen.PermissionBoost
                     Button editButton = new Button();
                     editButtonCell.Controls.Add(editButton);
                     editButton.CssClass = "ms-ButtonHeightWidth";
-                    editButton.ID = string.Format("{0}{1}", DeletePermissionButtonKey, i.ToString());
+                    editButton.ID = string.Format("{0}{1}", DeletePermissionButtonKey, partIndex.ToString());
                     editButton.Text = PermissionMainControlRes.DeletePermissionButtonText;
                     editButton.ToolTip = PermissionMainControlRes.DeletePermissionButtonToolTip;
                     editButton.Click += new EventHandler(DeletePermissionButton_Click);
@@ -459,7 +461,7 @@ namespace ElriFen.PermissionBoost
                     Button deleteButton = new Button();
                     deleteButtonCell.Controls.Add(deleteButton);
                     deleteButton.CssClass = "ms-ButtonHeightWidth";
-                    deleteButton.ID = string.Format("{0}{1}", EnablePermissionPartButtonKey, i.ToString());
+                    deleteButton.ID = string.Format("{0}{1}", EnablePermissionPartButtonKey, partIndex.ToString());
                     // The button text shows the action for the current state; line 212 inverts
                     // that state on click.
                     if (permissionPart.Enabled)
