@@ -166,6 +166,10 @@ namespace ElriFen.PermissionBoost
                             foreach (string people in peoples)
                             {
                                 SPPrincipal principal = PeopleUtility.GetPeople(delegateWeb, people);
+                                if (principal is SPGroup)
+                                {
+                                    principal = currentWeb.SiteGroups.GetByID(principal.ID);
+                                }
                                 if (principal != null)
                                 {
                                     members.Add(principal);

@@ -643,9 +643,11 @@ namespace ElriFen.PermissionBoost
                     }
                     else if (filterPrincipal is SPGroup)
                     {
-                        SPGroup filterSPGGroup = filterPrincipal as SPGroup;
-                        // SharePoint group membership is tested for the current user, not for the
-                        // user passed in, so this branch answers only for the current user.
+                        // The group is taken again from the user's web, since one found under
+                        // elevated rights answers for the system account. SharePoint group
+                        // membership is tested for the current user, not for the user passed in,
+                        // so this branch answers only for the current user.
+                        SPGroup filterSPGGroup = user.ParentWeb.SiteGroups.GetByID(filterPrincipal.ID);
                         if (filterSPGGroup.ContainsCurrentUser)
                         {
                             containsCurrentUser = true;
