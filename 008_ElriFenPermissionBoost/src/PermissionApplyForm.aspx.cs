@@ -64,11 +64,13 @@ namespace ElriFen.PermissionBoost
                                     try
                                     {
                                         SPListItem item = items[index];
+                                        // Taken before the assignment, so an item that fails
+                                        // does not bring the next page back to it.
+                                        firstId = item.ID;
                                         if (item.FileSystemObjectType != SPFileSystemObjectType.Folder)
                                         {
                                             PermissionAssigner.AssignPermissionToItem(item, permissionSetting);
                                         }
-                                        firstId = item.ID;
                                     }
                                     catch (Exception)
                                     {

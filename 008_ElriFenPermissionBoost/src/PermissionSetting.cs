@@ -502,11 +502,12 @@ namespace ElriFen.PermissionBoost
                     // ends with exactly the union of the enabled item parts' grants. Moving this
                     // after the loop would wipe what the parts just assigned.
                     PermissionUtility.RemoveItemAllPermissions(item);
+                    Exception firstError = null;
                     foreach (PermissionSettingPart part in PermissionParts)
                     {
-                        // A failing part is swallowed so the remaining parts still assign. In that
+                        // A failing part does not stop the remaining parts from assigning. In that
                         // case the item is left with only the grants that succeeded, since the
-                        // earlier clear is not undone.
+                        // earlier clear is not undone, and the first failure is raised afterwards.
                         try
                         {
                             if (part.Enabled && part.PartType == PermissionSettingType.ItemPermission)
@@ -514,10 +515,17 @@ namespace ElriFen.PermissionBoost
                                 part.AssignPermissionToItem(item);
                             }
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
-                            //nothing need to do
+                            if (firstError == null)
+                            {
+                                firstError = ex;
+                            }
                         }
+                    }
+                    if (firstError != null)
+                    {
+                        throw new InvalidOperationException("Assigning item permissions failed for one or more parts.", firstError);
                     }
                 }
             }
