@@ -43,6 +43,7 @@ namespace ElriFen.PermissionBoost
             }
             catch
             {
+                throw;
             }
         }
         /// <summary>
