@@ -135,7 +135,7 @@ namespace ElriFen.PermissionBoost
                     //get item's web format
                     using (SPWeb itemWeb = properties.OpenWeb())
                     {
-                        list = itemWeb.GetList(properties.ListTitle);
+                        list = itemWeb.Lists[properties.ListTitle];
                     }
                 }
                 catch (Exception)
