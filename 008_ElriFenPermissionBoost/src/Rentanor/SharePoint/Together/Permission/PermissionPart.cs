@@ -356,7 +356,7 @@ namespace Rentanor.SharePoint.Together.Permission
                     }
                     else if (member is SPGroup)
                     {
-                        SPGroup group = member as SPGroup;
+                        SPGroup group = web.SiteGroups.GetByID(member.ID);
 
                         if (group.ContainsCurrentUser)
                         {
