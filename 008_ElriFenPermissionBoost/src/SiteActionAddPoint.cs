@@ -635,21 +635,12 @@ namespace ElriFen.PermissionBoost
             {
                 UpdateViewFieldNames(list.ParentWeb, view);
                 // When the saved view's field count differs from the copy in list.Views, the list
-                // is opened again under elevated rights and put back into the page's spList field,
+                // is opened again from the current web and put back into the page's spList field,
                 // so the page works from the list as saved.
                 if (view.ViewFields.Count != list.Views[view.ID].ViewFields.Count)
                 {
-                    SPSecurity.RunWithElevatedPrivileges(delegate()
-                    {
-                        using (SPSite site = new SPSite(list.ParentWeb.Site.ID))
-                        {
-                            using (SPWeb web2 = site.OpenWeb(list.ParentWeb.ID))
-                            {
-                                list = web2.GetList(list.DefaultViewUrl);
-                                ProjectGlobal.SetField(Page, "spList", list);
-                            }
-                        }
-                    });
+                    SPList reopenedList = list.ParentWeb.GetList(list.DefaultViewUrl);
+                    ProjectGlobal.SetField(Page, "spList", reopenedList);
                 }
             }
         }
