@@ -49,6 +49,10 @@ namespace ElriFen.PermissionBoost
                             iPrevSep = i;
                             i++;
                         }
+                        else if ((s[i] == '|') && (s[i + 1] == '|'))
+                        {
+                            i++;
+                        }
                     }
                     else
                     {
