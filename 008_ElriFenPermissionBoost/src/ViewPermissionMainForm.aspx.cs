@@ -136,7 +136,7 @@ namespace ElriFen.PermissionBoost
             this.PageTitleInAreaLabel.Text = string.Format(
                 ViewPermissionMainFormRes.PageTitleInArea,
                 list.DefaultViewUrl,
-                list.Title);
+                SPHttpUtility.HtmlEncode(list.Title));
 
             this.OKButtonLabel.Text = PermissionMainFormRes.OKButtonLabelText;
             this.OKButton.Text = PermissionMainFormRes.OKButtonText;
