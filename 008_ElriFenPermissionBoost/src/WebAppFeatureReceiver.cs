@@ -45,6 +45,7 @@ namespace ElriFen.PermissionBoost
             }
             catch
             {
+                throw;
             }
         }
 
@@ -53,7 +54,7 @@ namespace ElriFen.PermissionBoost
             try
             {
                 SPWebApplication webApplication = properties.Feature.Parent as SPWebApplication;
-                // Removes both jobs by title; errors are swallowed as on activation.
+                // Removes both jobs by title; errors are rethrown as on activation.
                 foreach (SPJobDefinition job in webApplication.JobDefinitions)
                 {
                     if ((job.Title == PermissionBoostJob.JobTitle) || job.Title.Equals(EnableWorkflowJob.JobTitle))
@@ -64,6 +65,7 @@ namespace ElriFen.PermissionBoost
             }
             catch
             {
+                throw;
             }
         }
 
