@@ -34,6 +34,10 @@ namespace ElriFen.Calendar
             {
                 groupDX500DistinguishedName = GetDomainGroupDistinguishedName(domainName, username);
             }
+            else
+            {
+                groupName = username;
+            }
 
             if (!string.IsNullOrEmpty(groupDX500DistinguishedName))
             {
@@ -157,7 +161,7 @@ namespace ElriFen.Calendar
                 using (var user = GetUserOrGroupDirecrotyEntry(username, rootDirectoryEntry, false))
                 {
                     //get user to manager
-                    if (user.Properties.Contains("manager"))
+                    if (user != null && user.Properties.Contains("manager"))
                     {
                         distinguishedName = user.Properties["manager"].Value.ToString();
                     }
@@ -176,8 +180,16 @@ namespace ElriFen.Calendar
             {
                 using (var user = GetUserOrGroupDirecrotyEntry(username, rootDirectoryEntry, false))
                 {
-                    userDN = user.Properties["distinguishedname"].Value.ToString();
+                    if (user != null)
+                    {
+                        userDN = user.Properties["distinguishedname"].Value.ToString();
+                    }
                 }
+            }
+
+            if (userDN == null)
+            {
+                return result;
             }
 
             //sequential read all groups dn
@@ -200,15 +212,14 @@ namespace ElriFen.Calendar
             {
                 using (var group = GetUserOrGroupDirecrotyEntry(groupName, rootDirectoryEntry, true))
                 {
-                    dn500 = group.Properties["distinguishedname"].Value.ToString();
+                    if (group != null)
+                    {
+                        dn500 = group.Properties["distinguishedname"].Value.ToString();
+                    }
                 }
             }
 
-            var groupDistinguishedNames = ReadGroupDistinguishedNames("LDAP://" + dn500, false);
-            if (groupDistinguishedNames.Count == 1)
-            {
-                dn500 = DN2CN(groupDistinguishedNames[0].ToString());
-            }
+            dn500 = DN2CN(dn500);
 
             return dn500;
         }
@@ -218,7 +229,7 @@ namespace ElriFen.Calendar
             string returnDN = distinguishedName;
             if (distinguishedName.StartsWith("CN=", StringComparison.OrdinalIgnoreCase))
             {
-                distinguishedName = distinguishedName.Split(',')[0].Substring("CN=".Length);
+                returnDN = distinguishedName.Split(',')[0].Substring("CN=".Length);
             }
 
             return returnDN;
@@ -308,7 +319,8 @@ namespace ElriFen.Calendar
                 // Find DistinguishedName
                 searcher.PropertiesToLoad.Add("distinguishedname");
                 searcher.PropertiesToLoad.Add("manager");
-                userOrGroup = searcher.FindOne().GetDirectoryEntry();
+                var found = searcher.FindOne();
+                userOrGroup = found == null ? null : found.GetDirectoryEntry();
             }
 
             return userOrGroup;
