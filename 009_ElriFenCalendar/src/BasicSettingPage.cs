@@ -58,7 +58,7 @@ namespace ElriFen.Calendar
         {
             // The stored interval is read before the profile is reloaded, so an unticked
             // auto-refresh box keeps the old interval instead of dropping it.
-            string refreshTime = this.CalendarProfile.BasicSetting.RefreshTime;
+            string refreshTime = (this.CalendarProfile.BasicSetting != null) ? this.CalendarProfile.BasicSetting.RefreshTime : null;
             this.LoadCalendarProfile();
             BasicSettingProfile basicSettingProfile = new BasicSettingProfile();
             basicSettingProfile.DefaultView = (CalendarViewType)Enum.Parse(typeof(CalendarViewType), this.ViewsDropDownList.SelectedValue);
@@ -72,7 +72,10 @@ namespace ElriFen.Calendar
             basicSettingProfile.AgendViewShowMode = (AgendViewShow)((this.RBLAgendViewShow.SelectedIndex == 2) ? 2 : ((this.RBLAgendViewShow.SelectedIndex == 1) ? 1 : 0));
             // Agenda column renames are not edited on this page, so they are carried over from the
             // current profile rather than lost when a new settings object replaces it.
-            basicSettingProfile.AgendaColumnRenameItems = this.CalendarProfile.BasicSetting.AgendaColumnRenameItems;
+            if (this.CalendarProfile.BasicSetting != null)
+            {
+                basicSettingProfile.AgendaColumnRenameItems = this.CalendarProfile.BasicSetting.AgendaColumnRenameItems;
+            }
             if (this.AutoRefreshCheck.Checked)
             {
                 // The interval comes from the hidden field, not the visible text box, so client
