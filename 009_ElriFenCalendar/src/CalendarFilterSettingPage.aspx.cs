@@ -658,7 +658,7 @@ namespace ElriFen.Calendar
         {
             get
             {
-                return string.Format(@"
+                return JsFormat(@"
                     Tp_Text:'{0}',
                     Tp_DateTime:'{1}',
                     Tp_Choice:'{2}',
@@ -717,6 +717,16 @@ namespace ElriFen.Calendar
                     ProjectGlobal.ResourceManager.Core.GetText("DatePicker_Today")
                     );
             }
+        }
+
+        internal static string JsFormat(string format, params string[] args)
+        {
+            string[] encoded = new string[args.Length];
+            for (int i = 0; i < args.Length; i++)
+            {
+                encoded[i] = HttpUtility.JavaScriptStringEncode(args[i]);
+            }
+            return string.Format(format, encoded);
         }
         #endregion
     }

@@ -687,7 +687,7 @@ namespace ElriFen.Calendar
 
         private object GetResourceSettingScript()
         {
-            return string.Format(@"SPB.resources = {{allDayEventFrom: '{0}',
+            return CalendarFilterSettingPage.JsFormat(@"SPB.resources = {{allDayEventFrom: '{0}',
                                                                           allDayEventTo: '{1}',
                                                                           nextMonthText:'{2}',
                                                                           preMonthText:'{3}',

@@ -394,7 +394,7 @@ namespace ElriFen.Calendar.WebControls
                 , presenDateTime.Year
                 , string.IsNullOrEmpty(CalendarViewChanged) ? "null" : CalendarViewChanged
                 , string.IsNullOrEmpty(ExpandAllClick) ? "null" : ExpandAllClick
-                , ProjectGlobal.ResourceManager.Core.GetText("WebPartSetting_CalendarFilterColumn_FilterTitle")
+                , System.Web.HttpUtility.JavaScriptStringEncode(ProjectGlobal.ResourceManager.Core.GetText("WebPartSetting_CalendarFilterColumn_FilterTitle"))
                 , PrevItemImageButton.ClientID
                 , NextItemImageButton.ClientID
                 , ExpandAllLinkButton.ClientID
@@ -757,7 +757,7 @@ namespace ElriFen.Calendar.WebControls
         {
             get
             {
-                return string.Format(@"
+                return CalendarFilterSettingPage.JsFormat(@"
                     Tp_Text:'{0}',
                     Tp_DateTime:'{1}',
                     Tp_Choice:'{2}',
