@@ -611,7 +611,8 @@ namespace ElriFen.Calendar
             finally
             {
                 // Runs even after a failed capture, when bitmap is still null.
-                bitmap.Dispose();
+                if (bitmap != null)
+                    bitmap.Dispose();
 
             }
 
