@@ -808,8 +808,7 @@ namespace ElriFen.Calendar
                 // Domain groups are checked by role membership. For a login without a claim
                 // prefix, a Windows role check is used. For a claims login, only a Windows group
                 // claim paired with a Windows user claim is checked, through the directory. The
-                // loop does not stop on a match, so a later domain group can set the result back
-                // to false.
+                // loop stops as soon as a domain group matches.
                 if (user.IsDomainGroup && currentWindowsUser != null && currentWindowsUser.Identity != null)
                 {
                     SecurityUtility.RunWithProcessIdentity(delegate
@@ -828,6 +827,10 @@ namespace ElriFen.Calendar
                             }
                         }
                     });
+                    if (isAuthorizedUser)
+                    {
+                        break;
+                    }
                 }
                 else
                 {
@@ -877,7 +880,7 @@ namespace ElriFen.Calendar
             {
                 try
                 {
-                    SPClaim user1 = claimProviderManager.ConvertIdentifierToClaim(user.Sid, SPIdentifierTypes.WindowsSamAccountName);
+                    SPClaim user1 = claimProviderManager.ConvertIdentifierToClaim(user.Sid, SPIdentifierTypes.WindowsSecurityGroupSid);
                     identifier = claimProviderManager.ConvertClaimToIdentifier(user1.ToEncodedString());
                 }
                 catch (Exception) { }
