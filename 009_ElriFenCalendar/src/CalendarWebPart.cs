@@ -276,7 +276,6 @@ namespace ElriFen.Calendar
                     {
                         Calendar.ViewType = Profile.BasicSetting.DefaultView;
                     }
-                    Calendar.ViewType = Profile.BasicSetting.DefaultView;
                     Calendar.ServiceUrl = CalendarUtility.GetServiceUrl(SPContext.Current.Web);
                     Calendar.AccessorProfiles = availableAccessorProfiles;
                     Calendar.EventManager.Conditions = CalendarUtility.GetContitionsFromCookie(Page.Request, CalendarUtility.GetFilterCookieID(this.ID));
@@ -386,7 +385,7 @@ namespace ElriFen.Calendar
                 }
                 else
                 {
-                    writer.Write("<img src=\"/_layouts/15/images/ElriFen.Calendar/calendarrollupview.png\" alt=\" />");
+                    writer.Write("<img src=\"/_layouts/15/images/ElriFen.Calendar/calendarrollupview.png\" alt=\"\" />");
                 }
             }
             else
@@ -842,6 +841,7 @@ namespace ElriFen.Calendar
                             case CalendarAccessorType.SPList:
                                 SPListAccessorProfile spProfile = profile as SPListAccessorProfile;
                                 SPWeb spWeb = null;
+                                SPSite urlSite = null;
                                 try
                                 {
                                     #region Set WebID of the SPListAccessorProfile
@@ -854,11 +854,9 @@ namespace ElriFen.Calendar
                                     {
                                         #region 处理设置页面跨集合勾选的情况
 
-                                        using (SPSite urlSite = new SPSite(spProfile.CurrentWebUrl))
-                                        {
-                                            spWeb = urlSite.OpenWeb();
-                                            spProfile.WebId = spWeb.ID;
-                                        }
+                                        urlSite = new SPSite(spProfile.CurrentWebUrl);
+                                        spWeb = urlSite.OpenWeb();
+                                        spProfile.WebId = spWeb.ID;
 
                                         #endregion 处理设置页面跨集合勾选的情况
                                     }
@@ -911,12 +909,17 @@ namespace ElriFen.Calendar
                                 catch (Exception ex)
                                 {
                                     ProjectGlobal.WriteTrace(ex);
+                                    accessorProfiles.Add(spProfile);
                                 }
                                 finally
                                 {
                                     if (spWeb != null)
                                     {
                                         spWeb.Dispose();
+                                    }
+                                    if (urlSite != null)
+                                    {
+                                        urlSite.Dispose();
                                     }
                                 }
                                 break;
