@@ -658,7 +658,7 @@ namespace ElriFen.Calendar.DataAccess
                 }
                 else if (string.Equals(condition.Operator, "Equal", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    var value = HttpUtility.HtmlDecode(item.FilterFields[condition.DisplayName].Value.ToString());
+                    var value = HttpUtility.HtmlDecode(Convert.ToString(item.FilterFields[condition.DisplayName].Value));
                     isHit = string.Equals(value, condition.Value[0], StringComparison.InvariantCultureIgnoreCase);
                 }
             }
@@ -698,9 +698,9 @@ namespace ElriFen.Calendar.DataAccess
                         conditionValue = DateTime.Parse(condition.Value[0], info);
                     }
                 }
-                // new TimeSpan(long) takes ticks, so this subtracts value.Second ticks (0 to 59 ×
-                // 100 ns). For example, 10:15:30 becomes 30 ticks earlier, not 10:15:00.
-                var d1 = value.Subtract(new TimeSpan(value.Second));
+                // This subtracts the seconds part of the value. For example, 10:15:30 becomes
+                // 10:15:00.
+                var d1 = value.Subtract(new TimeSpan(0, 0, value.Second));
                 if (String.Equals(condition.Operator, "Equal", StringComparison.InvariantCultureIgnoreCase))
                 {
                     if (isDateOnly)
