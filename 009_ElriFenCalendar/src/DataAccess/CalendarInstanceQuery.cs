@@ -102,6 +102,7 @@ namespace ElriFen.Calendar.DataAccess
 
                 StringBuilder values = new StringBuilder();
                 values.AppendFormat(ValueConditionFormat, masterId);
+                string calendarDatePart = null;
                 if (isException)
                 {
                     // For an exception ID, the number after ".1." is added as a second ID. For an
@@ -109,7 +110,10 @@ namespace ElriFen.Calendar.DataAccess
                     int index = recurrenceId.IndexOf(".1.", StringComparison.Ordinal);
                     if (index != -1)
                     {
-                        masterId = Convert.ToInt32(recurrenceId.Substring(index + 3), System.Globalization.CultureInfo.InvariantCulture);
+                        string rest = recurrenceId.Substring(index + 3);
+                        int dot = rest.IndexOf('.');
+                        masterId = Convert.ToInt32(dot == -1 ? rest : rest.Substring(0, dot), System.Globalization.CultureInfo.InvariantCulture);
+                        calendarDatePart = dot == -1 ? null : rest.Substring(dot + 1);
                         values.AppendFormat(ValueConditionFormat, masterId);
                     }
                 }
@@ -157,10 +161,18 @@ namespace ElriFen.Calendar.DataAccess
                 query.MeetingInstanceId = -2;
                 query.RowLimit = (uint)int.MaxValue;
                 query.ExpandRecurrence = true;
-                // The third dot-separated part of the ID must be a date string. If it is missing,
-                // this throws IndexOutOfRangeException, and if it is not a date, FormatException.
-                // It is parsed with the current culture.
-                query.CalendarDate = DateTime.Parse(recurrenceId.Split('.')[2]);
+                // For an ordinary occurrence the third dot-separated part of the ID must be a date
+                // string; for an exception the date, if any, follows the second ID. If an ordinary
+                // ID lacks it, this throws IndexOutOfRangeException, and if it is not a date,
+                // FormatException. It is parsed with the current culture.
+                if (!isException)
+                {
+                    calendarDatePart = recurrenceId.Split('.')[2];
+                }
+                if (calendarDatePart != null)
+                {
+                    query.CalendarDate = DateTime.Parse(calendarDatePart);
+                }
                 query.Query = string.Format(System.Globalization.CultureInfo.InvariantCulture, InstanceQueryFormat, startDate, endDate, recurrenceDate, values.ToString());
 
                 foreach (SPListItem i in list.GetItems(query))
