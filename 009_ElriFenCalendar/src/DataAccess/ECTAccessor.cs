@@ -61,7 +61,7 @@ namespace ElriFen.Calendar.DataAccess
                     KeyValuePair<string, ILobSystemInstance> lobSystemInstanceCollection = vehicleMetadata.GetLobSystem().GetLobSystemInstances()[0];
                     ILobSystemInstance lobSystemInstance = lobSystemInstanceCollection.Value;
                     IMethodInstance method = vehicleMetadata.GetMethodInstance(ECTOperations.ECTOperations_ReadList, MethodInstanceType.IdEnumerator);
-                    IEntityInstanceEnumerator vehicleEntityEnumerator = vehicleMetadata.FindFiltered(method.GetFilters(), lobSystemInstance);
+                    using (IEntityInstanceEnumerator vehicleEntityEnumerator = vehicleMetadata.FindFiltered(method.GetFilters(), lobSystemInstance))
                     while (vehicleEntityEnumerator.MoveNext())
                     {
                         try
@@ -78,7 +78,7 @@ namespace ElriFen.Calendar.DataAccess
 
                             // Overlap test, so events that start before the range or end after it
                             // are still shown. Records whose end precedes their start are dropped.
-                            if (dtEnd >= startDate && dtStart <= endDate && dtStart <= dtEnd)
+                            if (dtEnd >= startDate && dtStart < endDate && dtStart <= dtEnd)
                             {
                                 item = BuildCalendarItem(vehicleEntityEnumerator, dtStart, dtEnd, range.DateOptions);
                                 calendarItems.Add(item);
@@ -238,6 +238,7 @@ namespace ElriFen.Calendar.DataAccess
                     ILobSystemInstance lobSystemInstance = lobSystemInstanceCollection.Value;
                     IMethodInstance method = vehicleMetadata.GetMethodInstance(ECTOperations.ECTOperations_ReadList, MethodInstanceType.IdEnumerator);
                     IEntityInstanceEnumerator vehicleEntityEnumerator = vehicleMetadata.FindFiltered(method.GetFilters(), lobSystemInstance);
+                    vehicleEntityEnumerator.Dispose();
                 }
 
                 result = true;
@@ -272,6 +273,7 @@ namespace ElriFen.Calendar.DataAccess
                     ILobSystemInstance lobSystemInstance = lobSystemInstanceCollection.Value;
                     IMethodInstance method = vehicleMetadata.GetMethodInstance(ECTOperations.ECTOperations_ReadList, MethodInstanceType.IdEnumerator);
                     IEntityInstanceEnumerator vehicleEntityEnumerator = vehicleMetadata.FindFiltered(method.GetFilters(), lobSystemInstance);
+                    vehicleEntityEnumerator.Dispose();
                 }
 
                 result = true;
