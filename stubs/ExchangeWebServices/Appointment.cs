@@ -101,6 +101,12 @@ namespace Microsoft.Exchange.WebServices.Data
             Service.Store(Mailbox).Add(this);
         }
 
+        public void Save(FolderId destinationFolderId, SendInvitationsMode sendInvitationsMode)
+        {
+            Mailbox = destinationFolderId.Mailbox;
+            Save(destinationFolderId.FolderName, sendInvitationsMode);
+        }
+
         public void Update(ConflictResolutionMode conflictResolutionMode, SendInvitationsOrCancellationsMode sendInvitationsOrCancellationsMode)
         {
             if (Id == null)

@@ -34,6 +34,8 @@ namespace Microsoft.Exchange.WebServices.Data
 
     public sealed class FolderId
     {
+        public FolderId(WellKnownFolderName folderName) : this(folderName, null) { }
+
         public FolderId(WellKnownFolderName folderName, string mailbox)
         {
             FolderName = folderName;

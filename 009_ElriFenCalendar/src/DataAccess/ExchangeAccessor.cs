@@ -948,7 +948,7 @@ new PropertySet(
 
                                 if (this.Profile.ViewFields.Contains("Description"))
                                 {
-                                    result.Add(ColumnNameDescription, appointment.Body.Text);
+                                    result.Add(ColumnNameDescription, SPHttpUtility.HtmlEncode(appointment.Body.Text));
                                 }
                                 break;
                             case EventColumn.AllDayEvent:
@@ -1184,7 +1184,7 @@ new PropertySet(
                 {
                     appointment.StartTimeZone = this.Service.TimeZone;
                 }
-                appointment.Save(WellKnownFolderName.Calendar, SendInvitationsMode.SendToNone);
+                appointment.Save(string.IsNullOrEmpty(this.Profile.MailBox) ? new FolderId(WellKnownFolderName.Calendar) : new FolderId(WellKnownFolderName.Calendar, this.Profile.MailBox), SendInvitationsMode.SendToNone);
             }
             catch (Exception ex)
             {
@@ -1220,7 +1220,7 @@ new PropertySet(
                 {
                     appointment.StartTimeZone = this.Service.TimeZone;
                 }
-                appointment.Save(WellKnownFolderName.Calendar, SendInvitationsMode.SendToNone);
+                appointment.Save(string.IsNullOrEmpty(this.Profile.MailBox) ? new FolderId(WellKnownFolderName.Calendar) : new FolderId(WellKnownFolderName.Calendar, this.Profile.MailBox), SendInvitationsMode.SendToNone);
             }
             catch (Exception ex)
             {
