@@ -182,7 +182,7 @@ namespace ElriFen.Calendar
                     var masterEvent = CalendarUtility.GetGoogleEvent(AccessorProfile, GoogleEvent.RecurringEventId);
                     if (masterEvent != null && masterEvent.Recurrence != null)
                     {
-                        this.RecurrenceContentEncodedLiteral.Text = CalendarUtility.GetRecurrenceInfo(AccessorProfile, string.Join(";", masterEvent.Recurrence));
+                        this.RecurrenceContentEncodedLiteral.Text = CalendarUtility.GetRecurrenceInfo(AccessorProfile, string.Join("\r\n", masterEvent.Recurrence.Where(r => r.StartsWith("RRULE:"))));
                     }
                 }
 

@@ -4,6 +4,7 @@ namespace ElriFen.Calendar
 
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Text;
     using System.Web;
     using System.Web.UI;
@@ -713,7 +714,7 @@ namespace ElriFen.Calendar
                     this.YearlyPanel.Style[HtmlTextWriterStyle.Display] = "none";
 
                     //Parse recurrence value.
-                    string eventRecurrenceRule = string.Join(";", this.GoogleEvent.Recurrence);  //example:  RRULE:FREQ=DAILY;INTERVAL=1;COUNT=5
+                    string eventRecurrenceRule = string.Join(";", this.GoogleEvent.Recurrence.Where(r => r.StartsWith("RRULE:")));  //example:  RRULE:FREQ=DAILY;INTERVAL=1;COUNT=5
                     var recurrences = new Dictionary<string, string>();
 
                     // Only the text after the first ':' is parsed, as NAME=VALUE pairs separated
@@ -910,7 +911,7 @@ namespace ElriFen.Calendar
                         var parentEvent = CalendarUtility.GetGoogleEvent(this.AccessorProfile, this.GoogleEvent.RecurringEventId);
                         if (parentEvent != null && parentEvent.Recurrence != null)
                         {
-                            this.RecurrenceInfoLabel.Text = CalendarUtility.GetRecurrenceInfo(this.AccessorProfile, parentEvent.Recurrence[0]);
+                            this.RecurrenceInfoLabel.Text = CalendarUtility.GetRecurrenceInfo(this.AccessorProfile, string.Join("\r\n", parentEvent.Recurrence.Where(r => r.StartsWith("RRULE:"))));
                         }
                     }
                     else

@@ -99,7 +99,7 @@ namespace ElriFen.Calendar.DataAccess
                         {
                             if (entry.Recurrence != null)
                             {
-                                string recurrenceInfo = GetRecurrenceInfo(String.Join(";", entry.Recurrence));
+                                string recurrenceInfo = GetRecurrenceInfo(String.Join("\r\n", entry.Recurrence.Where(r => r.StartsWith("RRULE:"))));
                                 // Dictionary.Add throws on a repeated id. The surrounding catch
                                 // traces the error and skips that entry.
                                 recurringEvents.Add(entry.Id, recurrenceInfo);
@@ -506,8 +506,8 @@ namespace ElriFen.Calendar.DataAccess
                 if (isAllDay == true)
                 {
                     end = end.AddDays(1);
-                    newEvent.Start = new EventDateTime() { Date = start.Date.ToString("yyyy-M-dd") };
-                    newEvent.End = new EventDateTime() { Date = end.Date.ToString("yyyy-M-dd") };
+                    newEvent.Start = new EventDateTime() { Date = start.Date.ToString("yyyy-MM-dd") };
+                    newEvent.End = new EventDateTime() { Date = end.Date.ToString("yyyy-MM-dd") };
                 }
                 else
                 {
@@ -546,8 +546,8 @@ namespace ElriFen.Calendar.DataAccess
                 if (isAllDay == true)
                 {
                     end = end.AddDays(1);
-                    newEvent.Start = new EventDateTime() { Date = start.Date.ToString("yyyy-M-dd") };
-                    newEvent.End = new EventDateTime() { Date = end.Date.ToString("yyyy-M-dd") };
+                    newEvent.Start = new EventDateTime() { Date = start.Date.ToString("yyyy-MM-dd") };
+                    newEvent.End = new EventDateTime() { Date = end.Date.ToString("yyyy-MM-dd") };
                 }
                 else
                 {
@@ -596,8 +596,8 @@ namespace ElriFen.Calendar.DataAccess
                     {
                         // The end date is made exclusive the same way as in AddEvent.
                         end = end.AddDays(1);
-                        entry.Start = new EventDateTime() { Date = start.Date.ToString("yyyy-M-dd") };
-                        entry.End = new EventDateTime() { Date = end.Date.ToString("yyyy-M-dd") };
+                        entry.Start = new EventDateTime() { Date = start.Date.ToString("yyyy-MM-dd") };
+                        entry.End = new EventDateTime() { Date = end.Date.ToString("yyyy-MM-dd") };
                     }
                     else
                     {
@@ -639,8 +639,8 @@ namespace ElriFen.Calendar.DataAccess
                     if (isAllDay == true)
                     {
                         end = end.AddDays(1);
-                        entry.Start = new EventDateTime() { Date = start.Date.ToString("yyyy-M-dd") };
-                        entry.End = new EventDateTime() { Date = end.Date.ToString("yyyy-M-dd") };
+                        entry.Start = new EventDateTime() { Date = start.Date.ToString("yyyy-MM-dd") };
+                        entry.End = new EventDateTime() { Date = end.Date.ToString("yyyy-MM-dd") };
                     }
                     else
                     {
