@@ -163,8 +163,12 @@ namespace ElriFen.Calendar.DataAccess
                 DateTime sevenSeasDaylightStart = TransitionTimeToDate(date.Year, rules[index].DaylightTransitionStart, true, 2);
                 DateTime sevenSeasDaylightEnd = TransitionTimeToDate(date.Year, rules[index].DaylightTransitionEnd, false, 2);
 
-                bool isInSASectionTime = (saDaylightStart <= date && date <= saDaylightEnd);
-                bool isInSevenSeasSectionTime = (sevenSeasDaylightStart <= date && date <= sevenSeasDaylightEnd);
+                bool isInSASectionTime = saDaylightStart <= saDaylightEnd
+                    ? (saDaylightStart <= date && date <= saDaylightEnd)
+                    : (saDaylightStart <= date || date <= saDaylightEnd);
+                bool isInSevenSeasSectionTime = sevenSeasDaylightStart <= sevenSeasDaylightEnd
+                    ? (sevenSeasDaylightStart <= date && date <= sevenSeasDaylightEnd)
+                    : (sevenSeasDaylightStart <= date || date <= sevenSeasDaylightEnd);
                 if (!isInSASectionTime && isInSevenSeasSectionTime)
                     return rules[index].DaylightDelta;
                 else if (isInSASectionTime && !isInSevenSeasSectionTime)
@@ -194,10 +198,9 @@ namespace ElriFen.Calendar.DataAccess
 
                     int startIndex = FindRuleIndex(timeZoneInfo, start);
                     int endIndex = FindRuleIndex(timeZoneInfo, end);
-                    // A date outside every rule gives -1. If start gets -1 and end does not, the
-                    // indexer below throws and the catch leaves problematic set while rules stays
-                    // null.
-                    if (startIndex != endIndex)
+                    // A date outside every rule gives -1. If start gets -1 there is no start rule,
+                    // so the converter stays unproblematic.
+                    if (startIndex != -1 && startIndex != endIndex)
                     {
                         problematic = true;
                         ruleForStart = timeZoneInfo[startIndex];
