@@ -100,7 +100,7 @@ namespace ElriFen.Calendar
                     break;
                 case SPCalendarType.ChineseLunar:
                     cultureInfo = new CultureInfo("zh-CN");
-                    cultureInfo.DateTimeFormat.Calendar = new ChineseLunisolarCalendar();
+                    cultureInfo.DateTimeFormat.Calendar = new GregorianCalendar();
                     break;
                 case SPCalendarType.Taiwan:
                     cultureInfo = new CultureInfo("zh-TW");
