@@ -155,7 +155,7 @@ namespace ElriFen.Calendar
                 Page.ClientScript.RegisterClientScriptInclude(type, key, url);
             }
 
-            this.EditSPLinkButton.OnClientClick = string.Format("window.location = '{0}'; return false;", this.EditEventItemUrl);
+            this.EditSPLinkButton.OnClientClick = string.Format("window.location = '{0}'; return false;", HttpUtility.JavaScriptStringEncode(this.EditEventItemUrl));
             this.DeleteSPLinkButton.OnClientClick = string.Format("return confirm('{0}');", this.DeleteEventConfirmText);
         }
 

@@ -7,7 +7,7 @@
   <SharePoint:SPLinkButton ID="EditSPLinkButton" runat="server" Text="Edit" OnClientClick="window.location = EditEventItemUrl; return false;" />
   <SharePoint:SPLinkButton ID="EditSeriesSPLinkButton" runat="server" Text="Edit series" />
   <SharePoint:SPLinkButton ID="DeleteSPLinkButton" runat="server" Text="Delete" OnClick="DeleteSPLinkButton_Click" OnClientClick="return confirm(DeleteEventConfirmText);" />
-  <script type="text/javascript">var EditEventItemUrl = '<%= EditEventItemUrl %>', DeleteEventConfirmText = '<%= DeleteEventConfirmText %>';</script>
+  <script type="text/javascript">var EditEventItemUrl = '<%= System.Web.HttpUtility.JavaScriptStringEncode(EditEventItemUrl) %>', DeleteEventConfirmText = '<%= System.Web.HttpUtility.JavaScriptStringEncode(DeleteEventConfirmText) %>';</script>
   <SharePoint:EncodedLiteral ID="TitleEncodedLiteral" runat="server" />
   <SharePoint:EncodedLiteral ID="TitleContentEncodedLiteral" runat="server" />
   <SharePoint:EncodedLiteral ID="LocationEncodedLiteral" runat="server" />
