@@ -169,7 +169,7 @@ namespace ElriFen.Calendar
                 {
                     this.TitleContentEncodedLiteral.Text = ExchangeAppointment.Appointment.Subject;
                     this.LocationContentEncodedLiteral.Text = ExchangeAppointment.Appointment.Location;
-                    this.DescriptionContentPanel.InnerHtml = ExchangeAppointment.Appointment.Body.Text;
+                    this.DescriptionContentPanel.InnerHtml = SPHttpUtility.HtmlEncode(ExchangeAppointment.Appointment.Body.Text);
                     this.EditSPLinkButton.Visible = !this.AccessorProfile.Readonly && this.AccessorProfile.CanUserEditEvent(this.Web);
                     this.EditSeriesSPLinkButton.Visible = this.EditSPLinkButton.Visible && this.IsRecurringAppointment();
                     this.DeleteSPLinkButton.Visible = !this.AccessorProfile.Readonly && this.AccessorProfile.CanUserDeleteEvent(this.Web);
