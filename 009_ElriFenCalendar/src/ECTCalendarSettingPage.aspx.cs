@@ -705,7 +705,7 @@ namespace ElriFen.Calendar
         private void InitCalendarAccessorProfile()
         {
             // Without an ID in the query string, a new accessor is created. If an ID is given but
-            // matches no entry, AccessorProfile stays as it was.
+            // matches no ECT entry, the page returns to the main settings page.
             string accessorIdString = this.Request.QueryString[ProjectGlobal.CalendarAccessorIdKey];
             if (!string.IsNullOrEmpty(accessorIdString))
             {
@@ -718,6 +718,11 @@ namespace ElriFen.Calendar
                         this.CurrentCalendarAccessorId = accessorProfile.ID;
                         break;
                     }
+                }
+
+                if (this.AccessorProfile == null)
+                {
+                    this.Redirect(MainSettingPage.PageName);
                 }
             }
             else if (this.AccessorProfile == null)

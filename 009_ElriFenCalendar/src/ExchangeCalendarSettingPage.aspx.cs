@@ -634,6 +634,11 @@ namespace ElriFen.Calendar
                         break;
                     }
                 }
+
+                if (AccessorProfile == null)
+                {
+                    base.Redirect(MainSettingPage.PageName);
+                }
             }
             else
             {

@@ -482,6 +482,11 @@ namespace ElriFen.Calendar
                         break;
                     }
                 }
+
+                if (AccessorProfile == null)
+                {
+                    this.Redirect(MainSettingPage.PageName);
+                }
             }
             else
             {

@@ -1238,6 +1238,11 @@ namespace ElriFen.Calendar
                         break;
                     }
                 }
+
+                if (AccessorProfile == null)
+                {
+                    base.Redirect(MainSettingPage.PageName);
+                }
             }
             else
             {
