@@ -156,7 +156,7 @@ namespace ElriFen.Calendar
             }
 
             this.EditSPLinkButton.OnClientClick = string.Format("window.location = '{0}'; return false;", HttpUtility.JavaScriptStringEncode(this.EditEventItemUrl));
-            this.DeleteSPLinkButton.OnClientClick = string.Format("return confirm('{0}');", this.DeleteEventConfirmText);
+            this.DeleteSPLinkButton.OnClientClick = string.Format("return confirm('{0}');", HttpUtility.JavaScriptStringEncode(this.DeleteEventConfirmText));
         }
 
         private void SetCommonProperties()

@@ -280,7 +280,7 @@ namespace ElriFen.Calendar
                 clientID,
                 "Delete",
                 "{action: 'Delete'}",
-                ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.CalendarViewDeleteEventConfirmText)
+                System.Web.HttpUtility.JavaScriptStringEncode(ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.CalendarViewDeleteEventConfirmText))
             });
             this.DeleteSPLinkButton.OnClientClick = onClientClick;
         }
