@@ -696,7 +696,7 @@ namespace ElriFen.Calendar
                 }
                 ExchangeVersionDropDownList.SelectedValue = ((int)this.AccessorProfile.Version).ToString();
                 this.ServiceUrlTextBox.Text = this.AccessorProfile.ServiceUrl;
-                this.UserNameTextBox.Text = this.AccessorProfile.UserName + (AccessorProfile.Version == ExchangeVersion.ExchangeOnline ? "@" + AccessorProfile.DomainName : "");
+                this.UserNameTextBox.Text = AccessorProfile.Version == ExchangeVersion.ExchangeOnline ? this.AccessorProfile.UserName + "@" + AccessorProfile.DomainName : (string.IsNullOrEmpty(AccessorProfile.DomainName) ? this.AccessorProfile.UserName : AccessorProfile.DomainName + "\\" + this.AccessorProfile.UserName);
                 this.PasswordTextBox.Attributes["value"] = this.AccessorProfile.Password;
                 if (AccessorProfile.Version == ExchangeVersion.ExchangeOnline)
                 {
