@@ -18,7 +18,9 @@ namespace ElriFen.Calendar.Layouts
                 case "uploadP12Key":
                     {
                         var file = Request.Files[0];
-                        if (file != null)
+                        if (file != null
+                            && SPContext.Current.Web.DoesUserHavePermissions(SPBasePermissions.AddAndCustomizePages)
+                            && file.FileName.EndsWith(".p12", StringComparison.OrdinalIgnoreCase))
                         {
                             var bytes = new byte[file.InputStream.Length];
                             file.InputStream.Read(bytes, 0, bytes.Length);
@@ -61,7 +63,9 @@ namespace ElriFen.Calendar.Layouts
                     {
                         json = false.ToString();
                         var fileName = Request.QueryString["name"];
-                        if (!string.IsNullOrEmpty(fileName))
+                        if (!string.IsNullOrEmpty(fileName)
+                            && SPContext.Current.Web.DoesUserHavePermissions(SPBasePermissions.AddAndCustomizePages)
+                            && fileName.EndsWith(".p12", StringComparison.OrdinalIgnoreCase))
                         {
                             SPContext.Current.Web.AllowUnsafeUpdates = true;
                             SecurityUtility.RunWithSystemAccountPrivileges(SPContext.Current.Web, delegate(SPWeb delegateWeb)
