@@ -126,12 +126,12 @@ namespace ElriFen.Calendar.Layouts.ElriFen.Calendar
         }
         /// <summary>
         /// The argument is the start text and, for a range, the end text, separated by '#' or ';'.
-        /// Empty pieces are dropped, so a blank start field shifts the end text into vals[0]. When
-        /// fewer pieces arrive than the code indexes, it throws IndexOutOfRangeException.
+        /// Empty pieces are kept, so a blank start field stays in vals[0]. A missing piece is
+        /// treated as blank and reported as not parseable.
         /// </summary>
         public void RaiseCallbackEvent(String eventArgument)
         {
-            String[] vals = eventArgument.Split(new Char[] { '#', ';' }, StringSplitOptions.RemoveEmptyEntries);
+            String[] vals = eventArgument.Split(new Char[] { '#', ';' }, StringSplitOptions.None);
             DateTimeFormatInfo dateTimeFormatInfo = CalendarUtility.GetDateTimeFormatInfo(regionalSettings);
             // The text pieces are only checked for being parseable. The values actually returned
             // come from the controls' SelectedDate.
@@ -142,7 +142,7 @@ namespace ElriFen.Calendar.Layouts.ElriFen.Calendar
             result.VerifiedVal1 = false;
             result.VerifiedVal2 = false;
             result.Vals = new List<String>();
-            if (DateTime.TryParse(vals[0], dateTimeFormatInfo, DateTimeStyles.None, out dt))
+            if (DateTime.TryParse(vals.Length > 0 ? vals[0] : null, dateTimeFormatInfo, DateTimeStyles.None, out dt))
             {
                 if (startTime.IsValid)
                 {
@@ -162,7 +162,7 @@ namespace ElriFen.Calendar.Layouts.ElriFen.Calendar
             }
             if ("2".Equals(pickType))
             {
-                if (DateTime.TryParse(vals[1], dateTimeFormatInfo, DateTimeStyles.None, out dt))
+                if (DateTime.TryParse(vals.Length > 1 ? vals[1] : null, dateTimeFormatInfo, DateTimeStyles.None, out dt))
                 {
                     if (endTime.IsValid)
                     {
