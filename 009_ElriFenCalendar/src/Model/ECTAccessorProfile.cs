@@ -142,7 +142,10 @@ namespace ElriFen.Calendar.Model
                     else
                     {
                         sigalField = ViewFieldsInfo.SingleOrDefault(p => p.InternalName == IsAllDayColumnName && p.TypeAsString == "Mapping");
-                        TempFieldsInfo.Add(sigalField);
+                        if (sigalField != null && !TempFieldsInfo.Contains(sigalField))
+                        {
+                            TempFieldsInfo.Add(sigalField);
+                        }
                     }
                 }
 
