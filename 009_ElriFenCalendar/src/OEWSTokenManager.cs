@@ -15,28 +15,37 @@ namespace ElriFen.Calendar
         public void AddTokenToCache(string tenantId, string appId, string userName, OauthToken token)
         {
             string strKey = MakeCacheKey(tenantId, appId, userName);
-            tokens[strKey] = token;
+            lock (tokens)
+            {
+                tokens[strKey] = token;
+            }
         }
         
         public OauthToken GetTokenFromCache(string tenantId, string appId, string username)
         {
             string strKey = MakeCacheKey(tenantId, appId, username);
-            if (tokens.ContainsKey(strKey))
+            lock (tokens)
             {
-                return tokens[strKey];
+                if (tokens.ContainsKey(strKey))
+                {
+                    return tokens[strKey];
+                }
+                return null;
             }
-            return null;
         }
 
         public OauthToken GetValidToken(string tenantId, string appId, string userName, string password)
         {
             string strKey = MakeCacheKey(tenantId, appId, userName);
-            if (!tokens.ContainsKey(strKey) || tokens[strKey].ExpiredDate < DateTime.UtcNow.AddMinutes(-1))
+            lock (tokens)
             {
-                OauthToken token = AcquireByUserNameAndPwd(tenantId, appId, userName, password);
-                tokens[strKey] = token;
+                if (!tokens.ContainsKey(strKey) || tokens[strKey].ExpiredDate < DateTime.UtcNow.AddMinutes(1))
+                {
+                    OauthToken token = AcquireByUserNameAndPwd(tenantId, appId, userName, password);
+                    tokens[strKey] = token;
+                }
+                return tokens[strKey];
             }
-            return tokens[strKey];
         }
 
         private OauthToken AcquireByUserNameAndPwd(string tenantId, string appId, string userName, string password)
