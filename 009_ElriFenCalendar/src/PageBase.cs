@@ -21,6 +21,7 @@ namespace ElriFen.Calendar
     public class PageBase : UnsecuredLayoutsPageBase
     {
         private SPRegionalSettings regionalSettings;
+        private bool profileLoadFailed;
         protected string pageTitle = string.Empty;
         protected string pageDescription = string.Empty;
         protected override bool AllowAnonymousAccess
@@ -105,6 +106,7 @@ namespace ElriFen.Calendar
                             }
                             catch (Exception ex)
                             {
+                                profileLoadFailed = !string.IsNullOrEmpty(googleCalendarWebpart.ProfileInfo);
                                 ProjectGlobal.WriteTrace(ex);
                             }
                         }
@@ -203,7 +205,10 @@ namespace ElriFen.Calendar
                 SPUser user = SPContext.Current.Web.CurrentUser;
                 CalendarProfile.Author = user != null ? user.LoginName : string.Empty;
                 CalendarProfile.Created = DateTime.UtcNow;
-                SaveProfile(CalendarProfile);
+                if (!profileLoadFailed)
+                {
+                    SaveProfile(CalendarProfile);
+                }
             }
         }
 
