@@ -71,13 +71,13 @@ namespace ElriFen.Calendar
         /// <param name="e">EventArgs instance</param>
         protected void OKButton_Click(object sender, EventArgs e)
         {
-            // The list is always cleared first, so choosing the default mode discards any chosen
-            // people and the custom mode stores only what the editor holds now.
-            this.CalendarProfile.Permission.People.Clear();
+            // The list is cleared once the mode is settled, so choosing the default mode discards any chosen
+            // people and the custom mode stores only what a valid editor holds now.
             // "0" is the default permission item and "1" the custom one, as built in
             // BuildPermissionTypeRadioButtonList.
             if (this.PermissionTypeRadioButtonList.SelectedValue == "0")
             {
+                this.CalendarProfile.Permission.People.Clear();
                 this.CalendarProfile.Permission.ByDefault = true;
             }
             else
@@ -89,6 +89,7 @@ namespace ElriFen.Calendar
                 // custom mode with no people.
                 if (PermissionPeopleEditor.IsValid)
                 {
+                    this.CalendarProfile.Permission.People.Clear();
                     int peopleCount = this.PermissionPeopleEditor.Accounts.Count;
                     if (peopleCount > 0)
                     {
