@@ -351,7 +351,7 @@ namespace ElriFen.Calendar
             bool result = false;
             if (user != null)
             {
-                result = ((list.DoesUserHavePermissions(user, SPBasePermissions.ViewListItems)) ||
+                result = ((list.DoesUserHavePermissions(user, SPBasePermissions.ViewListItems)) &&
                     (list.DoesUserHavePermissions(user, SPBasePermissions.EmptyMask)));
             }
             else
