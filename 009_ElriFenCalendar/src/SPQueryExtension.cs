@@ -8,9 +8,9 @@ namespace ElriFen.Calendar
     {
         public static Microsoft.SharePoint.SPQuery Where(this Microsoft.SharePoint.SPQuery query, string expression, bool reuseExistingWhere)
         {
-            // The pattern is greedy and has no Singleline option, so a Where block spanning
-            // several lines never matches and the query is returned unchanged.
-            Regex regex = new Regex("\\<Where\\>.*\\</Where\\>", RegexOptions.IgnoreCase);
+            // The pattern is greedy and uses the Singleline option, so a Where block spanning
+            // several lines is matched as a whole.
+            Regex regex = new Regex("\\<Where\\>.*\\</Where\\>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             if (string.IsNullOrEmpty(expression) || !regex.IsMatch(expression))
             {
                 return query;
