@@ -191,9 +191,9 @@ namespace ElriFen.Calendar.WebControls
                 object crollupUrl = ViewState["crollupUrl"];
                 if (crollupUrl != null)
                 {
-                    webpartId = crollupUrl.ToString();
+                    return crollupUrl.ToString();
                 }
-                return webpartId;
+                return string.Empty;
             }
             set
             {
