@@ -57,6 +57,12 @@ namespace ElriFen.Calendar.WebControls
             }
         }
 
+        public override void RenderControl(HtmlTextWriter writer)
+        {
+            // Rendered even when not visible, so the div is written with display none.
+            Render(writer);
+        }
+
         protected override void Render(HtmlTextWriter writer)
         {
             writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID);
