@@ -18,14 +18,17 @@ namespace ElriFen.ColumnPlus
     static readonly string handlerMark = "disDA";
 
     /// <summary>
-    /// Shared by every request in the application and not synchronized; an entry lives from
+    /// Shared by every request in the application and guarded by handlerLock; an entry lives from
     /// BeginRequest until its EndRequest removes it.
     /// </summary>
     static Dictionary<Guid, IHttpModuleHandler> handlerCollection = new Dictionary<Guid, IHttpModuleHandler>();
 
+    static readonly object handlerLock = new object();
+
     public void Dispose()
     {
-      handlerCollection.Clear();
+      lock (handlerLock)
+        handlerCollection.Clear();
     }
 
     public void Init(HttpApplication context)
@@ -46,11 +49,14 @@ namespace ElriFen.ColumnPlus
       {
         // Throws if the header is not a valid GUID; this call is outside the try block.
         Guid id = new Guid(str);
-        if (handlerCollection.ContainsKey(id))
+        IHttpModuleHandler handler;
+        bool found;
+        lock (handlerLock)
+          found = handlerCollection.TryGetValue(id, out handler);
+        if (found)
         {
           try
           {
-            IHttpModuleHandler handler = handlerCollection[id];
             handler.OnEndRequest(context, e);
           }
           catch (Exception)
@@ -60,7 +66,8 @@ namespace ElriFen.ColumnPlus
           {
             // Runs even when the handler throws, so the table does not keep entries after their
             // request has ended.
-            handlerCollection.Remove(id);
+            lock (handlerLock)
+              handlerCollection.Remove(id);
           }
         }
       }
@@ -89,7 +96,8 @@ namespace ElriFen.ColumnPlus
           // The key is added only after OnBeginRequest succeeds, so no entry exists for a handler
           // that failed to start.
           context.Context.Items[handlerMark] = id.ToString();
-          handlerCollection.Add(id, handler);
+          lock (handlerLock)
+            handlerCollection.Add(id, handler);
         }
         catch (Exception)
         {
