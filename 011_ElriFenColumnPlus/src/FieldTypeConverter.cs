@@ -66,11 +66,10 @@ namespace ElriFen.ColumnPlus
         StreamReader reader = new StreamReader(ContentStream);
         StringBuilder strbuilder = new StringBuilder((int)ContentStream.Length);
         reader.BaseStream.Position = 0;
-        // Reading stops at the first empty line, so anything after a blank line is dropped. Lines
-        // are joined without their line breaks.
+        // Reading continues to the end of the content, and each line keeps a line break.
         string line = reader.ReadLine();
 
-        while (!string.IsNullOrEmpty(line))
+        while (line != null)
         {
           StringBuilder newLine = new StringBuilder(line);
           if (ProjectGlobal.IsDiscussionDataAdapterFeatureActivated)
@@ -78,7 +77,7 @@ namespace ElriFen.ColumnPlus
             // Discussion columns are relabelled as Note, so the client treats them as plain text.
             newLine = newLine.Replace("Type=\"Rentanor.SharePoint.DiscussionColumn.DiscussionColumn\"", "Type=\"Note\"");
           }
-          strbuilder.Append(newLine);
+          strbuilder.Append(newLine).AppendLine();
           line = reader.ReadLine();
         }
 
