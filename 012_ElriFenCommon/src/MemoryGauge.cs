@@ -93,6 +93,7 @@ namespace ElriFen.Common
             GC_LastMemoryUse = GC_MemoryEnd - GC_MemoryLast;
             GC_MemoryLast = GC_MemoryEnd;
 
+            MyProcess.Refresh();
             Process_MemoryEnd = MyProcess.PrivateMemorySize64;
             Process_LastMemoryUse = Process_MemoryEnd - Process_MemoryLast;
             Process_MemoryLast = Process_MemoryEnd;
