@@ -590,9 +590,9 @@ namespace ElriFen.CrossSiteLookup
                 if (fieldByInternalName != null && fieldByInternalName.IsDependentLookup)
                 {
                     // Entries are matched by comparing each requested InternalName with the
-                    // internal name of the existing dependent column.
+                    // target field (LookupField) of the existing dependent column.
                     SPFieldAdditionalInfo target = selectedDependentLookupNames.Find(p => {
-                        return p.InternalName == fieldByInternalName.InternalName;
+                        return p.InternalName == fieldByInternalName.LookupField;
                     });
 
                     if (target == null)
