@@ -52,7 +52,7 @@ namespace ElriFen.CascadedLookup.Features
                 {
                     ElriFenWebConfigManager.RemoveWebConfigModificationsByOwner(webApp, WebConfigModificationOwner);
                 }
-                // eat the exception
+                throw;
             }
         }
 

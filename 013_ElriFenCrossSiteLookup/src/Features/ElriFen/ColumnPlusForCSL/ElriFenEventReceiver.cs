@@ -62,13 +62,14 @@ namespace ElriFen.CrossSiteLookup.Features.ElriFen.ColumnPlusForCSL
                 //Oops! There is something wrong.We have to restore
                 //Delete all web.config modifications
                 ProjectGlobal.SPTracer.WriteTrace("error happend. try to clean the web.config", Microsoft.SharePoint.Administration.TraceSeverity.High);                
-                // Rolls back partly applied entries by owner instead of rethrowing, so activation
-                // reports success even when the module was not added.
+                // Rolls back partly applied entries by owner, then rethrows so activation
+                // fails when the module was not added.
                 SPWebApplication parentWebApp = properties.Feature.Parent as SPWebApplication;
                 if(parentWebApp!=null)
                 {
                     ElriFenWebConfigManager.RemoveWebConfigModificationsByOwner(parentWebApp, WebConfigModificationOwner);
                 }
+                throw;
             }
         }
 
