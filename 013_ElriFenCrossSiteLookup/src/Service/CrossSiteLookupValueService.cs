@@ -99,11 +99,14 @@ namespace ElriFen.CrossSiteLookup.Service
                             {
                                 createdItem = LasterCreateLookupItem(list);
                             }
-                            var field = list.Fields[parentNode.LookupField];
-                            if (createdItem != null)
+                            if (list.Fields.ContainsField(parentNode.LookupField))
                             {
-                                itemId = createdItem.ID;
-                                itemValue = field.GetFieldValueAsText(createdItem[parentNode.LookupField]);
+                                var field = list.Fields.GetFieldByInternalName(parentNode.LookupField);
+                                if (createdItem != null)
+                                {
+                                    itemId = createdItem.ID;
+                                    itemValue = field.GetFieldValueAsText(createdItem[parentNode.LookupField]);
+                                }
                             }
                         }
                     }
