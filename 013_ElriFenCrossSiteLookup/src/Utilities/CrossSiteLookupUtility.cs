@@ -144,7 +144,7 @@ namespace ElriFen.CrossSiteLookup.Utilities
                     {
                         try
                         {
-                            using (var web = site.OpenWeb(lookupField.ParentList.ParentWeb.ID))
+                            using (var web = siteInSecurity.OpenWeb(lookupField.ParentList.ParentWeb.ID))
                             {
                                 list = web.Lists[new Guid(lookupField.LookupList)];
                             }
@@ -172,7 +172,7 @@ namespace ElriFen.CrossSiteLookup.Utilities
             {
                 try
                 {
-                    using (var web = site.OpenWeb(webId))
+                    using (var web = siteInSecurity.OpenWeb(webId))
                     {
                         lookupList = web.Lists[new Guid(lookupField.LookupList)];
                     }
@@ -226,7 +226,7 @@ namespace ElriFen.CrossSiteLookup.Utilities
                     {
                         try
                         {
-                            using (var web = site.OpenWeb(lookupField.ParentList.ParentWeb.ID))
+                            using (var web = siteInSecurity.OpenWeb(lookupField.ParentList.ParentWeb.ID))
                             {
                                 list = web.Lists[new Guid(lookupField.LookupList)];
                             }
@@ -254,7 +254,7 @@ namespace ElriFen.CrossSiteLookup.Utilities
             {
                 try
                 {
-                    using (var web = site.OpenWeb(webId))
+                    using (var web = siteInSecurity.OpenWeb(webId))
                     {
                         lookupList = web.Lists[new Guid(lookupField.LookupList)];
                     }
