@@ -306,10 +306,10 @@ namespace ElriFen.CrossSiteLookup.WebControls
                     lookupField.LookupList = lookupField.LookupList;
                 }
                 
-                // An empty column list means the source list offers no column that can be looked
-                // up, so saving is stopped with an error rather than storing an empty lookup
+                // An empty posted column choice means the source list offers no column that can be
+                // looked up, so saving is stopped with an error rather than storing an empty lookup
                 // column.
-                if (this.DropDownListLookupField.Items.Count > 0)
+                if (!string.IsNullOrEmpty(this.LookupField))
                 {
                     lookupField.LookupField = this.LookupField;
                 }
