@@ -191,8 +191,8 @@ namespace ElriFen.CrossSiteLookup.WebControls
                 StringBuilder bd = new StringBuilder();
                 bd.Append("var spbLookupSelectControlResource={");
                 bd.AppendFormat("'{0}':'{1}' ,", "ShowMore", LookupSelectControlRes.ShowMore.Replace("'", "\\'"));
-                bd.AppendFormat("'{0}':'{1}' ,", "NoMatch", LookupSelectControlRes.NoMatch);
-                bd.AppendFormat("'{0}':'{1}'}};", "None", LookupSelectControlRes.None);
+                bd.AppendFormat("'{0}':'{1}' ,", "NoMatch", LookupSelectControlRes.NoMatch.Replace("'", "\\'"));
+                bd.AppendFormat("'{0}':'{1}'}};", "None", LookupSelectControlRes.None.Replace("'", "\\'"));
                 Page.ClientScript.RegisterClientScriptBlock(this.Page.GetType(), "spbLookupSelectControlResource", bd.ToString(), true);
             }
         }

@@ -259,11 +259,10 @@ namespace ElriFen.CrossSiteLookup.WebControls
             {
                 StringBuilder bd = new StringBuilder();
                 bd.Append("var spbLookupSelectControlResource={");
-                // Only ShowMore has its single quotes escaped; the NoMatch and None texts are
-                // inserted into the script literal unchanged.
+                // Single quotes in each text are escaped so it stays inside its script literal.
                 bd.AppendFormat("'{0}':'{1}' ,", "ShowMore", LookupSelectControlRes.ShowMore.Replace("'", "\\'"));
-                bd.AppendFormat("'{0}':'{1}' ,", "NoMatch", LookupSelectControlRes.NoMatch);
-                bd.AppendFormat("'{0}':'{1}'}};", "None", LookupSelectControlRes.None);
+                bd.AppendFormat("'{0}':'{1}' ,", "NoMatch", LookupSelectControlRes.NoMatch.Replace("'", "\\'"));
+                bd.AppendFormat("'{0}':'{1}'}};", "None", LookupSelectControlRes.None.Replace("'", "\\'"));
                 Page.ClientScript.RegisterClientScriptBlock(this.Page.GetType(), "spbLookupSelectControlResource", bd.ToString(), true);
             }
         }
