@@ -126,6 +126,7 @@ namespace ElriFen.CVP.BLL.ViewPermissionModule
                 SPList list = web.Lists[listId];
                 var adapter = new DataAdapter();
                 ViewPermissionConf conf = adapter.GetViewConf(configXml);
+                importSuccess = conf != null;
                 if (conf != null)
                 {
                     //  导入
