@@ -56,7 +56,11 @@ namespace ElriFen.EnterpriseSolution.CVP.Import
                     {
                         xmlSubTreeReader.XmlResolver = null;
                         StringBuilder builder = new StringBuilder();
-                        while (xmlSubTreeReader.Read()) builder.Append(xmlSubTreeReader.ReadOuterXml());
+                        while (!xmlSubTreeReader.EOF)
+                        {
+                            if (xmlSubTreeReader.NodeType == XmlNodeType.Element) builder.Append(xmlSubTreeReader.ReadOuterXml());
+                            else xmlSubTreeReader.Read();
+                        }
 
                         if (type == "Column")
                         {
