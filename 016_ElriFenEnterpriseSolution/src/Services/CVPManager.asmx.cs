@@ -93,6 +93,7 @@ namespace ElriFen.EnterpriseSolution.Services
         [WebMethod]
         public object GetColumnPermissionPartById(Guid siteId, Guid webId, string partId, string listId)
         {
+            VerifyAuthorization();
             return ColumnPermissionManager.GetColumnPermissionPartById(siteId, webId, partId, listId);
         }
 
