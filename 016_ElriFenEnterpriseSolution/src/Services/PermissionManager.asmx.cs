@@ -529,6 +529,7 @@ namespace ElriFen.EnterpriseSolution.Services
         [WebMethod]
         public object GetWebGroups(Guid siteId, Guid webId)
         {
+            VerifyAuthorization();
             return GroupMemberManager.GetWebGroups(siteId, webId);
         }
 
