@@ -73,6 +73,7 @@ namespace ElriFen.EnterpriseSolution.Services
         [WebMethod]
         public object GetGroupsFromUser(Guid siteId, Guid webId, string name)
         {
+            VerifyAuthorization();
             var selectedUserGroups = PeoplePickerManager.GetGroupsFromUser(siteId, webId, name);
             return selectedUserGroups;
         }
