@@ -123,7 +123,7 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                         {
                             web.AllowUnsafeUpdates = true;
                             SPUser user = web.EnsureUser(loginName);
-                            info = new PrincipalInfo(user.LoginName, user.Name, 0, GetPrincipalType(user));
+                            info = new PrincipalInfo(user.LoginName, user.Name, user.ID, GetPrincipalType(user));
                         }
                         catch
                         {
