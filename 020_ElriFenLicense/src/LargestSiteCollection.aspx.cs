@@ -4,6 +4,7 @@ using System.Security;
 using System.Web.UI.WebControls;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
+using Microsoft.SharePoint.Utilities;
 using static ElriFen.Common.TryCatch;
 using ElriFen.License;
 using ElriFen.SharePoint;
@@ -77,8 +78,8 @@ namespace ElriFen.License
                     UrlLabel.Text = site.Url;
                     SiteCollectionIDLabel.Text = site.ID.ToString();
                     UserDetailsHyperLink.NavigateUrl = "ProductLicenseForm.aspx?GetUserDetail=true&SitedId=" + site.ID.ToString();
-                    TitleLabel.Text = web.Title;
-                    DescriptionLabel.Text = web.Description;
+                    TitleLabel.Text = SPHttpUtility.HtmlEncode(web.Title);
+                    DescriptionLabel.Text = SPHttpUtility.HtmlEncode(web.Description);
                     // Owner and ContentDatabase are read from the outer site, not delegateSite, so
                     // on the retry path these values come from the elevated SPSite.
                     AdministratorLabel.Text = site.Owner.LoginName;

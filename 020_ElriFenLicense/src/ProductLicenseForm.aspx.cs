@@ -356,7 +356,7 @@ namespace ElriFen.License
                             {
                                 int siteUserCount = LicenseUtilityEx.CalculateUserCount(web);
 
-                                SiteCollectionaGridControl.AddText(rowCount, web.Title);
+                                SiteCollectionaGridControl.AddText(rowCount, SPHttpUtility.HtmlEncode(web.Title));
                                 SiteCollectionaGridControl.AddText(rowCount, delegateSite.ID.ToString());
                                 SiteCollectionaGridControl.AddText(rowCount, siteUserCount.ToString());
                                 SiteCollectionaGridControl.AddControl(rowCount, CreateLicenseStatusLabel(siteLicenseSummary, siteUserCount));

@@ -81,8 +81,8 @@ namespace ElriFen.License.Management
                 // The link carries the site ID as a query value for DownLoadUserDetail.aspx; a
                 // Guid contains no characters that need URL encoding.
                 this.UserDetailsHyperLink.NavigateUrl = "DownLoadUserDetail.aspx?GetUserDetail=true&SiteId=" + privilegedSite.ID;
-                this.TitleLabel.Text = privilegedSite.RootWeb.Title;
-                this.DescriptionLabel.Text = privilegedSite.RootWeb.Description;
+                this.TitleLabel.Text = SPHttpUtility.HtmlEncode(privilegedSite.RootWeb.Title);
+                this.DescriptionLabel.Text = SPHttpUtility.HtmlEncode(privilegedSite.RootWeb.Description);
 
                 this.AdministratorLabel.Text = privilegedSite.Owner.LoginName.IndexOf('|') > -1 ?
                 privilegedSite.Owner.LoginName.Split('|')[1] : privilegedSite.Owner.LoginName;

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Web.UI.WebControls;
 
 using Microsoft.SharePoint;
+using Microsoft.SharePoint.Utilities;
 using ElriFen.SharePoint;
 using Microsoft.SharePoint.Administration;
 using System.Collections;
@@ -424,7 +425,7 @@ namespace ElriFen.License.Management
                 {
                     link.NavigateUrl = delegateSite.RootWeb.Url;
                     link.Target = "_blank";
-                    link.Text = delegateSite.RootWeb.Title;
+                    link.Text = SPHttpUtility.HtmlEncode(delegateSite.RootWeb.Title);
                 });
             }
 
