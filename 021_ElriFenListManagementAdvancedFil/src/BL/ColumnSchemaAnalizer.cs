@@ -121,6 +121,8 @@ namespace ElriFen.ListManagement.AdvancedFilter.BL
 
 			SPListItemCollectionPosition pos;
 			DataTable dt = list.GetDataTable(query, SPListGetDataTableOptions.None, out pos);
+			if (dt == null)
+				return values;
 			int columnIndex = dt.Columns.Count - 1;
 			foreach (DataRow row in dt.Rows)
 			{
