@@ -214,12 +214,12 @@ namespace ElriFen.ListManagement.AdvancedFilter.BL
                                         // For example, on 2024-03-15 ThisMonth covers 03-01
                                         // 00:00:00 to 03-31 23:59:59.
                                         from = DateTime.Today.AddDays(1 - DateTime.Today.Day).ToString(defaultCulture);
-                                        to = DateTime.Today.AddMonths(1).AddDays(1 - DateTime.Today.Day).AddSeconds(-1).ToString(defaultCulture);
+                                        to = DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(1).AddSeconds(-1).ToString(defaultCulture);
                                     }
                                     else
                                         if (operand.Operator == Model.Operator.LastMonth)
                                         {
-                                            from = DateTime.Today.AddMonths(-1).AddDays(1 - DateTime.Today.Day).ToString(defaultCulture);
+                                            from = DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(-1).ToString(defaultCulture);
                                             to = DateTime.Today.AddDays(1 - DateTime.Today.Day).AddSeconds(-1).ToString(defaultCulture);
                                         }
                                         else
@@ -286,9 +286,9 @@ namespace ElriFen.ListManagement.AdvancedFilter.BL
             else if (columnType == "Number" || columnType == "Currency")
             {
                 double numberValue;
-                // The parse accepts only digits and a decimal point, so a sign or thousands
+                // The parse accepts only digits, a leading sign and a decimal point, so thousands
                 // separators give 0.
-                double.TryParse(Result, NumberStyles.AllowDecimalPoint, defaultCulture, out numberValue);
+                double.TryParse(Result, NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign, defaultCulture, out numberValue);
                 Result = numberValue.ToString(defaultCulture);
             }
             else if (!string.IsNullOrEmpty(value))
