@@ -81,7 +81,7 @@ namespace ElriFen.ListManagement.AdvancedFilter.BL
 							using (SPWeb web = site.OpenWeb(lookupField.LookupWebId))
 							{
 								SPList sourceList = web.Lists[new Guid(lookupField.LookupList)];
-								realType = sourceList.Fields[lookupField.LookupField].TypeAsString;
+								realType = sourceList.Fields.GetFieldByInternalName(lookupField.LookupField).TypeAsString;
 							}
 						}
 						else if (!string.IsNullOrEmpty(lookupField.LookupList))
