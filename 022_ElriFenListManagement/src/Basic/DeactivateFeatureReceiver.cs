@@ -65,7 +65,6 @@ namespace ElriFen.ListManagement.Basic
 
                 }
             }
-            site.Dispose();
         }
 
 
@@ -87,7 +86,6 @@ namespace ElriFen.ListManagement.Basic
                     }
                 }
             }
-            site.Dispose();
         }
     }
 }
