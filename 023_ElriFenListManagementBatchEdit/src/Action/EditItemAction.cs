@@ -111,7 +111,8 @@ namespace ElriFen.ListManagement.BatchEdit.Action
                                 traceUtility.WriteTrace(checkoutException);
                                 status.Log(MessageCategory.Warning, item.ID, item.Name, SPB_ElriFen_ListManagement_BatchEdit_Core.ResultSummaryPage_CheckOutErrorDescription);
                                 // A failed checkout skips the item but still runs finally;
-                                // continue also skips the ProcessedNum increment.
+                                // it still counts toward ProcessedNum.
+                                status.ProcessedNum++;
                                 continue;
                             }
                         }

@@ -74,6 +74,7 @@ namespace ElriFen.ListManagement.BatchEdit.Action
                             status.Log(MessageCategory.Error, item.ID, item.Name, Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.ResultSummaryPage_CheckOutErrorDescription);
                             // If the checkout fails the item is skipped without updating, and it
                             // does not count toward SucceedNum.
+                            status.ProcessedNum++;
                             continue;
                         }
                     }
@@ -142,9 +143,9 @@ namespace ElriFen.ListManagement.BatchEdit.Action
                 catch (Exception exception)
                 {
                     traceUtility.WriteTrace(exception);
-                    // If GetItemById itself threw, item is still null here and this line throws
-                    // too.
-                    status.Log(MessageCategory.Warning, item.ID, item.Name, exception.Message);
+                    // If GetItemById itself threw, item is still null here, so the requested ID
+                    // is logged instead.
+                    status.Log(MessageCategory.Warning, itemId, item != null ? item.Name : string.Empty, exception.Message);
                 }
                 finally
                 {
