@@ -19,10 +19,13 @@ namespace ElriFen.ListManagement.BatchEdit
             object data = null;
             try
             {
-                if (cache.ContainsKey(id))
+                lock (lok)
                 {
-                    data = cache[id];
-                    cacheTime[id] = DateTime.UtcNow;
+                    if (cache.ContainsKey(id))
+                    {
+                        data = cache[id];
+                        cacheTime[id] = DateTime.UtcNow;
+                    }
                 }
                 if (DateTime.UtcNow > lastCleanTime.AddMinutes(CleanInterval))
                 {
@@ -42,15 +45,18 @@ namespace ElriFen.ListManagement.BatchEdit
 
         public static void Add(string id, object data)
         {
-            if (!cache.ContainsKey(id))
+            lock (lok)
             {
-                cache.Add(id, data);
-                cacheTime.Add(id, DateTime.UtcNow);
-            }
-            else
-            {
-                cache[id] = data;
-                cacheTime[id] = DateTime.UtcNow;
+                if (!cache.ContainsKey(id))
+                {
+                    cache.Add(id, data);
+                    cacheTime.Add(id, DateTime.UtcNow);
+                }
+                else
+                {
+                    cache[id] = data;
+                    cacheTime[id] = DateTime.UtcNow;
+                }
             }
         }
 
@@ -74,8 +80,11 @@ namespace ElriFen.ListManagement.BatchEdit
         #region GC谷
         private static void RecycleGarbage()
         {
-            FindExpred();
-            CleanExpired();
+            lock (lok)
+            {
+                FindExpred();
+                CleanExpired();
+            }
         }       
 
         private static void CleanExpired()
