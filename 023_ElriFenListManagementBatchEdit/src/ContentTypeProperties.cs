@@ -172,6 +172,10 @@ namespace ElriFen.ListManagement.BatchEdit
                 List<String> copiedColumns = new List<string>();
                 foreach (string fieldInternalName in this.mappingColumns.Keys)
                 {
+                    if (copiedColumns.Contains(fieldInternalName))
+                    {
+                        continue;
+                    }
                     var fillEmpty = fillEmptyOptions != null && fillEmptyOptions.ContainsKey(fieldInternalName) ? fillEmptyOptions[fieldInternalName] : false;
                     SPField itemField = null;
                     itemField = item.Fields.GetFieldByInternalName(fieldInternalName);
@@ -191,12 +195,13 @@ namespace ElriFen.ListManagement.BatchEdit
         /// <summary>
         /// Copies source into target. If the source is itself a mapped target that has not yet been
         /// written, its own source is copied into it first, recursively, so chains such as C to B
-        /// to A resolve in order. A mapping cycle between uncopied columns keeps recursing.
+        /// to A resolve in order. The target is marked before recursing, so a mapping cycle ends.
         /// </summary>
         private void CopyFieldValue(SPListItem item, String sourceFieldInternalName, String targetFieldInternalName, ref List<String> copiedColumns)
         {
             if (MappingColumns.ContainsKey(sourceFieldInternalName) && !copiedColumns.Contains(sourceFieldInternalName))
             {
+                copiedColumns.Add(targetFieldInternalName);
                 CopyFieldValue(item, MappingColumns[sourceFieldInternalName], sourceFieldInternalName, ref copiedColumns);
                 CopyFieldValue(item, sourceFieldInternalName, targetFieldInternalName, ref copiedColumns);
                 return;
