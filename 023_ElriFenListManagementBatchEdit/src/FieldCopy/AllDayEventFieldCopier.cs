@@ -27,6 +27,8 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
             {
                 case SPFieldType.Text:
                 case SPFieldType.Note:
+                case SPFieldType.Choice:
+                case SPFieldType.MultiChoice:
                     InternalCopy();
                     break;
                 case SPFieldType.File:
