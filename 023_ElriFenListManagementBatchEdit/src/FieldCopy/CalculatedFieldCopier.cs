@@ -55,8 +55,9 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
             string sourceFieldValue = field.GetFieldValueForEdit(this.SourceListItem[field.Id]);
 
             // Branching is on the formula's output type, not on the field type, so the same
-            // calculated column can behave like text, number, date or yes/no.
-            switch (field.OutputType)
+            // calculated column can behave like text, number, date or yes/no; file and choice
+            // targets branch on the target type instead.
+            switch (this.TargetField.Type == SPFieldType.File || this.TargetField.Type == SPFieldType.Choice || this.TargetField.Type == SPFieldType.MultiChoice ? this.TargetField.Type : field.OutputType)
             {
                 case SPFieldType.Text:
                     // A text result is only written to text-like targets; any other target type
