@@ -48,9 +48,8 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
             switch (this.TargetField.Type)
             {
                 case SPFieldType.Currency:
-                    // A null source converts to 0, so an empty source currency sets the target to
-                    // 0 rather than clearing it.
-                    this.TargetListItem[this.TargetField.InternalName] = Convert.ToDouble(this.SourceListItem[this.SourceField.InternalName]);
+                    // An empty source currency clears the target rather than setting it to 0.
+                    this.TargetListItem[this.TargetField.InternalName] = this.SourceListItem[this.SourceField.InternalName] == null ? (object)null : Convert.ToDouble(this.SourceListItem[this.SourceField.InternalName]);
                     break;
                 case SPFieldType.Text:
                 case SPFieldType.Note:
@@ -91,7 +90,7 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                         {
                             // Formatting is tried first only to detect an empty result; failures
                             // are swallowed and turn into EmptyFileNameException.
-                            sourceFieldName = SPFieldCurrency.GetFieldValueAsText(Convert.ToDouble(this.SourceListItem[this.SourceField.InternalName]), this.TargetListItem.ParentList.ParentWeb.UICulture, this.TargetListItem.ParentList.ParentWeb.CurrencyLocaleID, SPNumberFormatTypes.Automatic);
+                            sourceFieldName = this.SourceListItem[this.SourceField.InternalName] == null ? null : SPFieldCurrency.GetFieldValueAsText(Convert.ToDouble(this.SourceListItem[this.SourceField.InternalName]), this.TargetListItem.ParentList.ParentWeb.UICulture, this.TargetListItem.ParentList.ParentWeb.CurrencyLocaleID, SPNumberFormatTypes.Automatic);
                         }
                         catch (Exception)
                         {
@@ -102,8 +101,8 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                             throw new EmptyFileNameException();
                         }
 
-                        // Value is converted and formatted a second time here; a null source gives
-                        // 0 formatted as currency, so the empty-name check cannot catch it.
+                        // Value is converted and formatted a second time here; a null source has
+                        // already been rejected by the empty-name check above.
                         this.TargetListItem[this.TargetField.InternalName] = SPFieldCurrency.GetFieldValueAsText(Convert.ToDouble(this.SourceListItem[this.SourceField.InternalName]), this.TargetListItem.ParentList.ParentWeb.UICulture, this.TargetListItem.ParentList.ParentWeb.CurrencyLocaleID, SPNumberFormatTypes.Automatic);
                         break;
                     }
