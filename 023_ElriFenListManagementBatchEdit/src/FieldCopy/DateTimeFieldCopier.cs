@@ -105,10 +105,9 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                 if (value != null && !(value is DBNull))
                 {
                     DateTimeFormatInfo webDateTimeFormat = GetDateTimeFormatInfo(WebRegionalSettings);
-                    // Treats the stored value as local time in the user's (or site's) zone,
-                    // converts it to UTC, then to the site's zone. If the user is on UTC+2 and the
-                    // site is on UTC+0, 14:00 becomes 12:00.
-                    DateTime webDateTime = Convert.ToDateTime(WebRegionalSettings.TimeZone.UTCToLocalTime(RegionalSettings.TimeZone.LocalTimeToUTC((DateTime)value)), webDateTimeFormat);
+                    // The stored value is already local time in the site's zone, so it is used
+                    // as it is.
+                    DateTime webDateTime = Convert.ToDateTime((DateTime)value, webDateTimeFormat);
                     // An empty format string gives the general pattern of the site's format info,
                     // so the text follows the site locale and not the server culture.
                     strDateTime = webDateTime.ToString(string.Empty, webDateTimeFormat);
