@@ -270,7 +270,7 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                     isValid = LookupFieldCopier.CanCopy(sourceField, targetField);
                     break;
 
-                case SPFieldType.Attachments:
+                case SPFieldType.File:
                     isValid = FileFieldCopier.CanCopy(sourceField, targetField);
                     break;
 
@@ -295,11 +295,11 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
         public static Model.MultipleLineTextType GetMultipleLineTextFieldType(SPFieldMultiLineText field)
         {
             // EnhancedRichText is the starting value and stays only when RichText is on and the
-            // mode is not HtmlAsIs. Any other rich text mode counts as enhanced.
+            // mode is neither Compatible nor HtmlAsIs. Any other rich text mode counts as enhanced.
             Model.MultipleLineTextType textType = Model.MultipleLineTextType.EnhancedRichText;
             if (field.RichText)
             {
-                if (field.RichTextMode == SPRichTextMode.HtmlAsIs)
+                if (field.RichTextMode == SPRichTextMode.Compatible || field.RichTextMode == SPRichTextMode.HtmlAsIs)
                 {
                     textType = Model.MultipleLineTextType.RichText;
                 }
