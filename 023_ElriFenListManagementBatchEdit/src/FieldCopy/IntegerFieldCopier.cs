@@ -61,7 +61,9 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                     break;
                 case SPFieldType.Number:
                     this.TargetListItem[this.TargetField.InternalName] =
-                        Convert.ToDouble(this.SourceListItem[this.SourceField.InternalName]);
+                        this.SourceListItem[this.SourceField.InternalName] == null
+                            ? null
+                            : (object)Convert.ToDouble(this.SourceListItem[this.SourceField.InternalName]);
                     break;
                 case SPFieldType.Text:
                 case SPFieldType.Note:
