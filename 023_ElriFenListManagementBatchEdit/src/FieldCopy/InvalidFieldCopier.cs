@@ -74,9 +74,9 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                         this.TargetListItem[this.TargetField.InternalName] = this.SourceListItem[this.SourceField.InternalName];
                         break;
                     }
-                    // This copier is built with the source item only, so it reads from and writes
-                    // to that one item even when this copier has a separate target item.
-                    LookupFieldCopier lookupCopier = new LookupFieldCopier(this.SourceListItem, sourceField, this.TargetField);
+                    // This copier is built with both the source and target items, so it reads from
+                    // the source item and writes to the target item.
+                    LookupFieldCopier lookupCopier = new LookupFieldCopier(this.SourceListItem, this.TargetListItem, sourceField, this.TargetField);
                     lookupCopier.Copy();
                     break;
 
