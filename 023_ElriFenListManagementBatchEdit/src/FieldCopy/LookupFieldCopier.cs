@@ -251,9 +251,9 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                     StringBuilder sb = new StringBuilder();
                     if (noteFieldType == MultipleLineTextType.EnhancedRichText)
                     {
-                        // The SPSite comes from sourceItem.Web.Site and is disposed when this
-                        // block ends.
-                        using (SPSite site = sourceItem.Web.Site)
+                        // The SPSite comes from sourceItem.Web.Site and is owned by that web, so
+                        // it is not disposed here.
+                        SPSite site = sourceItem.Web.Site;
                         {
                             using (SPWeb web = site.OpenWeb(sourceLookupField.LookupWebId))
                             {
@@ -298,7 +298,7 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                         StringBuilder sb2 = new StringBuilder();
                         if (discussionFieldType == MultipleLineTextType.EnhancedRichText)
                         {
-                            using (SPSite site = sourceItem.Web.Site)
+                            SPSite site = sourceItem.Web.Site;
                             {
                                 using (SPWeb web = site.OpenWeb(sourceLookupField.LookupWebId))
                                 {
