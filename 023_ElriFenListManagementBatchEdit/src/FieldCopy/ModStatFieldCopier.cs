@@ -25,11 +25,17 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
 
 		public override void Copy()
 		{
-			// Choice and multi-choice targets pass CanCopy when they allow fill-in values, yet
-			// nothing is written for them here, so such a copy leaves the target unchanged.
-			if (this.TargetField.Type == SPFieldType.Text || this.TargetField.Type == SPFieldType.Note || this.TargetField.TypeAsString == DiscussionColumnFullName)
+			// Choice and multi-choice targets pass CanCopy when they allow fill-in values, so the
+			// status text is written to them as a fill-in value.
+			if (this.TargetField.Type == SPFieldType.Text || this.TargetField.Type == SPFieldType.Note || this.TargetField.Type == SPFieldType.Choice || this.TargetField.TypeAsString == DiscussionColumnFullName)
 			{
 				TargetListItem[TargetField.InternalName] = SourceField.GetFieldValueAsText(SourceListItem[SourceField.InternalName]);
+			}
+			else if (this.TargetField.Type == SPFieldType.MultiChoice)
+			{
+				SPFieldMultiChoiceValue multiChoiceValue = new SPFieldMultiChoiceValue();
+				multiChoiceValue.Add(SourceField.GetFieldValueAsText(SourceListItem[SourceField.InternalName]));
+				TargetListItem[TargetField.InternalName] = multiChoiceValue;
 			}
 		}
 
