@@ -21,19 +21,19 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
             switch (sourceFieldType)
             {
                 case MultipleLineTextType.PlainText:
-                    // Only the target item is passed, so the base class presumably uses that item
-                    // as both source and target. This copier only works within a single item.
-                    FieldCopier fieldCopier = new PlainTextFieldCopier(TargetListItem, SourceField, TargetField);
+                    // Both the source and the target item are passed, so the column may be copied
+                    // between two items.
+                    FieldCopier fieldCopier = new PlainTextFieldCopier(SourceListItem, TargetListItem, SourceField, TargetField);
                     fieldCopier.Copy();
                     break;
 
                 case MultipleLineTextType.RichText:
-                    fieldCopier = new RichTextFieldCopier(TargetListItem, (SPField)sourceNoteField, (SPField)TargetField);
+                    fieldCopier = new RichTextFieldCopier(SourceListItem, TargetListItem, (SPField)sourceNoteField, (SPField)TargetField);
                     fieldCopier.Copy();
                     break;
 
                 case MultipleLineTextType.EnhancedRichText:
-                    fieldCopier = new EnhancedRichTextFieldCopier(TargetListItem, (SPField)sourceNoteField, (SPField)TargetField);
+                    fieldCopier = new EnhancedRichTextFieldCopier(SourceListItem, TargetListItem, (SPField)sourceNoteField, (SPField)TargetField);
                     fieldCopier.Copy();
                     break;
             }
