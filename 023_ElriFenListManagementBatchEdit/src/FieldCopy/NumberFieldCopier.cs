@@ -31,16 +31,16 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
 				case SPFieldType.Invalid:
 					if (TargetField.TypeAsString == DiscussionColumnFullName)
 					{
-						TargetListItem[TargetField.InternalName] = SPFieldNumber.GetFieldValueAsText(Convert.ToDouble(SourceListItem[SourceField.InternalName]), TargetListItem.ParentList.ParentWeb.UICulture, false, SPNumberFormatTypes.Automatic);
+						TargetListItem[TargetField.InternalName] = SourceListItem[SourceField.InternalName] == null ? null : SPFieldNumber.GetFieldValueAsText(Convert.ToDouble(SourceListItem[SourceField.InternalName]), TargetListItem.ParentList.ParentWeb.UICulture, false, SPNumberFormatTypes.Automatic);
 					}
 					break;
 				case SPFieldType.Number:
 					// Stored as a double even when the source held another numeric type.
-					TargetListItem[TargetField.InternalName] = Convert.ToDouble(SourceListItem[SourceField.InternalName]);
+					TargetListItem[TargetField.InternalName] = SourceListItem[SourceField.InternalName] == null ? null : (object)Convert.ToDouble(SourceListItem[SourceField.InternalName]);
 					break;
 				case SPFieldType.Text:
 				case SPFieldType.Note:
-					TargetListItem[TargetField.InternalName] = SPFieldNumber.GetFieldValueAsText(Convert.ToDouble(SourceListItem[SourceField.InternalName]), TargetListItem.ParentList.ParentWeb.UICulture, false, SPNumberFormatTypes.Automatic);
+					TargetListItem[TargetField.InternalName] = SourceListItem[SourceField.InternalName] == null ? null : SPFieldNumber.GetFieldValueAsText(Convert.ToDouble(SourceListItem[SourceField.InternalName]), TargetListItem.ParentList.ParentWeb.UICulture, false, SPNumberFormatTypes.Automatic);
 					break;
 				case SPFieldType.File:
 					string selectedValue = null;
@@ -48,7 +48,7 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
 					// reported as an empty file name instead of the underlying error.
 					try
 					{
-						selectedValue = SPFieldNumber.GetFieldValueAsText(Convert.ToDouble(SourceListItem[SourceField.InternalName]), TargetListItem.ParentList.ParentWeb.UICulture, false, SPNumberFormatTypes.Automatic);
+						selectedValue = SourceListItem[SourceField.InternalName] == null ? null : SPFieldNumber.GetFieldValueAsText(Convert.ToDouble(SourceListItem[SourceField.InternalName]), TargetListItem.ParentList.ParentWeb.UICulture, false, SPNumberFormatTypes.Automatic);
 					}
 					catch (Exception)
 					{
@@ -68,13 +68,13 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
 					{
 						// Text that is not among the defined choices is accepted only because
 						// fill-in is on.
-						TargetListItem[TargetField.InternalName] = SPFieldNumber.GetFieldValueAsText(Convert.ToDouble(SourceListItem[SourceField.InternalName]), TargetListItem.ParentList.ParentWeb.UICulture, false, SPNumberFormatTypes.Automatic);
+						TargetListItem[TargetField.InternalName] = SourceListItem[SourceField.InternalName] == null ? null : SPFieldNumber.GetFieldValueAsText(Convert.ToDouble(SourceListItem[SourceField.InternalName]), TargetListItem.ParentList.ParentWeb.UICulture, false, SPNumberFormatTypes.Automatic);
 					}
 					break;
 				case SPFieldType.MultiChoice:
 					if ((TargetField as SPFieldMultiChoice).FillInChoice)
 					{
-						TargetListItem[TargetField.InternalName] = SPFieldNumber.GetFieldValueAsText(Convert.ToDouble(SourceListItem[SourceField.InternalName]), TargetListItem.ParentList.ParentWeb.UICulture, false, SPNumberFormatTypes.Automatic);
+						TargetListItem[TargetField.InternalName] = SourceListItem[SourceField.InternalName] == null ? null : SPFieldNumber.GetFieldValueAsText(Convert.ToDouble(SourceListItem[SourceField.InternalName]), TargetListItem.ParentList.ParentWeb.UICulture, false, SPNumberFormatTypes.Automatic);
 					}
 					break;
 			}
