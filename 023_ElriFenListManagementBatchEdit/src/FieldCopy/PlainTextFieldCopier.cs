@@ -25,9 +25,8 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                     sFieldValue = Convert.ToString(SourceListItem[SourceField.InternalName]);
                 }
                 catch (Exception) { }
-                // An empty value throws EmptyFileNameException for every accepted target kind, not
-                // only for file targets.
-                if (string.IsNullOrEmpty(sFieldValue))
+                // An empty value throws EmptyFileNameException for file targets only.
+                if (TargetField.Type == SPFieldType.File && string.IsNullOrEmpty(sFieldValue))
                 {
                     throw new EmptyFileNameException();
                 }
