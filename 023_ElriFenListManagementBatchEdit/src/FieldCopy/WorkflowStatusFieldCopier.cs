@@ -35,11 +35,16 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
 
         public override void Copy()
         {
-            // Copy accepts the same targets as CanCopy except fill-in choice columns, which it
-            // silently skips.
-            if (TargetField.Type == SPFieldType.Text || TargetField.Type == SPFieldType.Note || TargetField.TypeAsString == DiscussionColumnFullName)
+            // Copy accepts the same targets as CanCopy, including fill-in choice columns.
+            if (TargetField.Type == SPFieldType.Text || TargetField.Type == SPFieldType.Note || TargetField.Type == SPFieldType.Choice || TargetField.TypeAsString == DiscussionColumnFullName)
             {
                 TargetListItem[TargetField.InternalName] = SourceField.GetFieldValueAsText(SourceListItem[SourceField.InternalName]);
+            }
+            else if (TargetField.Type == SPFieldType.MultiChoice)
+            {
+                SPFieldMultiChoiceValue multiChoiceValue = new SPFieldMultiChoiceValue();
+                multiChoiceValue.Add(SourceField.GetFieldValueAsText(SourceListItem[SourceField.InternalName]));
+                TargetListItem[TargetField.InternalName] = multiChoiceValue.ToString();
             }
         }
         #endregion Overrided methods
