@@ -73,7 +73,15 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                 {
                     string value = array[i];
                     int itemId = Convert.ToInt32(value);
-                    SPListItem item = SPContext.Current.List.GetItemById(itemId);
+                    SPListItem item = null;
+                    try
+                    {
+                        item = SPContext.Current.List.GetItemById(itemId);
+                    }
+                    catch (ArgumentException)
+                    {
+                        this.dealingErrorCount++;
+                    }
                     if (item != null)
                     {
                         // Items with missing required fields are not attempted; they add only one
