@@ -411,7 +411,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                     this.SwitchRadioSection.Attributes.Add("style", "display:none;");
                     this.CheckInCommentSection.Attributes.Add("style", "display:none;");
                 }
-                else
+                else if (!Page.IsPostBack && Request.QueryString["isChecked"] == null)
                 {
                     this.CheckIn.Checked = true;
                 }
