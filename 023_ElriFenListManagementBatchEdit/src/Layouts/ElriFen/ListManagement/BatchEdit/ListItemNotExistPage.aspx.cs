@@ -154,7 +154,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts.ElriFen.ListManagement.BatchE
                 selectedItemIds.AddRange(BatchCheckinUtility.GetItemIdsInFolder(SPContext.Current.List, folderIds.ToArray()).Select(itemId => itemId.ToString()));
             }
 
-            return selectedItemIds;
+            return selectedItemIds.Distinct().ToList();
         }
     }
 }
