@@ -300,7 +300,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts.ElriFen.ListManagement.BatchE
         /// <param name="url">The URL.</param>
         private void Redirect(NameValueCollection queryStringCollection, string url)
         {
-            string resultUrl = SPContext.Current.Web.Url + "/" + url;
+            string resultUrl = SPContext.Current.Web.Url + "/" + url.TrimStart(' ', '/');
             string SearchQuery = "?" + queryStringCollection.ToString();
             resultUrl = resultUrl + SearchQuery;
             Response.Redirect(resultUrl, true);
