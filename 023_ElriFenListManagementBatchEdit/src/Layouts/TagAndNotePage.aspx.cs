@@ -225,9 +225,9 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                     string[] tagKeyValue = tag.Split(
                         new char[] { '|' }, 
                         System.StringSplitOptions.RemoveEmptyEntries);
-                    if (!tags.ContainsKey(tagKeyValue[0]))
+                    if (tagKeyValue.Length > 0 && !tags.ContainsKey(tagKeyValue[0]))
                     {
-                        tags.Add(tagKeyValue[0], tagKeyValue[1]);
+                        tags.Add(tagKeyValue[0], tagKeyValue.Length > 1 ? tagKeyValue[1] : string.Empty);
                     }
                 }
             }
