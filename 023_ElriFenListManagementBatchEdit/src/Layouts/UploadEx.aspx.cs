@@ -263,9 +263,9 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
             {
                 SPPageContentManager.RegisterStartupScript(this, typeof(UploadEx), "uplocid", "var uplocid = '" + uploadLocationMultiple.ClientID + "';\n");
                 SPPageContentManager.RegisterStartupScript(this, typeof(UploadEx), "isPopUI", "var isPopUI = " + IsDialogMode.ToString().ToLower(System.Globalization.CultureInfo.InvariantCulture) + ";\n");
-                // folderPath is placed inside a single-quoted JavaScript string, HTML-encoded but
-                // not script-escaped.
-                SPPageContentManager.RegisterStartupScript(this, typeof(UploadEx), "folderPath", "var folderPath = '" + SPHttpUtility.HtmlEncode(folderPath) + "';\ndocument.getElementById(uplocid).value = folderPath;\n");
+                // folderPath is placed inside a single-quoted JavaScript string, escaped as a
+                // script string literal.
+                SPPageContentManager.RegisterStartupScript(this, typeof(UploadEx), "folderPath", "var folderPath = '" + SPHttpUtility.EcmaScriptStringLiteralEncode(folderPath) + "';\ndocument.getElementById(uplocid).value = folderPath;\n");
                 SPPageContentManager.RegisterOnSubmitStatement(this, typeof(UploadEx), "updatedest", "updateDestination();");
             }
         }
