@@ -85,7 +85,7 @@ namespace ElriFen.ListManagement.BatchEdit.Model
         {
             // The result is cached per request in HttpContext.Items, so later calls in the same
             // request skip deserializing and walking the site chain.
-            const string HTTPITEMKEY = "SydaRel_BPE_ListSettingKey";
+            string HTTPITEMKEY = "SydaRel_BPE_ListSettingKey" + list.ID.ToString();
             if (HttpContext.Current != null && HttpContext.Current.Items[HTTPITEMKEY] != null)
             {
                 return HttpContext.Current.Items[HTTPITEMKEY] as List<MetadataEditModel>;
