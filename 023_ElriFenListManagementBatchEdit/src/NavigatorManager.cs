@@ -48,9 +48,9 @@ namespace ElriFen.ListManagement.BatchEdit
                 }
                 else
                 {
-                    // The root node is added only when the current context site is itself the
-                    // root. Otherwise a breadcrumb started from a subsite gets no root node.
-                    SPWeb curWeb = SPContext.Current.Web;
+                    // The root web reached by the walk is added as the first node, whichever
+                    // site the breadcrumb was started from.
+                    SPWeb curWeb = web;
                     if (curWeb.IsRootWeb)
                     {
                         AddNode(curWeb.Title, curWeb.Url);

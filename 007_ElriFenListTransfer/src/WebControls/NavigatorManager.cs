@@ -55,9 +55,9 @@ namespace ElriFen.ListTransfer.WebControls
                 }
                 else
                 {
-                    // The root web is added only when the current context web is itself a root
-                    // web, so a subsite breadcrumb starts from the first subsite below the root.
-                    var webContext = SPContext.Current.Web;
+                    // The root web reached by the walk is added as the first node, whichever
+                    // site the breadcrumb was started from.
+                    var webContext = web;
 
                     if (webContext.IsRootWeb)
                     {
