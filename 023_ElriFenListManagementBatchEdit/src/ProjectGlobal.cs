@@ -936,7 +936,9 @@ namespace ElriFen.ListManagement.BatchEdit
                     return false;
                 }
 
-                var userLoginName = HttpContext.Current.User.Identity.Name;
+                // The web's user: its login name is written as the principals' are (claims
+                // prefix included), so the two are compared whole.
+                var userLoginName = web.CurrentUser == null ? string.Empty : web.CurrentUser.LoginName;
                 switch (MtModel.SpecifiedType)
                 {
 
@@ -972,7 +974,7 @@ namespace ElriFen.ListManagement.BatchEdit
                                         else
                                             continue;
                                     }
-                                    else if (user.LoginName.ToLower().Contains(userLoginName.ToLower()))
+                                    else if (user.LoginName.ToLower() == userLoginName.ToLower())
                                     {
                                         return true;
                                     }
@@ -1010,7 +1012,7 @@ namespace ElriFen.ListManagement.BatchEdit
                                         else
                                             continue;
                                     }
-                                    else if (user.LoginName.ToLower().Contains(userLoginName.ToLower()))
+                                    else if (user.LoginName.ToLower() == userLoginName.ToLower())
                                     {
                                         return false;
                                     }
@@ -1042,7 +1044,7 @@ namespace ElriFen.ListManagement.BatchEdit
                 MetadataEditModel MtModel = mtEditModel[0];
                 if (!MtModel.IsEnablePreserve)
                     return false;
-                var userLoginName = HttpContext.Current.User.Identity.Name;
+                var userLoginName = web.CurrentUser == null ? string.Empty : web.CurrentUser.LoginName;
                 switch (MtModel.PreserveType)
                 {
 
@@ -1078,7 +1080,7 @@ namespace ElriFen.ListManagement.BatchEdit
                                         else
                                             continue;
                                     }
-                                    else if (user.LoginName.ToLower().Contains(userLoginName.ToLower()))
+                                    else if (user.LoginName.ToLower() == userLoginName.ToLower())
                                     {
                                         return true;
                                     }
@@ -1116,7 +1118,7 @@ namespace ElriFen.ListManagement.BatchEdit
                                         else
                                             continue;
                                     }
-                                    else if (user.LoginName.ToLower().Contains(userLoginName.ToLower()))
+                                    else if (user.LoginName.ToLower() == userLoginName.ToLower())
                                     {
                                         return false;
                                     }
@@ -1134,8 +1136,8 @@ namespace ElriFen.ListManagement.BatchEdit
             }
             else
             {
-                if (web.CurrentUser == null)//external user
-                    return true;
+                // With no setting, preserving is off (as the settings page shows it), for
+                // external users too.
                 return false;
             }
         }
@@ -1214,7 +1216,7 @@ namespace ElriFen.ListManagement.BatchEdit
                                 rootWeb.AllowUnsafeUpdates = true;
                                 object currentDestination = null; //we can not get current file's routing destination.
                                 object res = elriFenRouterWeb1.Router.GetType().GetMethod("RouteFileToFinalLocationNowAsSystem", BindingFlags.NonPublic | BindingFlags.Instance)
-                                    .Invoke(elriFenRouterWeb1.Router, BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { item, rootWeb, rootWeb.CurrentUser, string.Empty, finalDestination, currentDestination }, System.Globalization.CultureInfo.InvariantCulture);
+                                    .Invoke(elriFenRouterWeb1.Router, BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { routingItem, rootWeb, rootWeb.CurrentUser, string.Empty, finalDestination, currentDestination }, System.Globalization.CultureInfo.InvariantCulture);
                                 succeed = bool.Parse(res.ToString());
                                 rootWeb.AllowUnsafeUpdates = false;
                             }
