@@ -87,7 +87,13 @@ namespace ElriFen.ListManagement.BatchEdit.TagAndNote
                     // lists with that field, or as BDC identities on external lists.
                     if (int.TryParse(ItemId, out intItemId))
                     {
-                        m_item = List.GetItemById(intItemId);
+                        try
+                        {
+                            m_item = List.GetItemById(intItemId);
+                        }
+                        catch (ArgumentException)
+                        {
+                        }
                     }
                     else if (!List.HasExternalDataSource && List.Fields.ContainsField("RecurrenceID"))
                     {
