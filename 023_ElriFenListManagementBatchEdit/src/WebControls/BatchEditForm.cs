@@ -390,8 +390,9 @@ namespace ElriFen.ListManagement.BatchEdit.WebControls
 
             // SPB_NoFieldEditable becomes the text "True" or "False" from bool.ToString, not a
             // JavaScript boolean.
+            Label noEditableLabel = NoEditableFieldAlert;
             Page.ClientScript.RegisterStartupScript(currentType, "listeditform", @"var propertyEditFormID = 'spb_lm_BatchEdit_Form';
-                                                                                                          var SPB_SelectAllPropertiesID = '" + SelectAllFieldLink.ClientID + "'; var SPB_NoFieldEditable='" + NoEditableFieldAlert.Visible + "';", true);
+                                                                                                          var SPB_SelectAllPropertiesID = '" + (SelectAllFieldLink != null ? SelectAllFieldLink.ClientID : string.Empty) + "'; var SPB_NoFieldEditable='" + (noEditableLabel != null && noEditableLabel.Visible) + "';", true);
 
             string key;
             key = string.Format(@"var SPBBCCurrentContentType={{id:'{0}',name:'{1}'}}; var currentListId='{2}';", HttpUtility.JavaScriptStringEncode(CurrentContentTypeID), HttpUtility.JavaScriptStringEncode(ContentType.Name), SPContext.Current.ListId.ToString());
