@@ -300,8 +300,12 @@ namespace ElriFen.ListManagement.BatchEdit.WebControls
                     }
  
                     // The fill-in box comes after the last choice box, and its text gets every
-                    // default value joined with the delimiter.
-                    if (sfmc.FillInChoice && mutliValues.Count > 0)
+                    // default value that is not a regular choice, joined with the delimiter.
+                    if (sfmc != null && cbField != null && sfmc.FillInChoice)
+                    {
+                        mutliValues = mutliValues.Where(v => !sfmc.Choices.Contains(v)).ToList();
+                    }
+                    if (sfmc != null && cbField != null && sfmc.FillInChoice && mutliValues.Count > 0)
                     {
 
                         StringBuilder sb = new StringBuilder();
@@ -338,8 +342,8 @@ namespace ElriFen.ListManagement.BatchEdit.WebControls
         private string GetDefaultValueFromDocSettings()
         {
             MetadataDefaults defaultValues = new MetadataDefaults(List);
-            // Reads the RootFolder query value; a request without it throws here.
-            string rootFolderName = Page.Request.QueryString.GetValues("RootFolder")[0];
+            // Reads the RootFolder query value; it is null when the request has none.
+            string rootFolderName = Page.Request.QueryString["RootFolder"];
 
             string itemCtxRootUrl = this.ItemContext.Web.GetFolder(this.ItemContext.RootFolderUrl).ServerRelativeUrl;
             // The list root with its last segment cut off, e.g. "/sites/s/Docs" gives "/sites/s";
