@@ -51,7 +51,8 @@ namespace ElriFen.Common.Text
                 if (targeting == escape)
                 {
                     index++;
-                    strBui.Append(text[index]);
+                    if (index < length)
+                        strBui.Append(text[index]);
                 }
                 else
                     strBui.Append(targeting);
