@@ -195,8 +195,8 @@ namespace ElriFen.ListManagement.BatchEdit
         }
 
         /// <summary>
-        /// Returns false when the field has no parent list. With content types allowed only the
-        /// field's own flags count. Otherwise a field hidden or read-only in any list content type
+        /// Returns false when the field has no parent list. With content types not allowed only
+        /// the field's own flags count. Otherwise a field hidden or read-only in any list content type
         /// counts as hidden.
         /// </summary>
         public static bool IsHiddenOrReadOnlyField(SPField field)
@@ -207,8 +207,8 @@ namespace ElriFen.ListManagement.BatchEdit
 
             if (list != null)
             {
-                // content types enabled
-                if (list.AllowContentTypes)
+                // content types disabled
+                if (!list.AllowContentTypes)
                 {
                     isHidden = field.Hidden || field.ReadOnlyField;
                 }

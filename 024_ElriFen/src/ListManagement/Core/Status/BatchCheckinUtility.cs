@@ -146,7 +146,7 @@ namespace ElriFen.ListManagement.Core.Status
         }
 
         /// <summary>
-        /// With content types enabled, the field's own Hidden and ReadOnly flags decide; otherwise
+        /// With content types disabled, the field's own Hidden and ReadOnly flags decide; otherwise
         /// the list's content types are consulted. A field with no parent list counts as visible
         /// and editable.
         /// </summary>
@@ -156,7 +156,7 @@ namespace ElriFen.ListManagement.Core.Status
             SPList parentList = field.ParentList;
             if (parentList != null)
             {
-                if (parentList.AllowContentTypes)
+                if (!parentList.AllowContentTypes)
                 {
                     result = (field.Hidden || field.ReadOnlyField);
                 }
