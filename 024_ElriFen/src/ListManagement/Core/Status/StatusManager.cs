@@ -66,11 +66,11 @@ namespace ElriFen.ListManagement.Core.Status
         public void AddStatus(OperationStatus status)
         {
             List.ParentWeb.AllowUnsafeUpdates = true;
-            // Each change is handled by a new manager, so its throttling and item cache start
-            // empty and the 500 ms interval does not throttle across calls.
+            // Each change is handled by this manager, so its throttling and item cache carry
+            // over and the 500 ms interval throttles across calls.
             status.StatusChanged += (sender, args) =>
             {
-                new StatusManager(web).OperationStatusChanged(sender, args);
+                OperationStatusChanged(sender, args);
             };
             SPListItem item = List.AddItem();
             item[FieldStatusId] = status.Id;
