@@ -31,10 +31,10 @@ namespace ElriFen.PermissionBoost.WebServicesSetup
             // Upgrade is checked by default in the designer, so Next starts enabled.
             bool valid = this.UpgradeRadioButton.Checked || this.RemoveRadioButton.Checked;
 
-            this.Form.Operation = InstallOperation.Upgrade;
+            this.Form.Operation = this.RemoveRadioButton.Checked ? InstallOperation.Uninstall : InstallOperation.Upgrade;
             this.Form.NextButton.Enabled = valid;
-            this.Form.CheckMSFWA = true;
-            this.Form.CheckPermisson3Installed = true;
+            this.Form.CheckMSFWA = !this.RemoveRadioButton.Checked;
+            this.Form.CheckPermisson3Installed = !this.RemoveRadioButton.Checked;
 
             // default focus to "Next"
             this.Form.NextButton.Focus();
