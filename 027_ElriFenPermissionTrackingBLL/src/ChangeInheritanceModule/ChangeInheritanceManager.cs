@@ -50,14 +50,17 @@ namespace ElriFen.PermissionTracking.BLL.ChangeInheritanceModule
                 var webRow = itemRowAdapter.ItemRow as WebRow;
                 if (webRow != null && webRow.ItemType == DataGridItemType.Site.ToString())
                 {
-                    return 0;
+                    continue;
                 }
 
                 if (webRow != null && webRow.ItemType == DataGridItemType.Web.ToString())
                 {
                     var hostWeb = GetSPWeb(new Guid(webRow.SiteId), new Guid(webRow.Id), webRow.Title);
                     if (hostWeb != null)
+                    {
                         BreakInheritance(hostWeb, hostWeb, bBreak, hostWeb.Title, hostWeb.Url);
+                        hostWeb.Site.Dispose();
+                    }
                 }
                 else
                 {
@@ -74,6 +77,7 @@ namespace ElriFen.PermissionTracking.BLL.ChangeInheritanceModule
 
                             BreakInheritance(list, list.ParentWeb, bBreak, list.Title,
                                              CombinUrl(list.ParentWeb.Url, list.RootFolder.Url));
+                            list.ParentWeb.Site.Dispose();
                             continue;
                         }
                     }
@@ -100,6 +104,7 @@ namespace ElriFen.PermissionTracking.BLL.ChangeInheritanceModule
 
                             BreakInheritance(folder.Item, folder.ParentWeb, bBreak, folder.Name,
                                              CombinUrl(folder.ParentWeb.Url, folder.Url));
+                            folder.ParentWeb.Site.Dispose();
                         }
                     }
 
@@ -111,8 +116,11 @@ namespace ElriFen.PermissionTracking.BLL.ChangeInheritanceModule
                             var listItem = GetSPItem(new Guid(itemRow.SiteId), new Guid(itemRow.WebId),
                                                      new Guid(itemRow.ListId), itemRow.ItemId, itemRow.Title);
                             if (listItem != null)
+                            {
                                 BreakInheritance(listItem, listItem.Web, bBreak, listItem.Name,
                                                  CombinUrl(listItem.Web.Url, listItem.Url));
+                                listItem.Web.Site.Dispose();
+                            }
                         }
                     }
                 }
@@ -166,7 +174,8 @@ namespace ElriFen.PermissionTracking.BLL.ChangeInheritanceModule
             {
                 var site = GetSPSite(siteId);
                 var web = site == null ? null : site.OpenWeb(webId);
-                site.Dispose();
+                if (web == null && site != null)
+                    site.Dispose();
                 return web;
             }
             catch (Exception)
@@ -188,7 +197,8 @@ namespace ElriFen.PermissionTracking.BLL.ChangeInheritanceModule
             {
                 var web = GetSPWeb(siteId, webId, string.Empty);
                 var list = web == null ? null : web.Lists[listId];
-                web.Dispose();
+                if (list == null && web != null)
+                    web.Site.Dispose();
                 return list;
             }
             catch (Exception)
@@ -210,7 +220,8 @@ namespace ElriFen.PermissionTracking.BLL.ChangeInheritanceModule
             {
                 var web = GetSPWeb(siteId, webId, string.Empty);
                 var folder = web == null ? null : web.GetFolder(folderId);
-                web.Dispose();
+                if ((folder == null || !folder.Exists) && web != null)
+                    web.Site.Dispose();
                 if (folder == null || !folder.Exists) throw new Exception("Folder not exists.");
                 return folder;
             }
