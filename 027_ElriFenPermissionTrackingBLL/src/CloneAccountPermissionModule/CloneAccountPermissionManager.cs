@@ -178,12 +178,13 @@ namespace ElriFen.PermissionTracking.BLL.CloneAccountPermissionModule
             ICloneAccountPermissionHandler folderCloneAccountPermissionHandler = new FolderCloneAccountPermissionHandler();
             ICloneAccountPermissionHandler documentSetCloneAccountPermissionHandler = new DocumentSetCloneAccountPermissionHandler();
             ICloneAccountPermissionHandler itemCloneAccountPermissionHandler = new ItemCloneAccountPermissionHandler();
-            // The links below set the order web application, web, list, folder, item, so the first
-            // handler returned starts the whole chain.
+            // The links below set the order web application, web, list, folder, document set, item,
+            // so the first handler returned starts the whole chain.
             webApplicationCloneAccountPermissionHandler.Successor = webCloneAccountPermissionHandler;
             webCloneAccountPermissionHandler.Successor = listCloneAccountPermissionHandler;
             listCloneAccountPermissionHandler.Successor = folderCloneAccountPermissionHandler;
-            folderCloneAccountPermissionHandler.Successor = itemCloneAccountPermissionHandler;
+            folderCloneAccountPermissionHandler.Successor = documentSetCloneAccountPermissionHandler;
+            documentSetCloneAccountPermissionHandler.Successor = itemCloneAccountPermissionHandler;
             return webApplicationCloneAccountPermissionHandler; 
         }
         #endregion
