@@ -126,7 +126,13 @@ namespace ElriFen.PermissionTracking.BLL.DataGridModule
            };
 
             SPSiteCollection siteCollection = this.WebApplicationManager.GetWebApplicationSiteCollection(webAppid);
-            gridInfo.Items = siteCollection.Select(Convert).ToList();
+            gridInfo.Items = siteCollection.Select(site =>
+            {
+                using (site)
+                {
+                    return this.Convert(site);
+                }
+            }).ToList();
 
             return gridInfo;
         }
@@ -156,10 +162,13 @@ namespace ElriFen.PermissionTracking.BLL.DataGridModule
             {
                 foreach (SPSite item in siteCollection)
                 {
-                    // Site collections are filtered on the root web's Title, not on their URL.
-                    if (this.Contains(item.RootWeb.Title, filter))
+                    using (item)
                     {
-                        gridInfo.Items.Add(this.Convert(item));
+                        // Site collections are filtered on the root web's Title, not on their URL.
+                        if (this.Contains(item.RootWeb.Title, filter))
+                        {
+                            gridInfo.Items.Add(this.Convert(item));
+                        }
                     }
                 }
             }
