@@ -55,6 +55,7 @@ namespace ElriFen.PermissionTracking.BLL.DeadUserModule
             if (spSite != null)
             {
                 foreach (SPWeb spWeb in spSite.AllWebs)
+                using (spWeb)
                 {
                     // Only webs with unique role assignments are touched; inherited webs share the
                     // user collections of their parent.
@@ -69,22 +70,24 @@ namespace ElriFen.PermissionTracking.BLL.DeadUserModule
                         }
                         catch (Exception)
                         {
-                            // On failure the web is skipped without Update and without restoring
-                            // AllowUnsafeUpdates, since continue bypasses both lines below.
+                            // On failure (also a login already removed through an earlier web) the
+                            // web is skipped without Update; AllowUnsafeUpdates is restored.
+                            spWeb.AllowUnsafeUpdates = allowUnSafeUpdated;
                             continue;
                         }
                         spWeb.Update();
                         spWeb.AllowUnsafeUpdates = allowUnSafeUpdated;
                     }
                 }
-                // Every login is logged as Successful for the whole scope, whether or not a
-                // removal above failed for some web.
+                // A login still among the site users after the removals is logged as Failure,
+                // every other one as Successful.
+                var remaining = spSite.RootWeb.SiteUsers.Cast<SPUser>().Select(user => user.LoginName).ToList();
                 LogDetailInfos.AddRange(loginNames.Cast<string>().Select(login => new PermissionOperationLogDetailInfo
                                                                                       {
                                                                                           AccountName = login,
                                                                                           Id = Guid.NewGuid(),
                                                                                           ResultType =
-                                                                                              OperationResultType.Successful,
+                                                                                              remaining.Contains(login, StringComparer.OrdinalIgnoreCase) ? OperationResultType.Failure : OperationResultType.Successful,
                                                                                           ScopeName = scopeName
                                                                                       }));
                 // A site returned by GetSPSite is not in a using block, so it is disposed here; a
@@ -203,6 +206,7 @@ namespace ElriFen.PermissionTracking.BLL.DeadUserModule
             using (var spSite = new SPSite(siteId))
             {
                 foreach (SPWeb spWeb in spSite.AllWebs)
+                using (spWeb)
                 {
                     if (spWeb.HasUniqueRoleAssignments )
                     {
