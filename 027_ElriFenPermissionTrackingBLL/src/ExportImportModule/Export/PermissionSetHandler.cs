@@ -60,7 +60,7 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule.Export
                     // The member's string form is its group name or login name, and it is used
                     // both for group matching and for EnsureUser.
                     str = assignment.Member.ToString();
-                    // Members that match a web group are stored by group id with no Sid; every
+                    // Members that match a site group are stored by group id with no Sid; every
                     // other member is resolved to a user.
                     flag = this.IsGroupOrUser(str, web, out id);
                     if (flag)
@@ -110,11 +110,11 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule.Export
         {
             bool flag = false;
             groupId = -1;
-            foreach (SPGroup group in web.Groups)
+            foreach (SPGroup group in web.SiteGroups)
             {
-                // This is a substring match, not an equality check. A member named "Team" matches
-                // a group named "Team Owners", and the first such group in the collection wins.
-                if (group.Name.Contains(memberName))
+                // This is an exact, case-insensitive name match, so a member named "Team" does not
+                // match a group named "Team Owners".
+                if (string.Equals(group.Name, memberName, StringComparison.OrdinalIgnoreCase))
                 {
                     flag = true;
                     groupId = group.ID;
