@@ -66,7 +66,7 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule.Import
                     // Under OnlyMatchGroup a permission is applied only when the document set
                     // already has unique permissions and a group with the same login already holds
                     // an assignment there.
-                    if (importPermissionSetHandlerContext.ExportImportOption == ExportImportOption.OnlyMatchGroup)
+                    if (importPermissionSetHandlerContext.CanApplyPermission && importPermissionSetHandlerContext.ExportImportOption == ExportImportOption.OnlyMatchGroup)
                     {
                         Guid webId = new Guid(currentFolderRow.WebId);
                         Guid siteId = new Guid(currentFolderRow.SiteId);
