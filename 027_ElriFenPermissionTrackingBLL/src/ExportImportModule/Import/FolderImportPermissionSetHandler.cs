@@ -52,7 +52,7 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule.Import
                     // Falls back to the list's default view URL when the item has no folder.
                     string scopeUrl = item.Folder != null ? item.Folder.Url : list.DefaultViewUrl; 
 
-                    ImportPermission(context.ImportType, context.ScopePermissionPersistance, item, web,
+                    ImportPermission(context.ImportType, context.ScopePermissionPersistance, web, item,
                                      folderRow.Name, string.Format("{0}/{1}", web.ServerRelativeUrl, scopeUrl));
 
                 }

@@ -49,7 +49,7 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule.Import
                     SPList spList = GetListById(web, listId, listScope);
                     // The scope URL is the web's server-relative URL joined to the list's default
                     // view URL.
-                    ImportPermission(importType, scopePermissionPersistance, spList, web, listScope,
+                    ImportPermission(importType, scopePermissionPersistance, web, spList, listScope,
                         string.Format("{0}/{1}", web.ServerRelativeUrl, spList.DefaultViewUrl));
                 }
             }
