@@ -68,8 +68,8 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule
             {
                 using (SPWeb web = site.OpenWeb(webId))
                 {
-                    SPList list = web.Lists[documentSetId];
-                    SPRoleAssignmentCollection roleAssigns = list.RoleAssignments;
+                    SPFolder folder = web.GetFolder(documentSetId);
+                    SPRoleAssignmentCollection roleAssigns = folder.Item.RoleAssignments;
                     if (roleAssigns.Count > 0)
                         scopePermissionPersist = GetScopePermissionPersistance(roleAssigns, siteId, web, ScopeType.DocumentSet);
                 }
@@ -165,9 +165,9 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule
         {
             bool result = false;
             groupId = -1;
-            foreach (SPGroup group in web.Groups)
+            foreach (SPGroup group in web.SiteGroups)
             {
-                if (group.Name.Contains(memberName))
+                if (string.Equals(group.Name, memberName, StringComparison.OrdinalIgnoreCase))
                 {
                     result = true;
                     groupId = group.ID;
