@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Microsoft.SharePoint;
 using ElriFen.Core.Aop.WrapAttribute;
@@ -85,8 +86,20 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule
                     {
                         importPermissionSetHandler.HandleRequest(importPermissionSetHandlerContext);
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        // The item's failure is logged (once: a handler logs the failed lookups it
+                        // throws for) and the other items are still imported.
+                        if (operationLogInfo.OperationLogDetailInfos == null || !operationLogInfo.OperationLogDetailInfos.Any(detail => detail.Message == ex.Message))
+                        {
+                            new PermissionOperationLogDetailInfo
+                            {
+                                ScopeName = dictionaryItem.ContainsKey("Title") ? dictionaryItem["Title"] as string : null,
+                                ResultType = OperationResultType.Failure,
+                                Message = ex.Message,
+                                OperationLogInfo = operationLogInfo
+                            }.Save();
+                        }
                     }
                 }
             }
