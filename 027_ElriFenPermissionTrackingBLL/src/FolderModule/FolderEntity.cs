@@ -21,11 +21,16 @@ namespace ElriFen.PermissionTracking.BLL.FolderModule
         }
 
         /// <summary>
-        /// The SPSite and SPWeb are disposed when the constructor returns, so CurrentFolder and
-        /// SecurableObject keep references to objects whose web is already closed.
+        /// The SPSite and SPWeb are disposed when the constructor returns; each member reopens
+        /// them and resolves CurrentFolder and SecurableObject again while it runs.
         /// </summary>
         public FolderEntity(Guid siteId, Guid webId, Guid listId, Guid folderId, SPUrlZone urlZone)
         {
+            SiteId = siteId;
+            WebId = webId;
+            ListId = listId;
+            FolderId = folderId;
+            UrlZone = urlZone;
             using (var site = new SPSite(siteId, urlZone))
             {
                 using (var web = site.OpenWeb(webId))
@@ -42,6 +47,34 @@ namespace ElriFen.PermissionTracking.BLL.FolderModule
 
         private SecurableObjectEntity SecurableObject { get; set; }
 
+        private Guid SiteId { get; set; }
+
+        private Guid WebId { get; set; }
+
+        private Guid ListId { get; set; }
+
+        private Guid FolderId { get; set; }
+
+        private SPUrlZone UrlZone { get; set; }
+
+        private T InOpenWeb<T>(Func<T> action)
+        {
+            using (var site = new SPSite(SiteId, UrlZone))
+            {
+                using (var web = site.OpenWeb(WebId))
+                {
+                    CurrentFolder = ListId != Guid.Empty ? web.Lists[ListId].RootFolder : web.GetFolder(FolderId);
+                    SecurableObject = new SecurableObjectEntity(web);
+                    return action();
+                }
+            }
+        }
+
+        private void InOpenWeb(Action action)
+        {
+            InOpenWeb(() => { action(); return true; });
+        }
+
         #region IFolderEntity Members
 
         [NotThrowException]
@@ -50,6 +83,8 @@ namespace ElriFen.PermissionTracking.BLL.FolderModule
         [SPDoesNotCatchAccessDeniedException]
         public List<FolderInfo> GetChildFolders()
         {
+            return InOpenWeb<List<FolderInfo>>(() =>
+            {
             // Callers must treat null as "no folder" rather than as an empty list.
             if (CurrentFolder == null)
             {
@@ -72,6 +107,7 @@ namespace ElriFen.PermissionTracking.BLL.FolderModule
                                   FType = folder.ProgID != null && folder.ProgID.IndexOf("DocumentSet") != -1 ? FolderType.DocumentSet : FolderType.Folder,
                             UrlZone = folder.ParentWeb.Site.Zone.ToString()
                               }).ToList();
+            });
         }
 
         /// <summary>
@@ -83,6 +119,8 @@ namespace ElriFen.PermissionTracking.BLL.FolderModule
         [SPDoesNotCatchAccessDeniedException]
          public List<FolderInfo> GetListFirstLevelFolder()
          {
+             return InOpenWeb<List<FolderInfo>>(() =>
+             {
              if (CurrentFolder == null)
              {
                  return null;
@@ -102,6 +140,7 @@ namespace ElriFen.PermissionTracking.BLL.FolderModule
                                    FType = folder.ProgID != null && folder.ProgID.IndexOf("DocumentSet") != -1 ? FolderType.DocumentSet : FolderType.Folder,
                             UrlZone = folder.ParentWeb.Site.Zone.ToString()
                                }).ToList();
+             });
          }
 
          [NotThrowException]
@@ -110,12 +149,15 @@ namespace ElriFen.PermissionTracking.BLL.FolderModule
          [SPDoesNotCatchAccessDeniedException]
          public void BreakInheritance()
         {
+            InOpenWeb(() =>
+            {
             // Only acts when the item still inherits, so calling it twice leaves the scope
             // unchanged.
             if (CurrentFolder.Item != null && !CurrentFolder.Item.HasUniqueRoleAssignments)
             {
                 SecurableObject.BreakInheritance(CurrentFolder.Item);
             }   
+            });
         }
 
         [NotThrowException]
@@ -124,12 +166,15 @@ namespace ElriFen.PermissionTracking.BLL.FolderModule
         [SPDoesNotCatchAccessDeniedException]
         public void InheritInheritance()
         {
+            InOpenWeb(() =>
+            {
             // Only acts when the item has unique assignments, so an already inheriting item is
             // left alone.
             if (CurrentFolder.Item != null && CurrentFolder.Item.HasUniqueRoleAssignments)
             {
                 SecurableObject.InheritInheritance(CurrentFolder.Item);
             }
+            });
         }
 
         /// <summary>
@@ -141,6 +186,8 @@ namespace ElriFen.PermissionTracking.BLL.FolderModule
         [SPDoesNotCatchAccessDeniedException]
         public void RemovePermission(bool removeFromGroup, bool removeDirectly, string[]logins)
         {
+            InOpenWeb(() =>
+            {
             if (CurrentFolder.Item != null)
             {
                 // Inheritance is broken first so the removal changes this item's own assignments
@@ -158,6 +205,7 @@ namespace ElriFen.PermissionTracking.BLL.FolderModule
                     SecurableObject.RemoveGroupsUserBelongsTo(logins);
                 }
             }
+            });
         }
 
         #endregion
