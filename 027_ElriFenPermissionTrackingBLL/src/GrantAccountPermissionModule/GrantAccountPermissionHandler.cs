@@ -20,8 +20,9 @@ namespace ElriFen.PermissionTracking.BLL.GrantAccountPermissionModule
         #region Fields
 
         /// <summary>
-        /// Miss caches collect ids that could not be resolved. They are created lazily, are never
-        /// cleared by this class, and therefore build up over the life of the handler instance.
+        /// Miss caches collect ids that could not be resolved. They are created lazily. The permission
+        /// level cache is cleared before each row's levels are resolved, while the group cache is never
+        /// cleared by this class and builds up over the life of the handler instance.
         /// </summary>
         private IDictionary<int, PermissionLevelInfo> missPermissionLevelInfos;
 
@@ -389,6 +390,7 @@ namespace ElriFen.PermissionTracking.BLL.GrantAccountPermissionModule
                         }
                         else if (grantAccountPermissionContext.GrantAccountType == GrantType.DirectlyGrantType)
                         {
+                            this.MissPermissionLevelInfos.Clear();
                             List<SPRoleDefinition> roleDefinitions = this.GetGrantSiteRoleDefinition(web, grantAccountPermissionContext.GrantPermissionLevelInfo);
                             IList<SPPrincipal> principals = this.GetPrincipals(web, grantAccountPermissionContext.GrantPrincipals);
                             this.GrantPermissionDirectly(securableObject, principals, roleDefinitions);
