@@ -104,11 +104,14 @@ namespace ElriFen.PermissionTracking.BLL.GroupModule
                 {
                     groupProfiles.Add(new GroupProfile(group.ID, group.Name, group.Owner.ToString(), group.Users.Cast < SPUser > ().Where(user=>user.Name != "System Account" && user.LoginName != "SHAREPOINT\\system" && (user.Name != "Systemkonto" || user.LoginName != "SHAREPOINT\\system")).Select(user=>user.LoginName).ToList ()));
                     groupIds.Add(group.ID);
-                    //获取基于该点继承的web上的group
-                    foreach (SPWeb childWeb in web.Webs)
-                    {
-                        GetGroups(groupProfiles, groupIds, childWeb);
-                    }
+                }
+            }
+            //获取基于该点继承的web上的group
+            foreach (SPWeb childWeb in web.Webs)
+            {
+                using (childWeb)
+                {
+                    GetGroups(groupProfiles, groupIds, childWeb);
                 }
             }
         }
@@ -116,7 +119,7 @@ namespace ElriFen.PermissionTracking.BLL.GroupModule
         public void RemoveGroupsUserBelongsTo(SPUser user)
         {
             SPGroupCollection groups = user.Groups;
-            foreach (SPGroup group in groups)
+            foreach (SPGroup group in groups.Cast<SPGroup>().ToList())
             {
                 user.Groups.RemoveByID(group.ID);
             }
