@@ -21,14 +21,35 @@ namespace ElriFen.PermissionTracking.BLL.ListModule
         {
         }
 
+        private Guid SiteId { get; set; }
+
+        private Guid WebId { get; set; }
+
+        private Guid ListId { get; set; }
+
+        private SPUrlZone UrlZone { get; set; }
+
+        /// <summary>
+        /// Only the ids are kept; each member opens the site and web, and resolves CurrentList and
+        /// SecurableObject, while it runs.
+        /// </summary>
         public ListEntity(Guid siteId, Guid webId, Guid listId, SPUrlZone urlZone)
         {
-            using (SPSite site = new SPSite(siteId, urlZone))
+            SiteId = siteId;
+            WebId = webId;
+            ListId = listId;
+            UrlZone = urlZone;
+        }
+
+        private void InOpenWeb(Action action)
+        {
+            using (SPSite site = new SPSite(SiteId, UrlZone))
             {
-                using (SPWeb web = site.OpenWeb(webId))
+                using (SPWeb web = site.OpenWeb(WebId))
                 {
-                    CurrentList = web.Lists[listId];
+                    CurrentList = web.Lists[ListId];
                     SecurableObject = new SecurableObjectEntity(web);
+                    action();
                 }
             }
         }
@@ -38,7 +59,7 @@ namespace ElriFen.PermissionTracking.BLL.ListModule
         [NotThrowException]
         public void BreakInheritance()
         {
-            SecurableObject.BreakInheritance(CurrentList);
+            InOpenWeb(() => SecurableObject.BreakInheritance(CurrentList));
         }
 
         [SPDoesNotCatchAccessDeniedException]
@@ -46,7 +67,7 @@ namespace ElriFen.PermissionTracking.BLL.ListModule
         [LogException]
         public void InheritInheritance()
         {
-            SecurableObject.InheritInheritance(CurrentList);
+            InOpenWeb(() => SecurableObject.InheritInheritance(CurrentList));
         }
 
         [SPDoesNotCatchAccessDeniedException]
@@ -54,6 +75,8 @@ namespace ElriFen.PermissionTracking.BLL.ListModule
         [LogException]
         public void RemovePermission(bool removeFromGroup, bool removeDirectly, string[] logins)
         {
+            InOpenWeb(() =>
+            {
             // Breaking inheritance first gives the list its own role assignments, so removals do
             // not change the parent's permissions.
             SecurableObject.BreakInheritance(CurrentList);
@@ -67,6 +90,7 @@ namespace ElriFen.PermissionTracking.BLL.ListModule
             {
                 SecurableObject.RemoveGroupsUserBelongsTo(logins);
             }
+            });
         }
     }
 }
