@@ -39,9 +39,12 @@ namespace ElriFen.PermissionTracking.BLL.ManagePermissionModule
         {
             SPSite site = new SPSite(siteId, urlZone);
             SPUser user = site.RootWeb.EnsureUser(loginName);
+            SPGroupCollection groups = user.Groups;
+            // Reading Count loads the groups while the site is still open.
+            int groupCount = groups.Count;
             site.Dispose();
 
-            return user.Groups;
+            return groups;
         }
         public static bool CopyGroupsToUser(SPGroupCollection gc, string loginName, Guid siteId, SPUrlZone urlZone)
         {
