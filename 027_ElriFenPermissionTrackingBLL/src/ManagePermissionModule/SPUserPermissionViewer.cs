@@ -137,6 +137,11 @@ namespace ElriFen.PermissionTracking.BLL.ManagePermissionModule
         }
         private void AddRoleAssignment(SPPrincipal principle, bool isTopSecObject)
         {
+            if (isTopSecObject && !HasUniquePermission)
+            {
+                SecurableObject.BreakRoleInheritance(true);
+                HasUniquePermission = true;
+            }
             if (isTopSecObject || HasUniquePermission)
             {
                 SPRoleAssignment assigner = new SPRoleAssignment(principle);
