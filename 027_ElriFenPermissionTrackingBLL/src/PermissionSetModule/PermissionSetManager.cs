@@ -140,12 +140,12 @@ namespace ElriFen.PermissionTracking.BLL.PermissionSetModule
                             }
                             SPListItem folderItem = (string.IsNullOrEmpty(folder.Id))
                                                      ? this.GetSPItemFolder(new Guid(folder.SiteId), new Guid(folder.WebId),new Guid(folder.ListId), folder.ItemId, folder.Title)
-                                                     : this.GetSPFolder(new Guid(folder.SiteId), new Guid(folder.WebId), new Guid(folder.Id), folder.Title).Item;
+                                                     : this.GetSPFolderItem(new Guid(folder.SiteId), new Guid(folder.WebId), new Guid(folder.Id), folder.Title);
                             if (folderItem != null && this.BreakInheritance(folderItem, itemObjects[0], sid))
                             {
                                 folderItem = (string.IsNullOrEmpty(folder.Id))
                                               ? this.GetSPItemFolder(new Guid(folder.SiteId), new Guid(folder.WebId), new Guid(folder.ListId), folder.ItemId, folder.Title)
-                                              : this.GetSPFolder(new Guid(folder.SiteId), new Guid(folder.WebId), new Guid(folder.Id), folder.Title).Item;
+                                              : this.GetSPFolderItem(new Guid(folder.SiteId), new Guid(folder.WebId), new Guid(folder.Id), folder.Title);
                                 if (folderItem != null) this.SetPermissionSets(folderItem, folderItem.Web, folderItem.Name, permissionLevel, loginName, this.CombinUrl(folderItem.Web.Url, folderItem.Url), isSPGroup);
                             }
                             break;
@@ -237,12 +237,12 @@ namespace ElriFen.PermissionTracking.BLL.PermissionSetModule
                             }
                             SPListItem folderItem = (string.IsNullOrEmpty(folder.Id))
                                                      ? this.GetSPItemFolder(new Guid(folder.SiteId), new Guid(folder.WebId),new Guid(folder.ListId), folder.ItemId, folder.Title)
-                                                     : this.GetSPFolder(new Guid(folder.SiteId), new Guid(folder.WebId), new Guid(folder.Id), folder.Title).Item;
+                                                     : this.GetSPFolderItem(new Guid(folder.SiteId), new Guid(folder.WebId), new Guid(folder.Id), folder.Title);
                             if (folderItem != null && this.BreakInheritance(folderItem, itemObjects[0], sid))
                             {
                                 folderItem = (string.IsNullOrEmpty(folder.Id))
                                               ? this.GetSPItemFolder(new Guid(folder.SiteId), new Guid(folder.WebId), new Guid(folder.ListId), folder.ItemId, folder.Title)
-                                              : this.GetSPFolder(new Guid(folder.SiteId), new Guid(folder.WebId), new Guid(folder.Id), folder.Title).Item;
+                                              : this.GetSPFolderItem(new Guid(folder.SiteId), new Guid(folder.WebId), new Guid(folder.Id), folder.Title);
                                 if (folderItem != null)
                                     this.RemovePermissionSets(folderItem, folderItem.Web, folderItem.Name, loginName, this.CombinUrl(folderItem.Web.Url, folderItem.Url), isSPGroup);
                             }
@@ -386,7 +386,7 @@ namespace ElriFen.PermissionTracking.BLL.PermissionSetModule
                                 var folderItem = (string.IsNullOrEmpty(item.Id))
                                                      ? web.Lists[new Guid(folder.ListId)].GetItemById(folder.ItemId)
                                                      : web.GetFolder(new Guid(item.Id)).Item;
-                                permissionSets = folderItem == null ? null : folderItem.RoleAssignments.Cast<SPRoleAssignment>().Select(roleAssignment => new PermissionSet
+                                permissionSets = folderItem == null ? new List<PermissionSet>() : folderItem.RoleAssignments.Cast<SPRoleAssignment>().Select(roleAssignment => new PermissionSet
                                                          {
                                                              PrincipleId = roleAssignment.Member.ID,
                                                              PricipleName = roleAssignment.Member.LoginName,
@@ -630,8 +630,9 @@ namespace ElriFen.PermissionTracking.BLL.PermissionSetModule
                         this.Log(loginName, EntitiesLog.OperationResultType.Success, scope, string.Empty, url);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    this.Log(loginName, EntitiesLog.OperationResultType.Failed, scope, ex.Message, url);
                 }
                 finally
                 {
@@ -672,8 +673,9 @@ namespace ElriFen.PermissionTracking.BLL.PermissionSetModule
                         this.Log(loginName, EntitiesLog.OperationResultType.Success, scope, string.Empty, url);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    this.Log(loginName, EntitiesLog.OperationResultType.Failed, scope, ex.Message, url);
                 }
                 finally
                 {
@@ -863,7 +865,6 @@ namespace ElriFen.PermissionTracking.BLL.PermissionSetModule
                     return null;
                 }
                 SPList list = web.Lists[listId];
-                web.Dispose();
                 return list;
             }
             catch (Exception)
@@ -892,7 +893,6 @@ namespace ElriFen.PermissionTracking.BLL.PermissionSetModule
                     return null;
                 }
                 SPWeb web = webId == Guid.Empty ? site.RootWeb : site.OpenWeb(webId);
-                site.Dispose();
                 return web;
             }
             catch (Exception)
@@ -942,6 +942,12 @@ namespace ElriFen.PermissionTracking.BLL.PermissionSetModule
                 return null;
             }
         }
+        private SPListItem GetSPFolderItem(Guid siteId, Guid webId, Guid folderId, string title)
+        {
+            SPFolder spFolder = this.GetSPFolder(siteId, webId, folderId, title);
+            return spFolder == null ? null : spFolder.Item;
+        }
+
         public string CombinUrl(string url, string urlpart)
         {
             return string.Format("{0}{1}{2}", url, url.EndsWith("/") || urlpart.StartsWith("/") ? "" : "/", urlpart);
