@@ -42,6 +42,7 @@ namespace ElriFen.PermissionTracking.BLL.RemovePermissionModule
                         }
 
                         this.SaveLogs(context.OperationLogInfo);
+                        spFolder.ParentWeb.Site.Dispose();
                     }
                     else
                     {

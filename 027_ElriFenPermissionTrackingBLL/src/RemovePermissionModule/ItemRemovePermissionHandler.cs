@@ -48,6 +48,7 @@ namespace ElriFen.PermissionTracking.BLL.RemovePermissionModule
                         this.RemovePermissionDirectly(item, str, item.ParentList.ParentWeb, loginNames, this.CombinUrl(item.Web.Url, item.Url));
                     }
                     this.SaveLogs(context.OperationLogInfo);
+                    item.Web.Site.Dispose();
                 }
                 else
                 {

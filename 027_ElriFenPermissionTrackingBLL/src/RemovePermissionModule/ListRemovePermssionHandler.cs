@@ -37,6 +37,7 @@ namespace ElriFen.PermissionTracking.BLL.RemovePermissionModule
                                 CombinUrl(list.ParentWeb.Url, list.RootFolder.Url));
                         }
                         SaveLogs(context.OperationLogInfo);
+                        list.ParentWeb.Site.Dispose();
                     }
                     else
                     {

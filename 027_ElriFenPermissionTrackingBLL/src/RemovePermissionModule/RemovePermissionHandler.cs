@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ElriFen.PermissionTracking.SystemInterface.PrincipalModule;
 using ElriFen.PermissionTracking.BLL.Resources;
 using ElriFen.EnterpriseSolution.DAL.Entities.OperationLogModule;
@@ -39,7 +40,7 @@ namespace ElriFen.PermissionTracking.BLL.RemovePermissionModule
         /// <summary>
         /// Takes every listed user out of all site groups of the root web. AllowUnsafeUpdates is
         /// turned on for the changes and set back to its earlier value at the end. An exception
-        /// skips that restore, and so does the early return.
+        /// skips that restore.
         /// </summary>
         public void RemoveGroupsUserBelongsTo(string[] logins, SPWeb rootWeb)
         {
@@ -51,12 +52,12 @@ namespace ElriFen.PermissionTracking.BLL.RemovePermissionModule
                 if (principle != null)
                 {
                     // Only users have group memberships to remove; a principal that resolves to a
-                    // group ends the whole method at this point.
+                    // group is skipped and the next login is handled.
                     SPUser user = (principle is SPUser ? (principle as SPUser) : null);
 
                     if (user == null)
                     {
-                        return;
+                        continue;
                     }
 
                     SPGroupCollection adGroups = user.Groups;
@@ -72,9 +73,9 @@ namespace ElriFen.PermissionTracking.BLL.RemovePermissionModule
                             Url = rootWeb.Url
                         });
                     }
-                    // Removal goes through user.Groups while the loop walks the adGroups
-                    // collection obtained from it before the loop.
-                    foreach (SPGroup aGroup in adGroups)
+                    // Removal goes through user.Groups while the loop walks a copy of the
+                    // adGroups collection, so the collection is not changed under the loop.
+                    foreach (SPGroup aGroup in adGroups.Cast<SPGroup>().ToList())
                     {
                         user.Groups.RemoveByID(aGroup.ID);
                     }
@@ -265,10 +266,8 @@ namespace ElriFen.PermissionTracking.BLL.RemovePermissionModule
                 {
                     return null;
                 }
-                // The web is disposed before the list is returned, so the caller works with a list
-                // whose opening web has already been disposed.
+                // The web stays open, since the caller works with the list and its parent web.
                 var res = hostWeb.Lists[listId];
-                hostWeb.Dispose();
                 return res;
             }
             catch (Exception ex)
@@ -293,9 +292,9 @@ namespace ElriFen.PermissionTracking.BLL.RemovePermissionModule
                 {
                     return null;
                 }
-                // The site is disposed right after opening the web it returns.
+                // The site stays open, since the web it returns belongs to it; the handler disposes
+                // it when it is done.
                 var res = spSite.OpenWeb(webId);
-                spSite.Dispose();
 
                 return res;
             }

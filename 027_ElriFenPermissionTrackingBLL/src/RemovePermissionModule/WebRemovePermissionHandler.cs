@@ -53,6 +53,7 @@ namespace ElriFen.PermissionTracking.BLL.RemovePermissionModule
                 }
                 spWeb.AllowUnsafeUpdates = tmpAllowUnsafeUpdatesValue;
                 SaveLogs(removePermissionContext.OperationLogInfo);
+                spWeb.Site.Dispose();
             }
             else
             {
