@@ -107,8 +107,14 @@ namespace ElriFen.PermissionTracking.BLL.ScopeModule
                         try
                         {
                             var group = Web.SiteGroups[criteria.LoginName];
-                            var roleAssignment = securableObject.RoleAssignments.GetAssignmentByPrincipal(group);
-                            roleAssignmentInfos.Add(new KeyValuePair<Microsoft.SharePoint.SPPrincipal, Microsoft.SharePoint.SPRoleAssignment>(group, roleAssignment));
+                            try
+                            {
+                                var roleAssignment = securableObject.RoleAssignments.GetAssignmentByPrincipal(group);
+                                roleAssignmentInfos.Add(new KeyValuePair<Microsoft.SharePoint.SPPrincipal, Microsoft.SharePoint.SPRoleAssignment>(group, roleAssignment));
+                            }
+                            catch (System.ArgumentException)//valid group without a direct assignment on this object
+                            {
+                            }
                             isInvalidated = false;
                         }
                         catch//invalid group, do nothing with invalid groups
