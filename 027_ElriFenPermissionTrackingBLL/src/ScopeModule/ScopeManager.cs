@@ -388,13 +388,16 @@ namespace ElriFen.PermissionTracking.BLL.ScopeModule
                     }
                     else
                     {
-                        // Subwebs from this Webs enumeration are not disposed here; each recursive
+                        // Subwebs from this Webs enumeration are disposed after use; each recursive
                         // call opens its own copy by id.
                         foreach (SPWeb childWeb in web.Webs)
                         {
-                            isListExists = IsListExists(site, childWeb.ID, listId);
-                            if (isListExists)
-                            { break; }
+                            using (childWeb)
+                            {
+                                isListExists = IsListExists(site, childWeb.ID, listId);
+                                if (isListExists)
+                                { break; }
+                            }
                         }
                     }
                 }
