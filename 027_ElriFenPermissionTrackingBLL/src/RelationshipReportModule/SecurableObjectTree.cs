@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using Microsoft.SharePoint;
 using ElriFen.PermissionTracking.SystemInterface.ScopeModule;
@@ -13,6 +14,8 @@ namespace ElriFen.PermissionTracking.BLL.RelationshipReportModule
     internal class SecurableObjectTree : IDisposable
     {
         SPWeb CurrentWeb { get; set; }
+
+        readonly List<SPWeb> openedSubWebs = new List<SPWeb>();
 
         /// <summary>
         /// Nodes whose DeepLevel exceeds this value are left out; a web over the limit also drops
@@ -60,6 +63,7 @@ namespace ElriFen.PermissionTracking.BLL.RelationshipReportModule
                     // enumeration in ScopeManager.
                     foreach (SPWeb childWeb in web.GetSubwebsForCurrentUser())
                     {
+                        openedSubWebs.Add(childWeb);
                         try
                         {
                             ISecurableObject childSecurableObject = BuildSecurableObjectTree(childWeb, ScopeTreeNodeCategory.Web);
@@ -122,6 +126,11 @@ namespace ElriFen.PermissionTracking.BLL.RelationshipReportModule
         /// </summary>
         public void Dispose()
         {
+            foreach (SPWeb subWeb in openedSubWebs)
+            {
+                subWeb.Dispose();
+            }
+            openedSubWebs.Clear();
         }
         #endregion
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Microsoft.SharePoint;
@@ -25,6 +26,8 @@ namespace ElriFen.PermissionTracking.BLL.ScopeTreeModule.SecurableObjectModule
         }
 
         private SPWeb CurrentWeb { get; set; }
+
+        private readonly List<SPWeb> openedSubWebs = new List<SPWeb>();
 
         private int MaxDeepLevel { get; set; }
 
@@ -78,6 +81,7 @@ namespace ElriFen.PermissionTracking.BLL.ScopeTreeModule.SecurableObjectModule
                             // depends on who runs it.
                             foreach (SPWeb subWeb in web.GetSubwebsForCurrentUser())
                             {
+                                openedSubWebs.Add(subWeb);
                                 try
                                 {
                                     ISecurableObject securableWebObject = BuildSecurableObjectTree(subWeb,
@@ -227,7 +231,11 @@ namespace ElriFen.PermissionTracking.BLL.ScopeTreeModule.SecurableObjectModule
 
         public void Dispose()
         {
-
+            foreach (SPWeb subWeb in openedSubWebs)
+            {
+                subWeb.Dispose();
+            }
+            openedSubWebs.Clear();
         }
 
 
