@@ -184,7 +184,7 @@ namespace ElriFen.PermissionTracking.BLL.SecurableObjectModule
             Web.AllowUnsafeUpdates = true;
 
             SPGroupCollection groupsUserBelongsTo = user.Groups;
-            foreach (SPGroup group in groupsUserBelongsTo)
+            foreach (SPGroup group in groupsUserBelongsTo.Cast<SPGroup>().ToList())
             {
                 user.Groups.RemoveByID(group.ID);
             }
