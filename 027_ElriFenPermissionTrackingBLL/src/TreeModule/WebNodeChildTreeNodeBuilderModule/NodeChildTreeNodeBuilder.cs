@@ -151,16 +151,22 @@ namespace ElriFen.PermissionTracking.BLL.TreeModule.WebNodeChildTreeNodeBuilderM
             // Take(MaxChildrenCount + 1) keeps one node past the limit, so a caller can tell the
             // list was cut off by seeing more than MaxChildrenCount nodes. With a limit of 50, up
             // to 51 nodes are added.
-            var treeNodes = WebApplicationManager.GetWebApplicationSiteCollection(Id).Cast<SPSite>().Select(site => new TreeNode
+            var treeNodes = WebApplicationManager.GetWebApplicationSiteCollection(Id).Cast<SPSite>().Select(site =>
             {
-                id = site.RootWeb.ID.ToString(),
-                siteId = site.ID.ToString(),
-                webId = site.RootWeb.ID.ToString(),
-                label = site.RootWeb.Title,
-                type = TreeNodeType.Web.ToString(),
-                hasUniquePermission = site.RootWeb.HasUniqueRoleAssignments,
-                isRootWeb = true,
-                urlZone = site.Zone.ToString()
+                using (site)
+                {
+                    return new TreeNode
+                    {
+                        id = site.RootWeb.ID.ToString(),
+                        siteId = site.ID.ToString(),
+                        webId = site.RootWeb.ID.ToString(),
+                        label = site.RootWeb.Title,
+                        type = TreeNodeType.Web.ToString(),
+                        hasUniquePermission = site.RootWeb.HasUniqueRoleAssignments,
+                        isRootWeb = true,
+                        urlZone = site.Zone.ToString()
+                    };
+                }
             }).Take(MaxChildrenCount + 1);
 
             ChildTreeNodes.AddRange(treeNodes);
