@@ -122,7 +122,7 @@ namespace ElriFen.SharePoint.Security
 
         private static bool IsAccessDenied(Exception ex)
         {
-            return ex is SecurityException || ex is UnauthorizedAccessException || ex is SPException;
+            return ex is SecurityException || ex is UnauthorizedAccessException || (ex is SPException && ex.InnerException is UnauthorizedAccessException);
         }
     }
 }

@@ -33,7 +33,7 @@ namespace ElriFen.SharePoint.Security
                 }
                 catch (Exception ex)
                 {
-                    if (ex is SecurityException || ex is UnauthorizedAccessException || ex is SPException)
+                    if (ex is SecurityException || ex is UnauthorizedAccessException || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                     {
                         SPSecurity.RunWithElevatedPrivileges(secureCode);
                     }
@@ -59,7 +59,7 @@ namespace ElriFen.SharePoint.Security
             }
             catch (Exception ex)
             {
-                if (ex is SecurityException || ex is UnauthorizedAccessException || ex is SPException)
+                if (ex is SecurityException || ex is UnauthorizedAccessException || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                 {
                     RunWithSystemAccountPrivileges(siteId, siteWithSystemAccountPrivileges => {
                         secureCode(siteWithSystemAccountPrivileges);
@@ -82,7 +82,7 @@ namespace ElriFen.SharePoint.Security
                 }
                 catch (Exception ex)
                 {
-                    if (ex is SecurityException || ex is UnauthorizedAccessException || ex is SPException)
+                    if (ex is SecurityException || ex is UnauthorizedAccessException || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                     {
                         RunWithElevatedPrivileges(site.ID, secureCode);
                     }
@@ -112,7 +112,7 @@ namespace ElriFen.SharePoint.Security
             }
             catch (Exception ex)
             {
-                if (ex is SecurityException || ex is UnauthorizedAccessException || ex is SPException)
+                if (ex is SecurityException || ex is UnauthorizedAccessException || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                 {
                     RunWithSystemAccountPrivileges(siteId, siteWithSystemAccountPrivileges => {
                         using (SPWeb web = siteWithSystemAccountPrivileges.OpenWeb(webId))
@@ -138,7 +138,7 @@ namespace ElriFen.SharePoint.Security
                 }
                 catch (Exception ex)
                 {
-                    if (ex is SecurityException || ex is UnauthorizedAccessException || ex is SPException)
+                    if (ex is SecurityException || ex is UnauthorizedAccessException || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                     {
                         RunWithElevatedPrivileges(web.Site.ID, web.ID, 
                             secureCode);
@@ -170,7 +170,7 @@ namespace ElriFen.SharePoint.Security
             }
             catch (Exception ex)
             {
-                if (ex is SecurityException || ex is UnauthorizedAccessException || ex is SPException)
+                if (ex is SecurityException || ex is UnauthorizedAccessException || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                 {
                     RunWithSystemAccountPrivileges(siteId, 
                         siteWithSystemAccountPrivileges =>
@@ -199,7 +199,7 @@ namespace ElriFen.SharePoint.Security
                 }
                 catch (Exception ex)
                 {
-                    if (ex is SecurityException || ex is UnauthorizedAccessException || ex is SPException)
+                    if (ex is SecurityException || ex is UnauthorizedAccessException || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                     {
                         RunWithElevatedPrivileges(list.ParentWeb.Site.ID, list.ParentWeb.ID,
                             list.ID, secureCode);
@@ -232,7 +232,7 @@ namespace ElriFen.SharePoint.Security
             }
             catch (Exception ex)
             {
-                if (ex is SecurityException || ex is UnauthorizedAccessException || ex is SPException)
+                if (ex is SecurityException || ex is UnauthorizedAccessException || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                 {
                     RunWithSystemAccountPrivileges(siteId, 
                         siteWithSystemAccountPrivileges =>
@@ -262,7 +262,7 @@ namespace ElriFen.SharePoint.Security
                 }
                 catch (Exception ex)
                 {
-                    if (ex is SecurityException || ex is UnauthorizedAccessException || ex is SPException)
+                    if (ex is SecurityException || ex is UnauthorizedAccessException || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                     {
                         RunWithElevatedPrivileges(item.Web.Site.ID, item.Web.ID,
                             item.ParentList.ID, item.ID, secureCode);
@@ -305,7 +305,7 @@ namespace ElriFen.SharePoint.Security
                 }
                 catch (Exception ex)
                 {
-                    if (ex is SecurityException || ex is UnauthorizedAccessException || ex is SPException)
+                    if (ex is SecurityException || ex is UnauthorizedAccessException || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                     {
                         //If the exception is a SecurityException or 
                         //UnauthorizedAccessException, we just need to run the code 
@@ -333,7 +333,7 @@ namespace ElriFen.SharePoint.Security
                 }
                 catch (Exception ex)
                 {
-                    if (ex is SecurityException || ex is UnauthorizedAccessException || ex is SPException)
+                    if (ex is SecurityException || ex is UnauthorizedAccessException || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                     {
                         SPUserToken siteAdminUserToken = GetSiteAdminUserToken(site);
                         if (siteAdminUserToken == null)

@@ -32,7 +32,7 @@ namespace ElriFen.PermissionTracking.BLL.Utility
                 {
                     if (ex is System.Security.SecurityException
                         || ex is UnauthorizedAccessException
-                        || ex is SPException)
+                        || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                     {
                         SPSecurity.RunWithElevatedPrivileges(secureCode);
                     }
@@ -63,7 +63,7 @@ namespace ElriFen.PermissionTracking.BLL.Utility
             {
                 if (ex is System.Security.SecurityException
                         || ex is UnauthorizedAccessException
-                        || ex is SPException)
+                        || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                 {
                     CodeToRunElevatedWithSite siteCodeToRun = delegate(SPSite siteWithSystemAccountPrivileges)
                     {
@@ -92,7 +92,7 @@ namespace ElriFen.PermissionTracking.BLL.Utility
                 {
                     if (ex is System.Security.SecurityException
                         || ex is UnauthorizedAccessException
-                        || ex is SPException)
+                        || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                     {
                         RunWithElevatedPrivileges(site.ID, urlZone, secureCode);
                     }
@@ -127,7 +127,7 @@ namespace ElriFen.PermissionTracking.BLL.Utility
             {
                 if (ex is System.Security.SecurityException
                         || ex is UnauthorizedAccessException
-                        || ex is SPException)
+                        || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                 {
                     CodeToRunElevatedWithSite siteCodeToRun = delegate(SPSite siteWithSystemAccountPrivileges)
                     {
@@ -159,7 +159,7 @@ namespace ElriFen.PermissionTracking.BLL.Utility
                 {
                     if (ex is System.Security.SecurityException
                         || ex is UnauthorizedAccessException
-                        || ex is SPException)
+                        || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                     {
                         RunWithElevatedPrivileges(web.Site.ID, web.ID, urlZone, secureCode);
                     }
@@ -195,7 +195,7 @@ namespace ElriFen.PermissionTracking.BLL.Utility
             {
                 if (ex is System.Security.SecurityException
                         || ex is UnauthorizedAccessException
-                        || ex is SPException)
+                        || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                 {
                     CodeToRunElevatedWithSite siteCodeToRun = delegate(SPSite siteWithSystemAccountPrivileges)
                     {
@@ -228,7 +228,7 @@ namespace ElriFen.PermissionTracking.BLL.Utility
                 {
                     if (ex is System.Security.SecurityException
                         || ex is UnauthorizedAccessException
-                        || ex is SPException)
+                        || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                     {
                         RunWithElevatedPrivileges(list.ParentWeb.Site.ID, list.ParentWeb.ID, list.ID, urlZone, secureCode);
                     }
@@ -266,7 +266,7 @@ namespace ElriFen.PermissionTracking.BLL.Utility
             {
                 if (ex is System.Security.SecurityException
                         || ex is UnauthorizedAccessException
-                        || ex is SPException)
+                        || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                 {
                     CodeToRunElevatedWithSite siteCodeToRun = delegate(SPSite siteWithSystemAccountPrivileges)
                     {
@@ -300,7 +300,7 @@ namespace ElriFen.PermissionTracking.BLL.Utility
                 {
                     if (ex is System.Security.SecurityException
                         || ex is UnauthorizedAccessException
-                        || ex is SPException)
+                        || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                     {
                         RunWithElevatedPrivileges(item.Web.Site.ID, item.Web.ID, item.ParentList.ID, item.ID, urlZone, secureCode);
                     }
@@ -345,7 +345,7 @@ namespace ElriFen.PermissionTracking.BLL.Utility
                 {
                     if (ex is System.Security.SecurityException
                             || ex is UnauthorizedAccessException
-                            || ex is SPException)
+                            || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                     {
                         RunWithProcessIdentity(runAsElevated);
                     }
@@ -374,7 +374,7 @@ namespace ElriFen.PermissionTracking.BLL.Utility
                 {
                     if (ex is System.Security.SecurityException
                         || ex is UnauthorizedAccessException
-                        || ex is SPException)
+                        || (ex is SPException && ex.InnerException is UnauthorizedAccessException))
                     {
                         SPUserToken siteAdminToken = GetSiteAdminUserToken(site, urlZone);
                         if (siteAdminToken == null)

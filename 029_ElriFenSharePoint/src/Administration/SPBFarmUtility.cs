@@ -58,7 +58,7 @@ namespace ElriFen.SharePoint.Administration
 				{
 					// Only access-denied style failures are retried with the system account; any
 					// other exception is rethrown to the outer handler below.
-					if(ex is System.UnauthorizedAccessException || ex is System.Security.SecurityException||ex is SPException)
+					if(ex is System.UnauthorizedAccessException || ex is System.Security.SecurityException||(ex is SPException && ex.InnerException is System.UnauthorizedAccessException))
 					{
                         SecurityUtility.RunWithSystemAccountPrivileges(site, delegate(SPSite delegateSite)
                         {
