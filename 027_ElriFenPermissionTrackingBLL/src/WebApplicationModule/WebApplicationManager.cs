@@ -39,8 +39,9 @@ namespace ElriFen.PermissionTracking.BLL.WebApplicationModule
         {
             List<WebRow> list = new List<WebRow>();
             SPSiteCollection webApplicationSiteCollection = this.GetWebApplicationSiteCollection(webAppId);
-            // Each SPSite from this enumeration is not disposed here.
+            // Each SPSite from this enumeration is disposed after its row is built.
             foreach (Microsoft.SharePoint.SPSite site in webApplicationSiteCollection)
+            using (site)
             {
                 // One row per site collection, and it describes only the root web; for a root web,
                 // Id and WebId hold the same value.
