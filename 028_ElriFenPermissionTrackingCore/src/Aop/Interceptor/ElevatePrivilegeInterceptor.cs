@@ -5,7 +5,7 @@ namespace ElriFen.PermissionTracking.Core.Aop.Interceptor
 {
     /// <summary>
     /// If any argument of the intercepted call is an SPSite, this interceptor opens a
-    /// system-account site for the same site ID and zone and puts it in the first argument slot.
+    /// system-account site for the same site ID and zone and puts it in that argument's slot.
     /// </summary>
     public class ElevatePrivilegeInterceptor : IMethodInterceptor
     {
@@ -19,10 +19,13 @@ namespace ElriFen.PermissionTracking.Core.Aop.Interceptor
 
             //if contain SPSite on the invocation.Arguments and run the function in rubbing elevated privileges code.
             SPSite site = null;
+            SPSite systemElevatedSite = null;
+            int siteIndex = -1;
             paramArr = invocation.Arguments;
             // The first SPSite found is used, wherever it sits in the argument list.
             foreach (var param in paramArr)
             {
+                siteIndex++;
                 site = param as SPSite;
                 if (site != null)
                 {
@@ -41,12 +44,10 @@ namespace ElriFen.PermissionTracking.Core.Aop.Interceptor
                                    {
                                        //do not call spSite any functions if authenticated check is permitted.
                                        //obtains SPUserToken that has all permissions allowed
-                                       using (var systemElevatedSite = new SPSite(site.ID, site.Zone, spSite.SystemAccount.UserToken))
-                                       {
-                                           // The site is always written to index 0, even when the
-                                           // SPSite was found at a different position.
-                                           invocation.Arguments[0] = systemElevatedSite;
-                                       }
+                                       //the site stays open for the call and is disposed after it.
+                                       systemElevatedSite = new SPSite(site.ID, site.Zone, spSite.SystemAccount.UserToken);
+                                       // The site is written to the position where the SPSite was found.
+                                       invocation.Arguments[siteIndex] = systemElevatedSite;
                                    }
                                };
                 }
@@ -55,7 +56,17 @@ namespace ElriFen.PermissionTracking.Core.Aop.Interceptor
                 SPSecurity.RunWithElevatedPrivileges(code);
             }
 
-            result = invocation.Proceed();
+            try
+            {
+                result = invocation.Proceed();
+            }
+            finally
+            {
+                if (systemElevatedSite != null)
+                {
+                    systemElevatedSite.Dispose();
+                }
+            }
             return result;
         }
     }
