@@ -36,8 +36,7 @@ namespace ElriFen.PermissionTracking.Core.Security
         /// <returns></returns>
         public static TResult ImpersonateUserLogonAndRunCode<TResult>(string userName, string password, Func<TResult> codeToRun)
         {
-            // Logon failures and exceptions from the delegate are swallowed, and default(TResult)
-            // is returned. A caller cannot tell a failure apart from a real default result.
+            // Logon failures and exceptions from the delegate reach the caller.
             TResult result = default(TResult);
             try
             {
@@ -70,6 +69,7 @@ namespace ElriFen.PermissionTracking.Core.Security
             }
             catch (Exception)
             {
+                throw;
             }
             return result;
         }
@@ -110,6 +110,7 @@ namespace ElriFen.PermissionTracking.Core.Security
             }
             catch (Exception)
             {
+                throw;
             }
             return result;
         }
@@ -124,8 +125,7 @@ namespace ElriFen.PermissionTracking.Core.Security
         /// <returns></returns>
         public static TResult ImpersonateUserLogonAndRunCode<TInput, TResult>(string domainName, string userName, string password, Func<TInput, TResult> codeToRun, TInput input)
         {
-            // Unlike the other overloads, this one takes a domain and lets exceptions reach the
-            // caller.
+            // Unlike the other overloads, this one takes a domain.
             TResult result = default(TResult);
             try
             {
@@ -197,6 +197,7 @@ namespace ElriFen.PermissionTracking.Core.Security
             }
             catch (Exception)
             {
+                throw;
             }
             return result;
         }
