@@ -204,9 +204,10 @@ namespace ElriFen.SharePoint
                     this.calendar = new GregorianCalendar();
                     break;
 
+                // ChineseLunar cannot be used to format dates, so it is handled with the Gregorian calendar.
                 case SPCalendarType.ChineseLunar:
                     this.currentCulture = new CultureInfo("zh-CN");
-                    this.calendar = new ChineseLunisolarCalendar();
+                    this.calendar = new GregorianCalendar();
                     break;
 
                 case SPCalendarType.Taiwan:
