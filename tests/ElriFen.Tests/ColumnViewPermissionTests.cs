@@ -36,6 +36,7 @@ namespace ElriFen.Tests
         <User ID='8' LoginName='CONTOSO\bob' Name='Bob'/>
         <User ID='10' LoginName='CONTOSO\cid' Name='Cid' Sid='S-1-5-21-9-1010'/>
         <User ID='12' LoginName='CONTOSO\dee' Name='Dee' Sid='S-1-5-21-9-1012'/>
+        <User ID='13' LoginName='CONTOSO\eve' Name='Eve &amp; Lou'/>
         <User ID='11' LoginName='CONTOSO\payroll-staff' Name='Payroll Staff' IsDomainGroup='TRUE' Sid='S-1-5-21-9-2001'/>
       </Users>
       <Groups><Group ID='9' Name='Payroll' Owner='7'><Member ID='7'/></Group></Groups>
@@ -320,6 +321,33 @@ namespace ElriFen.Tests
             Assert.False(Provider().DoesItemFieldHiddenForUser(dana, dana.Fields["Salary"], User(@"CONTOSO\cid"), SPControlMode.Display));
         }
     
+        [Fact]
+        public void PeopleInTheThirdOfThreePersonColumnsAreIncluded()
+        {
+            StoreSetting(true, new string[0], new string[0], includeUserFields: new[] { "Title", "Grade", "Owner" });
+            SPListItem dana = Dana;
+            Assert.True(Provider().DoesItemFieldHiddenForUser(dana, dana.Fields["Salary"], User(@"CONTOSO\bob"), SPControlMode.Display));
+        }
+
+        [Fact]
+        public void APersonColumnMatchesANameWithAnAmpersand()
+        {
+            StoreSetting(true, new string[0], new string[0], includeUserFields: new[] { "Owner" });
+            SPListItem dana = Dana;
+            dana["Owner"] = "13;#Eve & Lou";
+            dana.Update();
+            dana = Dana;
+            Assert.True(Provider().DoesItemFieldHiddenForUser(dana, dana.Fields["Salary"], User(@"CONTOSO\eve"), SPControlMode.Display));
+        }
+
+        [Fact]
+        public void ANameThatIsNoLongerOnTheSiteLeavesThePartInForce()
+        {
+            StoreSetting(true, new[] { "Former Staff", "Payroll" }, new[] { "Former Staff" });
+            SPListItem dana = Dana;
+            Assert.True(Provider().DoesItemFieldHiddenForUser(dana, dana.Fields["Salary"], User(@"CONTOSO\ann"), SPControlMode.Display));
+        }
+
         [Fact]
         public void ConditionalGrantsApplyToTheItemsThatMeetThem()
         {

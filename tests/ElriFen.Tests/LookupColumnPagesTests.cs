@@ -131,6 +131,25 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void CrossSiteLookupsExtraColumnIsKeptWhenSavedAgainOnFldEdit()
+        {
+            string kind = SaveOrderedProductWithKind();
+            Assert.Equal(kind, SaveOrderedProductWithKind());
+        }
+
+        /// <summary>Saves the Ordered product column on FldEdit.aspx with Kind chosen as an extra column; the id of that column.</summary>
+        string SaveOrderedProductWithKind()
+        {
+            string page = "team/_layouts/FldEdit.aspx?List=" + OrdersId + "&Field=OrderedProduct";
+            string form = host.Get(page);
+            Dictionary<string, string> fields = FormFields(form);
+            fields["AdditiionalFieldsList$Kind_spbFieldCheck"] = "on";
+            fields[Name(form, "BtnOK")] = "OK";
+            Post(page, fields);
+            return (string)XDocument.Load(host.FarmPath).Descendants("Field").Single(f => (string)f.Attribute("ShowField") == "Kind").Attribute("ID");
+        }
+
+        [Fact]
         public void CrossSiteLookupValueChosenOnEditFormIsSavedOnTheItem()
         {
             string page = "team/Lists/Orders/EditForm.aspx?ID=1";
