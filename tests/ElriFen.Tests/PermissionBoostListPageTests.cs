@@ -6,6 +6,7 @@
 // The version history hides the column's values in every version from her, and the new view page does not offer the
 // column to her. A column rule made on the column permission pages hides the column from the person it names; the
 // rule form serves the scripts it includes and sets up its column pickers, which keep the columns a browser posts.
+// The column permission page shows the list's title as text.
 using System;
 using System.IO;
 using System.Net;
@@ -48,7 +49,7 @@ namespace ElriFen.Tests
           <RoleAssignment Principal='7'><Binding RoleDefinition='1073741827'/></RoleAssignment>
           <RoleAssignment Principal='8'><Binding RoleDefinition='1073741827'/></RoleAssignment>
         </RoleAssignments>
-        <List Id='" + ListId + @"' Title='Staff' Url='Lists/Staff' BaseTemplate='100' BaseType='0' NextId='2'>
+        <List Id='" + ListId + @"' Title='Staff &amp; Pay &lt;draft&gt;' Url='Lists/Staff' BaseTemplate='100' BaseType='0' NextId='2'>
           <Fields>
             <Field ID='" + Guid.NewGuid() + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>
             <Field ID='" + Guid.NewGuid() + @"' Name='Salary' StaticName='Salary' DisplayName='Salary' Type='Number'/>
@@ -249,6 +250,13 @@ namespace ElriFen.Tests
 
             Assert.DoesNotContain("4321", Get("Lists/Staff/DispForm.aspx?ID=1", @"CONTOSO\bob"));
             Assert.Contains("4321", Get("Lists/Staff/DispForm.aspx?ID=1", @"CONTOSO\admin"));
+        }
+
+        [Fact]
+        public void TheColumnPermissionPageShowsTheListsTitleAsText()
+        {
+            string main = host.Get(PermissionBoostForms.Layouts + "ColumnPermissionMainForm.aspx?List=" + ListId);
+            Assert.Contains(">Staff &amp; Pay &lt;draft&gt;</a>", main);
         }
 
         [Fact]

@@ -12,7 +12,7 @@ using Xunit;
 namespace ElriFen.Tests
 {
     /// <summary>Permission Boost (008) on a list of a farm the test writes: the permission workflow sets an added item's
-    /// permissions from the list's rule; the column and view settings hide a column and a view from the people a rule
+    /// permissions from the list's rule (and ends in error when the rule can't be worked out); the column and view settings hide a column and a view from the people a rule
     /// names (as the form and view-selector delegate controls ask them) and from no one else.</summary>
     public class PermissionBoostTests : IDisposable
     {
@@ -89,11 +89,13 @@ namespace ElriFen.Tests
             return data.Serialize();
         }
 
-        private void AssociateItemRule(string login, string role)
+        private void AssociateItemRule(string login, string role, string condition = "")
         {
             PermissionGrantUnit unit = new PermissionGrantUnit();
             unit.EnableItemPermission = true;
             unit.ItemPermissionRoleNames.Add(role);
+            unit.EnableCondition = condition != "";
+            unit.Condition = condition;
             SPWorkflowTemplate template = web.WorkflowTemplates[new Guid(PermissionWorkflowId)];
             SPWorkflowAssociation association = SPWorkflowAssociation.CreateListAssociation(template, "Permission", list, list);
             association.AutoStartCreate = true;
@@ -124,6 +126,20 @@ namespace ElriFen.Tests
             Assert.Empty(Roles(stored, @"CONTOSO\bob"));
             Assert.True(stored.DoesUserHavePermissions(web.EnsureUser(@"CONTOSO\ann"), SPBasePermissions.EditListItems));
             Assert.False(stored.DoesUserHavePermissions(web.EnsureUser(@"CONTOSO\bob"), SPBasePermissions.ViewListItems));
+        }
+
+        [Fact]
+        public void AnItemWhoseRuleCannotBeWorkedOutEndsItsWorkflowInError()
+        {
+            // The rule's condition names a column that the list no longer has.
+            AssociateItemRule(@"CONTOSO\ann", "Contribute", "[Gone] > 5");
+
+            SPListItem item = list.Items.Add();
+            item["Title"] = "Gus";
+            item.Update();
+
+            SPListItem stored = new SPSite("http://sp.test/").RootWeb.Lists[listId].GetItemById(item.ID);
+            Assert.Equal(SPWorkflowState.Terminated, stored.Workflows.Cast<SPWorkflow>().Single().InternalState);
         }
 
         [Fact]

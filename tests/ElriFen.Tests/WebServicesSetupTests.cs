@@ -119,6 +119,23 @@ namespace ElriFen.Tests
             Assert.Equal(CommonUIString.ButtonText_Close, form.AbortButton.Text);
         }
 
+        [Fact]
+        public void ARemovalChosenBeforeGoingBackIsWhatNextDoesOnTheWayForward()
+        {
+            OpenFarm(Server("WFE1", "WebFrontEnd", "2.0.0.0"));
+            Start();
+            Next();
+
+            Find<RadioButton>("RemoveRadioButton").Checked = true;
+            form.BackButton.PerformClick();
+            Application.DoEvents();
+            Next();
+            Assert.Equal(CommonUIString.Title_Upgrade, PageTitle());
+            Assert.Equal(InstallOperation.Uninstall, form.Operation);
+            Next();
+            Assert.Null(SavedVersion("WFE1"));
+        }
+
         [Theory]
         [InlineData("WebFrontEnd", "2.1.715.0")]
         [InlineData("Application", "3.0.0.0")]
