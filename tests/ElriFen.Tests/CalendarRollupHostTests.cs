@@ -584,6 +584,18 @@ namespace ElriFen.Tests
                 Assert.False(HasColour(picture, 0x00, 0xa0, 0x00), "an event of Holidays, which was not chosen");
             }
         }
+
+        // A source's settings page opened for a source the profile no longer has (a stale link) goes back to the main one.
+        [Theory]
+        [InlineData("SPListCalendarSettingPage.aspx")]
+        [InlineData("ExchangeCalendarSettingPage.aspx")]
+        [InlineData("GoogleCalendarSettingPage.aspx")]
+        [InlineData("ECTCalendarSettingPage.aspx")]
+        public void ASourcesSettingsPageForASourceNoLongerThereGoesBackToTheMainOne(string page)
+        {
+            string reply = host.Get("_layouts/15/ElriFen.Calendar/" + page + "?crollupId=" + WebPartId + "&crollupUrl=/Rollup.aspx&accessorId=" + Guid.NewGuid());
+            Assert.Contains("<span id=\"ctl00_PlaceHolderMain_WebPartNameLabel\">Team rollup</span>", reply);
+        }
     }
 
     // The shipped farm (sites/farm.xml) on the host's port: its web part page /CalendarRollup.aspx on the Calendar list,
