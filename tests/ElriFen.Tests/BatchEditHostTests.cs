@@ -395,6 +395,24 @@ namespace ElriFen.Tests
             Assert.Contains("data-command=\"ElriFen.ListManagement.BatchEdit.PictureClassify\"", list);
         }
 
+        [Fact]
+        public void TheRibbonLeavesOutEditAllForAUserWhoseLoginIsOnlyPartOfTheSpecifiedUsersLogin()
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/Settings.aspx?List=" + ListId;
+            string form = host.Get(page);
+            var fields = HiddenFields(form);
+            string prefix = Regex.Match(form, "name=\"([^\"]+\\$)CBFillInEmpty\"").Groups[1].Value;
+            fields[prefix + "InheritSettingsRadioList"] = "StopInheriting";
+            fields[prefix + "MetaDataEnableRadioButtonList"] = "1";
+            fields[prefix + "HiddenPeopleChecked"] = "Specified";
+            fields[prefix + "PeopleEditorSpecifiedUsers"] = "ELRIFEN\\administrators";
+            fields[prefix + "RBLPreserve"] = "0";
+            fields[prefix + "OKButton"] = "Save";
+            PostForm(page, fields);
+
+            Assert.DoesNotContain(EditAll, host.Get("Lists/Claims/AllItems.aspx"));
+        }
+
         string Stored(int id, string name, string list = ListId)
         {
             XElement item = XDocument.Load(host.FarmPath).Descendants("List").Single(l => (string)l.Attribute("Id") == list)
@@ -537,6 +555,17 @@ namespace ElriFen.Tests
             Assert.Null(file(1).Attribute("CheckedOutBy"));
             Assert.Null(file(2).Attribute("CheckedOutBy"));
             Assert.NotNull(file(4).Attribute("CheckedOutBy"));
+        }
+
+        [Fact]
+        public void ADocumentDeletedBeforeTheCheckInCountsAsFailedAndTheOthersAreCheckedIn()
+        {
+            string page = "_layouts/15/ElriFen.ListManagement.BatchEdit/CheckinPage.aspx?List=" + LibraryId + "&items=1|9|2";
+            string form = host.Get(page);
+            var fields = HiddenFields(form);
+            fields[Regex.Match(form, "<input type=\"submit\" name=\"([^\"]+OKButton)\"").Groups[1].Value] = "OK";
+
+            Assert.Contains("commitPopup('Check in page dealing success: 2 Check in page dealing fail: 1", PostForm(page, fields));
         }
 
         [Fact]

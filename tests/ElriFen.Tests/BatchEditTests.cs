@@ -233,6 +233,22 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void ADocumentDeletedAfterItsSelectionIsSkippedAndTheOthersAreEditedAndCheckedIn()
+        {
+            HttpRequest request = Request(LibraryId, "items=1|9|2", "ELRIFEN\\administrator");
+            var properties = new ContentTypeProperties(Item(LibraryId, 1).ContentType.Id.ToString());
+            properties.FieldValues["Status"] = "Final";
+            var arguments = new CheckInArgs { CheckInType = SPCheckinType.MajorCheckIn, Comment = "bulk", RetainCheckedout = false };
+            var status = new OperationStatus();
+            new EditSelectedItemAndCheckInAction(request, properties, SPContext.Current.List, arguments).Execute(status);
+            WaitUntilFinished(status);
+
+            Assert.Equal(3, status.ProcessedNum);
+            Assert.Equal(2, status.SucceedNum);
+            Assert.Equal("Final", Item(LibraryId, 2)["Status"]);
+        }
+
+        [Fact]
         public void AChainOfCopiesFillsTheMiddleColumnBeforeItIsCopiedOn()
         {
             HttpRequest request = Request(ListId, "items=2", "ELRIFEN\\administrator");
