@@ -130,6 +130,23 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void ANegativeNumberIsFilteredOnAsTyped()
+        {
+            using (var site = new SPSite("http://sp.test/"))
+            using (SPWeb web = site.OpenWeb())
+            {
+                SPListItem refund = web.Lists[ListId].AddItem();
+                refund["Title"] = "Refund";
+                refund["Budget"] = -50;
+                refund.Update();
+            }
+            var setting = new FilterSetting { Configuration = Configuration(MatchTypes.All) };
+            setting.Values["Budget"] = Operand(Operator.GreatThan, "-100");
+            Save(setting, @"CONTOSO\ann");
+            Assert.Equal(new[] { "Alpha", "Beta", "Gamma", "Delta", "Refund" }, FilteredView(@"CONTOSO\ann"));
+        }
+
+        [Fact]
         public void AnEmptyFilterLeavesTheViewWhole()
         {
             string[] whole = { "Alpha", "Beta", "Gamma", "Delta" };

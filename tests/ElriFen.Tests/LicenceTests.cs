@@ -259,7 +259,8 @@ namespace ElriFen.Tests
     public class LicenceCentreHostTests : IDisposable
     {
         readonly RunningHost host = new RunningHost(url => File.ReadAllText(Path.Combine(RunningHost.RepositoryRoot, "sites", "farm.xml"))
-            .Replace("http://127.0.0.1:8080/", url));
+            .Replace("http://127.0.0.1:8080/", url)
+            .Replace("Title=\"ElriFen\" Description=\"The root site\"", "Title=\"Sales &amp; Marketing\" Description=\"Quotes for 5 &lt; 10 units\""));
 
         public void Dispose()
         {
@@ -277,6 +278,17 @@ namespace ElriFen.Tests
             Assert.Contains("<img title=\"List Transfer\"", page);
             Assert.Contains("src=\"/_layouts/images/GenericFeature.gif\"", page);
             Assert.DoesNotContain("$Resources", page);
+        }
+
+        [Fact]
+        public void TheLargestSiteCollectionPagesShowTheRootWebsTitleAndDescriptionAsText()
+        {
+            foreach (string path in new[] { "_admin/elrifen.foundation/licensemanagement/LargestSiteCollectionForm.aspx", "_layouts/ElriFen.LicenseManagementCenter/LargestSiteCollection.aspx" })
+            {
+                string page = host.Get(path);
+                Assert.Contains("_TitleLabel\">Sales &amp; Marketing</span>", page);
+                Assert.Contains("_DescriptionLabel\">Quotes for 5 &lt; 10 units</span>", page);
+            }
         }
     }
 }

@@ -117,6 +117,24 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void ProgressIsSavedWhileTheOperationRuns()
+        {
+            using (var site = new SPSite("http://sp.test/"))
+            using (SPWeb web = site.OpenWeb())
+            {
+                var status = new OperationStatus { Id = Guid.NewGuid(), Count = 3 };
+                new StatusManager(web).AddStatus(status);
+                // Past the manager's 500 ms between saves.
+                System.Threading.Thread.Sleep(600);
+                status.ProcessedNum = 1;
+
+                Dictionary<string, object> saved = Json(new QueryStatusCommand(status.Id.ToString(), new StatusManager(web)).Execute());
+                Assert.Equal(1, saved["ProcessedNum"]);
+                Assert.Equal(false, saved["IsFinished"]);
+            }
+        }
+
+        [Fact]
         public void FolderIsHavePermissionAnswersForTheUsersRightsThere()
         {
             Assert.Equal(true, Json(new FolderIsHavePermissionCommand("/Shared Documents/Contracts", "add").Execute())["Succeed"]);
