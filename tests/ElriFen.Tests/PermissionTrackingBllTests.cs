@@ -272,6 +272,24 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void TheRelationshipReportOfAnAccountAndAGroupWithoutALevelThereListsTheAccount()
+        {
+            GiveDirectly(farm.TasksId, farm.TeamWebId, "PM\\carol", "Read");
+            using (SPSite site = farm.OpenSite())
+            {
+                site.RootWeb.SiteGroups.Add("Auditors", site.RootWeb.SiteUsers["PM\\admin"], null, "");
+            }
+            IPermissionRelationshipReportManager report = AopProxyWrapper.GetProxy<IPermissionRelationshipReportManager>(new SingleScopeRelationshipReportManager());
+
+            System.Data.DataTable table = report.GetRelationshipReport(
+                new List<ScopeCriteria> { new ScopeCriteria(TreeNodeType.List, farm.SiteId, farm.TeamWebId, farm.TasksId) },
+                new List<AccountCriteria> { new AccountCriteria("PM\\carol", false), new AccountCriteria("Auditors", true) },
+                new List<PermissionLevelCriteria>(), PermissionInheritance.All, "PM\\admin", SPUrlZone.Default);
+
+            Assert.Contains(table.Rows.Cast<System.Data.DataRow>(), r => r.ItemArray.Contains("PM\\carol") && r.ItemArray.Contains("Read"));
+        }
+
+        [Fact]
         public void RemovingAUserFromHisGroupsKeepsTheGroupsAndTheirOtherMembers()
         {
             using (SPSite site = farm.OpenSite())
@@ -288,6 +306,48 @@ namespace ElriFen.Tests
                 Assert.Equal(0, site.RootWeb.SiteUsers["PM\\alice"].Groups.Count);
                 Assert.Equal(new[] { "PM\\bob" }, site.RootWeb.SiteGroups["Root Members"].Users.Cast<SPUser>().Select(u => u.LoginName).ToArray());
                 Assert.Equal(3, site.RootWeb.SiteGroups.Count);
+            }
+        }
+
+        [Fact]
+        public void AGroupAmongTheAccountsDoesNotStopTheOthersLeavingTheirGroups()
+        {
+            IRemovePermissionManager remove = AopProxyWrapper.GetProxy<IRemovePermissionManager>(new RemovePermissionManager());
+
+            remove.RemoveUserPermission("[" + ListRowJson(farm.TeamWebId, farm.TasksId, "Tasks") + "]", true, false,
+                new List<PrincipalProfile> { new PrincipalProfile("Root Visitors", ""), new PrincipalProfile("PM\\alice", "S-1-5-21-2") }, sid);
+
+            using (SPSite site = farm.OpenSite())
+            {
+                Assert.Equal(0, site.RootWeb.SiteUsers["PM\\alice"].Groups.Count);
+            }
+        }
+
+        [Fact]
+        public void AGroupGivenALevelOnTheListAloneIsExportedAndImportedUnderItsOwnName()
+        {
+            using (SPSite site = farm.OpenSite())
+            {
+                // "Members" is a part of "Root Members", and the team web (which inherits) gives it nothing.
+                site.RootWeb.SiteGroups.Add("Members", site.RootWeb.SiteUsers["PM\\admin"], null, "");
+                SPList tasks = Tasks(site);
+                tasks.BreakRoleInheritance(true);
+                var assignment = new SPRoleAssignment(site.RootWeb.SiteGroups["Members"]);
+                assignment.RoleDefinitionBindings.Add(site.RootWeb.RoleDefinitions["Read"]);
+                tasks.RoleAssignments.Add(assignment);
+            }
+            string xml = AopProxyWrapper.GetProxy<IPermissionExportManager>(new PermissionExportManager()).GetExportSerializedString("[" + ListRowJson(farm.TeamWebId, farm.TasksId, "Tasks") + "]");
+            string file = System.IO.Path.Combine(farm.Folder, "tasks.spb");
+            System.IO.File.WriteAllText(file, Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(xml)));
+
+            AopProxyWrapper.GetProxy<IPermissionImportManager>(new PermissionImportManager(new ChangeInheritanceManager()))
+                .ImportPermissionSets(file, true, "[" + ListRowJson(farm.RootWebId, farm.DocumentsId, "Documents") + "]", sid);
+
+            using (SPSite site = farm.OpenSite())
+            {
+                SPList documents = site.RootWeb.Lists[farm.DocumentsId];
+                Assert.Equal(new[] { "Read" }, Levels(documents, "Members"));
+                Assert.Equal(new[] { "Contribute" }, Levels(documents, "Root Members"));
             }
         }
 
