@@ -127,6 +127,23 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void TheGroupAndPartLookupsRefuseACallWithoutASession()
+        {
+            string web = "\"siteId\":\"" + SiteId + "\",\"webId\":\"" + WebId + "\"";
+            foreach (string[] call in new[]
+            {
+                new[] { "PermissionManager.asmx/GetWebGroups", "" },
+                new[] { "SearchManager.asmx/GetGroupsFromUser", ",\"name\":\"ELRIFEN\\\\alice\"" },
+                new[] { "CVPManager.asmx/GetColumnPermissionPartById", ",\"partId\":\"" + Guid.NewGuid() + "\",\"listId\":\"" + ListId + "\"" },
+            })
+            {
+                var refused = Send(site.Host.Url + "Services/" + call[0], "{" + web + call[1] + "}", new CookieContainer());
+                Assert.True(refused.Status == HttpStatusCode.InternalServerError, call[0] + "\n" + refused.Body);
+                Assert.Contains("Invalid Authorization", refused.Body);
+            }
+        }
+
+        [Fact]
         public void UsersAndGroupsAreExportedToExcelForASignedInSession()
         {
             using (var groups = new ExcelPackage(new MemoryStream(Send(site.Host.Url + "Export/ExportSharepointGroups.aspx?siteId=" + SiteId + "&webId=" + WebId, null, site.Cookies).Bytes)))
@@ -225,6 +242,18 @@ namespace ElriFen.Tests
             {
                 File.Delete(Path.Combine(RunningHost.RepositoryRoot, "sites", "permissionmanager", "Temp", "CVPImport", serverFile));
             }
+        }
+
+        [Fact]
+        public void TheImportPageTakesAFileWhoseRootFollowsItsDeclarationOnTheSameLine()
+        {
+            string query = "?Site=" + SiteId + "&Web=" + WebId + "&List=" + ListId + "&Type=Column";
+            string file = Encoding.Unicode.GetString(Send(site.Host.Url + "CVP/Export/ExportPermission.aspx" + query, null, site.Cookies).Bytes);
+            Assert.StartsWith("<?xml", file);
+            string form = Send(site.Host.Url + "CVP/Import/ImportPermission.aspx" + query, null, site.Cookies).Body;
+            string reply = Upload("CVP/Import/ImportPermission.aspx" + query, "tasks.xml", Encoding.Unicode.GetBytes(Regex.Replace(file, @"\?>\s+<", "?><")),
+                Name(form, "ConfigFileUpload"), "__VIEWSTATE", Field(form, "__VIEWSTATE"), Name(form, "OKButton"), "OK");
+            Assert.Contains("window.contextSetting = { success: true, upload: true };", reply);
         }
 
         [Fact]
