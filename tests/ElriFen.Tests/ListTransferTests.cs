@@ -375,6 +375,33 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void PastedMoveOfATenthMinorDraftKeepsItADraftInTheTarget()
+        {
+            // Both libraries keep minor versions; the target holds an earlier draft of the document.
+            File.WriteAllText(farmPath, File.ReadAllText(farmPath).Replace("BaseTemplate='101'", "BaseTemplate='101' EnableMinorVersions='TRUE'")
+                .Replace("_UIVersionString'>3.0<", "_UIVersionString'>2.10<").Replace("Name='2024'/>", "Name='2024'/><Item ID='3' UniqueId='" + Guid.NewGuid()
+                + "' FSObjType='0' Name='plan.txt'><Value Name='_UIVersionString'>0.1</Value><File><Content>" + B64("plan draft") + "</Content></File></Item>"));
+            web.Domain.Open(farmPath, HiveFolder());
+
+            Paste(docsId, "Move", "1", oldDocsId);
+
+            using (var site = new SPSite("http://lt.test/"))
+            using (SPWeb web = site.OpenWeb())
+            {
+                Assert.Equal(SPFileLevel.Draft, web.GetFile("/OldDocs/plan.txt").Level);
+            }
+        }
+
+        [Fact]
+        public void PastedCopyOfAnItemDeletedMeanwhileLogsItAndCopiesTheRest()
+        {
+            Dictionary<string, object> answer = Paste(tasksId, "Copy", "2|9", archiveId);
+
+            Assert.Equal("'1' item(s) pasted successfully and '1' item(s) failed.", answer["ResultMsg"]);
+            Assert.True((bool)Progress(answer["Id"])["Complete"]);
+        }
+
+        [Fact]
         public void PastedMoveOfAFolderIntoItsOwnSubFolderIsRefusedNamingBoth()
         {
             string clipboard = "http://lt.test/||" + oldDocsId + "||Move||1";
@@ -624,6 +651,20 @@ namespace ElriFen.Tests
             Assert.True(page.Status == 200, html);
             Assert.Contains("SPBListTransferContext_SiteTreePage_Var", html);
             Assert.Contains("Archive", html);
+        }
+
+        [Fact]
+        public void SiteTreePageHandsItsScriptTheTreeOfAListTitledWithQuotes()
+        {
+            File.WriteAllText(farmPath, File.ReadAllText(farmPath).Replace("Title='Archive'", "Title='Archive &quot;old&quot;'"));
+            web.Domain.Open(farmPath, HiveFolder());
+
+            string html = Encoding.UTF8.GetString(Send("GET", "http://lt.test/_layouts/15/ElriFen.ListTransfer/SiteTreePage.aspx", "List=" + tasksId, null, null).Body);
+            string literal = System.Text.RegularExpressions.Regex.Match(html, "SiteTreeContent:(.*), end:''};").Groups[1].Value;
+            // The script reads the literal, then JSON.parse's the string it holds.
+            var serializer = new JavaScriptSerializer();
+            var root = serializer.Deserialize<Dictionary<string, object>>(serializer.Deserialize<string>(literal));
+            Assert.Contains("Archive \"old\"", ((ArrayList)root["ChildNodes"]).Cast<Dictionary<string, object>>().Select(n => (string)n["Text"]));
         }
 
         [Fact]
