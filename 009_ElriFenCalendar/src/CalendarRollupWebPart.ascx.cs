@@ -450,7 +450,7 @@ namespace ElriFen.Calendar
 
         private object GetResourceSettingScript()
         {
-            return string.Format(@"SPB.resources = {{allDayEventFrom: '{0}',
+            return CalendarFilterSettingPage.JsFormat(@"SPB.resources = {{allDayEventFrom: '{0}',
                                                                           allDayEventTo: '{1}',
                                                                           nextMonthText:'{2}',
                                                                           preMonthText:'{3}',
@@ -611,7 +611,8 @@ namespace ElriFen.Calendar
             finally
             {
                 // Runs even after a failed capture, when bitmap is still null.
-                bitmap.Dispose();
+                if (bitmap != null)
+                    bitmap.Dispose();
 
             }
 

@@ -155,8 +155,8 @@ namespace ElriFen.Calendar
                 Page.ClientScript.RegisterClientScriptInclude(type, key, url);
             }
 
-            this.EditSPLinkButton.OnClientClick = string.Format("window.location = '{0}'; return false;", this.EditEventItemUrl);
-            this.DeleteSPLinkButton.OnClientClick = string.Format("return confirm('{0}');", this.DeleteEventConfirmText);
+            this.EditSPLinkButton.OnClientClick = string.Format("window.location = '{0}'; return false;", HttpUtility.JavaScriptStringEncode(this.EditEventItemUrl));
+            this.DeleteSPLinkButton.OnClientClick = string.Format("return confirm('{0}');", HttpUtility.JavaScriptStringEncode(this.DeleteEventConfirmText));
         }
 
         private void SetCommonProperties()
