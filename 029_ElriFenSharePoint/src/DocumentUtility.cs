@@ -172,11 +172,11 @@ namespace ElriFen.SharePoint
             // requestUrl is URL-encoded because it travels as the source query parameter.
             string sDisplayFormUrl = string.Format("{0}/{1}?ID={2}&source={3}", docItem.Web.Url, sEditForm, docItem.ID, HttpUtility.UrlEncode(requestUrl));
             return string.Format(@"STSNavigateWithCheckoutAlert('{0}', {1}, '{2}', '{3}', '{4}', '{5}', {6});"
-                , sDisplayFormUrl
+                , SPHttpUtility.EcmaScriptStringLiteralEncode(sDisplayFormUrl)
                 , sREQAlertCheckout
                 , sIsCheckOut
-                , sEditFormUrl
-                , docItem.Web.Url
+                , SPHttpUtility.EcmaScriptStringLiteralEncode(sEditFormUrl)
+                , SPHttpUtility.EcmaScriptStringLiteralEncode(docItem.Web.Url)
                 , sCurrentUserID
                 , sUserIDCheckedOut);
 
