@@ -141,9 +141,9 @@ namespace ElriFen.SharePoint
         {
             List<string> emails = new List<string>();
             SPField field = FieldUtility.GetRelatedField(item.ParentList, fieldName);
-            // Multi-line text fields also take this branch because SPFieldMultiLineText derives
-            // from SPFieldText. Other field types give an empty list.
-            if (field is SPFieldText)
+            // Single-line and multi-line text fields take this branch. Other field types give an
+            // empty list.
+            if (field is SPFieldText || field is SPFieldMultiLineText)
             {
                 object obj = FieldUtility.GetRelatedValue(item, fieldName);
                 if (obj != null)
