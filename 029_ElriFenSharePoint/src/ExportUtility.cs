@@ -72,9 +72,10 @@ namespace ElriFen.SharePoint
                 else if (current is DropDownList)
                 {
                     control.Controls.Remove(current);
-                    // SelectedItem is null when the list has no selection, which makes this line
-                    // throw.
-                    control.Controls.AddAt(i, new LiteralControl((current as DropDownList).SelectedItem.Text));
+                    // SelectedItem is null when the list has no selection, so an empty literal is
+                    // used then.
+                    ListItem selected = (current as DropDownList).SelectedItem;
+                    control.Controls.AddAt(i, new LiteralControl(selected != null ? selected.Text : string.Empty));
                 }
                 else if (current is CheckBox)
                 {
