@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Microsoft.SharePoint;
 using ElriFen.SharePoint.ExpressionParser.ExpressionException;
 using ElriFen.Common.Text;
@@ -99,7 +100,7 @@ namespace ElriFen.SharePoint.ExpressionParser
                     {
                         try
                         {
-                            value = Convert.ToDouble(text);
+                            value = Convert.ToDouble(text, CultureInfo.InvariantCulture);
                             valueType = SPFieldType.Number;
                         }
                         catch (Exception)
