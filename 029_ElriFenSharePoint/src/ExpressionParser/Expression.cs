@@ -857,7 +857,7 @@ namespace ElriFen.SharePoint.ExpressionParser
         }
 
         /// <summary>
-        /// Can return an empty string when location is already on an operator character, e.g. ']'.
+        /// Throws UnknownSymbolException when location is already on an operator character, e.g. ']'.
         /// </summary>
         private string ScanSymbol()
         {
@@ -873,6 +873,11 @@ namespace ElriFen.SharePoint.ExpressionParser
                 }
 
                 location++;
+            }
+
+            if (location == start && location < length)
+            {
+                throw new UnknownSymbolException(text[location].ToString());
             }
 
             return text.Substring(start, location - start);
