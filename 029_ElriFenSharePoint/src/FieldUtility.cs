@@ -1461,8 +1461,8 @@ namespace ElriFen.SharePoint
 			else if (fieldName.Equals(SpecialFieldType.Now.ToString()) || fieldName.Equals(SpecialFieldType.Today.ToString()))
 			{
 				SPWeb web = itemList.ParentWeb;
-                // GetServerNow is called before web is checked for null.
-                DateTime now = SPUtility.GetServerNow(web);
+                // FormatDate converts to the web's time zone, so it is given the UTC time.
+                DateTime now = DateTime.UtcNow;
                 if (web != null)
                 {
                     if (fieldName.Equals(SpecialFieldType.Now.ToString()))

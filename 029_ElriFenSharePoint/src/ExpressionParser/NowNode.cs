@@ -58,7 +58,7 @@ namespace ElriFen.SharePoint.ExpressionParser
             // GetServerNow is converted with the web's regional time zone. The result is therefore
             // in that web's local time, not the server's.
             DateTime now = SPUtility.GetServerNow(item.Web);
-            return item.Web.RegionalSettings.TimeZone.UTCToLocalTime(now);
+            return now;
         }
 
         /// <summary>
