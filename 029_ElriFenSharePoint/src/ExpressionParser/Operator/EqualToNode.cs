@@ -88,10 +88,10 @@ namespace ElriFen.SharePoint.ExpressionParser.Operator
                         if (leftType == SPFieldType.Number
                             && rightType == SPFieldType.Number)
                         {
-                            // Two Number operands are compared after conversion to Int32. If
+                            // Two Number operands are compared after conversion to double. If
                             // either side is Currency, both are compared as double.
-                            return System.Convert.ToInt32(leftNodeResult)
-                                    == System.Convert.ToInt32(rightNodeResult);
+                            return System.Convert.ToDouble(leftNodeResult)
+                                    == System.Convert.ToDouble(rightNodeResult);
                         }
                         else
                         {
