@@ -133,6 +133,13 @@ namespace ElriFen.SharePoint.ExpressionParser.Operator
             List<SPUser> leftUsers = GetAllUsers(web, leftUserValue);
             List<SPUser> rightUsers = GetAllUsers(web, rightUserValue);
 
+            // A value that names no user or site group (e.g. a deleted user) covers nothing and
+            // is covered by nothing.
+            if (leftUsers == null || rightUsers == null)
+            {
+                return false;
+            }
+
             foreach (SPUser userLeft in leftUsers)
             {
                 bool hasInRight = false;
@@ -166,7 +173,16 @@ namespace ElriFen.SharePoint.ExpressionParser.Operator
             {
                 // A value without a resolved user is treated as a site group and looked up by its
                 // lookup value as the name.
-                SPGroup group = web.SiteGroups[userValue.LookupValue];
+                SPGroup group = null;
+                try
+                {
+                    group = web.SiteGroups[userValue.LookupValue];
+                }
+                catch (SPException)
+                {
+                    // No site group has that name, so the value names no principal.
+                    return null;
+                }
 
                 foreach (SPUser user in group.Users)
                 {
