@@ -150,7 +150,7 @@ namespace ElriFen.SharePoint.ExpressionParser.Operator
             else if (!string.IsNullOrEmpty(camlRight))
                 return camlRight;
             else
-                throw new ConstantResultException(this.Operator == ExpressionOperator.LogicalOr);
+                throw new ConstantResultException(this.Operator == ExpressionOperator.LogicalAnd);
         }
 
         /// <summary>
