@@ -161,7 +161,7 @@ namespace ElriFen.SharePoint.ExpressionParser.Operator
                         SPFieldUrlValue leftValue = new SPFieldUrlValue(System.Convert.ToString(leftNodeResult));
                         SPFieldUrlValue rightValue = new SPFieldUrlValue(System.Convert.ToString(rightNodeResult));
 
-                        return leftValue.Url.Equals(rightValue.Url, StringComparison.OrdinalIgnoreCase);
+                        return string.Equals(leftValue.Url, rightValue.Url, StringComparison.OrdinalIgnoreCase);
                     }
                     else if (leftType == SPFieldType.MultiChoice)
                     {

@@ -205,7 +205,7 @@ namespace ElriFen.SharePoint.ExpressionParser.Operator
                                                     // Only the address part of each URL value is
                                                     // compared, case-insensitively. The description is
                                                     // ignored.
-                                                    return !urlValueLeft.Url.Equals(urlValueRight.Url, StringComparison.OrdinalIgnoreCase);
+                                                    return !string.Equals(urlValueLeft.Url, urlValueRight.Url, StringComparison.OrdinalIgnoreCase);
                                                 }
                                                 else
                                                 {
