@@ -42,7 +42,7 @@ namespace ElriFen.SharePoint.ExpressionParser
         {
             CheckNode();
 
-            DateTime now = SPUtility.GetServerNow(item.Web);
+            DateTime now = DateTime.UtcNow;
             return item.Web.RegionalSettings.TimeZone.UTCToLocalTime(now).Date;
         }
 
