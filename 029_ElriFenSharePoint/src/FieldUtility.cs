@@ -84,7 +84,7 @@ namespace ElriFen.SharePoint
 			{
 				SPFieldUrlValue url = new SPFieldUrlValue(Convert.ToString(fieldValue));
 				// URL values are lowercased, so comparisons on this text are case-insensitive.
-				multiTextValues.Add(url.Url.ToLower());
+				multiTextValues.Add((url.Url ?? string.Empty).ToLower());
 			}
 			else
 			{
@@ -151,7 +151,7 @@ namespace ElriFen.SharePoint
 			else if (fieldType == SPFieldType.URL)
 			{
 				SPFieldUrlValue url = new SPFieldUrlValue(Convert.ToString(fieldValue));
-				return url.Url.ToLower();
+				return (url.Url ?? string.Empty).ToLower();
 			}
 
 			return Convert.ToString(fieldValue);
@@ -541,7 +541,7 @@ namespace ElriFen.SharePoint
 				{
 				try
 				{
-					using (SPWeb web = site.OpenWeb(webId))
+					SPWeb web = site.OpenWeb(webId);
 					{
 						list = web.Lists[listId];
 					}
@@ -565,7 +565,7 @@ namespace ElriFen.SharePoint
 
             try
             {
-                using (SPWeb lookupWeb = site.OpenWeb(lookupField.LookupWebId))
+                SPWeb lookupWeb = site.OpenWeb(lookupField.LookupWebId);
                 {
                     lookupList = lookupWeb.Lists[new Guid(lookupField.LookupList)];
                 }
