@@ -380,8 +380,8 @@ namespace ElriFen.ListTransfer.Logging
             if (exception.Data != null && exception.Data.Count > 0)
             {
                 messageBuilder.AppendLine(Indent(level) + "Additional Data:");
-                // Data keys are cast to string, so an entry with a non-string key throws here.
-                foreach (string key in exception.Data.Keys)
+                // Keys of any type are written, each through its text.
+                foreach (object key in exception.Data.Keys)
                 {
                     WriteAdditionalExceptionData(level, messageBuilder, exception, key, nextLevel);
                 }
@@ -397,7 +397,7 @@ namespace ElriFen.ListTransfer.Logging
             }
         }
 
-        private void WriteAdditionalExceptionData(int level, StringBuilder messageBuilder, Exception exception, string key, int nextLevel)
+        private void WriteAdditionalExceptionData(int level, StringBuilder messageBuilder, Exception exception, object key, int nextLevel)
         {
             object value = exception.Data[key];
 

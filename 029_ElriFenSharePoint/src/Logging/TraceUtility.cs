@@ -222,11 +222,17 @@ namespace ElriFen.SharePoint.Logging
 		/// <returns>Fully qualified name of the class.</returns>
 		private string GetFQName()
 		{
-			// Frame 0 is this method and frame 1 is its caller, so frame 2 is two calls up. Called
-			// from LogStartOfMethod, it names the method that called LogStartOfMethod. Adding or
-			// removing a wrapper layer shifts which method is named.
+			// Frame 0 is this method; frames declared in this class are skipped, so the first
+			// method outside the logger is named. Called from LogStartOfMethod, it names the
+			// method that called LogStartOfMethod.
 			StackTrace strackTrace = new StackTrace();
-			StackFrame stackFrame = strackTrace.GetFrame(2);
+			int frameIndex = 1;
+			while (frameIndex < strackTrace.FrameCount - 1 && strackTrace.GetFrame(frameIndex).GetMethod().DeclaringType == typeof(TraceUtility))
+			{
+				frameIndex++;
+			}
+
+			StackFrame stackFrame = strackTrace.GetFrame(frameIndex);
 			System.Reflection.MethodBase method = stackFrame.GetMethod();
 			string className = method.DeclaringType.ToString();
 			string methodName = method.Name;
@@ -383,9 +389,8 @@ namespace ElriFen.SharePoint.Logging
 			{
 				messageBuilder.AppendLine(this.Indent(level) + "Additional Data:");
 
-				// Every Data key must be a string. The cast in the loop throws
-				// InvalidCastException for any other key type.
-				foreach (string key in exception.Data.Keys)
+				// Keys of any type are written, each through its text.
+				foreach (object key in exception.Data.Keys)
 				{
 					this.WriteAdditionalExceptionData(level, messageBuilder, exception, key, nextLevel);
 				}
@@ -411,7 +416,7 @@ namespace ElriFen.SharePoint.Logging
 		/// <param name="exception">The exception.</param>
 		/// <param name="key">The key.</param>
 		/// <param name="nextLevel">The next level.</param>
-		private void WriteAdditionalExceptionData(int level, StringBuilder messageBuilder, Exception exception, string key, int nextLevel)
+		private void WriteAdditionalExceptionData(int level, StringBuilder messageBuilder, Exception exception, object key, int nextLevel)
 		{
 			Object data = exception.Data[key];
 
