@@ -80,8 +80,8 @@ namespace ElriFen.SharePoint
                     // Grant the role to the user.
                     try
                     {
-                        // Any failure while binding, adding or updating is discarded, so this
-                        // method returns normally whether or not the grant took effect.
+                        // A failure while binding is discarded; a failure while adding or
+                        // updating reaches the caller.
                         roleAssignment.RoleDefinitionBindings.Add(roleDefinition);
                     }
                     catch (Exception)
@@ -98,6 +98,7 @@ namespace ElriFen.SharePoint
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
                 }
                 else
@@ -108,6 +109,7 @@ namespace ElriFen.SharePoint
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
                 }
             }
@@ -232,6 +234,7 @@ namespace ElriFen.SharePoint
                     }
                     catch
                     {
+                        throw;
                     }
                 }
             }
@@ -245,6 +248,7 @@ namespace ElriFen.SharePoint
                     }
                     catch
                     {
+                        throw;
                     }
                 }
             }
@@ -308,6 +312,7 @@ namespace ElriFen.SharePoint
                 }
                 catch
                 {
+                    throw;
                 }
             }
         }
@@ -426,6 +431,7 @@ namespace ElriFen.SharePoint
                     }
                     catch
                     {
+                        throw;
                     }
                 }
             }
