@@ -361,20 +361,21 @@ namespace ElriFen.SharePoint
             {
                 List<SPListItem> spListItems = new List<SPListItem>();
                 {
-                    List<DateTime> orders = new List<DateTime>();
+                    List<string> orders = new List<string>();
                     // Windows overlap, so the same occurrence can come back more than once. Items
                     // are kept only when their start lies between the original begin and endDate
-                    // at midnight, and only the first item for each start time is kept.
+                    // at midnight, and only the first item for each item ID and start time is kept.
                     foreach (SPListItem item in resultListItems)
                     {
                         DateTime eventDate = (DateTime)item[SPBuiltInFieldId.StartDate];
                         if (eventDate >= originalBeginDate && eventDate <= endDate)
                         {
                             //Founded
-                            if (!orders.Contains(eventDate))
+                            string orderKey = item.ID + "|" + eventDate.Ticks;
+                            if (!orders.Contains(orderKey))
                             {
                                 spListItems.Add(item);
-                                orders.Add(eventDate);
+                                orders.Add(orderKey);
                             }
                         }
                     }
