@@ -731,18 +731,18 @@ namespace ElriFen.SharePoint.WebControls
             key = "StartScriptGetHelpContents";
             StringBuilder scpitBuilder = new StringBuilder(@"GetFunctionHelpContent({'None':' ', '");
             scpitBuilder.AppendFormat("defaultValue': '{0}', '", 
-                AdvancedConditionEditorRes.DefaultHelp);
+                EscapeJsonString(AdvancedConditionEditorRes.DefaultHelp));
             foreach (string name in Enum.GetNames(typeof(ExpressionFunction)))
             {
                 scpitBuilder.Append(name.ToLower() + "':'"
-                    + GetFunctionHelpContent(name) + "', '");
+                    + EscapeJsonString(GetFunctionHelpContent(name)) + "', '");
             }
 
             foreach (int operatorType in Enum.GetValues(typeof(ExpressionOperator)))
             {
                 string op = OperatorNode.GetOperator((ExpressionOperator)operatorType);
                 scpitBuilder.Append(op.ToLower() + "':'"
-                    + GetOperatorHelpContent(op) + "', '");
+                    + EscapeJsonString(GetOperatorHelpContent(op)) + "', '");
             }
 
             scpitBuilder.Replace(", '", "});", scpitBuilder.Length - 3, 3);
