@@ -193,10 +193,10 @@ namespace ElriFen.SharePoint.WebControls
 
                 if (!string.IsNullOrEmpty(NodePrefix))
                 {
-                    // Strips the decoded prefix plus one character for the separating dot, then
+                    // Strips the matched prefix plus one character for the separating dot, then
                     // decodes the rest. For prefix "(a)" and match "(a).b\.c", 4 characters go and
                     // "b.c" is returned.
-                    value = KeyWords.SpecialCharsDeCode(value.Remove(0, KeyWords.SpecialCharsDeCode(NodePrefix).Length + 1));
+                    value = KeyWords.SpecialCharsDeCode(value.Remove(0, match.Groups["prefix"].Length + 1));
                 }
                 else if (string.IsNullOrEmpty(NodePrefix) && KeyWords != null)
                 {
@@ -214,10 +214,10 @@ namespace ElriFen.SharePoint.WebControls
 
         private string GetRegex()
         {
-            // The prefix is decoded back to plain text and then regex-escaped, so "\(" in the
-            // stored prefix becomes "\(" in the pattern again and matches a literal parenthesis.
-            // An empty prefix adds nothing, not even the dot.
-            return string.Format(_formatTemp, string.IsNullOrEmpty(NodePrefix) ? "" : KeyWords.RegexEncode(KeyWords.SpecialCharsDeCode(NodePrefix)) + @"\.");
+            // The prefix matches as stored, as FormatText writes it, or decoded once, as a list
+            // tag's prefix reads in the text (the tag keeps it escaped, so a formatter built from
+            // it escapes it twice). An empty prefix adds nothing, not even the dot.
+            return string.Format(_formatTemp, string.IsNullOrEmpty(NodePrefix) ? "" : "(?<prefix>" + Regex.Escape(NodePrefix) + "|" + Regex.Escape(KeyWords.SpecialCharsDeCode(NodePrefix)) + @")\.");
 
         }
 
