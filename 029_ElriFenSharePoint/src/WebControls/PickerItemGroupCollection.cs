@@ -74,8 +74,8 @@ namespace ElriFen.SharePoint.WebControls
 						item.Prefix =
 							String.Format( "{0}_{1}", prefix, index.ToString() );
 
-						string[] text = item.Text.Split ( new string[] { prefix }, 2, StringSplitOptions.RemoveEmptyEntries );
-						string[] value = item.Value.Split ( new string[] { prefix }, 2, StringSplitOptions.RemoveEmptyEntries );
+						string[] text = item.Text.Split ( new string[] { prefix }, 2, StringSplitOptions.None );
+						string[] value = item.Value.Split ( new string[] { prefix }, 2, StringSplitOptions.None );
 
 						item.Text = String.Join ( item.Prefix, text );
 						item.Value = String.Join ( item.Prefix, value );
