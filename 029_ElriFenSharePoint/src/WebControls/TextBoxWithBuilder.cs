@@ -29,7 +29,8 @@ namespace ElriFen.SharePoint.WebControls
 
             // Makes room for the builder button: a control 200 units wide gets an editor 178 wide.
             // The Width value is used without checking its unit type.
-            this.editor.Width = new Unit(this.Width.Value - 22);
+            if (this.Width.Value > 22)
+                this.editor.Width = new Unit(this.Width.Value - 22);
 
             this.builder.ID = "textbuilder";
             this.builder.InnerText = "...";
