@@ -24,6 +24,10 @@ namespace ElriFen.SharePoint
             List<Guid> webIds = new List<Guid>();
             if (siteId != Guid.Empty)
             {
+                if (currentUser == null && SPContext.Current != null)
+                {
+                    currentUser = SPContext.Current.Web.CurrentUser;
+                }
                 SecurityUtility.RunWithSystemAccountPrivileges (siteId, delegate(SPSite delegateSite)
                 {
                     foreach (SPWeb current in delegateSite.AllWebs)
