@@ -1,6 +1,7 @@
 namespace ElriFen.Workflow.Common
 {
     using System;
+    using ElriFen.SharePoint.Security;
     using Microsoft.SharePoint;
     using Model.Activities;
 
@@ -94,9 +95,11 @@ namespace ElriFen.Workflow.Common
 
         public void SaveApprovalResult(ApprovalOutcome outcome, int itemId, bool meetEvent)
         {
-            SPSecurity.RunWithElevatedPrivileges(delegate()
+            // The list is opened again under the elevated account, so an approver without write
+            // rights on it can still save the answer.
+            SPList historyList = ApprovalHistoryList;
+            SecurityUtility.RunWithElevatedPrivileges(historyList.ParentWeb.Site.ID, historyList.ParentWeb.ID, historyList.ID, delegate(SPList list)
             {
-                SPList list = ApprovalHistoryList;
                 list.ParentWeb.AllowUnsafeUpdates = true;
                 SPListItem item = list.Items.GetItemById(itemId);
                 item[FieldOutcome] = outcome.ToString();
@@ -119,6 +122,7 @@ namespace ElriFen.Workflow.Common
             }
 
             SPList targetList = null;
+            Guid targetListId = Guid.Empty;
             SPSecurity.CodeToRunElevated elevatedFunction = delegate()
             {
                 // The site and web are reopened by ID inside the elevated delegate so they run
@@ -137,11 +141,14 @@ namespace ElriFen.Workflow.Common
                             // only an absent one, and leads to creating the list.
                             targetList = this.CreateApprovalHistoryList(elevatedWeb);
                         }
+                        targetListId = targetList.ID;
                     }
                 }
             };
             SPSecurity.RunWithElevatedPrivileges(elevatedFunction);
-            return targetList;
+            // The list is taken from the caller's web, which stays open after the elevated site
+            // and web are disposed.
+            return targetWeb.Lists[targetListId];
         }
 
         private SPList CreateApprovalHistoryList(SPWeb elevatedWeb)
