@@ -192,11 +192,11 @@ namespace ElriFen.Workflow.Common
                         {
                             // Now and Today return strings formatted for the server culture, not
                             // DateTime values.
-                            value = serverNow.ToLocalTime().ToString();
+                            value = serverNow.ToString();
                         }
                         else if (formula == SpecialFieldType.Today)
                         {
-                            value = serverNow.ToLocalTime().ToShortDateString();
+                            value = serverNow.ToShortDateString();
                         }
                         else
                         {
