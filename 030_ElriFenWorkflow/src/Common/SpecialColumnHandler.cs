@@ -184,11 +184,11 @@ namespace ElriFen.Workflow.Common
                 {
                     if (fieldName.Equals(SpecialFieldType.Now.ToString()))
                     {
-                        return dtTimeZone.ToLocalTime().ToString();
+                        return dtTimeZone.ToString();
                     }
                     else if (fieldName.Equals(SpecialFieldType.Today.ToString()))
                     {
-                        return dtTimeZone.ToLocalTime().ToShortDateString();
+                        return dtTimeZone.ToShortDateString();
                     }
                     else
                     {
