@@ -691,9 +691,9 @@ namespace ElriFen.Workflow.Common
         }
 
         /// <summary>
-        /// Reopens the site and web by ID inside the elevated block so the list is read with
-        /// elevated rights. The list indexer throws when the title is missing, and the catch
-        /// creates the list then.
+        /// Reopens the site and web by ID inside the elevated block so the list is found, or
+        /// created, with elevated rights; the list returned is the current web's. The list indexer
+        /// throws when the title is missing, and the catch creates the list then.
         /// </summary>
         private SPList EnsureList()
         {
@@ -715,7 +715,9 @@ namespace ElriFen.Workflow.Common
                     }
                 }
             });
-            return list;
+            // The list is taken from the current web, which stays open after the elevated site
+            // and web are disposed.
+            return SPContext.Current.Web.Lists[list.ID];
         }
 
         /// <summary>
