@@ -199,7 +199,7 @@ namespace ElriFen.Workflow.Common
         {
             string ret = RichText;
 
-            Regex pattern = new Regex("<([^<>]*)(\\s*[^<>])*>(?:([^<>]*))<\\/\\1>");
+            Regex pattern = new Regex("<([^<>]*)([^<>]*)>(?:([^<>]*))<\\/\\1>");
             ret = pattern.Replace(ret, delegate(Match m) {
                 return m.Groups[3].Value;
             });

@@ -259,7 +259,7 @@ namespace ElriFen.Workflow.Runtime.Activities
             string newStr = ReplaceRichTextWithVariables(RichText);
             // Removes only matched open/close tag pairs and keeps their inner text; self-closing,
             // nested or unpaired tags are left as they are.
-            Regex reg = new Regex("<([^<>]*)(\\s*[^<>])*>(?:([^<>]*))<\\/\\1>");
+            Regex reg = new Regex("<([^<>]*)([^<>]*)>(?:([^<>]*))<\\/\\1>");
             newStr = reg.Replace(newStr, m => m.Groups[3].Value);
 
             return newStr;
