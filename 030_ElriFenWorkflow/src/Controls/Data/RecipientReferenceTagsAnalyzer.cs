@@ -33,6 +33,7 @@ namespace ElriFen.Workflow.Controls.Data
                     foreach (string user in recipient.UserFields)
                     {
                         List<string> userFields = FieldUtility.ParseFieldName(user);
+                        userTag = null;
                         // Fewer than two parts means a column of the list itself.
                         if (userFields.Count < 2)
                         {
@@ -71,9 +72,12 @@ namespace ElriFen.Workflow.Controls.Data
                             }
                         }
 
-                        // userTag keeps its previous value when the lookup branch is skipped, so
-                        // the same tag can be added again, or null on the first pass.
-                        referenceTags.Add(userTag);
+                        // userTag stays null when the lookup branch is skipped, and no tag is
+                        // added for that field.
+                        if (userTag != null)
+                        {
+                            referenceTags.Add(userTag);
+                        }
                     }
                 }
 
