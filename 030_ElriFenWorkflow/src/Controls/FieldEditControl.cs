@@ -57,11 +57,14 @@ namespace ElriFen.Workflow.Controls
             {
                 EnsureChildControls();
                 editorValue = value;
-                // Setting null clears the cache but leaves the hidden field's previous serialized
-                // text in place, so the next request can still read the old value back.
+                // Setting null clears both the cache and the hidden field's serialized text.
                 if (value != null)
                 {
                     hiddenTextBox.Value = SerializeUtil.Seralize(editorValue);
+                }
+                else
+                {
+                    hiddenTextBox.Value = string.Empty;
                 }
             }
         }
@@ -330,6 +333,7 @@ namespace ElriFen.Workflow.Controls
             {
                 // Reads the hidden field as posted by the dialog callback; an empty field reads as
                 // EnterValue.
+                EnsureChildControls();
                 string valueType = hiddenFieldValueTypeTextBox.Value;
                 if (string.IsNullOrEmpty(valueType))
                 {
@@ -342,6 +346,7 @@ namespace ElriFen.Workflow.Controls
             }
             set
             {
+                EnsureChildControls();
                 if (!string.IsNullOrEmpty(value))
                 {
                     hiddenFieldValueTypeTextBox.Value = value;
