@@ -150,9 +150,9 @@ namespace ElriFen.Workflow.Controls
             {
                 // Runs only when the page posted back with target "VariablePicker" and argument
                 // "RefreshThisPage". A postback that carries no __EVENTTARGET field makes the
-                // indexer return null, and the Equals call then throws.
-                if (Page.Request.Form["__EVENTTARGET"].Equals(EventTarget)
-                    && Page.Request.Form["__EVENTARGUMENT"].Equals(EventArgument)
+                // indexer return null, which simply does not match.
+                if (EventTarget.Equals(Page.Request.Form["__EVENTTARGET"])
+                    && EventArgument.Equals(Page.Request.Form["__EVENTARGUMENT"])
                     && mRecoverAndUpdatePageData != null)
                 {
                     mRecoverAndUpdatePageData(this, new EventArgs());
