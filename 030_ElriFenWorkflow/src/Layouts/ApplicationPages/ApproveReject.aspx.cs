@@ -226,10 +226,15 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             ApprovalOutcome approvalResult = (rbApproved.Checked ? ApprovalOutcome.approved : ApprovalOutcome.declined);
             string comment = txtComment.Text;
 
-            // Web is read inside the elevated delegate, so the list comes from the page's web
-            // object and not from one opened again under the elevated account.
+            // The site and web are opened again inside the elevated delegate, so the list comes
+            // from a web object under the elevated account.
+            Guid siteId = Web.Site.ID;
+            Guid webId = Web.ID;
             SPSecurity.RunWithElevatedPrivileges(delegate(){
-            SPList taskList = Web.Lists.GetList(new Guid(_taskListID), true);
+            using (SPSite elevatedSite = new SPSite(siteId))
+            using (SPWeb elevatedWeb = elevatedSite.OpenWeb(webId))
+            {
+            SPList taskList = elevatedWeb.Lists.GetList(new Guid(_taskListID), true);
             taskList.ParentWeb.AllowUnsafeUpdates = true;
             SPListItem taskItem = taskList.Items.GetItemById(_taskItemID);
             // The outcome is stored as the localized resource text, while the read in
@@ -243,6 +248,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             
             taskItem.Update();
             taskList.ParentWeb.AllowUnsafeUpdates = false;
+            }
             });
 
             if (_approvaltem.ApprovalOption == ApprovalOptions.AllMustApprove)
