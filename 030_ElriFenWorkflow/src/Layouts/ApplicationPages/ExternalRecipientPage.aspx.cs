@@ -25,6 +25,9 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
     public class ExternalRecipientPage : PageBase
     {
         private ConfigPageHelper _helper;
+        private SPSite _dynamicSite;
+        private SPWeb _dynamicWeb;
+        private readonly List<IDisposable> _disposables = new List<IDisposable>();
 
         #region Controls
 
@@ -95,14 +98,19 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             }
         }
         /// <summary>
-        /// Each access creates a new SPSite and nothing here disposes it. DynamicWeb and
-        /// DynamicList create more on every use, so each read opens another site and web.
+        /// The site is opened once per request and disposed when the page unloads. DynamicWeb
+        /// opens a web only when the selected web changes.
         /// </summary>
         protected SPSite DynamicSite
         {
             get
             {
-                return new SPSite(DynamicSiteID);
+                if (_dynamicSite == null)
+                {
+                    _dynamicSite = new SPSite(DynamicSiteID);
+                    _disposables.Add(_dynamicSite);
+                }
+                return _dynamicSite;
             }
         }
         protected Guid DynamicWebID
@@ -120,7 +128,13 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         {
             get
             {
-                return DynamicSite.OpenWeb(DynamicWebID);
+                Guid webId = DynamicWebID;
+                if (_dynamicWeb == null || _dynamicWeb.ID != webId)
+                {
+                    _dynamicWeb = DynamicSite.OpenWeb(webId);
+                    _disposables.Add(_dynamicWeb);
+                }
+                return _dynamicWeb;
             }
         }
         protected Guid DynamicListID
@@ -210,6 +224,18 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 // recipient XML has not yet been filled by the client script.
                 SetData();
             }
+        }
+
+        protected override void OnUnload(EventArgs e)
+        {
+            for (int i = _disposables.Count - 1; i >= 0; i--)
+            {
+                _disposables[i].Dispose();
+            }
+            _disposables.Clear();
+            _dynamicWeb = null;
+            _dynamicSite = null;
+            base.OnUnload(e);
         }
         #endregion
         #region Private Methods
@@ -671,21 +697,19 @@ catch(ex)
             }
         }
         /// <summary>
-        /// Returns null for a null or invalid tag. The site and web are disposed before returning,
-        /// so the returned list belongs to a web that is already closed.
+        /// Returns null for a null or invalid tag. The site and web stay open until the page
+        /// unloads, so the returned list can be used for the rest of the request.
         /// </summary>
         private SPList GetExternalList(ColumnPickerListTag listTag)
         {
             SPList externalList = null;
             if (listTag != null && listTag.IsValidate)
             {
-                using (SPSite siteCollection = new SPSite(new Guid(listTag.SiteID)))
-                {
-                    using (SPWeb web = siteCollection.OpenWeb(new Guid(listTag.WebID)))
-                    {
-                        externalList = web.Lists.GetList(new Guid(listTag.ListID), false);
-                    }
-                }
+                SPSite siteCollection = new SPSite(new Guid(listTag.SiteID));
+                _disposables.Add(siteCollection);
+                SPWeb web = siteCollection.OpenWeb(new Guid(listTag.WebID));
+                _disposables.Add(web);
+                externalList = web.Lists.GetList(new Guid(listTag.ListID), false);
             }
             return externalList;
         }
