@@ -290,12 +290,12 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 {
                     buider.AppendFormat(
                         "{{\"dataName\": \"{0}\", \"dataTypeValue\": \"{1}\", \"dataTypeText\": \"{2}\",\"dataDescription\":\"{3}\", \"variableName\": \"{4}\", \"dataExternal\": \"{5}\"}},",
-                         SPHttpUtility.HtmlEncode(dataPair.DataName),
-                        dataPair.DataType,
-                        GetTypeDisplayName(dataPair.DataType),
-                        dataPair.DataDescription.Replace("\n", "\\n"),
-                        dataPair.VariableName,
-                        dataPair.DataExternal.Replace("\n", "\\n")
+                         SPHttpUtility.EcmaScriptStringLiteralEncode(dataPair.DataName),
+                        SPHttpUtility.EcmaScriptStringLiteralEncode(dataPair.DataType),
+                        SPHttpUtility.EcmaScriptStringLiteralEncode(GetTypeDisplayName(dataPair.DataType)),
+                        SPHttpUtility.EcmaScriptStringLiteralEncode(dataPair.DataDescription),
+                        SPHttpUtility.EcmaScriptStringLiteralEncode(dataPair.VariableName),
+                        SPHttpUtility.EcmaScriptStringLiteralEncode(dataPair.DataExternal)
                       );                   
                 }
                 if (buider.Length > 1)
