@@ -317,7 +317,8 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 }
                 else
                 {
-                    cellRight.Text = pair.DataValue;
+                    // A Note value is the rich text editor's HTML; other values are plain text.
+                    cellRight.Text = pair.DataType == SPFieldType.Note.ToString() ? pair.DataValue : SPHttpUtility.HtmlEncode(pair.DataValue);
                 }
 
                 if (!string.IsNullOrEmpty(pair.DataDescription) && !isRequested)
@@ -364,19 +365,29 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             if (!this.Web.CurrentUser.IsSiteAdmin)
             {
                 string currentUserName = this.Context.User.Identity.Name.ToLower();
+                bool allowed = false;
 
                 try
                 {
                     string principalName = SPContext.Current.Web.CurrentUser.LoginName.ToLower();
 
                     SPFieldUserValue user = new SPFieldUserValue(this.Web, this.TaskItem[SPBuiltInFieldId.AssignedTo].ToString());
-                    if (user.User.LoginName.ToLower() != currentUserName && principalName != user.User.LoginName.ToLower())
+                    if (user.User == null)
                     {
-                        ProjectGlobal.RedirectToAccessDeniedPage();
+                        allowed = this.Web.SiteGroups.GetByID(user.LookupId).ContainsCurrentUser;
+                    }
+                    else
+                    {
+                        allowed = user.User.LoginName.ToLower() == currentUserName || principalName == user.User.LoginName.ToLower();
                     }
                 }
                 catch (Exception)
                 {
+                }
+
+                if (!allowed)
+                {
+                    ProjectGlobal.RedirectToAccessDeniedPage();
                 }
             }
         }
@@ -627,7 +638,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 {
                     if (field.Id == SPBuiltInFieldId.Title)
                     {
-                        valueString = string.Format("<A href='{0}?ID={1}'>{2}</A>", value.ParentList.DefaultDisplayFormUrl, value.ID, field.GetFieldValueAsText(value[field.Id]));
+                        valueString = string.Format("<A href='{0}?ID={1}'>{2}</A>", value.ParentList.DefaultDisplayFormUrl, value.ID, SPHttpUtility.HtmlEncode(field.GetFieldValueAsText(value[field.Id])));
                     }
                     else if (CreatedByAndModifiedByField.IndexOf(field.Id.ToString()) >= 0)
                     {
@@ -649,7 +660,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                     }
                     else
                     {
-                        valueString = field.GetFieldValueAsText(value[field.Id]);
+                        valueString = SPHttpUtility.HtmlEncode(field.GetFieldValueAsText(value[field.Id]));
                     }
                 }
                 catch
