@@ -170,13 +170,6 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             DataTable releaseTable = GetEmptyWorkflowConfigureTable();
             DataTable modifiedTable = GetEmptyWorkflowConfigureTable();
 
-            string strLink = Web.ServerRelativeUrl;
-            // The trailing slash lets list links be joined as prefix + "Lists/...".
-            if (!strLink.EndsWith("/"))
-            {
-                strLink = string.Format("{0}/", strLink);
-            }
-
             foreach (SPList list in Web.Lists)
             {
                 // Hidden lists are skipped, so their workflows never appear here.
@@ -186,9 +179,8 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                     // {guid}.
                     string sListID = string.Format("{{{0}}}", list.ID.ToString());
                     string Title = SPHttpUtility.HtmlEncode(list.Title);
-                    // The link is built from the HTML-encoded title and assumes the list lives
-                    // under Lists/<title>; lists with other URLs give wrong links.
-                    string Href = string.Format("{0}Lists/{1}/AllItems.aspx", strLink, Title);
+                    // The link is taken from the list's default view URL.
+                    string Href = list.DefaultViewUrl;
 
                     // Release versions are shown in the draft table, Modify in the modified table
                     // and Published in the published table.
