@@ -72,6 +72,10 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             {
                 this.HandleStartWorkflow();
             }
+            catch (System.Threading.ThreadAbortException)
+            {
+                throw;
+            }
             catch (Exception ex)
             {
                 SPUtility.TransferToErrorPage(ex.ToString());
