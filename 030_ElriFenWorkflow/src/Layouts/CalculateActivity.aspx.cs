@@ -52,10 +52,10 @@ namespace ElriFen.Workflow.Layouts
 
             if (calType == 0)
             {
-                // Int32.Parse throws on empty, non-numeric or out-of-range text, and these two
-                // calls sit outside the try block.
-                firstnumber = Int32.Parse(this.FirstNumberTextBox.Text);
-                secondnumber = Int32.Parse(this.SecondNumberTextBox.Text);
+                // Int32.TryParse leaves the number at zero on empty, non-numeric or out-of-range
+                // text.
+                Int32.TryParse(this.FirstNumberTextBox.Text, out firstnumber);
+                Int32.TryParse(this.SecondNumberTextBox.Text, out secondnumber);
 
                 // A zero second number makes the division throw DivideByZeroException, which the
                 // empty catch swallows.
