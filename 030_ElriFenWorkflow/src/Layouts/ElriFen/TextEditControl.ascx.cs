@@ -488,7 +488,7 @@ namespace ElriFen.Workflow.Layouts.ElriFen
                         SPFieldLookup fieldLookup = field as SPFieldLookup;
                         // Dependent lookups are left out because their values are not IDs in the
                         // target list.
-                        if (fieldLookup.LookupList == currFieldLookup.LookupList && !fieldLookup.IsDependentLookup)
+                        if (currFieldLookup != null && fieldLookup.LookupList == currFieldLookup.LookupList && !fieldLookup.IsDependentLookup)
                         {
                             string fieldTypeDisplayName = FieldNode.GetFieldTypeDisplayName(fieldLookup);
 
