@@ -112,8 +112,8 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow
         {
             get
             {
-                // Each access opens a new SPSite that this class does not dispose.
-                return new SPSite(DynamicSiteID);
+                // Returns the context site, which SharePoint disposes at the end of the request.
+                return SPContext.Current.Site;
             }
         }
 
@@ -147,7 +147,7 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow
         {
             get
             {
-                // Opens a new SPSite and SPWeb on every access.
+                // Opens a new SPWeb on every access.
                 return this.DynamicSite.OpenWeb(DynamicWebID);
             }
         }
