@@ -43,7 +43,7 @@ namespace ElriFen.Workflow.Model
         /// <summary>
         /// Returns every node in depth-first pre-order: each parent comes before its children, and
         /// siblings keep their list order. For A with children B (child C) and D, the result is A,
-        /// B, C, D. Activities and each Children list must be non-null.
+        /// B, C, D. Activities must be non-null; a Children list may be null.
         /// </summary>
         public List<ActivityNode> GetAllChildNodes()
         {
@@ -51,7 +51,7 @@ namespace ElriFen.Workflow.Model
             foreach (ActivityNode an in this.Activities)
             {
                 all_child_nodes.Add(an);
-                if (an.Children.Count > 0)
+                if (an.Children != null && an.Children.Count > 0)
                     all_child_nodes.AddRange(GetAllChildNodes(an));
             }
             return all_child_nodes;
@@ -67,7 +67,7 @@ namespace ElriFen.Workflow.Model
             {
                 all_child_nodes.Add(an);
 
-                if (an.Children.Count > 0)
+                if (an.Children != null && an.Children.Count > 0)
                     all_child_nodes.AddRange(GetAllChildNodes(an));
             }
             return all_child_nodes;
