@@ -261,15 +261,16 @@ namespace ElriFen.Workflow.Runtime.Activities
             // A canceling or faulting activity never starts another iteration.
             if (this.ExecutionStatus == ActivityExecutionStatus.Canceling || this.ExecutionStatus == ActivityExecutionStatus.Faulting || !validate())
                 return false;
-            // With no enabled child this still returns true, and Execute reports Executing while
-            // nothing is ever scheduled.
+            // With no enabled child nothing is scheduled, so this returns false and the activity
+            // closes.
             if (this.EnabledActivities.Count > 0)
             {
                 ActivityExecutionContext context1 = context.ExecutionContextManager.CreateExecutionContext(this.EnabledActivities[0]);
                 context1.Activity.RegisterForStatusChange(Activity.ClosedEvent, (IActivityEventListener<ActivityExecutionStatusChangedEventArgs>)this);
                 context1.ExecuteActivity(context1.Activity);
+                return true;
             }
-            return true;
+            return false;
         }
 
         #endregion
