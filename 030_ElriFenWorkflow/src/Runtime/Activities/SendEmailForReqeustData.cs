@@ -88,8 +88,8 @@ namespace ElriFen.Workflow.Runtime.Activities
             }
             set
             {
-                // Any assignment stores true, whatever value is passed.
-                SetValue(EnableSendEmailProperty, true);
+                // Stores the value passed.
+                SetValue(EnableSendEmailProperty, value);
             }
         }
 
