@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using ElriFen.Core.Calculator;
@@ -26,9 +27,13 @@ namespace ElriFen.Tests
 
         public ExpressionParserTests()
         {
+            // The web '/far' is 12 hours off UTC, on the side where a second shift would change the day.
+            string farZone = DateTime.UtcNow.Hour < 12 ? "Etc/GMT-12" : "Etc/GMT+12";
             File.WriteAllText(farmPath, @"<Farm Id='" + Guid.NewGuid() + @"' DefaultUser='CONTOSO\admin'>
   <WebApplication Id='" + Guid.NewGuid() + @"' Name='SharePoint' Url='http://sp.test/'>
     <Site Id='" + Guid.NewGuid() + @"' Url='/'>
+      <Users><User ID='1' LoginName='CONTOSO\admin' Name='Admin' IsSiteAdmin='TRUE'/><User ID='7' LoginName='CONTOSO\ann' Name='Ann'/></Users>
+      <Groups><Group ID='9' Name='Payroll' Owner='7'><Member ID='7'/></Group></Groups>
       <Web Id='" + Guid.NewGuid() + @"' Url='/' Title='Home' Language='1033' Locale='1033' TimeZoneId='UTC'>
         <List Id='" + Guid.NewGuid() + @"' Title='Orders' Url='Lists/Orders' BaseTemplate='100' BaseType='0' NextId='4'>
           <Fields>
@@ -52,6 +57,21 @@ namespace ElriFen.Tests
             <Item ID='1' UniqueId='" + Guid.NewGuid() + @"'><Value Name='Title'>Big orders</Value><Value Name='Limit'>5</Value></Item>
           </Items>
         </List>
+        <Web Id='" + Guid.NewGuid() + @"' Url='/far' Title='Far' Language='1033' Locale='1033' TimeZoneId='" + farZone + @"'>
+          <List Id='" + Guid.NewGuid() + @"' Title='Tasks' Url='Lists/Tasks' BaseTemplate='100' BaseType='0' NextId='3'>
+            <Fields>
+              <Field ID='" + Guid.NewGuid() + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/>
+              <Field ID='" + Guid.NewGuid() + @"' Name='Owner' StaticName='Owner' DisplayName='Owner' Type='User'/>
+              <Field ID='" + Guid.NewGuid() + @"' Name='Team' StaticName='Team' DisplayName='Team' Type='User'/>
+              <Field ID='" + Guid.NewGuid() + @"' Name='Link' StaticName='Link' DisplayName='Link' Type='URL'/>
+              <Field ID='" + Guid.NewGuid() + @"' Name='Home' StaticName='Home' DisplayName='Home' Type='URL'/>
+            </Fields>
+            <Items>
+              <Item ID='1' UniqueId='" + Guid.NewGuid() + @"'><Value Name='Title'>Pay run</Value><Value Name='Owner'>7;#Ann</Value><Value Name='Team'>9;#Payroll</Value><Value Name='Home'>http://sp.test/, Home</Value></Item>
+              <Item ID='2' UniqueId='" + Guid.NewGuid() + @"'><Value Name='Title'>Audit</Value><Value Name='Owner'>99;#Gone</Value><Value Name='Team'>9;#Payroll</Value></Item>
+            </Items>
+          </List>
+        </Web>
       </Web>
     </Site>
   </WebApplication>
@@ -179,6 +199,78 @@ namespace ElriFen.Tests
             var reversed = new Expression(limits, "[Limit] >= [(Orders).Amount] || [(Orders).Title] == \"Gamma\"");
             found = Orders.GetItems(new SPQuery { Query = reversed.MakeCamlQueryString(Orders, bigOrders) });
             Assert.Equal(new[] { "Beta", "Gamma" }, found.Cast<SPListItem>().Select(i => (string)i["Title"]).OrderBy(t => t).ToArray());
+        }
+
+        [Fact]
+        public void ConditionsThatAreConstantGiveTheirValueToTheQuery()
+        {
+            SPList limits = web.Lists["Limits"];
+            SPListItem bigOrders = limits.Items[0];
+
+            Assert.True(Assert.Throws<ConstantResultException>(() => new Expression(limits, "[Limit] > 1 && [Limit] < 10").MakeCamlQueryString(Orders, bigOrders)).BoolResult);
+            Assert.False(Assert.Throws<ConstantResultException>(() => new Expression(limits, "[Limit] < 1 || [Limit] > 10").MakeCamlQueryString(Orders, bigOrders)).BoolResult);
+        }
+
+        [Fact]
+        public void DecimalConstantsKeepTheirFraction()
+        {
+            SPListItem alpha = Order("Alpha");
+            Assert.False((bool)new Expression(Orders, "[Amount] == 10.4").Calculate(alpha));
+
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True((bool)new Expression(Orders, "[Amount] > 9.5").Calculate(alpha));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void AStrayBracketIsAnUnknownSymbol()
+        {
+            Assert.Equal("]", Assert.Throws<UnknownSymbolException>(() => new Expression(Orders, "[Amount] ] 5")).Message);
+        }
+
+        [Fact]
+        public void NowAndTodayAreTheWebsLocalTime()
+        {
+            using (SPWeb far = site.OpenWeb("/far"))
+            {
+                SPList tasks = far.Lists["Tasks"];
+                SPListItem task = tasks.Items[0];
+                DateTime local = far.RegionalSettings.TimeZone.UTCToLocalTime(DateTime.UtcNow);
+
+                Assert.InRange((DateTime)new Expression(tasks, "[Now]").Calculate(task), local.AddMinutes(-1), local.AddMinutes(1));
+                Assert.Equal(local.Date, (DateTime)new Expression(tasks, "[Today]").Calculate(task));
+            }
+        }
+
+        [Fact]
+        public void APersonThatIsNoUserOrGroupIsInNoGroup()
+        {
+            using (SPWeb far = site.OpenWeb("/far"))
+            {
+                SPList tasks = far.Lists["Tasks"];
+                var owned = new Expression(tasks, "[Owner] IN [Team]");
+                Assert.True((bool)owned.Calculate(tasks.GetItemById(1)));
+                Assert.False((bool)owned.Calculate(tasks.GetItemById(2)));
+            }
+        }
+
+        [Fact]
+        public void AnEmptyLinkIsUnequalToALink()
+        {
+            using (SPWeb far = site.OpenWeb("/far"))
+            {
+                SPList tasks = far.Lists["Tasks"];
+                SPListItem task = tasks.GetItemById(1);
+                Assert.True((bool)new Expression(tasks, "[Link] != [Home]").Calculate(task));
+                Assert.False((bool)new Expression(tasks, "[Link] == [Home]").Calculate(task));
+            }
         }
     }
 }
