@@ -28,7 +28,7 @@ namespace ElriFen.Tests
     <Site Id='" + Guid.NewGuid() + @"' Url='/'>
       <Users><User ID='6' LoginName='CONTOSO\admin' Name='Admin' IsSiteAdmin='TRUE'/></Users>
       <Web Id='" + Guid.NewGuid() + @"' Url='/' Title='Home' Language='1033' Locale='1033' TimeZoneId='UTC'>" + List("Staff", "Salary") + @"
-        <Web Id='" + Guid.NewGuid() + @"' Url='/hr' Title='HR' Language='1033' Locale='1033' TimeZoneId='UTC'>" + List("Managers", "Level") + @"</Web>
+        <Web Id='" + Guid.NewGuid() + @"' Url='/hr' Title='HR' Language='1033' Locale='1033' TimeZoneId='UTC'>" + List("Managers", "Level") + List("Leads.EU", "Level") + @"</Web>
       </Web>
     </Site>
   </WebApplication>
@@ -64,8 +64,8 @@ namespace ElriFen.Tests
 
         private SPList Staff => web.Lists["Staff"];
 
-        /// <summary>The config the condition page loads for a part of Staff, with HR's Managers as external list when asked.</summary>
-        private ConditionConfig Load(bool external, bool needCurrent = true)
+        /// <summary>The config the condition page loads for a part of Staff, with HR's Managers (or the list named) as external list when asked.</summary>
+        private ConditionConfig Load(bool external, bool needCurrent = true, string externalTitle = "Managers")
         {
             Guid extWebId = Guid.Empty, extListId = Guid.Empty;
             if (external)
@@ -73,7 +73,7 @@ namespace ElriFen.Tests
                 using (SPWeb hr = site.OpenWeb("/hr"))
                 {
                     extWebId = hr.ID;
-                    extListId = hr.Lists["Managers"].ID;
+                    extListId = hr.Lists[externalTitle].ID;
                 }
             }
             IConditionManager manager = new ConditionManager();
@@ -124,6 +124,15 @@ namespace ElriFen.Tests
             ConditionConfig externalOnly = Load(true, needCurrent: false);
             Assert.Null(Check(externalOnly, "[Level] > 2 && [(Managers).Level] < 9"));
             Assert.IsType<FieldNotFoundException>(Check(externalOnly, "[Salary] > 100").Error);
+        }
+
+        [Fact]
+        public void AnExternalListWhoseTitleHasADotHasTheEditorsColumnsChecked()
+        {
+            ConditionConfig config = Load(true, externalTitle: "Leads.EU");
+            string level = config.AdvancedConditionDataSource.SelectMany(group => group).Select(item => item.Value).Single(value => value.EndsWith(".Level]"));
+            Assert.Null(Check(config, level + " > 2 && [Salary] > 100"));
+            Assert.Null(Check(config, "[(Leads\\.EU).Level] > 2"));
         }
 
         [Fact]
