@@ -47,6 +47,7 @@ namespace ElriFen.Tests
             <Field ID='" + Guid.NewGuid() + @"' Name='Salary' StaticName='Salary' DisplayName='Salary' Type='Number'/>
             <Field ID='" + Guid.NewGuid() + @"' Name='Grade' StaticName='Grade' DisplayName='Grade' Type='Text'/>
             <Field ID='" + Guid.NewGuid() + @"' Name='Owner' StaticName='Owner' DisplayName='Owner' Type='User'/>
+            <Field ID='" + Guid.NewGuid() + @"' Name='Site' StaticName='Site' DisplayName='Site' Type='URL'/>
           </Fields>
           <Views>
             <View ID='" + Guid.NewGuid() + @"' DisplayName='All Items' Url='Lists/Staff/AllItems.aspx' DefaultView='TRUE'/>
@@ -366,6 +367,14 @@ namespace ElriFen.Tests
 
             StoreSetting(true, new[] { "Payroll" }, new string[0], condition: "[Salary] >");
             Assert.False(Provider().DoesItemFieldHiddenForUser(dana, dana.Fields["Salary"], ann, SPControlMode.Display));
+        }
+
+        [Fact]
+        public void AConditionOnAnEmptyHyperlinkColumnIsWorkedOut()
+        {
+            StoreSetting(true, new[] { "Payroll" }, new string[0], condition: "[Site] == \"\"");
+            SPListItem dana = Dana;
+            Assert.True(Provider().DoesItemFieldHiddenForUser(dana, dana.Fields["Salary"], User(@"CONTOSO\ann"), SPControlMode.Display));
         }
     }
 }
