@@ -527,6 +527,22 @@ namespace ElriFen.Tests
             Assert.Matches("name=\"StartWorkflow\"[^>]*disabled", web.Get("_layouts/ElriFen.Workflow/WorkflowInitiation.aspx", query));
         }
 
+        [Fact]
+        public void ALoopWithNoStepInItEndsAndTheStepAfterItRuns()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            ActivityNode loop = Node("Loop", new LoopParameter
+            {
+                WorkflowId = workflowId,
+                IsValid = true,
+                LoopCondition = new Condition { Category = ConditionCategory.Advanced, AdvancedContent = "[Amount] > 100" }
+            });
+            Assert.Equal("published", web.SaveAndPublish(SerializeUtil.Seralize(NewWorkflow(workflowId, "Empty loop", loop, Mail(workflowId, "clerk@contoso.test", "Looped [Title]")))));
+
+            Assert.Equal("Completed", web.AddItem(ordersId, "Big one", 500));
+            Assert.Contains("Subject: Looped Big one", Mails().Single());
+        }
+
         /// <summary>A GET, or with a body a form POST, as the user (Basic header): the reply's body, or a redirect's location.</summary>
         private static string As(RunningHost host, string user, string path, string body)
         {
