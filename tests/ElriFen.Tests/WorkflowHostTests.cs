@@ -189,5 +189,40 @@ namespace ElriFen.Tests
                 Assert.True(job.ExitCode == 0, output);
             }
         }
+
+        [Fact]
+        public void TheRequestDataFormOpensOnlyForItsAssigneeOrAMemberOfTheGroupItIsAssignedTo()
+        {
+            // Bo and Cy may read the site; task 1 is assigned to the group Reviewers (Bo is in it), task 2 to Bo, task 3
+            // to no one. Each task is the item its workflow runs on.
+            Guid tasks = Guid.NewGuid();
+            string mapping = System.Security.SecurityElement.Escape("<ArrayOfDataVariablePair><DataVariablePair><DataName>Size</DataName><DataType>Text</DataType></DataVariablePair></ArrayOfDataVariablePair>");
+            Func<int, string, string> task = (id, assignee) => "<Item ID='" + id + "' UniqueId='" + Guid.NewGuid() + "'><Properties><Property Key='ElriFenRequestDataMapping' Value='" + mapping
+                + "'/></Properties><Value Name='AssignedTo'>" + assignee + "</Value><Value Name='WorkflowListId'>{" + tasks + "}</Value><Value Name='WorkflowItemId'>" + id + "</Value></Item>";
+            Func<string, string, string> field = (name, type) => "<Field ID='" + typeof(Microsoft.SharePoint.SPBuiltInFieldId).GetField(name).GetValue(null)
+                + "' Name='" + name + "' StaticName='" + name + "' DisplayName='" + name + "' Type='" + type + "'/>";
+            Func<string, string> farm = url => System.Text.RegularExpressions.Regex.Replace(Farm(url), "<List Id='[^']*' Title='Tasks'[^>]*/>",
+                "<List Id='" + tasks + "' Title='Tasks' Url='Lists/Tasks' BaseTemplate='107' BaseType='0' NextId='4'><Fields>" + field("Title", "Text")
+                + field("AssignedTo", "User") + field("WorkflowListId", "Text") + field("WorkflowItemId", "Integer") + "</Fields><Items>" + task(1, "10;#Reviewers") + task(2, "8;#Bo") + task(3, "") + "</Items></List>")
+                .Replace("</Users>", @"<User ID='8' LoginName='CONTOSO\bo' Name='Bo'/><User ID='9' LoginName='CONTOSO\cy' Name='Cy'/></Users><Groups><Group ID='10' Name='Reviewers'><Member ID='8'/></Group></Groups>")
+                .Replace("TimeZoneId='UTC'>", "TimeZoneId='UTC'><RoleAssignments><RoleAssignment Principal='8'><Binding RoleDefinition='1073741826'/></RoleAssignment><RoleAssignment Principal='9'><Binding RoleDefinition='1073741826'/></RoleAssignment></RoleAssignments>");
+            using (var site = new RunningHost(farm))
+            {
+                Func<string, int, string> open = (user, id) =>
+                {
+                    var request = (HttpWebRequest)WebRequest.Create(site.Url + "_layouts/ElriFen.Workflow/RequestDataEdit.aspx?List={" + tasks + "}&ID=" + id);
+                    request.AllowAutoRedirect = false;
+                    request.Headers["Authorization"] = "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(user + ":any"));
+                    using (var response = (HttpWebResponse)request.GetResponse())
+                    using (var reader = new StreamReader(response.GetResponseStream()))
+                        return response.Headers["Location"] ?? reader.ReadToEnd();
+                };
+                Assert.Contains("RequestData__Size", open(@"CONTOSO\bo", 1));
+                Assert.Contains("RequestData__Size", open(@"CONTOSO\bo", 2));
+                Assert.Contains("/_layouts/AccessDenied.aspx", open(@"CONTOSO\cy", 1));
+                Assert.Contains("/_layouts/AccessDenied.aspx", open(@"CONTOSO\cy", 2));
+                Assert.Contains("/_layouts/AccessDenied.aspx", open(@"CONTOSO\bo", 3));
+            }
+        }
     }
 }
