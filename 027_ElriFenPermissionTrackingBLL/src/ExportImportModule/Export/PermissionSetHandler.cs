@@ -42,12 +42,12 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule.Export
                 foreach (SPRoleAssignment assignment in roleAssigns)
                 {
                     ACLPersistance item = new ACLPersistance();
-                    UserTokenPersistance persistance2 = new UserTokenPersistance();
-                    Collection<PermissionLevelPersistance> collection3 = new Collection<PermissionLevelPersistance>();
+                    UserTokenPersistance userToken = new UserTokenPersistance();
+                    Collection<PermissionLevelPersistance> permissionLevels = new Collection<PermissionLevelPersistance>();
                     SPUser user = null;
                     int id = -1;
-                    string str = string.Empty;
-                    bool flag = false;
+                    string memberName = string.Empty;
+                    bool isGroup = false;
                     SPRoleDefinitionBindingCollection roleDefinitionBindings = assignment.RoleDefinitionBindings;
                     foreach (SPRoleDefinition definition in roleDefinitionBindings)
                     {
@@ -55,42 +55,42 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule.Export
                         p.Id = definition.Id;
                         p.Name = definition.Name;
                         p.Permissions = definition.BasePermissions;
-                        collection3.Add(p);
+                        permissionLevels.Add(p);
                     }
                     // The member's string form is its group name or login name, and it is used
                     // both for group matching and for EnsureUser.
-                    str = assignment.Member.ToString();
+                    memberName = assignment.Member.ToString();
                     // Members that match a site group are stored by group id with no Sid; every
                     // other member is resolved to a user.
-                    flag = this.IsGroupOrUser(str, web, out id);
-                    if (flag)
+                    isGroup = this.IsGroupOrUser(memberName, web, out id);
+                    if (isGroup)
                     {
-                        persistance2.GroupId = id;
-                        persistance2.Sid = string.Empty;
-                        persistance2.LoginName = str;
-                        persistance2.Type = UserType.SPGroup;
+                        userToken.GroupId = id;
+                        userToken.Sid = string.Empty;
+                        userToken.LoginName = memberName;
+                        userToken.Type = UserType.SPGroup;
                     }
                     else
                     {
                         // EnsureUser can add the principal to the web's user list if it is not
                         // there yet, and throws if the login cannot be resolved.
-                        user = web.EnsureUser(str);
+                        user = web.EnsureUser(memberName);
                         // For users and domain groups the id stays -1, because IsGroupOrUser sets
                         // it only for a match.
-                        persistance2.GroupId = id;
-                        persistance2.Sid = user.Sid;
-                        persistance2.LoginName = user.LoginName;
+                        userToken.GroupId = id;
+                        userToken.Sid = user.Sid;
+                        userToken.LoginName = user.LoginName;
                         if (user.IsDomainGroup)
                         {
-                            persistance2.Type = UserType.DomainGroup;
+                            userToken.Type = UserType.DomainGroup;
                         }
                         else
                         {
-                            persistance2.Type = UserType.DomainUser;
+                            userToken.Type = UserType.DomainUser;
                         }
                     }
-                    item.UserToken = persistance2;
-                    item.PermissionLevels = collection3;
+                    item.UserToken = userToken;
+                    item.PermissionLevels = permissionLevels;
                     collection.Add(item);
                 }
             }
@@ -108,7 +108,7 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule.Export
         /// </returns>
         private bool IsGroupOrUser(string memberName, SPWeb web, out int groupId)
         {
-            bool flag = false;
+            bool isGroup = false;
             groupId = -1;
             foreach (SPGroup group in web.SiteGroups)
             {
@@ -116,12 +116,12 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule.Export
                 // match a group named "Team Owners".
                 if (string.Equals(group.Name, memberName, StringComparison.OrdinalIgnoreCase))
                 {
-                    flag = true;
+                    isGroup = true;
                     groupId = group.ID;
                     break;
                 }
             }
-            return flag;
+            return isGroup;
         }
 
         public abstract ScopePermissionPersistance HandleRequest(PermissionSetHandlerContext permissionSetHandlerContext);
