@@ -12,32 +12,32 @@ namespace ElriFen.PermissionTracking.BLL.AccontModule
 
         public override bool HasAssignmentPermissionOnWeb(SPWeb web)
         {
-            bool flag = false;
+            bool hasAssignment = false;
             try
             {
                 // Any failure, such as an unknown login, counts as having no assignment rather
                 // than being raised.
-                flag = web.GetUserEffectivePermissionInfo(base.LoginName).RoleAssignments.Count > 0;
+                hasAssignment = web.GetUserEffectivePermissionInfo(base.LoginName).RoleAssignments.Count > 0;
             }
             catch
             {
             }
-            return flag;
+            return hasAssignment;
         }
 
         public override bool HasAssignmentPermissionOnList(SPWeb web, Guid listId)
         {
-            bool flag = false;
+            bool hasAssignment = false;
             try
             {
                 SPList list = web.Lists[listId];
                 // An unknown list id also throws, which is swallowed and reported as false.
-                flag = list.GetUserEffectivePermissionInfo(base.LoginName).RoleAssignments.Count > 0;
+                hasAssignment = list.GetUserEffectivePermissionInfo(base.LoginName).RoleAssignments.Count > 0;
             }
             catch
             {
             }
-            return flag;
+            return hasAssignment;
         }
     }
 }
