@@ -44,8 +44,8 @@ namespace ElriFen.PermissionTracking.BLL.RemovePermissionModule
                     {
                         // Items with no file name, such as plain list items, are named by GetTitle
                         // so the removal and its log get a readable label.
-                        string str = string.IsNullOrEmpty(item.Name) ? this.GetTitle(item) : item.Name;
-                        this.RemovePermissionDirectly(item, str, item.ParentList.ParentWeb, loginNames, this.CombinUrl(item.Web.Url, item.Url));
+                        string scopeName = string.IsNullOrEmpty(item.Name) ? this.GetTitle(item) : item.Name;
+                        this.RemovePermissionDirectly(item, scopeName, item.ParentList.ParentWeb, loginNames, this.CombinUrl(item.Web.Url, item.Url));
                     }
                     this.SaveLogs(context.OperationLogInfo);
                     item.Web.Site.Dispose();
