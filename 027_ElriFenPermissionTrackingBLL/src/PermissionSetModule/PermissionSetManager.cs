@@ -155,12 +155,12 @@ namespace ElriFen.PermissionTracking.BLL.PermissionSetModule
                             {
                                 break;
                             }
-                            SPListItem item1 = this.GetSPItem(new Guid(itemObject.SiteId), new Guid(itemObject.WebId), new Guid(itemObject.ListId), itemObject.ItemId, itemObject.Title );
-                            if (item1 != null && this.BreakInheritance(item1, itemObjects[0], sid))
+                            SPListItem listItem = this.GetSPItem(new Guid(itemObject.SiteId), new Guid(itemObject.WebId), new Guid(itemObject.ListId), itemObject.ItemId, itemObject.Title );
+                            if (listItem != null && this.BreakInheritance(listItem, itemObjects[0], sid))
                             {
-                                item1 = this.GetSPItem(new Guid(itemObject.SiteId), new Guid(itemObject.WebId), new Guid(itemObject.ListId), itemObject.ItemId, itemObject.Title);
-                                if (item1 != null)
-                                    this.SetPermissionSets(item1, item1.Web, item1.Name, permissionLevel, loginName, this.CombinUrl(item1.Web.Url, item1.Url), isSPGroup);
+                                listItem = this.GetSPItem(new Guid(itemObject.SiteId), new Guid(itemObject.WebId), new Guid(itemObject.ListId), itemObject.ItemId, itemObject.Title);
+                                if (listItem != null)
+                                    this.SetPermissionSets(listItem, listItem.Web, listItem.Name, permissionLevel, loginName, this.CombinUrl(listItem.Web.Url, listItem.Url), isSPGroup);
                             }
                             break;
                     }
@@ -253,12 +253,12 @@ namespace ElriFen.PermissionTracking.BLL.PermissionSetModule
                             {
                                 break;
                             }
-                            SPListItem item1 = this.GetSPItem(new Guid(itemObject.SiteId), new Guid(itemObject.WebId), new Guid(itemObject.ListId), itemObject.ItemId, itemObject.Title);
-                            if (item1 != null && this.BreakInheritance(item1, itemObjects[0], sid))
+                            SPListItem listItem = this.GetSPItem(new Guid(itemObject.SiteId), new Guid(itemObject.WebId), new Guid(itemObject.ListId), itemObject.ItemId, itemObject.Title);
+                            if (listItem != null && this.BreakInheritance(listItem, itemObjects[0], sid))
                             {
-                                item1 = this.GetSPItem(new Guid(itemObject.SiteId), new Guid(itemObject.WebId), new Guid(itemObject.ListId), itemObject.ItemId, itemObject.Title);
-                                if (item1 != null)
-                                    this.RemovePermissionSets(item1, item1.Web, item1.Name, loginName, this.CombinUrl(item1.Web.Url, item1.Url), isSPGroup);
+                                listItem = this.GetSPItem(new Guid(itemObject.SiteId), new Guid(itemObject.WebId), new Guid(itemObject.ListId), itemObject.ItemId, itemObject.Title);
+                                if (listItem != null)
+                                    this.RemovePermissionSets(listItem, listItem.Web, listItem.Name, loginName, this.CombinUrl(listItem.Web.Url, listItem.Url), isSPGroup);
                             }
                             break;
                     }
@@ -397,8 +397,8 @@ namespace ElriFen.PermissionTracking.BLL.PermissionSetModule
                                 break;
                             case DataGridItemType.ListFile:
                                 var itemObject = itemRowAdapter.ItemRow as ItemRow;
-                                var item1 = web.Lists[new Guid(itemObject.ListId)].GetItemById(itemObject.ItemId);
-                                permissionSets = item1 == null ? null : item1.RoleAssignments.Cast<SPRoleAssignment>().Select(roleAssignment => new PermissionSet
+                                var listItem = web.Lists[new Guid(itemObject.ListId)].GetItemById(itemObject.ItemId);
+                                permissionSets = listItem == null ? null : listItem.RoleAssignments.Cast<SPRoleAssignment>().Select(roleAssignment => new PermissionSet
                                                      {
                                                          PrincipleId = roleAssignment.Member.ID,
                                                          PricipleName = roleAssignment.Member.LoginName,
