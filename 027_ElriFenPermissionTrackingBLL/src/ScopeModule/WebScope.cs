@@ -66,14 +66,14 @@ namespace ElriFen.PermissionTracking.BLL.ScopeModule
                 {
                     using (var delegateWeb = delegateSite.OpenWeb(Web.ID))
                     {
-                        var temp = delegateWeb;
+                        var currentWeb = delegateWeb;
                         do
                         {
                             // Inserts at the front while climbing to the root, so the final order
                             // runs root first; the trailing backslash is trimmed at the end.
-                            path.Insert(0, string.Format("{0}\\", temp.Title));
-                            temp = temp.ParentWeb;
-                        } while (temp != null);
+                            path.Insert(0, string.Format("{0}\\", currentWeb.Title));
+                            currentWeb = currentWeb.ParentWeb;
+                        } while (currentWeb != null);
                         
                     }
                 };
