@@ -245,8 +245,7 @@ namespace ElriFen.PermissionTracking.BLL.ChangeInheritanceModule
                 var list = GetSPList(siteId, webId, listId, title);
                 if (list == null)
                     return null;
-                var item = list.GetItemById(itemId);
-                return item;
+                return list.GetItemById(itemId);
             }
             catch (Exception)
             {
@@ -268,8 +267,7 @@ namespace ElriFen.PermissionTracking.BLL.ChangeInheritanceModule
                 var list = GetSPList(siteId, webId, listId, title);
                 if (list == null)
                     return null;
-                var item = list.GetItemById(itemId);
-                return item;
+                return list.GetItemById(itemId);
             }
             catch (Exception)
             {
