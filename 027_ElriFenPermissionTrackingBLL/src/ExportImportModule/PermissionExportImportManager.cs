@@ -80,29 +80,25 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule
         [LogException, SPDoesNotCatchAccessDeniedException, NotThrowException]
         public bool ImportWebPermission(Guid siteId, Guid webId, ImportType importType, ScopePermissionPersistance scopePermissionPersistance)
         {
-            bool result = false;
-            return result;
+            return false;
         }
 
         [LogException, SPDoesNotCatchAccessDeniedException, NotThrowException]
         public bool ImportListPermission(Guid siteId, Guid webId, Guid listId, ImportType importType, ScopePermissionPersistance scopePermissionPersistance)
         {
-            bool result = false;
-            return result;
+            return false;
         }
 
         [LogException, SPDoesNotCatchAccessDeniedException, NotThrowException]
         public bool ImportFolderPermission(Guid siteId, Guid webId, Guid folderId, ImportType importType, ScopePermissionPersistance scopePermissionPersistance)
         {
-            bool result = false;
-            return result;
+            return false;
         }
 
         [LogException, SPDoesNotCatchAccessDeniedException, NotThrowException]
         public bool ImportDocumentSetPermission(Guid siteId, Guid webId, Guid documentSetId, ImportType importType, ScopePermissionPersistance scopePermissionPersistance)
         {
-            bool result = false;
-            return result;
+            return false;
         }
 
         #region 私有方法
