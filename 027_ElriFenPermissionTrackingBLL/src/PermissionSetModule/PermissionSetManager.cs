@@ -864,8 +864,7 @@ namespace ElriFen.PermissionTracking.BLL.PermissionSetModule
                 {
                     return null;
                 }
-                SPList list = web.Lists[listId];
-                return list;
+                return web.Lists[listId];
             }
             catch (Exception)
             {
@@ -892,8 +891,7 @@ namespace ElriFen.PermissionTracking.BLL.PermissionSetModule
                 {
                     return null;
                 }
-                SPWeb web = webId == Guid.Empty ? site.RootWeb : site.OpenWeb(webId);
-                return web;
+                return webId == Guid.Empty ? site.RootWeb : site.OpenWeb(webId);
             }
             catch (Exception)
             {
