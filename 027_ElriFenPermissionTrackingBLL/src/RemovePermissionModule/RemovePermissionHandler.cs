@@ -267,8 +267,7 @@ namespace ElriFen.PermissionTracking.BLL.RemovePermissionModule
                     return null;
                 }
                 // The web stays open, since the caller works with the list and its parent web.
-                var res = hostWeb.Lists[listId];
-                return res;
+                return hostWeb.Lists[listId];
             }
             catch (Exception ex)
             {
@@ -294,9 +293,7 @@ namespace ElriFen.PermissionTracking.BLL.RemovePermissionModule
                 }
                 // The site stays open, since the web it returns belongs to it; the handler disposes
                 // it when it is done.
-                var res = spSite.OpenWeb(webId);
-
-                return res;
+                return spSite.OpenWeb(webId);
             }
             catch (Exception ex)
             {
