@@ -61,9 +61,9 @@ namespace ElriFen.PermissionTracking.Core.Aop.AopProxy
             // then this interceptor turns it into a default return value. Callers of the proxy
             // therefore never see the exception.
             proxyFactory.AddAdvice(new NotThrowExceptionInterceptor());
-            var lei = new LogExceptionInterceptor();
-            lei.Log = Log;
-            proxyFactory.AddAdvice(lei);
+            var logExceptionInterceptor = new LogExceptionInterceptor();
+            logExceptionInterceptor.Log = Log;
+            proxyFactory.AddAdvice(logExceptionInterceptor);
             if (isElevatePrivilege)
             {
                 // Elevation and timing are added innermost, so they run closest to the target and
@@ -122,9 +122,9 @@ namespace ElriFen.PermissionTracking.Core.Aop.AopProxy
 
             proxyFactory.AddAdvice(new SPDoesNotCatchAccessDeniedExceptionInterceptor());
             proxyFactory.AddAdvice(new NotThrowExceptionInterceptor());
-            var lei = new LogExceptionInterceptor();
-            lei.Log = Log;
-            proxyFactory.AddAdvice(lei);
+            var logExceptionInterceptor = new LogExceptionInterceptor();
+            logExceptionInterceptor.Log = Log;
+            proxyFactory.AddAdvice(logExceptionInterceptor);
             if (isElevatePrivilege)
             {
                 proxyFactory.AddAdvice(new ElevatePrivilegeInterceptor());
