@@ -24,12 +24,12 @@ namespace ElriFen.PermissionTracking.Core.Aop.Interceptor
             catch (Exception exception)
             {
                 var stringBuilder = new StringBuilder();
-                Exception ie;
+                Exception currentException;
                 // Walks the whole InnerException chain, appending each "message(stack)" followed
                 // by a '|' separator.
-                for (ie = exception; ie != null; ie = ie.InnerException)
+                for (currentException = exception; currentException != null; currentException = currentException.InnerException)
                 {
-                    stringBuilder.AppendFormat("{0}({1})|", ie.Message, ie.StackTrace);
+                    stringBuilder.AppendFormat("{0}({1})|", currentException.Message, currentException.StackTrace);
                 }
                 stringBuilder.AppendFormat("{0}", exception.StackTrace);
                 // The [BRSTART] and [BREND] markers delimit one entry, so a multi-line stack trace
