@@ -62,7 +62,7 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule.Export
                     memberName = assignment.Member.ToString();
                     // Members that match a site group are stored by group id with no Sid; every
                     // other member is resolved to a user.
-                    isGroup = this.IsGroupOrUser(memberName, web, out id);
+                    isGroup = this.IsSiteGroup(memberName, web, out id);
                     if (isGroup)
                     {
                         userToken.GroupId = id;
@@ -75,7 +75,7 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule.Export
                         // EnsureUser can add the principal to the web's user list if it is not
                         // there yet, and throws if the login cannot be resolved.
                         user = web.EnsureUser(memberName);
-                        // For users and domain groups the id stays -1, because IsGroupOrUser sets
+                        // For users and domain groups the id stays -1, because IsSiteGroup sets
                         // it only for a match.
                         userToken.GroupId = id;
                         userToken.Sid = user.Sid;
@@ -98,15 +98,15 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule.Export
         }
 
         /// <summary>
-        /// Determines whether [is group or user] [the specified member name].
+        /// Determines whether the specified member name is a site group.
         /// </summary>
         /// <param name="memberName">Name of the member.</param>
         /// <param name="web">The web.</param>
         /// <param name="groupId">The group id.</param>
         /// <returns>
-        /// <c>true</c> if [is group or user] [the specified member name]; otherwise, <c>false</c>.
+        /// <c>true</c> if the specified member name is a site group; otherwise, <c>false</c>.
         /// </returns>
-        private bool IsGroupOrUser(string memberName, SPWeb web, out int groupId)
+        private bool IsSiteGroup(string memberName, SPWeb web, out int groupId)
         {
             bool isGroup = false;
             groupId = -1;
