@@ -133,7 +133,7 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule
                         permLevels.Add(perm);
                     }
                     memberName = roleAssign.Member.ToString();
-                    isGroup = IsGroupOrUser(memberName, web, out groupId);
+                    isGroup = IsSiteGroup(memberName, web, out groupId);
                     if (isGroup)
                     {
                         userToken.GroupId = groupId;
@@ -157,7 +157,7 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule
             return scopePermissionPersist;
         }
 
-        private bool IsGroupOrUser(string memberName, SPWeb web, out int groupId)
+        private bool IsSiteGroup(string memberName, SPWeb web, out int groupId)
         {
             bool result = false;
             groupId = -1;
