@@ -78,13 +78,13 @@ namespace ElriFen.PermissionTracking.BLL.ScopeTreeModule.SecurableOjectVisitorMo
 
         private void AddRow(string groupName, string groupOwner, string groupMembers, string operationUrl, string path)
         {
-            var r = ReportData.NewRow();
-            r["GroupName"] = groupName;
-            r["GroupOwner"] = groupOwner;
-            r["GroupMembers"] = groupMembers;
-            r["Operation"] = operationUrl;
-            r["Path"] = path;
-            ReportData.Rows.Add(r);
+            var row = ReportData.NewRow();
+            row["GroupName"] = groupName;
+            row["GroupOwner"] = groupOwner;
+            row["GroupMembers"] = groupMembers;
+            row["Operation"] = operationUrl;
+            row["Path"] = path;
+            ReportData.Rows.Add(row);
         }
 
         private string GetMemberName(Microsoft.SharePoint.SPMember member)
