@@ -85,30 +85,30 @@ namespace ElriFen.PermissionTracking.BLL.ScopeTreeModule.SecurableOjectVisitorMo
 
         private void AddRow(Guid webId, Guid listId, IScope scope)
         {
-            var r = ReportData.NewRow();
-            r["webId"] = webId;
-            r["listId"] = listId;
-            r["scopeName"] = scope.ScopeName;
-            r["security"] = scope.ScopeSecurity;
-            r["imageUrl"] = scope.ImageUrl;
-            r["scopeType"] = scope.ScopeType;
-            r["path"] = scope.Path;
-            r["managePermissionUrl"] = scope.ParentPermissionPage;
-            ReportData.Rows.Add(r);
+            var row = ReportData.NewRow();
+            row["webId"] = webId;
+            row["listId"] = listId;
+            row["scopeName"] = scope.ScopeName;
+            row["security"] = scope.ScopeSecurity;
+            row["imageUrl"] = scope.ImageUrl;
+            row["scopeType"] = scope.ScopeType;
+            row["path"] = scope.Path;
+            row["managePermissionUrl"] = scope.ParentPermissionPage;
+            ReportData.Rows.Add(row);
         }
 
         private void AddRow(Guid webId, Guid listId, IScope listScope, IScope webScope)
         {
-            var r = ReportData.NewRow();
-            r["webId"] = webId;
-            r["listId"] = listId;
-            r["scopeName"] = listScope.ScopeName;
-            r["security"] = listScope.ScopeSecurity;
-            r["imageUrl"] = listScope.ImageUrl;
-            r["scopeType"] = listScope.ScopeType;
-            r["path"] = webScope.Path;
-            r["managePermissionUrl"] = listScope.ParentPermissionPage;
-            ReportData.Rows.Add(r);
+            var row = ReportData.NewRow();
+            row["webId"] = webId;
+            row["listId"] = listId;
+            row["scopeName"] = listScope.ScopeName;
+            row["security"] = listScope.ScopeSecurity;
+            row["imageUrl"] = listScope.ImageUrl;
+            row["scopeType"] = listScope.ScopeType;
+            row["path"] = webScope.Path;
+            row["managePermissionUrl"] = listScope.ParentPermissionPage;
+            ReportData.Rows.Add(row);
         }
 
         private bool ShouldAddRow(IScope scope)
