@@ -76,21 +76,21 @@ namespace ElriFen.PermissionTracking.BLL.GroupModule
                     List<GroupProfile> collection = new List<GroupProfile>();
                     List<int> groupIds = new List<int>();
                     GetGroups(collection, groupIds, rootWeb);
-                    ResultDetailWrapper rs = new ResultDetailWrapper();
-                    rs.Items = new List<object>();
-                rs.Propertys = new List<KeyValuePair<string, string>>();
-    rs.Propertys.Add(new KeyValuePair<string, string>("title", rootWeb.Title));
+                    ResultDetailWrapper resultDetail = new ResultDetailWrapper();
+                    resultDetail.Items = new List<object>();
+                resultDetail.Propertys = new List<KeyValuePair<string, string>>();
+    resultDetail.Propertys.Add(new KeyValuePair<string, string>("title", rootWeb.Title));
                     foreach (var item in collection)
                     {
-                        rs.Items.Add(item);
+                        resultDetail.Items.Add(item);
                     }
-                    rs.Structure = new List<ResultDetailStructure>()
+                    resultDetail.Structure = new List<ResultDetailStructure>()
                         {
                              new ResultDetailStructure{field="DisplayName",title=DomainResource.UI_Sharepoint_Col_GroupName},
                                 new ResultDetailStructure{field="GroupOwner",title=DomainResource.UI_Sharepoint_Col_GroupOwner},
                                  new ResultDetailStructure{field="Members",title=DomainResource.UI_Sharepoint_Col_GroupMembers}
                         };
-                    return rs;
+                    return resultDetail;
                 }
             }
         }
