@@ -87,18 +87,18 @@ namespace ElriFen.PermissionTracking.BLL.ScopeModule
                         if (user != null)
                         {
                             //Remove the group if user is not in that group
-                            SPGroup tempGroup = null;
+                            SPGroup userGroup = null;
                             try
                             {
                                 // GetByID throws when the user is not a member; the swallowed
-                                // exception leaves tempGroup null and the group is skipped.
-                                tempGroup = user.Groups.GetByID(group.ID);
+                                // exception leaves userGroup null and the group is skipped.
+                                userGroup = user.Groups.GetByID(group.ID);
                             }
                             catch
                             {
                                 //do nothing here
                             }
-                            if (tempGroup != null)
+                            if (userGroup != null)
                             {
                                 groupList.Add(group);
                             }
