@@ -672,19 +672,19 @@ namespace ElriFen.PermissionTracking.BLL.GroupModule
                                 errors.Add(profile.DisplayName);
                             }
                         }
-                        var resulRGroups = targetSPGroups.ToArray();
+                        var targetGroups = targetSPGroups.ToArray();
                         foreach (string member in members)
                         {
                             try
                             {
                                 var spUser = PrincipalUtility.EnsureUser(web, member);
-                                for (int i = 0; i < resulRGroups.Length; i++)
+                                for (int i = 0; i < targetGroups.Length; i++)
                                 {
                                     PrincipalUtility.AddUserType addUserType;
-                                    resulRGroups[i] = PrincipalUtility.AddUser(web, resulRGroups[i], member, out addUserType);
+                                    targetGroups[i] = PrincipalUtility.AddUser(web, targetGroups[i], member, out addUserType);
                                     if (addUserType == PrincipalUtility.AddUserType.Success)
                                     {
-                                        resulRGroups[i].AddUser(spUser);
+                                        targetGroups[i].AddUser(spUser);
                                     }
                                     else if (PrincipalUtility.AddUserType.Error == addUserType)
                                     {
