@@ -1,3 +1,0 @@
-namespace ElriFen.SharePoint.WebControls
-{
-}
