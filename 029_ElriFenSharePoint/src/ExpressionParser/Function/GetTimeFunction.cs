@@ -17,7 +17,7 @@ namespace ElriFen.SharePoint.ExpressionParser.Function
 
             if (this.Parameters.Count == 1)
             {
-                Expression expr1 = (Expression)this.Parameters[0];
+                Expression expr1 = this.Parameters[0];
                 if (expr1.CalculateType() == SPFieldType.DateTime)
                 {
                     return SPFieldType.DateTime;
@@ -39,7 +39,7 @@ namespace ElriFen.SharePoint.ExpressionParser.Function
 
             if (this.Parameters.Count == 1)
             {
-                Expression expr1 = (Expression)this.Parameters[0];
+                Expression expr1 = this.Parameters[0];
                 if (expr1.CalculateType() == SPFieldType.DateTime)
                 {
                     DateTime time = Convert.ToDateTime(expr1.Calculate(item));
