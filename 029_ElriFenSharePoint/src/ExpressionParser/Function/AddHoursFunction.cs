@@ -17,8 +17,8 @@ namespace ElriFen.SharePoint.ExpressionParser.Function
 
             if (this.Parameters.Count == 2)
             {
-                Expression expr1 = (Expression)this.Parameters[0];
-                Expression expr2 = (Expression)this.Parameters[1];
+                Expression expr1 = this.Parameters[0];
+                Expression expr2 = this.Parameters[1];
                 if (expr1.CalculateType() == SPFieldType.DateTime &&
                     (expr2.CalculateType() == SPFieldType.Integer ||
                      expr2.CalculateType() == SPFieldType.Number))
@@ -42,8 +42,8 @@ namespace ElriFen.SharePoint.ExpressionParser.Function
 
             if (this.Parameters.Count == 2)
             {
-                Expression expr1 = (Expression)this.Parameters[0];
-                Expression expr2 = (Expression)this.Parameters[1];
+                Expression expr1 = this.Parameters[0];
+                Expression expr2 = this.Parameters[1];
                 if (expr1.CalculateType() == SPFieldType.DateTime &&
                     (expr2.CalculateType() == SPFieldType.Integer ||
                      expr2.CalculateType() == SPFieldType.Number))
