@@ -221,8 +221,7 @@ namespace ElriFen.SharePoint.ExpressionParser
 
         public INodeParser GetParser(PickerItemFormater formatter)
         {
-            var parser = this[formatter];
-            return parser;
+            return this[formatter];
         }
 
         /// <summary>
