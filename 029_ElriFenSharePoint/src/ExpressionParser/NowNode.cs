@@ -57,8 +57,7 @@ namespace ElriFen.SharePoint.ExpressionParser
             CheckNode();
             // GetServerNow is converted with the web's regional time zone. The result is therefore
             // in that web's local time, not the server's.
-            DateTime now = SPUtility.GetServerNow(item.Web);
-            return now;
+            return SPUtility.GetServerNow(item.Web);
         }
 
         /// <summary>
