@@ -24,8 +24,7 @@ namespace ElriFen.SharePoint
         {
             // Reads SPContext.Current, so this overload works only inside a request that has a
             // SharePoint context.
-            List<SPFeature> feature = FeatureUtility.GetElriFenFeatures(SPContext.Current.Site);
-            return feature;
+            return FeatureUtility.GetElriFenFeatures(SPContext.Current.Site);
         }
 
         /// <summary>
