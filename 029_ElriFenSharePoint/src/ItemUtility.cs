@@ -72,8 +72,7 @@ namespace ElriFen.SharePoint
 		{
 			// "-1" is only a placeholder: MakeUrl appends an ID only for edit and display forms,
 			// so the new-form URL has none. When web is null, the script receives an empty string.
-			var url = string.Format("javascript:NewItem2(event, '{0}');return false;", ItemUtility.MakeUrl(web, listID, rootFolder, "-1", contentTypeId, PAGETYPE.PAGE_NEWFORM));
-			return url;
+			return string.Format("javascript:NewItem2(event, '{0}');return false;", ItemUtility.MakeUrl(web, listID, rootFolder, "-1", contentTypeId, PAGETYPE.PAGE_NEWFORM));
 		}
 
 		
@@ -103,8 +102,7 @@ namespace ElriFen.SharePoint
 		/// <returns>Edit item page URL.</returns>
 		public static string MakeEditItemUrl(SPWeb web, Guid listID, string rootFolder, string itemID, string contentTypeId)
 		{
-			var url = string.Format("javascript:EditItem2(event, '{0}');", ItemUtility.MakeUrl(web, listID, rootFolder, itemID, contentTypeId, PAGETYPE.PAGE_EDITFORM));
-			return url;
+			return string.Format("javascript:EditItem2(event, '{0}');", ItemUtility.MakeUrl(web, listID, rootFolder, itemID, contentTypeId, PAGETYPE.PAGE_EDITFORM));
 		}
 
 		/// <summary>
