@@ -103,9 +103,7 @@ namespace ElriFen.SharePoint.Logging
             // The configured log location may contain environment variables, which LogPath expands
             // first.
             DirectoryInfo logDir = new DirectoryInfo(LogPath);
-            FileInfo[] logFiles = logDir.GetFiles("*.log", SearchOption.TopDirectoryOnly);
-
-            return logFiles;
+            return logDir.GetFiles("*.log", SearchOption.TopDirectoryOnly);
         }
 
         public static void ExportToLogFile(HttpResponse response, DataTable table)
