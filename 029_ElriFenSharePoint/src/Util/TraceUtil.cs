@@ -14,8 +14,7 @@ namespace ElriFen.SharePoint.Util
         public static TraceUtility GetTraceUtility()
         {
             TraceProvider.TraceSeverity severity = TraceProvider.GetDefaultTraceSeverity(LogConfigurationKey);
-            TraceUtility utility = TraceUtility.GetInstance(LogCategory, severity);
-            return utility;
+            return TraceUtility.GetInstance(LogCategory, severity);
         }
     }
 }
