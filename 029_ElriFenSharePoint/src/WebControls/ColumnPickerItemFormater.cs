@@ -135,8 +135,7 @@ namespace ElriFen.SharePoint.WebControls
                 return base.FormatText(text);
             }
 
-            var result = string.Format("{0}.{1}", NodePrefix, text);
-            return result;
+            return string.Format("{0}.{1}", NodePrefix, text);
         }
 
         public override string FormatValue(string value)
