@@ -61,9 +61,7 @@ namespace ElriFen.SharePoint.WebControls
     /// </summary>
     public override object Clone()
     {
-      var tag = new SpecialReferenceTag(this.Title, this.TagName);
-
-      return tag;
+      return new SpecialReferenceTag(this.Title, this.TagName);
     }
 
     #endregion
