@@ -17,13 +17,13 @@ namespace ElriFen.SharePoint.ExpressionParser.Function
 
             if (Parameters.Count == 2)
             {
-                Expression daysExpression = Parameters[0];
-                Expression resultExpression = Parameters[1];
+                Expression dateExpression = Parameters[0];
+                Expression dayCountExpression = Parameters[1];
 
-                if (daysExpression.CalculateType() == SPFieldType.DateTime)
+                if (dateExpression.CalculateType() == SPFieldType.DateTime)
                 {
-                    if (resultExpression.CalculateType() == SPFieldType.Number
-                        || resultExpression.CalculateType() == SPFieldType.Currency)
+                    if (dayCountExpression.CalculateType() == SPFieldType.Number
+                        || dayCountExpression.CalculateType() == SPFieldType.Currency)
                     {
                         return SPFieldType.DateTime;
                     }
@@ -45,20 +45,20 @@ namespace ElriFen.SharePoint.ExpressionParser.Function
 
             if (Parameters.Count == 2)
             {
-                Expression daysExpression = Parameters[0];
-                Expression resultExpression = Parameters[1];
+                Expression dateExpression = Parameters[0];
+                Expression dayCountExpression = Parameters[1];
 
-                if (daysExpression.CalculateType() == SPFieldType.DateTime)
+                if (dateExpression.CalculateType() == SPFieldType.DateTime)
                 {
-                    if (resultExpression.CalculateType() == SPFieldType.Number
-                        || resultExpression.CalculateType() == SPFieldType.Currency)
+                    if (dayCountExpression.CalculateType() == SPFieldType.Number
+                        || dayCountExpression.CalculateType() == SPFieldType.Currency)
                     {
-                        DateTime daysResult = System.Convert.ToDateTime(daysExpression.Calculate(item));
+                        DateTime date = System.Convert.ToDateTime(dateExpression.Calculate(item));
                         // The day count is a double, so fractions count. For example, adding 1.5
                         // to midnight on a date gives noon on the next day, a shift of 36 hours.
-                        double resultResult = System.Convert.ToDouble(resultExpression.Calculate(item));
+                        double dayCount = System.Convert.ToDouble(dayCountExpression.Calculate(item));
 
-                        return daysResult.AddDays(resultResult);
+                        return date.AddDays(dayCount);
                     }
                 }
 
