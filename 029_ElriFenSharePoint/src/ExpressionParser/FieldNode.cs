@@ -184,8 +184,8 @@ namespace ElriFen.SharePoint.ExpressionParser
                     break;
             }
 
-            Microsoft.SharePoint.SPFieldTypeDefinition fieldType2 = list.ParentWeb.FieldTypeDefinitionCollection[fieldTypeName];
-            return fieldType2.TypeDisplayName;
+            Microsoft.SharePoint.SPFieldTypeDefinition fieldTypeDefinition = list.ParentWeb.FieldTypeDefinitionCollection[fieldTypeName];
+            return fieldTypeDefinition.TypeDisplayName;
         }
 
         public static string GetFieldTypeDisplayName(SPField field)
