@@ -145,10 +145,10 @@ namespace ElriFen.SharePoint
             // empty list.
             if (field is SPFieldText || field is SPFieldMultiLineText)
             {
-                object obj = FieldUtility.GetRelatedValue(item, fieldName);
-                if (obj != null)
+                object relatedValue = FieldUtility.GetRelatedValue(item, fieldName);
+                if (relatedValue != null)
                 {
-                    string fieldValue = Convert.ToString(obj);
+                    string fieldValue = Convert.ToString(relatedValue);
                     string[] emailList = fieldValue.Split(EmailSeperators, StringSplitOptions.RemoveEmptyEntries);
                     foreach (string email in emailList)
                     {
@@ -161,10 +161,10 @@ namespace ElriFen.SharePoint
             }
             else if (field is SPFieldMultiChoice)
             {
-                object obj = FieldUtility.GetRelatedValue(item, fieldName);
+                object relatedValue = FieldUtility.GetRelatedValue(item, fieldName);
                 // Single-choice fields also land here because SPFieldChoice derives from
                 // SPFieldMultiChoice.
-                SPFieldMultiChoiceValue fieldValues = new SPFieldMultiChoiceValue(Convert.ToString(obj));
+                SPFieldMultiChoiceValue fieldValues = new SPFieldMultiChoiceValue(Convert.ToString(relatedValue));
                 for (int i = 0; i < fieldValues.Count; i++)
                 {
                     string fieldValue = fieldValues[i];
@@ -184,13 +184,13 @@ namespace ElriFen.SharePoint
                 // User fields also reach this branch because SPFieldUser derives from
                 // SPFieldLookup. Their lookup value is the display text.
                 SPFieldLookup lookup = field as SPFieldLookup;
-                object obj = FieldUtility.GetRelatedValue(item, fieldName);
-                if (obj != null)
+                object relatedValue = FieldUtility.GetRelatedValue(item, fieldName);
+                if (relatedValue != null)
                 {
                     if (lookup.AllowMultipleValues)
                     {
                         // Each value in a multi-valued lookup is split and matched on its own.
-                        SPFieldLookupValueCollection fieldValues = new SPFieldLookupValueCollection(obj.ToString());
+                        SPFieldLookupValueCollection fieldValues = new SPFieldLookupValueCollection(relatedValue.ToString());
                         foreach (SPFieldLookupValue fieldValue in fieldValues)
                         {
                             string value = fieldValue.LookupValue;
@@ -206,7 +206,7 @@ namespace ElriFen.SharePoint
                     }
                     else
                     {
-                        SPFieldLookupValue fieldValue = new SPFieldLookupValue(obj.ToString());
+                        SPFieldLookupValue fieldValue = new SPFieldLookupValue(relatedValue.ToString());
                         string value = fieldValue.LookupValue;
                         string[] emailList = value.Split(EmailSeperators, StringSplitOptions.RemoveEmptyEntries);
                         foreach (string email in emailList)
