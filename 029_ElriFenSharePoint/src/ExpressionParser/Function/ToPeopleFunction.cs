@@ -124,24 +124,24 @@ namespace ElriFen.SharePoint.ExpressionParser.Function
 
         private List<string> GetUserNameList(Expression userNamesExpression, SPFieldType type, SPListItem item)
         {
-            object res = userNamesExpression.Calculate(item);
+            object userNamesValue = userNamesExpression.Calculate(item);
             switch (type)
             {
                 case SPFieldType.Text:
-                    string names = Convert.ToString(res);
+                    string names = Convert.ToString(userNamesValue);
                     // Text values are split on commas and semicolons with empty parts removed,
                     // e.g. "a;b,,c" gives three names; spaces around names are kept.
-                    string[] sp = names.Split(new char[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] splitNames = names.Split(new char[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries);
                     List<string> list = new List<string>();
-                    foreach (string s in sp)
+                    foreach (string s in splitNames)
                     {
                         list.Add(s);
                     }
                     return list;
                 case SPFieldType.Note:
-                    return FieldUtility.GetMultiTextValues(item.Web, SPFieldType.Note, res);
+                    return FieldUtility.GetMultiTextValues(item.Web, SPFieldType.Note, userNamesValue);
                 case SPFieldType.MultiChoice:
-                    return FieldUtility.GetMultiTextValues(item.Web, SPFieldType.MultiChoice, res);
+                    return FieldUtility.GetMultiTextValues(item.Web, SPFieldType.MultiChoice, userNamesValue);
                 default:
                     throw new ParameterTypeNotMatchException(this);
             }
