@@ -791,7 +791,7 @@ namespace ElriFen.SharePoint.WebControls
 
         private bool ExistFieldName(string fieldName)
         {
-            bool ret = false;
+            bool exists = false;
 
             if (this.ColumnPicker != null)
             {
@@ -799,13 +799,13 @@ namespace ElriFen.SharePoint.WebControls
                 {
                     if (fieldName == this.ColumnPicker.Items[i].Value)
                     {
-                        ret = true;
+                        exists = true;
                         break;
                     }
                 }
             }
 
-            return ret;
+            return exists;
         }
 
         private static string EscapeJsonString(string value)
