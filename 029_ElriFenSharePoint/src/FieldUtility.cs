@@ -277,15 +277,15 @@ namespace ElriFen.SharePoint
 				lookups.Clear();
 				// manually split the value to make multiple lookup value support,
 				// otherwise it is always returning a "-1;#" string.
-				var tempStrs = fieldValue.Split(new string[] { ";#" }, StringSplitOptions.None);
+				var valueParts = fieldValue.Split(new string[] { ";#" }, StringSplitOptions.None);
 
 				// skip if data not valid
-				if (tempStrs.Length > 0 && tempStrs.Length % 2 == 0)
+				if (valueParts.Length > 0 && valueParts.Length % 2 == 0)
 				{
-					for (int i = 0; i < tempStrs.Length; i += 2)
+					for (int i = 0; i < valueParts.Length; i += 2)
 					{
-						var lookupid = Convert.ToInt32(tempStrs[i]);
-						var lookupValue = Convert.ToString(tempStrs[i + 1]);
+						var lookupid = Convert.ToInt32(valueParts[i]);
+						var lookupValue = Convert.ToString(valueParts[i + 1]);
 						var lookup = new SPFieldLookupValue(lookupid, lookupValue);
 						lookups.Add(lookup);
 					}
@@ -435,13 +435,13 @@ namespace ElriFen.SharePoint
 		{
 			// Prefixes absoluteUrl to every double-quoted src or href value that does not start
 			// with "http" or "file". Single-quoted attributes are not matched and stay relative.
-			var str = Regex.Replace(text,
+			var html = Regex.Replace(text,
 				"<(.*?)(src|href)=\"(?!(http|file))(.*?)\"(.*?)>",
 				("<$1$2=\"" + absoluteUrl + "$4\"$5>"),
 				(RegexOptions.IgnoreCase | RegexOptions.Multiline));
 
 			// Sometimes the return value may be the host url and ended with "/", remove it.
-			return str.Replace(absoluteUrl + "/", absoluteUrl);
+			return html.Replace(absoluteUrl + "/", absoluteUrl);
 		}
 		
 		/// <summary>
