@@ -91,27 +91,27 @@ namespace ElriFen.SharePoint.ExpressionParser.Function
                 {
                     // Convert.ToInt32 rounds a Number to even, for example 2.5 becomes 2 and 3.5
                     // becomes 4.
-                    int param2 = Convert.ToInt32(expr2.Calculate(item));
+                    int startIndex = Convert.ToInt32(expr2.Calculate(item));
 
                     if (type1 == SPFieldType.Text
                         || type1 == SPFieldType.Choice)
                     {
-                        string param1 = Convert.ToString(expr1.Calculate(item));
+                        string text = Convert.ToString(expr1.Calculate(item));
                         // String.Substring throws ArgumentOutOfRange when the start is negative or
                         // greater than the length.
-                        return param1.Substring(param2);
+                        return text.Substring(startIndex);
                     }
                     else if (type1 == SPFieldType.MultiChoice)
                     {
                         // MultiChoice and Lookup values are first flattened to one string by
                         // FieldUtility, then cut.
-                        string param1 = FieldUtility.GetSingleTextValue(item.Web, type1, expr1.Calculate(item));
-                        return param1.Substring(param2);
+                        string text = FieldUtility.GetSingleTextValue(item.Web, type1, expr1.Calculate(item));
+                        return text.Substring(startIndex);
                     }
                     else if (type1 == SPFieldType.Lookup)
                     {
-                        string param1 = FieldUtility.GetSingleTextValue(item.Web, type1, expr1.Calculate(item));
-                        return param1.Substring(param2);
+                        string text = FieldUtility.GetSingleTextValue(item.Web, type1, expr1.Calculate(item));
+                        return text.Substring(startIndex);
                     }
                     else
                     {
@@ -140,26 +140,26 @@ namespace ElriFen.SharePoint.ExpressionParser.Function
                     {
                         // Both numbers are converted before any text is read, so a failing
                         // conversion stops the call before the first parameter is evaluated.
-                        int param2 = Convert.ToInt32(expr2.Calculate(item));
-                        int param3 = Convert.ToInt32(expr3.Calculate(item));
+                        int startIndex = Convert.ToInt32(expr2.Calculate(item));
+                        int length = Convert.ToInt32(expr3.Calculate(item));
 
                         if (type1 == SPFieldType.Text
                             || type1 == SPFieldType.Choice)
                         {
-                            string param1 = Convert.ToString(expr1.Calculate(item));
+                            string text = Convert.ToString(expr1.Calculate(item));
                             // The third parameter is a length, not an end index. For example,
                             // Substring("abcdef", 1, 3) gives "bcd".
-                            return param1.Substring(param2, param3);
+                            return text.Substring(startIndex, length);
                         }
                         else if (type1 == SPFieldType.MultiChoice)
                         {
-                            string param1 = FieldUtility.GetSingleTextValue(item.Web, type1, expr1.Calculate(item));
-                            return param1.Substring(param2, param3);
+                            string text = FieldUtility.GetSingleTextValue(item.Web, type1, expr1.Calculate(item));
+                            return text.Substring(startIndex, length);
                         }
                         else if (type1 == SPFieldType.Lookup)
                         {
-                            string param1 = FieldUtility.GetSingleTextValue(item.Web, type1, expr1.Calculate(item));
-                            return param1.Substring(param2, param3);
+                            string text = FieldUtility.GetSingleTextValue(item.Web, type1, expr1.Calculate(item));
+                            return text.Substring(startIndex, length);
                         }
                         else
                         {
