@@ -361,22 +361,22 @@ namespace ElriFen.SharePoint.ExpressionParser
                         // Walks down the right spine past nodes that bind looser than the new one.
                         // The new node takes the subtree at that point as its left operand. If it
                         // was never passed, the new node becomes the root.
-                        Node p = root;
-                        Node backP = null;
+                        Node current = root;
+                        Node parent = null;
                         // Equal precedence stops the walk, so "a-b-c" groups as (a-b)-c.
-                        while (p != null && p.Precedence < newNode.Precedence)
+                        while (current != null && current.Precedence < newNode.Precedence)
                         {
-                            backP = p;
-                            p = p.RightNode;
+                            parent = current;
+                            current = current.RightNode;
                         }
 
-                        // For an operand, p is usually null here, so the operand sits under the
+                        // For an operand, current is usually null here, so the operand sits under the
                         // previous operator; a second operand in a row takes over the first as its
                         // left child.
-                        newNode.LeftNode = p;
-                        if (backP != null)
+                        newNode.LeftNode = current;
+                        if (parent != null)
                         {
-                            backP.RightNode = newNode;
+                            parent.RightNode = newNode;
                         }
                         else
                         {
@@ -399,10 +399,10 @@ namespace ElriFen.SharePoint.ExpressionParser
             {
                 if (location < length)
                 {
-                    int p = location + 1;
+                    int nextIndex = location + 1;
                     // The character after '{' is read before the scan moves location. This test
                     // for '(' only matches when the name part is empty or starts with '('.
-                    char nextch = p < length ? text[p] : '\0';
+                    char nextch = nextIndex < length ? text[nextIndex] : '\0';
 
                     string field = ScanFieldName();
 
@@ -440,13 +440,13 @@ namespace ElriFen.SharePoint.ExpressionParser
             {
                 // The constant keeps both quote characters, e.g. "\"ab\"" at location 0 with the
                 // closing quote at 3 gives Substring(0, 4).
-                int p = QuotationParser.FindQuotation(text, location + 1);
+                int closingQuote = QuotationParser.FindQuotation(text, location + 1);
                 // A closing quote before the opening one, or not found, counts as an unmatched
                 // quote.
-                if (p > location)
+                if (closingQuote > location)
                 {
-                    result = new ConstantNode(text.Substring(location, p - location + 1));
-                    location = p + 1;
+                    result = new ConstantNode(text.Substring(location, closingQuote - location + 1));
+                    location = closingQuote + 1;
                 }
                 else
                 {
@@ -704,18 +704,18 @@ namespace ElriFen.SharePoint.ExpressionParser
                     }
                     else
                     {
-                        Node p = root;
-                        Node backP = null;
-                        while (p != null && p.Precedence < newNode.Precedence)
+                        Node current = root;
+                        Node parent = null;
+                        while (current != null && current.Precedence < newNode.Precedence)
                         {
-                            backP = p;
-                            p = p.RightNode;
+                            parent = current;
+                            current = current.RightNode;
                         }
 
-                        newNode.LeftNode = p;
-                        if (backP != null)
+                        newNode.LeftNode = current;
+                        if (parent != null)
                         {
-                            backP.RightNode = newNode;
+                            parent.RightNode = newNode;
                         }
                         else
                         {
@@ -738,8 +738,8 @@ namespace ElriFen.SharePoint.ExpressionParser
             {
                 if (location < length)
                 {
-                    int p = location + 1;
-                    char nextch = p < length ? text[p] : '\0';
+                    int nextIndex = location + 1;
+                    char nextch = nextIndex < length ? text[nextIndex] : '\0';
 
                     string field = ScanFieldName();
                     Node parsed = nodeParsers != null ? nodeParsers.CreateNode(field) : null;
@@ -776,11 +776,11 @@ namespace ElriFen.SharePoint.ExpressionParser
             }
             else if (ch == ConstantNode.QUOTATION)
             {
-                int p = QuotationParser.FindQuotation(text, location + 1);
-                if (p > location)
+                int closingQuote = QuotationParser.FindQuotation(text, location + 1);
+                if (closingQuote > location)
                 {
-                    result = new ConstantNode(text.Substring(location, p - location + 1));
-                    location = p + 1;
+                    result = new ConstantNode(text.Substring(location, closingQuote - location + 1));
+                    location = closingQuote + 1;
                 }
                 else
                 {
@@ -831,13 +831,13 @@ namespace ElriFen.SharePoint.ExpressionParser
 
             // Finds the closing '}' while skipping quoted text. A result of 0 or less means the
             // brace was never closed.
-            int p = SentenceParser.Find(text, FieldNode.FieldNodeEnd, location + 1, true, false);
-            if (p > 0)
+            int closingBrace = SentenceParser.Find(text, FieldNode.FieldNodeEnd, location + 1, true, false);
+            if (closingBrace > 0)
             {
                 // Example: "{ Title }" at location 0 with '}' at 8 takes the 7 characters between
                 // the braces and trims them to "Title".
-                string result = text.Substring(location + 1, p - location - 1);
-                location = p + 1;
+                string result = text.Substring(location + 1, closingBrace - location - 1);
+                location = closingBrace + 1;
                 return result.Trim();
             }
             throw new SymbolNotMatchException(FieldNode.FieldNodeStart.ToString());
