@@ -50,18 +50,18 @@ namespace ElriFen.SharePoint.ExpressionParser.Function
                 {
                     case SPFieldType.Text:
 
-                        string textResult1 = System.Convert.ToString(textExpression.Calculate(item));
+                        string text = System.Convert.ToString(textExpression.Calculate(item));
                         // ToUpper uses the current culture, so results can differ between server
                         // locales.
-                        return textResult1.ToUpper();
+                        return text.ToUpper();
                     case SPFieldType.User:
                         // The raw User value is converted through FieldUtility rather than
                         // ToString, so that display text is upper-cased and not the stored form.
-                        string textResult2 = FieldUtility.GetSingleTextValue(item.Web, SPFieldType.User, textExpression.Calculate(item));
-                        return textResult2.ToUpper();
+                        string userText = FieldUtility.GetSingleTextValue(item.Web, SPFieldType.User, textExpression.Calculate(item));
+                        return userText.ToUpper();
                     case SPFieldType.Lookup:
-                        string textResult3 = FieldUtility.GetSingleTextValue( item.Web, SPFieldType.Lookup, textExpression.Calculate(item));
-                        return textResult3.ToUpper();
+                        string lookupText = FieldUtility.GetSingleTextValue( item.Web, SPFieldType.Lookup, textExpression.Calculate(item));
+                        return lookupText.ToUpper();
                     default:
                         throw new ParameterTypeNotMatchException(this);
                 }
