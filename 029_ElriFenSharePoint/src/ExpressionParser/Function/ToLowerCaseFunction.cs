@@ -47,26 +47,26 @@ namespace ElriFen.SharePoint.ExpressionParser.Function
                 Expression exp = Parameters[0];
                 SPFieldType type = exp.CalculateType();
 
-                string retString = string.Empty;
+                string text = string.Empty;
                 switch (type)
                 {
                     case SPFieldType.Text:
-                        retString = Convert.ToString(exp.Calculate(item));
+                        text = Convert.ToString(exp.Calculate(item));
                         break;
                     case SPFieldType.Note:
                         // Note and Choice values go through FieldUtility to get a single text
                         // value before lowering; Text values are only converted to string.
-                        retString = FieldUtility.GetSingleTextValue(item.Web, SPFieldType.Note, exp.Calculate(item));
+                        text = FieldUtility.GetSingleTextValue(item.Web, SPFieldType.Note, exp.Calculate(item));
                         break;
                     case SPFieldType.Choice:
-                        retString = FieldUtility.GetSingleTextValue(item.Web, SPFieldType.Choice, exp.Calculate(item));
+                        text = FieldUtility.GetSingleTextValue(item.Web, SPFieldType.Choice, exp.Calculate(item));
                         break;
                     default:
                         throw new ParameterTypeNotMatchException(this);
                 }
 
                 // ToLower uses the current thread culture.
-                return retString.ToLower();
+                return text.ToLower();
             }
 
             throw new ParameterCountException(this);
