@@ -77,20 +77,20 @@ namespace ElriFen.PermissionBoost
         protected override void CreateChildControls()
         {
             base.CreateChildControls();
-            TryCatch3.Run(() => Internal_CreateChildControls());
+            ErrorPageTryCatch.Run(() => Internal_CreateChildControls());
             
         }
 
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            TryCatch3.Run(() => Internal_OnLoad());
+            ErrorPageTryCatch.Run(() => Internal_OnLoad());
         }
 
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
-            TryCatch3.Run(() => Internal_OnPreRender(e));
+            ErrorPageTryCatch.Run(() => Internal_OnPreRender(e));
         }
 
         private void Internal_OnInit()

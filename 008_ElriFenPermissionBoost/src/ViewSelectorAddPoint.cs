@@ -44,12 +44,12 @@ namespace ElriFen.PermissionBoost
 
         /// <summary>
         /// Access checks and redirects run at init, before the page builds its content; exceptions
-        /// are handed to TryCatch3 rather than failing the page.
+        /// are handed to ErrorPageTryCatch rather than failing the page.
         /// </summary>
         protected override void OnInit(EventArgs e)
         {
             base.OnInit(e);
-            TryCatch3.Run(() => {
+            ErrorPageTryCatch.Run(() => {
                 this.Internal_OnInit(e);
             });
         }
@@ -70,7 +70,7 @@ namespace ElriFen.PermissionBoost
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
-            TryCatch3.Run(() => {
+            ErrorPageTryCatch.Run(() => {
                 this.Internal_OnPreRender(e);
             });
             this.Visible = false;

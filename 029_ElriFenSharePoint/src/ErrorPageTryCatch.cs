@@ -9,7 +9,7 @@ namespace ElriFen.SharePoint
 	/// Wraps code so that any exception it throws ends on the SharePoint error page, showing the
 	/// detailed error text.
 	/// </summary>
-	public static class TryCatch3
+	public static class ErrorPageTryCatch
 	{
 		/// <summary>
 		/// Any exception thrown while moving to the error page is swallowed, so a failure in the
