@@ -68,7 +68,7 @@ namespace ElriFen.PermissionBoost
             base.OnInit(e);
             // Every stage runs inside a TryCatch wrapper, so a failure in permission handling does
             // not stop the page from rendering.
-            TryCatch2.Run(delegate()
+            TracingTryCatch.Run(delegate()
             {
                 Internal_OnInit();
             });

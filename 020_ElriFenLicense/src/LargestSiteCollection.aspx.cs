@@ -37,9 +37,9 @@ namespace ElriFen.License
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            // Load errors go through TryCatch2 so that a failed lookup does not escape the page
+            // Load errors go through TracingTryCatch so that a failed lookup does not escape the page
             // lifecycle unhandled.
-            TryCatch2.Run(delegate
+            TracingTryCatch.Run(delegate
             {
                 Internal_OnLoad(e);
             });

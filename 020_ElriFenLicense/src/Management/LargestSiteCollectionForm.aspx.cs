@@ -55,9 +55,9 @@ namespace ElriFen.License.Management
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            // Only the data load runs inside TryCatch2; base.OnLoad runs first and outside it, so
+            // Only the data load runs inside TracingTryCatch; base.OnLoad runs first and outside it, so
             // its failures are not handled here.
-            TryCatch2.Run(() => Internal_OnLoad(e));
+            TracingTryCatch.Run(() => Internal_OnLoad(e));
         }
 
         private void Internal_OnLoad(EventArgs e)

@@ -4,7 +4,7 @@ using ElriFen.SharePoint.Util;
 
 namespace ElriFen.SharePoint
 {
-    public static class TryCatch2
+    public static class TracingTryCatch
     {
         public static void Run(TryCatch.CodeToRun codeToRun)
         {
