@@ -28,14 +28,14 @@ namespace ElriFen.SharePoint
             // Mappings come from the CustomColumnNamePair property of each feature, in the form
             // "name,replacement;name,replacement". Entries without exactly one comma, or with an
             // empty half, are skipped.
-            System.Collections.Generic.List<Microsoft.SharePoint.SPFeature> sbFeatures = FeatureUtility.GetElriFenFeatures(site);
+            System.Collections.Generic.List<Microsoft.SharePoint.SPFeature> features = FeatureUtility.GetElriFenFeatures(site);
             StringBuilder sb = new StringBuilder();
-            foreach (Microsoft.SharePoint.SPFeature f in sbFeatures)
+            foreach (Microsoft.SharePoint.SPFeature f in features)
             {
                 if (f.Definition.Properties[CustomColumnNamePairKey] != null)
                 {
-                    string sValue=f.Definition.Properties[CustomColumnNamePairKey].Value;
-                    string[] columnNamePairs=sValue.Split(new char[]{';'});
+                    string pairsValue=f.Definition.Properties[CustomColumnNamePairKey].Value;
+                    string[] columnNamePairs=pairsValue.Split(new char[]{';'});
 
                     foreach (string columnNamePair in columnNamePairs)
                     {
@@ -76,8 +76,8 @@ namespace ElriFen.SharePoint
             for (int i = 0; i < charlist.Length; i++)
             {
                 byte[] uncodeBytes = System.Text.Encoding.Unicode.GetBytes(charlist[i].ToString());
-                string temptext = "\\u" + uncodeBytes[1].ToString("X2") + uncodeBytes[0].ToString("X2");
-                returnText += temptext;
+                string escapedChar = "\\u" + uncodeBytes[1].ToString("X2") + uncodeBytes[0].ToString("X2");
+                returnText += escapedChar;
             }
 
             return returnText;
