@@ -156,11 +156,11 @@ namespace ElriFen.SharePoint
 
             // If the list has no edit form, the URL becomes "{web}//?ID=…", with an empty form
             // path.
-            SPForm displayForm = ListUtility.GetFormByType(docItem.ParentList, PAGETYPE.PAGE_EDITFORM);
+            SPForm editForm = ListUtility.GetFormByType(docItem.ParentList, PAGETYPE.PAGE_EDITFORM);
             string sEditForm = string.Empty;
-            if (displayForm != null)
+            if (editForm != null)
             {
-                sEditForm = displayForm.Url;
+                sEditForm = editForm.Url;
             }
             else
             {
