@@ -64,19 +64,19 @@ namespace ElriFen.SharePoint
             // Spaces are replaced with "%20" on both sides so encoded and unencoded URLs compare
             // equal.
             string defaultViewUrlFolder = defaultViewUrl.Substring(0, index).Replace(" ", UrlBlankString);
-            string list2Url = list.ParentWebUrl.Replace(" ", UrlBlankString);
-            if (defaultViewUrlFolder == list2Url)
+            string webUrl = list.ParentWebUrl.Replace(" ", UrlBlankString);
+            if (defaultViewUrlFolder == webUrl)
             {
                 for (int i = 0; i < list.Views.Count; i++)
                 {
                     if (!list.Views[i].Hidden)
                     {
                         string viewUrl = list.Views[i].ServerRelativeUrl;
-                        int index2 = viewUrl.LastIndexOf('/');
-                        if (index2 >= 0)
+                        int viewSlashIndex = viewUrl.LastIndexOf('/');
+                        if (viewSlashIndex >= 0)
                         {
-                            string viewUrlFolder = viewUrl.Substring(0, index2).Replace(" ", UrlBlankString);
-                            if (viewUrlFolder != list2Url)
+                            string viewUrlFolder = viewUrl.Substring(0, viewSlashIndex).Replace(" ", UrlBlankString);
+                            if (viewUrlFolder != webUrl)
                             {
                                 return viewUrlFolder;
                             }
