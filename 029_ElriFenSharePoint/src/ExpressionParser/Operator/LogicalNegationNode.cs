@@ -52,8 +52,8 @@ namespace ElriFen.SharePoint.ExpressionParser.Operator
                 SPFieldType type = this.RightNode.CalculateType(item.ParentList);
                 if (type == SPFieldType.Boolean)
                 {
-                    object value1 = this.RightNode.Calculate(item);
-                    return !Convert.ToBoolean(value1);
+                    object value = this.RightNode.Calculate(item);
+                    return !Convert.ToBoolean(value);
                 }
                 else
                 {
