@@ -60,12 +60,12 @@ namespace ElriFen.SharePoint.ExpressionParser.Function
                         return exp.Calculate(item);
                         
                     case SPFieldType.Text:
-                        string value1 = Convert.ToString(exp.Calculate(item));
+                        string text = Convert.ToString(exp.Calculate(item));
                         // Any parse failure becomes TypeConvertException and the original
                         // exception is dropped.
                         try
                         {
-                            return ConvertToDateTime(web, value1);
+                            return ConvertToDateTime(web, text);
                         }
                         catch
                         {
@@ -74,10 +74,10 @@ namespace ElriFen.SharePoint.ExpressionParser.Function
 
                     case SPFieldType.MultiChoice:
                         // A multi-value parameter is reduced to single text before parsing.
-                        string value2 = FieldUtility.GetSingleTextValue(item.Web, SPFieldType.MultiChoice, exp.Calculate(item));
+                        string multiChoiceText = FieldUtility.GetSingleTextValue(item.Web, SPFieldType.MultiChoice, exp.Calculate(item));
                         try
                         {
-                            return ConvertToDateTime(web, value2);
+                            return ConvertToDateTime(web, multiChoiceText);
                         }
                         catch
                         {
@@ -85,10 +85,10 @@ namespace ElriFen.SharePoint.ExpressionParser.Function
                         }
 
                     case SPFieldType.Lookup:
-                        string value3 = FieldUtility.GetSingleTextValue(item.Web, SPFieldType.Lookup, exp.Calculate(item));
+                        string lookupText = FieldUtility.GetSingleTextValue(item.Web, SPFieldType.Lookup, exp.Calculate(item));
                         try
                         {
-                            return ConvertToDateTime(web, value3);
+                            return ConvertToDateTime(web, lookupText);
                         }
                         catch
                         {
