@@ -58,14 +58,14 @@ namespace ElriFen.SharePoint.ExpressionParser.Function
                 {
                     // Both parameters, whatever their field type, are reduced to single text
                     // before searching.
-                    string value1 = FieldUtility.GetSingleTextValue(item.Web, parameter1Type, exp1.Calculate(item));
-                    string value2 = FieldUtility.GetSingleTextValue(item.Web, parameter2Type, exp2.Calculate(item));
+                    string text = FieldUtility.GetSingleTextValue(item.Web, parameter1Type, exp1.Calculate(item));
+                    string searchText = FieldUtility.GetSingleTextValue(item.Web, parameter2Type, exp2.Calculate(item));
                     try
                     {
                         // String.IndexOf(string) is case-sensitive and culture-sensitive. An empty
                         // search text returns 0, and a null search text is reported as
                         // ParameterTypeNotMatchException.
-                        return value1.IndexOf(value2);
+                        return text.IndexOf(searchText);
                     }
                     catch (ArgumentNullException)
                     {
