@@ -23,7 +23,7 @@ namespace ElriFen.SharePoint
             // script, which counts only Exclusive.
             if (docItem.File.CheckOutStatus != SPFile.SPCheckOutStatus.None)
             {
-                sUserIDCheckedOut = string.Format("{0}", ((Microsoft.SharePoint.SPMember)(docItem.File.CheckedOutBy)).ID);
+                sUserIDCheckedOut = string.Format("{0}", docItem.File.CheckedOutBy.ID);
                 sIsCheckOut = "1";
             }
 
@@ -31,7 +31,7 @@ namespace ElriFen.SharePoint
             if (docItem.Web.CurrentUser != null)
             {
                 // An anonymous user leaves the current-user id empty in the script.
-                sCurrentUserID = string.Format("{0}", ((Microsoft.SharePoint.SPMember)(docItem.Web.CurrentUser)).ID);
+                sCurrentUserID = string.Format("{0}", docItem.Web.CurrentUser.ID);
             }
 
             // Permissions are written as lowercase hex with a 0x prefix. For example, a mask of
@@ -122,7 +122,7 @@ namespace ElriFen.SharePoint
             string sIsCheckOut = "0";
             if (docItem.File.CheckOutStatus == SPFile.SPCheckOutStatus.Exclusive)
             {
-                sUserIDCheckedOut = string.Format("{0}", ((Microsoft.SharePoint.SPMember)(docItem.File.CheckedOutBy)).ID);
+                sUserIDCheckedOut = string.Format("{0}", docItem.File.CheckedOutBy.ID);
                 sIsCheckOut = "1";
             }
 
@@ -151,7 +151,7 @@ namespace ElriFen.SharePoint
             string sCurrentUserID = string.Empty;
             if (docItem.Web.CurrentUser != null)
             {
-                sCurrentUserID = string.Format("{0}", ((Microsoft.SharePoint.SPMember)(docItem.Web.CurrentUser)).ID);
+                sCurrentUserID = string.Format("{0}", docItem.Web.CurrentUser.ID);
             }
 
             // If the list has no edit form, the URL becomes "{web}//?ID=…", with an empty form
