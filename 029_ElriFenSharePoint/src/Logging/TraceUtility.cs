@@ -206,7 +206,7 @@ namespace ElriFen.SharePoint.Logging
 				// Otherwise a message is written only when the numeric value of the default level
 				// is at least that of the message level, so reordering the enumeration changes
 				// what gets logged.
-				if ((int)this.DefaultLogLevel >= (int)level)
+				if (this.DefaultLogLevel >= level)
 					return true;
 				else
 					return false;
