@@ -570,7 +570,7 @@ namespace ElriFen.PermissionBoost
             if (CanSetItemPermission(item))
             {
                 List<RoleAssigner> permissionSettingRoleAssigners = GetRoleAssigners(item);
-                List<RoleAssigner> itemRoleAssigners = PermissionUtility2.GetRoleAssignmentsFromItem(item);
+                List<RoleAssigner> itemRoleAssigners = RoleAssignerUtility.GetRoleAssignmentsFromItem(item);
                 needUpdate = !ProjectGlobal.CollectionContainSameItems(permissionSettingRoleAssigners, itemRoleAssigners);
 
             }
@@ -589,7 +589,7 @@ namespace ElriFen.PermissionBoost
                 if (part.PartType == PermissionSettingType.ItemPermission && part.Enabled)
                 {
                     List<RoleAssigner> partRoleAssigners = part.GetRoleAssigners(item);
-                    PermissionUtility2.AddRangeRoleAssigner(permissionSettingRoleAssigners, partRoleAssigners);
+                    RoleAssignerUtility.AddRangeRoleAssigner(permissionSettingRoleAssigners, partRoleAssigners);
                 }
             }
             return permissionSettingRoleAssigners;

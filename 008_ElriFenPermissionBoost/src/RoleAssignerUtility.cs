@@ -5,7 +5,7 @@ using Microsoft.SharePoint;
 
 namespace ElriFen.PermissionBoost
 {
-    public class PermissionUtility2
+    public class RoleAssignerUtility
     {
         /// <summary>
         /// Collects each principal with the roles it holds on the item, leaving out Limited Access
