@@ -58,7 +58,7 @@ namespace ElriFen.PermissionBoost.WebServicesSetup
             this.UpgradeRadioButton.TabStop = true;
             this.UpgradeRadioButton.Text = "Upgrade Column View Permission for Web Services";
             this.UpgradeRadioButton.UseVisualStyleBackColor = true;
-            this.UpgradeRadioButton.CheckedChanged += new System.EventHandler(this.RepairRadioButton_CheckedChanged);
+            this.UpgradeRadioButton.CheckedChanged += new System.EventHandler(this.UpgradeRadioButton_CheckedChanged);
             // 
             // label1
             // 

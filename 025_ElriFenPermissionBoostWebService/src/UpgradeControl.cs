@@ -55,7 +55,7 @@ namespace ElriFen.PermissionBoost.WebServicesSetup
         /// <summary>
         /// Sets the op type if the Upgrade RadioButton is checked.
         /// </summary>
-        private void RepairRadioButton_CheckedChanged(object sender, EventArgs e)
+        private void UpgradeRadioButton_CheckedChanged(object sender, EventArgs e)
         {
             // CheckedChanged also fires on the button losing its check, so only the newly checked
             // one sets the operation.
