@@ -314,11 +314,11 @@ namespace ElriFen.PermissionBoost
         {
             SPUser user = web.CurrentUser;
 
-            bool flag = false;
+            bool containsUser = false;
             if (user != null)
             {
                 System.Security.Principal.WindowsIdentity currentUser = System.Security.Principal.WindowsIdentity.GetCurrent();
-                System.Security.Principal.IPrincipal user1 = new System.Security.Principal.WindowsPrincipal(currentUser);               
+                System.Security.Principal.IPrincipal windowsPrincipal = new System.Security.Principal.WindowsPrincipal(currentUser);               
 
                 foreach (SPPrincipal principal in principals)
                 {
@@ -330,10 +330,10 @@ namespace ElriFen.PermissionBoost
                         // that does not match skips the ID check.
                         if (spUser.IsDomainGroup)
                         {
-                            bool isInRole = user1.IsInRole(spUser.LoginName);
+                            bool isInRole = windowsPrincipal.IsInRole(spUser.LoginName);
                             if (isInRole)
                             {
-                                flag = true;
+                                containsUser = true;
                                 break;
                             }
                             else
@@ -348,7 +348,7 @@ namespace ElriFen.PermissionBoost
                         }
                         else
                         {
-                            flag = true;
+                            containsUser = true;
                             break;
                         }
                     }
@@ -359,7 +359,7 @@ namespace ElriFen.PermissionBoost
                         // current user, not against the SPUser found above.
                         if (spGroup.ContainsCurrentUser)
                         {
-                            flag = true;
+                            containsUser = true;
                             break;
                         }
                         else
@@ -371,16 +371,16 @@ namespace ElriFen.PermissionBoost
             }
             else if (includeAnonymous)
             {
-                flag = true;
+                containsUser = true;
             }
 
             if (exceptUsers)
             {
-                return !flag;
+                return !containsUser;
             }
             else
             {
-                return flag;
+                return containsUser;
             }
         }
         
