@@ -248,20 +248,20 @@ namespace ElriFen.PermissionBoost
                     }
                 }
 
-                TryCatch.CodeToRun runCode = null;
+                TryCatch.CodeToRun addFieldPeopleCode = null;
                 foreach (string fieldName in userFields)
                 {
-                    runCode = delegate()
+                    addFieldPeopleCode = delegate()
                     {
                         members.AddRange(PeopleUtility.GetPeoplesFromField(item, fieldName));
                     };
-                    TryCatch.Run(runCode);
+                    TryCatch.Run(addFieldPeopleCode);
                 }
 
-                TryCatch.CodeToRun runCode1 = null;
+                TryCatch.CodeToRun grantRolesCode = null;
                 foreach (SPPrincipal member in members)
                 {
-                    runCode1 = delegate()
+                    grantRolesCode = delegate()
                     {
                         List<SPRoleDefinition> roles = new List<SPRoleDefinition>();
                         // Role definitions are looked up again for each member. Names that do not
@@ -280,7 +280,7 @@ namespace ElriFen.PermissionBoost
                     };
                     // A failure while granting to one member does not stop the loop over the
                     // remaining members.
-                    TryCatch.Run(runCode1);
+                    TryCatch.Run(grantRolesCode);
                 }
             }
         }
