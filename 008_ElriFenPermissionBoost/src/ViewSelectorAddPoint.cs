@@ -144,20 +144,20 @@ namespace ElriFen.PermissionBoost
         /// </summary>
         internal static bool UserCanSeeView(SPView view, bool ifEdit, PermissionSetting viewPermissionSetting, PermissionSetting columnPermissionSetting, SPUser currentUser)
         {
-            bool flag = true;
+            bool canSee = true;
             if (((viewPermissionSetting != null) && viewPermissionSetting.Enabled) && !view.PersonalView)
             {
-                flag = UserCanSeeNormalView(view, viewPermissionSetting, currentUser);
-                if (ifEdit && flag)
+                canSee = UserCanSeeNormalView(view, viewPermissionSetting, currentUser);
+                if (ifEdit && canSee)
                 {
-                    flag = viewPermissionSetting.CanEditInDataSheetView(view.ParentList, view, currentUser);
+                    canSee = viewPermissionSetting.CanEditInDataSheetView(view.ParentList, view, currentUser);
                 }
             }
-            if (((flag && (columnPermissionSetting != null)) && columnPermissionSetting.Enabled) && columnPermissionSetting.RelativeColummPermissionToView)
+            if (((canSee && (columnPermissionSetting != null)) && columnPermissionSetting.Enabled) && columnPermissionSetting.RelativeColummPermissionToView)
             {
-                flag = UserCanSeeViewByColumnPermissionSetting(view, ifEdit, columnPermissionSetting, currentUser);
+                canSee = UserCanSeeViewByColumnPermissionSetting(view, ifEdit, columnPermissionSetting, currentUser);
             }
-            return flag;
+            return canSee;
         }
 
         /// <summary>
@@ -512,21 +512,21 @@ namespace ElriFen.PermissionBoost
         /// </summary>
         internal static bool UserCanSeeViewByColumnPermissionSetting(SPView view, bool ifEdit, PermissionSetting columnPermissionSetting, SPUser currentUser)
         {
-            bool flag = true;
+            bool canSee = true;
             List<string> canSeeFieldNames = GetAllViewCanSeeFieldsInternalName(view);
             foreach (string columnInternalName in canSeeFieldNames)
             {
                 SPField splitColumn = ProjectGlobal.GetFieldByInternalName(view.ParentList, columnInternalName);
                 if (splitColumn != null)
                 {
-                    flag = columnPermissionSetting.CanReadColumnInView(splitColumn.Title, currentUser, view.ParentList.ParentWeb);
+                    canSee = columnPermissionSetting.CanReadColumnInView(splitColumn.Title, currentUser, view.ParentList.ParentWeb);
                 }
-                if (!flag)
+                if (!canSee)
                 {
                     break;
                 }
             }
-            if (flag)
+            if (canSee)
             {
                 if (ifEdit)
                 {
@@ -535,16 +535,16 @@ namespace ElriFen.PermissionBoost
                         SPField splitColumn = ProjectGlobal.GetFieldByInternalName(view.ParentList, internalName);
                         if (splitColumn != null)
                         {
-                            flag = columnPermissionSetting.CanEidtColumnInView(splitColumn.Title, currentUser, view.ParentList.ParentWeb);
+                            canSee = columnPermissionSetting.CanEidtColumnInView(splitColumn.Title, currentUser, view.ParentList.ParentWeb);
                         }
-                        if (!flag)
+                        if (!canSee)
                         {
                             break;
                         }
                     }
                 }
             }
-            return flag;
+            return canSee;
         }
 
         private static List<string> GetViewGroupFieldsInternalName(SPView view)
