@@ -119,23 +119,23 @@ namespace ElriFen.PermissionBoost
         internal bool ContainSimpleItemPermissionPart(PermissionSettingPart part)
         {
             bool isContained = false;
-            foreach (PermissionSettingPart part1 in permissionParts)
+            foreach (PermissionSettingPart existingPart in permissionParts)
             {
 
-                if (part1.PartType == PermissionSettingType.ItemPermission &&
-                    part1.IncludePeoples.UserFieldRecipientSetting.UserFields.Count == 0 &&
-                    part1.IncludePeoples.ExternalListUserFields.Count == 0 &&
-                    part1.PermissionGrantSetting.PermissionGrantUnits.Count == 1 &&
-                    part1.IncludePeoples.Peoples.Count == part.IncludePeoples.Peoples.Count)
+                if (existingPart.PartType == PermissionSettingType.ItemPermission &&
+                    existingPart.IncludePeoples.UserFieldRecipientSetting.UserFields.Count == 0 &&
+                    existingPart.IncludePeoples.ExternalListUserFields.Count == 0 &&
+                    existingPart.PermissionGrantSetting.PermissionGrantUnits.Count == 1 &&
+                    existingPart.IncludePeoples.Peoples.Count == part.IncludePeoples.Peoples.Count)
                 {
                     // The people counts were checked equal just above, so this compares membership
                     // on lists of the same length.
-                    isContained = ProjectGlobal.CollectionContainSameItems(part1.IncludePeoples.Peoples, part.IncludePeoples.Peoples);
+                    isContained = ProjectGlobal.CollectionContainSameItems(existingPart.IncludePeoples.Peoples, part.IncludePeoples.Peoples);
                     if (isContained)
                     {
-                        PermissionGrantUnit unit1 = part1.PermissionGrantSetting.PermissionGrantUnits[0];
-                        PermissionGrantUnit unit2 = part.PermissionGrantSetting.PermissionGrantUnits[0];
-                        isContained = ProjectGlobal.CollectionContainSameItems(unit1.ItemPermissionRoleNames, unit2.ItemPermissionRoleNames);
+                        PermissionGrantUnit existingUnit = existingPart.PermissionGrantSetting.PermissionGrantUnits[0];
+                        PermissionGrantUnit givenUnit = part.PermissionGrantSetting.PermissionGrantUnits[0];
+                        isContained = ProjectGlobal.CollectionContainSameItems(existingUnit.ItemPermissionRoleNames, givenUnit.ItemPermissionRoleNames);
                         // A match ends the search. A mismatch on roles leaves the result false and
                         // moves on to the next candidate.
                         if (isContained == true)
