@@ -31,17 +31,17 @@ namespace ElriFen.PermissionBoost
                 hourlySchedule.EndMinute = 0x3b;
                 permissionBoostJob.Schedule = hourlySchedule;
                 webApplication.JobDefinitions.Ensure(permissionBoostJob);
-                EnableWorkflowJob job2 = new EnableWorkflowJob(webApplication)
+                EnableWorkflowJob enableWorkflowJob = new EnableWorkflowJob(webApplication)
                 {
                     IsDisabled = false
                 };
                 // Runs every 10 minutes, at any second of the minute.
-                SPMinuteSchedule schedule2 = new SPMinuteSchedule();
-                schedule2.BeginSecond = 0;
-                schedule2.EndSecond = 0x3b;
-                schedule2.Interval = 10;
-                job2.Schedule = schedule2;
-                webApplication.JobDefinitions.Ensure(job2);
+                SPMinuteSchedule minuteSchedule = new SPMinuteSchedule();
+                minuteSchedule.BeginSecond = 0;
+                minuteSchedule.EndSecond = 0x3b;
+                minuteSchedule.Interval = 10;
+                enableWorkflowJob.Schedule = minuteSchedule;
+                webApplication.JobDefinitions.Ensure(enableWorkflowJob);
             }
             catch
             {
