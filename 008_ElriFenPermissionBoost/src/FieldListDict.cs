@@ -20,9 +20,9 @@ namespace ElriFen.PermissionBoost
             }
             else
             {
-                List<Guid> idList2 = new List<Guid>();
-                idList2.Add(listID);
-                fieldListDict.Add(fieldName, idList2);
+                List<Guid> newIdList = new List<Guid>();
+                newIdList.Add(listID);
+                fieldListDict.Add(fieldName, newIdList);
             }
         }
 
