@@ -237,28 +237,28 @@ namespace ElriFen.PermissionBoost
                 table.CssClass = "ms-actionbar";
                 table.BackColor = Color.Transparent;
 
-                TableRow row2 = new TableRow();
-                table.Rows.Add(row2);
+                TableRow titleRow = new TableRow();
+                table.Rows.Add(titleRow);
 
-                TableCell cell2 = new TableCell();
-                row2.Cells.Add(cell2);
-                cell2.CssClass = "ms-standardheader ms-topnavselected";
-                cell2.Style[HtmlTextWriterStyle.FontSize] = "0.8em";
-                cell2.Style[HtmlTextWriterStyle.Height] = "auto";
-                cell2.Style["border-right-width"] = "0";
+                TableCell titleCell = new TableCell();
+                titleRow.Cells.Add(titleCell);
+                titleCell.CssClass = "ms-standardheader ms-topnavselected";
+                titleCell.Style[HtmlTextWriterStyle.FontSize] = "0.8em";
+                titleCell.Style[HtmlTextWriterStyle.Height] = "auto";
+                titleCell.Style["border-right-width"] = "0";
                 Label label = new Label();
-                cell2.Controls.Add(label);
+                titleCell.Controls.Add(label);
                 label.Text = ListFieldRecipientRepeaterControlRes.TitleLabel_Text;
 
-                TableCell cell3 = new TableCell();
-                row2.Cells.Add(cell3);
-                cell3.Width = Unit.Pixel(18);
+                TableCell deleteButtonCell = new TableCell();
+                titleRow.Cells.Add(deleteButtonCell);
+                deleteButtonCell.Width = Unit.Pixel(18);
                 //Add delte button
                 HtmlAnchor deleteButton = new HtmlAnchor();
-                cell3.Controls.Add(deleteButton);
-                cell3.CssClass = "ms-topnavselected";
-                cell3.Style[HtmlTextWriterStyle.Height] = "auto";
-                cell3.Style["border-left-width"] = "0";
+                deleteButtonCell.Controls.Add(deleteButton);
+                deleteButtonCell.CssClass = "ms-topnavselected";
+                deleteButtonCell.Style[HtmlTextWriterStyle.Height] = "auto";
+                deleteButtonCell.Style["border-left-width"] = "0";
                 deleteButton.ID = string.Format("{0}{1}", DeleteButtonKey, i.ToString());
                 deleteButton.HRef = ProjectGlobal.VoidScript;
                 HtmlImage img = new HtmlImage();
