@@ -138,10 +138,10 @@ namespace ElriFen.PermissionBoost
         {
             if (this.SelectPeopleTypePanel.Visible)
             {
-                string methodNeme = GetShowORHidePeopleSelectionSection(true);
-                this.SelectAllRadio.Attributes["onclick"] = methodNeme;
-                string methodNeme2 = GetShowORHidePeopleSelectionSection(false);
-                this.SelectFollowingRadio.Attributes["onclick"] = methodNeme2;
+                string hideSectionScript = GetShowORHidePeopleSelectionSection(true);
+                this.SelectAllRadio.Attributes["onclick"] = hideSectionScript;
+                string showSectionScript = GetShowORHidePeopleSelectionSection(false);
+                this.SelectFollowingRadio.Attributes["onclick"] = showSectionScript;
             }
         }
 
@@ -151,14 +151,14 @@ namespace ElriFen.PermissionBoost
         /// </summary>
         private string GetShowORHidePeopleSelectionSection(bool isHidden)
         {
-            string methodNeme = string.Empty;
+            string script = string.Empty;
             if (isHidden)
-                methodNeme = string.Format("ElriFen_PG_HidePeopleSelectionSection('{0}', '{1}', '{2}', '{3}');",
+                script = string.Format("ElriFen_PG_HidePeopleSelectionSection('{0}', '{1}', '{2}', '{3}');",
                                                         this.PeopleRecipientPanel.ClientID, this.UserFieldRecipientPanel.ClientID, this.ListFieldRecipientPanel.ClientID, this.AnonymousRecipientPanel.ClientID);
             else
-                methodNeme = string.Format("ElriFen_PG_ShowPeopleSelectionSection('{0}', '{1}', '{2}', '{3}');",
+                script = string.Format("ElriFen_PG_ShowPeopleSelectionSection('{0}', '{1}', '{2}', '{3}');",
                                                         this.PeopleRecipientPanel.ClientID, this.UserFieldRecipientPanel.ClientID, this.ListFieldRecipientPanel.ClientID, this.AnonymousRecipientPanel.ClientID);
-            return methodNeme;
+            return script;
         }
 
         private void InitializeSelectPeopleTypeRadioButtons()
