@@ -780,8 +780,7 @@ namespace ElriFen.PermissionBoost
             XmlDocument xmlDoc = new XmlDocument();
             StringReader sr = new StringReader(xmlString);
             XmlReader reader = XmlReader.Create(sr);
-            XmlNode node = xmlDoc.ReadNode(reader);
-            return node;
+            return xmlDoc.ReadNode(reader);
         }
 
         internal static XmlDocument ReadXmlAsDocument(string xmlString)
