@@ -662,8 +662,7 @@ namespace ElriFen.PermissionBoost
             {
                 peopleNames.Add(string.Format("[{0}]", PermissionMainControlRes.AnonymousUser));
             }
-            string people = string.Join(", ", peopleNames.ToArray());
-            return people;
+            return string.Join(", ", peopleNames.ToArray());
         }
 
         internal static string FormatPeopleFields(List<string> peopleFieldNames)
@@ -675,8 +674,7 @@ namespace ElriFen.PermissionBoost
                 // gives an empty string.
                 fieldNames.Add(string.Format("[{0}]", peopleFieldName));
             }
-            string name = string.Join(", ", fieldNames.ToArray());
-            return name;
+            return string.Join(", ", fieldNames.ToArray());
         }
         #endregion
 
