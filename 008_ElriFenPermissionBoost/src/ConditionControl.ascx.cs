@@ -643,8 +643,7 @@ namespace ElriFen.PermissionBoost
         
         private string GetEnableTestConditionButtonScript()
         {
-            string result = string.Format("EnableTestButtonBaseExpressionTextBox('{0}', '{1}');", ExpressionTextBox.ClientID, TestButton.ClientID);
-            return result;
+            return string.Format("EnableTestButtonBaseExpressionTextBox('{0}', '{1}');", ExpressionTextBox.ClientID, TestButton.ClientID);
         }
 
         private static string GetOperatorHelpContent(string operatorName)
