@@ -85,7 +85,7 @@ namespace ElriFen.PermissionBoost
             // before a Server.Transfer round trip are not lost.
             if (Request.Params[ASSOCIATION_DATA] != null)
             {
-                this.associationData = PermissionAssociationDataV1.Deserialize((string)Request.Params[ASSOCIATION_DATA]);
+                this.associationData = PermissionAssociationDataV1.Deserialize(Request.Params[ASSOCIATION_DATA]);
             }
             else if ((this.workflowAssociation != null)
                 && !string.IsNullOrEmpty(this.workflowAssociation.AssociationData))
