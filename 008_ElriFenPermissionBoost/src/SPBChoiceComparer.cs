@@ -19,32 +19,32 @@ namespace ElriFen.PermissionBoost
             // single null argument is not handled here.
             if (!object.ReferenceEquals(c1 , c2))
             {
-                int tempValue = c1.Group.CompareTo(c2.Group);
-                if (tempValue == 0)
+                int comparison = c1.Group.CompareTo(c2.Group);
+                if (comparison == 0)
                 {
-                    tempValue = c1.Name.CompareTo(c2.Name);
-                    if (tempValue == 0)
+                    comparison = c1.Name.CompareTo(c2.Name);
+                    if (comparison == 0)
                     {
                         // Id is the last tie-breaker, so only entries matching on all three keys
                         // compare as 0.
-                        tempValue = c1.Id.CompareTo(c2.Id);
-                        if (tempValue == 0)
+                        comparison = c1.Id.CompareTo(c2.Id);
+                        if (comparison == 0)
                         {
                             return 0;
                         }
                         else
                         {
-                            return tempValue;
+                            return comparison;
                         }
                     }
                     else
                     {
-                        return tempValue;
+                        return comparison;
                     }
                 }
                 else
                 {
-                    return tempValue;
+                    return comparison;
                 }
             }
             else
