@@ -47,14 +47,14 @@ namespace ElriFen.PermissionBoost
         {
             get
             {
-                int num = 0;
+                int fieldCount = 0;
                 foreach (var item in externalListUserFields)
                 {
                     if (item.UserFieldRecipientSetting != null)
-                        num += item.UserFieldRecipientSetting.UserFields.Count;
+                        fieldCount += item.UserFieldRecipientSetting.UserFields.Count;
                 }
 
-                return num;
+                return fieldCount;
             }
         }
 
