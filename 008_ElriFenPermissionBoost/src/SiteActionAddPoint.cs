@@ -503,9 +503,9 @@ namespace ElriFen.PermissionBoost
                 {
                     SPList currentList = currentView.ParentList;
                     PermissionSetting viewPermission = ProjectGlobal.GetViewPermissionSetting(currentList);
-                    bool useCanSeeView = UserCanSeeView(currentView, viewPermission, web.CurrentUser);
+                    bool userCanSeeView = UserCanSeeView(currentView, viewPermission, web.CurrentUser);
                     string source = SPHttpUtility.UrlKeyValueEncode(SPHttpUtility.UrlKeyValueEncode(SPAlternateUrl.ContextUri.ToString()) );
-                    if (!useCanSeeView)
+                    if (!userCanSeeView)
                     {
                         // Redirects to the layouts AccessDenied page, with the current URL as
                         // Source.
