@@ -307,10 +307,10 @@ namespace ElriFen.PermissionBoost
                 this.Page.ClientScript.RegisterClientScriptInclude(tempType, key, url);
             }
 
-            string methodNeme = "ElriFen_PG_AddListFieldsUnit";
+            string callbackFunctionName = "ElriFen_PG_AddListFieldsUnit";
             // The Add link starts a client callback; RaiseCallbackEvent runs first, then
             // GetCallbackResult, and its output goes to ElriFen_PG_AddListFieldsUnit.
-            string reference = this.Page.ClientScript.GetCallbackEventReference(this, null, methodNeme, null, false);
+            string reference = this.Page.ClientScript.GetCallbackEventReference(this, null, callbackFunctionName, null, false);
             this.AddLink.Attributes["onclick"] = string.Format("{0}{1}", ProjectGlobal.InitCallBack, reference);
         }
 
