@@ -104,7 +104,7 @@ namespace ElriFen.PermissionBoost
 
         protected bool CollectData(PermissionSettingPart permissionPart)
         {
-            bool re = true;
+            bool succeeded = true;
             if (this.SetTypeList.SelectedValue != null)
             {
                permissionPart.PermissionBatchType = (PermissionBatchType)(Enum.Parse(typeof(PermissionBatchType), this.SetTypeList.SelectedValue));
@@ -116,13 +116,13 @@ namespace ElriFen.PermissionBoost
 
             if (!IncludePeopleSelectionControl.CollectData(permissionPart.IncludePeoples))
             {
-                re = false; 
+                succeeded = false; 
             }
             if (!PermissionGrantControl.CollectData((PermissionGrantSetting)permissionPart.PermissionGrantSetting))
             {
-                re = false;
+                succeeded = false;
             }
-            return re;
+            return succeeded;
         }
 
         #endregion
