@@ -80,8 +80,8 @@ namespace ElriFen.PermissionBoost
             // Each web from AllWebs is opened separately and disposed in the using block, so only
             // one is held open at a time.
             SPWebCollection webs = site.AllWebs;
-            int n = webs.Count;
-            for (int i = 0; i < n; i++)
+            int webCount = webs.Count;
+            for (int i = 0; i < webCount; i++)
             {
                 using (SPWeb web = webs[i])
                 {
