@@ -66,13 +66,13 @@ namespace ElriFen.PermissionBoost
             }
             // The global script variable takes its name from the client id, so several pickers on
             // one page do not collide.
-            string m = ItemPicker.ClientID + "_m";
-            string definePhaseVariable = m + "= new Object();";
+            string variableName = ItemPicker.ClientID + "_m";
+            string definePhaseVariable = variableName + "= new Object();";
             startUpScripts.Add(definePhaseVariable);
 
             StringBuilder scriptString = new StringBuilder();
             scriptString.Append("GipInitializeGroup(");
-            scriptString.Append(m);
+            scriptString.Append(variableName);
             scriptString.Append(",\"");
             if (null != groupControl)
             {
