@@ -118,7 +118,7 @@ namespace ElriFen.PermissionBoost
             {
                 succeeded = false; 
             }
-            if (!PermissionGrantControl.CollectData((PermissionGrantSetting)permissionPart.PermissionGrantSetting))
+            if (!PermissionGrantControl.CollectData(permissionPart.PermissionGrantSetting))
             {
                 succeeded = false;
             }
