@@ -70,10 +70,10 @@ namespace ElriFen.PermissionBoost.Features.ElriFen.PermissionBoost.Workflow
             SPWorkflowAssociation association;
             for (int j = 0; j < web.Lists.Count; j++)
             {
-                list = ((SPListCollection)web.Lists)[j];
+                list = web.Lists[j];
                 for (int v = 0; v < list.WorkflowAssociations.Count; v++)
                 {
-                    association = ((SPWorkflowAssociationCollection)(list.WorkflowAssociations))[v];
+                    association = list.WorkflowAssociations[v];
                     // Only disabled associations built on a known template are changed; a failing
                     // update is skipped and the rest continue.
                     if (workflowTemplateIds.Contains(association.BaseId) && !association.Enabled)
