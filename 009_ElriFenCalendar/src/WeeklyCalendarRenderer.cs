@@ -41,11 +41,11 @@ namespace ElriFen.Calendar
             for (int i = 0; i < weekDaysArray.Count; i++)
             {
                 SimpleDate dateValue = (SimpleDate)weekDaysArray[i];
-                string str = this.DateOptions.GetDateString(dateValue, SPResource.GetString("ShortDayOfWeekFormat", new object[0]));
+                string shortWeekName = this.DateOptions.GetDateString(dateValue, SPResource.GetString("ShortDayOfWeekFormat", new object[0]));
                 // Day names are indexed from the configured first day of week, wrapping past 6;
                 // e.g. first day 1 and i = 6 gives index 0.
                 string dayName = this.DateOptions.DayNames[(i + this.DateOptions.FirstDayOfWeek) % 7];
-                this.RenderDayCell(ref dateValue, str, dayName, "day");
+                this.RenderDayCell(ref dateValue, shortWeekName, dayName, "day");
             }
             base.Writer.RenderEndTag();
             this.RenderBodyRows(this.range.StartJulianDay);
