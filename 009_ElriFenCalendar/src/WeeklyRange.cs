@@ -31,16 +31,16 @@ namespace ElriFen.Calendar
             int julianDay = SPIntlCal.LocalToJulianDay(this.dateOptions.CalendarType, ref date, this.dateOptions.HijriAdjustment);
             // Turns the Julian day into a weekday with 0 as Sunday, the same numbering as
             // FirstDayOfWeek.
-            int num2 = (julianDay + 1) % 7;
+            int weekDay = (julianDay + 1) % 7;
             int firstDayOfWeek = this.dateOptions.FirstDayOfWeek;
-            int num4 = 0;
+            int daysBack = 0;
             this.jdayStart = julianDay;
-            if (num2 != firstDayOfWeek)
+            if (weekDay != firstDayOfWeek)
             {
                 // Steps back to the most recent first day of week; e.g. weekday 2 with first day 1
                 // goes back 1 day, weekday 0 with first day 1 goes back 6.
-                num4 = ((num2 - firstDayOfWeek) + 7) % 7;
-                this.jdayStart -= num4;
+                daysBack = ((weekDay - firstDayOfWeek) + 7) % 7;
+                this.jdayStart -= daysBack;
             }
             try
             {
