@@ -93,7 +93,7 @@ namespace ElriFen.Calendar
                 var result = new PermissionFactory().CreateColumnPermission(list).GetListFieldsMayBeStatus(SPContext.Current.Web.CurrentUser);
                 
                 List<FieldMayBeStatus> fieldMayBeStatuses = result.FieldMayBeStatuses;
-                bool flag = true;
+                bool hasPermissions = true;
                 foreach (FieldMayBeStatus fieldmaybestatus in fieldMayBeStatuses)
                 {
                     if (mode == SPControlMode.Display)
@@ -101,25 +101,25 @@ namespace ElriFen.Calendar
                         if ((fieldmaybestatus.Type & FieldPermissionType.Hidden_Display) == FieldPermissionType.Hidden_Display
                             && fieldNames.Contains(list.Fields[fieldmaybestatus.FieldId].InternalName))
                         {
-                            flag = false;
+                            hasPermissions = false;
                         }
                     }
                     else if (mode == SPControlMode.Edit)
                     {
                         if ((fieldmaybestatus.Type & FieldPermissionType.Hidden_Display) == FieldPermissionType.Hidden_Display && (fieldmaybestatus.Type & FieldPermissionType.Hidden_Edit) == FieldPermissionType.Hidden_Edit && fieldNames.Contains(list.Fields[fieldmaybestatus.FieldId].InternalName))
                         {
-                            flag = false;
+                            hasPermissions = false;
                         }
                     }
                     else if (mode == SPControlMode.New && (fieldmaybestatus.Type & FieldPermissionType.Hidden_New) == FieldPermissionType.Hidden_New)
                     {
                         if (fieldNames.Contains(list.Fields[fieldmaybestatus.FieldId].InternalName))
                         {
-                            flag = false;
+                            hasPermissions = false;
                         }
                     }
                 }
-                return flag;
+                return hasPermissions;
             }
             catch (Exception ex)
             {
