@@ -123,12 +123,12 @@ namespace ElriFen.Calendar
         {
             DateTime startDateTime = this.StartDatePicker.SelectedDate;
             DateTime endDateTime = this.EndDatePicker.SelectedDate;
-            bool flag = this.AllDayEventCheckBox.Checked;
-            if (flag)
+            bool isAllDay = this.AllDayEventCheckBox.Checked;
+            if (isAllDay)
             {
                 endDateTime = endDateTime.AddDays(1.0).AddMinutes(-1.0);
             }
-            this.result = CalendarUtility.UpdateEvent(this.AccessorProfile, this.CalendarItem.ID, this.TitleTextBox.Value.Trim(), startDateTime, endDateTime, flag).ToString();
+            this.result = CalendarUtility.UpdateEvent(this.AccessorProfile, this.CalendarItem.ID, this.TitleTextBox.Value.Trim(), startDateTime, endDateTime, isAllDay).ToString();
         }
 
         private bool ValidateEventInfo()
