@@ -11,14 +11,14 @@ namespace ElriFen.Calendar
     {
         public static bool EnsureTaxonomyField(SPField field)
         {
-            bool flag = false;
+            bool isTaxonomyField = false;
             if (field != null)
             {
                 // Single and multi-value taxonomy field types both count; the comparison is
                 // ordinal and case-sensitive.
-                flag = string.Equals(field.TypeAsString, "TaxonomyFieldType") || string.Equals(field.TypeAsString, "TaxonomyFieldTypeMulti");
+                isTaxonomyField = string.Equals(field.TypeAsString, "TaxonomyFieldType") || string.Equals(field.TypeAsString, "TaxonomyFieldTypeMulti");
             }
-            return flag;
+            return isTaxonomyField;
         }
 
         private TaxonomyField taxonomyField;
