@@ -73,12 +73,12 @@ namespace ElriFen.Calendar.Model
                 string strFormatLeft, strFormatRight;
                 DateOptions dateOptions = this.getDateOptions();
                 DateOptions alternateDateOptions = this.getAlternateDateOptions();
-                // flag says whether a second, alternate-calendar date should follow in brackets;
+                // showAlternate says whether a second, alternate-calendar date should follow in brackets;
                 // it becomes false when converting to that calendar fails.
-                bool flag = this.AlternateCalendarType != 0;
-                bool flag2 = CalendarUtility.IsEastAsiaCalendar(dateOptions.CalendarType, (int)this.regionalSettings.LocaleId);
-                bool flag3 = flag && CalendarUtility.IsEastAsiaCalendar(alternateDateOptions.CalendarType, (int)this.regionalSettings.LocaleId);
-                SimpleDate sTM = SelectedDate;
+                bool showAlternate = this.AlternateCalendarType != 0;
+                bool isEastAsia = CalendarUtility.IsEastAsiaCalendar(dateOptions.CalendarType, (int)this.regionalSettings.LocaleId);
+                bool isAlternateEastAsia = showAlternate && CalendarUtility.IsEastAsiaCalendar(alternateDateOptions.CalendarType, (int)this.regionalSettings.LocaleId);
+                SimpleDate alternateDate = SelectedDate;
                 // An empty direction gets the rtl span around the alternate date; any other value
                 // gets no span.
                 if (string.IsNullOrEmpty(Direction))
@@ -92,98 +92,98 @@ namespace ElriFen.Calendar.Model
                     strFormatRight = string.Empty;
                 }
                 // Goes through a Julian day number to express the selected date in the alternate
-                // calendar. If the alternate type is the same as the primary type, sTM stays as
+                // calendar. If the alternate type is the same as the primary type, alternateDate stays as
                 // the selected date.
                 if ((this.AlternateCalendarType != 0) && (this.AlternateCalendarType != this.CalendarType))
                 {
-                    int num;
+                    int julianDay;
                     try
                     {
-                        num = SPIntlCal.LocalToJulianDay(dateOptions.CalendarType, ref sTM, dateOptions.HijriAdjustment);
-                        SPIntlCal.JulianDayToLocal(this.AlternateCalendarType, num, ref sTM, dateOptions.HijriAdjustment, num);
+                        julianDay = SPIntlCal.LocalToJulianDay(dateOptions.CalendarType, ref alternateDate, dateOptions.HijriAdjustment);
+                        SPIntlCal.JulianDayToLocal(this.AlternateCalendarType, julianDay, ref alternateDate, dateOptions.HijriAdjustment, julianDay);
                     }
                     catch (ArgumentException)
                     {
-                        flag = false;
+                        showAlternate = false;
                     }
                 }
                 switch (this.ViewType)
                 {
                     case CalendarViewType.Day:
                     case CalendarViewType.AgendaDay:
-                        return SPHttpUtility.NoEncode(dateOptions.GetDowLongDateString(SelectedDate) + (flag ? (" " + strFormatLeft + "(" + alternateDateOptions.GetDowLongDateString(sTM) + ")" + strFormatRight) : ""));
+                        return SPHttpUtility.NoEncode(dateOptions.GetDowLongDateString(SelectedDate) + (showAlternate ? (" " + strFormatLeft + "(" + alternateDateOptions.GetDowLongDateString(alternateDate) + ")" + strFormatRight) : ""));
                     case CalendarViewType.Week:
                     case CalendarViewType.AgendaWeek:
                         {
                             string format, formatAlternate;
-                            SimpleDate sTD = SelectedDate;
-                            SimpleDate sTM2 = SelectedDate;
-                            int num2 = SPIntlCal.LocalToJulianDay(dateOptions.CalendarType, ref sTD, dateOptions.HijriAdjustment);
+                            SimpleDate weekStart = SelectedDate;
+                            SimpleDate alternateWeekStart = SelectedDate;
+                            int selectedJulianDay = SPIntlCal.LocalToJulianDay(dateOptions.CalendarType, ref weekStart, dateOptions.HijriAdjustment);
                             // Turns the Julian day into a 0 to 6 weekday number to compare with
-                            // FirstDayOfWeek. For example, with num3 = 3 and first day 1, the week
+                            // FirstDayOfWeek. For example, with weekDay = 3 and first day 1, the week
                             // start moves back 2 days.
-                            int num3 = (num2 + 1) % 7;
+                            int weekDay = (selectedJulianDay + 1) % 7;
                             int firstDayOfWeek = dateOptions.FirstDayOfWeek;
-                            int num4 = 0;
-                            int num5 = num2;
-                            if (num3 != firstDayOfWeek)
+                            int daysBack = 0;
+                            int weekStartJulianDay = selectedJulianDay;
+                            if (weekDay != firstDayOfWeek)
                             {
-                                num4 = (((num3 - firstDayOfWeek) + 7) % 7);
-                                num5 -= num4;
+                                daysBack = (((weekDay - firstDayOfWeek) + 7) % 7);
+                                weekStartJulianDay -= daysBack;
                             }
                             try
                             {
-                                // If this conversion fails, sTD keeps the selected date, so the
+                                // If this conversion fails, weekStart keeps the selected date, so the
                                 // header shows that date as the week start.
-                                SPIntlCal.JulianDayToLocal(dateOptions.CalendarType, num5, ref sTD, dateOptions.HijriAdjustment);
+                                SPIntlCal.JulianDayToLocal(dateOptions.CalendarType, weekStartJulianDay, ref weekStart, dateOptions.HijriAdjustment);
                             }
                             catch { }
                             // The last day of the week is six days after its first day.
-                            int j = (num5 + 7) - 1;
-                            SimpleDate st = SelectedDate;
-                            SimpleDate sTM4 = SelectedDate;
+                            int weekEndJulianDay = (weekStartJulianDay + 7) - 1;
+                            SimpleDate weekEnd = SelectedDate;
+                            SimpleDate alternateWeekEnd = SelectedDate;
                             try
                             {
-                                SPIntlCal.JulianDayToLocal(dateOptions.CalendarType, j, ref st, dateOptions.HijriAdjustment);
+                                SPIntlCal.JulianDayToLocal(dateOptions.CalendarType, weekEndJulianDay, ref weekEnd, dateOptions.HijriAdjustment);
                             }
                             catch { }
-                            if (flag)
+                            if (showAlternate)
                             {
                                 try
                                 {
-                                    SPIntlCal.JulianDayToLocal(this.AlternateCalendarType, num5, ref sTM2, dateOptions.HijriAdjustment);
-                                    SPIntlCal.JulianDayToLocal(this.AlternateCalendarType, j, ref sTM4, dateOptions.HijriAdjustment);
+                                    SPIntlCal.JulianDayToLocal(this.AlternateCalendarType, weekStartJulianDay, ref alternateWeekStart, dateOptions.HijriAdjustment);
+                                    SPIntlCal.JulianDayToLocal(this.AlternateCalendarType, weekEndJulianDay, ref alternateWeekEnd, dateOptions.HijriAdjustment);
                                 }
                                 catch (ArgumentException)
                                 {
-                                    flag = false;
+                                    showAlternate = false;
                                 }
                             }
                             // When the week crosses a new year, both years are shown; otherwise
                             // the year appears once.
-                            bool flag4 = !(sTD.Year == st.Year);
+                            bool crossesYear = !(weekStart.Year == weekEnd.Year);
                             // East Asian calendars put the year before the month and day.
-                            if (flag2)
+                            if (isEastAsia)
                             {
-                                format = flag4 ? "{2} {0} - {3} {1}" : "{3} {0} - {1}";
+                                format = crossesYear ? "{2} {0} - {3} {1}" : "{3} {0} - {1}";
                             }
                             else
                             {
-                                format = flag4 ? "{0} {2} - {1} {3}" : "{0} - {1} {3}";
+                                format = crossesYear ? "{0} {2} - {1} {3}" : "{0} - {1} {3}";
                             }
-                            if (flag3)
+                            if (isAlternateEastAsia)
                             {
-                                formatAlternate = flag4 ? "{2} {0} - {3} {1}" : "{3} {0} - {1}";
+                                formatAlternate = crossesYear ? "{2} {0} - {3} {1}" : "{3} {0} - {1}";
                             }
                             else
                             {
-                                formatAlternate = flag4 ? "{0} {2} - {1} {3}" : "{0} - {1} {3}";
+                                formatAlternate = crossesYear ? "{0} {2} - {1} {3}" : "{0} - {1} {3}";
                             }
-                            return SPHttpUtility.NoEncode(string.Format(System.Globalization.CultureInfo.InvariantCulture, format, dateOptions.GetMonthDayDateString(sTD), dateOptions.GetMonthDayDateString(st), dateOptions.GetYearString(sTD), dateOptions.GetYearString(st)) + (flag ? (" " + strFormatLeft + "(" + string.Format(System.Globalization.CultureInfo.InvariantCulture, formatAlternate, alternateDateOptions.GetMonthDayDateString(sTM2), alternateDateOptions.GetMonthDayDateString(sTM4), alternateDateOptions.GetYearString(sTM2), alternateDateOptions.GetYearString(sTM4)) + ")" + strFormatRight) : ""));
+                            return SPHttpUtility.NoEncode(string.Format(System.Globalization.CultureInfo.InvariantCulture, format, dateOptions.GetMonthDayDateString(weekStart), dateOptions.GetMonthDayDateString(weekEnd), dateOptions.GetYearString(weekStart), dateOptions.GetYearString(weekEnd)) + (showAlternate ? (" " + strFormatLeft + "(" + string.Format(System.Globalization.CultureInfo.InvariantCulture, formatAlternate, alternateDateOptions.GetMonthDayDateString(alternateWeekStart), alternateDateOptions.GetMonthDayDateString(alternateWeekEnd), alternateDateOptions.GetYearString(alternateWeekStart), alternateDateOptions.GetYearString(alternateWeekEnd)) + ")" + strFormatRight) : ""));
                         }
                     // Month views and any other view type show the month and year.
                     default:
-                        return SPHttpUtility.NoEncode(dateOptions.GetMonthYearString(SelectedDate) + (flag ? (" " + strFormatLeft + "(" + alternateDateOptions.GetMonthYearString(sTM) + ")" + strFormatRight) : ""));
+                        return SPHttpUtility.NoEncode(dateOptions.GetMonthYearString(SelectedDate) + (showAlternate ? (" " + strFormatLeft + "(" + alternateDateOptions.GetMonthYearString(alternateDate) + ")" + strFormatRight) : ""));
                 }
             }
         }
