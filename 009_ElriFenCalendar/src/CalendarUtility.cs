@@ -213,15 +213,15 @@ namespace ElriFen.Calendar
 
         internal static string BitsToString(short bits, int len)
         {
-            string str = string.Empty;
+            string bitString = string.Empty;
             for (int i = 0; i < len; i++)
             {
                 // Bit i becomes the i-th character from the right, so the lowest bit ends up last.
                 // For example, bits = 0b0111110 with len 7 gives "0111110". Bits above len are
                 // ignored.
-                str = (bits >> i & 1) > 0 ? "1" + str : "0" + str;
+                bitString = (bits >> i & 1) > 0 ? "1" + bitString : "0" + bitString;
             }
-            return str;
+            return bitString;
         }
 
         #endregion Generate DateOptions
