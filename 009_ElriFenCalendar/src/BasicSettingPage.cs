@@ -198,13 +198,13 @@ namespace ElriFen.Calendar
         private void RegisterJs()
         {
             Type type = base.GetType();
-            string text = "jQueryScript";
-            string text2 = "/_layouts/15/ElriFen.Calendar/jquery-1.9.1.min.js";
+            string scriptKey = "jQueryScript";
+            string scriptUrl = "/_layouts/15/ElriFen.Calendar/jquery-1.9.1.min.js";
             // The check keeps jQuery from being included twice when another control on the page
             // has already registered it under the same type and key.
-            if (!base.Page.ClientScript.IsClientScriptIncludeRegistered(type, text))
+            if (!base.Page.ClientScript.IsClientScriptIncludeRegistered(type, scriptKey))
             {
-                base.Page.ClientScript.RegisterClientScriptInclude(type, text, text2);
+                base.Page.ClientScript.RegisterClientScriptInclude(type, scriptKey, scriptUrl);
             }
             // Exposes the localized dialog title as a global script variable for client code.
             base.Page.ClientScript.RegisterClientScriptBlock(base.GetType(), "agendarViewDlgTitle", string.Format(" var agendarViewDlgTitle=\"{0}\";", ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.WebPartSetting_BasicSettingPage_CustomeAgendaColumn_dlgTitle)), true);
