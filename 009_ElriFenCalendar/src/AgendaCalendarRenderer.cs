@@ -114,10 +114,10 @@ namespace ElriFen.Calendar
             {
                 foreach (var item in filters.Where(i => i != null && i.Checked == false))
                 {
-                    List<KeyValuePair<string, string>> tmp = (tableTitles.Where(i => i.Key == item.ColumnName && i.Value == item.TypeAsString).ToList());
-                    if (tmp.Count > 0)
+                    List<KeyValuePair<string, string>> matchingTitles = (tableTitles.Where(i => i.Key == item.ColumnName && i.Value == item.TypeAsString).ToList());
+                    if (matchingTitles.Count > 0)
                     {
-                        tableTitles.Remove(tmp[0]);
+                        tableTitles.Remove(matchingTitles[0]);
                     }
                 }
             }
@@ -152,10 +152,10 @@ namespace ElriFen.Calendar
                 }
                 if (filters != null && filters.Count > 0)
                 {
-                    List<AgendaColumnRenameItem> tmp = filters.Where(i => i.ColumnName == cell.Text && i.TypeAsString == title.Value).ToList();
-                    if (tmp.Count > 0)
+                    List<AgendaColumnRenameItem> matchingRenames = filters.Where(i => i.ColumnName == cell.Text && i.TypeAsString == title.Value).ToList();
+                    if (matchingRenames.Count > 0)
                     {
-                        cell.Text = SPHttpUtility.HtmlEncode(tmp[0].DisplayName);
+                        cell.Text = SPHttpUtility.HtmlEncode(matchingRenames[0].DisplayName);
                     }
                 }
                 cell.HorizontalAlign = HorizontalAlign.Left;
