@@ -206,28 +206,28 @@ namespace ElriFen.Calendar.DataAccess
             ExchangeAppointment appointment = null;
             try
             {
-                Appointment obj = this.GetAppointmentById(id);
-                if (obj != null)
+                Appointment ewsAppointment = this.GetAppointmentById(id);
+                if (ewsAppointment != null)
                 {
                     appointment = new ExchangeAppointment();
-                    if (obj.IsAllDayEvent)
+                    if (ewsAppointment.IsAllDayEvent)
                     {
-                        if (obj.Start != obj.Start.Date && obj.End != obj.End.Date)
+                        if (ewsAppointment.Start != ewsAppointment.Start.Date && ewsAppointment.End != ewsAppointment.End.Date)
                         {
-                            obj.IsAllDayEvent = false;
+                            ewsAppointment.IsAllDayEvent = false;
                         }
                         else
                         {
-                            obj.End = obj.End.Date.AddMinutes(-1);
+                            ewsAppointment.End = ewsAppointment.End.Date.AddMinutes(-1);
                         }
                     }
-                    appointment.Appointment = obj;
-                    if (obj.AppointmentType != AppointmentType.Single)
+                    appointment.Appointment = ewsAppointment;
+                    if (ewsAppointment.AppointmentType != AppointmentType.Single)
                     {
-                        if (obj.AppointmentType == AppointmentType.RecurringMaster)
+                        if (ewsAppointment.AppointmentType == AppointmentType.RecurringMaster)
                         {
-                            appointment.MasterAppointmentId = obj.Id.UniqueId;
-                            appointment.RecurrenceInfo = this.GetRecurrenceInfo(obj);
+                            appointment.MasterAppointmentId = ewsAppointment.Id.UniqueId;
+                            appointment.RecurrenceInfo = this.GetRecurrenceInfo(ewsAppointment);
                         }
                         else
                         {
