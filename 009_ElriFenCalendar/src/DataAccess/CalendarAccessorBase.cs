@@ -520,17 +520,17 @@ namespace ElriFen.Calendar.DataAccess
                     }
                     else
                     {
-                        var flag = isHitFilter;
+                        var earlierResult = isHitFilter;
                         if (condition.LogicChar == FilterLogicType.OR)
                         {
                             // OR: a hit forces true, and a miss keeps the earlier result.
-                            isHitFilter = IsHitCondition(item, condition) ? true : flag;
+                            isHitFilter = IsHitCondition(item, condition) ? true : earlierResult;
                         }
                         else
                         {
                             // Any LogicChar other than OR acts as AND: a miss forces false, and a
                             // hit keeps the earlier result.
-                            isHitFilter = IsHitCondition(item, condition) ? flag : false;
+                            isHitFilter = IsHitCondition(item, condition) ? earlierResult : false;
                         }
                     }
                 }
