@@ -34,7 +34,7 @@ namespace ElriFen.Calendar
         protected string GetDayStyle(DayOfWeek dayofweek)
         {
             // Saturday has no case, so it falls through to this default.
-            string str = CssDay6;
+            string dayStyle = CssDay6;
             switch (dayofweek)
             {
                 case DayOfWeek.Sunday:
@@ -55,7 +55,7 @@ namespace ElriFen.Calendar
                 case DayOfWeek.Friday:
                     return CssDay5;
             }
-            return str;
+            return dayStyle;
         }
     }
 }
