@@ -85,7 +85,7 @@ namespace ElriFen.Calendar.WebControls
                     li.Attributes.Add("style", css);
 
                     //translate the colors name to its OLE equivalent value 
-                    int temp = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.FromName(li.Value));
+                    int oleColor = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.FromName(li.Value));
 
                     //convert the color to its Hex representation 
                     li.Value = string.Format("#{0}", Convert.ToString(System.Drawing.Color.FromName(li.Value).ToArgb(), 16).PadLeft(8, '0').Substring(2, 6).ToUpper());
