@@ -124,10 +124,10 @@ namespace ElriFen.Calendar
             if (dateObj == null)
                 return string.Empty;
 
-            string str = dateObj.ToString();
+            string dateText = dateObj.ToString();
             // The calendar type used for formatting comes from SPContext.Current, not from the web
             // passed in, so a request context is required.
-            DateTime convertUTCTime = ConvertUTCToUserTime(Convert.ToDateTime(str), web.CurrentUser, web);
+            DateTime convertUTCTime = ConvertUTCToUserTime(Convert.ToDateTime(dateText), web.CurrentUser, web);
             string formateDatetime = FormateDateCalendarPrivate(convertUTCTime);
             return formateDatetime;
         }
