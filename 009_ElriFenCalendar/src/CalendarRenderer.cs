@@ -232,16 +232,16 @@ namespace ElriFen.Calendar
         /// </summary>
         private string GetAltCalendarDate(ref SimpleDate currentDateInWeek)
         {
-            string str = string.Empty;
+            string altDayText = string.Empty;
             try
             {
                 SimpleDate altCalendarDate = currentDateInWeek;
                 int julianDay = SPIntlCal.LocalToJulianDay(this.DateOptions.CalendarType, ref currentDateInWeek, this.DateOptions.HijriAdjustment);
                 SPIntlCal.JulianDayToLocal(this.AlternateCalendarType, julianDay, ref altCalendarDate, this.DateOptions.HijriAdjustment, julianDay);
-                str = string.Format(" ({0})", this.DateOptions.GetDayChar(altCalendarDate.Day, this.AlternateCalendarType));
+                altDayText = string.Format(" ({0})", this.DateOptions.GetDayChar(altCalendarDate.Day, this.AlternateCalendarType));
             }
             catch (ArgumentOutOfRangeException) { }
-            return str;
+            return altDayText;
         }
     }
 }
