@@ -937,18 +937,18 @@ namespace ElriFen.Calendar
             // This parses the value as CRLF-separated lines: a start line, an end line, then an
             // RRULE line, each split at the first ':' into name and value. A line count under
             // three, or a missing ':', throws an IndexOutOfRangeException.
-            string[] temp = recurrenceValue.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] recurrenceLines = recurrenceValue.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
 
-            string[] startItem = temp[0].Split(':');
+            string[] startItem = recurrenceLines[0].Split(':');
             // A start line whose name part contains VALUE=DATE marks an all-day series; only timed
             // values are converted to server time.
             bool isAllDayEvent = startItem[0].IndexOf("VALUE=DATE") != -1;
             recurrences.Add("START", startItem[1]);
 
-            string[] endItem = temp[1].Split(':');
+            string[] endItem = recurrenceLines[1].Split(':');
             recurrences.Add("END", endItem[1]);
 
-            foreach (var item in temp[2].Split(':')[1].Split(';'))
+            foreach (var item in recurrenceLines[2].Split(':')[1].Split(';'))
             {
                 string[] itemValue = item.Split('=');
                 recurrences.Add(itemValue[0], itemValue[1]);
