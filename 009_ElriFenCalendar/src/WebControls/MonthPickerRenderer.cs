@@ -84,18 +84,18 @@ namespace ElriFen.Calendar.WebControls
         private void RenderMonthAsHtml(StringBuilder renderBuilder, SimpleDate selectedDate)
         {
             SimpleDate date = selectedDate;
-            int num2;
+            int monthsInYear;
             try
             {
                 // Clamps the day to the month length first, so converting a day such as the 31st
                 // in a shorter month does not throw.
-                int num = SPIntlCal.DaysInLocalMonth(this.dateOptions.CalendarType, ref date);
-                if (date.Day > num)
+                int daysInMonth = SPIntlCal.DaysInLocalMonth(this.dateOptions.CalendarType, ref date);
+                if (date.Day > daysInMonth)
                 {
-                    date.Day = num;
+                    date.Day = daysInMonth;
                 }
                 SPIntlCal.LocalToJulianDay(this.dateOptions.CalendarType, ref date);
-                num2 = SPIntlCal.MonthsInLocalYear(this.dateOptions.CalendarType, ref date);
+                monthsInYear = SPIntlCal.MonthsInLocalYear(this.dateOptions.CalendarType, ref date);
                 this.m_MonthNamesShort = CalendarUtility.IsEastAsiaCalendar() ? this.dateOptions.GetMonthNames(date) : this.dateOptions.GetMonthNamesAbbreviation(date);
                 this.m_MonthNamesFull = this.dateOptions.GetMonthNames(date);
             }
@@ -106,17 +106,17 @@ namespace ElriFen.Calendar.WebControls
                 return;
             }
             date.Month = 1;
-            SimpleDate date2 = date;
-            bool flag = false;
-            // Months are laid out three per row; with 13 months, num3 is 1 and num4 is 5, so the
+            SimpleDate cellDate = date;
+            bool isLastRow = false;
+            // Months are laid out three per row; with 13 months, monthsInLastRow is 1 and rowCount is 5, so the
             // last row holds a single month.
-            int num3 = num2 % 3;
-            int num4 = num2 / 3 + ((num3 > 0) ? 1 : 0);
+            int monthsInLastRow = monthsInYear % 3;
+            int rowCount = monthsInYear / 3 + ((monthsInLastRow > 0) ? 1 : 0);
             renderBuilder.Append("<tr spbdatepicker=\"spbdatepicker\"><td colspan=\"3\" class=\"ms-picker-line\" spbdatepicker=\"spbdatepicker\"></td></tr>\r");
-            for (int i = 0; i < num4; i++)
+            for (int i = 0; i < rowCount; i++)
             {
-                // flag marks the last row, the only row that can be short.
-                flag = i == (num4 - 1);
+                // isLastRow marks the last row, the only row that can be short.
+                isLastRow = i == (rowCount - 1);
                 renderBuilder.Append("<tr spbdatepicker=\"spbdatepicker\">\r");
                 for (int j = 0; j < 3; j++)
                 {
@@ -124,36 +124,36 @@ namespace ElriFen.Calendar.WebControls
                     {
                         // Day and Year are reset on every cell so a failed AddMonths in one cell
                         // does not leave the previous cell's date.
-                        date2.Day = selectedDate.Day;
-                        date2.Year = selectedDate.Year;
-                        date2 = this.DateTimeOptions.AddMonths(date, (3 * i) + j);
+                        cellDate.Day = selectedDate.Day;
+                        cellDate.Year = selectedDate.Year;
+                        cellDate = this.DateTimeOptions.AddMonths(date, (3 * i) + j);
                     }
                     catch (Exception)
                     {
-                        date2.Year = -1;
+                        cellDate.Year = -1;
                     }
-                    bool flag2 = date2.Month == selectedDate.Month;
+                    bool isSelectedMonth = cellDate.Month == selectedDate.Month;
                     // When the last row holds only one month, it is padded with an empty cell on
                     // each side so the month sits in the middle column.
-                    if (flag && (num3 == 1))
+                    if (isLastRow && (monthsInLastRow == 1))
                     {
                         renderBuilder.AppendFormat(emptyformatTD);
                     }
                     // Cells beyond the months of this year, or whose date failed, are rendered
                     // empty to keep three columns.
-                    if (date2.Month <= num2 && date2.Year >-1)
+                    if (cellDate.Month <= monthsInYear && cellDate.Year >-1)
                     {
-                        string serializedDayString = this.GetSerializedDayString(date2);
+                        string serializedDayString = this.GetSerializedDayString(cellDate);
                         // Builds a yyyyMMdd key with invariant digits, e.g. year 2024, month 3,
                         // day 5 gives "20240305".
-                        string text2 = date2.Year.ToString("0000", CultureInfo.InvariantCulture) + date2.Month.ToString("00", CultureInfo.InvariantCulture) + date2.Day.ToString("00", CultureInfo.InvariantCulture);
-                        renderBuilder.AppendFormat(CellFormatTD, new object[] { this.GetMonthStyle(flag2), flag2 ? "ms-picker-monthselected" : "ms-picker-monthcenterOn", SPHttpUtility.EcmaScriptStringLiteralEncode(serializedDayString), SPHttpUtility.HtmlEncode(text2), SPHttpUtility.HtmlEncode(this.m_MonthNamesShort[(i * 3) + j]), string.Format("{0}.{1}", this.PickerId, SPHttpUtility.EcmaScriptStringLiteralEncode(this.OnClickScriptHandler)), string.Format(CultureInfo.InvariantCulture, dayabbr, new object[] { this.m_MonthNamesFull[(i * 3) + j] }), "", this.dateOptions.GetYearString(date2), string.Empty });
+                        string dayKey = cellDate.Year.ToString("0000", CultureInfo.InvariantCulture) + cellDate.Month.ToString("00", CultureInfo.InvariantCulture) + cellDate.Day.ToString("00", CultureInfo.InvariantCulture);
+                        renderBuilder.AppendFormat(CellFormatTD, new object[] { this.GetMonthStyle(isSelectedMonth), isSelectedMonth ? "ms-picker-monthselected" : "ms-picker-monthcenterOn", SPHttpUtility.EcmaScriptStringLiteralEncode(serializedDayString), SPHttpUtility.HtmlEncode(dayKey), SPHttpUtility.HtmlEncode(this.m_MonthNamesShort[(i * 3) + j]), string.Format("{0}.{1}", this.PickerId, SPHttpUtility.EcmaScriptStringLiteralEncode(this.OnClickScriptHandler)), string.Format(CultureInfo.InvariantCulture, dayabbr, new object[] { this.m_MonthNamesFull[(i * 3) + j] }), "", this.dateOptions.GetYearString(cellDate), string.Empty });
                     }
                     else
                     {
                         renderBuilder.AppendFormat(emptyformatTD);
                     }
-                    if (flag && (num3 == 1))
+                    if (isLastRow && (monthsInLastRow == 1))
                     {
                         renderBuilder.AppendFormat(emptyformatTD);
                         renderBuilder.Append("</tr>\r");
