@@ -245,10 +245,10 @@ namespace ElriFen.Calendar.WebControls
             {
                 // Only letters and digits are kept because the name is written straight into
                 // inline script; an empty result keeps the previous handler.
-                string text = SPStringUtility.RemoveNonAlphaNumericChars(value);
-                if (!string.IsNullOrEmpty(text))
+                string handlerName = SPStringUtility.RemoveNonAlphaNumericChars(value);
+                if (!string.IsNullOrEmpty(handlerName))
                 {
-                    this.dayScriptName = text;
+                    this.dayScriptName = handlerName;
                 }
             }
         }
@@ -342,61 +342,61 @@ namespace ElriFen.Calendar.WebControls
             // startMonthOffset + 1; with the defaults -1 and 3 the array has 7 slots covering
             // offsets -2 to 4.
             this.monthInfo = new SimpleDate[this.endMonthOffset - this.startMonthOffset + 3];
-            int num;
-            SimpleDate selectedDate = this.SelectedDate;
+            int monthOffset;
+            SimpleDate monthDate = this.SelectedDate;
             // Fill backwards from the month before the selected one down to one month before the
             // first rendered month.
-            num = -1;
-            while (num >= this.startMonthOffset - 1)
+            monthOffset = -1;
+            while (monthOffset >= this.startMonthOffset - 1)
             {
-                selectedDate = this.SelectedDate;
+                monthDate = this.SelectedDate;
                 try
                 {
-                    selectedDate = this.dateOptions.AddMonths(selectedDate, num);
-                    if (!SPIntlCal.IsLocalDateValid(this.dateOptions.CalendarType, ref selectedDate, this.dateOptions.HijriAdjustment))
+                    monthDate = this.dateOptions.AddMonths(monthDate, monthOffset);
+                    if (!SPIntlCal.IsLocalDateValid(this.dateOptions.CalendarType, ref monthDate, this.dateOptions.HijriAdjustment))
                     {
                         // Year -1 marks a month the calendar cannot represent; later steps skip or
                         // blank it instead of rendering it.
-                        selectedDate.Year = -1;
+                        monthDate.Year = -1;
                     }
                 }
                 catch (ArgumentOutOfRangeException)
                 {
-                    selectedDate.Year = -1;
+                    monthDate.Year = -1;
                 }
                 // Same mapping as above: offset -2 with startMonthOffset -1 lands at index 0.
-                this.monthInfo[num - this.startMonthOffset + 1] = selectedDate;
-                num--;
+                this.monthInfo[monthOffset - this.startMonthOffset + 1] = monthDate;
+                monthOffset--;
             }
             // Fill forwards from the selected month up to one month past the last rendered month.
-            num = 0;
-            while (num <= this.endMonthOffset + 1)
+            monthOffset = 0;
+            while (monthOffset <= this.endMonthOffset + 1)
             {
-                selectedDate = this.SelectedDate;
+                monthDate = this.SelectedDate;
                 try
                 {
-                    selectedDate = this.dateOptions.AddMonths(selectedDate, num);
-                    if (!SPIntlCal.IsLocalDateValid(this.dateOptions.CalendarType, ref selectedDate, this.dateOptions.HijriAdjustment))
+                    monthDate = this.dateOptions.AddMonths(monthDate, monthOffset);
+                    if (!SPIntlCal.IsLocalDateValid(this.dateOptions.CalendarType, ref monthDate, this.dateOptions.HijriAdjustment))
                     {
-                        selectedDate.Year = -1;
+                        monthDate.Year = -1;
                     }
                 }
                 catch (ArgumentOutOfRangeException)
                 {
-                    selectedDate.Year = -1;
+                    monthDate.Year = -1;
                 }
-                this.monthInfo[num - this.startMonthOffset + 1] = selectedDate;
-                num++;
+                this.monthInfo[monthOffset - this.startMonthOffset + 1] = monthDate;
+                monthOffset++;
             }
-            num = this.startMonthOffset;
-            while (num <= this.endMonthOffset)
+            monthOffset = this.startMonthOffset;
+            while (monthOffset <= this.endMonthOffset)
             {
                 // Only months with a valid year get a div; invalid ones leave no markup.
-                if (this.monthInfo[num - this.startMonthOffset + 1].Year > 0)
+                if (this.monthInfo[monthOffset - this.startMonthOffset + 1].Year > 0)
                 {
-                    this.RenderMonthAsHtml(st, num);
+                    this.RenderMonthAsHtml(st, monthOffset);
                 }
-                num++;
+                monthOffset++;
             }
         }
         protected void Init()
@@ -425,21 +425,21 @@ namespace ElriFen.Calendar.WebControls
         {
             if (this.showFooter)
             {
-                string str = "";
+                string linkFormat = "";
                 SPContext current = SPContext.Current;
                 // Older UI versions (3 and below) get an explicit style to hide the link
                 // underline.
                 if (current != null && current.Web != null && current.Web.UIVersion <= 3)
                 {
-                    str = "<a spbdatepicker=\"spbdatepicker\" style=\"text-decoration: none\"";
+                    linkFormat = "<a spbdatepicker=\"spbdatepicker\" style=\"text-decoration: none\"";
                 }
                 else
                 {
-                    str = "<a";
+                    linkFormat = "<a";
                 }
-                str += " href=\"#\" spbdatepicker=\"spbdatepicker\" onclick=\"{0}.clickDay('{1}'); return false;\">{2}</a>";
+                linkFormat += " href=\"#\" spbdatepicker=\"spbdatepicker\" onclick=\"{0}.clickDay('{1}'); return false;\">{2}</a>";
                 string serializedDayString = this.GetSerializedDayString(this.today);
-                string text = string.Format(CultureInfo.InvariantCulture, str, new object[]
+                string todayLink = string.Format(CultureInfo.InvariantCulture, linkFormat, new object[]
 				{
 					this.PickerId,
 					SPHttpUtility.EcmaScriptStringLiteralEncode(serializedDayString)
@@ -448,7 +448,7 @@ namespace ElriFen.Calendar.WebControls
                 st.AppendFormat("<tr spbdatepicker=\"spbdatepicker\"><td spbdatepicker=\"spbdatepicker\" colspan=\"{2}\" class=\"{0}\" dir=\"{3}\"><div spbdatepicker=\"spbdatepicker\">{1}</div></td></tr>", new object[]
 				{
 					this.CssClassFooter,
-					this.GetTodayDayString(text),
+					this.GetTodayDayString(todayLink),
 					colspan,
 					SPResource.GetString(this.LanguageCulture, "DirectionDirValue", new object[0])
 				});
@@ -458,57 +458,57 @@ namespace ElriFen.Calendar.WebControls
         }
         protected void RenderPickerHeaderAsHtml(StringBuilder str, int offset, string headerstring, string picker)
         {
-            string text;
+            string prevCell;
             // Index offset - startMonthOffset is the slot before this month's slot, so this is the
             // previous month.
-            SimpleDate simpleDate = this.monthInfo[offset - this.startMonthOffset];
-            string text2;
-            if (simpleDate.Year > -1 && this.showNextPrevNavigation)
+            SimpleDate prevMonth = this.monthInfo[offset - this.startMonthOffset];
+            string nextCell;
+            if (prevMonth.Year > -1 && this.showNextPrevNavigation)
             {
-                string text3 = this.backNavString + " " + ((picker == "datepicker") ? this.dateOptions.GetMonthYearString(simpleDate) : this.dateOptions.GetYearString(simpleDate));
+                string prevTitle = this.backNavString + " " + ((picker == "datepicker") ? this.dateOptions.GetMonthYearString(prevMonth) : this.dateOptions.GetYearString(prevMonth));
                 // At the first rendered month there is no previous div on the page, so the link
                 // calls the picker's moveToDate to navigate instead of switching divs.
                 if (offset == this.startMonthOffset)
                 {
-                    text = string.Format(CultureInfo.InvariantCulture, " <td spbdatepicker=\"spbdatepicker\" align=\"center\"><a spbdatepicker=\"spbdatepicker\" href=\"javascript:{0}\" accesskey=\"{2}\" title=\"{3}\">{1}</a></td>\r", new object[]
+                    prevCell = string.Format(CultureInfo.InvariantCulture, " <td spbdatepicker=\"spbdatepicker\" align=\"center\"><a spbdatepicker=\"spbdatepicker\" href=\"javascript:{0}\" accesskey=\"{2}\" title=\"{3}\">{1}</a></td>\r", new object[]
 					{
 						string.Format(CultureInfo.InvariantCulture, "{0}.moveToDate('{1}','{2}');", new object[]
 						{
 							this.PickerId,
 							this.ViewType,
-							SPHttpUtility.EcmaScriptStringLiteralEncode(this.GetSerializedDayString(simpleDate))
+							SPHttpUtility.EcmaScriptStringLiteralEncode(this.GetSerializedDayString(prevMonth))
 						}),
 						string.IsNullOrEmpty(this.prevNavText) ? string.Format(CultureInfo.InvariantCulture, this.defaultPrevNavText, new object[]
 						{
-							text3,
+							prevTitle,
 							this.needDirections ? this.forwardImage : this.backgroundImage
 						}) : SPHttpUtility.HtmlEncode(this.prevNavText),
 						"&lt;",
-						text3
+						prevTitle
 					});
                 }
                 else
                 {
                     // The month start is passed as yyyyMM01, for example 2024 and 3 give
                     // "20240301".
-                    text2 = simpleDate.Year.ToString("0000", CultureInfo.InvariantCulture) + simpleDate.Month.ToString("00", CultureInfo.InvariantCulture) + "01";
+                    string monthStart = prevMonth.Year.ToString("0000", CultureInfo.InvariantCulture) + prevMonth.Month.ToString("00", CultureInfo.InvariantCulture) + "01";
                     // Inside the rendered range the previous month already exists as a hidden div,
                     // so the link only swaps which div is shown.
-                    text = string.Format(CultureInfo.InvariantCulture, " <td spbdatepicker=\"spbdatepicker\" align=\"center\"><a spbdatepicker=\"spbdatepicker\" href=\"javascript:{0}\" accesskey=\"{2}\" title=\"{3}\">{1}</a></td>\r", new object[]
+                    prevCell = string.Format(CultureInfo.InvariantCulture, " <td spbdatepicker=\"spbdatepicker\" align=\"center\"><a spbdatepicker=\"spbdatepicker\" href=\"javascript:{0}\" accesskey=\"{2}\" title=\"{3}\">{1}</a></td>\r", new object[]
 					{
 						string.Format(CultureInfo.InvariantCulture, "HideUnhide('{0}','{1}','{2}');", new object[]
 						{
 							this.GetDivName(offset),
 							this.GetDivName(offset - 1),
-							text2
+							monthStart
 						}),
 						string.IsNullOrEmpty(this.prevNavText) ? string.Format(CultureInfo.InvariantCulture, this.defaultPrevNavText, new object[]
 						{
-							text3,
+							prevTitle,
 							this.needDirections ? this.forwardImage : this.backgroundImage
 						}) : SPHttpUtility.HtmlEncode(this.prevNavText),
 						"&lt;",
-						text3
+						prevTitle
 					});
                 }
             }
@@ -516,39 +516,39 @@ namespace ElriFen.Calendar.WebControls
             {
                 // A blank cell keeps the three-cell header layout when the previous month is
                 // invalid or navigation is off.
-                text = "<td spbdatepicker=\"spbdatepicker\">&#160;</td>";
+                prevCell = "<td spbdatepicker=\"spbdatepicker\">&#160;</td>";
             }
             // Index offset - startMonthOffset + 2 is the slot after this month's slot, so this is
             // the next month.
-            SimpleDate simpleDate3 = this.monthInfo[offset - this.startMonthOffset + 2];
-            if (simpleDate3.Year > -1 && this.showNextPrevNavigation)
+            SimpleDate nextMonth = this.monthInfo[offset - this.startMonthOffset + 2];
+            if (nextMonth.Year > -1 && this.showNextPrevNavigation)
             {
-                string text4 = this.forwardNavString + " " + ((picker == "datepicker") ? this.dateOptions.GetMonthYearString(simpleDate3) : this.dateOptions.GetYearString(simpleDate3));
+                string nextTitle = this.forwardNavString + " " + ((picker == "datepicker") ? this.dateOptions.GetMonthYearString(nextMonth) : this.dateOptions.GetYearString(nextMonth));
                 // At the last rendered month there is no next div, so the link calls moveToDate
                 // instead of swapping divs.
                 if (offset == this.endMonthOffset)
                 {
-                    text2 = string.Format(CultureInfo.InvariantCulture, " <td spbdatepicker=\"spbdatepicker\" align=\"center\"><a spbdatepicker=\"spbdatepicker\" href=\"javascript:{0}\" accesskey=\"{2}\" title=\"{3}\">{1}</a></td>\r", new object[]
+                    nextCell = string.Format(CultureInfo.InvariantCulture, " <td spbdatepicker=\"spbdatepicker\" align=\"center\"><a spbdatepicker=\"spbdatepicker\" href=\"javascript:{0}\" accesskey=\"{2}\" title=\"{3}\">{1}</a></td>\r", new object[]
 					{
 						string.Format(CultureInfo.InvariantCulture, "{0}.moveToDate('{1}','{2}');", new object[]
 						{
 							this.PickerId,
 							this.ViewType,
-							SPHttpUtility.EcmaScriptStringLiteralEncode(this.GetSerializedDayString(simpleDate3))
+							SPHttpUtility.EcmaScriptStringLiteralEncode(this.GetSerializedDayString(nextMonth))
 						}),
 						string.IsNullOrEmpty(this.nextNavText) ? string.Format(CultureInfo.InvariantCulture, this.defaultNextNavText, new object[]
 						{
-							text4,
+							nextTitle,
 							this.needDirections ? this.backgroundImage : this.forwardImage
 						}) : SPHttpUtility.HtmlEncode(this.nextNavText),
 						"&gt;",
-						text4
+						nextTitle
 					});
                 }
                 else
                 {
-                    string monthStart = simpleDate3.Year.ToString("0000", CultureInfo.InvariantCulture) + simpleDate3.Month.ToString("00", CultureInfo.InvariantCulture) + "01";
-                    text2 = string.Format(CultureInfo.InvariantCulture, " <td spbdatepicker=\"spbdatepicker\" align=\"center\"><a spbdatepicker=\"spbdatepicker\" href=\"javascript:{0}\" accesskey=\"{2}\" title=\"{3}\">{1}</a></td>\r", new object[]
+                    string monthStart = nextMonth.Year.ToString("0000", CultureInfo.InvariantCulture) + nextMonth.Month.ToString("00", CultureInfo.InvariantCulture) + "01";
+                    nextCell = string.Format(CultureInfo.InvariantCulture, " <td spbdatepicker=\"spbdatepicker\" align=\"center\"><a spbdatepicker=\"spbdatepicker\" href=\"javascript:{0}\" accesskey=\"{2}\" title=\"{3}\">{1}</a></td>\r", new object[]
 					{
 						string.Format(CultureInfo.InvariantCulture, "HideUnhide('{0}','{1}','{2}');", new object[]
 						{
@@ -558,11 +558,11 @@ namespace ElriFen.Calendar.WebControls
 						}),
 						string.IsNullOrEmpty(this.nextNavText) ? string.Format(CultureInfo.InvariantCulture, this.defaultNextNavText, new object[]
 						{
-							text4,
+							nextTitle,
 							this.needDirections ? this.backgroundImage : this.forwardImage
 						}) : SPHttpUtility.HtmlEncode(this.nextNavText),
 						"&gt;",
-						text4
+						nextTitle
 					});
                 }
             }
@@ -570,13 +570,13 @@ namespace ElriFen.Calendar.WebControls
             {
                 // A blank cell keeps the header layout when the next month is invalid or
                 // navigation is off.
-                text2 = "<td spbdatepicker=\"spbdatepicker\">&#160;</td>";
+                nextCell = "<td spbdatepicker=\"spbdatepicker\">&#160;</td>";
             }
             str.AppendFormat("<div spbdatepicker=\"spbdatepicker\" class='ms-picker-header'><table spbdatepicker=\"spbdatepicker\" cellpadding=\"0\" cellspacing=\"0\" border=\"0\" class=\"{3}\" ><tr>{0}{1}{2}</tr></table></div><div class='ms-picker-body' spbdatepicker=\"spbdatepicker\">", new object[]
 			{
-				text,
+				prevCell,
 				headerstring,
-				text2,
+				nextCell,
 				this.CssClassDatePickerTable
 			});
         }
@@ -657,78 +657,78 @@ namespace ElriFen.Calendar.WebControls
         /// </summary>
         private bool RenderDaysAsHtml(StringBuilder renderBuilder, ref SimpleDate selectedDate, int monthDays)
         {
-            SimpleDate simpleDate = selectedDate;
-            simpleDate.Day = 1;
-            bool flag = false;
-            int num = SPIntlCal.LocalToJulianDay(this.dateOptions.CalendarType, ref simpleDate, this.dateOptions.HijriAdjustment);
+            SimpleDate gridStart = selectedDate;
+            gridStart.Day = 1;
+            bool isWeekSelected = false;
+            int firstDayJulianDay = SPIntlCal.LocalToJulianDay(this.dateOptions.CalendarType, ref gridStart, this.dateOptions.HijriAdjustment);
             // Julian day number plus one, modulo 7, gives the weekday with 0 for Sunday, matching
             // the FirstDayOfWeek numbering used below.
-            int num2 = (num + 1) % 7;
+            int firstWeekDay = (firstDayJulianDay + 1) % 7;
             int firstDayOfWeek = this.dateOptions.FirstDayOfWeek;
-            int num3 = 0;
-            int num4 = num;
-            if (num2 != firstDayOfWeek)
+            int leadingDays = 0;
+            int cellJulianDay = firstDayJulianDay;
+            if (firstWeekDay != firstDayOfWeek)
             {
                 // Count of leading cells before day 1. Example: the 1st falls on Wednesday (3) and
                 // weeks start on Monday (1), so 2 leading days.
-                num3 = (num2 - firstDayOfWeek + 7) % 7;
-                num4 -= num3;
+                leadingDays = (firstWeekDay - firstDayOfWeek + 7) % 7;
+                cellJulianDay -= leadingDays;
                 // If the first leading day is outside what the calendar supports, the start date
                 // is marked invalid and those cells render blank.
-                if (!SPIntlCal.IsSupportedLocalJulianDay(this.dateOptions.CalendarType, num4))
+                if (!SPIntlCal.IsSupportedLocalJulianDay(this.dateOptions.CalendarType, cellJulianDay))
                 {
-                    simpleDate.Year = -1;
+                    gridStart.Year = -1;
                 }
                 else
                 {
-                    SPIntlCal.JulianDayToLocal(this.dateOptions.CalendarType, num4, ref simpleDate, this.dateOptions.HijriAdjustment);
+                    SPIntlCal.JulianDayToLocal(this.dateOptions.CalendarType, cellJulianDay, ref gridStart, this.dateOptions.HijriAdjustment);
                 }
             }
             // Cell count rounded up to whole weeks. Example: 31 days with 2 leading days gives 7 *
             // ((31 + 2 + 6) / 7) = 35 cells, 5 rows.
-            int num5 = 7 * ((monthDays + num3 + 7 - 1) / 7);
+            int cellCount = 7 * ((monthDays + leadingDays + 7 - 1) / 7);
             // Julian day of the last cell, used to find the local date of the trailing days.
-            int num6 = num4 + num5 - 1;
-            SimpleDate simpleDate2 = selectedDate;
-            if (!SPIntlCal.IsSupportedLocalJulianDay(this.dateOptions.CalendarType, num6))
+            int lastCellJulianDay = cellJulianDay + cellCount - 1;
+            SimpleDate gridEnd = selectedDate;
+            if (!SPIntlCal.IsSupportedLocalJulianDay(this.dateOptions.CalendarType, lastCellJulianDay))
             {
-                simpleDate2.Year = -1;
+                gridEnd.Year = -1;
             }
             else
             {
-                SPIntlCal.JulianDayToLocal(this.dateOptions.CalendarType, num6, ref simpleDate2, this.dateOptions.HijriAdjustment);
+                SPIntlCal.JulianDayToLocal(this.dateOptions.CalendarType, lastCellJulianDay, ref gridEnd, this.dateOptions.HijriAdjustment);
             }
             // Cursor date, advanced by incrementing Day and reset at the month boundaries below.
-            SimpleDate simpleDate3 = simpleDate;
+            SimpleDate cellDate = gridStart;
             this.RenderWeekHeaderAsHtml(renderBuilder);
-            for (int i = 0; i < num5 / 7; i++)
+            for (int i = 0; i < cellCount / 7; i++)
             {
                 renderBuilder.Append("<tr spbdatepicker=\"spbdatepicker\">\r");
                 if (this.showWeekNumber)
                 {
-                    string text;
+                    string weekStartText;
                     SimpleDate dateTime;
                     int weekNumber;
-                    if (simpleDate3.Year > -1)
+                    if (cellDate.Year > -1)
                     {
-                        simpleDate3 = this.dateOptions.fixYear(simpleDate3);
-                        text = this.GetDayString(simpleDate3);
+                        cellDate = this.dateOptions.fixYear(cellDate);
+                        weekStartText = this.GetDayString(cellDate);
                         try
                         {
                             // The week number is taken from the row's last day; near the
                             // calendar's upper limit adding 6 days can throw, so the first day is
                             // used instead.
-                            dateTime = this.dateOptions.AddDays(simpleDate3, 6);
+                            dateTime = this.dateOptions.AddDays(cellDate, 6);
                         }
                         catch (ArgumentOutOfRangeException)
                         {
-                            dateTime = simpleDate3;
+                            dateTime = cellDate;
                         }
                         weekNumber = SPIntlCal.GetWeekNumber(this.dateOptions.CalendarType, dateTime, this.dateOptions.FirstDayOfWeek, this.firstWeekOfYear);
                         // A non-positive result is retried with the row's first day.
                         if (weekNumber <= 0)
                         {
-                            weekNumber = SPIntlCal.GetWeekNumber(this.dateOptions.CalendarType, simpleDate3, this.dateOptions.FirstDayOfWeek, this.firstWeekOfYear);
+                            weekNumber = SPIntlCal.GetWeekNumber(this.dateOptions.CalendarType, cellDate, this.dateOptions.FirstDayOfWeek, this.firstWeekOfYear);
                         }
                     }
                     else
@@ -739,11 +739,11 @@ namespace ElriFen.Calendar.WebControls
                         dateTime.Day = 1;
                         dateTime = this.dateOptions.fixYear(dateTime);
                         weekNumber = SPIntlCal.GetWeekNumber(this.dateOptions.CalendarType, dateTime, this.dateOptions.FirstDayOfWeek, this.firstWeekOfYear);
-                        text = this.GetDayString(dateTime);
+                        weekStartText = this.GetDayString(dateTime);
                     }
                     renderBuilder.AppendFormat("<th spbdatepicker=\"spbdatepicker\" scope=\"row\" class=\"{0}\" onmouseover=\"this.className='{1}';\" onmouseout=\"this.className='{0}';\">{2}</td>\r", new object[]
 					{
-						flag? this.needDirections ? CssClassWeekSelected + "RTL" : CssClassWeekSelected : this.needDirections ? CssClassWeek + "RTL" : CssClassWeek,
+						isWeekSelected? this.needDirections ? CssClassWeekSelected + "RTL" : CssClassWeekSelected : this.needDirections ? CssClassWeek + "RTL" : CssClassWeek,
 						this.needDirections ? CssClassWeekSelected + "RTL" : CssClassWeekSelected,
 						string.Format(CultureInfo.InvariantCulture, "<div class=\"{0}\"><a href=\"javascript:MoveToDate('{2}')\">{1}</a></div>", new object[]
 						{
@@ -756,7 +756,7 @@ namespace ElriFen.Calendar.WebControls
 								}),
 								weekNumber
 							}),
-							SPHttpUtility.EcmaScriptStringLiteralEncode(text)
+							SPHttpUtility.EcmaScriptStringLiteralEncode(weekStartText)
 						})
 					});
                 }
@@ -764,24 +764,24 @@ namespace ElriFen.Calendar.WebControls
                 {
                     // Day is incremented without carrying into the month, so the year is
                     // normalised here before each use.
-                    simpleDate3 = this.dateOptions.fixYear(simpleDate3);
-                    bool inMonth = simpleDate3.Month == selectedDate.Month;
-                    bool flag2 = simpleDate3.Year == selectedDate.Year && simpleDate3.Month == selectedDate.Month && simpleDate3.Day == selectedDate.Day;
+                    cellDate = this.dateOptions.fixYear(cellDate);
+                    bool inMonth = cellDate.Month == selectedDate.Month;
+                    bool isSelectedDay = cellDate.Year == selectedDate.Year && cellDate.Month == selectedDate.Month && cellDate.Day == selectedDate.Day;
                     // The range check uses the Julian day, so MinJDay and MaxJDay bound dates the
                     // same way in every calendar type.
-                    bool inRange = num4 <= this.maxJDay && num4 >= this.minJDay;
+                    bool inRange = cellJulianDay <= this.maxJDay && cellJulianDay >= this.minJDay;
                     // Blank cell when neighbouring-month days are hidden or the date is invalid.
-                    if (!this.showNotThisMonthDays && !inMonth || simpleDate3.Year <= 0)
+                    if (!this.showNotThisMonthDays && !inMonth || cellDate.Year <= 0)
                     {
                         renderBuilder.AppendFormat("<td spbdatepicker=\"spbdatepicker\">&#160;</td>", new object[0]);
                     }
                     else
                     {
-                        string serializedDayString = this.GetSerializedDayString(simpleDate3);
-                        string text2 = this.dateOptions.GetDayChar(simpleDate3.Day);
+                        string serializedDayString = this.GetSerializedDayString(cellDate);
+                        string dayChar = this.dateOptions.GetDayChar(cellDate.Day);
                         // Only days of the displayed month get an element id, so ids stay unique
                         // when neighbouring months show the same day.
-                        string dayId = (inMonth ? (simpleDate3.Year.ToString("0000", CultureInfo.InvariantCulture) + simpleDate3.Month.ToString("00", CultureInfo.InvariantCulture) + simpleDate3.Day.ToString("00", CultureInfo.InvariantCulture)) : "");
+                        string dayId = (inMonth ? (cellDate.Year.ToString("0000", CultureInfo.InvariantCulture) + cellDate.Month.ToString("00", CultureInfo.InvariantCulture) + cellDate.Day.ToString("00", CultureInfo.InvariantCulture)) : "");
                         bool isSelectable = inMonth && inRange;
                         string disabledStyle = string.Empty;
                         if (!isSelectable)
@@ -792,34 +792,34 @@ namespace ElriFen.Calendar.WebControls
                         // days in range but outside the month are still clickable, only greyed.
                         string cellFormat = inRange ? this.CellFormatTD : "<td spbdatepicker=\"spbdatepicker\" class=\"{0}\">{4}</td>\r";
                         object[] args = new object[10];
-                        args[0] = this.GetDayStyle(flag2, isSelectable, this.today == simpleDate3);
+                        args[0] = this.GetDayStyle(isSelectedDay, isSelectable, this.today == cellDate);
                         args[1] = this.CssClassDayCenterOn;
                         args[2] = SPHttpUtility.EcmaScriptStringLiteralEncode(serializedDayString);
                         args[3] = SPHttpUtility.HtmlEncode(dayId);
-                        args[4] = SPHttpUtility.HtmlEncode(text2);
+                        args[4] = SPHttpUtility.HtmlEncode(dayChar);
                         // The handler name is limited to letters and digits by
                         // OnClickScriptHandler before it is placed into script.
                         args[5] = string.Format("{0}.{1}", this.PickerId, this.dayScriptName);
                         args[6] = "";
-                        args[7] = this.dateOptions.GetMonthNames(simpleDate3)[simpleDate3.Month - 1];
-                        args[8] = " " + this.dateOptions.GetYearString(simpleDate3);
+                        args[7] = this.dateOptions.GetMonthNames(cellDate)[cellDate.Month - 1];
+                        args[8] = " " + this.dateOptions.GetYearString(cellDate);
                         args[9] = disabledStyle;
                         renderBuilder.AppendFormat(cellFormat, args);
                     }
-                    num4++;
-                    int day = simpleDate3.Day;
-                    simpleDate3.Day = day + 1;
+                    cellJulianDay++;
+                    int day = cellDate.Day;
+                    cellDate.Day = day + 1;
                     // After the last leading cell the cursor jumps to day 1 of the displayed
                     // month, because plain incrementing would run past the previous month's end.
-                    if (7 * i + j == num3 - 1)
+                    if (7 * i + j == leadingDays - 1)
                     {
-                        simpleDate3 = selectedDate;
-                        simpleDate3.Day = 1;
+                        cellDate = selectedDate;
+                        cellDate.Day = 1;
                     }
-                    else if (7 * i + j == num3 + monthDays - 1)
+                    else if (7 * i + j == leadingDays + monthDays - 1)
                     {
-                        simpleDate3 = simpleDate2;
-                        simpleDate3.Day = 1;
+                        cellDate = gridEnd;
+                        cellDate.Day = 1;
                     }
                 }
                 renderBuilder.Append("</tr>\r");
