@@ -36,7 +36,7 @@ namespace ElriFen.Calendar
             switch (viewType)
             {
                 case CalendarViewType.Day:
-                    renderer = new DailyCalendarRenderer(dateOptions, (SPCalendarType)(int)settings.AlternateCalendarType, selectedDate)
+                    renderer = new DailyCalendarRenderer(dateOptions, (SPCalendarType)settings.AlternateCalendarType, selectedDate)
                     {
                         Time24 = settings.Time24,
                         WorkDayStartHour = settings.WorkDayStartHour / 60,
@@ -44,7 +44,7 @@ namespace ElriFen.Calendar
                     };
                     break;
                 case CalendarViewType.Week:
-                    renderer = new WeeklyCalendarRenderer(dateOptions, (SPCalendarType)(int)settings.AlternateCalendarType, selectedDate)
+                    renderer = new WeeklyCalendarRenderer(dateOptions, (SPCalendarType)settings.AlternateCalendarType, selectedDate)
                     {
                         Time24 = settings.Time24,
                         WorkDayStartHour = settings.WorkDayStartHour / 60,
@@ -52,7 +52,7 @@ namespace ElriFen.Calendar
                     };
                     break;
                 case CalendarViewType.Month:
-                    renderer = new MonthlyCalendarRenderer(dateOptions, (SPCalendarType)(int)settings.AlternateCalendarType, selectedDate);
+                    renderer = new MonthlyCalendarRenderer(dateOptions, (SPCalendarType)settings.AlternateCalendarType, selectedDate);
                     break;
             }
             // Webs whose UIVersion is below 4 use the older page UI, so the renderer is switched
@@ -74,7 +74,7 @@ namespace ElriFen.Calendar
                 || viewType == CalendarViewType.AgendaWeek
                 || viewType == CalendarViewType.AgendaDay)
             {
-                AgendaCalendarRenderer renderer = new AgendaCalendarRenderer(dateOptions, (SPCalendarType)(int)settings.AlternateCalendarType, selectedDate, eventItems, profile, calendarId);
+                AgendaCalendarRenderer renderer = new AgendaCalendarRenderer(dateOptions, (SPCalendarType)settings.AlternateCalendarType, selectedDate, eventItems, profile, calendarId);
                 if (SPContext.Current.Web.UIVersion < 4)
                 {
                     renderer.V3UI = true;
@@ -277,7 +277,7 @@ namespace ElriFen.Calendar
             if (calendarType != SPCalendarType.Gregorian)
             {
                 int num = SPIntlCal.LocalToJulianDay(calendarType, ref simpleDate);
-                SPIntlCal.JulianDayToLocal(SPCalendarType.Gregorian, num, ref simpleDate, (int)regionalSettings.AdjustHijriDays);
+                SPIntlCal.JulianDayToLocal(SPCalendarType.Gregorian, num, ref simpleDate, regionalSettings.AdjustHijriDays);
             }
             StringBuilder stringBuilder = new StringBuilder();
             stringBuilder.Append(simpleDate.Year.ToString("0000", CultureInfo.InvariantCulture));
@@ -1071,7 +1071,7 @@ namespace ElriFen.Calendar
             // Only the locale, calendar, first day of week and Hijri adjustment shape the format
             // info, so work days, time zone and date are left null.
             DateOptions dateOptions = new DateOptions(regionalSettings.LocaleId.ToString(CultureInfo.InvariantCulture)
-                                  , (SPCalendarType)(int)regionalSettings.CalendarType
+                                  , (SPCalendarType)regionalSettings.CalendarType
                                   , null
                                   , regionalSettings.FirstDayOfWeek.ToString(CultureInfo.InvariantCulture)
                                   , regionalSettings.AdjustHijriDays.ToString(CultureInfo.InvariantCulture)
