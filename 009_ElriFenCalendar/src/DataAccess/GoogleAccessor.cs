@@ -366,7 +366,7 @@ namespace ElriFen.Calendar.DataAccess
             calendarItem.IsAllDayEvent = isAllDayEvent;
             calendarItem.IsRecurrence = isRecurring;
             calendarItem.IsRecurrenceException = isRecurringException;
-            calendarItem.CalendarType = (int)CalendarType.Google;
+            calendarItem.CalendarType = CalendarType.Google;
             calendarItem.CalendarAccessorId = Profile.ID.ToString();
             // Events with private visibility are shown but marked read-only.
             calendarItem.ReadOnly = @event.Visibility == "private";
