@@ -1041,7 +1041,7 @@ namespace ElriFen.Calendar.DataAccess
             calendarItem.EndTime = dateOptions.GetTimeStringFromPattern(originalEndTime, regionalSettings.Time24);
             calendarItem.IsAllDayEvent = isAllDayEvent;
             calendarItem.IsRecurrence = false;
-            calendarItem.CalendarType = (int)CalendarType.List;
+            calendarItem.CalendarType = CalendarType.List;
             calendarItem.CalendarAccessorId = Profile.ID.ToString();
             // The item is marked read-only for the client when the current user lacks edit rights
             // on that item.
