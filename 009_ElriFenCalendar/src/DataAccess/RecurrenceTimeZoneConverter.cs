@@ -295,8 +295,8 @@ namespace ElriFen.Calendar.DataAccess
                 // Only Hour and Minute of TimeOfDay are used. Fixed-date rules get no time of day
                 // and stay at midnight.
                 DateTime time = transition.TimeOfDay;
-                time = retValue.AddHours((double)time.Hour);
-                retValue = time.AddMinutes((double)transition.TimeOfDay.Minute);
+                time = retValue.AddHours(time.Hour);
+                retValue = time.AddMinutes(transition.TimeOfDay.Minute);
             }
 
             cacheDaylight[indexValue] = retValue;
