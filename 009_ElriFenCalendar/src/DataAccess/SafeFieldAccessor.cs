@@ -49,7 +49,7 @@ namespace ElriFen.Calendar.DataAccess
                 {
                     // A value such as "n;#date" keeps only the text after the first ";#", which is
                     // then parsed as an XML-format date.
-                    int pos = CultureInfo.InvariantCulture.CompareInfo.IndexOf((string)s, ";#", CompareOptions.Ordinal);
+                    int pos = CultureInfo.InvariantCulture.CompareInfo.IndexOf(s, ";#", CompareOptions.Ordinal);
                     if (-1 < pos) s = s.Substring(pos + 2);
 
                     return SPUtility.CreateSystemDateTimeFromXmlDataDateTimeFormat(s);
