@@ -189,7 +189,7 @@ namespace ElriFen.Calendar
             int startJulianDay = SPIntlCal.LocalToJulianDay(dateOptions.CalendarType, ref startDate, dateOptions.HijriAdjustment);
 
             int calendarDayOfWeek = (startJulianDay + 1) % 7;
-            int firstDayOfWeek = (int)dateOptions.FirstDayOfWeek;
+            int firstDayOfWeek = dateOptions.FirstDayOfWeek;
 
             preDays = 0;
             jdayStart = startJulianDay;
