@@ -276,8 +276,8 @@ namespace ElriFen.Calendar
             // 2024 gives "2024-03-05".
             if (calendarType != SPCalendarType.Gregorian)
             {
-                int num = SPIntlCal.LocalToJulianDay(calendarType, ref simpleDate);
-                SPIntlCal.JulianDayToLocal(SPCalendarType.Gregorian, num, ref simpleDate, regionalSettings.AdjustHijriDays);
+                int julianDay = SPIntlCal.LocalToJulianDay(calendarType, ref simpleDate);
+                SPIntlCal.JulianDayToLocal(SPCalendarType.Gregorian, julianDay, ref simpleDate, regionalSettings.AdjustHijriDays);
             }
             StringBuilder stringBuilder = new StringBuilder();
             stringBuilder.Append(simpleDate.Year.ToString("0000", CultureInfo.InvariantCulture));
