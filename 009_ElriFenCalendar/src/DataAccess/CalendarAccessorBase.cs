@@ -700,16 +700,16 @@ namespace ElriFen.Calendar.DataAccess
                 }
                 // This subtracts the seconds part of the value. For example, 10:15:30 becomes
                 // 10:15:00.
-                var d1 = value.Subtract(new TimeSpan(0, 0, value.Second));
+                var valueWithoutSeconds = value.Subtract(new TimeSpan(0, 0, value.Second));
                 if (String.Equals(condition.Operator, "Equal", StringComparison.InvariantCultureIgnoreCase))
                 {
                     if (isDateOnly)
                     {
-                        isHit = DateTime.Equals(d1.Date, conditionValue.Date);
+                        isHit = DateTime.Equals(valueWithoutSeconds.Date, conditionValue.Date);
                     }
                     else
                     {
-                        isHit = DateTime.Equals(d1, conditionValue);
+                        isHit = DateTime.Equals(valueWithoutSeconds, conditionValue);
                     }
                 }
                 else if (String.Equals(condition.Operator, "Range", StringComparison.InvariantCultureIgnoreCase))
@@ -718,11 +718,11 @@ namespace ElriFen.Calendar.DataAccess
                     var endValue = DateTime.Parse(condition.Value[1], info);
                     if (isDateOnly)
                     {
-                        isHit = d1.Date >= conditionValue.Date && d1.Date <= endValue.Date;
+                        isHit = valueWithoutSeconds.Date >= conditionValue.Date && valueWithoutSeconds.Date <= endValue.Date;
                     }
                     else
                     {
-                        isHit = d1 >= conditionValue && d1 <= endValue;
+                        isHit = valueWithoutSeconds >= conditionValue && valueWithoutSeconds <= endValue;
                     }
                 }
                 else
