@@ -698,15 +698,15 @@ namespace ElriFen.Calendar.DataAccess
                             // The calendar range is in the view's date options. Both ends are
                             // converted to Gregorian Julian days and then to plain midnight
                             // DateTimes for the CAML query.
-                            DateTime t1 = new DateTime(startSimpleDate.Year, startSimpleDate.Month, startSimpleDate.Day);
-                            DateTime t2 = new DateTime(endSimpleDate.Year, endSimpleDate.Month, endSimpleDate.Day);
+                            DateTime queryStart = new DateTime(startSimpleDate.Year, startSimpleDate.Month, startSimpleDate.Day);
+                            DateTime queryEnd = new DateTime(endSimpleDate.Year, endSimpleDate.Month, endSimpleDate.Day);
                             // The end is moved to the next midnight so the last visible day is
                             // fully covered. For example, a month view ending on day 30 queries up
                             // to day 31 at 00:00.
-                            t2 = t2.AddDays(1);
+                            queryEnd = queryEnd.AddDays(1);
 
                             SPQuery q = new SPQuery();
-                            q.Query = this.BuildQueryString(t1, t2, modified);
+                            q.Query = this.BuildQueryString(queryStart, queryEnd, modified);
                             // RecursiveAll includes items in folders. ExpandRecurrence asks the
                             // server to return one row for each occurrence of a series within the
                             // query range.
@@ -765,7 +765,7 @@ namespace ElriFen.Calendar.DataAccess
                                 }
                             }
 
-                            var instancedItems = RecurrenceItemExpander.Expand(normalItems, recurringItemIds, t1, t2, Profile.StartDateColumnName, Profile.EndDateColumnName, regionalSettings.TimeZone, regionalSettings.TimeZone.ID, regionalSettings.Time24, calendarRange.DateOptions, Profile, web);
+                            var instancedItems = RecurrenceItemExpander.Expand(normalItems, recurringItemIds, queryStart, queryEnd, Profile.StartDateColumnName, Profile.EndDateColumnName, regionalSettings.TimeZone, regionalSettings.TimeZone.ID, regionalSettings.Time24, calendarRange.DateOptions, Profile, web);
                             foreach (ICalendarItem instanceItem in instancedItems)
                             {
                                 // Each expanded occurrence is resolved back to its list item only
@@ -907,12 +907,12 @@ namespace ElriFen.Calendar.DataAccess
                             JulianDayToGregorian(calendarRange.DateOptions, ref startSimpleDate, calendarRange.StartJulianDay);
                             JulianDayToGregorian(calendarRange.DateOptions, ref endSimpleDate, calendarRange.EndJulianDay);
 
-                            DateTime t1 = new DateTime(startSimpleDate.Year, startSimpleDate.Month, startSimpleDate.Day);
-                            DateTime t2 = new DateTime(endSimpleDate.Year, endSimpleDate.Month, endSimpleDate.Day);
-                            t2 = t2.AddDays(1);
+                            DateTime queryStart = new DateTime(startSimpleDate.Year, startSimpleDate.Month, startSimpleDate.Day);
+                            DateTime queryEnd = new DateTime(endSimpleDate.Year, endSimpleDate.Month, endSimpleDate.Day);
+                            queryEnd = queryEnd.AddDays(1);
 
                             SPQuery q = new SPQuery();
-                            q.Query = this.BuildQueryString(t1, t2, modified);
+                            q.Query = this.BuildQueryString(queryStart, queryEnd, modified);
                             q.ViewAttributes = "Scope=\"RecursiveAll\"";
                             q.ExpandRecurrence = true;
                             if (!string.IsNullOrEmpty(Profile.ViewName))
