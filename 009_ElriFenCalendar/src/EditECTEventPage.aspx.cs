@@ -273,8 +273,8 @@ namespace ElriFen.Calendar
             string callbackEventReference = clientScript.GetCallbackEventReference(this, "arg", string.Format("{0}ReceiveServerData", clientID), "context");
             string script = string.Format("function {0}CallServer(arg, context){{{1};}}", clientID, callbackEventReference);
             clientScript.RegisterClientScriptBlock(base.GetType(), string.Format("{0}CallServer", clientID), script, true);
-            string script2 = string.Format("function {0}ReceiveServerData(arg, context){{SPB_EditExchangeEvent_ReceiveServerData(arg, context);}}", clientID);
-            clientScript.RegisterClientScriptBlock(base.GetType(), string.Format("{0}ReceiveServerData", clientID), script2, true);
+            string receiveScript = string.Format("function {0}ReceiveServerData(arg, context){{SPB_EditExchangeEvent_ReceiveServerData(arg, context);}}", clientID);
+            clientScript.RegisterClientScriptBlock(base.GetType(), string.Format("{0}ReceiveServerData", clientID), receiveScript, true);
             string onClientClick = string.Format("if(!confirm('{3}')){{return false;}} else {{__theFormPostData = '';__theFormPostCollection = new Array();WebForm_InitCallback();{0}CallServer('{1}', {2}); return false;}}", new object[]
             {
                 clientID,
