@@ -344,7 +344,7 @@ namespace ElriFen.Calendar.WebControls
         /// </summary>
         public Dictionary<string, string> Validate() {
             Dictionary<string, string> errors = new Dictionary<string, string>();
-            bool t = false;
+            bool hasDateError = false;
             // EventTitle comes from the text box's Text property, and a title of only spaces
             // counts as missing.
             if (string.IsNullOrEmpty(EventTitle.Trim())) {
@@ -352,19 +352,19 @@ namespace ElriFen.Calendar.WebControls
             }
             if (!StartTimeDatePicker.IsValid)
             {
-                t = true;
+                hasDateError = true;
                 errors.Add("starttime", StartTimeDatePicker.ErrorMessage);
             }
 
             if(!EndTimeDatePicker.IsValid)
             {
-                t = true;
+                hasDateError = true;
                 errors.Add("endtime", EndTimeDatePicker.ErrorMessage);
             }
 
             // The order check runs only when both pickers hold valid dates, so an unparsed date
             // does not also give an order error.
-            if (EndTime < StartTime && !t)
+            if (EndTime < StartTime && !hasDateError)
             {
                 errors.Add("time", ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.CalendarViewEventTimeErrorMes));
             }
