@@ -202,12 +202,12 @@ namespace ElriFen.Calendar
 
         private void InitCalendarAccessorProfile()
         {
-            string text = base.Request.QueryString[ProjectGlobal.CalendarAccessorIdKey];
-            if (!string.IsNullOrEmpty(text))
+            string accessorId = base.Request.QueryString[ProjectGlobal.CalendarAccessorIdKey];
+            if (!string.IsNullOrEmpty(accessorId))
             {
                 foreach (ElriFen.Calendar.Model.CalendarAccessorProfileBase calendarAccessorProfileBase in base.CalendarProfile.AccessorProfiles)
                 {
-                    if (calendarAccessorProfileBase.ID.ToString() == text)
+                    if (calendarAccessorProfileBase.ID.ToString() == accessorId)
                     {
                         this.AccessorProfile = (calendarAccessorProfileBase as ElriFen.Calendar.Model.ECTAccessorProfile);
                         break;
@@ -218,11 +218,11 @@ namespace ElriFen.Calendar
 
         private void LoadAppointment()
         {
-            string text = base.Request.QueryString[EditECTEventPage.AppointmentIdKey];
-            if (!string.IsNullOrEmpty(text))
+            string appointmentId = base.Request.QueryString[EditECTEventPage.AppointmentIdKey];
+            if (!string.IsNullOrEmpty(appointmentId))
             {
-                text = text.Replace(" ", "+");
-                this.CalendarItem = CalendarUtility.GetEvent(this.AccessorProfile, text);
+                appointmentId = appointmentId.Replace(" ", "+");
+                this.CalendarItem = CalendarUtility.GetEvent(this.AccessorProfile, appointmentId);
             }
         }
 
