@@ -1044,14 +1044,14 @@ namespace ElriFen.Calendar
                 this.Page.ClientScript.RegisterClientScriptInclude(type, key, url);
             }
 
-            string tempJs = string.Format(@"{{dailyPanel: document.getElementById('{0}'),
+            string panelsJs = string.Format(@"{{dailyPanel: document.getElementById('{0}'),
                                         weeklyPanel: document.getElementById('{1}'),
                                         monthlyPanel: document.getElementById('{2}'),
                                         yearlyPanel: document.getElementById('{3}')}}", this.DailyPanel.ClientID, this.WeeklyPanel.ClientID, this.MonthlyPanel.ClientID, this.YearlyPanel.ClientID);
 
             // The panel element IDs are passed in as an object literal so that the client handler
             // can switch which recurrence panel is visible.
-            this.RecurrenceTypeRadioButtonList.Attributes["onclick"] = string.Format("javascript:SPB_EditExchangeEvent_RecurrenceTypeSelectChanged(this, {0});", tempJs);
+            this.RecurrenceTypeRadioButtonList.Attributes["onclick"] = string.Format("javascript:SPB_EditExchangeEvent_RecurrenceTypeSelectChanged(this, {0});", panelsJs);
 
             if (!this.IsNewEvent)
             {
