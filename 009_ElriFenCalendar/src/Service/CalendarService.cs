@@ -73,13 +73,13 @@ namespace ElriFen.Calendar.Service
             accessorProfile.AccessorType = CalendarAccessorType.SPList;
             accessorProfile.ListBaseTemplate = (int)SPListTemplateType.Events;
             accessorProfile.Color = "red";
-            var web = SPContext.Current.Web.Url;
-            var list = "Lists/Calendar";
-            accessorProfile.WebUrl = web;
+            var webUrl = SPContext.Current.Web.Url;
+            var listUrl = "Lists/Calendar";
+            accessorProfile.WebUrl = webUrl;
             accessorProfile.WebRelativeUrl = SPContext.Current.Web.ServerRelativeUrl;
-            accessorProfile.ListUrl = list;
-            accessorProfile.ViewItemUrl = string.Format("{0}/{1}/DispForm.aspx", web, list);
-            accessorProfile.EditItemUrl = string.Format("{0}/{1}/EditForm.aspx", web, list);
+            accessorProfile.ListUrl = listUrl;
+            accessorProfile.ViewItemUrl = string.Format("{0}/{1}/DispForm.aspx", webUrl, listUrl);
+            accessorProfile.EditItemUrl = string.Format("{0}/{1}/EditForm.aspx", webUrl, listUrl);
             var accessor = CalendarAccessorManager.Create().CreateAccessor(accessorProfile);
             try
             {
