@@ -590,17 +590,17 @@ namespace ElriFen.Calendar.WebControls
         /// </summary>
         protected string GetDivName(int offset)
         {
-            string text = "DatePickerDiv";
+            string divName = "DatePickerDiv";
             if (offset < 0)
             {
                 int num = -offset;
-                return text + "M" + num.ToString(CultureInfo.InvariantCulture);
+                return divName + "M" + num.ToString(CultureInfo.InvariantCulture);
             }
             if (offset > 0)
             {
-                text = text + "P" + offset.ToString(CultureInfo.InvariantCulture);
+                divName = divName + "P" + offset.ToString(CultureInfo.InvariantCulture);
             }
-            return text;
+            return divName;
         }
         protected string GetISO8601DayString(SimpleDate di)
         {
@@ -645,8 +645,8 @@ namespace ElriFen.Calendar.WebControls
         }
         private string GetTodayDayString(string todayDate)
         {
-            string @string = SPResource.GetString(this.LanguageCulture, "TodayDate", new object[0]);
-            return string.Format(CultureInfo.InvariantCulture, @string, new object[]
+            string todayFormat = SPResource.GetString(this.LanguageCulture, "TodayDate", new object[0]);
+            return string.Format(CultureInfo.InvariantCulture, todayFormat, new object[]
 			{
 				todayDate
 			});
@@ -842,20 +842,20 @@ namespace ElriFen.Calendar.WebControls
 					""
 				});
             }
-            int num = 0;
+            int dayIndex = 0;
             for (int i = 0; i < 7; i++)
             {
                 // Rotates the day names so the row starts at FirstDayOfWeek; with Monday (1)
                 // first, index 6 wraps to Sunday (0).
-                num = (i + this.dateOptions.FirstDayOfWeek) % 7;
+                dayIndex = (i + this.dateOptions.FirstDayOfWeek) % 7;
                 renderBuilder.AppendFormat(" <th spbdatepicker=\"spbdatepicker\" scope=\"col\" class=\"{0}\" nowrap=\"nowrap\"><abbr spbdatepicker=\"spbdatepicker\" title={3}>&#160;{1}{2}</abbr></th>\r", new object[]
 				{
 					this.CssClassWeekDayName,
-					this.dayNames[num],
+					this.dayNames[dayIndex],
 					"&#160;",
 					string.Format(CultureInfo.InvariantCulture, " \"{0}\" ", new object[]
 					{
-						this.dayFullNames[num]
+						this.dayFullNames[dayIndex]
 					})
 				});
             }
