@@ -29,8 +29,7 @@ namespace ElriFen.Calendar
         {
             JavaScriptSerializer json = new JavaScriptSerializer();
             json.MaxJsonLength = int.MaxValue;
-            var result = json.Deserialize<T>(serializedInfo);
-            return result;
+            return json.Deserialize<T>(serializedInfo);
         }
     }
 }
