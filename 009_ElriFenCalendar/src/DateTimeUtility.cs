@@ -128,8 +128,7 @@ namespace ElriFen.Calendar
             // The calendar type used for formatting comes from SPContext.Current, not from the web
             // passed in, so a request context is required.
             DateTime convertUTCTime = ConvertUTCToUserTime(Convert.ToDateTime(dateText), web.CurrentUser, web);
-            string formateDatetime = FormateDateCalendarPrivate(convertUTCTime);
-            return formateDatetime;
+            return FormateDateCalendarPrivate(convertUTCTime);
         }
 
         public static string FormatDateCalendar(object dateStr)
