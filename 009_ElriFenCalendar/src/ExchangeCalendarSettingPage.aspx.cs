@@ -711,14 +711,14 @@ namespace ElriFen.Calendar
             this.ExchangeVersionDropDownList.Items.Clear();
             Dictionary<int, string> items = new Dictionary<int, string>()
             {
-                {0,ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.Exchange2007SP1)},
-                {1,ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.Exchange2010)},
-                {2,ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.Exchange2010SP1)},
-                {3,ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.Exchange2010SP2)},
-                {4,ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.Exchange2013)},
-                {6,ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.Exchange2016)},
-                {9,ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.Exchange2019)},
-                {100,ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.ExchangeOnline)}
+                {(int)ExchangeVersion.Exchange2007SP1,ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.Exchange2007SP1)},
+                {(int)ExchangeVersion.Exchange2010,ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.Exchange2010)},
+                {(int)ExchangeVersion.Exchange2010SP1,ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.Exchange2010SP1)},
+                {(int)ExchangeVersion.Exchange2010SP2,ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.Exchange2010SP2)},
+                {(int)ExchangeVersion.Exchange2013,ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.Exchange2013)},
+                {(int)ExchangeVersion.Exchange2016,ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.Exchange2016)},
+                {(int)ExchangeVersion.Exchange2019,ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.Exchange2019)},
+                {(int)ExchangeVersion.ExchangeOnline,ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.ExchangeOnline)}
             };
             foreach (var key in items.Keys)
             {
