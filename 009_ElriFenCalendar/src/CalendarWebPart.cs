@@ -1034,7 +1034,7 @@ namespace ElriFen.Calendar
                 Enabled = true,
                 Readonly = false,
                 AccessorType = CalendarAccessorType.SPList,
-                ListBaseTemplate = 106,
+                ListBaseTemplate = (int)SPListTemplateType.Events,
                 ByDefaultColor = true,
                 WebId = currentWeb.ID,
                 WebName = currentWeb.Name,
