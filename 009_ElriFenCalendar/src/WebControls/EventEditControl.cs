@@ -399,7 +399,7 @@ namespace ElriFen.Calendar.WebControls
                     // Assumes every profile with AccessorType SPList is an SPListAccessorProfile;
                     // another type would give null here.
                     int template = (profile as SPListAccessorProfile).ListBaseTemplate;
-                    if(template == 101 || template == 115)
+                    if(template == (int)SPListTemplateType.DocumentLibrary || template == (int)SPListTemplateType.XMLForm)
                     {
                         isAvaliable = false;
                     }
