@@ -75,7 +75,7 @@ namespace ElriFen.Calendar.Model
                 DateOptions alternateDateOptions = this.getAlternateDateOptions();
                 // showAlternate says whether a second, alternate-calendar date should follow in brackets;
                 // it becomes false when converting to that calendar fails.
-                bool showAlternate = this.AlternateCalendarType != 0;
+                bool showAlternate = this.AlternateCalendarType != SPCalendarType.None;
                 bool isEastAsia = CalendarUtility.IsEastAsiaCalendar(dateOptions.CalendarType, (int)this.regionalSettings.LocaleId);
                 bool isAlternateEastAsia = showAlternate && CalendarUtility.IsEastAsiaCalendar(alternateDateOptions.CalendarType, (int)this.regionalSettings.LocaleId);
                 SimpleDate alternateDate = SelectedDate;
@@ -94,7 +94,7 @@ namespace ElriFen.Calendar.Model
                 // Goes through a Julian day number to express the selected date in the alternate
                 // calendar. If the alternate type is the same as the primary type, alternateDate stays as
                 // the selected date.
-                if ((this.AlternateCalendarType != 0) && (this.AlternateCalendarType != this.CalendarType))
+                if ((this.AlternateCalendarType != SPCalendarType.None) && (this.AlternateCalendarType != this.CalendarType))
                 {
                     int julianDay;
                     try
