@@ -10,7 +10,7 @@ namespace ElriFen.Calendar
     /// </summary>
     public class CacheManager
     {
-        private static object lok = new object();
+        private static object lockObject = new object();
         
         /// <summary>
         /// Time span (minutes) to keep a cache obj, defaut is 24 hours
@@ -67,7 +67,7 @@ namespace ElriFen.Calendar
         /// </summary>
         public static void Add(string id, object data)
         {
-            lock (lok)
+            lock (lockObject)
             {
                 if (!cache.ContainsKey(id))
                 {
@@ -86,7 +86,7 @@ namespace ElriFen.Calendar
         {
             if (cache.ContainsKey(id))
             {
-                lock (lok)
+                lock (lockObject)
                 {
                     if (cache.ContainsKey(id))
                     {
@@ -115,7 +115,7 @@ namespace ElriFen.Calendar
                 string id = expiredIds[i];
                 if (cache.ContainsKey(id))
                 {
-                    lock (lok)
+                    lock (lockObject)
                     {
                         if (cache.ContainsKey(id))
                         {
@@ -131,7 +131,7 @@ namespace ElriFen.Calendar
         private static void FindExpred()
         {
             // The sweep runs on its own thread; Add takes the same lock, so the keys do not change under it.
-            lock (lok)
+            lock (lockObject)
             foreach (string key in cache.Keys)
             {
                 // An entry expires when its last touch is more than TimeOut minutes ago, e.g.
@@ -140,7 +140,7 @@ namespace ElriFen.Calendar
                 {
                     if (cache.ContainsKey(key))
                     {
-                        lock (lok)
+                        lock (lockObject)
                         {
                             expiredIds.Add(key);
                         }
