@@ -72,12 +72,12 @@ namespace ElriFen.Calendar
         {
             get
             {
-                bool CurrentIsPublishingWeb = false;
+                bool isPublishingWeb = false;
                 if (ProjectGlobal.CurrentIsSharePointServer)
                 {
-                    CurrentIsPublishingWeb = IsPublishingWeb();
+                    isPublishingWeb = IsPublishingWeb();
                 }
-                return CurrentIsPublishingWeb;
+                return isPublishingWeb;
             }
         }
 
@@ -283,8 +283,8 @@ namespace ElriFen.Calendar
         /// </summary>
         internal static string RenderControl(Control control)
         {
-            StringWriter s = new StringWriter(CultureInfo.InvariantCulture);
-            HtmlTextWriter htmlWriter = new HtmlTextWriter(s);
+            StringWriter stringWriter = new StringWriter(CultureInfo.InvariantCulture);
+            HtmlTextWriter htmlWriter = new HtmlTextWriter(stringWriter);
             try
             {
                 control.RenderControl(htmlWriter);
@@ -298,7 +298,7 @@ namespace ElriFen.Calendar
                 htmlWriter.Flush();
                 htmlWriter.Close();
             }
-            return s.ToString();
+            return stringWriter.ToString();
         }
 
 
@@ -326,8 +326,8 @@ namespace ElriFen.Calendar
             SPPrincipal spPrincipal = PeopleUtility.EnsurePeople(list.ParentWeb, userName);
             if (spPrincipal != null)
             {
-                SPUser spUserTemp = spPrincipal as SPUser;
-                result = list.DoesUserHavePermissions(spUserTemp, SPBasePermissions.AddListItems | SPBasePermissions.EditListItems | SPBasePermissions.DeleteListItems);
+                SPUser spUser = spPrincipal as SPUser;
+                result = list.DoesUserHavePermissions(spUser, SPBasePermissions.AddListItems | SPBasePermissions.EditListItems | SPBasePermissions.DeleteListItems);
             }
             return result;
         }
@@ -337,8 +337,8 @@ namespace ElriFen.Calendar
             SPPrincipal spPrincipal = PeopleUtility.EnsurePeople(list.ParentWeb, userName);
             if (spPrincipal != null)
             {
-                SPUser spUserTemp = spPrincipal as SPUser;
-                result = list.DoesUserHavePermissions(spUserTemp, SPBasePermissions.ViewListItems);
+                SPUser spUser = spPrincipal as SPUser;
+                result = list.DoesUserHavePermissions(spUser, SPBasePermissions.ViewListItems);
             }
             return result;
         }
@@ -386,8 +386,8 @@ namespace ElriFen.Calendar
             SPPrincipal spPrincipal = PeopleUtility.EnsurePeople(item.Web, userName);
             if (spPrincipal != null)
             {
-                SPUser spUserTemp = spPrincipal as SPUser;
-                result = item.DoesUserHavePermissions(spUserTemp, SPBasePermissions.ViewListItems);
+                SPUser spUser = spPrincipal as SPUser;
+                result = item.DoesUserHavePermissions(spUser, SPBasePermissions.ViewListItems);
             }
             return result;
         }
@@ -398,8 +398,8 @@ namespace ElriFen.Calendar
             SPPrincipal spPrincipal = PeopleUtility.EnsurePeople(list.ParentWeb, userName);
             if (spPrincipal != null)
             {
-                SPUser spUserTemp = spPrincipal as SPUser;
-                result = list.DoesUserHavePermissions(spUserTemp, SPBasePermissions.AddListItems);
+                SPUser spUser = spPrincipal as SPUser;
+                result = list.DoesUserHavePermissions(spUser, SPBasePermissions.AddListItems);
             }
             return result;
         }
@@ -447,8 +447,8 @@ namespace ElriFen.Calendar
             SPPrincipal spPrincipal = PeopleUtility.EnsurePeople(item.Web, userName);
             if (spPrincipal != null)
             {
-                SPUser spUserTemp = spPrincipal as SPUser;
-                result = item.DoesUserHavePermissions(spUserTemp, SPBasePermissions.EditListItems);
+                SPUser spUser = spPrincipal as SPUser;
+                result = item.DoesUserHavePermissions(spUser, SPBasePermissions.EditListItems);
             }
             return result;
         }
@@ -469,8 +469,8 @@ namespace ElriFen.Calendar
             SPPrincipal spPrincipal = PeopleUtility.EnsurePeople(list.ParentWeb, userName);
             if (spPrincipal != null)
             {
-                SPUser spUserTemp = spPrincipal as SPUser;
-                result = list.DoesUserHavePermissions(spUserTemp, SPBasePermissions.DeleteListItems);
+                SPUser spUser = spPrincipal as SPUser;
+                result = list.DoesUserHavePermissions(spUser, SPBasePermissions.DeleteListItems);
             }
             return result;
         }
