@@ -27,8 +27,8 @@ namespace ElriFen.Calendar
 
         private void InitWeekRange()
         {
-            SimpleDate date = this.selectedDate;
-            int julianDay = SPIntlCal.LocalToJulianDay(this.dateOptions.CalendarType, ref date, this.dateOptions.HijriAdjustment);
+            SimpleDate weekStart = this.selectedDate;
+            int julianDay = SPIntlCal.LocalToJulianDay(this.dateOptions.CalendarType, ref weekStart, this.dateOptions.HijriAdjustment);
             // Turns the Julian day into a weekday with 0 as Sunday, the same numbering as
             // FirstDayOfWeek.
             int weekDay = (julianDay + 1) % 7;
@@ -44,50 +44,50 @@ namespace ElriFen.Calendar
             }
             try
             {
-                SPIntlCal.JulianDayToLocal(this.dateOptions.CalendarType, this.jdayStart, ref date, this.dateOptions.HijriAdjustment);
+                SPIntlCal.JulianDayToLocal(this.dateOptions.CalendarType, this.jdayStart, ref weekStart, this.dateOptions.HijriAdjustment);
             }
             catch
             {
                 // A year of -1 marks a start date that could not be converted, so the loop
                 // converts each day separately.
-                date.Year = -1;
+                weekStart.Year = -1;
             }
             // The range is inclusive, so the end is start plus six.
             this.jdayEnd = (this.jdayStart + this.totalDays) - 1;
-            SimpleDate date2 = this.selectedDate;
+            SimpleDate weekEnd = this.selectedDate;
             try
             {
-                SPIntlCal.JulianDayToLocal(this.dateOptions.CalendarType, this.jdayEnd, ref date2, this.dateOptions.HijriAdjustment);
+                SPIntlCal.JulianDayToLocal(this.dateOptions.CalendarType, this.jdayEnd, ref weekEnd, this.dateOptions.HijriAdjustment);
             }
             catch
             {
-                date2.Year = -1;
+                weekEnd.Year = -1;
             }
             if (this.weekDaysArray == null)
             {
                 this.weekDaysArray = Array.CreateInstance(typeof(SimpleDate), this.totalDays);
             }
-            SimpleDate date3 = date;
+            SimpleDate dayDate = weekStart;
             for (int i = 0; i < this.totalDays; i++)
             {
                 try
                 {
                     // When the start converted, the days come by adding offsets to it; otherwise
                     // each Julian day is converted on its own.
-                    if (date.Year > -1)
+                    if (weekStart.Year > -1)
                     {
-                        this.weekDaysArray.SetValue(this.dateOptions.AddDays(date, i), i);
+                        this.weekDaysArray.SetValue(this.dateOptions.AddDays(weekStart, i), i);
                         continue;
                     }
-                    SPIntlCal.JulianDayToLocal(this.dateOptions.CalendarType, this.jdayStart + i, ref date3, this.dateOptions.HijriAdjustment);
-                    this.weekDaysArray.SetValue(date3, i);
+                    SPIntlCal.JulianDayToLocal(this.dateOptions.CalendarType, this.jdayStart + i, ref dayDate, this.dateOptions.HijriAdjustment);
+                    this.weekDaysArray.SetValue(dayDate, i);
                 }
                 catch (Exception)
                 {
                     // A day that fails to convert is still stored, with year -1, so the array
                     // always holds seven entries.
-                    date3.Year = -1;
-                    this.weekDaysArray.SetValue(date3, i);
+                    dayDate.Year = -1;
+                    this.weekDaysArray.SetValue(dayDate, i);
                 }
             }
             // These calls are not guarded, so an unconvertible start or end day throws here.
