@@ -880,8 +880,8 @@ namespace ElriFen.Calendar
             {
                 try
                 {
-                    SPClaim user1 = claimProviderManager.ConvertIdentifierToClaim(user.Sid, SPIdentifierTypes.WindowsSecurityGroupSid);
-                    identifier = claimProviderManager.ConvertClaimToIdentifier(user1.ToEncodedString());
+                    SPClaim identifierClaim = claimProviderManager.ConvertIdentifierToClaim(user.Sid, SPIdentifierTypes.WindowsSecurityGroupSid);
+                    identifier = claimProviderManager.ConvertClaimToIdentifier(identifierClaim.ToEncodedString());
                 }
                 catch (Exception) { }
             }
@@ -890,8 +890,8 @@ namespace ElriFen.Calendar
             {
                 try
                 {
-                    SPClaim user1 = claimProviderManager.ConvertIdentifierToClaim(user.Name, SPIdentifierTypes.WindowsSimpleName);
-                    identifier = claimProviderManager.ConvertClaimToIdentifier(user1.ToEncodedString());
+                    SPClaim identifierClaim = claimProviderManager.ConvertIdentifierToClaim(user.Name, SPIdentifierTypes.WindowsSimpleName);
+                    identifier = claimProviderManager.ConvertClaimToIdentifier(identifierClaim.ToEncodedString());
                 }
                 catch (Exception) { }
             }
@@ -900,8 +900,8 @@ namespace ElriFen.Calendar
             {
                 try
                 {
-                    SPClaim user1 = claimProviderManager.ConvertIdentifierToClaim(user.LoginName, SPIdentifierTypes.WindowsUserPrincipalName);
-                    identifier = claimProviderManager.ConvertClaimToIdentifier(user1.ToEncodedString());
+                    SPClaim identifierClaim = claimProviderManager.ConvertIdentifierToClaim(user.LoginName, SPIdentifierTypes.WindowsUserPrincipalName);
+                    identifier = claimProviderManager.ConvertClaimToIdentifier(identifierClaim.ToEncodedString());
                 }
                 catch (Exception) { }
             }
