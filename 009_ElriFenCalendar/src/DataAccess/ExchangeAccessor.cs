@@ -608,9 +608,9 @@ namespace ElriFen.Calendar.DataAccess
                         foreach (var pair in SplitDateRange(startDate, endDate, DayChunkSize))
                         {
                             CalendarView newView = new CalendarView(pair.Item1, pair.Item2, MaxCountLimit);
-                            FindItemsResults<Appointment> results2 = this.Service.FindAppointments(new FolderId(WellKnownFolderName.Calendar, this.Profile.MailBox), newView);
-                            this.LoadPropertiesForItems(results2);
-                            appointments.AddRange(results2.Items);
+                            FindItemsResults<Appointment> chunkResults = this.Service.FindAppointments(new FolderId(WellKnownFolderName.Calendar, this.Profile.MailBox), newView);
+                            this.LoadPropertiesForItems(chunkResults);
+                            appointments.AddRange(chunkResults.Items);
                         }
                     }
                 }
@@ -635,9 +635,9 @@ namespace ElriFen.Calendar.DataAccess
                         foreach (var pair in SplitDateRange(startDate, endDate, DayChunkSize))
                         {
                             CalendarView newView = new CalendarView(pair.Item1, pair.Item2, MaxCountLimit);
-                            FindItemsResults<Appointment> results2 = this.Service.FindAppointments(WellKnownFolderName.Calendar, newView);
-                            this.LoadPropertiesForItems(results2);
-                            appointments.AddRange(results2.Items);
+                            FindItemsResults<Appointment> chunkResults = this.Service.FindAppointments(WellKnownFolderName.Calendar, newView);
+                            this.LoadPropertiesForItems(chunkResults);
+                            appointments.AddRange(chunkResults.Items);
                         }
                     }
                 }
