@@ -64,8 +64,8 @@ namespace ElriFen.Calendar
             foreach (String cssFile in arrCssPathes)
             {
                 string filePath = SPUtility.GetGenericSetupPath("TEMPLATE") + "\\layouts\\ElriFen.Calendar\\" + cssFile;
-                string script = File.ReadAllText(filePath);
-                pageStyle += script;
+                string css = File.ReadAllText(filePath);
+                pageStyle += css;
             }
 
             // When the site uses a theme, styles whose names contain "calendarv" or "corev" come
@@ -88,26 +88,26 @@ namespace ElriFen.Calendar
                 if (File.Exists(SPUtility.GetGenericSetupPath("TEMPLATE") + "\\Layouts\\1033\\STYLES\\COREV15.CSS"))
                 {
                     string filePath = SPUtility.GetGenericSetupPath("TEMPLATE") + "\\Layouts\\1033\\STYLES\\COREV15.CSS";
-                    string script = File.ReadAllText(filePath);
-                    pageStyle += script;
+                    string css = File.ReadAllText(filePath);
+                    pageStyle += css;
                 }
                 else if (File.Exists(SPUtility.GetGenericSetupPath("TEMPLATE") + "\\Layouts\\1031\\STYLES\\COREV15.CSS"))
                 {
                     string filePath = SPUtility.GetGenericSetupPath("TEMPLATE") + "\\Layouts\\1031\\STYLES\\COREV15.CSS";
-                    string script = File.ReadAllText(filePath);
-                    pageStyle += script;
+                    string css = File.ReadAllText(filePath);
+                    pageStyle += css;
                 }
                 else if (File.Exists(SPUtility.GetGenericSetupPath("TEMPLATE") + "\\Layouts\\1041\\STYLES\\COREV15.CSS"))
                 {
                     string filePath = SPUtility.GetGenericSetupPath("TEMPLATE") + "\\Layouts\\1041\\STYLES\\COREV15.CSS";
-                    string script = File.ReadAllText(filePath);
-                    pageStyle += script;
+                    string css = File.ReadAllText(filePath);
+                    pageStyle += css;
                 }
                 else if (File.Exists(SPUtility.GetGenericSetupPath("TEMPLATE") + "\\Layouts\\2052\\STYLES\\COREV15.CSS"))
                 {
                     string filePath = SPUtility.GetGenericSetupPath("TEMPLATE") + "\\Layouts\\2052\\STYLES\\COREV15.CSS";
-                    string script = File.ReadAllText(filePath);
-                    pageStyle += script;
+                    string css = File.ReadAllText(filePath);
+                    pageStyle += css;
                 }
             }
             return pageStyle;
@@ -229,9 +229,9 @@ namespace ElriFen.Calendar
                 foreach (CalendarAccessorProfileBase ap in CalendarProfile.AccessorProfiles)
                 {
                     ap.Enabled = false;
-                    foreach (string ID in ShowingAccessors)
+                    foreach (string accessorId in ShowingAccessors)
                     {
-                        if (ap.ID.ToString().Equals(ID))
+                        if (ap.ID.ToString().Equals(accessorId))
                         {
                             ap.Enabled = true;
                             break;
@@ -315,14 +315,14 @@ namespace ElriFen.Calendar
                 foreach (CalendarAccessorProfileBase cap in CalendarProfile.AccessorProfiles)
                 {
                     // Accessors with no colour scheme get no rule and keep the default colours.
-                    ColorScheme cs = cap.MixinBasicSettingColor(Calendar.Profile.BasicSetting);
-                    if (cs != null)
+                    ColorScheme colorScheme = cap.MixinBasicSettingColor(Calendar.Profile.BasicSetting);
+                    if (colorScheme != null)
                     {
                         sbColorScheme.AppendFormat(colorSchemeTemplate,
                         cap.ID.ToString(),
-                        cs.BackgroundColor,
-                        cs.BorderColor,
-                        cs.FrontColor);
+                        colorScheme.BackgroundColor,
+                        colorScheme.BorderColor,
+                        colorScheme.FrontColor);
                     }
                 }
 
@@ -354,35 +354,35 @@ namespace ElriFen.Calendar
         private void RegisterJavaScript()
         {
 
-            Type t = base.GetType();
-            String csname = "jQueryScript";
-            String csurl = "/_layouts/15/ElriFen.Calendar/jquery-1.9.1.min.js";
-            if (!Page.ClientScript.IsClientScriptIncludeRegistered(Page.GetType(), csname))
+            Type type = base.GetType();
+            String scriptKey = "jQueryScript";
+            String scriptUrl = "/_layouts/15/ElriFen.Calendar/jquery-1.9.1.min.js";
+            if (!Page.ClientScript.IsClientScriptIncludeRegistered(Page.GetType(), scriptKey))
             {
-                Page.ClientScript.RegisterClientScriptInclude(t, csname, csurl);
+                Page.ClientScript.RegisterClientScriptInclude(type, scriptKey, scriptUrl);
             }
-            csname = "tooltip.js";
+            scriptKey = "tooltip.js";
 
-            csurl = "/_layouts/15/ElriFen.Calendar/tooltip.js";
-            if (!Page.ClientScript.IsClientScriptIncludeRegistered(t, csname))
+            scriptUrl = "/_layouts/15/ElriFen.Calendar/tooltip.js";
+            if (!Page.ClientScript.IsClientScriptIncludeRegistered(type, scriptKey))
             {
-                csurl = ProjectGlobal.AddVersionSuffix(csurl);
-                Page.ClientScript.RegisterClientScriptInclude(t, csname, csurl);
+                scriptUrl = ProjectGlobal.AddVersionSuffix(scriptUrl);
+                Page.ClientScript.RegisterClientScriptInclude(type, scriptKey, scriptUrl);
             }
-            csname = "elrifen.js";
-            csurl = "/_layouts/15/ElriFen.Calendar/elrifen.js";
-            if (!Page.ClientScript.IsClientScriptIncludeRegistered(t, csname))
+            scriptKey = "elrifen.js";
+            scriptUrl = "/_layouts/15/ElriFen.Calendar/elrifen.js";
+            if (!Page.ClientScript.IsClientScriptIncludeRegistered(type, scriptKey))
             {
-                csurl = ProjectGlobal.AddVersionSuffix(csurl);
-                Page.ClientScript.RegisterClientScriptInclude(t, csname, csurl);
+                scriptUrl = ProjectGlobal.AddVersionSuffix(scriptUrl);
+                Page.ClientScript.RegisterClientScriptInclude(type, scriptKey, scriptUrl);
             }
 
-            csname = "CalendarWebPartScript";
-            csurl = "/_layouts/15/ElriFen.Calendar/calendarwebpart.js";
-            if (!Page.ClientScript.IsClientScriptIncludeRegistered(t, csname))
+            scriptKey = "CalendarWebPartScript";
+            scriptUrl = "/_layouts/15/ElriFen.Calendar/calendarwebpart.js";
+            if (!Page.ClientScript.IsClientScriptIncludeRegistered(type, scriptKey))
             {
-                csurl = ProjectGlobal.AddVersionSuffix(csurl);
-                Page.ClientScript.RegisterClientScriptInclude(t, csname, csurl);
+                scriptUrl = ProjectGlobal.AddVersionSuffix(scriptUrl);
+                Page.ClientScript.RegisterClientScriptInclude(type, scriptKey, scriptUrl);
             }
 
         }
