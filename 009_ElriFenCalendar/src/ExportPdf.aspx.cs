@@ -567,10 +567,10 @@ namespace ElriFen.Calendar
             {
                 //This small snip of code is there for making to run 
                 // ConvertHtmlToImage function work properly with asynchrous call 
-                Thread th = new Thread(new ParameterizedThreadStart(ConvertHtmlToImage));
-                th.SetApartmentState(ApartmentState.STA);
-                th.Start(html);
-                while (th.IsAlive)
+                Thread captureThread = new Thread(new ParameterizedThreadStart(ConvertHtmlToImage));
+                captureThread.SetApartmentState(ApartmentState.STA);
+                captureThread.Start(html);
+                while (captureThread.IsAlive)
                 {
                     Thread.Sleep(100);
                 }
@@ -626,14 +626,14 @@ namespace ElriFen.Calendar
         /// Streams fs to the response in 10 KB chunks; the Content-Length header is set from the
         /// full stream length before any bytes go out.
         /// </summary>
-        private void ViewPdf(Stream fs)
+        private void ViewPdf(Stream pdfStream)
         {
             Response.Clear();                                                          // Setting header information  
             Response.AddHeader("Content-Disposition", "attachment;FileName=calendarView.pdf");     // Setting file name for the PDF file  
-            Response.AddHeader("Content-Length", fs.Length.ToString());     // Setting the size of pdf   
+            Response.AddHeader("Content-Length", pdfStream.Length.ToString());     // Setting the size of pdf   
             Response.ContentType = "application/pdf";                                 // File content type will be pdf  
 
-            long size = fs.Length;  //文件长度   
+            long size = pdfStream.Length;  //文件长度   
             int bufferSize = 1024 * 10;//缓冲区长度   
             byte[] fileContent = new byte[bufferSize];
             // A stream shorter than one buffer is read in a single pass; an empty stream writes a
@@ -642,25 +642,25 @@ namespace ElriFen.Calendar
             {
                 bufferSize = System.Convert.ToInt32(size);
             }
-            long dataToRead = 0;//读取位置   
+            long readPosition = 0;//读取位置   
 
             bool finished = false;
             while (!finished)
             {
                 // The last chunk is cut down to the bytes that remain, so for a 25 KB stream the
                 // writes are 10, 10 and 5 KB.
-                if (dataToRead + bufferSize >= size)
+                if (readPosition + bufferSize >= size)
                 {
-                    bufferSize = System.Convert.ToInt32(size - dataToRead);
+                    bufferSize = System.Convert.ToInt32(size - readPosition);
                     finished = true;
 
                 }
                 fileContent = new byte[bufferSize];
-                fs.Position = dataToRead;
-                fs.Read(fileContent, 0, bufferSize);//从指定位置开始读取字节   
+                pdfStream.Position = readPosition;
+                pdfStream.Read(fileContent, 0, bufferSize);//从指定位置开始读取字节   
                 Response.BinaryWrite(fileContent);//将字节文件写入页面   
                 Response.OutputStream.Flush();
-                dataToRead += bufferSize;//设置读取位置   
+                readPosition += bufferSize;//设置读取位置   
             }
 
         }
