@@ -191,25 +191,25 @@ namespace ElriFen.Calendar.DataAccess
                 TimeZoneInfo info = TimeZoneInfo.FindSystemTimeZoneById(key);
                 if (info.SupportsDaylightSavingTime)
                 {
-                    TimeZoneInfo.AdjustmentRule[] timeZoneInfo = info.GetAdjustmentRules();
+                    TimeZoneInfo.AdjustmentRule[] adjustmentRules = info.GetAdjustmentRules();
                     // With one rule or none, the range cannot span two rules.
-                    if (timeZoneInfo.Length <= 1)
+                    if (adjustmentRules.Length <= 1)
                         return;
 
-                    int startIndex = FindRuleIndex(timeZoneInfo, start);
-                    int endIndex = FindRuleIndex(timeZoneInfo, end);
+                    int startIndex = FindRuleIndex(adjustmentRules, start);
+                    int endIndex = FindRuleIndex(adjustmentRules, end);
                     // A date outside every rule gives -1. If start gets -1 there is no start rule,
                     // so the converter stays unproblematic.
                     if (startIndex != -1 && startIndex != endIndex)
                     {
                         problematic = true;
-                        ruleForStart = timeZoneInfo[startIndex];
-                        List<TimeZoneInfo.AdjustmentRule> tempList = new List<TimeZoneInfo.AdjustmentRule>();
-                        for (int i = 0; i < timeZoneInfo.Length; i++)
+                        ruleForStart = adjustmentRules[startIndex];
+                        List<TimeZoneInfo.AdjustmentRule> otherRules = new List<TimeZoneInfo.AdjustmentRule>();
+                        for (int i = 0; i < adjustmentRules.Length; i++)
                         {
-                            if (i != startIndex) tempList.Add(timeZoneInfo[i]);
+                            if (i != startIndex) otherRules.Add(adjustmentRules[i]);
                         }
-                        rules = tempList.ToArray();
+                        rules = otherRules.ToArray();
                     }
                 }
             }
