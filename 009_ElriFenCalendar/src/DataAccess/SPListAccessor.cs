@@ -462,8 +462,8 @@ namespace ElriFen.Calendar.DataAccess
             // The RecurrenceID of an instance item carries its start as an ISO 8601 string after
             // the last '.'. That text is parsed as UTC and stored back in the regional time zone
             // of the current context, so the saved exception points at the occurrence it replaces.
-            DateTime dt = SPUtility.CreateDateTimeFromISO8601DateTimeString(item.RecurrenceID.Substring(item.RecurrenceID.LastIndexOf('.') + 1));
-            item["RecurrenceID"] = SPContext.Current.RegionalSettings.TimeZone.UTCToLocalTime(dt);
+            DateTime instanceStart = SPUtility.CreateDateTimeFromISO8601DateTimeString(item.RecurrenceID.Substring(item.RecurrenceID.LastIndexOf('.') + 1));
+            item["RecurrenceID"] = SPContext.Current.RegionalSettings.TimeZone.UTCToLocalTime(instanceStart);
         }
 
         private static void PrepareUpdateWorkspace(SPListItem item)
