@@ -794,14 +794,14 @@ new PropertySet(
 
                             if (appointmentAttendees.Any(attendee => object.Equals(attendee.Id, appointment.Id)))
                             {
-                                var tempAppointment = appointmentAttendees.FirstOrDefault(attendee => object.Equals(attendee.Id, appointment.Id));
-                                calendarItem.RequiredAttendees = tempAppointment.RequiredAttendees != null && tempAppointment.RequiredAttendees.Count > 0 ?
-                                    tempAppointment.RequiredAttendees.Select(attende => new MailAddressItem()
+                                var attendeeAppointment = appointmentAttendees.FirstOrDefault(attendee => object.Equals(attendee.Id, appointment.Id));
+                                calendarItem.RequiredAttendees = attendeeAppointment.RequiredAttendees != null && attendeeAppointment.RequiredAttendees.Count > 0 ?
+                                    attendeeAppointment.RequiredAttendees.Select(attende => new MailAddressItem()
                                 {
                                     Address = FilterNoEmailString(attende.Address),
                                     Name = attende.Name
                                 }).ToList() : null;
-                                calendarItem.OptionalAttendees = tempAppointment.OptionalAttendees != null && tempAppointment.OptionalAttendees.Count > 0 ? tempAppointment.OptionalAttendees.Select(attende => new MailAddressItem()
+                                calendarItem.OptionalAttendees = attendeeAppointment.OptionalAttendees != null && attendeeAppointment.OptionalAttendees.Count > 0 ? attendeeAppointment.OptionalAttendees.Select(attende => new MailAddressItem()
                                 {
                                     Address = FilterNoEmailString(attende.Address),
                                     Name = attende.Name
