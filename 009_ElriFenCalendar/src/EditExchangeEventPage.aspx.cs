@@ -252,11 +252,11 @@ namespace ElriFen.Calendar
                         // on the 3rd to 10:30 on the 5th becomes 9:00 to 10:30 on the 3rd.
                         if (this.ExchangeAppointment.Appointment.Start.AddDays(1) < this.ExchangeAppointment.Appointment.End)
                         {
-                            DateTime tempStartdateTime = this.ExchangeAppointment.Appointment.Start;
-                            DateTime tempEndDateTime = this.ExchangeAppointment.Appointment.End;
-                            tempEndDateTime = new DateTime(tempStartdateTime.Year, tempStartdateTime.Month, tempStartdateTime.Day, tempEndDateTime.Hour, tempEndDateTime.Minute, tempEndDateTime.Second);
-                            this.StartDatePicker.SelectedDate = tempStartdateTime;
-                            this.EndDatePicker.SelectedDate = tempEndDateTime;
+                            DateTime singleDayStart = this.ExchangeAppointment.Appointment.Start;
+                            DateTime singleDayEnd = this.ExchangeAppointment.Appointment.End;
+                            singleDayEnd = new DateTime(singleDayStart.Year, singleDayStart.Month, singleDayStart.Day, singleDayEnd.Hour, singleDayEnd.Minute, singleDayEnd.Second);
+                            this.StartDatePicker.SelectedDate = singleDayStart;
+                            this.EndDatePicker.SelectedDate = singleDayEnd;
                         }
                     }
                     else
