@@ -137,12 +137,12 @@ namespace ElriFen.Calendar.Layouts.ElriFen.Calendar
             // come from the controls' SelectedDate.
             DateTime start = startTime.SelectedDate;
             DateTime end = endTime.SelectedDate;
-            DateTime dt;
+            DateTime parsedDate;
             AjaxResult result = new AjaxResult();
             result.VerifiedVal1 = false;
             result.VerifiedVal2 = false;
             result.Vals = new List<String>();
-            if (DateTime.TryParse(vals.Length > 0 ? vals[0] : null, dateTimeFormatInfo, DateTimeStyles.None, out dt))
+            if (DateTime.TryParse(vals.Length > 0 ? vals[0] : null, dateTimeFormatInfo, DateTimeStyles.None, out parsedDate))
             {
                 if (startTime.IsValid)
                 {
@@ -162,7 +162,7 @@ namespace ElriFen.Calendar.Layouts.ElriFen.Calendar
             }
             if ("2".Equals(pickType))
             {
-                if (DateTime.TryParse(vals.Length > 1 ? vals[1] : null, dateTimeFormatInfo, DateTimeStyles.None, out dt))
+                if (DateTime.TryParse(vals.Length > 1 ? vals[1] : null, dateTimeFormatInfo, DateTimeStyles.None, out parsedDate))
                 {
                     if (endTime.IsValid)
                     {
