@@ -206,28 +206,28 @@ namespace ElriFen.Calendar.DataAccess
             ExchangeAppointment appointment = null;
             try
             {
-                Appointment obj = this.GetAppointmentById(id);
-                if (obj != null)
+                Appointment ewsAppointment = this.GetAppointmentById(id);
+                if (ewsAppointment != null)
                 {
                     appointment = new ExchangeAppointment();
-                    if (obj.IsAllDayEvent)
+                    if (ewsAppointment.IsAllDayEvent)
                     {
-                        if (obj.Start != obj.Start.Date && obj.End != obj.End.Date)
+                        if (ewsAppointment.Start != ewsAppointment.Start.Date && ewsAppointment.End != ewsAppointment.End.Date)
                         {
-                            obj.IsAllDayEvent = false;
+                            ewsAppointment.IsAllDayEvent = false;
                         }
                         else
                         {
-                            obj.End = obj.End.Date.AddMinutes(-1);
+                            ewsAppointment.End = ewsAppointment.End.Date.AddMinutes(-1);
                         }
                     }
-                    appointment.Appointment = obj;
-                    if (obj.AppointmentType != AppointmentType.Single)
+                    appointment.Appointment = ewsAppointment;
+                    if (ewsAppointment.AppointmentType != AppointmentType.Single)
                     {
-                        if (obj.AppointmentType == AppointmentType.RecurringMaster)
+                        if (ewsAppointment.AppointmentType == AppointmentType.RecurringMaster)
                         {
-                            appointment.MasterAppointmentId = obj.Id.UniqueId;
-                            appointment.RecurrenceInfo = this.GetRecurrenceInfo(obj);
+                            appointment.MasterAppointmentId = ewsAppointment.Id.UniqueId;
+                            appointment.RecurrenceInfo = this.GetRecurrenceInfo(ewsAppointment);
                         }
                         else
                         {
@@ -608,9 +608,9 @@ namespace ElriFen.Calendar.DataAccess
                         foreach (var pair in SplitDateRange(startDate, endDate, DayChunkSize))
                         {
                             CalendarView newView = new CalendarView(pair.Item1, pair.Item2, MaxCountLimit);
-                            FindItemsResults<Appointment> results2 = this.Service.FindAppointments(new FolderId(WellKnownFolderName.Calendar, this.Profile.MailBox), newView);
-                            this.LoadPropertiesForItems(results2);
-                            appointments.AddRange(results2.Items);
+                            FindItemsResults<Appointment> chunkResults = this.Service.FindAppointments(new FolderId(WellKnownFolderName.Calendar, this.Profile.MailBox), newView);
+                            this.LoadPropertiesForItems(chunkResults);
+                            appointments.AddRange(chunkResults.Items);
                         }
                     }
                 }
@@ -635,9 +635,9 @@ namespace ElriFen.Calendar.DataAccess
                         foreach (var pair in SplitDateRange(startDate, endDate, DayChunkSize))
                         {
                             CalendarView newView = new CalendarView(pair.Item1, pair.Item2, MaxCountLimit);
-                            FindItemsResults<Appointment> results2 = this.Service.FindAppointments(WellKnownFolderName.Calendar, newView);
-                            this.LoadPropertiesForItems(results2);
-                            appointments.AddRange(results2.Items);
+                            FindItemsResults<Appointment> chunkResults = this.Service.FindAppointments(WellKnownFolderName.Calendar, newView);
+                            this.LoadPropertiesForItems(chunkResults);
+                            appointments.AddRange(chunkResults.Items);
                         }
                     }
                 }
@@ -794,14 +794,14 @@ new PropertySet(
 
                             if (appointmentAttendees.Any(attendee => object.Equals(attendee.Id, appointment.Id)))
                             {
-                                var tempAppointment = appointmentAttendees.FirstOrDefault(attendee => object.Equals(attendee.Id, appointment.Id));
-                                calendarItem.RequiredAttendees = tempAppointment.RequiredAttendees != null && tempAppointment.RequiredAttendees.Count > 0 ?
-                                    tempAppointment.RequiredAttendees.Select(attende => new MailAddressItem()
+                                var attendeeAppointment = appointmentAttendees.FirstOrDefault(attendee => object.Equals(attendee.Id, appointment.Id));
+                                calendarItem.RequiredAttendees = attendeeAppointment.RequiredAttendees != null && attendeeAppointment.RequiredAttendees.Count > 0 ?
+                                    attendeeAppointment.RequiredAttendees.Select(attende => new MailAddressItem()
                                 {
                                     Address = FilterNoEmailString(attende.Address),
                                     Name = attende.Name
                                 }).ToList() : null;
-                                calendarItem.OptionalAttendees = tempAppointment.OptionalAttendees != null && tempAppointment.OptionalAttendees.Count > 0 ? tempAppointment.OptionalAttendees.Select(attende => new MailAddressItem()
+                                calendarItem.OptionalAttendees = attendeeAppointment.OptionalAttendees != null && attendeeAppointment.OptionalAttendees.Count > 0 ? attendeeAppointment.OptionalAttendees.Select(attende => new MailAddressItem()
                                 {
                                     Address = FilterNoEmailString(attende.Address),
                                     Name = attende.Name
