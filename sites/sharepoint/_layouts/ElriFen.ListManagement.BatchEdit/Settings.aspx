@@ -2,7 +2,7 @@
 <%@ Register TagPrefix="SharePoint" Assembly="Microsoft.SharePoint" Namespace="Microsoft.SharePoint.WebControls" %>
 <%@ Register TagPrefix="ElriFen" Assembly="ElriFen" Namespace="ElriFen.SharePoint.WebControls" %>
 <%-- Batch Edit (023): the metadata-edit settings (MetaDataEdit.ascx) of a list (?List={id}), of the site (no List) or of
-     the site collection (?RootSetting=1). Its class is Settings, in Layouts/BatchEdit.aspx.cs. --%>
+     the site collection (?RootSetting=1). Its class is Settings, in Layouts/Settings.aspx.cs. --%>
 <asp:Content ContentPlaceHolderID="PlaceHolderPageTitle" runat="server">Batch Edit Settings</asp:Content>
 <asp:Content ContentPlaceHolderID="PlaceHolderPageTitleInTitleArea" runat="server">
   <SharePoint:EncodedLiteral ID="labFormTitle" runat="server" />
