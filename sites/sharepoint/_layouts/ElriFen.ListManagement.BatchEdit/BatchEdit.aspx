@@ -3,7 +3,7 @@
 <%@ Register TagPrefix="BatchEdit" Assembly="ElriFen" Namespace="ElriFen.ListManagement.BatchEdit.WebControls" %>
 <%-- Batch Edit (023): the edit of many items at once (?List={id}&items=1|2|3&folders=4|5, or ClassifyAll=true with
      RootFolder for the whole folder): the columns ticked on the form are written to every item, optionally with a check-in;
-     the run goes on in ProgressPage.aspx. Its class is BatchEdit, in Layouts/BatchEdit.2.aspx.cs. --%>
+     the run goes on in ProgressPage.aspx. Its class is BatchEdit, in Layouts/BatchEdit.aspx.cs. --%>
 <asp:Content ContentPlaceHolderID="PlaceHolderPageTitle" runat="server"><%= labFormTitle %></asp:Content>
 <asp:Content ContentPlaceHolderID="PlaceHolderAdditionalPageHead" runat="server"><script type="text/javascript" src="/_layouts/ElriFen.ListManagement.Basic/js/jquery.js"></script></asp:Content>
 <asp:Content ContentPlaceHolderID="PlaceHolderMain" runat="server">
