@@ -63,15 +63,15 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                     cType = SPCheckinType.MajorCheckIn;
                 }
                 // Index 0 of the radio list means "keep the documents checked out after check-in".
-                bool flag = this.CheckOutSwitchRadioButtonList.SelectedIndex == 0;
+                bool keepCheckedOut = this.CheckOutSwitchRadioButtonList.SelectedIndex == 0;
                 string comments = this.CommentTextBox.Text;
                 // The items query value is a '|'-separated list of item IDs, for example "3|7||12"
                 // gives 3, 7 and 12. A non-numeric entry makes Convert.ToInt32 throw and stops the
                 // loop.
-                string[] array = text.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
-                for (int i = 0; i < array.Length; i++)
+                string[] itemIdValues = text.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+                for (int i = 0; i < itemIdValues.Length; i++)
                 {
-                    string value = array[i];
+                    string value = itemIdValues[i];
                     int itemId = Convert.ToInt32(value);
                     SPListItem item = null;
                     try
@@ -131,16 +131,16 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                                     {
                                         CheckinPage.CheckinFile(file, comments);
                                     }
-                                    bool flag2 = false;
+                                    bool routed = false;
                                     // Routing is attempted only for plain document libraries on
                                     // farms that are not SharePoint Foundation. A routed file is
                                     // left out of checkedInItemIds, so it counts neither as a
                                     // success nor for re-checkout.
                                     if (item.ParentList.BaseTemplate == SPListTemplateType.DocumentLibrary && !ServerUtility.IsSharePointFoundation(item.ParentList.ParentWeb.Site.WebApplication.Farm))
                                     {
-                                        flag2 = ProjectGlobal.RouteFileToFinalLocation(item);
+                                        routed = ProjectGlobal.RouteFileToFinalLocation(item);
                                     }
-                                    if (!flag2)
+                                    if (!routed)
                                     {
                                         this.checkedInItemIds.Add(itemId);
                                     }
@@ -164,7 +164,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                 // Only documents that checked in and were not routed elsewhere are checked out
                 // again, so routed files are never re-checked out. The non-short-circuit & still
                 // yields the same result because both sides are plain values.
-                if (this.checkedInItemIds.Count > 0 & flag)
+                if (this.checkedInItemIds.Count > 0 & keepCheckedOut)
                 {
                     this.CheckOutItems(this.checkedInItemIds);
                 }
