@@ -305,7 +305,7 @@ namespace ElriFen.ListManagement.Core.Status
         /// </summary>
         internal static bool IEVersion(HttpRequest req, out int majorVersion, out double minorVersion)
         {
-            bool flag = false;
+            bool isIEOnWin32 = false;
             majorVersion = 0;
             minorVersion = 0;
             if (req != null)
@@ -317,24 +317,24 @@ namespace ElriFen.ListManagement.Core.Status
                 {
                     majorVersion = browser.MajorVersion;
                     minorVersion = browser.MinorVersion;
-                    flag = true;
+                    isIEOnWin32 = true;
                 }
             }
-            return flag;
+            return isIEOnWin32;
         }
 
         public static bool IsIE55Up(HttpRequest req)
         {
             int majorversion;
             double minorversion;
-            bool flag = false;
+            bool isIE55Up = false;
             if (IEVersion(req, out majorversion, out minorversion))
             {
                 // Version 5.5 gives major 5 and minor 0.5 and passes; 5.0 fails; any 6 or above
                 // passes.
-                flag = (majorversion >= 6) || ((majorversion >= 5) && (minorversion >= 0.5));
+                isIE55Up = (majorversion >= 6) || ((majorversion >= 5) && (minorversion >= 0.5));
             }
-            return flag;
+            return isIE55Up;
         }
 
         /// <summary>
