@@ -227,9 +227,9 @@ namespace ElriFen.ListManagement.AdvancedFilter.BL
                                             // LastWeek takes Sunday as the first day of the week.
                                             // For example, on Wednesday (3) it covers the Sunday
                                             // ten days back to Saturday 23:59:59.
-                                            int temp = (int)DateTime.Today.DayOfWeek;
-                                            from = DateTime.Today.AddDays(-temp - 7).ToString(defaultCulture);
-                                            to = DateTime.Today.AddDays(-temp).AddSeconds(-1).ToString(defaultCulture);
+                                            int daysSinceSunday = (int)DateTime.Today.DayOfWeek;
+                                            from = DateTime.Today.AddDays(-daysSinceSunday - 7).ToString(defaultCulture);
+                                            to = DateTime.Today.AddDays(-daysSinceSunday).AddSeconds(-1).ToString(defaultCulture);
                                         }
                     // The bounds are written with the invariant culture, so GetFormatCamlValue can
                     // parse them back the same way.
