@@ -28,12 +28,12 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                     break;
 
                 case MultipleLineTextType.RichText:
-                    fieldCopier = new RichTextFieldCopier(SourceListItem, TargetListItem, (SPField)sourceNoteField, (SPField)TargetField);
+                    fieldCopier = new RichTextFieldCopier(SourceListItem, TargetListItem, sourceNoteField, TargetField);
                     fieldCopier.Copy();
                     break;
 
                 case MultipleLineTextType.EnhancedRichText:
-                    fieldCopier = new EnhancedRichTextFieldCopier(SourceListItem, TargetListItem, (SPField)sourceNoteField, (SPField)TargetField);
+                    fieldCopier = new EnhancedRichTextFieldCopier(SourceListItem, TargetListItem, sourceNoteField, TargetField);
                     fieldCopier.Copy();
                     break;
             }
