@@ -123,7 +123,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
         {
             if (CurrentList != null && IsDocumentLibrary && MultipleUploadMode && !IsDialogMode)
             {
-                SPSite site = ((SPList)this.CurrentList).ParentWeb.Site;
+                SPSite site = this.CurrentList.ParentWeb.Site;
                 if (ShowFolderPicker)
                 {
                     this.ConfirmationURL.Text = SPHttpUtility.HtmlEncode(site.MakeFullUrl("/"));
@@ -147,11 +147,11 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
             {
                 if (!this.IsAJAX)
                 {
-                    this.ListTitle.Text = SPHttpUtility.HtmlEncode(((SPList)this.CurrentList).Title);
+                    this.ListTitle.Text = SPHttpUtility.HtmlEncode(this.CurrentList.Title);
                     this.ListTitle.NavigateUrl = CurrentList.DefaultViewUrl;
                     if (!String.IsNullOrEmpty(CurrentList.Title))
                     {
-                        strListTitle = SPHttpUtility.HtmlEncode(((SPList)this.CurrentList).Title + " - ");
+                        strListTitle = SPHttpUtility.HtmlEncode(this.CurrentList.Title + " - ");
                     }
                     string optionText;
                     if (CurrentList.EnableVersioning)
@@ -177,14 +177,14 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
 
                         // A single required field that shows on the edit form is enough to show
                         // the multiple upload warning.
-                        foreach (SPField f in ((SPList)CurrentList).Fields)
+                        foreach (SPField f in CurrentList.Fields)
                         {
                             if (f.Required && f.CanBeDisplayedInEditForm)
                             {
                                 MultipleUploadWarning.Visible = true;
                             }
                         }
-                        string baseForm = Web.Url + "/_vti_bin/shtml.dll/" + ((SPList)CurrentList).Forms[PAGETYPE.PAGE_NEWFORM].Url;
+                        string baseForm = Web.Url + "/_vti_bin/shtml.dll/" + CurrentList.Forms[PAGETYPE.PAGE_NEWFORM].Url;
                         PostURL.Text = SPHttpUtility.HtmlEncode(SPHttpUtility.UrlKeyValueEncode(SPHttpUtility.UrlPathEncode(baseForm, true)));
                         // Choice order is the dialog close URL, then Source, then the page's
                         // redirect URL.
