@@ -95,7 +95,7 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                     // Choice derives from SPFieldMultiChoice, which is where FillInChoice lives;
                     // without fill-in allowed, a number would not match any defined choice, so
                     // nothing is written.
-                    if (((SPFieldMultiChoice)(this.TargetField as SPFieldChoice)).FillInChoice)
+                    if ((this.TargetField as SPFieldChoice).FillInChoice)
                     {
                         this.InternalCopy();
                     }
@@ -146,7 +146,7 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                     case SPFieldType.Choice:
                         // Same rule as in Copy: a choice target accepts the value only when
                         // fill-in choices are allowed.
-                        isCan = ((SPFieldMultiChoice)(targetField as SPFieldChoice)).FillInChoice;
+                        isCan = (targetField as SPFieldChoice).FillInChoice;
                         break;
 
                     case SPFieldType.MultiChoice:
