@@ -119,7 +119,7 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                         this.CopyTaxonomyFieldValue();
                     }
                     else if (TargetField.Type == SPFieldType.Text || TargetField.Type == SPFieldType.Note ||
-                        (TargetField.Type == SPFieldType.Choice && ((SPFieldMultiChoice)(TargetField as SPFieldChoice)).FillInChoice) ||
+                        (TargetField.Type == SPFieldType.Choice && (TargetField as SPFieldChoice).FillInChoice) ||
                         (TargetField.Type == SPFieldType.MultiChoice && (TargetField as SPFieldMultiChoice).FillInChoice))
                     {
                         // Text and fill-in choice targets take the value through the shared copy
@@ -135,7 +135,7 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                         this.CopyBusinessData();
                     }
                     else if (TargetField.Type == SPFieldType.Text || TargetField.Type == SPFieldType.Note
-                        || (TargetField.Type == SPFieldType.Choice && ((SPFieldMultiChoice)(TargetField as SPFieldChoice)).FillInChoice)
+                        || (TargetField.Type == SPFieldType.Choice && (TargetField as SPFieldChoice).FillInChoice)
                         || (TargetField.Type == SPFieldType.MultiChoice && (TargetField as SPFieldMultiChoice).FillInChoice))
                     {
                         this.InternalCopy();
@@ -355,7 +355,7 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                                     isCan = true;
                                     break;
                                 case SPFieldType.Choice:
-                                    isCan = ((SPFieldMultiChoice)(targetField as SPFieldChoice)).FillInChoice;
+                                    isCan = (targetField as SPFieldChoice).FillInChoice;
                                     break;
                                 case SPFieldType.MultiChoice:
                                     isCan = (targetField as SPFieldMultiChoice).FillInChoice;
@@ -400,7 +400,7 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                                     isCan = true;
                                     break;
                                 case SPFieldType.Choice:
-                                    isCan = ((SPFieldMultiChoice)(targetField as SPFieldChoice)).FillInChoice;
+                                    isCan = (targetField as SPFieldChoice).FillInChoice;
                                     break;
                                 case SPFieldType.MultiChoice:
                                     isCan = (targetField as SPFieldMultiChoice).FillInChoice;
@@ -460,7 +460,7 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                             }
                         }
                         else if (targetField.Type == SPFieldType.Text || targetField.Type == SPFieldType.Note
-                            || (targetField.Type == SPFieldType.Choice && ((SPFieldMultiChoice)(targetField as SPFieldChoice)).FillInChoice)
+                            || (targetField.Type == SPFieldType.Choice && (targetField as SPFieldChoice).FillInChoice)
                             || (targetField.Type == SPFieldType.MultiChoice && (targetField as SPFieldMultiChoice).FillInChoice))
                         {
                             isCan = true;
@@ -516,7 +516,7 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
             }
             else
                 if (targetField.Type == SPFieldType.Text || targetField.Type == SPFieldType.Note ||
-                    (targetField.Type == SPFieldType.Choice && ((SPFieldMultiChoice)(targetField as SPFieldChoice)).FillInChoice) ||
+                    (targetField.Type == SPFieldType.Choice && (targetField as SPFieldChoice).FillInChoice) ||
                     (targetField.Type == SPFieldType.MultiChoice && (targetField as SPFieldMultiChoice).FillInChoice))
                 {
                     isCan = true;
