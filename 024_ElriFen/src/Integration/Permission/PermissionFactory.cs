@@ -31,13 +31,11 @@ namespace ElriFen.Integration.Permission
             // the exception.
             if (type == typeof(IColumnPermission))
             {
-                IColumnPermission columnApi = new ColumnPermissionAdapter(list);
-                return columnApi;
+                return new ColumnPermissionAdapter(list);
             }
             else if (type == typeof(IVeiwPermission))
             {
-                IVeiwPermission veiwApi = new ViewPermissionAdapter(list);
-                return veiwApi;
+                return new ViewPermissionAdapter(list);
             }
             else
             {
