@@ -36,8 +36,7 @@ namespace ElriFen.ListManagement.AdvancedFilter.Resource
         static string GetText(string resourceKey, uint cid)
         {
             string resKey = string.Format(ResourceFormat, resourceKey);
-            string result = SPUtility.GetLocalizedString(resKey, fileName, cid);
-            return result;        
+            return SPUtility.GetLocalizedString(resKey, fileName, cid);
         }
 
         public static string AdvancedFilterText
