@@ -20,8 +20,7 @@ namespace ElriFen.ListManagement.AutoComplete.BL
 
         public List<string> GetColumnValuesByList(string columnInternalName, string beginText, uint outPutCount)
         {
-            var columnValues = this.QueryItems(columnInternalName, beginText, outPutCount);
-            return columnValues; 
+            return this.QueryItems(columnInternalName, beginText, outPutCount);
         }
 
         /// <summary>
