@@ -21,23 +21,23 @@ namespace ElriFen.ListManagement.Basic.Layouts
         {
             string methodName = Request.Form["command"];
             string param = Request.Form["param"];
-            string param2 = Request.Form["permission"];
+            string permission = Request.Form["permission"];
             switch (methodName)
             { 
                 case "FolderIsHaveItem":
                     command = new Core.Status.FolderIsHaveItemCommand(param);
                     break;
                 case "FolderIsHavePermission":
-                    command = new Core.Status.FolderIsHavePermissionCommand(param,param2);
+                    command = new Core.Status.FolderIsHavePermissionCommand(param,permission);
                     break;
                 case "QueryStatus":
                     command = new Core.Status.QueryStatusCommand(param,new Core.Status.StatusManager(SPContext.Current.Web));
                     break; 
                 case "OneListControlDisable":
-                    command = new Core.Status.ListIsEnabledRibbonControl(param, param2);
+                    command = new Core.Status.ListIsEnabledRibbonControl(param, permission);
                     break;
                 case "IsAllItemsCheckedOut":
-                    command = new Core.Status.IsAllItemsCheckedOut(param, param2);
+                    command = new Core.Status.IsAllItemsCheckedOut(param, permission);
                     break;
                 
             }
