@@ -41,10 +41,10 @@ namespace ElriFen.ListManagement.Basic.Layouts
                     break;
                 
             }
-            var rlt = command.Execute();
+            var result = command.Execute();
 
             Response.Clear();
-            Response.Write(rlt);
+            Response.Write(result);
             Response.End();
         }
     }    
