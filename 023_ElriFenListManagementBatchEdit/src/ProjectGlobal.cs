@@ -1212,11 +1212,11 @@ namespace ElriFen.ListManagement.BatchEdit
                         {
                             using (SPWeb rootWeb = newSite.OpenWeb(item.Web.ServerRelativeUrl))
                             {
-                                EcmDocumentRoutingWeb elriFenRouterWeb1 = new EcmDocumentRoutingWeb(rootWeb);
+                                EcmDocumentRoutingWeb elriFenRouterWeb = new EcmDocumentRoutingWeb(rootWeb);
                                 rootWeb.AllowUnsafeUpdates = true;
                                 object currentDestination = null; //we can not get current file's routing destination.
-                                object res = elriFenRouterWeb1.Router.GetType().GetMethod("RouteFileToFinalLocationNowAsSystem", BindingFlags.NonPublic | BindingFlags.Instance)
-                                    .Invoke(elriFenRouterWeb1.Router, BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { routingItem, rootWeb, rootWeb.CurrentUser, string.Empty, finalDestination, currentDestination }, System.Globalization.CultureInfo.InvariantCulture);
+                                object res = elriFenRouterWeb.Router.GetType().GetMethod("RouteFileToFinalLocationNowAsSystem", BindingFlags.NonPublic | BindingFlags.Instance)
+                                    .Invoke(elriFenRouterWeb.Router, BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { routingItem, rootWeb, rootWeb.CurrentUser, string.Empty, finalDestination, currentDestination }, System.Globalization.CultureInfo.InvariantCulture);
                                 succeed = bool.Parse(res.ToString());
                                 rootWeb.AllowUnsafeUpdates = false;
                             }
