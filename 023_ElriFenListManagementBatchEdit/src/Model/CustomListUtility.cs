@@ -207,24 +207,24 @@ namespace ElriFen.ListManagement.BatchEdit.Model
 
         internal static bool GetMetadataListSetting(SPList list, string key)
         {
-            bool o = false;
-            var mes = GetMetadataEditSetting(list);
-            if (mes.Count > 0)
+            bool settingValue = false;
+            var settings = GetMetadataEditSetting(list);
+            if (settings.Count > 0)
             {
-                var me = mes[0];
+                var setting = settings[0];
                 switch (key)
                 {
                     case "CheckInShow":
-                        o = me.CheckInShow;
+                        settingValue = setting.CheckInShow;
                         break;
                     case "ContainsAllRequired":
-                        o = me.ContainsAllRequired;
+                        settingValue = setting.ContainsAllRequired;
                         break;
                     case "OnlyFillInEmpty":
-                        o = me.OnlyFillInEmpty;
+                        settingValue = setting.OnlyFillInEmpty;
                         break;
                     case "SelectAllChecked":
-                        o = me.SelectAllChecked;
+                        settingValue = setting.SelectAllChecked;
                         break;
                     default:
                         break;
@@ -232,9 +232,9 @@ namespace ElriFen.ListManagement.BatchEdit.Model
             }
             else if (key == "SelectAllChecked")
             {
-                o = true;//before one setting model didn't contain select all setting, so add for default by select all
+                settingValue = true;//before one setting model didn't contain select all setting, so add for default by select all
             }
-            return o;
+            return settingValue;
         }
 
         private static List<MetadataEditModel> GetSettingFromWeb(SPWeb web)
