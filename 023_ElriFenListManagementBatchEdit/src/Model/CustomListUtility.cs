@@ -26,11 +26,11 @@ namespace ElriFen.ListManagement.BatchEdit.Model
             SPForm form = null;
             // Does not stop at the first match, so when several forms share a type the last one
             // wins; null means none.
-            foreach (SPForm temp in list.Forms)
+            foreach (SPForm listForm in list.Forms)
             {
-                if (temp.Type == pageType)
+                if (listForm.Type == pageType)
                 {
-                    form = temp;
+                    form = listForm;
                 }
             }
 
