@@ -103,9 +103,9 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                 if (SPContext.Current.List.PropertiesXml.IndexOf("RequireCheckout=\"True\"")>0)
                 {
                             SPContext.Current.Web.AllowUnsafeUpdates = true;
-                            foreach (string str in itemids)
+                            foreach (string itemId in itemids)
                             {
-                                SPListItem item = GetListItemById(Convert.ToInt32(str));
+                                SPListItem item = GetListItemById(Convert.ToInt32(itemId));
 
                                 bool oldCatchAccessDeniedException = SPSecurity.CatchAccessDeniedException;
                                 SPSecurity.CatchAccessDeniedException = false;
@@ -121,7 +121,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                                 }
                                 catch (Exception ex)
                                 {
-                                    this.selectedItemIds.Remove(str);
+                                    this.selectedItemIds.Remove(itemId);
 
                                     CreateStatus().Log(MessageCategory.Error, item.ID, item.Name, ex.Message);
 
