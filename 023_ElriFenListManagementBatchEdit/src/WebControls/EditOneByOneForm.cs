@@ -444,8 +444,8 @@ namespace ElriFen.ListManagement.BatchEdit.WebControls
           originalCTID = string.Empty;
         }
 
-        string script2 = string.Format("bpe$('body').ready(function(){{setContentTypeLockStatus('ContentTypeLock',1,'{0}','{1}')}});", HttpUtility.JavaScriptStringEncode(originalCTID), HttpUtility.JavaScriptStringEncode(ContentTypeChoiceClientID));
-        Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "ContentTypeLock", script2, true);
+        string contentTypeLockScript = string.Format("bpe$('body').ready(function(){{setContentTypeLockStatus('ContentTypeLock',1,'{0}','{1}')}});", HttpUtility.JavaScriptStringEncode(originalCTID), HttpUtility.JavaScriptStringEncode(ContentTypeChoiceClientID));
+        Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "ContentTypeLock", contentTypeLockScript, true);
       }
     }
 
