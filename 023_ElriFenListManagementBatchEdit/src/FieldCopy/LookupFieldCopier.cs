@@ -294,8 +294,8 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                     if (TargetField.TypeAsString == DiscussionColumnFullName)
                     {
                         MultipleLineTextType discussionFieldType = GetMultipleLineTextFieldType(targetField as SPFieldMultiLineText);
-                        SPFieldLookupValueCollection lvc2 = new SPFieldLookupValueCollection(Convert.ToString(sourceItem[sourceLookupField.Id]));
-                        StringBuilder sb2 = new StringBuilder();
+                        SPFieldLookupValueCollection discussionLookupValues = new SPFieldLookupValueCollection(Convert.ToString(sourceItem[sourceLookupField.Id]));
+                        StringBuilder discussionText = new StringBuilder();
                         if (discussionFieldType == MultipleLineTextType.EnhancedRichText)
                         {
                             SPSite site = sourceItem.Web.Site;
@@ -303,28 +303,28 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                                 using (SPWeb web = site.OpenWeb(sourceLookupField.LookupWebId))
                                 {
                                     SPList lookupList = web.Lists[new Guid(sourceLookupField.LookupList)];
-                                    foreach (SPFieldLookupValue fl in lvc2)
+                                    foreach (SPFieldLookupValue fl in discussionLookupValues)
                                     {
                                         string lookupItemUrl = string.Format("{0}/Lists/{1}/DispForm.aspx?ID={2}", web.Url, lookupList.RootFolder.Name, HttpUtility.UrlEncode(fl.LookupId.ToString(), Encoding.UTF8));
-                                        sb2.AppendFormat("<a href=\"{0}\">{1}</a><br />", HttpUtility.HtmlAttributeEncode(lookupItemUrl), HttpUtility.HtmlEncode(fl.LookupValue));
+                                        discussionText.AppendFormat("<a href=\"{0}\">{1}</a><br />", HttpUtility.HtmlAttributeEncode(lookupItemUrl), HttpUtility.HtmlEncode(fl.LookupValue));
                                     }
-                                    targetListItem[targetField.Id] = sb2.ToString();
+                                    targetListItem[targetField.Id] = discussionText.ToString();
                                 }
                             }
                         }
                         else
                         {
                             int i = 0;
-                            foreach (SPFieldLookupValue fl in lvc2)
+                            foreach (SPFieldLookupValue fl in discussionLookupValues)
                             {
                                 if (i > 0)
                                 {
-                                    sb2.Append("; ");
+                                    discussionText.Append("; ");
                                 }
-                                sb2.Append(fl.LookupValue);
+                                discussionText.Append(fl.LookupValue);
                                 i++;
                             }
-                            targetListItem[targetField.Id] = sb2.ToString();
+                            targetListItem[targetField.Id] = discussionText.ToString();
                         }
                     }
                     break;
