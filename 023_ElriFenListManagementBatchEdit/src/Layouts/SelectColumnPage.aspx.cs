@@ -186,7 +186,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
 
         private bool IsTargetAudienceField(SPField field)
         {
-            return field.Id == new Guid("61cbb965-1e04-4273-b658-eedaa662f48d");
+            return field.Id == ProjectGlobal.TargetAudiencesFieldID;
         }
 
         private bool IsConstField(SPField field)
