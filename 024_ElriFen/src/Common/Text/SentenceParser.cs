@@ -39,10 +39,10 @@ namespace ElriFen.Common.Text
             int length = text.Length;
             for (int index = start; index < length; ++index)
             {
-                char chr1 = text[index];
+                char currentChar = text[index];
                 foreach (char targetC in targets)
                 {
-                    if (chr1 == targetC)
+                    if (currentChar == targetC)
                         return index;
                 }
 
@@ -50,12 +50,12 @@ namespace ElriFen.Common.Text
                 {
                     foreach (char quotation in quotations)
                     {
-                        if (chr1 == quotation)
+                        if (currentChar == quotation)
                         {
-                            QuotationParser quotaPaser = new QuotationParser(quotation, escape);
+                            QuotationParser quotationParser = new QuotationParser(quotation, escape);
                             // Jumps to the closing quote; the loop's ++ then moves past it. An
                             // unclosed quote ends the search with -1.
-                            index = quotaPaser.FindQuotation(text, index + 1);
+                            index = quotationParser.FindQuotation(text, index + 1);
                             if (index != -1)
                                 break;
                             else
@@ -66,16 +66,16 @@ namespace ElriFen.Common.Text
 
                 if (ignoreBraces)
                 {
-                    for (int index1 = 0; index1 < braces.Length; ++index1)
+                    for (int braceIndex = 0; braceIndex < braces.Length; ++braceIndex)
                     {                         
-                        if (index1 % 2 == 0)
+                        if (braceIndex % 2 == 0)
                         {
-                            if (chr1 == braces[index1])
+                            if (currentChar == braces[braceIndex])
                             {
                                 // Searches for the matching closing brace with the single-target
                                 // overload, which also skips nested quotes and braces, so in
                                 // f(a,b),c the comma inside the parentheses is skipped.
-                                index = Find(text, braces[index1 + 1], index + 1, ignoreQuotation, ignoreBraces);
+                                index = Find(text, braces[braceIndex + 1], index + 1, ignoreQuotation, ignoreBraces);
                                 if (index != -1)
                                     break;
                                 else
@@ -98,11 +98,11 @@ namespace ElriFen.Common.Text
             int length = text.Length;
             for (int index = start; index < length; ++index)
             {
-                char chr1 = text[index];
-                if (chr1 == target)
+                char currentChar = text[index];
+                if (currentChar == target)
                     return index;
 
-                if (chr1 == escape)
+                if (currentChar == escape)
                 {
                     index++;
                 }
@@ -112,10 +112,10 @@ namespace ElriFen.Common.Text
                     {
                         foreach (char quotation in quotations)
                         {
-                            if (chr1 == quotation)
+                            if (currentChar == quotation)
                             {
-                                QuotationParser quotaPaser = new QuotationParser(quotation, escape);
-                                index = quotaPaser.FindQuotation(text, index + 1);
+                                QuotationParser quotationParser = new QuotationParser(quotation, escape);
+                                index = quotationParser.FindQuotation(text, index + 1);
                                 if (index != -1)
                                     break;
                                 else
@@ -126,13 +126,13 @@ namespace ElriFen.Common.Text
 
                     if (ignoreBraces)
                     {
-                        for (int index1 = 0; index1 < braces.Length; ++index1)
+                        for (int braceIndex = 0; braceIndex < braces.Length; ++braceIndex)
                         {
-                            if (index1 % 2 == 0)
+                            if (braceIndex % 2 == 0)
                             {
-                                if (chr1 == braces[index1])
+                                if (currentChar == braces[braceIndex])
                                 {
-                                    index = Find(text, braces[index1 + 1], index + 1, ignoreQuotation, ignoreBraces);
+                                    index = Find(text, braces[braceIndex + 1], index + 1, ignoreQuotation, ignoreBraces);
                                     if (index != -1)
                                         break;
                                     else
