@@ -28,28 +28,28 @@ namespace ElriFen.Integration.Permission
                 string key = string.Format("List_{0}_ColumnAPICache", list.ID);
                 HttpContext context = HttpContext.Current;
 
-                IColumnAPI camerInstance;
+                IColumnAPI columnApi;
                 if (context != null)
                 {
                     // A cached null is treated as missing, so a factory that returns null is
                     // called again on each call.
                     if (context.Items.Contains(key) && context.Items[key] != null)
                     {
-                        camerInstance = context.Items[key] as IColumnAPI;
+                        columnApi = context.Items[key] as IColumnAPI;
                     }
                     else
                     {
                         PermissionAPIFactory factory = new PermissionAPIFactory();
-                        camerInstance = factory.CreateColumnAPI(list);
-                        context.Items[key] = camerInstance;
+                        columnApi = factory.CreateColumnAPI(list);
+                        context.Items[key] = columnApi;
                     }
                 }
                 else
                 {
                     PermissionAPIFactory factory = new PermissionAPIFactory();
-                    camerInstance = factory.CreateColumnAPI(list);
+                    columnApi = factory.CreateColumnAPI(list);
                 }
-                return camerInstance;
+                return columnApi;
             }
 
             return null;
