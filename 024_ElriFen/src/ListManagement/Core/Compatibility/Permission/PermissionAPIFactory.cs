@@ -46,13 +46,13 @@ namespace ElriFen.ListManagement.Core.Compatibility.Permission
         /// </summary>
         private Version GetCVPVersion(Guid id)
         {
-            Version v = null;
+            Version version = null;
             if (SPFarm.Local.FeatureDefinitions != null)
             {
                 foreach (SPFeatureDefinition fd in SPFarm.Local.FeatureDefinitions)
                 {
                     // Stops at the first definition that yielded a version.
-                    if (v != null)
+                    if (version != null)
                     {
                         break;
                     }
@@ -60,12 +60,12 @@ namespace ElriFen.ListManagement.Core.Compatibility.Permission
                     {
                         if (fd.Id == id && fd.Properties["Version"] != null)
                         {
-                            v = new Version(fd.Properties["Version"].Value);
+                            version = new Version(fd.Properties["Version"].Value);
                         }
                     }
                 }
             }
-            return v;
+            return version;
         }
 
         public bool APIExist
