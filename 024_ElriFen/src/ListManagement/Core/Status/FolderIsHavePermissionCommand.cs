@@ -203,10 +203,10 @@ namespace ElriFen.ListManagement.Core.Status
         private string currentlist;
         object result;
         string controlname;
-        public ListIsEnabledRibbonControl(string folderpath, string permission)
+        public ListIsEnabledRibbonControl(string currentList, string controlName)
         {
-            this.currentlist = folderpath;
-            this.controlname = permission;
+            this.currentlist = currentList;
+            this.controlname = controlName;
         }
 
         public object Execute()
