@@ -132,9 +132,9 @@ namespace ElriFen.ListManagement.Core.Status
                     // separator character, then folder IDs split by '|'. Without the marker,
                     // Substring throws; non-numeric IDs make Convert.ToInt32 throw.
                     string[] itemstrList = args.Substring(0, args.IndexOf("itemfolderseperate")).Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
-                    string foldertmp = ((args.IndexOf("itemfolderseperate") + 1 + "itemfolderseperate".Length) < args.Length) ? args.Substring(args.IndexOf("itemfolderseperate") + 1 + "itemfolderseperate".Length) : "";
+                    string folderIdsText = ((args.IndexOf("itemfolderseperate") + 1 + "itemfolderseperate".Length) < args.Length) ? args.Substring(args.IndexOf("itemfolderseperate") + 1 + "itemfolderseperate".Length) : "";
 
-                    string[] folderstrList = string.IsNullOrEmpty(foldertmp) ? null : foldertmp.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] folderstrList = string.IsNullOrEmpty(folderIdsText) ? null : folderIdsText.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
                     List<int> itemids = Array.ConvertAll<string, int>(itemstrList, Convert.ToInt32).ToList();
                     if (folderstrList != null && folderstrList.Length > 0)
                     {
