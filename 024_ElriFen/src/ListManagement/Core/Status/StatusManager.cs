@@ -40,27 +40,27 @@ namespace ElriFen.ListManagement.Core.Status
 
         private SPList CreateStatusList()
         {
-            SPList tempList = null;
+            SPList statusList = null;
             // Runs as the system account so users without manage rights can still create the list.
             SecurityUtility.RunWithSystemAccountPrivileges(web, delegate(SPWeb elevated)
             {
-                tempList = elevated.Lists.TryGetList(StatusListName);
+                statusList = elevated.Lists.TryGetList(StatusListName);
 
-                if (tempList == null)
+                if (statusList == null)
                 {
                     elevated.AllowUnsafeUpdates = true;
-                    Guid tempListId = elevated.Lists.Add(StatusListName, string.Empty, SPListTemplateType.GenericList);
+                    Guid statusListId = elevated.Lists.Add(StatusListName, string.Empty, SPListTemplateType.GenericList);
 
-                    tempList = elevated.Lists[tempListId];
-                    tempList.Hidden = true;
-                    tempList.Fields.Add(FieldStatusId, SPFieldType.Guid, true);
-                    tempList.Fields.Add(FieldStatusContent, SPFieldType.Note, false);
-                    tempList.Update();
+                    statusList = elevated.Lists[statusListId];
+                    statusList.Hidden = true;
+                    statusList.Fields.Add(FieldStatusId, SPFieldType.Guid, true);
+                    statusList.Fields.Add(FieldStatusContent, SPFieldType.Note, false);
+                    statusList.Update();
 
                     elevated.AllowUnsafeUpdates = false;
                 }
             });
-            return tempList;
+            return statusList;
         }
 
         public void AddStatus(OperationStatus status)
