@@ -353,8 +353,7 @@ namespace ElriFen.ListManagement.AdvancedFilter.Controls
             FilterSetting filterSetting = this.serializer.Deserialize<FilterSetting>(serializedString);
             foreach (var operand in filterSetting.Values)
             {
-                var tmpOption = operand;
-                var column = filterSetting.Configuration.Columns.Find(item => item.InternalName == tmpOption.Key);
+                var column = filterSetting.Configuration.Columns.Find(item => item.InternalName == operand.Key);
                 for (int i = 0; i < operand.Value.Values.Count; i++)
                 {
                     string value = operand.Value.Values[i];
