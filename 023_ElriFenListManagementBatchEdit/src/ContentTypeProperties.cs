@@ -464,9 +464,9 @@ namespace ElriFen.ListManagement.BatchEdit
 
                         if (lookupItem != null)
                         {
-                            var tempField = lookupItem.Fields.GetField(lookupField.LookupField);
+                            var lookupShownField = lookupItem.Fields.GetField(lookupField.LookupField);
 
-                            String lookupItemValue = tempField.GetFieldValueForEdit(lookupItem[lookupField.LookupField]);
+                            String lookupItemValue = lookupShownField.GetFieldValueForEdit(lookupItem[lookupField.LookupField]);
 
                             item[field.InternalName] = new SPFieldLookupValue(lookupItem.ID, lookupItemValue);
                         }
@@ -557,10 +557,10 @@ namespace ElriFen.ListManagement.BatchEdit
         /// </summary>
         private static bool IsFieldEmpty(SPListItem item, String fieldInternalName, SPField field)
         {
-            var tData = item[fieldInternalName];
+            var fieldValue = item[fieldInternalName];
             var isEmpty = false;
 
-            if (tData == null)
+            if (fieldValue == null)
                 isEmpty = true;
             if (field.TypeAsString == "LookupMulti")
             {
@@ -568,16 +568,16 @@ namespace ElriFen.ListManagement.BatchEdit
                 if (lookupValues == null || lookupValues.Count == 0)
                     isEmpty = true;
             }
-            else if (tData is System.Collections.ICollection)
+            else if (fieldValue is System.Collections.ICollection)
             {
-                if (((System.Collections.ICollection)tData).Count == 0)
+                if (((System.Collections.ICollection)fieldValue).Count == 0)
                 {
                     isEmpty = true;
                 }
             }
             else
             {// 增加对TaxonomyField的判断
-                isEmpty = IsTaxEmpty(item, tData, isEmpty);
+                isEmpty = IsTaxEmpty(item, fieldValue, isEmpty);
             }
 
             return isEmpty;
@@ -726,12 +726,12 @@ namespace ElriFen.ListManagement.BatchEdit
         /// <param name="fieldValue"></param>
         private void DealWithBusinessDataField(SPListItem item, SPField field, object fieldValue)
         {
-            var fieldValueC = fieldValue as System.Collections.ArrayList;
-            if (fieldValueC != null)
+            var pickerEntities = fieldValue as System.Collections.ArrayList;
+            if (pickerEntities != null)
             {
                 // An empty picker result clears the key field, the display field and every
                 // secondary field.
-                if (fieldValueC.Count == 0)
+                if (pickerEntities.Count == 0)
                 {
                     item[field.RelatedField] = "";
                     item[field.InternalName] = "";
@@ -749,7 +749,7 @@ namespace ElriFen.ListManagement.BatchEdit
                     }
                 }
                 else
-                    foreach (PickerEntity entity in fieldValueC)
+                    foreach (PickerEntity entity in pickerEntities)
                     {
                         item[field.RelatedField] = entity.Key;
                         item[field.InternalName] = entity.DisplayText;
