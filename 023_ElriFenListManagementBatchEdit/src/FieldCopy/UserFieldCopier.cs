@@ -264,10 +264,10 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
         private string GetSingleUserValue()
         {
             string result = string.Empty;
-            object obj = SourceField.GetFieldValue(SourceListItem[SourceField.InternalName] as string);
-            if (obj != null && !(obj is DBNull))
+            object sourceValue = SourceField.GetFieldValue(SourceListItem[SourceField.InternalName] as string);
+            if (sourceValue != null && !(sourceValue is DBNull))
             {
-                SPFieldUserValue userValue = obj as SPFieldUserValue;
+                SPFieldUserValue userValue = sourceValue as SPFieldUserValue;
                 if (userValue != null)
                 {
                     if (userValue.User != null)
@@ -295,10 +295,10 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
         private string GetMutipleUserValue()
         {
             StringBuilder builder = new StringBuilder();
-            object obj = SourceField.GetFieldValue(SourceListItem[SourceField.InternalName] as string);
-            if (obj != null && !(obj is DBNull))
+            object sourceValue = SourceField.GetFieldValue(SourceListItem[SourceField.InternalName] as string);
+            if (sourceValue != null && !(sourceValue is DBNull))
             {
-                SPFieldUserValueCollection userValues = obj as SPFieldUserValueCollection;
+                SPFieldUserValueCollection userValues = sourceValue as SPFieldUserValueCollection;
                 if (userValues != null)
                 {
                     bool first = true;
