@@ -351,14 +351,14 @@ namespace ElriFen.ListManagement.BatchEdit.WebControls
             string ListRootFolder = List.RootFolder.ServerRelativeUrl.Substring(0, List.RootFolder.ServerRelativeUrl.LastIndexOf('/'));
             string fieldName = Field.InternalName;
             string defValue = null;
-            string tempRootFolder = itemCtxRootUrl;
+            string folderUrl = itemCtxRootUrl;
             // Walks up one folder at a time from the current folder, taking the first default
             // found. Example: "/s/Docs/A/B" tries B, then A, then Docs, and stops at "/s".
             do
             {
-                defValue = defaultValues.GetFieldDefault(tempRootFolder, fieldName); ;
-                tempRootFolder = tempRootFolder.Substring(0, tempRootFolder.LastIndexOf('/'));
-            } while (!tempRootFolder.Equals(ListRootFolder) && defValue == null);
+                defValue = defaultValues.GetFieldDefault(folderUrl, fieldName); ;
+                folderUrl = folderUrl.Substring(0, folderUrl.LastIndexOf('/'));
+            } while (!folderUrl.Equals(ListRootFolder) && defValue == null);
 
             return defValue;
         }
