@@ -144,7 +144,7 @@ namespace ElriFen.ListManagement.BatchEdit
             {
                 foreach (Control control in root.Controls)
                 {
-                    if ((bool)predicate.Invoke(control))
+                    if (predicate.Invoke(control))
                     {
                         return control;
                     }
@@ -173,7 +173,7 @@ namespace ElriFen.ListManagement.BatchEdit
             {
                 foreach (Control control in root.Controls)
                 {
-                    if ((bool)predicate.Invoke(control))
+                    if (predicate.Invoke(control))
                     {
                         action.Invoke(control);
                     }
