@@ -21,10 +21,10 @@ namespace ElriFen.ListManagement.Ribbon
         }
         protected override void CreateChildControls()
         {
-            var cUser = SPContext.Current.Web.CurrentUser;
-            if (cUser != null && SPContext.Current.List.DoesUserHavePermissions(SPBasePermissions.ManageLists, true))
+            var currentUser = SPContext.Current.Web.CurrentUser;
+            if (currentUser != null && SPContext.Current.List.DoesUserHavePermissions(SPBasePermissions.ManageLists, true))
             {
-                MenuItemTemplate tempActionSetting = new MenuItemTemplate
+                MenuItemTemplate settingMenuItem = new MenuItemTemplate
                 {
                     ID = "ElriFen.ListManagement.Basic.CustomActionSetting",
                     Text = Common.ActionDocumentSettings_Title,
@@ -33,7 +33,7 @@ namespace ElriFen.ListManagement.Ribbon
                     ClientOnClickScript = "ElriFen.ListManagement.SettingHandler()",
                     ImageUrl = "/_layouts/15/ElriFen.ListManagement.Basic/img/settings32.png"
                 };
-                Controls.Add(tempActionSetting);
+                Controls.Add(settingMenuItem);
             }
         }
         protected override void Render(HtmlTextWriter output)
