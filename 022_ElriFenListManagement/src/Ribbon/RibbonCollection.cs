@@ -78,9 +78,9 @@ namespace ElriFen.ListManagement.Ribbon
                     string[] templates = node.Attributes["RegistrationId"].Value.Split(',');
                     if (templates.Contains<string>(((int)SPContext.Current.List.BaseTemplate).ToString()))
                     {
-                        foreach (XmlNode cUI in node.SelectNodes(".//CommandUIDefinition"))
+                        foreach (XmlNode commandUIDefinition in node.SelectNodes(".//CommandUIDefinition"))
                         {
-                            nodeList.Add(cUI);
+                            nodeList.Add(commandUIDefinition);
                         }
                     }
                 }
