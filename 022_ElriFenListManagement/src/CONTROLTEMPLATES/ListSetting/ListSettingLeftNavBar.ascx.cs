@@ -43,11 +43,11 @@ namespace ElriFen.ListManagement.CONTROLTEMPLATES.ListSetting
 
         private void getLeftNavUrl()
         {
-            Uri tempUri = this.Page.Request.Url;
+            Uri requestUrl = this.Page.Request.Url;
 
-            if (tempUri.AbsolutePath.Contains("ListSetting.aspx"))
+            if (requestUrl.AbsolutePath.Contains("ListSetting.aspx"))
                 LeftNavUrl = "ListSetting.aspx";
-            if (tempUri.AbsolutePath.Contains("SiteSetting.aspx"))
+            if (requestUrl.AbsolutePath.Contains("SiteSetting.aspx"))
                 LeftNavUrl = "SiteSetting.aspx";
         }
         public event CommandEventHandler MenuClick;
