@@ -225,9 +225,9 @@ namespace ElriFen.ListManagement.BatchEdit.WebControls
             Dictionary<string, object> resultValue = new Dictionary<string, object>();
 
             fillEmptyOptions = new Dictionary<string, bool>();
-            foreach (FormField tempField in GetSelectedFormFields())
+            foreach (FormField formField in GetSelectedFormFields())
             {
-                string columnName = tempField.Field.InternalName;
+                string columnName = formField.Field.InternalName;
 
                 // A column is only taken the first time it appears, so a field rendered twice does
                 // not cause a duplicate-key error in Add.
@@ -238,15 +238,15 @@ namespace ElriFen.ListManagement.BatchEdit.WebControls
                     if (Page.Request["hid_manual_" + columnName] == "1")
                     {
                         object columnValue;
-                        if (tempField.Field.TypeAsString == "BusinessData")
+                        if (formField.Field.TypeAsString == "BusinessData")
                         {
                             // Business data fields return their resolved picker entities instead
                             // of the control's Value.
-                            columnValue = this.GetValueForBusinessDataField(tempField);
+                            columnValue = this.GetValueForBusinessDataField(formField);
                         }
                         else
                         {
-                            columnValue = tempField.Value;
+                            columnValue = formField.Value;
                         }
                         resultValue.Add(columnName, columnValue);
                     }
@@ -289,14 +289,14 @@ namespace ElriFen.ListManagement.BatchEdit.WebControls
             List<FormField> fields = GetSelectedFormFields();
             SPContentType ct = List.ContentTypes[new SPContentTypeId(CurrentContentTypeID)];
             bool datavalid = true;
-            foreach (FormField tempField in fields)
+            foreach (FormField formField in fields)
             {
-                if (Page.Request["hid_manual_" + tempField.Field.InternalName] == "1")
+                if (Page.Request["hid_manual_" + formField.Field.InternalName] == "1")
                 {
                     // Only fields the user typed are validated; required is taken from the content
                     // type, not from the field alone.
-                    BaseFieldControl fieldctl = tempField.Controls[0] as BaseFieldControl;
-                    bool required = ProjectGlobal.IsRequiredFieldInContentType(tempField.Field, ct);
+                    BaseFieldControl fieldctl = formField.Controls[0] as BaseFieldControl;
+                    bool required = ProjectGlobal.IsRequiredFieldInContentType(formField.Field, ct);
                     BatchCheckinUtility.ValidateFieldControl(fieldctl, required);
                     if (!BatchCheckinUtility.IsFieldControlValid(fieldctl))
                     {
@@ -305,18 +305,18 @@ namespace ElriFen.ListManagement.BatchEdit.WebControls
                 }
                 else
                 {
-                    string internalName = Page.Request["hid_fld_" + tempField.Field.InternalName];
-                    string title = Page.Request["hid_fld_title_" + tempField.Field.InternalName];
+                    string internalName = Page.Request["hid_fld_" + formField.Field.InternalName];
+                    string title = Page.Request["hid_fld_title_" + formField.Field.InternalName];
                     // Copied columns are saved so that RegisterJS can restore their copy state
                     // after a failed postback; calling Validate twice in one request would throw
                     // on the duplicate key.
-                    tempMappingColumns.Add(tempField.Field.InternalName, new CacheField() { InternalName = internalName, Title = title });
+                    tempMappingColumns.Add(formField.Field.InternalName, new CacheField() { InternalName = internalName, Title = title });
                 }
 
                 // Append column
-                if (Page.Request["appendColumn_" + tempField.Field.InternalName] == "on")
+                if (Page.Request["appendColumn_" + formField.Field.InternalName] == "on")
                 {
-                    needAppendingColumns.Add(tempField.Field.InternalName);
+                    needAppendingColumns.Add(formField.Field.InternalName);
                 }
             }
 
