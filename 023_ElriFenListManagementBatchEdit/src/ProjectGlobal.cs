@@ -726,7 +726,7 @@ namespace ElriFen.ListManagement.BatchEdit
             }
             // Web Template Gallery 
             lt = new LibraryTemplate();
-            lt.ID = 111;
+            lt.ID = (int)SPListTemplateType.WebTemplateCatalog;
             lt.Name = ResourceManager.Core.GetText(ResourceKey.WebTemplateGallery);
             lt.Enabled = true;
             lt.IsCustomTemplate = false;
@@ -735,7 +735,7 @@ namespace ElriFen.ListManagement.BatchEdit
 
             //List Template Gallery
             lt = new LibraryTemplate();
-            lt.ID = 114;
+            lt.ID = (int)SPListTemplateType.ListTemplateCatalog;
             lt.Name = ResourceManager.Core.GetText(ResourceKey.ListTemplateGallery);
             lt.Enabled = true;
             lt.IsCustomTemplate = false;
@@ -744,7 +744,7 @@ namespace ElriFen.ListManagement.BatchEdit
 
             // Web Part Gallery 
             lt = new LibraryTemplate();
-            lt.ID = 113;
+            lt.ID = (int)SPListTemplateType.WebPartCatalog;
             lt.Name = ResourceManager.Core.GetText(ResourceKey.WebPartGallery);
             lt.Enabled = true;
             lt.IsCustomTemplate = false;
@@ -753,7 +753,7 @@ namespace ElriFen.ListManagement.BatchEdit
 
             //MasterPage Gallery 
             lt = new LibraryTemplate();
-            lt.ID = 116;
+            lt.ID = (int)SPListTemplateType.MasterPageCatalog;
             lt.Name = ResourceManager.Core.GetText(ResourceKey.MasterPageGallery);
             lt.Enabled = true;
             lt.IsCustomTemplate = false;
@@ -762,7 +762,7 @@ namespace ElriFen.ListManagement.BatchEdit
 
             //Theme Gallery 
             lt = new LibraryTemplate();
-            lt.ID = 123;
+            lt.ID = (int)SPListTemplateType.ThemeCatalog;
             lt.Name = ResourceManager.Core.GetText(ResourceKey.ThemeGallery);
             lt.Enabled = true;
             lt.IsCustomTemplate = false;
