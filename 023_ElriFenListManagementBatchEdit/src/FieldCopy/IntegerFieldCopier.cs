@@ -130,7 +130,7 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
         /// <returns>trur if value can be copy,false invalid</returns>
         public static bool CanCopy(SPField sourceField, SPField targetField)
         {
-            bool isCan = false;
+            bool canCopy = false;
             // Only integer sources are accepted here; any other source type returns false whatever
             // the target is.
             if (sourceField.Type == SPFieldType.Integer)
@@ -141,25 +141,25 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                     case SPFieldType.Number:
                     case SPFieldType.Note:
                     case SPFieldType.Integer:
-                        isCan = true;
+                        canCopy = true;
                         break;
                     case SPFieldType.Choice:
                         // Same rule as in Copy: a choice target accepts the value only when
                         // fill-in choices are allowed.
-                        isCan = (targetField as SPFieldChoice).FillInChoice;
+                        canCopy = (targetField as SPFieldChoice).FillInChoice;
                         break;
 
                     case SPFieldType.MultiChoice:
-                        isCan = (targetField as SPFieldMultiChoice).FillInChoice;
+                        canCopy = (targetField as SPFieldMultiChoice).FillInChoice;
                         break;
                     case SPFieldType.Invalid:
-                        isCan = (targetField.TypeAsString == DiscussionColumnFullName);
+                        canCopy = (targetField.TypeAsString == DiscussionColumnFullName);
                         break;
 
                 }
 
             }
-            return isCan;
+            return canCopy;
         }
 
         #endregion
