@@ -310,7 +310,7 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
         /// <returns>trur if value can be copy,false invalid</returns>
         public static bool CanCopy(SPField sourceField, SPField targetField)
         {
-            bool isCan = false;
+            bool canCopy = false;
             // Only sources reporting Type Invalid, that is custom types identified by
             // TypeAsString, are judged here.
             if (sourceField.Type == SPFieldType.Invalid)
@@ -333,13 +333,13 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                                 // target only takes a single-value source.
                                 if (tf.AllowMultipleValues)
                                 {
-                                    isCan = true;
+                                    canCopy = true;
                                 }
                                 else
                                 {
                                     if (!sf.AllowMultipleValues)
                                     {
-                                        isCan = true;
+                                        canCopy = true;
                                     }
                                 }
                             }
@@ -352,16 +352,16 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                             {
                                 case SPFieldType.Text:
                                 case SPFieldType.Note:
-                                    isCan = true;
+                                    canCopy = true;
                                     break;
                                 case SPFieldType.Choice:
-                                    isCan = (targetField as SPFieldChoice).FillInChoice;
+                                    canCopy = (targetField as SPFieldChoice).FillInChoice;
                                     break;
                                 case SPFieldType.MultiChoice:
-                                    isCan = (targetField as SPFieldMultiChoice).FillInChoice;
+                                    canCopy = (targetField as SPFieldMultiChoice).FillInChoice;
                                     break;
                                 case SPFieldType.Invalid:
-                                    isCan = (targetField.TypeAsString == DiscussionColumnFullName);
+                                    canCopy = (targetField.TypeAsString == DiscussionColumnFullName);
                                     break;
                                 default:
                                     break;
@@ -380,13 +380,13 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                             {
                                 if (tf.AllowMultipleValues)
                                 {
-                                    isCan = true;
+                                    canCopy = true;
                                 }
                                 else
                                 {
                                     if (!sf.AllowMultipleValues)
                                     {
-                                        isCan = true;
+                                        canCopy = true;
                                     }
                                 }
                             }
@@ -397,16 +397,16 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                             {
                                 case SPFieldType.Text:
                                 case SPFieldType.Note:
-                                    isCan = true;
+                                    canCopy = true;
                                     break;
                                 case SPFieldType.Choice:
-                                    isCan = (targetField as SPFieldChoice).FillInChoice;
+                                    canCopy = (targetField as SPFieldChoice).FillInChoice;
                                     break;
                                 case SPFieldType.MultiChoice:
-                                    isCan = (targetField as SPFieldMultiChoice).FillInChoice;
+                                    canCopy = (targetField as SPFieldMultiChoice).FillInChoice;
                                     break;
                                 case SPFieldType.Invalid:
-                                    isCan = (targetField.TypeAsString == DiscussionColumnFullName);
+                                    canCopy = (targetField.TypeAsString == DiscussionColumnFullName);
                                     break;
                                 default:
                                     break;
@@ -422,7 +422,7 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                     case PublishingHTMLFieldType:
                         if (targetTypeAsString == sourceTypeAsString)
                         {
-                            isCan = true;
+                            canCopy = true;
                         }
                         else if (targetField.Type == SPFieldType.Note)
                         {
@@ -430,7 +430,7 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                             var multiType = GetMultipleLineTextFieldType(multiField);
                             if (multiType == MultipleLineTextType.EnhancedRichText)
                             {
-                                isCan = true;
+                                canCopy = true;
                             }
 
                         }
@@ -442,7 +442,7 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                         // installs such columns are never copyable.
                         if (ProjectGlobal.CurrentIsSharePointServer)
                         {
-                            isCan = IsMetaDataCanCopy(sourceField, targetField);
+                            canCopy = IsMetaDataCanCopy(sourceField, targetField);
                         }
                         break;
                     case BusinessDataType:
@@ -456,32 +456,32 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                                 && sourceDataField.BdcFieldName == targetDataField.BdcFieldName
                                 && sourceDataField.EntityName == targetDataField.EntityName)
                             {
-                                isCan = true;
+                                canCopy = true;
                             }
                         }
                         else if (targetField.Type == SPFieldType.Text || targetField.Type == SPFieldType.Note
                             || (targetField.Type == SPFieldType.Choice && (targetField as SPFieldChoice).FillInChoice)
                             || (targetField.Type == SPFieldType.MultiChoice && (targetField as SPFieldMultiChoice).FillInChoice))
                         {
-                            isCan = true;
+                            canCopy = true;
                         }
                         break;
                     default:
                         if (targetTypeAsString == sourceTypeAsString)
                         {
-                            isCan = true;
+                            canCopy = true;
                         }
                         break;
                 }
 
             }
 
-            return isCan;
+            return canCopy;
         }
 
         private static bool IsMetaDataCanCopy(SPField sourceField, SPField targetField)
         {
-            bool isCan = false;
+            bool canCopy = false;
             string sourceTypeAsString = sourceField.TypeAsString;
             string targetTypeAsString = targetField.TypeAsString;
             if (sourceTypeAsString == targetTypeAsString || targetTypeAsString == ManagedMetaDataFieldMultiType)
@@ -499,7 +499,7 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                     {
                         if (asl.AllowMultipleValues && !tsl.AllowMultipleValues)
                         {
-                            isCan = false;
+                            canCopy = false;
 
                         }
                         else
@@ -508,7 +508,7 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                                 && asl.LookupWebId == tsl.LookupWebId
                                 && asl.LookupList == tsl.LookupList)
                             {
-                                isCan = true;
+                                canCopy = true;
                             }
                         }
                     }
@@ -519,10 +519,10 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                     (targetField.Type == SPFieldType.Choice && (targetField as SPFieldChoice).FillInChoice) ||
                     (targetField.Type == SPFieldType.MultiChoice && (targetField as SPFieldMultiChoice).FillInChoice))
                 {
-                    isCan = true;
+                    canCopy = true;
                 }
 
-            return isCan;
+            return canCopy;
         }
 
         #endregion
