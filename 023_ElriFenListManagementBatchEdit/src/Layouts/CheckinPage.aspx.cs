@@ -111,9 +111,9 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                                             // value; its login name is compared with the current
                                             // user's, which is empty when there is no current
                                             // user.
-                                            SPFieldUserValue sPFieldUserValue = new SPFieldUserValue(base.Web, Convert.ToString(item[SPBuiltInFieldId.CheckoutUser]));
+                                            SPFieldUserValue checkoutUser = new SPFieldUserValue(base.Web, Convert.ToString(item[SPBuiltInFieldId.CheckoutUser]));
                                             string currentLoginName = CheckinPage.GetCurrentLoginName(base.Web);
-                                            if (sPFieldUserValue.User.LoginName == currentLoginName)
+                                            if (checkoutUser.User.LoginName == currentLoginName)
                                             {
                                                 CheckinPage.CheckinFile(file, comments, cType);
                                             }
@@ -172,11 +172,11 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
         }
         private void CheckOutItems(List<int> successfulCheckInItemIDs)
         {
-            foreach (int current in successfulCheckInItemIDs)
+            foreach (int itemId in successfulCheckInItemIDs)
             {
                 try
                 {
-                    SPFile file = SPContext.Current.List.GetItemById(current).File;
+                    SPFile file = SPContext.Current.List.GetItemById(itemId).File;
                     // A file whose checkout type is Offline is checked out again with the first
                     // argument true; every other file uses the parameterless overload. Each
                     // failure is counted in retainDealingErrorCount without stopping the loop.
