@@ -1,155 +1,295 @@
+using Microsoft.SharePoint;
+using Microsoft.SharePoint.Security;
+using Microsoft.SharePoint.Taxonomy;
+using Microsoft.SharePoint.Utilities;
+using Microsoft.SharePoint.WebControls;
+using Microsoft.SharePoint.WebPartPages;
+using ElriFen.ListManagement.BatchEdit.Action;
+using ElriFen.ListManagement.BatchEdit.Model;
+using ElriFen.ListManagement.BatchEdit.WebControls;
+using ElriFen.ListManagement.Core.Status;
+using ElriFen.ListManagement.Core.Utils;
 using System;
 using System.Collections.Generic;
-using System.Web;
-using System.Web.Security;
+using System.Linq;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
-using Microsoft.SharePoint;
-using Microsoft.SharePoint.Utilities;
-using Microsoft.SharePoint.WebControls;
-using ElriFen.ListManagement.BatchEdit.Resource;
-using ElriFen.ListManagement.Core.UI;
-using ElriFen.SharePoint.Security;
-using ElriFen.SharePoint.WebControls;
+using ServerUtility = ElriFen.ListManagement.Core.Utils.ServerUtility;
 
 namespace ElriFen.ListManagement.BatchEdit.Layouts
 {
-    /// <summary>
-    /// Batch edit settings page. The list, site or site collection mode is chosen from the request
-    /// context. Rights are checked by hand in OnInit.
-    /// </summary>
-    public class Settings : LayoutsPageBase
+    public class BatchEdit : RibbonPage
     {
-        protected string PageDescription;
+        protected int currentItemsCount = 0;
+        private bool changeContentType;
 
-        /// <summary>
-        /// A list in the context always wins. The RootSetting query value only matters with no
-        /// list, and any non-empty value selects site collection mode.
-        /// </summary>
-        private SettingType SettingMode
+        #region Properties
+
+        protected List<int> itemsid = new List<int>();
+
+
+        private int? totalItemCount;
+
+        protected int TotalItemCount
         {
             get
             {
-                if (SPContext.Current.List != null)
-                    return SettingType.ListSetting;
-                
-                if (!String.IsNullOrEmpty(Request["RootSetting"]))
-                    return SettingType.SiteCollectionSetting;
+                if (!totalItemCount.HasValue)
+                {
+                    if (this.Request.QueryString["ClassifyAll"] == "true")
+                    {
+                        itemsid = BatchCheckinUtility.GetItemIdsInFolder(SPContext.Current.List, BatchCheckinUtility.GetFolder(SPContext.Current.Web, SPContext.Current.RootFolderUrl));
+                        totalItemCount = itemsid.Count;
+                    }
+                    else
+                    {
+                        string[] itemIds = this.Request["items"].Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] folderIds = string.IsNullOrEmpty(this.Request["folders"]) ? null : this.Request["folders"].Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 
-                return SettingType.SiteSetting;
+                        List<int> itemIdList = Array.ConvertAll(itemIds, Convert.ToInt32).ToList();
+                        if (folderIds != null && folderIds.Length > 0)
+                        {
+                            List<int> folderIdList = Array.ConvertAll(folderIds, Convert.ToInt32).ToList();
+                            itemIdList = itemIdList.Union(BatchCheckinUtility.GetItemIdsInFolder(SPContext.Current.List, folderIdList.ToArray())).ToList();
+                        }
+                        totalItemCount = itemIdList.Count;
+                        this.itemsid.AddRange(itemIdList);
+                    }
+                }
+                return totalItemCount.Value;
             }
         }
+        #endregion
 
-        private string SiteSettingsUrl
+
+        #region Event
+
+        #region Controls
+
+        protected string labFormTitle;
+
+        protected CssRegistration CssRegistration1;
+        protected ScriptLink ScriptLink2;
+        protected ScriptLink ScriptLink11;
+        protected ScriptLink ScriptLink1;
+        protected System.Web.UI.WebControls.HiddenField hfManualFields;
+        protected System.Web.UI.WebControls.HiddenField hfAppendOnFields;
+        protected System.Web.UI.WebControls.HiddenField hfMappedFields;
+        protected HtmlGenericControl divStep1;
+        protected BatchEditForm PropertyEditForm;
+        protected System.Web.UI.WebControls.Literal CheckInDes;
+        protected HtmlInputCheckBox CheckIn;
+        protected System.Web.UI.WebControls.Literal CBIsCheckInInfor;
+        protected HtmlTableRow checkin1;
+        protected System.Web.UI.WebControls.Literal Literal1;
+        protected System.Web.UI.WebControls.Literal Literal5;
+        protected System.Web.UI.WebControls.RadioButtonList CheckInTypeRadioButtonList;
+        protected HtmlTableRow checkin2;
+        protected System.Web.UI.WebControls.Literal Literal2;
+        protected System.Web.UI.WebControls.Literal Literal4;
+        protected System.Web.UI.WebControls.RadioButtonList CheckOutSwitchRadioButtonList;
+        protected HtmlTableRow checkin3;
+        protected System.Web.UI.WebControls.Literal Literal3;
+        protected System.Web.UI.WebControls.Literal Literal6;
+        protected System.Web.UI.WebControls.TextBox CheckInComment;
+        protected System.Web.UI.WebControls.Label Message;
+        protected System.Web.UI.WebControls.Button OKButton;
+        protected System.Web.UI.WebControls.Button CancelButton;
+
+        protected void OKButton_Click(object sender, EventArgs e)
         {
-            get
+            if (PropertyEditForm.Validate())
             {
-                return String.Format("{0}/_layouts/settings.aspx", SPContext.Current.Web.Url);
+                OperationStatus status = CreateStatus();
+                EditItemAction action = GetAction();
+                action.Execute(status);
+
+                var redierctUrl = string.Format(@"{0}/_layouts/15/ElriFen.ListManagement.BatchEdit/ProgressPage.aspx?IsDlg={1}&isEmptyFolder=false&statusId=" + status.Id.ToString(), SPContext.Current.Web.Url, IsDialogMode ? "1" : "0");
+                Response.Redirect(redierctUrl);
             }
-        }
-
-        private string ListSettingText
-        {
-            get
-            {
-                if (SPContext.Current.List is SPDocumentLibrary)
-                    return Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.ListSetting_DocumentLibrarySettings;                
-                else
-                    return Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.ListSetting_NormalListSettings;
-            }
-        }
-
-        private string ListSettingUrl
-        {
-            get
-            {
-                return String.Format("{0}/_layouts/listedit.aspx?List={1}", 
-                    SPContext.Current.Web.Url, 
-                    SPContext.Current.List.ID);
-            }
-        }
-
-        /// <summary>
-        /// List mode requires ManageLists on the list. Both other modes require ManageWeb on the
-        /// current web.
-        /// </summary>
-        private bool IsAccessDenied
-        {
-            get
-            {
-                if (SettingMode == SettingType.ListSetting)
-                    return !SPContext.Current.List.DoesUserHavePermissions(SPBasePermissions.ManageLists);
-                else
-                    return !SPContext.Current.Web.DoesUserHavePermissions(SPBasePermissions.ManageWeb);
-            }
-        }
-
-        protected override void OnInit(EventArgs e)
-        {
-            base.OnInit(e);
-
-            // The control is loaded and initialised before the rights check runs. It must not do
-            // privileged work inside Init.
-            Control c = LoadControl(@"~/_controltemplates/15/MetaDataEdit.ascx");
-            (c as ISettingContent).Init();
-            ListPannel.Controls.Add(c);
-
-            // Built-in rights checking is turned off because IsAccessDenied applies its own
-            // permission per mode.
-            RightsCheckMode = LayoutsPageBase.RightsCheckModes.None;
-            // Redirect sends the user to the layouts AccessDenied page, with the source URL kept.
-            if (IsAccessDenied)
-                SPUtility.Redirect("AccessDenied.aspx", SPRedirectFlags.RelativeToLayoutsPage | SPRedirectFlags.UseSource, HttpContext.Current);
-        }
-
-        protected void Page_Load(object sender, EventArgs e)
-        {
-            LoadText();
-            BuildPageNavigator();
-        }
-
-        private void LoadText()
-        {
-            PageDescription = Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_PageDescription;
-            labFormTitle.Text = Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_PageTitleInTitleArea;
-        }
-
-        protected System.Web.UI.WebControls.Panel ListPannel;
-        protected Microsoft.SharePoint.WebControls.EncodedLiteral labFormTitle;
-        protected global::ElriFen.SharePoint.WebControls.SiteNavigatorControl NavigatorControl;
-        protected Microsoft.SharePoint.WebControls.UIVersionedContent NavigatorV4;
-        protected global::ElriFen.SharePoint.WebControls.ListSiteMapPathControl SiteMapControl;
-
-        /// <summary>
-        /// Breadcrumb: the list settings link in list mode, otherwise the site settings link, then
-        /// the page title with no URL as the last item.
-        /// </summary>
-        private void BuildPageNavigator()
-        {
-            if (SettingMode == SettingType.ListSetting)
-                NavigatorControl.AppendNavigatorItem(Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.Settings, ListSettingUrl);
             else
-                NavigatorControl.AppendNavigatorItem(Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.SiteSettings, SiteSettingsUrl);
-
-            NavigatorControl.AppendNavigatorItem(Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_PageTitleInTitleArea, String.Empty);
-        }
-
-        /// <summary>
-        /// Recursive, so items are appended from the root web down to this web. Each parent is
-        /// reached through site-admin rights, which lets a web the user cannot read still show its
-        /// title.
-        /// </summary>
-        private void AppendNavigateorWebItem(SPWeb web)
-        {
-            if (web.ParentWeb != null)
             {
-                SecurityUtility.RunWithSiteAdminPrivileges(web, delegate(SPWeb delegateWeb)
-                                                        {
-                                                            AppendNavigateorWebItem(delegateWeb.ParentWeb);
-                                                        });
+                PropertyEditForm.RemoveValidation();
             }
-            NavigatorControl.AppendNavigatorItem(web.Title, web.Url);
         }
+        #endregion
+
+        protected override void Save()
+        {
+            base.Save();
+            OKButton_Click(this, new EventArgs());
+        }
+
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            HiddenSaveNext = true;
+            labFormTitle = @Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_BatchEdit_Title;
+            Title = Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_BatchEdit_Title;
+            if (!string.IsNullOrEmpty(this.Request.QueryString["ClassifyAll"]) && this.Request.QueryString["ClassifyAll"] == "true")
+            {
+                labFormTitle = @Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.SelectActionPage_EditAll_Title; Title = Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.SelectActionPage_EditAll_Title;
+            }
+
+
+            if (!IsPostBack)
+            {
+                var totalCount = this.TotalItemCount;
+                OperationStatus status = CreateStatus();
+                int checkoutFileCount = CheckedOutAllFiles(status);
+                currentItemsCount = totalCount - checkoutFileCount;
+                if (currentItemsCount == 0)
+                {
+                    string errorUrl = string.Format(@"{0}/_layouts/15/ElriFen.ListManagement.BatchEdit/ResultSummaryPage.aspx?IsDlg=1&isEmptyFolder=true", SPContext.Current.Web.Url);
+                    Response.Redirect(errorUrl);
+                }
+
+                if (!CustomListUtility.GetMetadataListSetting(SPContext.Current.List, "CheckInShow"))
+                {
+                    this.checkin1.Attributes.Add("style", "display:none;");
+                    this.checkin2.Attributes.Add("style", "display:none;");
+                    this.checkin3.Attributes.Add("style", "display:none;");
+                }
+                else
+                {
+                    CheckIn.Checked = true;
+                }
+            }
+            RadioTextAndEvent();
+
+            if (SPContext.Current.List.EnableVersioning && SPContext.Current.List.EnableMinorVersions)
+            {
+                CheckIn.Attributes.Add("onclick", "checkin_onclick('1,2,3')");
+            }
+            else
+            {
+                this.checkin1.Attributes.Add("style", "display:none;");
+                CheckIn.Attributes.Add("onclick", "checkin_onclick('2,3')");
+            }
+            if (SPContext.Current.List.BaseTemplate == SPListTemplateType.DocumentLibrary && !ServerUtility.IsSharePointFoundation(SPContext.Current.Site.WebApplication.Farm))
+            {
+                ProjectGlobal.AddRoutingWarningOnPage(SPContext.Current.List, this);
+            }
+        }
+
+        private int CheckedOutAllFiles(Core.Status.OperationStatus status)
+        {
+            bool hasChanged = true;
+            int errorNumber = 0;
+            var showChangedInfo = false;
+            if (SPContext.Current.List.PropertiesXml.IndexOf("RequireCheckout=\"True\"") > 0)
+            {
+                SPContext.Current.Web.AllowUnsafeUpdates = true;
+                var orginalState = SPSecurity.CatchAccessDeniedException;
+                SPSecurity.CatchAccessDeniedException = false;
+                foreach (int id in itemsid)
+                {
+                    var item = SPContext.Current.List.GetItemById(id);
+                    try
+                    {
+                        if (item.File.CheckedOutByUser == null)
+                        {
+                            if (item.File.CheckOutType == SPFile.SPCheckOutType.Offline)
+                            {
+                                item.File.CheckOut(true, null);
+                            }
+                            else
+                            {
+                                item.File.CheckOut();
+                            }
+                            showChangedInfo |= hasChanged;
+                        }
+
+
+                    }
+                    catch (System.Exception)
+                    {
+                        errorNumber++;
+                    }
+
+                }
+                SPSecurity.CatchAccessDeniedException = orginalState;
+                SPContext.Current.Web.AllowUnsafeUpdates = false;
+                if (showChangedInfo)
+                {
+                    ClientScript.RegisterStartupScript(GetType(), ClientID + "dialogstatus", "window.parent.dialogstatus = 'closed';", true);
+                }
+            }
+            return errorNumber;
+        }
+
+        private bool RetainCheckedout
+        {
+            get
+            {
+                return CheckOutSwitchRadioButtonList.SelectedIndex == 0;
+            }
+        }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            HideActionGroup();
+            ClientScript.RegisterHiddenField("items", this.Request["items"]);
+            ClientScript.RegisterHiddenField("folders", this.Request["folders"]);
+        }
+
+        protected void RadioTextAndEvent()
+        {
+            CheckInTypeRadioButtonList.Items[0].Text = @Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_VersionSection_MinorVersion;
+            CheckInTypeRadioButtonList.Items[1].Text = @Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_VersionSection_MajorVersion;
+            CheckInTypeRadioButtonList.Items[2].Text = @Resource.SPB_ElriFen_ListManagement_BatchEdit_Core.BatchEdit_VersionSection_OverwriteMinor;
+
+            CheckInTypeRadioButtonList.Items[0].Attributes.Add("onclick", "enableCheckOutSwitchRadioButtonList()");
+            CheckInTypeRadioButtonList.Items[1].Attributes.Add("onclick", "diableCheckOutSwitchRadioButtonList()");
+            CheckInTypeRadioButtonList.Items[2].Attributes.Add("onclick", "enableCheckOutSwitchRadioButtonList()");
+        }
+        private EditItemAction GetAction()
+        {
+            EditItemAction action = null;
+            ContentTypeProperties contentTypeProperties = new ContentTypeProperties(PropertyEditForm.CurrentContentTypeID);
+            Dictionary<string, string> mappingColumns = new Dictionary<string, string>();
+            Dictionary<string, bool> terms;
+            contentTypeProperties.FieldValues = PropertyEditForm.CollectFieldValues(ref mappingColumns, out terms);
+
+            contentTypeProperties.MappingColumns = mappingColumns;
+            contentTypeProperties.AppendingColumns = PropertyEditForm.AppendingColumns;
+            this.changeContentType = PropertyEditForm.ChangeContentType;
+
+            if (this.Request.QueryString["ClassifyAll"] == "true")
+            {
+                if (CheckIn.Checked)
+                {
+                    CheckInArgs args = new CheckInArgs();
+                    args.Comment = CheckInComment.Text;
+                    args.CheckInType = (SPCheckinType)Enum.Parse(typeof(SPCheckinType), CheckInTypeRadioButtonList.SelectedValue);
+                    args.RetainCheckedout = args.CheckInType != SPCheckinType.MajorCheckIn && CheckOutSwitchRadioButtonList.SelectedIndex == 0;
+                    action = new EditAllItemsInCurrentFolderAndCheckInAction(this.Request, contentTypeProperties, SPContext.Current.List, terms, args, this.changeContentType);
+                }
+                else
+                {
+                    action = new EditAllItemInCurrentFolderAction(this.Request, contentTypeProperties, SPContext.Current.List, terms, this.changeContentType);
+                }
+            }
+            else
+            {
+                if (CheckIn.Checked)
+                {
+                    CheckInArgs args = new CheckInArgs();
+                    args.Comment = CheckInComment.Text;
+                    args.CheckInType = (SPCheckinType)Enum.Parse(typeof(SPCheckinType), CheckInTypeRadioButtonList.SelectedValue);
+                    args.RetainCheckedout = args.CheckInType != SPCheckinType.MajorCheckIn && CheckOutSwitchRadioButtonList.SelectedIndex == 0;
+                    action = new EditSelectedItemAndCheckInAction(this.Request, contentTypeProperties, SPContext.Current.List, terms, args, this.changeContentType);
+                }
+                else
+                {
+                    action = new EditSelectedItemAction(this.Request, contentTypeProperties, SPContext.Current.List, terms, this.changeContentType);
+                }
+            }
+            return action;
+        }
+        #endregion
     }
 }
