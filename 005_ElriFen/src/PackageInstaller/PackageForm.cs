@@ -170,7 +170,6 @@ namespace ElriFen.PackageInstaller
 
         private void InstallLabel_Click(object sender, EventArgs e)
         {
-            MouseEventArgs me = e as MouseEventArgs;
             if (IsLeftButtonClick(e) && this.selectedItem != null)
             {
                 // Install the prodcut.
@@ -260,8 +259,7 @@ namespace ElriFen.PackageInstaller
                 // move the window by (10,5).
                 int newX = this.Location.X + e.X - this.startLocation.X;
                 int newY = this.Location.Y + e.Y - this.startLocation.Y;
-                Point point = new Point(newX, newY);
-                this.Location = point;
+                this.Location = new Point(newX, newY);
             }
         }
 
@@ -278,10 +276,8 @@ namespace ElriFen.PackageInstaller
 
         private string GetSetupFullName(string setup)
         {
-            string fullName = string.Format("{0}{1}{2}"
+            return string.Format("{0}{1}{2}"
                 , Application.StartupPath, Path.DirectorySeparatorChar, setup);
-
-            return fullName;
         }
 
         private void ClickFirstListItem()
@@ -329,7 +325,7 @@ namespace ElriFen.PackageInstaller
             {
                 // The launched setup is not waited on. A Win32Exception, such as for a missing
                 // executable, leaves the form unchanged with no message.
-                System.Diagnostics.Process proc = System.Diagnostics.Process.Start(startInfo);
+                System.Diagnostics.Process.Start(startInfo);
             }
             catch (System.ComponentModel.Win32Exception)
             {
