@@ -90,15 +90,15 @@ namespace ElriFen.PackageInstaller
             switch (this.ButtonSize)
             {
                 case ImageButtonSize.Small:
-                    this.Width = 104;
+                    this.Width = (int)ImageButtonSize.Small;
                     this.BackgroundImage = Properties.Resources.smallbutton;
                     break;
                 case ImageButtonSize.Medium:
-                    this.Width = 120;
+                    this.Width = (int)ImageButtonSize.Medium;
                     this.BackgroundImage = null;
                     break;
                 case ImageButtonSize.Large:
-                    this.Width = 156;
+                    this.Width = (int)ImageButtonSize.Large;
                     this.BackgroundImage = Properties.Resources.largebutton;
                     break;
             }
