@@ -35,12 +35,9 @@ namespace ElriFen.ListTransfer.ItemCopy
         /// </returns>
         internal static bool DoesUserHavePermissions(SPUser user, SPList list)
         {
-            bool flag = false;
             // All three rights must be held. A user who can view and add items but not edit them
             // gets false.
-            flag = list.DoesUserHavePermissions(user, SPBasePermissions.ViewListItems | SPBasePermissions.AddListItems | SPBasePermissions.EditListItems);            
-
-            return flag;
+            return list.DoesUserHavePermissions(user, SPBasePermissions.ViewListItems | SPBasePermissions.AddListItems | SPBasePermissions.EditListItems);
         }
 
         /// <summary>
@@ -53,12 +50,9 @@ namespace ElriFen.ListTransfer.ItemCopy
         /// </returns>
         internal static bool DoesUserHavePermissions(SPUser user, SPListItem item)
         {
-            bool flag = false;
             // Checks the rights on this one item, so permissions set on the item itself can give a
             // different answer than the list-level check.
-            flag = item.DoesUserHavePermissions(user, SPBasePermissions.ViewListItems | SPBasePermissions.AddListItems | SPBasePermissions.EditListItems);          
-
-            return flag;
+            return item.DoesUserHavePermissions(user, SPBasePermissions.ViewListItems | SPBasePermissions.AddListItems | SPBasePermissions.EditListItems);
         }
 
         /// <summary>
@@ -210,9 +204,7 @@ namespace ElriFen.ListTransfer.ItemCopy
         internal static bool CanUserViewItems(SPUser user, SPList list)
         {
             // Gives the same result as DoesUserHaveViewItemsPermission(SPUser, SPList).
-            bool flag = false;
-            flag = list.DoesUserHavePermissions(user, SPBasePermissions.ViewListItems);
-            return flag;
+            return list.DoesUserHavePermissions(user, SPBasePermissions.ViewListItems);
         }
 
         /// <summary>
