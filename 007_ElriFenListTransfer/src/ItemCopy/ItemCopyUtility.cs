@@ -65,7 +65,7 @@ namespace ElriFen.ListTransfer.ItemCopy
         /// </returns>
         internal static bool DoesUserHavePermissions(string userName, SPList list)
         {
-            bool flag = false;
+            bool hasPermission = false;
             // EnsurePeople resolves the name against the list's parent web. A name it cannot
             // resolve leaves the result false.
             SPPrincipal principal = Foundation.SharePoint.PeopleUtility.EnsurePeople(list.ParentWeb, userName);
@@ -74,9 +74,9 @@ namespace ElriFen.ListTransfer.ItemCopy
                 // The principal is cast with "as", so a principal that is not an SPUser is passed
                 // on as null.
                 SPUser user = principal as SPUser;
-                flag = list.DoesUserHavePermissions(user, SPBasePermissions.ViewListItems | SPBasePermissions.AddListItems | SPBasePermissions.EditListItems);
+                hasPermission = list.DoesUserHavePermissions(user, SPBasePermissions.ViewListItems | SPBasePermissions.AddListItems | SPBasePermissions.EditListItems);
             }
-            return flag;
+            return hasPermission;
         }
 
 
@@ -86,14 +86,14 @@ namespace ElriFen.ListTransfer.ItemCopy
         /// </summary>
         internal static bool DoesUserHaveViewItemsPermission(string userName, SPList list)
         {
-            bool flag = false;
+            bool hasPermission = false;
             SPPrincipal principal = Foundation.SharePoint.PeopleUtility.EnsurePeople(list.ParentWeb, userName);
             if (principal != null)
             {
                 SPUser user = principal as SPUser;
-                flag = list.DoesUserHavePermissions(user, SPBasePermissions.ViewListItems);
+                hasPermission = list.DoesUserHavePermissions(user, SPBasePermissions.ViewListItems);
             }
-            return flag;
+            return hasPermission;
         }
 
         /// <summary>
@@ -119,15 +119,15 @@ namespace ElriFen.ListTransfer.ItemCopy
         /// </returns>
         internal static bool DoesUserHaveViewItemsPermission(string userName, SPListItem item)
         {
-            bool flag = false;
+            bool hasPermission = false;
             // Resolves the name against the item's own web, not a list's parent web.
             SPPrincipal principal = Foundation.SharePoint.PeopleUtility.EnsurePeople(item.Web, userName);
             if (principal != null)
             {
                 SPUser user = principal as SPUser;
-                flag = item.DoesUserHavePermissions(user, SPBasePermissions.ViewListItems);
+                hasPermission = item.DoesUserHavePermissions(user, SPBasePermissions.ViewListItems);
             }
-            return flag;
+            return hasPermission;
         }
 
         /// <summary>
@@ -135,14 +135,14 @@ namespace ElriFen.ListTransfer.ItemCopy
         /// </summary>
         internal static bool DoesUserHaveAddItemsPermission(string userName, SPList list)
         {
-            bool flag = false;
+            bool hasPermission = false;
             SPPrincipal principal = Foundation.SharePoint.PeopleUtility.EnsurePeople(list.ParentWeb, userName);
             if (principal != null)
             {
                 SPUser user = principal as SPUser;
-                flag = list.DoesUserHavePermissions(user, SPBasePermissions.AddListItems);
+                hasPermission = list.DoesUserHavePermissions(user, SPBasePermissions.AddListItems);
             }
-            return flag;
+            return hasPermission;
         }
 
         /// <summary>
@@ -150,14 +150,14 @@ namespace ElriFen.ListTransfer.ItemCopy
         /// </summary>
         internal static bool DoesUserHaveEditItemsPermission(string userName, SPListItem item)
         {
-            bool flag = false;
+            bool hasPermission = false;
             SPPrincipal principal = Foundation.SharePoint.PeopleUtility.EnsurePeople(item.Web, userName);
             if (principal != null)
             {
                 SPUser user = principal as SPUser;
-                flag = item.DoesUserHavePermissions(user, SPBasePermissions.EditListItems);
+                hasPermission = item.DoesUserHavePermissions(user, SPBasePermissions.EditListItems);
             }
-            return flag;
+            return hasPermission;
         }
 
 
@@ -179,14 +179,14 @@ namespace ElriFen.ListTransfer.ItemCopy
         /// </summary>
         internal static bool DoesUserHaveDeleteItemsPermission(string userName, SPList list)
         {
-            bool flag = false;
+            bool hasPermission = false;
             SPPrincipal principal = Foundation.SharePoint.PeopleUtility.EnsurePeople(list.ParentWeb, userName);
             if (principal != null)
             {
                 SPUser user = principal as SPUser;
-                flag = list.DoesUserHavePermissions(user, SPBasePermissions.DeleteListItems);
+                hasPermission = list.DoesUserHavePermissions(user, SPBasePermissions.DeleteListItems);
             }
-            return flag;
+            return hasPermission;
         }
 
         
