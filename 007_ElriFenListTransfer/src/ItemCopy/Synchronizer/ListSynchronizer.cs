@@ -729,8 +729,8 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
                         {
                             folderName = GetProperTitle(targetList.ParentWeb, targetFolder.Url, folderName);
                         }
-                        SPFolder targetFolder2= targetList.ParentWeb.GetFolder(targetFolder.Url + "/" + folderName);
-                        if (!targetFolder2.Exists)
+                        SPFolder targetSubFolder= targetList.ParentWeb.GetFolder(targetFolder.Url + "/" + folderName);
+                        if (!targetSubFolder.Exists)
                         {
 
                             string url = targetList.ParentWeb.ServerRelativeUrl;
@@ -738,7 +738,7 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
                             {
                                 url = string.Empty;
                             }
-                            targetItem = targetList.Items.Add(string.Format("{0}/{1}",url,targetFolder2.ParentFolder.Url), SPFileSystemObjectType.Folder, folderName);
+                            targetItem = targetList.Items.Add(string.Format("{0}/{1}",url,targetSubFolder.ParentFolder.Url), SPFileSystemObjectType.Folder, folderName);
                             // The field name comes from a resource string, so it must match the
                             // title field's name in the target list.
                             string title = ElriFenListTransferCopyItemPageRes.Title;
@@ -750,8 +750,8 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
                         }
                         else
                         {
-                            targetItem = targetFolder2.Item;
-                            targetFolder = targetFolder2;
+                            targetItem = targetSubFolder.Item;
+                            targetFolder = targetSubFolder;
                         }
 
                     }
@@ -783,14 +783,14 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
         private static string GetProperTitle(SPWeb web, string folderUrl, string folderName)
         {
             string title = folderName + ElriFenListTransferRes.TtileSuffix;
-            SPFolder folder2 = web.GetFolder(folderUrl + "/" + title);
-            if (folder2.Exists)
+            SPFolder candidateFolder = web.GetFolder(folderUrl + "/" + title);
+            if (candidateFolder.Exists)
             {
                 for (int i = 1; i < 100; i++)
                 {
                     title = folderName + ElriFenListTransferRes.TtileSuffix+"(" + i.ToString() + ")";
-                    folder2 = web.GetFolder(folderUrl + "/" + title);
-                    if (!folder2.Exists)
+                    candidateFolder = web.GetFolder(folderUrl + "/" + title);
+                    if (!candidateFolder.Exists)
                     {
                         break;
                     }
