@@ -33,7 +33,7 @@ namespace ElriFen.ListTransfer.Layouts
         {
             // Page size follows the row limit of the current view, so paging here matches what
             // that view shows.
-            PageSize = (uint)this.CurrentList.GetView(SPContext.Current.ViewContext.ViewId).RowLimit;
+            PageSize = this.CurrentList.GetView(SPContext.Current.ViewContext.ViewId).RowLimit;
 
             if (this.Request.QueryString["page"] != null)
             {
@@ -45,7 +45,7 @@ namespace ElriFen.ListTransfer.Layouts
             // Index of the last page, (count - 1) / PageSize: 25 items at 10 per page gives 2, so
             // pages 0 to 2. A zero row limit would make this a division by zero.
             MaxPageNum = (int)((ViewItemService.Instance.CountOfItems(Web,
-               (Guid)SPContext.Current.ListId, (Guid)SPContext.Current.ViewContext.ViewId, SPContext.Current.RootFolderUrl) - 1) / PageSize);
+               SPContext.Current.ListId, SPContext.Current.ViewContext.ViewId, SPContext.Current.RootFolderUrl) - 1) / PageSize);
 
             Page.Title = ElriFenListTransferCopyItemPageRes.SelectItem_Title;
             this.ButtonNext.Text = ElriFenListTransferCopyItemPageRes.Next;
@@ -139,8 +139,8 @@ namespace ElriFen.ListTransfer.Layouts
             {
                 if (viewItemColelction == null)
                 {
-                    viewItemColelction = ViewItemService.Instance.GetViewItemCollection(Web, (Guid)SPContext.Current.ListId,
-                       (Guid)SPContext.Current.ViewContext.ViewId, CurrentPage,
+                    viewItemColelction = ViewItemService.Instance.GetViewItemCollection(Web, SPContext.Current.ListId,
+                       SPContext.Current.ViewContext.ViewId, CurrentPage,
                        SPContext.Current.RootFolderUrl);
                 }
 
