@@ -128,7 +128,7 @@ namespace ElriFen.ListTransfer.Layouts
             }
         }
 
-        private ViewItemCollection viewItemColelction;
+        private ViewItemCollection viewItemCollection;
         /// <summary>
         /// Fetched once per request and cached, so it must not be read before Page_Load has set
         /// CurrentPage.
@@ -137,14 +137,14 @@ namespace ElriFen.ListTransfer.Layouts
         {
             get
             {
-                if (viewItemColelction == null)
+                if (viewItemCollection == null)
                 {
-                    viewItemColelction = ViewItemService.Instance.GetViewItemCollection(Web, SPContext.Current.ListId,
+                    viewItemCollection = ViewItemService.Instance.GetViewItemCollection(Web, SPContext.Current.ListId,
                        SPContext.Current.ViewContext.ViewId, CurrentPage,
                        SPContext.Current.RootFolderUrl);
                 }
 
-                return viewItemColelction;
+                return viewItemCollection;
             }
         }
 
