@@ -196,8 +196,7 @@ namespace ElriFen.ListTransfer.ColumnMapping
             #endregion
 
             #region Only for Webpage Library
-            // Compares the raw template number rather than a named SPListTemplateType member.
-            Func<SPField, bool> onlyForWebpageLibrary = (field) => { return (int)field.ParentList.BaseTemplate == 130; };
+            Func<SPField, bool> onlyForWebpageLibrary = (field) => { return field.ParentList.BaseTemplate == SPListTemplateType.DataConnectionLibrary; };
             //Page Purpose
             buitInRules.Add(SPBuiltInFieldId.Purpose, new BuiltInColumns("SPFieldChoice", true, onlyForWebpageLibrary));
             //Publish Version
