@@ -195,12 +195,12 @@ namespace ElriFen.ListTransfer.ColumnMapping
             buitInRules.Add(SPBuiltInFieldId.ImageWidth, new BuiltInColumns("SPFieldText", false, onlyForPictureLibrary));
             #endregion
 
-            #region Only for Webpage Library
-            Func<SPField, bool> onlyForWebpageLibrary = (field) => { return field.ParentList.BaseTemplate == SPListTemplateType.DataConnectionLibrary; };
+            #region Only for Data Connection Library
+            Func<SPField, bool> onlyForDataConnectionLibrary = (field) => { return field.ParentList.BaseTemplate == SPListTemplateType.DataConnectionLibrary; };
             //Page Purpose
-            buitInRules.Add(SPBuiltInFieldId.Purpose, new BuiltInColumns("SPFieldChoice", true, onlyForWebpageLibrary));
+            buitInRules.Add(SPBuiltInFieldId.Purpose, new BuiltInColumns("SPFieldChoice", true, onlyForDataConnectionLibrary));
             //Publish Version
-            buitInRules.Add(SPBuiltInFieldId.ConnectionType, new BuiltInColumns("SPFieldChoice", true, onlyForWebpageLibrary));
+            buitInRules.Add(SPBuiltInFieldId.ConnectionType, new BuiltInColumns("SPFieldChoice", true, onlyForDataConnectionLibrary));
             #endregion
 
         }
