@@ -33,7 +33,7 @@ namespace ElriFen.ListTransfer.ColumnMapping
         /// Filled only by AddRules; every lookup below indexes it directly, so a field id missing
         /// here makes GetSourceIdentity and GetTargetIdentity throw KeyNotFoundException.
         /// </summary>
-        static Dictionary<Guid, BuiltInColumns> buitInRules;
+        static Dictionary<Guid, BuiltInColumns> builtInRules;
         static BuiltInColumns()
         {
             BuildRules();
@@ -54,7 +54,7 @@ namespace ElriFen.ListTransfer.ColumnMapping
         {
             // Callers should check IsBuitInColumn first, since this indexer throws for a field id
             // that has no rule.
-            BuiltInColumns builtInColumns = buitInRules[field.Id];
+            BuiltInColumns builtInColumns = builtInRules[field.Id];
             if (builtInColumns.CanBeSource(field))
             {
                 return builtInColumns.Identity;
@@ -73,7 +73,7 @@ namespace ElriFen.ListTransfer.ColumnMapping
         /// <returns></returns>
         public static string GetTargetIdentity(SPField field)
         {
-            BuiltInColumns builtInColumns = buitInRules[field.Id];
+            BuiltInColumns builtInColumns = builtInRules[field.Id];
             // Target needs both the writable flag and the display check, so a read-only column
             // such as DocIcon yields empty here even where it can be a source.
             if (builtInColumns.CanBeTarget(field))
@@ -92,14 +92,14 @@ namespace ElriFen.ListTransfer.ColumnMapping
         /// <returns></returns>
         public static bool IsBuitInColumn(SPField field)
         {
-            return buitInRules.ContainsKey(field.Id);
+            return builtInRules.ContainsKey(field.Id);
         }
 
         private static void BuildRules()
         {
             // The static constructor runs once, so this guard only matters if BuildRules is ever
             // called again; without it a second AddRules would replace the shared table.
-            if (buitInRules == null)
+            if (builtInRules == null)
             {
                 AddRules();
             }
@@ -108,15 +108,15 @@ namespace ElriFen.ListTransfer.ColumnMapping
         {
             // Each field id may be added only once; Dictionary.Add throws on a duplicate, which
             // would fail the static constructor and leave the type unusable.
-            buitInRules = new Dictionary<Guid, BuiltInColumns>();
+            builtInRules = new Dictionary<Guid, BuiltInColumns>();
             //Icon
-            buitInRules.Add(SPBuiltInFieldId.DocIcon, new BuiltInColumns("SPFieldUrl", false, null));
+            builtInRules.Add(SPBuiltInFieldId.DocIcon, new BuiltInColumns("SPFieldUrl", false, null));
             //Title
-            buitInRules.Add(SPBuiltInFieldId.Title, new BuiltInColumns("SPFieldText", true, null));
+            builtInRules.Add(SPBuiltInFieldId.Title, new BuiltInColumns("SPFieldText", true, null));
             //Attachments
-            buitInRules.Add(SPBuiltInFieldId.Attachments, new BuiltInColumns("Attachments", true, null));
+            builtInRules.Add(SPBuiltInFieldId.Attachments, new BuiltInColumns("Attachments", true, null));
             //ID
-            buitInRules.Add(SPBuiltInFieldId.ID, new BuiltInColumns("ID", false, (field) =>
+            builtInRules.Add(SPBuiltInFieldId.ID, new BuiltInColumns("ID", false, (field) =>
             {
                 // ID is offered only where the list has attachments enabled, and it is never
                 // writable, so it never qualifies as a target.
@@ -124,24 +124,24 @@ namespace ElriFen.ListTransfer.ColumnMapping
             }));
 
             //Version
-            buitInRules.Add(SPBuiltInFieldId._UIVersionString, new BuiltInColumns("_UIVersionString", false, null));
+            builtInRules.Add(SPBuiltInFieldId._UIVersionString, new BuiltInColumns("_UIVersionString", false, null));
 
             //Content Type
-            buitInRules.Add(SPBuiltInFieldId.ContentType, new BuiltInColumns("ContentType", true, null));
+            builtInRules.Add(SPBuiltInFieldId.ContentType, new BuiltInColumns("ContentType", true, null));
 
             //Approval Status
-            buitInRules.Add(SPBuiltInFieldId._ModerationStatus, new BuiltInColumns("SPFieldText", false, (field) =>
+            builtInRules.Add(SPBuiltInFieldId._ModerationStatus, new BuiltInColumns("SPFieldText", false, (field) =>
             {
                 return field.ParentList.EnableModeration;
             }));
 
             //Folder Child Count
-            buitInRules.Add(SPBuiltInFieldId.FolderChildCount, new BuiltInColumns("SPFieldNumber", false, null));
+            builtInRules.Add(SPBuiltInFieldId.FolderChildCount, new BuiltInColumns("SPFieldNumber", false, null));
             //Item Child Count
-            buitInRules.Add(SPBuiltInFieldId.ItemChildCount, new BuiltInColumns("SPFieldNumber", false, null));
+            builtInRules.Add(SPBuiltInFieldId.ItemChildCount, new BuiltInColumns("SPFieldNumber", false, null));
 
             //Approval Comments
-            buitInRules.Add(SPBuiltInFieldId._ModerationComments, new BuiltInColumns("_ModerationComments", true, (field) =>
+            builtInRules.Add(SPBuiltInFieldId._ModerationComments, new BuiltInColumns("_ModerationComments", true, (field) =>
             {
                 return field.ParentList.EnableModeration;
             }));
@@ -151,56 +151,56 @@ namespace ElriFen.ListTransfer.ColumnMapping
             // five columns below together.
             Func<SPField, bool> onlyForDocumentLibrary = (field) => { return field.ParentList is SPDocumentLibrary; };
             //Checked Out To
-            buitInRules.Add(SPBuiltInFieldId.CheckoutUser, new BuiltInColumns("SPFieldUser", false, onlyForDocumentLibrary));
+            builtInRules.Add(SPBuiltInFieldId.CheckoutUser, new BuiltInColumns("SPFieldUser", false, onlyForDocumentLibrary));
             //Check In Comments
-            buitInRules.Add(SPBuiltInFieldId._CheckinComment, new BuiltInColumns("SPFieldMultiLineText", false, onlyForDocumentLibrary));
+            builtInRules.Add(SPBuiltInFieldId._CheckinComment, new BuiltInColumns("SPFieldMultiLineText", false, onlyForDocumentLibrary));
             //Document Copy Source
-            buitInRules.Add(SPBuiltInFieldId._CopySource, new BuiltInColumns("SPFieldText", true, onlyForDocumentLibrary));
+            builtInRules.Add(SPBuiltInFieldId._CopySource, new BuiltInColumns("SPFieldText", true, onlyForDocumentLibrary));
             //File Size
-            buitInRules.Add(SPBuiltInFieldId.File_x0020_Size, new BuiltInColumns("SPFieldNumber", false, onlyForDocumentLibrary));
+            builtInRules.Add(SPBuiltInFieldId.File_x0020_Size, new BuiltInColumns("SPFieldNumber", false, onlyForDocumentLibrary));
             //Name
-            buitInRules.Add(SPBuiltInFieldId.FileLeafRef, new BuiltInColumns("SPFieldText", true, onlyForDocumentLibrary));
+            builtInRules.Add(SPBuiltInFieldId.FileLeafRef, new BuiltInColumns("SPFieldText", true, onlyForDocumentLibrary));
             #endregion
 
             #region Created By
             //Modified By
-            buitInRules.Add(SPBuiltInFieldId.Editor, new BuiltInColumns("Editor", true, null));
+            builtInRules.Add(SPBuiltInFieldId.Editor, new BuiltInColumns("Editor", true, null));
             //Created By
-            buitInRules.Add(SPBuiltInFieldId.Author, new BuiltInColumns("Author", true, null));
+            builtInRules.Add(SPBuiltInFieldId.Author, new BuiltInColumns("Author", true, null));
             #endregion
 
             #region Created and Modified Date
 
             //Modified Date
-            buitInRules.Add(SPBuiltInFieldId.Modified, new BuiltInColumns("Modified", true, null));
+            builtInRules.Add(SPBuiltInFieldId.Modified, new BuiltInColumns("Modified", true, null));
             //Created Date
-            buitInRules.Add(SPBuiltInFieldId.Created, new BuiltInColumns("Created", true, null));
+            builtInRules.Add(SPBuiltInFieldId.Created, new BuiltInColumns("Created", true, null));
             #endregion
 
             #region Only for Calendar list
             Func<SPField, bool> onlyForCalendarList = (field) => { return field.ParentList.BaseTemplate == SPListTemplateType.Events; };
             //Repeat
-            buitInRules.Add(SPBuiltInFieldId.fRecurrence, new BuiltInColumns("SPFieldRecurrence", true, onlyForCalendarList));
+            builtInRules.Add(SPBuiltInFieldId.fRecurrence, new BuiltInColumns("SPFieldRecurrence", true, onlyForCalendarList));
             //All Day Event
-            buitInRules.Add(SPBuiltInFieldId.fAllDayEvent, new BuiltInColumns("SPFieldAllDayEvent", true, onlyForCalendarList));
+            builtInRules.Add(SPBuiltInFieldId.fAllDayEvent, new BuiltInColumns("SPFieldAllDayEvent", true, onlyForCalendarList));
             #endregion
 
             #region Only for Picture Library
             Func<SPField, bool> onlyForPictureLibrary = (field) => { return field.ParentList.BaseTemplate == SPListTemplateType.PictureLibrary; };
             //Size
-            buitInRules.Add(SPBuiltInFieldId.ImageSize, new BuiltInColumns("SPFieldText", false, onlyForPictureLibrary));
+            builtInRules.Add(SPBuiltInFieldId.ImageSize, new BuiltInColumns("SPFieldText", false, onlyForPictureLibrary));
             //Height
-            buitInRules.Add(SPBuiltInFieldId.ImageHeight, new BuiltInColumns("SPFieldText", false, onlyForPictureLibrary));
+            builtInRules.Add(SPBuiltInFieldId.ImageHeight, new BuiltInColumns("SPFieldText", false, onlyForPictureLibrary));
             //Width
-            buitInRules.Add(SPBuiltInFieldId.ImageWidth, new BuiltInColumns("SPFieldText", false, onlyForPictureLibrary));
+            builtInRules.Add(SPBuiltInFieldId.ImageWidth, new BuiltInColumns("SPFieldText", false, onlyForPictureLibrary));
             #endregion
 
             #region Only for Data Connection Library
             Func<SPField, bool> onlyForDataConnectionLibrary = (field) => { return field.ParentList.BaseTemplate == SPListTemplateType.DataConnectionLibrary; };
             //Page Purpose
-            buitInRules.Add(SPBuiltInFieldId.Purpose, new BuiltInColumns("SPFieldChoice", true, onlyForDataConnectionLibrary));
+            builtInRules.Add(SPBuiltInFieldId.Purpose, new BuiltInColumns("SPFieldChoice", true, onlyForDataConnectionLibrary));
             //Publish Version
-            buitInRules.Add(SPBuiltInFieldId.ConnectionType, new BuiltInColumns("SPFieldChoice", true, onlyForDataConnectionLibrary));
+            builtInRules.Add(SPBuiltInFieldId.ConnectionType, new BuiltInColumns("SPFieldChoice", true, onlyForDataConnectionLibrary));
             #endregion
 
         }
