@@ -104,23 +104,23 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
                             using (SPWeb oWeb = oSite.OpenWeb(sourceLookupField.LookupWebId))
                             {
                                 SPList oList = oWeb.Lists[new Guid(sourceLookupField.LookupList)];
-                                string u0 = string.Format("{0}/Lists/{1}/DispForm.aspx?ID={2}", oWeb.Url, oList.RootFolder.Name, HttpUtility.UrlEncode(lookupValue.LookupId.ToString(), Encoding.UTF8));
-                                string t0 = lookupValue.LookupValue;
-                                SPFieldUrlValue desitinationFieldValue = null;
+                                string displayFormUrl = string.Format("{0}/Lists/{1}/DispForm.aspx?ID={2}", oWeb.Url, oList.RootFolder.Name, HttpUtility.UrlEncode(lookupValue.LookupId.ToString(), Encoding.UTF8));
+                                string description = lookupValue.LookupValue;
+                                SPFieldUrlValue destinationFieldValue = null;
                                 try
                                 {
-                                    desitinationFieldValue = new SPFieldUrlValue(Convert.ToString(targetItem[targetField.Id]));
+                                    destinationFieldValue = new SPFieldUrlValue(Convert.ToString(targetItem[targetField.Id]));
                                 }
                                 catch (Exception)
                                 {
                                 }
                                 // The target is written only when the URL or the description
                                 // differs.
-                                if ((u0 != desitinationFieldValue.Url) || (t0 != desitinationFieldValue.Description))
+                                if ((displayFormUrl != destinationFieldValue.Url) || (description != destinationFieldValue.Description))
                                 {
-                                    desitinationFieldValue.Url = u0;
-                                    desitinationFieldValue.Description = t0;
-                                    targetItem[url.Id] = desitinationFieldValue;
+                                    destinationFieldValue.Url = displayFormUrl;
+                                    destinationFieldValue.Description = description;
+                                    targetItem[url.Id] = destinationFieldValue;
                                 }
                             }
                         }
@@ -217,17 +217,17 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
                     }
                     else
                     {
-                        int twi0 = 0;
+                        int valueIndex = 0;
                         foreach (SPFieldLookupValue lookupValue in lookupValues)
                         {
-                            if (twi0 > 0)
+                            if (valueIndex > 0)
                             {
                                 builder.Append("; ");
                             }
 
                             builder.Append(lookupValue.LookupValue);
 
-                            twi0++;
+                            valueIndex++;
                         }
 
                         targetItem[targetField.Id] = builder.ToString();
