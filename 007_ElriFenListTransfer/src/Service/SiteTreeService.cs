@@ -104,11 +104,11 @@ namespace ElriFen.ListTransfer.Service
 						SPFolder sPFolder = parentWeb.GetFolder(url);
 						if (sPFolder.Exists && sPFolder.ParentListId != Guid.Empty)
 						{
-							foreach (SPFolder current in sPFolder.SubFolders)
+							foreach (SPFolder subFolder in sPFolder.SubFolders)
 							{
-								if (current.Exists && current.Item != null && current.Item.DoesUserHavePermissions(user, SPBasePermissions.Open))
+								if (subFolder.Exists && subFolder.Item != null && subFolder.Item.DoesUserHavePermissions(user, SPBasePermissions.Open))
 								{
-									nodes.Add(SiteTreeService.PopulatorFolder(current, true, user));
+									nodes.Add(SiteTreeService.PopulatorFolder(subFolder, true, user));
 								}
 							}
 						}
@@ -153,14 +153,14 @@ namespace ElriFen.ListTransfer.Service
 				// The on-path web node is added without a permission check, so ancestors of the
 				// target web stay visible even if the user cannot open them.
 				TreeNode treeNode = SiteTreeService.PopulatorWeb(parentWeb, false, sourceList, user);
-				foreach (SPWeb current in parentWeb.Webs)
+				foreach (SPWeb subWeb in parentWeb.Webs)
 				{
-					using (current)
+					using (subWeb)
 					{
-						TreeNode treeNode2 = this.PopulatorTreeWebAndList(current, currentWeb, sourceList, targetListId, targetFolder, user);
-						if (treeNode2 != null)
+						TreeNode subWebNode = this.PopulatorTreeWebAndList(subWeb, currentWeb, sourceList, targetListId, targetFolder, user);
+						if (subWebNode != null)
 						{
-							treeNode.ChildNodes.Add(treeNode2);
+							treeNode.ChildNodes.Add(subWebNode);
 						}
 					}
 				}
@@ -202,11 +202,11 @@ namespace ElriFen.ListTransfer.Service
 							}
 							else
 							{
-								foreach (SPFolder current in sPList.RootFolder.SubFolders)
+								foreach (SPFolder subFolder in sPList.RootFolder.SubFolders)
 								{
-									if (current.Exists && current.Item != null && current.Item.DoesUserHavePermissions(user, SPBasePermissions.Open))
+									if (subFolder.Exists && subFolder.Item != null && subFolder.Item.DoesUserHavePermissions(user, SPBasePermissions.Open))
 									{
-										treeNode.ChildNodes.Add(SiteTreeService.PopulatorFolder(current, true, user));
+										treeNode.ChildNodes.Add(SiteTreeService.PopulatorFolder(subFolder, true, user));
 									}
 								}
 								if (treeNode.ChildNodes.Count <= 0)
@@ -294,11 +294,11 @@ namespace ElriFen.ListTransfer.Service
 			bool result = false;
 			if (web.Webs.Count > 0)
 			{
-				foreach (SPWeb current in web.Webs)
+				foreach (SPWeb subWeb in web.Webs)
 				{
-					using (current)
+					using (subWeb)
 					{
-						if (current.DoesUserHavePermissions(user.LoginName, SPBasePermissions.Open))
+						if (subWeb.DoesUserHavePermissions(user.LoginName, SPBasePermissions.Open))
 						{
 							result = true;
 							break;
@@ -308,9 +308,9 @@ namespace ElriFen.ListTransfer.Service
 			}
 			if (!result)
 			{
-				foreach (SPList current2 in web.Lists)
+				foreach (SPList list in web.Lists)
 				{
-					if (!current2.Hidden && SiteTreeService.IsSimilarList(current2, sourceList) && current2.DoesUserHavePermissions(user, SPBasePermissions.Open))
+					if (!list.Hidden && SiteTreeService.IsSimilarList(list, sourceList) && list.DoesUserHavePermissions(user, SPBasePermissions.Open))
 					{
 						result = true;
 						break;
