@@ -29,9 +29,9 @@ namespace ElriFen.ListTransfer.WebControls
             {
                 using (var site = new SPSite(web.Url) )
                 {
-                    using(var web2 = site.OpenWeb())
+                    using(var elevatedWeb = site.OpenWeb())
                     {
-                        SetRootEx(web2);
+                        SetRootEx(elevatedWeb);
                     }
                 }
             });
