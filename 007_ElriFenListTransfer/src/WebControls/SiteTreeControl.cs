@@ -33,43 +33,43 @@ namespace ElriFen.ListTransfer.WebControls
         {
             base.CreateChildControls();
 
-            LiteralControl lc = new LiteralControl();
-            lc.Text = "<table cellpadding=\"0\" cellspacing=\"0\" border=\"0\" style=\"border: 1px solid #D3D6D9;padding: 1px;background-color:White;\" width=\"100%\"><tr><td>";
-            this.Controls.Add(lc);
+            LiteralControl tableStart = new LiteralControl();
+            tableStart.Text = "<table cellpadding=\"0\" cellspacing=\"0\" border=\"0\" style=\"border: 1px solid #D3D6D9;padding: 1px;background-color:White;\" width=\"100%\"><tr><td>";
+            this.Controls.Add(tableStart);
 
-            LiteralControl lc1 = new LiteralControl();
+            LiteralControl selectedImage = new LiteralControl();
             // The client-side script finds these parts by ClientID plus a fixed suffix such as
             // _SelectedImage or _TreeHolder, so renaming a suffix breaks the dropdown behavior.
-            lc1.Text = "<div id=\"" + this.ClientID + "_SelectedImage\" style=\"width:19px; height:16px;background:url() no-repeat top left;background-color:White;\"></div>";
-            this.Controls.Add(lc1);
+            selectedImage.Text = "<div id=\"" + this.ClientID + "_SelectedImage\" style=\"width:19px; height:16px;background:url() no-repeat top left;background-color:White;\"></div>";
+            this.Controls.Add(selectedImage);
 
-            LiteralControl lc2 = new LiteralControl();
-            lc2.Text = "</td><td style=\"width:100%\">";
-            this.Controls.Add(lc2);
+            LiteralControl textCellStart = new LiteralControl();
+            textCellStart.Text = "</td><td style=\"width:100%\">";
+            this.Controls.Add(textCellStart);
 
-            LiteralControl lc3 = new LiteralControl();
+            LiteralControl selectTargetText = new LiteralControl();
             // The text cell is fixed at 262px with horizontal overflow hidden, so a long site name
             // is clipped instead of widening the 300px control.
-            lc3.Text = "<div id=\"" + this.ClientID + "_SelectTargetText\" style=\"margin-top:1px;width:262px;height:16px;background-color:White;overflow-x: hidden;white-space: nowrap;cursor: default;\">" + DefaultText + "</div>";
-            this.Controls.Add(lc3);
+            selectTargetText.Text = "<div id=\"" + this.ClientID + "_SelectTargetText\" style=\"margin-top:1px;width:262px;height:16px;background-color:White;overflow-x: hidden;white-space: nowrap;cursor: default;\">" + DefaultText + "</div>";
+            this.Controls.Add(selectTargetText);
 
-            LiteralControl lc4 = new LiteralControl();
-            lc4.Text = "</td><td>";
-            this.Controls.Add(lc4);
+            LiteralControl imageCellStart = new LiteralControl();
+            imageCellStart.Text = "</td><td>";
+            this.Controls.Add(imageCellStart);
 
-            LiteralControl lc5 = new LiteralControl();
-            lc5.Text = "<div id=\"" + this.ClientID + "_DDLImage\" style=\"width:16px; height:16px; background:url(/_layouts/15/images/ElriFen.ListTransfer/dropdownclick.jpg) no-repeat top left;\"></div>";
-            this.Controls.Add(lc5);
+            LiteralControl dropDownImage = new LiteralControl();
+            dropDownImage.Text = "<div id=\"" + this.ClientID + "_DDLImage\" style=\"width:16px; height:16px; background:url(/_layouts/15/images/ElriFen.ListTransfer/dropdownclick.jpg) no-repeat top left;\"></div>";
+            this.Controls.Add(dropDownImage);
 
-            LiteralControl lc6 = new LiteralControl();
-            lc6.Text = "</td></tr></table>";
-            this.Controls.Add(lc6);
+            LiteralControl tableEnd = new LiteralControl();
+            tableEnd.Text = "</td></tr></table>";
+            this.Controls.Add(tableEnd);
 
-            LiteralControl lc7 = new LiteralControl();
+            LiteralControl treeHolder = new LiteralControl();
             // The tree panel starts hidden and is laid out absolutely with a z-index, so when it
             // is shown it overlays the content below instead of pushing it down.
-            lc7.Text = "<div id=\"" + this.ClientID + "_TreeHolder\" style=\"display:none; width:100%; height:300px; overflow:auto; border:1px solid #ccc; z-index:100; position:absolute;background-color:White;\"></div>";
-            this.Controls.Add(lc7);
+            treeHolder.Text = "<div id=\"" + this.ClientID + "_TreeHolder\" style=\"display:none; width:100%; height:300px; overflow:auto; border:1px solid #ccc; z-index:100; position:absolute;background-color:White;\"></div>";
+            this.Controls.Add(treeHolder);
         }
 
         private string DefaultText
