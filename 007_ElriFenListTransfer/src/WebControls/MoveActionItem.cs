@@ -64,15 +64,15 @@ namespace ElriFen.ListTransfer.WebControls
                 {
                     // The picker needs list, view, current folder and web URL; serializing to JSON
                     // quotes them into a valid script argument.
-                    var for_item = new
+                    var selectArguments = new
                     {
                         listId = base.List.ID.ToString(),
                         viewId = base.ViewId.ToString(),
                         rootFolder = base.Page.Request["RootFolder"],
                         webUrl = base.Web.Url
                     };
-                    JavaScriptSerializer s = new JavaScriptSerializer();
-                    url = string.Format("javascript:ElriFen_ListTransfer_Ribbon.moveItemSelect({0})", s.Serialize(for_item));
+                    JavaScriptSerializer serializer = new JavaScriptSerializer();
+                    url = string.Format("javascript:ElriFen_ListTransfer_Ribbon.moveItemSelect({0})", serializer.Serialize(selectArguments));
                 }
             }
             return url;
