@@ -69,9 +69,9 @@ namespace ElriFen.ListTransfer.WebControls
                     // The JavaScriptSerializer output is embedded in the script call, so the list,
                     // view, current RootFolder query value and web URL reach the client as one
                     // JSON object literal.
-                    var type = new { ListId = List.ID.ToString(), ViewId = ViewId.ToString(), RootFolder = this.Page.Request["RootFolder"], WebUrl = Web.Url };
+                    var selectArguments = new { ListId = List.ID.ToString(), ViewId = ViewId.ToString(), RootFolder = this.Page.Request["RootFolder"], WebUrl = Web.Url };
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    url = string.Format("javascript:ElriFen_ListTransfer_Ribbon.copyItemSelect({0})", serializer.Serialize(type));
+                    url = string.Format("javascript:ElriFen_ListTransfer_Ribbon.copyItemSelect({0})", serializer.Serialize(selectArguments));
                 }
             }
 
