@@ -47,7 +47,7 @@ namespace ElriFen.ListTransfer.Layouts
         {
             base.OnPreRender(e);
 
-            StringBuilder str = new StringBuilder("var SPBListTransferContext_Progress_Var = ");
+            StringBuilder script = new StringBuilder("var SPBListTransferContext_Progress_Var = ");
             Dictionary<string,object> context = new Dictionary<string,object>();
 
             context["ProgressId"] = this.Page.Request.QueryString["ProgressId"];
@@ -60,11 +60,11 @@ namespace ElriFen.ListTransfer.Layouts
             System.Web.Script.Serialization.JavaScriptSerializer jssSerializer = new System.Web.Script.Serialization.JavaScriptSerializer();
             // Serializing through JavaScriptSerializer escapes the query string values, so they
             // become JSON literals instead of raw script text.
-            str.Append(jssSerializer.Serialize(context));
+            script.Append(jssSerializer.Serialize(context));
 
             string isMoveStr = this.Page.Request.QueryString["IsMove"];
 
-            Page.ClientScript.RegisterClientScriptBlock(this.Page.GetType(), "SPBListTransferContext_Progress_Var", str.ToString(), true);
+            Page.ClientScript.RegisterClientScriptBlock(this.Page.GetType(), "SPBListTransferContext_Progress_Var", script.ToString(), true);
 
             this.ClientScriptRegister.AddResource("CopyProgress_Complete", ElriFenListTransferCopyItemPageRes.CopyProgress_Complete);
             
