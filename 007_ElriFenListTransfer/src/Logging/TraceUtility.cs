@@ -180,15 +180,15 @@ namespace ElriFen.ListTransfer.Logging
         public static TraceSeverity GetDefaultTraceSeverity(string configurationKey)
         {
             TraceSeverity defaultSeverity = TraceSeverity.Medium;
-            string str = string.Empty;
-            SPFarm local = SPFarm.Local;
-            if (local.Properties.Contains(configurationKey) && (local.Properties[configurationKey] != null))
+            string configuredValue = string.Empty;
+            SPFarm farm = SPFarm.Local;
+            if (farm.Properties.Contains(configurationKey) && (farm.Properties[configurationKey] != null))
             {
-                str = local.Properties[configurationKey].ToString();
+                configuredValue = farm.Properties[configurationKey].ToString();
             }
-            if (!string.IsNullOrEmpty(str))
+            if (!string.IsNullOrEmpty(configuredValue))
             {
-                switch (str.ToLower())
+                switch (configuredValue.ToLower())
                 {
                     case "on":
                         return TraceSeverity.VerboseEx;
@@ -199,7 +199,7 @@ namespace ElriFen.ListTransfer.Logging
                 try
                 {
                     // A failed parse is swallowed so that a bad value falls back to Medium.
-                    return (TraceSeverity)Enum.Parse(typeof(TraceSeverity), str, true);
+                    return (TraceSeverity)Enum.Parse(typeof(TraceSeverity), configuredValue, true);
                 }
                 catch
                 {
