@@ -119,15 +119,15 @@ namespace ElriFen.ListTransfer.Pages
                             isMove = (parms[2].Equals("Move", StringComparison.OrdinalIgnoreCase));
                             if (CanPaste(parms, sourceWeb))
                             {
-                                Profile p = CreateProfile(sourceSite, sourceWeb, sourceWeb.Lists[new Guid(parms[1])], rootFolder, settings, isMove);
-                                ItemCopyHandler handler = new ItemCopyHandler(p, parms[3]);
+                                Profile profile = CreateProfile(sourceSite, sourceWeb, sourceWeb.Lists[new Guid(parms[1])], rootFolder, settings, isMove);
+                                ItemCopyHandler handler = new ItemCopyHandler(profile, parms[3]);
                                 handler.Copy();
                                 string resultMsg = string.Empty;
-                                resultMsg = GetErrorReport(p);
+                                resultMsg = GetErrorReport(profile);
 
                                 var result = new
                                 {
-                                    Id = p.ProgressId,
+                                    Id = profile.ProgressId,
                                     ResultMsg = resultMsg
                                 };
                                 var serializer = new JavaScriptSerializer();
@@ -272,18 +272,18 @@ namespace ElriFen.ListTransfer.Pages
             {
                 var settings = ListTransferSettingsManager.Current.GetSettings(web.ID, site.ID);
 
-                Profile p = CreateProfile(site, web, list, currentFolderUrl, settings);
-                p.SyncVersion = true;
+                Profile profile = CreateProfile(site, web, list, currentFolderUrl, settings);
+                profile.SyncVersion = true;
 
                 var progressData = ProgressManager.Instance.GetProgress().New(Guid.NewGuid());
                 progressData.TotalUploadFile = 1;
-                p.Logger = progressData;
+                profile.Logger = progressData;
 
-                if (p != null)
+                if (profile != null)
                 {
-                    if (this.HasPermissionToDuplicate(web, list, p))
+                    if (this.HasPermissionToDuplicate(web, list, profile))
                     {
-                        using (ItemCopyHandler handler = new ItemCopyHandler(p, itemId))
+                        using (ItemCopyHandler handler = new ItemCopyHandler(profile, itemId))
                         {
                             try
                             {
