@@ -148,9 +148,7 @@ namespace ElriFen.ListTransfer.Utilities
 			{
 				SPWeb site = SPContext.Current.Web;
 
-				string handlerUrl = string.Format(@"{0}/_layouts/{1}/{2}", site.Url, ProjectGlobal.ProjectName, "HttpUploadHandler.ashx");
-
-				return handlerUrl;
+				return string.Format(@"{0}/_layouts/{1}/{2}", site.Url, ProjectGlobal.ProjectName, "HttpUploadHandler.ashx");
 			}
 		}
 	}
