@@ -39,8 +39,7 @@ namespace ElriFen.ListTransfer.Resource {
             string resourceName = string.Format(ResourceFormat, resourceKey);
             // SPUtility.GetLocalizedString resolves the key against the named resource file for
             // that culture id.
-            string value = SPUtility.GetLocalizedString(resourceName, ElriFenListTransferRes.fileName, cid);
-            return value;
+            return SPUtility.GetLocalizedString(resourceName, ElriFenListTransferRes.fileName, cid);
         }
 
         #region ResourcesProperties
