@@ -39,8 +39,7 @@ namespace ElriFen.ListTransfer.Resource {
             string resourceName = string.Format(ResourceFormat, resourceKey);
             // Resolves the key in this class's own resource file, so a key with the same name in
             // the other resource class can hold a different text.
-            string value = SPUtility.GetLocalizedString(resourceName, ElriFenListTransferCopyItemPageRes.fileName, cid);
-            return value;
+            return SPUtility.GetLocalizedString(resourceName, ElriFenListTransferCopyItemPageRes.fileName, cid);
         }
 
         #region ResourcesProperties
