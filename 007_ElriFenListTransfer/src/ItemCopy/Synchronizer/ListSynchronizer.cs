@@ -444,9 +444,7 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
                 // ignores case, so a differently cased host or path still matches.
                 targetLibraryFolderUrl = targetLibraryFolderUrl.Substring(targetLibraryFolderUrl.IndexOf(targetList.RootFolder.ServerRelativeUrl, StringComparison.OrdinalIgnoreCase));
             }
-            SPFolder targetLibraryFolder = targetList.ParentWeb.GetFolder(targetLibraryFolderUrl);
-          
-            return targetLibraryFolder;
+            return targetList.ParentWeb.GetFolder(targetLibraryFolderUrl);
         }
         private void CopyFolder(SPList targetLibrary, SPListItem sourceItem, Profile profile)
         {
@@ -820,8 +818,7 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
             {
                 targetLibraryFolderUrl = targetLibraryFolderUrl.Substring(targetLibraryFolderUrl.IndexOf(targetList.RootFolder.ServerRelativeUrl, StringComparison.OrdinalIgnoreCase));
             }
-            SPFolder targetFolder = targetList.ParentWeb.GetFolder(targetLibraryFolderUrl);
-            return targetFolder;
+            return targetList.ParentWeb.GetFolder(targetLibraryFolderUrl);
         }
         #region
 
