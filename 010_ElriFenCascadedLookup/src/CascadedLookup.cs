@@ -64,16 +64,16 @@ namespace ElriFen.CascadedLookup
             {
                 List<Guid> parentFieldIds = new List<Guid>();
 
-                List<Pair> FilterParentFieldIds = this.FilterParentFields;
-                if (FilterParentFieldIds != null)
+                List<Pair> filterParentFields = this.FilterParentFields;
+                if (filterParentFields != null)
                 {
-                    foreach (Pair parentlinfieldProperty in FilterParentFieldIds)
+                    foreach (Pair parentLinkFieldPair in filterParentFields)
                     {
-                        if (parentlinfieldProperty != null
-                           && (Guid)parentlinfieldProperty.First != Guid.Empty
-                           && (Guid)parentlinfieldProperty.Second != Guid.Empty)
+                        if (parentLinkFieldPair != null
+                           && (Guid)parentLinkFieldPair.First != Guid.Empty
+                           && (Guid)parentLinkFieldPair.Second != Guid.Empty)
                         {
-                            parentFieldIds.Add((Guid)parentlinfieldProperty.Second);
+                            parentFieldIds.Add((Guid)parentLinkFieldPair.Second);
                         }
                     }
                 }
@@ -86,15 +86,15 @@ namespace ElriFen.CascadedLookup
         {
             get
             {
-                List<Pair> parentlinfieldProperties = new List<Pair>();
+                List<Pair> parentLinkFieldPairs = new List<Pair>();
 
-                string compatiableParentField = FieldUtility.GetFieldMetaValue(this, PARENT_FIELD_ID);
-                if (!string.IsNullOrEmpty(compatiableParentField))
+                string compatibleParentField = FieldUtility.GetFieldMetaValue(this, PARENT_FIELD_ID);
+                if (!string.IsNullOrEmpty(compatibleParentField))
                 {
-                    string compatiableChildField = FieldUtility.GetFieldMetaValue(this, LINK_FIELD_ID);
-                    if (!string.IsNullOrEmpty(compatiableChildField))
+                    string compatibleChildField = FieldUtility.GetFieldMetaValue(this, LINK_FIELD_ID);
+                    if (!string.IsNullOrEmpty(compatibleChildField))
                     {
-                        parentlinfieldProperties.Add(new Pair(new Guid(compatiableChildField), new Guid(compatiableParentField)));
+                        parentLinkFieldPairs.Add(new Pair(new Guid(compatibleChildField), new Guid(compatibleParentField)));
                     }
                 }
                 else
@@ -107,13 +107,13 @@ namespace ElriFen.CascadedLookup
                         {
                             foreach (string key in parentFieldIds.Keys)
                             {
-                                parentlinfieldProperties.Add(new Pair(new Guid(key), new Guid(parentFieldIds[key])));
+                                parentLinkFieldPairs.Add(new Pair(new Guid(key), new Guid(parentFieldIds[key])));
                             }
                         }
                     }
                 }
 
-                return parentlinfieldProperties;
+                return parentLinkFieldPairs;
             }
 
             set
