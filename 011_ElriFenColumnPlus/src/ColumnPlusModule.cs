@@ -40,15 +40,15 @@ namespace ElriFen.ColumnPlus
     void context_EndRequest(object sender, EventArgs e)
     {
       HttpApplication context = sender as HttpApplication;
-      string str = context.Context.Items[handlerMark] as string;
+      string handlerKey = context.Context.Items[handlerMark] as string;
       // Removed right away so that a later pass over the same request cannot pick up the key
       // again.
       context.Context.Items.Remove(handlerMark);
 
-      if (!string.IsNullOrEmpty(str))
+      if (!string.IsNullOrEmpty(handlerKey))
       {
         // Throws if the header is not a valid GUID; this call is outside the try block.
-        Guid id = new Guid(str);
+        Guid id = new Guid(handlerKey);
         IHttpModuleHandler handler;
         bool found;
         lock (handlerLock)
@@ -79,11 +79,11 @@ namespace ElriFen.ColumnPlus
 
       if (CheckNeedHandle(context))
       {
-        string str = context.Context.Items[handlerMark] as string;
+        string handlerKey = context.Context.Items[handlerMark] as string;
 
         // A key that is already present means a handler is registered for this request, so a
         // second one is not created.
-        if (!string.IsNullOrEmpty(str))
+        if (!string.IsNullOrEmpty(handlerKey))
           return;
 
         Uri currentUri = context.Request.Url;
