@@ -39,13 +39,13 @@ namespace ElriFen.ColumnPlus
       // Non-200 replies, such as SOAP faults, are left as the client already received them.
       if (this.stream != null && context.Response.StatusCode == 200)
       {
-        string str = this.stream.Resolve(context);
-        if (!string.IsNullOrEmpty(str))
+        string rewrittenText = this.stream.Resolve(context);
+        if (!string.IsNullOrEmpty(rewrittenText))
         {
           // The filter has already forwarded the original bytes downstream, so the buffered
           // content is cleared before the rewritten text is written.
           context.Response.ClearContent();
-          context.Response.Write(str);
+          context.Response.Write(rewrittenText);
         }
       }
     }
