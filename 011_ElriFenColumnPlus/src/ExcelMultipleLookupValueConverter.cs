@@ -76,7 +76,7 @@ namespace ElriFen.ColumnPlus
           XmlNodeList rowList = doc.GetElementsByTagName("z:row");
           // The pattern removes a leading "id;#", turns "x;#id;#" into "x;", and collapses ";;".
           // Example: "1;#A;#2;#B" becomes ";A;B" and then "A;B" after Substring(1).
-          Regex r = new Regex(@"(^(\d+;#))|((?<char>[^;]{1});#\d+;#)|(;;)");
+          Regex lookupValuePattern = new Regex(@"(^(\d+;#))|((?<char>[^;]{1});#\d+;#)|(;;)");
 
           foreach (XmlElement row in rowList)
           {
@@ -87,7 +87,7 @@ namespace ElriFen.ColumnPlus
 
               if (!string.IsNullOrEmpty(originValue))
               {
-                string newValue = r.Replace(originValue, @"${char};");
+                string newValue = lookupValuePattern.Replace(originValue, @"${char};");
                 // Substring(1) drops the separator that the leading-id removal leaves at the
                 // front.
                 row.SetAttribute(realFieldName, newValue.Substring(1));
