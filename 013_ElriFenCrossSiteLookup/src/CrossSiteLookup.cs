@@ -203,15 +203,15 @@ namespace ElriFen.CrossSiteLookup
                     targetFieldInternalNameArray = this.GetDependentLookupTargetInternalNames().ToArray();
                 }
 
-                List<SPFieldAdditionalInfo> l = new List<SPFieldAdditionalInfo>();
-                foreach (string t in targetFieldInternalNameArray)
+                List<SPFieldAdditionalInfo> additionalFields = new List<SPFieldAdditionalInfo>();
+                foreach (string internalName in targetFieldInternalNameArray)
                 {
                     // Only the internal name is known here, so the title is left empty and the
                     // number is 0.
-                    l.Add(new SPFieldAdditionalInfo(t, "", 0));
+                    additionalFields.Add(new SPFieldAdditionalInfo(internalName, "", 0));
 
                 }
-                return l;
+                return additionalFields;
             }
 
             set
@@ -442,12 +442,12 @@ namespace ElriFen.CrossSiteLookup
         /// </summary>
         private static bool IsSavingSiteTemplate()
         {
-            string s = "/_layouts/savetmpl.aspx";
+            string saveTemplatePage = "/_layouts/savetmpl.aspx";
             bool isSaveTmpl = false;
             if (HttpContext.Current != null && HttpContext.Current.Request != null && HttpContext.Current.Request.Url != null)
             {
                 string url = HttpContext.Current.Request.Url.OriginalString;
-                if (url.EndsWith(s))
+                if (url.EndsWith(saveTemplatePage))
                 {
                     isSaveTmpl = true;
                 }
@@ -518,17 +518,17 @@ namespace ElriFen.CrossSiteLookup
             SPList list = this.ParentList;
             if (list != null)
             {
-                bool flag;
+                bool canBindContentTypes;
                 if (list.BaseTemplate == SPListTemplateType.Survey)
                 {
-                    flag = false;
+                    canBindContentTypes = false;
                 }
                 else
                 {
-                    flag = true;
+                    canBindContentTypes = true;
                 }
 
-                if (!flag)
+                if (!canBindContentTypes)
                 {
                     options = SPAddFieldOptions.AddToNoContentType;
                 }
@@ -548,12 +548,12 @@ namespace ElriFen.CrossSiteLookup
 
             foreach (SPFieldAdditionalInfo col in htSelectedItems)
             {
-                var text = col.Title;
-                if (!string.IsNullOrEmpty(text))
-                    text = SPHttpUtility.HtmlDecode(text, true);
+                var targetTitle = col.Title;
+                if (!string.IsNullOrEmpty(targetTitle))
+                    targetTitle = SPHttpUtility.HtmlDecode(targetTitle, true);
                 // Column titles take the form "<this title> : <decoded target title>". An entry
                 // with an empty title gives a name ending in " : ".
-                string fieldName = this.Title + " : " + text;
+                string fieldName = this.Title + " : " + targetTitle;
                 SPFieldLookup fieldLookup = (SPFieldLookup)this.fields.CreateNewField("Lookup", fieldName);
                 if (fieldLookup == null)
                 {
@@ -582,11 +582,11 @@ namespace ElriFen.CrossSiteLookup
         /// </summary>
         public void UpdateDependentLookups(List<SPFieldAdditionalInfo> selectedDependentLookupNames)
         {
-            string[] array = this.GetDependentLookupInternalNames().ToArray();
-            for (int i = 0; i < array.Length; i++)
+            string[] dependentLookupInternalNames = this.GetDependentLookupInternalNames().ToArray();
+            for (int i = 0; i < dependentLookupInternalNames.Length; i++)
             {
-                string text = array[i];
-                SPFieldLookup fieldByInternalName = (SPFieldLookup)this.fields.GetFieldByInternalName(text);
+                string internalName = dependentLookupInternalNames[i];
+                SPFieldLookup fieldByInternalName = (SPFieldLookup)this.fields.GetFieldByInternalName(internalName);
                 if (fieldByInternalName != null && fieldByInternalName.IsDependentLookup)
                 {
                     // Entries are matched by comparing each requested InternalName with the
@@ -597,7 +597,7 @@ namespace ElriFen.CrossSiteLookup
 
                     if (target == null)
                     {
-                        this.fields.Delete(text);
+                        this.fields.Delete(internalName);
                     }
                     else
                     {
@@ -641,17 +641,17 @@ namespace ElriFen.CrossSiteLookup
         private List<string> GetDependentLookupTargetInternalNames()
         {
             List<string> dependentLookupInternalNames = base.GetDependentLookupInternalNames();
-            List<string> targetList = new List<string>();
+            List<string> targetInternalNames = new List<string>();
 
-            foreach (string text in dependentLookupInternalNames)
+            foreach (string internalName in dependentLookupInternalNames)
             {
-                SPFieldLookup fieldByInternalName = (SPFieldLookup)this.fields.GetFieldByInternalName(text);
+                SPFieldLookup fieldByInternalName = (SPFieldLookup)this.fields.GetFieldByInternalName(internalName);
                 if (fieldByInternalName != null && fieldByInternalName.IsDependentLookup)
                 {
-                    targetList.Add(fieldByInternalName.LookupField);
+                    targetInternalNames.Add(fieldByInternalName.LookupField);
                 }
             }
-            return targetList;
+            return targetInternalNames;
         }
 
         /// <summary>
