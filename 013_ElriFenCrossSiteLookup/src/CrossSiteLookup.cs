@@ -570,7 +570,7 @@ namespace ElriFen.CrossSiteLookup
                 fieldLookup.ReadOnlyField = true;
                 fieldLookup.AllowMultipleValues = this.AllowMultipleValues;
                 fieldLookup.UnlimitedLengthInDocumentLibrary = this.UnlimitedLengthInDocumentLibrary;
-                string xml = this.fields.AddFieldAsXml(fieldLookup.SchemaXml, bAddToDefaultView, options);
+                this.fields.AddFieldAsXml(fieldLookup.SchemaXml, bAddToDefaultView, options);
             }
         }
 
