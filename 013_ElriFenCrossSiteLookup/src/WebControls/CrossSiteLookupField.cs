@@ -537,7 +537,7 @@ namespace ElriFen.CrossSiteLookup.WebControls
             uint thresholdValue = this.Web.Site.WebApplication.MaxItemsPerThrottledOperation;
             if (this.Field.Required)
             {
-                message = Microsoft.SharePoint.SPResource.GetString("RequiredLookupThrottleMessage", new object[] { ((uint)thresholdValue).ToString(CultureInfo.InvariantCulture) });
+                message = Microsoft.SharePoint.SPResource.GetString("RequiredLookupThrottleMessage", new object[] { thresholdValue.ToString(CultureInfo.InvariantCulture) });
             }
             else
             {
