@@ -544,17 +544,17 @@ namespace ElriFen.CrossSiteLookup.WebControls
                 message = Microsoft.SharePoint.SPResource.GetString("LookupThrottleMessage", new object[] { thresholdValue.ToString(CultureInfo.InvariantCulture) });
             }
 
-            Literal message1 = new Literal();
-            message1.Text = SPHttpUtility.HtmlEncode(message);
+            Literal messageLiteral = new Literal();
+            messageLiteral.Text = SPHttpUtility.HtmlEncode(message);
 
-            Literal span1 = new Literal();
-            span1.Text = "<span style=\"vertical-align:middle\">";
-            Literal span2 = new Literal();
-            span2.Text = "</span>";
+            Literal spanStart = new Literal();
+            spanStart.Text = "<span style=\"vertical-align:middle\">";
+            Literal spanEnd = new Literal();
+            spanEnd.Text = "</span>";
 
-            this.Controls.Add(span1);
-            this.Controls.Add(message1);
-            this.Controls.Add(span2);
+            this.Controls.Add(spanStart);
+            this.Controls.Add(messageLiteral);
+            this.Controls.Add(spanEnd);
         }
 
         /// <summary>
