@@ -146,16 +146,16 @@ namespace ElriFen.CrossSiteLookup.WebControls
         {
             get
             {
-                string v = this.DropDownListSourceList.Value;
+                string selectedValue = this.DropDownListSourceList.Value;
                 if (this.Page.IsPostBack)
                 {
                     // On postback the value is read straight from the posted form rather than from
                     // the control, because the page scripts refill this select on the client and
                     // the server-side control state does not hold the chosen option. An empty or
                     // non-GUID value makes the Guid constructor throw.
-                    v = this.Page.Request.Form[this.DropDownListSourceList.UniqueID];
+                    selectedValue = this.Page.Request.Form[this.DropDownListSourceList.UniqueID];
                 }
-                return new Guid(v);
+                return new Guid(selectedValue);
             }
         }
 
@@ -164,15 +164,15 @@ namespace ElriFen.CrossSiteLookup.WebControls
         {
             get
             {
-                string v = this.DropDownListLookupField.Value;
+                string selectedValue = this.DropDownListLookupField.Value;
                 if (this.Page.IsPostBack)
                 {
                     // On postback the posted form value is used for the same reason as the source
                     // list: the client fills this select, so the control's own value does not show
                     // the user's choice.
-                    v = this.Page.Request.Form[this.DropDownListLookupField.UniqueID];
+                    selectedValue = this.Page.Request.Form[this.DropDownListLookupField.UniqueID];
                 }
-                return v;
+                return selectedValue;
             }
         }
 
@@ -664,20 +664,20 @@ namespace ElriFen.CrossSiteLookup.WebControls
                 Button button = type.InvokeMember("BtnDelete", BindingFlags.GetField | BindingFlags.Instance | BindingFlags.NonPublic, null, this.Page, new object[] { }) as Button;
                 if (button != null)
                 {
-                    Button button2 = new Button();
-                    button2.ID = "BtnDelete";
-                    button2.Text = button.Text;
-                    button2.CssClass = "ms-ButtonHeightWidth";
-                    button2.OnClientClick = "if (!DeleteFieldConfirmation(0)) return false;";
-                    button2.UseSubmitBehavior = button2.UseSubmitBehavior;
+                    Button deleteButton = new Button();
+                    deleteButton.ID = "BtnDelete";
+                    deleteButton.Text = button.Text;
+                    deleteButton.CssClass = "ms-ButtonHeightWidth";
+                    deleteButton.OnClientClick = "if (!DeleteFieldConfirmation(0)) return false;";
+                    deleteButton.UseSubmitBehavior = deleteButton.UseSubmitBehavior;
                     System.Web.UI.Control parent = button.Parent;
                     for (int i = 0; i < parent.Controls.Count; i++)
                     {
                         if (parent.Controls[i] == button)
                         {
                             parent.Controls.RemoveAt(i);
-                            parent.Controls.AddAt(i, button2);
-                            button2.Click += new EventHandler(this.BtnDeleteEx_Click);
+                            parent.Controls.AddAt(i, deleteButton);
+                            deleteButton.Click += new EventHandler(this.BtnDeleteEx_Click);
                         }
                     }
                 }
@@ -869,15 +869,15 @@ namespace ElriFen.CrossSiteLookup.WebControls
         {
             Type typeThis = this.Page.GetType();
 
-            string script0 = string.Format("var spbResources={{noneAdditionalFields:'{0}'}};", CrossSiteLookupFieldEditorRes.HasNoAdditionalFields);
-            Page.ClientScript.RegisterClientScriptBlock(typeThis, "spbResources", script0, true);
+            string resourcesScript = string.Format("var spbResources={{noneAdditionalFields:'{0}'}};", CrossSiteLookupFieldEditorRes.HasNoAdditionalFields);
+            Page.ClientScript.RegisterClientScriptBlock(typeThis, "spbResources", resourcesScript, true);
 
-            string script1;
+            string cancelFilterScript;
 
             if (FolderModeCheckBox != null)
             {
-                script1 = string.Format("CancelOtherFilter(document.getElementById('{0}'));", FolderModeCheckBox.ClientID);
-                Page.ClientScript.RegisterStartupScript(typeThis, script1, script1, true);
+                cancelFilterScript = string.Format("CancelOtherFilter(document.getElementById('{0}'));", FolderModeCheckBox.ClientID);
+                Page.ClientScript.RegisterStartupScript(typeThis, cancelFilterScript, cancelFilterScript, true);
             }
 
             // At the root site collection the server-relative URL is "/", which is dropped so the
@@ -886,7 +886,7 @@ namespace ElriFen.CrossSiteLookup.WebControls
                 SPContext.Current.Site.ServerRelativeUrl == "/" ? "" : SPContext.Current.Site.ServerRelativeUrl,
                 ProjectGlobal.ProjectName);
 
-            string script2 =
+            string initControlsScript =
              string.Format
             (@"SPBInitControls({{webSelectControlID:'{0}',
                                                                             listSelectControlID:'{1}',
@@ -918,7 +918,7 @@ namespace ElriFen.CrossSiteLookup.WebControls
                 , this.currentField == null ? "" : this.currentField.LookupWebId.ToString()
             );
 
-            Page.ClientScript.RegisterStartupScript(typeThis, "initClientCodeScript", script2, true);
+            Page.ClientScript.RegisterStartupScript(typeThis, "initClientCodeScript", initControlsScript, true);
         }
     }
 }
