@@ -112,22 +112,22 @@ namespace ElriFen.CrossSiteLookup.WebControls
                 for (int i = dependentLookupNames.Count - 1; i >= 0; i--)
                 {
                     string fieldName = dependentLookupNames[i].InternalName;
-                    TableRow tr = null;
+                    TableRow matchedRow = null;
                     foreach (TableRow row in this.containerTable.Rows)
                     {
                         // Throws if a row lacks the field attribute; AddField always sets it.
                         if (row.Attributes["field"].Equals(fieldName))
                         {
-                            tr = row;
-                            CheckBox cb = row.Cells[0].Controls[0] as CheckBox;
-                            cb.Checked = true;
+                            matchedRow = row;
+                            CheckBox fieldCheckBox = row.Cells[0].Controls[0] as CheckBox;
+                            fieldCheckBox.Checked = true;
                             break;
                         }
                     }
-                    if (tr != null)
+                    if (matchedRow != null)
                     {
-                        this.containerTable.Rows.Remove(tr);
-                        this.containerTable.Rows.AddAt(0, tr);
+                        this.containerTable.Rows.Remove(matchedRow);
+                        this.containerTable.Rows.AddAt(0, matchedRow);
                     }
                 }
             }
@@ -135,25 +135,25 @@ namespace ElriFen.CrossSiteLookup.WebControls
 
         private void AddField(SPField field, int count)
         {
-            TableRow tempRow = new TableRow();
-            tempRow.Attributes.Add("field", field.InternalName);
+            TableRow fieldRow = new TableRow();
+            fieldRow.Attributes.Add("field", field.InternalName);
 
-            TableCell cell0 = new TableCell();
-            CheckBox tempCheckbox = new CheckBox();
+            TableCell checkCell = new TableCell();
+            CheckBox fieldCheckBox = new CheckBox();
             // Encoded because checkbox text is written as raw HTML.
-            tempCheckbox.Text = HttpUtility.HtmlEncode(field.Title + field.AuthoringInfo);
-            tempCheckbox.ID = field.InternalName + "_spbFieldCheck";
-            cell0.Controls.Add(tempCheckbox);
+            fieldCheckBox.Text = HttpUtility.HtmlEncode(field.Title + field.AuthoringInfo);
+            fieldCheckBox.ID = field.InternalName + "_spbFieldCheck";
+            checkCell.Controls.Add(fieldCheckBox);
 
-            TableCell cell1 = new TableCell();
+            TableCell orderCell = new TableCell();
             DropDownList orderSelect = new DropDownList();
             this.FillDataForOrderSelect(orderSelect, count);
-            orderSelect.ToolTip = string.Format(CrossSiteLookupFieldEditorRes.PositionFromLeft, tempCheckbox.Text);
+            orderSelect.ToolTip = string.Format(CrossSiteLookupFieldEditorRes.PositionFromLeft, fieldCheckBox.Text);
             orderSelect.ID = field.InternalName + "_spbFieldOrder";
             // Preselects the position equal to the row's index, so new rows default to 1, 2, 3 and
             // so on.
             orderSelect.SelectedIndex = this.containerTable.Rows.Count;
-            cell1.Controls.Add(orderSelect);
+            orderCell.Controls.Add(orderSelect);
 
             // Hidden box posts the title back with the form so GetAdditionalFields can read it
             // without the field object.
@@ -161,12 +161,12 @@ namespace ElriFen.CrossSiteLookup.WebControls
             hiddenTitleText.Text = field.Title + field.AuthoringInfo;
             hiddenTitleText.ID = field.InternalName + "_spbFieldTitle";
             hiddenTitleText.Attributes.Add("style", "display:none;");
-            cell1.Controls.Add(hiddenTitleText);
+            orderCell.Controls.Add(hiddenTitleText);
 
-            tempRow.Cells.Add(cell0);
-            tempRow.Cells.Add(cell1);
+            fieldRow.Cells.Add(checkCell);
+            fieldRow.Cells.Add(orderCell);
 
-            this.containerTable.Rows.Add(tempRow);
+            this.containerTable.Rows.Add(fieldRow);
         }
 
         private void FillDataForOrderSelect(DropDownList orderSelect, int count)
