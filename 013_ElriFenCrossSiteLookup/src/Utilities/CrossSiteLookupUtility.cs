@@ -44,31 +44,31 @@ namespace ElriFen.CrossSiteLookup.Utilities
                 }
                 items.Clear();
 
-                var sb=new StringBuilder();
+                var viewFields=new StringBuilder();
                 for (int j = 0; j < displayColumns.Count; j++)
                 {
-                    sb.AppendFormat("<FieldRef Name='{0}'/>",displayColumns[j]);
+                    viewFields.AppendFormat("<FieldRef Name='{0}'/>",displayColumns[j]);
                 }
-                var sepArator = ElriFen_CrossSiteLookup.SeparatorString;
+                var separator = ElriFen_CrossSiteLookup.SeparatorString;
                 var folderStringBuilder = new StringBuilder();
                 foreach(var folder in folders)
                 {
-                    var q=new SPQuery();
-                    q.Folder = folder;
-                    q.ViewFields = sb.ToString();
-                    var itemsInFolder=list.GetItems(q);
-                    foreach(SPListItem it in itemsInFolder)
+                    var folderQuery=new SPQuery();
+                    folderQuery.Folder = folder;
+                    folderQuery.ViewFields = viewFields.ToString();
+                    var itemsInFolder=list.GetItems(folderQuery);
+                    foreach(SPListItem folderItem in itemsInFolder)
                     {
-                        items.Add(it);
+                        items.Add(folderItem);
                     }
                     folderStringBuilder.Append(ElriFen_CrossSiteLookup.LeftQuotes);
                     folderStringBuilder.Append(SPHttpUtility.HtmlEncode(folder.Name));
                     folderStringBuilder.Append(ElriFen_CrossSiteLookup.RithtQuotes);
-                    folderStringBuilder.Append(sepArator);
+                    folderStringBuilder.Append(separator);
                 }
                 if(folders.Count>0 && items.Count==0)
                 {
-                    folderStringBuilder.Remove(folderStringBuilder.Length-sepArator.Length,sepArator.Length);
+                    folderStringBuilder.Remove(folderStringBuilder.Length-separator.Length,separator.Length);
                     grid.SetText(0,0,string.Format(ElriFen_CrossSiteLookup.NoItemInFolderMessage,folderStringBuilder.ToString()));
                     var cell=grid.GetCell(0,0);
                     cell.ForeColor=Color.Gray;
@@ -88,12 +88,12 @@ namespace ElriFen.CrossSiteLookup.Utilities
                 }
                 for (int j = 0; j < items.Count; j++)
                 {
-                    var __item = items[j];
+                    var lookupItem = items[j];
 
                     object fieldValue = null;
                     try
                     {
-                        fieldValue = __item[spField.Id];
+                        fieldValue = lookupItem[spField.Id];
                     }
                     catch
                     {
@@ -104,7 +104,7 @@ namespace ElriFen.CrossSiteLookup.Utilities
                     if (i == 0)
                     {
                         var plain = FieldUtility.GetPlainValue(list.ParentWeb, spField, fieldValue);
-                        var listFormUrl = string.Format("{0}/DispForm.aspx?ID={1}&isdlg=4", listUrl, __item.ID);
+                        var listFormUrl = string.Format("{0}/DispForm.aspx?ID={1}&isdlg=4", listUrl, lookupItem.ID);
                         grid.SetText(j, i, string.Format("<A HREF='{0}'>{1}</A>", SPHttpUtility.HtmlEncode(listFormUrl), SPHttpUtility.HtmlEncode(plain)));
                     }
                     else
