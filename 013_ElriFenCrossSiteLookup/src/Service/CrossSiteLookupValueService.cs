@@ -216,12 +216,12 @@ namespace ElriFen.CrossSiteLookup.Service
         }
         private SPListItem LasterCreateLookupItem(SPList list)
         {
-            var q = new SPQuery();
-            q.ViewAttributes = "Scope=\"Recursive\"";
-            q.RowLimit = 1;
-            q.DatesInUtc = true;
-            q.Query = @"<OrderBy><FieldRef Name=""Created"" Ascending=""FALSE"" /></OrderBy>";
-            var oResult = list.GetItems(q);
+            var query = new SPQuery();
+            query.ViewAttributes = "Scope=\"Recursive\"";
+            query.RowLimit = 1;
+            query.DatesInUtc = true;
+            query.Query = @"<OrderBy><FieldRef Name=""Created"" Ascending=""FALSE"" /></OrderBy>";
+            var oResult = list.GetItems(query);
             if (oResult != null && oResult.Count > 0)
             {
                 return oResult[0];
@@ -246,11 +246,11 @@ namespace ElriFen.CrossSiteLookup.Service
 
         public bool HasMoreData(SPList list, uint limit)
         {
-            var q = new SPQuery();
-            q.ViewFields = "ID";
-            q.RowLimit = limit;
-            q.ViewAttributes = "Scope=\"RecursiveAll\"";
-            var oResult = list.GetItems(q);
+            var query = new SPQuery();
+            query.ViewFields = "ID";
+            query.RowLimit = limit;
+            query.ViewAttributes = "Scope=\"RecursiveAll\"";
+            var oResult = list.GetItems(query);
             return oResult.Count == limit;
         }
 
