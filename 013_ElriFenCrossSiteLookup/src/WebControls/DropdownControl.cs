@@ -188,12 +188,12 @@ namespace ElriFen.CrossSiteLookup.WebControls
             // supplies the block.
             if (!Page.ClientScript.IsClientScriptBlockRegistered("spbLookupSelectControlResource"))
             {
-                StringBuilder bd = new StringBuilder();
-                bd.Append("var spbLookupSelectControlResource={");
-                bd.AppendFormat("'{0}':'{1}' ,", "ShowMore", LookupSelectControlRes.ShowMore.Replace("'", "\\'"));
-                bd.AppendFormat("'{0}':'{1}' ,", "NoMatch", LookupSelectControlRes.NoMatch.Replace("'", "\\'"));
-                bd.AppendFormat("'{0}':'{1}'}};", "None", LookupSelectControlRes.None.Replace("'", "\\'"));
-                Page.ClientScript.RegisterClientScriptBlock(this.Page.GetType(), "spbLookupSelectControlResource", bd.ToString(), true);
+                StringBuilder resourceScript = new StringBuilder();
+                resourceScript.Append("var spbLookupSelectControlResource={");
+                resourceScript.AppendFormat("'{0}':'{1}' ,", "ShowMore", LookupSelectControlRes.ShowMore.Replace("'", "\\'"));
+                resourceScript.AppendFormat("'{0}':'{1}' ,", "NoMatch", LookupSelectControlRes.NoMatch.Replace("'", "\\'"));
+                resourceScript.AppendFormat("'{0}':'{1}'}};", "None", LookupSelectControlRes.None.Replace("'", "\\'"));
+                Page.ClientScript.RegisterClientScriptBlock(this.Page.GetType(), "spbLookupSelectControlResource", resourceScript.ToString(), true);
             }
         }
 
