@@ -257,13 +257,13 @@ namespace ElriFen.CrossSiteLookup.WebControls
             // whichever registers first.
             if (!Page.ClientScript.IsClientScriptBlockRegistered("spbLookupSelectControlResource"))
             {
-                StringBuilder bd = new StringBuilder();
-                bd.Append("var spbLookupSelectControlResource={");
+                StringBuilder resourceScript = new StringBuilder();
+                resourceScript.Append("var spbLookupSelectControlResource={");
                 // Single quotes in each text are escaped so it stays inside its script literal.
-                bd.AppendFormat("'{0}':'{1}' ,", "ShowMore", LookupSelectControlRes.ShowMore.Replace("'", "\\'"));
-                bd.AppendFormat("'{0}':'{1}' ,", "NoMatch", LookupSelectControlRes.NoMatch.Replace("'", "\\'"));
-                bd.AppendFormat("'{0}':'{1}'}};", "None", LookupSelectControlRes.None.Replace("'", "\\'"));
-                Page.ClientScript.RegisterClientScriptBlock(this.Page.GetType(), "spbLookupSelectControlResource", bd.ToString(), true);
+                resourceScript.AppendFormat("'{0}':'{1}' ,", "ShowMore", LookupSelectControlRes.ShowMore.Replace("'", "\\'"));
+                resourceScript.AppendFormat("'{0}':'{1}' ,", "NoMatch", LookupSelectControlRes.NoMatch.Replace("'", "\\'"));
+                resourceScript.AppendFormat("'{0}':'{1}'}};", "None", LookupSelectControlRes.None.Replace("'", "\\'"));
+                Page.ClientScript.RegisterClientScriptBlock(this.Page.GetType(), "spbLookupSelectControlResource", resourceScript.ToString(), true);
             }
         }
 
