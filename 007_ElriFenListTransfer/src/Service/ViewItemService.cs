@@ -160,10 +160,9 @@ namespace ElriFen.ListTransfer.Service
                 fieldNames = ViewItemService.DisplayDocumentLibraryFields;
             }
             string name;
-            string[] array = fieldNames;
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < fieldNames.Length; i++)
             {
-                name = array[i];
+                name = fieldNames[i];
                 // GetFieldByInternalName throws if the list lacks one of these columns.
                 displayFieldNames.Add(list.Fields.GetFieldByInternalName(name).Title);
             }
@@ -190,10 +189,9 @@ namespace ElriFen.ListTransfer.Service
             }
             string name;
             SPField field;
-            string[] array = names;
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < names.Length; i++)
             {
-                name = array[i];
+                name = names[i];
                 field = list.Fields.GetFieldByInternalName(name);
                 fields.Add(field);
             }
