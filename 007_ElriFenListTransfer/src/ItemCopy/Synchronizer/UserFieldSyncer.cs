@@ -61,27 +61,27 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
                     SPFieldUser targetUserField = TargetField as SPFieldUser;
                     if (FieldUserCanBeSync(sourceUserField, targetUserField))
                     {
-                        object sourceSourceValue = SourceItem[sourceUserField.InternalName];
+                        object sourceValue = SourceItem[sourceUserField.InternalName];
 
                         // With a UserOperation, each user is resolved again by login name on the
                         // target side; without one, the raw source value is copied as is.
                         if (userInfoOperation != null)
                         {
                             // 設為目標SPFieldUserValue or SPFieldUserValueCollection
-                            if (sourceSourceValue != null)
+                            if (sourceValue != null)
                             {
                                 // The stored value is re-parsed from its string form to obtain
                                 // either a single value or a collection.
-                                sourceSourceValue = sourceUserField.GetFieldValue(sourceSourceValue.ToString());
+                                sourceValue = sourceUserField.GetFieldValue(sourceValue.ToString());
 
                                 // Single
                                 SPFieldUserValue sourceUserFieldValue;
                                 SPUser sourceUser;
                                 SPFieldUserValue targetUserFieldValue;
 
-                                if (sourceSourceValue is SPFieldUserValue)
+                                if (sourceValue is SPFieldUserValue)
                                 {
-                                    sourceUserFieldValue = (SPFieldUserValue)sourceSourceValue;
+                                    sourceUserFieldValue = (SPFieldUserValue)sourceValue;
                                     sourceUser = sourceUserFieldValue.User;
 
                                     // A user that no longer resolves is skipped, and the target
@@ -99,9 +99,9 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
                                     }
                                 }
                                 // Multi
-                                else if (sourceSourceValue is SPFieldUserValueCollection)
+                                else if (sourceValue is SPFieldUserValueCollection)
                                 {
-                                    var sourceUserFieldValues = (SPFieldUserValueCollection)sourceSourceValue;
+                                    var sourceUserFieldValues = (SPFieldUserValueCollection)sourceValue;
                                     var targetUserFieldValueCollection = new SPFieldUserValueCollection();
                                     // Users that do not resolve are dropped, so the target may end
                                     // up with fewer entries than the source; if none resolve, an
@@ -130,7 +130,7 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
                         }
                         else
                         {
-                            TargetItem[targetUserField.InternalName] = sourceSourceValue;
+                            TargetItem[targetUserField.InternalName] = sourceValue;
                         }
                     }
                     break;
