@@ -101,15 +101,15 @@ namespace ElriFen.ListTransfer.Service
         {
             int index = url.IndexOf("?");
             string siteUrl = url.Substring(0, index);
-            string para = url.Substring(index + 1);
+            string queryString = url.Substring(index + 1);
 
-            var dic = SplitUrlParameters(para);
+            var parameters = SplitUrlParameters(queryString);
             string folderUrl = string.Empty;
 
             // Keys are lower-cased when parsed, so the lookup has to use the lower-case form too.
-            if (dic.ContainsKey("RootFolder".ToLower()))
+            if (parameters.ContainsKey("RootFolder".ToLower()))
             {
-                folderUrl = dic["RootFolder".ToLower()];
+                folderUrl = parameters["RootFolder".ToLower()];
             }
 
             CheckUrlData result = new CheckUrlData();
