@@ -221,14 +221,14 @@ namespace ElriFen.ListTransfer.Pages
             {
                 error = progress.Messages.FindAll(m => m.Level == LogSeverity.ERROR).Count;
             }
-            int succ = progress.TotalUploadFile - error;
+            int succeeded = progress.TotalUploadFile - error;
             if (profile.DeleteSourceItem)
             {
                 if (error > 0)
                 {
-                    resultMsg = string.Format(ElriFenListTransferRes.Message_PasteMoveWithError, succ, error);
+                    resultMsg = string.Format(ElriFenListTransferRes.Message_PasteMoveWithError, succeeded, error);
                 }
-                else if (succ > 0)
+                else if (succeeded > 0)
                 {
                     resultMsg = ElriFenListTransferRes.Message_PasteMove;
                 }
@@ -241,9 +241,9 @@ namespace ElriFen.ListTransfer.Pages
             {
                 if (error > 0)
                 {
-                    resultMsg = string.Format(ElriFenListTransferRes.Message_PasteWithError, succ, error);
+                    resultMsg = string.Format(ElriFenListTransferRes.Message_PasteWithError, succeeded, error);
                 }
-                else if (succ > 0)
+                else if (succeeded > 0)
                 {
                     resultMsg = ElriFenListTransferRes.Message_PastedSuccess;
                 }
