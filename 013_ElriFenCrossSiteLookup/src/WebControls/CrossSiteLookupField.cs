@@ -141,25 +141,25 @@ namespace ElriFen.CrossSiteLookup.WebControls
             get
             {
                 EnsureChildControls();
-                int intval = 0;
+                int selectedId = 0;
                 if (SelectValueControl != null)
                 {
                     if (Page.IsPostBack)
                     {
-                        string strVal = SelectValueControl.SelectValue;
+                        string selectedValue = SelectValueControl.SelectValue;
                         // int.Parse throws when the posted value is not numeric. Only the empty
                         // case is guarded here.
-                        intval = string.IsNullOrEmpty(strVal) ? 0 : int.Parse(strVal, CultureInfo.InstalledUICulture);
+                        selectedId = string.IsNullOrEmpty(selectedValue) ? 0 : int.Parse(selectedValue, CultureInfo.InstalledUICulture);
                     }
                 }
 
-                if (intval == 0)
+                if (selectedId == 0)
                 {
                     return null;
                 }
                 else
                 {
-                    return intval;
+                    return selectedId;
                 }
             }
             set
@@ -451,8 +451,8 @@ namespace ElriFen.CrossSiteLookup.WebControls
             {
                 return false;
             }
-            int tempint = Convert.ToInt32(template);
-            if (tempint == 432)
+            int templateNumber = Convert.ToInt32(template);
+            if (templateNumber == 432)
             {
                 return false;
             }
