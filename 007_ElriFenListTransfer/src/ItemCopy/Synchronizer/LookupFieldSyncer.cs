@@ -176,17 +176,17 @@ namespace ElriFen.ListTransfer.ItemCopy.Synchronizer
                     StringBuilder textValuebuilder = new StringBuilder();
                     // Separator "; " goes between values only, e.g. A, B, C gives "A; B; C"; an
                     // empty collection gives "".
-                    int twi = 0;
+                    int textValueIndex = 0;
                     foreach (SPFieldLookupValue lookupValue in lookupValues)
                     {
-                        if (twi > 0)
+                        if (textValueIndex > 0)
                         {
                             textValuebuilder.Append("; ");
                         }
 
                         textValuebuilder.Append(lookupValue.LookupValue);
 
-                        twi++;
+                        textValueIndex++;
                     }
 
                     targetItem[targetField.Id] = textValuebuilder.ToString();
