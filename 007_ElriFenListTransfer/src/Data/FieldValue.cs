@@ -107,23 +107,23 @@ namespace ElriFen.ListTransfer.Data
                 {
                     if (!string.IsNullOrEmpty(DisplayValue))
                     {
-                        int fieSize=0;
+                        int fileSize=0;
                         // Whole kilobytes, truncated: 5000 gives 4 KB; anything up to 1024,
                         // including 0, shows as 1 KB.
-                        if (int.TryParse(DisplayValue, out fieSize))
+                        if (int.TryParse(DisplayValue, out fileSize))
                         {
-                            if (fieSize > 1024)
+                            if (fileSize > 1024)
                             {
-                                fieSize = fieSize / 1024;
+                                fileSize = fileSize / 1024;
                             }
                             else
                             {
-                                fieSize = 1;
+                                fileSize = 1;
                             }
 
                             // A value that is not an integer falls through to the raw
                             // DisplayValue.
-                            return string.Format("{0} KB", fieSize);
+                            return string.Format("{0} KB", fileSize);
                         }
                     }
                 }
