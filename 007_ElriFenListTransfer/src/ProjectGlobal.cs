@@ -38,10 +38,10 @@ namespace ElriFen.ListTransfer
                 if (_documentSupportType == null)
                 { 
                     _documentSupportType = new List<int>(); 
-                    _documentSupportType.Add(101);
-                    _documentSupportType.Add(109);
-                    _documentSupportType.Add(115);
-                    _documentSupportType.Add(130);
+                    _documentSupportType.Add((int)SPListTemplateType.DocumentLibrary);
+                    _documentSupportType.Add((int)SPListTemplateType.PictureLibrary);
+                    _documentSupportType.Add((int)SPListTemplateType.XMLForm);
+                    _documentSupportType.Add((int)SPListTemplateType.DataConnectionLibrary);
                     _documentSupportType.Add(851);
                     _documentSupportType.Add(433);
                 }
@@ -62,14 +62,14 @@ namespace ElriFen.ListTransfer
                 if (_listSupportType == null)
                 {
                     _listSupportType = new List<int>();
-                    _listSupportType.Add(100);
-                    _listSupportType.Add(107);
-                    _listSupportType.Add(171);
-                    _listSupportType.Add(104);
+                    _listSupportType.Add((int)SPListTemplateType.GenericList);
+                    _listSupportType.Add((int)SPListTemplateType.Tasks);
+                    _listSupportType.Add((int)SPListTemplateType.TasksWithTimelineAndHierarchy);
+                    _listSupportType.Add((int)SPListTemplateType.Announcements);
                     _listSupportType.Add(105);
-                    _listSupportType.Add(103);
-                    _listSupportType.Add(1100);
-                    _listSupportType.Add(150);
+                    _listSupportType.Add((int)SPListTemplateType.Links);
+                    _listSupportType.Add((int)SPListTemplateType.IssueTracking);
+                    _listSupportType.Add((int)SPListTemplateType.GanttTasks);
                     _listSupportType.Add(301);
                     _listSupportType.Add(170);
                     _listSupportType.Add(302);
