@@ -206,7 +206,7 @@ namespace ElriFen.ListTransfer.WebControls
                 }
                 else
                 {
-                    if ((int)SPContext.Current.List.BaseTemplate == (int)SPListTemplateType.TasksWithTimelineAndHierarchy)
+                    if (SPContext.Current.List.BaseTemplate == SPListTemplateType.TasksWithTimelineAndHierarchy)
                     {
                         InitTaskListRibbon(currentRibbon);
                     }
