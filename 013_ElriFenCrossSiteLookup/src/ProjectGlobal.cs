@@ -24,8 +24,8 @@ namespace ElriFen.CrossSiteLookup
         /// </summary>
         public static readonly string[] FilterLookupTypeCantConvert = new string[] { "TaxonomyFieldTypeMulti", "TaxonomyFieldType" };
 
-        public static readonly string CascaedLookupTypeAsString = "Rentanor.SharePoint.LookupPro.CascadedLookup";
-        public static readonly string MultipleCascaedLookupTypeAsString = "Rentanor.SharePoint.LookupPro.CascadedLookup.Multi";
+        public static readonly string CascadedLookupTypeAsString = "Rentanor.SharePoint.LookupPro.CascadedLookup";
+        public static readonly string MultipleCascadedLookupTypeAsString = "Rentanor.SharePoint.LookupPro.CascadedLookup.Multi";
         public static readonly string CrossSiteLookupTypeAsString = "Rentanor.SharePoint.LookupPro.CrossSiteLookup";
         public static readonly string MultipleCrossSiteLookupTypeAsString = "Rentanor.SharePoint.LookupPro.CrossSiteLookup.Multi";
 
