@@ -92,14 +92,14 @@ namespace ElriFen.CrossSiteLookup
             // they qualify.
             if (!field.Hidden && (field.Type == SPFieldType.Invalid || IsFieldLookup(field)))
             {
-                SPFieldLookup tempLookup = field as SPFieldLookup;
+                SPFieldLookup lookupField = field as SPFieldLookup;
 
-                if (tempLookup != null
-                    && !string.IsNullOrEmpty(tempLookup.LookupList)
-                    && !string.IsNullOrEmpty(tempLookup.LookupField)
+                if (lookupField != null
+                    && !string.IsNullOrEmpty(lookupField.LookupList)
+                    && !string.IsNullOrEmpty(lookupField.LookupField)
                     && field.TypeAsString != fieldTypeString
                     && field.TypeAsString != fieldTypeString + Pages.ConvertFromForm.MULTIPLE_POSTFIX
-                    && !tempLookup.IsDependentLookup)
+                    && !lookupField.IsDependentLookup)
                 {
                     result = true;
                     foreach (string ignoreType in FilterLookupTypeCantConvert)
