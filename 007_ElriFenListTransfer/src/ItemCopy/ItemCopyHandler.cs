@@ -403,7 +403,7 @@ namespace ElriFen.ListTransfer.ItemCopy
         /// </summary>
         private bool IsCurrentFolder(int[] allIds)
         {
-            bool isSubOrSelectFolder = false;
+            bool isCurrentFolder = false;
             if (this.TargetList.ID == this.SourceList.ID)
             {
                 SPFolder targetFolder = this.TargetWeb.GetFolder(setting.TargetListFolderServerRelativeUrl);
@@ -415,11 +415,11 @@ namespace ElriFen.ListTransfer.ItemCopy
                     }
                     if (this.SourceList.ParentWeb.GetFolder(setting.SourceListFolderUrl).UniqueId == targetFolder.UniqueId)
                     {
-                        isSubOrSelectFolder = true;
+                        isCurrentFolder = true;
                     }
                 }
             }
-            return isSubOrSelectFolder;
+            return isCurrentFolder;
         }
 
         private bool HaveAddItemPermission(ProgressData pd)
