@@ -38,7 +38,7 @@ namespace ElriFen.CascadedLookup.Pages
             string viewId = request.QueryString["ViewId"];
             string lookupField = request.QueryString["LookupField"];
             string viewSort = request.QueryString["ViewSort"];
-            string remove = request.QueryString["RemoveDuplicarte"];
+            string removeDuplicateItems = request.QueryString["RemoveDuplicarte"];
             string multi = request.QueryString["Multi"];
             string format = request.QueryString["ValueFormat"];
             string createNewItem = request.QueryString["CreateNewItem"];
@@ -56,7 +56,7 @@ namespace ElriFen.CascadedLookup.Pages
             // means false.
             lookupParameter.ShowAllItemNoMatch = "TRUE".Equals(showAllItemNoMatch, StringComparison.OrdinalIgnoreCase);
             lookupParameter.UserViewSort = string.Equals("TRUE", viewSort, StringComparison.OrdinalIgnoreCase);
-            lookupParameter.RemoveDuplicateItems = string.Equals("TRUE", remove, StringComparison.OrdinalIgnoreCase);
+            lookupParameter.RemoveDuplicateItems = string.Equals("TRUE", removeDuplicateItems, StringComparison.OrdinalIgnoreCase);
 
             QueryFilterField(request.QueryString, lookupParameter.LookupFilterValues);
 
