@@ -65,7 +65,7 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                 {
                     using (SPWeb web = site.OpenWeb())
                     {
-                        bool flag = web.AllowUnsafeUpdates;
+                        bool allowUnsafeUpdates = web.AllowUnsafeUpdates;
                         web.AllowUnsafeUpdates = true;
                         SPUser user = null;
                         try
@@ -97,7 +97,7 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                             {
                             }
                         }
-                        web.AllowUnsafeUpdates = flag;
+                        web.AllowUnsafeUpdates = allowUnsafeUpdates;
                     }
                 }
             });
@@ -118,7 +118,7 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                 {
                     using (SPWeb web = site.OpenWeb(webId))
                     {
-                        bool flag = web.AllowUnsafeUpdates;
+                        bool allowUnsafeUpdates = web.AllowUnsafeUpdates;
                         try
                         {
                             web.AllowUnsafeUpdates = true;
@@ -130,7 +130,7 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                         }
                         finally
                         {
-                            web.AllowUnsafeUpdates = flag;
+                            web.AllowUnsafeUpdates = allowUnsafeUpdates;
                         }
                     }
                 }
@@ -221,7 +221,7 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                 {
                     using (SPWeb web = site.OpenWeb(webId))
                     {
-                        bool flag = web.AllowUnsafeUpdates;
+                        bool allowUnsafeUpdates = web.AllowUnsafeUpdates;
                         web.AllowUnsafeUpdates = true;
                         try
                         {
@@ -236,7 +236,7 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                         }
                         finally
                         {
-                            web.AllowUnsafeUpdates = flag;
+                            web.AllowUnsafeUpdates = allowUnsafeUpdates;
                         }
                     }
                 }
