@@ -313,9 +313,9 @@ namespace ElriFen.EnterpriseSolution.Services.Services
             string[] resultStr = new string[result.Count];
             {
                 int count = 0;
-                foreach (var str in result)
+                foreach (var groupName in result)
                 {
-                    resultStr[count++] = str.ToString();
+                    resultStr[count++] = groupName.ToString();
                 }
                 return resultStr;
             }
@@ -396,15 +396,15 @@ namespace ElriFen.EnterpriseSolution.Services.Services
         {
             string[] subMember = member.Split(',');
             string fieldCN = string.Empty, fieldDC = string.Empty;
-            foreach (string str in subMember)
+            foreach (string part in subMember)
             {
-                if (string.IsNullOrEmpty(fieldCN) && str.Trim().StartsWith("CN=", StringComparison.OrdinalIgnoreCase))
+                if (string.IsNullOrEmpty(fieldCN) && part.Trim().StartsWith("CN=", StringComparison.OrdinalIgnoreCase))
                 {
-                    fieldCN = str.Substring("CN=".Length);
+                    fieldCN = part.Substring("CN=".Length);
                 }
-                if (string.IsNullOrEmpty(fieldDC) && str.Trim().StartsWith("DC=", StringComparison.OrdinalIgnoreCase))
+                if (string.IsNullOrEmpty(fieldDC) && part.Trim().StartsWith("DC=", StringComparison.OrdinalIgnoreCase))
                 {
-                    fieldDC = str.Substring("DC=".Length);
+                    fieldDC = part.Substring("DC=".Length);
                 }
             }
             return fieldCN;
