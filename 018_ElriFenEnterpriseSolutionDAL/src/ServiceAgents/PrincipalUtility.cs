@@ -150,9 +150,9 @@ namespace ElriFen.EnterpriseSolution.DAL.ServiceAgents
             int index = format.IndexOf('|');
             if (index >= 0)
             {
-                string str = format.Substring(0, index);
-                string str2 = format.Substring(index + 1);
-                return string.Format("{0}:{1}", str, str2);
+                string provider = format.Substring(0, index);
+                string userName = format.Substring(index + 1);
+                return string.Format("{0}:{1}", provider, userName);
             }
             return format;
         }
