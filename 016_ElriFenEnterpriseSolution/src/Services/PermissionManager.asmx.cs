@@ -109,8 +109,7 @@ namespace ElriFen.EnterpriseSolution.Services
             VerifyAuthorization();
             VerifyLicense();
             var items = JavaScriptSerializer.Deserialize<List<object>>(json);
-            var i = ChangeInheritanceManager.ChangeInheritance(items, bBreakPermission, GetCurrentUserSid());
-            return i;
+            return ChangeInheritanceManager.ChangeInheritance(items, bBreakPermission, GetCurrentUserSid());
         }
         #endregion
 
