@@ -28,7 +28,7 @@ namespace ElriFen.EnterpriseSolution.Export
                     sheet.Cells[1, 1].Value = groupEntity.Structure[0].title;
                     sheet.Cells[1, 2].Value = groupEntity.Structure[1].title;
                     sheet.Cells[1, 3].Value = groupEntity.Structure[2].title;
-                    int j = 2;
+                    int row = 2;
                     string webUrl = groupEntity.Propertys[0].Value.Replace("/", " ").Replace("\\", " ").Replace(":", " ").Replace("*", " ").Replace("?", " ").Replace("\"", " ").Replace("<", " ").Replace(">", " ").Replace("|", " ");
                     webUrl = webUrl.Length > 40 ? webUrl.Substring(0, 40) : webUrl;
                     string fileName = string.Format("Sharepoint Groups of {0}.xlsx",webUrl);
@@ -38,10 +38,10 @@ namespace ElriFen.EnterpriseSolution.Export
                         GroupProfile item = entry as GroupProfile;
                         if (item != null)
                         {
-                            sheet.Cells[j, 1].Value = item.DisplayName;
-                            sheet.Cells[j, 2].Value = item.GroupOwner;
-                            sheet.Cells[j, 3].Value = string.Join(",", item.Members.ToArray());
-                            j++;
+                            sheet.Cells[row, 1].Value = item.DisplayName;
+                            sheet.Cells[row, 2].Value = item.GroupOwner;
+                            sheet.Cells[row, 3].Value = string.Join(",", item.Members.ToArray());
+                            row++;
                         }
                     }
 
