@@ -45,9 +45,9 @@ namespace ElriFen.EnterpriseSolution.CVP.Import
                 return;
             }
 
-            int i = Int32.Parse(ConfigFileUpload.FileBytes[0] + ConfigFileUpload.FileBytes[1].ToString());
+            int firstTwoBytes = Int32.Parse(ConfigFileUpload.FileBytes[0] + ConfigFileUpload.FileBytes[1].ToString());
 
-            switch (i)
+            switch (firstTwoBytes)
             {
                 case 600:
                 case 06063:
