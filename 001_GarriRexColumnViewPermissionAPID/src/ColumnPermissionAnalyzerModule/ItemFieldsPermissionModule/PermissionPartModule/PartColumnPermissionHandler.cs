@@ -103,7 +103,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                             {
                                 Web = partValidationContext.RelateList.ParentWeb,
                                 List = partValidationContext.RelateList,
-                                Item = (SPItem)partValidationContext.RelateListItem
+                                Item = partValidationContext.RelateListItem
                             };
 
                             SharePointSyntaxAnalizer syntaxAnalizer = new SharePointSyntaxAnalizer(columnPermissionSection.Condition, GetConditionConfiguration(), nodeParserCollection, calculatorContext);
