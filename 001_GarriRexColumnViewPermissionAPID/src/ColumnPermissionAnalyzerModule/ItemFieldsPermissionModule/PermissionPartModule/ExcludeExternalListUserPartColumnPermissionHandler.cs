@@ -118,7 +118,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                                     {
                                         Web = externalListWeb,
                                         List = externalList,
-                                        Item = (SPItem)externalListItem
+                                        Item = externalListItem
                                     };
 
                                     SharePointSyntaxAnalizer externalSyntaxAnalizer = new SharePointSyntaxAnalizer(externalListUserField.Condition, GetConditionConfiguration(), externalNodeParserCollection, externalCalculatorContext);
