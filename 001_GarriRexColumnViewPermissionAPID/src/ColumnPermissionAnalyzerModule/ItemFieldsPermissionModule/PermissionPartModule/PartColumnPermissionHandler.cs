@@ -408,20 +408,20 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
             string sid = GetSid(currentUser);
             string groupSid = GetSid(groupUser);
 
-            SPClaim claim2 = cpm.ConvertIdentifierToClaim(groupSid, SPIdentifierTypes.WindowsSecurityGroupSid);
-            string id = cpm.ConvertClaimToIdentifier(claim2.ToEncodedString());
+            SPClaim groupClaim = cpm.ConvertIdentifierToClaim(groupSid, SPIdentifierTypes.WindowsSecurityGroupSid);
+            string id = cpm.ConvertClaimToIdentifier(groupClaim.ToEncodedString());
             // The identifier is in DOMAIN\name form, so the part before the backslash is the
             // domain to query.
             string domainName = id.Split('\\')[0];
 
             IADOperator adOperator = new ADOperator(domainName);
 
-            using (UserObject u = UserObject.FindOneBySid(adOperator, sid))
+            using (UserObject userObject = UserObject.FindOneBySid(adOperator, sid))
             {
                 //User does not exist in domain but might be exist on SharePoint
-                if (u != null)
+                if (userObject != null)
                 {
-                    isExist = (from groupQuerySid in u.GroupSids
+                    isExist = (from groupQuerySid in userObject.GroupSids
                                where groupQuerySid == groupSid.ToUpper()
                                select groupQuerySid).Any();
                 }
