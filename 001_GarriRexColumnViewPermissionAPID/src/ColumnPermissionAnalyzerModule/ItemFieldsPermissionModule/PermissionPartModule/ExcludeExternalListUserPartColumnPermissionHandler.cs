@@ -108,11 +108,11 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
 
                                     // Two field parsers, so condition fields can be written with
                                     // or without the escaped external list title as a prefix.
-                                    FieldParser externalFieldParser1 = new FieldParser(externalListItem, KeyWords.Escape(externalList.Title));
-                                    externalNodeParserCollection.Add(externalFieldParser1);
+                                    FieldParser externalPrefixedFieldParser = new FieldParser(externalListItem, KeyWords.Escape(externalList.Title));
+                                    externalNodeParserCollection.Add(externalPrefixedFieldParser);
 
-                                    FieldParser externalFieldParser2 = new FieldParser(externalListItem, string.Empty);
-                                    externalNodeParserCollection.Add(externalFieldParser2);
+                                    FieldParser externalUnprefixedFieldParser = new FieldParser(externalListItem, string.Empty);
+                                    externalNodeParserCollection.Add(externalUnprefixedFieldParser);
 
                                     CalculatorContext externalCalculatorContext = new CalculatorContext()
                                     {
