@@ -107,11 +107,11 @@ namespace ElriFen.PermissionManagerSite
             // Same path as in RemovePass; both must change together.
             string iisConfigPath = commonPath + @"\PermissionManagement\IISConfig.xml";
 
-            using (XmlReader XmlReader = XmlReader.Create(iisConfigPath))
+            using (XmlReader reader = XmlReader.Create(iisConfigPath))
             {
-                XmlSerializer _XmlSerializer = new XmlSerializer(typeof(IISConfig));
+                XmlSerializer serializer = new XmlSerializer(typeof(IISConfig));
                 // The "as" cast yields null rather than throwing if the type does not match.
-                iisConfig = _XmlSerializer.Deserialize(XmlReader) as IISConfig;
+                iisConfig = serializer.Deserialize(reader) as IISConfig;
             }
 
             return iisConfig;
