@@ -133,7 +133,7 @@ namespace ElriFen.PermissionManagerSite
             configDoc.Save(iisConfigPath);   
         }
 
-        private static void CreateAppPool(string appPoolName, string doname, string username, string pwd)
+        private static void CreateAppPool(string appPoolName, string domainName, string username, string password)
         {
             // An empty name skips pool creation without an error, and the site is then created
             // pointing at an empty pool name.
@@ -150,8 +150,8 @@ namespace ElriFen.PermissionManagerSite
             appPool = newpool.Children.Add(appPoolName, "IIsApplicationPool");
             appPool.Properties["ManagedPipelineMode"].Value = 0; //0表示集成模式，1表示经典模式
             appPool.Properties["AppPoolIdentityType"].Value = 3; //自定义模式
-            appPool.Properties["WAMUserName"].Value = string.Format(@"{0}\{1}", doname, username); //用户名
-            appPool.Properties["WAMUserPass"].Value = pwd; //密码     
+            appPool.Properties["WAMUserName"].Value = string.Format(@"{0}\{1}", domainName, username); //用户名
+            appPool.Properties["WAMUserPass"].Value = password; //密码     
             appPool.CommitChanges();
         }
 
