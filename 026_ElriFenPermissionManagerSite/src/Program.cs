@@ -189,16 +189,16 @@ namespace ElriFen.PermissionManagerSite
         private static void DeleteSite()
         {
             string sitePath = SiteRoot + "/" + SiteID;
-            DirectoryEntry newDir = new DirectoryEntry(sitePath);
+            DirectoryEntry siteEntry = new DirectoryEntry(sitePath);
             // Removes the site with all its child entries, including the Root virtual directory.
-            newDir.DeleteTree();
+            siteEntry.DeleteTree();
         }
 
         private static void DeletePool(string appPoolName)
         {
-            string sitePath = PoolRoot + "/" + appPoolName;
-            DirectoryEntry newDir = new DirectoryEntry(sitePath);
-            newDir.DeleteTree();
+            string poolPath = PoolRoot + "/" + appPoolName;
+            DirectoryEntry poolEntry = new DirectoryEntry(poolPath);
+            poolEntry.DeleteTree();
         }
     }
 }
