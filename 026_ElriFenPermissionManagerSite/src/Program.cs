@@ -145,9 +145,9 @@ namespace ElriFen.PermissionManagerSite
 
             //AppCreate application pool
             DirectoryEntry appPool;
-            DirectoryEntry newpool = new DirectoryEntry(PoolRoot);
+            DirectoryEntry appPools = new DirectoryEntry(PoolRoot);
             //新建并配置一个应用程序池
-            appPool = newpool.Children.Add(appPoolName, "IIsApplicationPool");
+            appPool = appPools.Children.Add(appPoolName, "IIsApplicationPool");
             appPool.Properties["ManagedPipelineMode"].Value = 0; //0表示集成模式，1表示经典模式
             appPool.Properties["AppPoolIdentityType"].Value = 3; //自定义模式
             appPool.Properties["WAMUserName"].Value = string.Format(@"{0}\{1}", domainName, username); //用户名
