@@ -280,8 +280,8 @@ namespace ElriFen.EnterpriseSolution.Services.Services
             IList<string> result = new List<string>();
             if (!string.IsNullOrEmpty(sid) && !string.IsNullOrEmpty(domainName))
             {
-                string strPath = string.Format(@"LDAP://{0}", domainName);
-                using (DirectoryEntry de = new DirectoryEntry(strPath))
+                string ldapPath = string.Format(@"LDAP://{0}", domainName);
+                using (DirectoryEntry de = new DirectoryEntry(ldapPath))
                 {
                     using (DirectorySearcher deSearch = new DirectorySearcher(de))
                     {
@@ -481,8 +481,8 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                         IList<SPUser> spUserList = new List<SPUser>();
                         spUserList.Add(user);
 
-                        IList<string> sidsObjs = new List<string>();
-                        GetDomainGroupsFormUser(user, sidsObjs);
+                        IList<string> groupSids = new List<string>();
+                        GetDomainGroupsFormUser(user, groupSids);
 
                         IList<SPUser> allDomainGroupsUser = new List<SPUser>();
                         foreach (SPUser u in web.SiteUsers)
@@ -495,7 +495,7 @@ namespace ElriFen.EnterpriseSolution.Services.Services
 
 
                         SPPrincipalInfo principalInfo;
-                        foreach (string sid in sidsObjs)
+                        foreach (string sid in groupSids)
                         {
                             principalInfo = SPUtility.ResolveWindowsPrincipal(site.WebApplication, sid, SPPrincipalType.SecurityGroup, false);
                             if (principalInfo != null)
