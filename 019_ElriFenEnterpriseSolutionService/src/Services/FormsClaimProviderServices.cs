@@ -244,7 +244,7 @@ namespace ElriFen.EnterpriseSolution.Services.Services
             return success;
         }
 
-        private string[] GetDomainGroupsFormUser(SPUser user, IList<string> sids)
+        private string[] GetDomainGroupsFromUser(SPUser user, IList<string> sids)
         {
             string sid = string.Empty;
             string loginName = string.Empty;
@@ -482,7 +482,7 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                         spUserList.Add(user);
 
                         IList<string> groupSids = new List<string>();
-                        GetDomainGroupsFormUser(user, groupSids);
+                        GetDomainGroupsFromUser(user, groupSids);
 
                         IList<SPUser> allDomainGroupsUser = new List<SPUser>();
                         foreach (SPUser u in web.SiteUsers)
