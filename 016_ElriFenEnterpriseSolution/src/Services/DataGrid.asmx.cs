@@ -322,9 +322,9 @@ namespace ElriFen.EnterpriseSolution.Services
 				case TreeNodeType.DomainGroupChildNode:
 					// string.Empty is passed as the filter here, while the content grids pass null
 					// for the unfiltered case.
-					var domainUsers = this.UserAndGroupDataGridManager.GetDomainGroups(new Guid(node.siteId), new Guid(node.webId), (SPUrlZone)Enum.Parse(typeof(SPUrlZone), node.urlZone), string.Empty);
-					domainUsers.Structure = this.DomainGroupStruct;
-					return this.JavaScriptSerializer.Serialize(domainUsers);
+					var domainGroups = this.UserAndGroupDataGridManager.GetDomainGroups(new Guid(node.siteId), new Guid(node.webId), (SPUrlZone)Enum.Parse(typeof(SPUrlZone), node.urlZone), string.Empty);
+					domainGroups.Structure = this.DomainGroupStruct;
+					return this.JavaScriptSerializer.Serialize(domainGroups);
 				default:
 					// Unlike the content grid methods, unhandled node types return an empty
 					// string, not "null". The client must handle both shapes.
@@ -370,9 +370,9 @@ namespace ElriFen.EnterpriseSolution.Services
 					spUsers.Structure = this.UserItemStruct;
 					return this.JavaScriptSerializer.Serialize(spUsers);
 				case TreeNodeType.DomainGroupChildNode:
-					var domainUsers = this.UserAndGroupDataGridManager.GetDomainGroups(new Guid(node.siteId), new Guid(node.webId), (SPUrlZone)Enum.Parse(typeof(SPUrlZone), node.urlZone), filter);
-					domainUsers.Structure = this.DomainGroupStruct;
-					return this.JavaScriptSerializer.Serialize(domainUsers);
+					var domainGroups = this.UserAndGroupDataGridManager.GetDomainGroups(new Guid(node.siteId), new Guid(node.webId), (SPUrlZone)Enum.Parse(typeof(SPUrlZone), node.urlZone), filter);
+					domainGroups.Structure = this.DomainGroupStruct;
+					return this.JavaScriptSerializer.Serialize(domainGroups);
 				default:
 					return string.Empty;
 			}
@@ -388,10 +388,10 @@ namespace ElriFen.EnterpriseSolution.Services
             this.VerifyAuthorization();
             this.VerifyLicense();
 
-			var groups = this.UserAndGroupDataGridManager.GetDomainUsers(siteId, webId, SPUrlZone.Default, groupKey);
+			var domainUsers = this.UserAndGroupDataGridManager.GetDomainUsers(siteId, webId, SPUrlZone.Default, groupKey);
 			// This layout is built on every call rather than in the constructor, and it has no
 			// refresh header column.
-			groups.Structure = new List<DataGridStructure>()
+			domainUsers.Structure = new List<DataGridStructure>()
 			{
 				new DataGridStructure(){ name = Resources.UIResource.CheckDomainMembersDialog_Column_DisplayName ,  field = "DisplayName"  , width = "50%" },
 				new DataGridStructure(){ name = Resources.UIResource.CheckDomainMembersDialog_Column_LoginName ,    field = "LoginName"   , width = "50%" },
@@ -400,7 +400,7 @@ namespace ElriFen.EnterpriseSolution.Services
 			// Returns the object itself instead of a JSON string. ScriptService serialization
 			// therefore produces the response, and the MaxJsonLength set on this instance's
 			// serializer does not apply to it.
-			return groups;
+			return domainUsers;
 		}
 	}
 }
