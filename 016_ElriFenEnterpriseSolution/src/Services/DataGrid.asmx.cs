@@ -203,18 +203,18 @@ namespace ElriFen.EnterpriseSolution.Services
 					// Folder nodes reuse isWithLibrary, which was declared in the list case. C#
 					// switch sections share one scope, so the variable is only assigned here, not
 					// redeclared.
-					var list = this.dataGridManager.GetItemsFromFolder(new Guid(node.siteId), new Guid(node.webId), new Guid(node.id), node.urlZone, null, 2000, out isWithLibrary);
+					var folderItems = this.dataGridManager.GetItemsFromFolder(new Guid(node.siteId), new Guid(node.webId), new Guid(node.id), node.urlZone, null, 2000, out isWithLibrary);
 
 					if (isWithLibrary)
 					{
-						list.Structure = this.LibraryItemStruct;
+						folderItems.Structure = this.LibraryItemStruct;
 					}
 					else
 					{
-						list.Structure = this.CustomItemStruct;
+						folderItems.Structure = this.CustomItemStruct;
 					}
 
-					return this.JavaScriptSerializer.Serialize(list);
+					return this.JavaScriptSerializer.Serialize(folderItems);
 				default:
 					// Unhandled node types yield the JSON literal "null" rather than an empty
 					// string.
@@ -271,18 +271,18 @@ namespace ElriFen.EnterpriseSolution.Services
 					return this.JavaScriptSerializer.Serialize(items);
 				case TreeNodeType.FolderTitle:
 				case TreeNodeType.TitleFilterFolderItem:
-					var list = this.dataGridManager.GetItemsFromFolder(new Guid(node.siteId), new Guid(node.webId), new Guid(node.id), node.urlZone, filter, 2000, out isWithLibrary);
+					var folderItems = this.dataGridManager.GetItemsFromFolder(new Guid(node.siteId), new Guid(node.webId), new Guid(node.id), node.urlZone, filter, 2000, out isWithLibrary);
 
 					if (isWithLibrary)
 					{
-						list.Structure = this.LibraryItemStruct;
+						folderItems.Structure = this.LibraryItemStruct;
 					}
 					else
 					{
-						list.Structure = this.CustomItemStruct;
+						folderItems.Structure = this.CustomItemStruct;
 					}
 
-					return this.JavaScriptSerializer.Serialize(list);
+					return this.JavaScriptSerializer.Serialize(folderItems);
 				default:
 					return this.JavaScriptSerializer.Serialize(null);
 			}
