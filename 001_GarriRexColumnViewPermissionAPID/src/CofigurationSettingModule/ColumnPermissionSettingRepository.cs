@@ -62,8 +62,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.CofigurationSettingModul
 
         public List<Guid> FindAllPartIds()
         {
-            var partIds = ColumnPermissionSetting.PermissionParts.Select(permissionPart => permissionPart.Id).ToList();
-            return partIds;
+            return ColumnPermissionSetting.PermissionParts.Select(permissionPart => permissionPart.Id).ToList();
         }
 
         /// <summary>
