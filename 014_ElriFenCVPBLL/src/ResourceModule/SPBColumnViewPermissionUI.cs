@@ -68,8 +68,7 @@ namespace ElriFen.CVP.BLL.ResourceModule
             // Resolves the "$Resources:" expression against the resource file named by fileName,
             // in the language given by cid. The result depends on which resource files are
             // deployed for that language; this method neither checks nor changes what comes back.
-            string localizedText = SPUtility.GetLocalizedString(target, fileName, cid);
-            return localizedText;
+            return SPUtility.GetLocalizedString(target, fileName, cid);
         }
 
         /// <summary>
