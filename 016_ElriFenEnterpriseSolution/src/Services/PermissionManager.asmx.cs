@@ -272,8 +272,7 @@ namespace ElriFen.EnterpriseSolution.Services
             VerifyAuthorization();
             VerifyLicense();
             var profiles = JavaScriptSerializer.Deserialize<string[]>(loginNameJson);
-            var sum = RemovePermissionManager.RemoveUserPermission(selectedItemJson, removeGroup, removeDirectly, profiles.Select(principalLoginName => new PrincipalProfile(principalLoginName, string.Empty)).ToList(), GetCurrentUserSid());
-            return sum;
+            return RemovePermissionManager.RemoveUserPermission(selectedItemJson, removeGroup, removeDirectly, profiles.Select(principalLoginName => new PrincipalProfile(principalLoginName, string.Empty)).ToList(), GetCurrentUserSid());
         }
         #endregion
 
