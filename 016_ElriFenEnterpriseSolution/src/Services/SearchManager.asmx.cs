@@ -74,8 +74,7 @@ namespace ElriFen.EnterpriseSolution.Services
         public object GetGroupsFromUser(Guid siteId, Guid webId, string name)
         {
             VerifyAuthorization();
-            var selectedUserGroups = PeoplePickerManager.GetGroupsFromUser(siteId, webId, name);
-            return selectedUserGroups;
+            return PeoplePickerManager.GetGroupsFromUser(siteId, webId, name);
         }
         #endregion
 
