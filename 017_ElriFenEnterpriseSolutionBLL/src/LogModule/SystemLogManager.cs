@@ -29,17 +29,17 @@ namespace ElriFen.EnterpriseSolution.BLL.LogModule
                 content = content.Replace("[ElriFenEnd]", string.Empty);
                 // Index 0 and 4 are dropped; only the type, method and exception fields are kept,
                 // with their prefixes stripped.
-                string[] encapslateds = content.Split(new char[] { ';' });
-                if (encapslateds.Length == 5)
+                string[] fields = content.Split(new char[] { ';' });
+                if (fields.Length == 5)
                 {
-                    string type = encapslateds[1].Replace("Type-", string.Empty);
-                    string methodName = encapslateds[2].Replace("Method-", string.Empty);
-                    string exption = encapslateds[3].Replace("Exception-", string.Empty);
+                    string type = fields[1].Replace("Type-", string.Empty);
+                    string methodName = fields[2].Replace("Method-", string.Empty);
+                    string exceptionText = fields[3].Replace("Exception-", string.Empty);
                     LogDTO log = new LogDTO();
                     log.Created = info.Created;
                     log.Type = type;
                     log.Method = methodName;
-                    log.Exception = exption;
+                    log.Exception = exceptionText;
                     logDtos.Add(log);
                 }
             }
