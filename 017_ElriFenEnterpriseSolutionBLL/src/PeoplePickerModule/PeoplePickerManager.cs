@@ -599,8 +599,8 @@ namespace ElriFen.EnterpriseSolution.BLL.PeoplePickerModule
                     using (SPWeb web = site.OpenWeb())
                     {
                         FBAUserRepository fba = new FBAUserRepository(String.Format("{0}/_vti_bin/ElriFen.FormsClaimServices/FormsClaimServices.svc", web.Url));
-                        var ldapUsers = fba.GetGroupsFromUser(siteId, webId, name);
-                        foreach (PrincipalInfo item in ldapUsers)
+                        var userGroups = fba.GetGroupsFromUser(siteId, webId, name);
+                        foreach (PrincipalInfo item in userGroups)
                         {
                             // The portal-group type is checked first. Of the rest, login names
                             // with the "c:0-.f|" prefix go to forms groups, and everything else
