@@ -117,7 +117,7 @@ namespace ElriFen.EnterpriseSolution.BLL.PeoplePickerModule
             try
             {
                 principalName = PrincipalUtility.FormatUser(web, principalName);
-                string AccountNameEntity = string.Empty;
+                string accountName = string.Empty;
                 // Claims-encoded names have at least three '|'-separated parts. Everything after
                 // the second '|' is rejoined as the bare account name and used as a second lookup
                 // key. For example, "a|b|jdoe" gives "jdoe", and "a|b|x|y" gives "x|y".
@@ -125,11 +125,11 @@ namespace ElriFen.EnterpriseSolution.BLL.PeoplePickerModule
                 {
                     for (int i = 2; i < principalName.Split('|').Length; i++)
                     {
-                        if (!string.IsNullOrEmpty(AccountNameEntity))
+                        if (!string.IsNullOrEmpty(accountName))
                         {
-                            AccountNameEntity += @"|";
+                            accountName += @"|";
                         }
-                        AccountNameEntity += principalName.Split('|')[i];
+                        accountName += principalName.Split('|')[i];
                     }
                 }
 
@@ -138,9 +138,9 @@ namespace ElriFen.EnterpriseSolution.BLL.PeoplePickerModule
                 {
                     var fbaUserRepository = new FBAUserRepository(servicesUrl);
                     PrincipalInfo principalInfo = fbaUserRepository.ResolvePrincipal(web.Site.ID, principalName);
-                    if (principalInfo == null && !string.IsNullOrEmpty(AccountNameEntity))
+                    if (principalInfo == null && !string.IsNullOrEmpty(accountName))
                     {
-                        principalInfo = fbaUserRepository.ResolvePrincipal(web.Site.ID, AccountNameEntity);
+                        principalInfo = fbaUserRepository.ResolvePrincipal(web.Site.ID, accountName);
                     }
                     pickerEntry = Convert(principalInfo);
                 }
@@ -151,9 +151,9 @@ namespace ElriFen.EnterpriseSolution.BLL.PeoplePickerModule
                 {
                     var fbaRoleRepository = new FBARoleRepository(servicesUrl);
                     PrincipalInfo principalInfo = fbaRoleRepository.ResolvePrincipal(web.Site.ID, principalName);
-                    if (principalInfo == null && !string.IsNullOrEmpty(AccountNameEntity))
+                    if (principalInfo == null && !string.IsNullOrEmpty(accountName))
                     {
-                        principalInfo = fbaRoleRepository.ResolvePrincipal(web.Site.ID, AccountNameEntity);
+                        principalInfo = fbaRoleRepository.ResolvePrincipal(web.Site.ID, accountName);
                     }
                     pickerEntry = Convert(principalInfo);
                 }
@@ -385,11 +385,11 @@ namespace ElriFen.EnterpriseSolution.BLL.PeoplePickerModule
 
             // The SID is read through reflection, including non-public members. If the property is
             // absent or not a string, the SID stays null.
-            System.Reflection.PropertyInfo pi = principal.GetType().GetProperty("SID", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            System.Reflection.PropertyInfo sidProperty = principal.GetType().GetProperty("SID", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
 
-            if (pi != null)
+            if (sidProperty != null)
             {
-                sid = pi.GetValue(principal, null) as string;
+                sid = sidProperty.GetValue(principal, null) as string;
             }
             return sid;
         }
