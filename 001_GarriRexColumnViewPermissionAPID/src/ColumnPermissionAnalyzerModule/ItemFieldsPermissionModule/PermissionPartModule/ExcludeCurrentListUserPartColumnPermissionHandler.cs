@@ -32,12 +32,12 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                         }
                     }
                 }
-                foreach (string q in factory.BuildExcludeCurrentListColumnGroupQuerys())
+                foreach (string queryText in factory.BuildExcludeCurrentListColumnGroupQuerys())
                 {
-                    var qry = new SPQuery() { Query = q };
-                    if (!String.IsNullOrEmpty(qry.Query))
+                    var groupQuery = new SPQuery() { Query = queryText };
+                    if (!String.IsNullOrEmpty(groupQuery.Query))
                     {
-                        SPListItemCollection items = partValidationContext.RelateList.GetItems(qry);
+                        SPListItemCollection items = partValidationContext.RelateList.GetItems(groupQuery);
                         foreach (SPListItem item in items)
                         {
                             if (item.UniqueId == partValidationContext.RelateListItemUniqueId)
@@ -47,13 +47,13 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                         }
                     }
                 }
-                foreach (string q in factory.BuildExcludeCurrentListColumnADGroupQuerys())
+                foreach (string queryText in factory.BuildExcludeCurrentListColumnADGroupQuerys())
                 {
-                    var qry = new SPQuery();
-                    qry.Query = q;
-                    if (!String.IsNullOrEmpty(qry.Query))
+                    var groupQuery = new SPQuery();
+                    groupQuery.Query = queryText;
+                    if (!String.IsNullOrEmpty(groupQuery.Query))
                     {
-                        SPListItemCollection items = partValidationContext.RelateList.GetItems(qry);
+                        SPListItemCollection items = partValidationContext.RelateList.GetItems(groupQuery);
                         foreach (SPListItem item in items)
                         {
                             if (item.UniqueId == partValidationContext.RelateListItemUniqueId)
