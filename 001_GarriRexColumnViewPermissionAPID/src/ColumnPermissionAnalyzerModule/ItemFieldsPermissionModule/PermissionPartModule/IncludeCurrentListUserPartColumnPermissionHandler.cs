@@ -38,12 +38,12 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                 }
                 // Group and directory-group queries run only after the direct user query found no
                 // match; the first match of any kind returns.
-                foreach (string q in factory.BuildIncludeCurrentListColumnGroupQuerys())
+                foreach (string queryText in factory.BuildIncludeCurrentListColumnGroupQuerys())
                 {
-                    var qry = new SPQuery() { Query = q };
-                    if (!String.IsNullOrEmpty(qry.Query))
+                    var groupQuery = new SPQuery() { Query = queryText };
+                    if (!String.IsNullOrEmpty(groupQuery.Query))
                     {
-                        SPListItemCollection items = partValidationContext.RelateList.GetItems(qry);
+                        SPListItemCollection items = partValidationContext.RelateList.GetItems(groupQuery);
                         foreach (SPListItem item in items)
                         {
                             if (item.UniqueId == partValidationContext.RelateListItemUniqueId)
@@ -53,13 +53,13 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                         }
                     }
                 }
-                foreach (string q in factory.BuildIncludeCurrentlListColumnADGroupQuerys())
+                foreach (string queryText in factory.BuildIncludeCurrentlListColumnADGroupQuerys())
                 {
-                    var qry =new SPQuery();
-                    qry.Query = q;
-                    if (!String.IsNullOrEmpty(qry.Query))
+                    var groupQuery =new SPQuery();
+                    groupQuery.Query = queryText;
+                    if (!String.IsNullOrEmpty(groupQuery.Query))
                     {
-                        SPListItemCollection items = partValidationContext.RelateList.GetItems(qry);
+                        SPListItemCollection items = partValidationContext.RelateList.GetItems(groupQuery);
                         foreach (SPListItem item in items)
                         {
                             if (item.UniqueId == partValidationContext.RelateListItemUniqueId)
