@@ -52,25 +52,25 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                                         itemIds.Add(item.UniqueId);
                                     }
                                 }
-                                foreach (string q in factory.BuildIncludeExternalListColumnGroupQuerys(externalList))
+                                foreach (string queryText in factory.BuildIncludeExternalListColumnGroupQuerys(externalList))
                                 {
-                                    var qry = new SPQuery() { Query = q };
-                                    if (!String.IsNullOrEmpty(qry.Query))
+                                    var groupQuery = new SPQuery() { Query = queryText };
+                                    if (!String.IsNullOrEmpty(groupQuery.Query))
                                     {
-                                        SPListItemCollection items = externalList.GetItems(qry);
+                                        SPListItemCollection items = externalList.GetItems(groupQuery);
                                         foreach (SPListItem item in items)
                                         {
                                             itemIds.Add(item.UniqueId);
                                         }
                                     }
                                 }
-                                foreach (string q in factory.BuildIncludeExternalListColumnADGroupQuerys(externalList))
+                                foreach (string queryText in factory.BuildIncludeExternalListColumnADGroupQuerys(externalList))
                                 {
-                                    var qry = new SPQuery();
-                                    qry.Query = q;
-                                    if (!String.IsNullOrEmpty(qry.Query))
+                                    var groupQuery = new SPQuery();
+                                    groupQuery.Query = queryText;
+                                    if (!String.IsNullOrEmpty(groupQuery.Query))
                                     {
-                                        SPListItemCollection items = externalList.GetItems(qry);
+                                        SPListItemCollection items = externalList.GetItems(groupQuery);
                                         foreach (SPListItem item in items)
                                         {
                                             itemIds.Add(item.UniqueId);
@@ -137,25 +137,25 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                                         return GetItemFieldsPermission<TResult>(partValidationContext);
                                     }
                                 }
-                                foreach (string q in factory.BuildIncludeExternalListColumnGroupQuerys(externalList))
+                                foreach (string queryText in factory.BuildIncludeExternalListColumnGroupQuerys(externalList))
                                 {
-                                    var qry = new SPQuery() { Query = q };
-                                    if (!String.IsNullOrEmpty(qry.Query))
+                                    var groupQuery = new SPQuery() { Query = queryText };
+                                    if (!String.IsNullOrEmpty(groupQuery.Query))
                                     {
-                                        SPListItemCollection items = externalList.GetItems(qry);
+                                        SPListItemCollection items = externalList.GetItems(groupQuery);
                                         if (items.Count > 0)
                                         {
                                             return GetItemFieldsPermission<TResult>(partValidationContext);
                                         }
                                     }
                                 }
-                                foreach (string q in factory.BuildIncludeExternalListColumnADGroupQuerys(externalList))
+                                foreach (string queryText in factory.BuildIncludeExternalListColumnADGroupQuerys(externalList))
                                 {
-                                    var qry = new SPQuery();
-                                    qry.Query = q;
-                                    if (!String.IsNullOrEmpty(qry.Query))
+                                    var groupQuery = new SPQuery();
+                                    groupQuery.Query = queryText;
+                                    if (!String.IsNullOrEmpty(groupQuery.Query))
                                     {
-                                        SPListItemCollection items = externalList.GetItems(qry);
+                                        SPListItemCollection items = externalList.GetItems(groupQuery);
                                         if (items.Count > 0)
                                         {
                                             return GetItemFieldsPermission<TResult>(partValidationContext);
