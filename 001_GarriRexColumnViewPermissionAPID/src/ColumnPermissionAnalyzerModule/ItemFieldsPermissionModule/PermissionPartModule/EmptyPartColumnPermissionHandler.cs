@@ -3,7 +3,7 @@ using GarriRex.ColumnViewPermission.API.ColumnPermissionModule;
 namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzerModule.ItemFieldsPermissionModule.PermissionPartModule
 {
     /// <summary>
-    /// End of the chain: always returns the empty result and never forwards to Seccessor.
+    /// End of the chain: always returns the empty result and never forwards to Successor.
     /// </summary>
     internal class EmptyPartColumnPermissionHandler : PartColumnPermissionHandler
     {

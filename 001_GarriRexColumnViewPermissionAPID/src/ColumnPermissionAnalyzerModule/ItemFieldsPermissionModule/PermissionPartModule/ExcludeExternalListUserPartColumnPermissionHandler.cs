@@ -189,7 +189,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
             }
 
             // Reached only when no external list excluded the user.
-            return Seccessor.AnalyzeFields<TResult>(partValidationContext);
+            return Successor.AnalyzeFields<TResult>(partValidationContext);
         }
     }
 }

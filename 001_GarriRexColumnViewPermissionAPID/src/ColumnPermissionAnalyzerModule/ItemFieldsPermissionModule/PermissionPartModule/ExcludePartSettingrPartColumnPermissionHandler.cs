@@ -13,7 +13,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
             {
                 return (TResult)GetEmptyItemFieldsPermission(partValidationContext);
             }
-            return Seccessor.AnalyzeFields<TResult>(partValidationContext);
+            return Successor.AnalyzeFields<TResult>(partValidationContext);
         }
     }
 }

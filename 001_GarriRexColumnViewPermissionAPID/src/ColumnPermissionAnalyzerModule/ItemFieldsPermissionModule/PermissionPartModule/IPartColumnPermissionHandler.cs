@@ -8,7 +8,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
         /// <summary>
         /// Set column permission next handler
         /// </summary>
-        IPartColumnPermissionHandler Seccessor { set; }
+        IPartColumnPermissionHandler Successor { set; }
 
         /// <summary>
         /// Analyze fields permission

@@ -15,7 +15,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
             {
                 return (TResult)GetItemFieldsPermission(partValidationContext);
             }
-            return Seccessor.AnalyzeFields<TResult>(partValidationContext);
+            return Successor.AnalyzeFields<TResult>(partValidationContext);
         }
     }
 }

@@ -171,7 +171,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
             }
 
             // Reached when there is no user, no configured list matched, or no condition held.
-            return Seccessor.AnalyzeFields<TResult>(partValidationContext);
+            return Successor.AnalyzeFields<TResult>(partValidationContext);
         }
     }
 }

@@ -20,17 +20,17 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
 {
     /// <summary>
     /// Base of a chain of handlers: each either returns a result for the part or passes the same
-    /// context on to Seccessor. The result object depends on SecurableObjectType:
+    /// context on to Successor. The result object depends on SecurableObjectType:
     /// ItemFieldsPermission for a list item, ListFieldsMayBeStatus for a list.
     /// </summary>
     internal abstract class PartColumnPermissionHandler : IPartColumnPermissionHandler
     {
         AnalizerConfiguration analizerConfiguration;
         /// <summary>
-        /// Handlers that call Seccessor.AnalyzeFields expect it to be set; a chain must end in a
+        /// Handlers that call Successor.AnalyzeFields expect it to be set; a chain must end in a
         /// handler that never forwards, such as EmptyPartColumnPermissionHandler.
         /// </summary>
-        public IPartColumnPermissionHandler Seccessor { protected get; set; }
+        public IPartColumnPermissionHandler Successor { protected get; set; }
 
         /// <summary>
         /// TResult must match the object built for the context's SecurableObjectType, because

@@ -12,23 +12,23 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
             // Reordering any link changes which rule wins when a user fits both.
             IPartColumnPermissionHandler handler = new ExcludeAnonymousPartColumnPermissionHandler()
             {
-                Seccessor = new ExcludePartSettingrPartColumnPermissionHandler()
+                Successor = new ExcludePartSettingrPartColumnPermissionHandler()
                 {
-                    Seccessor = new ExcludeSpecifyUserPartColumnPermissionHandler()
+                    Successor = new ExcludeSpecifyUserPartColumnPermissionHandler()
                     {
-                        Seccessor = new IncludeAnonymousPartColumnPermissionHandler()
+                        Successor = new IncludeAnonymousPartColumnPermissionHandler()
                         {
-                            Seccessor = new ExcludeCurrentListUserPartColumnPermissionHandler()
+                            Successor = new ExcludeCurrentListUserPartColumnPermissionHandler()
                             {
-                                Seccessor = new ExcludeExternalListUserPartColumnPermissionHandler()
+                                Successor = new ExcludeExternalListUserPartColumnPermissionHandler()
                                 {
-                                    Seccessor = new IncludeSpecifyUserPartColumnPermissionHandler()
+                                    Successor = new IncludeSpecifyUserPartColumnPermissionHandler()
                                     {
-                                        Seccessor = new IncludeCurrentListUserPartColumnPermissionHandler()
+                                        Successor = new IncludeCurrentListUserPartColumnPermissionHandler()
                                         {
-                                            Seccessor = new IncludeExternalListUserPartColumnPermissionHandler()
+                                            Successor = new IncludeExternalListUserPartColumnPermissionHandler()
                                             {
-                                                Seccessor = new EmptyPartColumnPermissionHandler()
+                                                Successor = new EmptyPartColumnPermissionHandler()
                                         }}}}}}}}};
 
 
