@@ -12,7 +12,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
             // Reordering any link changes which rule wins when a user fits both.
             IPartColumnPermissionHandler handler = new ExcludeAnonymousPartColumnPermissionHandler()
             {
-                Successor = new ExcludePartSettingrPartColumnPermissionHandler()
+                Successor = new ExcludePartSettingPartColumnPermissionHandler()
                 {
                     Successor = new ExcludeSpecifyUserPartColumnPermissionHandler()
                     {

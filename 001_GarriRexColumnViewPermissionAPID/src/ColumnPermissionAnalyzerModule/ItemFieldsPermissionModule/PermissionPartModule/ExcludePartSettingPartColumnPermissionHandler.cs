@@ -5,7 +5,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
     /// <summary>
     /// A disabled permission part grants nothing; enabled parts are passed on.
     /// </summary>
-    internal class ExcludePartSettingrPartColumnPermissionHandler : PartColumnPermissionHandler
+    internal class ExcludePartSettingPartColumnPermissionHandler : PartColumnPermissionHandler
     {
         public override TResult AnalyzeFields<TResult>(PartValidationContext partValidationContext)
         {
