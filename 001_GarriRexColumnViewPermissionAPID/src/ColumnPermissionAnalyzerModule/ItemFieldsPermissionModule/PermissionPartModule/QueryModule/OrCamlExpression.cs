@@ -3,7 +3,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
     /// <summary>
     /// Joins its two sides with a CAML Or, and a CAML Or takes exactly two children.
     /// </summary>
-    internal class OrCamlExpression : NonterminalExpresssion
+    internal class OrCamlExpression : NonterminalExpression
     {
         public override void Accept(IExpressionVisitor expressionVisitor)
         {

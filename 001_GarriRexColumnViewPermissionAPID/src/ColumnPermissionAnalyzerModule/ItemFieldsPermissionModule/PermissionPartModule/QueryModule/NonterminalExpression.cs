@@ -3,7 +3,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
     /// <summary>
     /// 二叉表达式
     /// </summary>
-    internal abstract class NonterminalExpresssion : ICamlExpression
+    internal abstract class NonterminalExpression : ICamlExpression
     {
         #region ICamlExpression Members
 
