@@ -87,32 +87,32 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                                         bool result = false;
                                         // Parsers are rebuilt per item because each one is bound
                                         // to the item being evaluated.
-                                        NodeParserCollection cols = new NodeParserCollection();
+                                        NodeParserCollection nodeParserCollection = new NodeParserCollection();
 
-                                        var cccParser = new SPConstantParser(string.Empty, item);
-                                        cols.Add(cccParser);
+                                        var spConstantParser = new SPConstantParser(string.Empty, item);
+                                        nodeParserCollection.Add(spConstantParser);
 
                                         // Add for field parser [This is a  Title.], with context
-                                        var lcField = new FieldParser(item, ElriFen.Core.Calculator.KeyWords.Escape(externalList.Title));
-                                        cols.Add(lcField);
+                                        var prefixedFieldParser = new FieldParser(item, ElriFen.Core.Calculator.KeyWords.Escape(externalList.Title));
+                                        nodeParserCollection.Add(prefixedFieldParser);
 
                                         // Add for field parser [.Modified] shorthand syntax to External list
-                                        var lcFieldShorthand = new FieldParser(item, string.Empty);
-                                        cols.Add(lcFieldShorthand);
+                                        var unprefixedFieldParser = new FieldParser(item, string.Empty);
+                                        nodeParserCollection.Add(unprefixedFieldParser);
 
-                                        CalculatorContext lcConext = new CalculatorContext() { Web = exWeb, List = externalList, Item = item };
+                                        CalculatorContext calculatorContext = new CalculatorContext() { Web = exWeb, List = externalList, Item = item };
 
                                         // The condition is parsed against this list, web and item,
                                         // so field references resolve to this item's values.
-                                        SharePointSyntaxAnalizer sa_format =
-                                            new SharePointSyntaxAnalizer(ex.Condition, GetConditionConfiguration(), cols, lcConext);
-                                        var lcExpTree = sa_format.Analysis();
-                                        var calcType = lcExpTree.CalculateType();
+                                        SharePointSyntaxAnalizer syntaxAnalizer =
+                                            new SharePointSyntaxAnalizer(ex.Condition, GetConditionConfiguration(), nodeParserCollection, calculatorContext);
+                                        var expressionTree = syntaxAnalizer.Analysis();
+                                        var valueType = expressionTree.CalculateType();
                                         // A condition that does not evaluate to a boolean counts
                                         // as false instead of failing.
-                                        if (calcType == typeof(TypeBoolean))
+                                        if (valueType == typeof(TypeBoolean))
                                         {
-                                            result = (bool)lcExpTree.Calculate().GetValue();
+                                            result = (bool)expressionTree.Calculate().GetValue();
                                         }
                                         if (result)
                                         {
