@@ -24,19 +24,19 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
             {
                 // Each configured list opens its own site and web in the stored zone; the using
                 // blocks release them even when a match returns early.
-                foreach (ExternalListUserField ex in partValidationContext.PermissionPart.IncludeUserSection.ExternalListsUserFieldsSection)
+                foreach (ExternalListUserField externalListUserField in partValidationContext.PermissionPart.IncludeUserSection.ExternalListsUserFieldsSection)
                 {
                     // UrlZone must hold the exact name of an SPUrlZone member, or Enum.Parse
                     // throws and ends the whole analysis.
-                    using (SPSite exSite = new SPSite(ex.SiteId, (SPUrlZone)Enum.Parse(typeof(SPUrlZone), ex.UrlZone)))
+                    using (SPSite externalListSite = new SPSite(externalListUserField.SiteId, (SPUrlZone)Enum.Parse(typeof(SPUrlZone), externalListUserField.UrlZone)))
                     {
-                        using (SPWeb exWeb = exSite.OpenWeb(ex.WebId))
+                        using (SPWeb externalListWeb = externalListSite.OpenWeb(externalListUserField.WebId))
                         {
-                            SPList externalList = exWeb.Lists[ex.ListId];
+                            SPList externalList = externalListWeb.Lists[externalListUserField.ListId];
                             // With a condition, every matching item must be gathered first,
                             // because the condition is evaluated per item rather than in the
                             // query.
-                            if (!String.IsNullOrEmpty(ex.Condition))
+                            if (!String.IsNullOrEmpty(externalListUserField.Condition))
                             {
                                 // An item found by more than one query is added more than once;
                                 // this only costs time, since the list is used just for Contains.
@@ -100,12 +100,12 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                                         var unprefixedFieldParser = new FieldParser(item, string.Empty);
                                         nodeParserCollection.Add(unprefixedFieldParser);
 
-                                        CalculatorContext calculatorContext = new CalculatorContext() { Web = exWeb, List = externalList, Item = item };
+                                        CalculatorContext calculatorContext = new CalculatorContext() { Web = externalListWeb, List = externalList, Item = item };
 
                                         // The condition is parsed against this list, web and item,
                                         // so field references resolve to this item's values.
                                         SharePointSyntaxAnalizer syntaxAnalizer =
-                                            new SharePointSyntaxAnalizer(ex.Condition, GetConditionConfiguration(), nodeParserCollection, calculatorContext);
+                                            new SharePointSyntaxAnalizer(externalListUserField.Condition, GetConditionConfiguration(), nodeParserCollection, calculatorContext);
                                         var expressionTree = syntaxAnalizer.Analysis();
                                         var valueType = expressionTree.CalculateType();
                                         // A condition that does not evaluate to a boolean counts
