@@ -123,20 +123,20 @@ namespace ElriFen.EnterpriseSolution.Export
         /// </summary>
         private void CreateSheetHeader(ExcelWorksheet sheet, string description)
         {
-            string lanaue = LanguageManage.GetLanguage();
+            string language = LanguageManage.GetLanguage();
             // With no saved language, the current UI culture is kept and saved for later requests.
             // Otherwise the saved language is applied to the thread and to both resource classes.
-            if (string.IsNullOrEmpty(lanaue))
+            if (string.IsNullOrEmpty(language))
             {
-                lanaue = System.Threading.Thread.CurrentThread.CurrentUICulture.Name;
-                LanguageManage.SaveLanguage(lanaue);
+                language = System.Threading.Thread.CurrentThread.CurrentUICulture.Name;
+                LanguageManage.SaveLanguage(language);
             }
             else
             {
-                System.Threading.Thread.CurrentThread.CurrentUICulture = new CultureInfo(lanaue);
-                System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo.CreateSpecificCulture(lanaue);
-                ElriFen.PermissionTracking.BLL.Resources.DomainResource.Culture = CultureInfo.CreateSpecificCulture(lanaue);
-                ElriFen.CVP.BLL.ResourceModule.SPBColumnViewPermissionUI.Culture = CultureInfo.CreateSpecificCulture(lanaue);
+                System.Threading.Thread.CurrentThread.CurrentUICulture = new CultureInfo(language);
+                System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo.CreateSpecificCulture(language);
+                ElriFen.PermissionTracking.BLL.Resources.DomainResource.Culture = CultureInfo.CreateSpecificCulture(language);
+                ElriFen.CVP.BLL.ResourceModule.SPBColumnViewPermissionUI.Culture = CultureInfo.CreateSpecificCulture(language);
             }
             sheet.Cells.Style.VerticalAlignment = ExcelVerticalAlignment.Bottom;
             sheet.Cells[1, 1].Value = Resources.UIResource.Excel_SearchAccountPermission_Report;
