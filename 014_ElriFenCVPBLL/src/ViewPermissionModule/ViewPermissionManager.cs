@@ -142,12 +142,12 @@ namespace ElriFen.CVP.BLL.ViewPermissionModule
         [ElevatePrivilege]
         public string GetClientDataModel(Guid siteId, Guid webId, Guid listId)
         {
-            string rslt = string.Empty;
+            string model = string.Empty;
             ExecuteOnWeb((web) =>
             {
-                rslt = ViewPermissionMainController.GetClientDataModel(web.Lists[listId]);
+                model = ViewPermissionMainController.GetClientDataModel(web.Lists[listId]);
             }, siteId, webId);
-            return rslt;
+            return model;
         }
 
         [LogException]
@@ -186,12 +186,12 @@ namespace ElriFen.CVP.BLL.ViewPermissionModule
         [ElevatePrivilege]
         public string GetAllViewPermissionParts(Guid siteId, Guid webId, Guid listId)
         {
-            string rslt = string.Empty;
+            string parts = string.Empty;
             ExecuteOnWeb((web) =>
             {
-                rslt = ViewPermissionPartFormController.GetAllViewPermissionParts(web.Lists[listId]);
+                parts = ViewPermissionPartFormController.GetAllViewPermissionParts(web.Lists[listId]);
             }, siteId, webId);
-            return rslt;
+            return parts;
         }
 
         [LogException]
@@ -200,14 +200,14 @@ namespace ElriFen.CVP.BLL.ViewPermissionModule
         [ElevatePrivilege]
         public string GetPermissionPartConfig(Guid siteId, Guid webId, Guid listId, Guid permissionPartId)
         {
-            string rslt = string.Empty;
+            string config = string.Empty;
             ExecuteOnWeb((web) =>
             {
-                rslt = ViewPermissionPartFormController.GetPermissionPartConfig(web.Lists[listId], permissionPartId);
+                config = ViewPermissionPartFormController.GetPermissionPartConfig(web.Lists[listId], permissionPartId);
             }, siteId, webId);
-            if (rslt != "")
+            if (config != "")
             {
-                return rslt;
+                return config;
             }
             return "[]";
             
@@ -219,12 +219,12 @@ namespace ElriFen.CVP.BLL.ViewPermissionModule
         [ElevatePrivilege]
         public string GetListViews(Guid siteId, Guid webId, Guid listId)
         {
-            string rslt = string.Empty;
+            string views = string.Empty;
             ExecuteOnWeb((web) =>
             {
-                rslt = ViewPermissionPartFormController.GetListViews(web.Lists[listId]);
+                views = ViewPermissionPartFormController.GetListViews(web.Lists[listId]);
             }, siteId, webId);
-            return rslt;
+            return views;
         }
     }
 }
