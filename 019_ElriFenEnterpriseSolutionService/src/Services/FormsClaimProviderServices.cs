@@ -485,11 +485,11 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                         GetDomainGroupsFromUser(user, groupSids);
 
                         IList<SPUser> allDomainGroupsUser = new List<SPUser>();
-                        foreach (SPUser u in web.SiteUsers)
+                        foreach (SPUser siteUser in web.SiteUsers)
                         {
-                            if (u.IsDomainGroup)
+                            if (siteUser.IsDomainGroup)
                             {
-                                allDomainGroupsUser.Add(u);
+                                allDomainGroupsUser.Add(siteUser);
                             }
                         }
 
@@ -502,12 +502,12 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                             {
                                 result.Add(new PrincipalInfo(principalInfo.LoginName, principalInfo.DisplayName, principalInfo.PrincipalId, SPPrincipalType.SecurityGroup));
 
-                                foreach (SPUser u in allDomainGroupsUser)
+                                foreach (SPUser domainGroup in allDomainGroupsUser)
                                 {
-                                    if (principalInfo.LoginName.Equals(u.LoginName, StringComparison.OrdinalIgnoreCase)
-                                        || principalInfo.LoginName.Equals(u.Name, StringComparison.OrdinalIgnoreCase))
+                                    if (principalInfo.LoginName.Equals(domainGroup.LoginName, StringComparison.OrdinalIgnoreCase)
+                                        || principalInfo.LoginName.Equals(domainGroup.Name, StringComparison.OrdinalIgnoreCase))
                                     {
-                                        spUserList.Add(u);
+                                        spUserList.Add(domainGroup);
                                     }
                                 }
                             }
@@ -520,25 +520,25 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                         foreach (string formRole in formRoles)
                         {
                             ensuredFormsUser = FormatFormUser(providerName, formRole);
-                            foreach (SPUser u in allDomainGroupsUser)
+                            foreach (SPUser domainGroup in allDomainGroupsUser)
                             {
-                                if (ensuredFormsUser.Equals(u.LoginName, StringComparison.OrdinalIgnoreCase))
+                                if (ensuredFormsUser.Equals(domainGroup.LoginName, StringComparison.OrdinalIgnoreCase))
                                 {
-                                    spUserList.Add(u);
+                                    spUserList.Add(domainGroup);
                                 }
                             }
 
                             result.Add(new PrincipalInfo(ensuredFormsUser, formRole, -1, SPPrincipalType.SecurityGroup));
                         }
 
-                        HashSet<int> containsGrps = new HashSet<int>();
+                        HashSet<int> addedGroupIds = new HashSet<int>();
                         foreach (SPUser userObj in spUserList)
                         {
                             foreach (SPGroup spgroup in userObj.Groups)
                             {
-                                if (!containsGrps.Contains(spgroup.ID))
+                                if (!addedGroupIds.Contains(spgroup.ID))
                                 {
-                                    containsGrps.Add(spgroup.ID);
+                                    addedGroupIds.Add(spgroup.ID);
                                     result.Add(new PrincipalInfo(spgroup.LoginName, spgroup.Name, spgroup.ID, SPPrincipalType.SharePointGroup));
                                 }
                             }
