@@ -18,12 +18,12 @@ namespace  ElriFen.EnterpriseSolution.BLL.Aop.Interceptor
         /// </summary>
         public object Invoke(IMethodInvocation invocation)
         {
-            object ret = null;
+            object result = null;
             using (TransactionScope scope = new TransactionScope())
             {
                 try
                 {
-                    ret = invocation.Proceed();
+                    result = invocation.Proceed();
                     scope.VoteCommit();
                 }
                 catch (Exception ex)
@@ -32,7 +32,7 @@ namespace  ElriFen.EnterpriseSolution.BLL.Aop.Interceptor
                     throw ex;
                 }
             }
-            return ret;
+            return result;
         }
 
         #endregion
