@@ -18,13 +18,13 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
         /// <summary>
         /// 用户组终端表达式
         /// </summary>
-        public PeopleGroupExpression(string fieldInternalName, string pricipalDisplayName)
+        public PeopleGroupExpression(string fieldInternalName, string principalDisplayName)
         {
             // Holds a person column's internal name, or the "Created By" or "Modified By" display
             // name, which the visitor maps to its internal name.
             this.FieldInternalName = fieldInternalName;
             // This value is matched as a User-typed value in the query.
-            this.PrincipalDisplayName = pricipalDisplayName;
+            this.PrincipalDisplayName = principalDisplayName;
         }
 
         #region ICamlExpression Members
