@@ -13,7 +13,7 @@ namespace GarriRex.ColumnViewPermission.API.CoreModule
 
         public IApplicationContext ApplicationContext { get; private set; }
 
-        private static readonly object LockOjbect = new object();
+        private static readonly object LockObject = new object();
 
         private Ioc(params string[] configFiles)
         {
@@ -23,12 +23,12 @@ namespace GarriRex.ColumnViewPermission.API.CoreModule
         public static Ioc GetContainer(params string[] configFiles)
         {
             // Locking makes the null check and creation atomic, so only one context is ever built.
-            lock (LockOjbect)
+            lock (LockObject)
             {
                 if (Container == null)
                 {
                     // This inner lock re-enters the same monitor already held and adds nothing.
-                    lock (LockOjbect)
+                    lock (LockObject)
                     {
                         // Later calls ignore their configFiles arguments and return this instance.
                         Container = new Ioc(configFiles);
