@@ -8,7 +8,7 @@ namespace ElriFen.EnterpriseSolution.Core
 {
     public class IocContext : IDisposable
     {
-        private static readonly object LockOjbect = new object();
+        private static readonly object LockObject = new object();
 
         private static IocContext iocContext;
 
@@ -39,11 +39,11 @@ namespace ElriFen.EnterpriseSolution.Core
         /// </summary>
         public static IocContext GetInstance(HttpServerUtility httpServerUtility)
         {
-            lock(LockOjbect)
+            lock(LockObject)
             {
                 if (iocContext == null)
                 {
-                    lock (LockOjbect)
+                    lock (LockObject)
                     {
                         iocContext = new IocContext(httpServerUtility);
                     }
