@@ -293,12 +293,12 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                             ResultPropertyValueCollection resultPropertyValues = searchResult.Properties["memberOf"];
                             if (resultPropertyValues != null)
                             {
-                                string grp;
-                                foreach (var val in resultPropertyValues)
+                                string groupName;
+                                foreach (var memberOf in resultPropertyValues)
                                 {
-                                    grp = FormatDomainGroups(val.ToString());
-                                    result.Add(grp);
-                                    GetDomainGroups(de, grp, result, sids);
+                                    groupName = FormatDomainGroups(memberOf.ToString());
+                                    result.Add(groupName);
+                                    GetDomainGroups(de, groupName, result, sids);
                                 }
                             }
                         }
@@ -335,14 +335,14 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                     ResultPropertyValueCollection resultPropertyValues = searchResult.Properties["memberOf"];
                     if (resultPropertyValues != null)
                     {
-                        string grp;
-                        foreach (var val in resultPropertyValues)
+                        string groupName;
+                        foreach (var memberOf in resultPropertyValues)
                         {
-                            grp = FormatDomainGroups(val.ToString());
-                            if (!resultGroups.Contains(grp))
+                            groupName = FormatDomainGroups(memberOf.ToString());
+                            if (!resultGroups.Contains(groupName))
                             {
-                                resultGroups.Add(grp);
-                                GetDomainGroups(directoryEntry, grp, resultGroups, sids);
+                                resultGroups.Add(groupName);
+                                GetDomainGroups(directoryEntry, groupName, resultGroups, sids);
                             }
 
                         }
