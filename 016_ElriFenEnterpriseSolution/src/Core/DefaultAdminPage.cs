@@ -9,7 +9,7 @@ namespace ElriFen.EnterpriseSolution.Core
         private IDefaultUser DefaultUserManager { get; set; }
         protected DefaultAdminPage()
         {
-            this.DefaultUserManager = ((Spring.Objects.Factory.IObjectFactory)IocContext.GetInstance(this.Page.Server).ApplicationContext)[IocParams.DefaultUserManager] as IDefaultUser;
+            this.DefaultUserManager = IocContext.GetInstance(this.Page.Server).ApplicationContext[IocParams.DefaultUserManager] as IDefaultUser;
         }
         protected override void OnLoad(EventArgs e)
         {
