@@ -51,7 +51,7 @@ namespace ElriFen.EnterpriseSolution.Masters
         protected override void OnInit(EventArgs e)
         {
             AdminManager =
-                ((IObjectFactory) IocContext.GetInstance(Page.Server).ApplicationContext)[IocParams.AdminManager] as
+                IocContext.GetInstance(Page.Server).ApplicationContext[IocParams.AdminManager] as
                 IAdmin;
             base.OnInit(e);
         }
