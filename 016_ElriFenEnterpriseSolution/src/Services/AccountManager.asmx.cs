@@ -30,7 +30,7 @@ namespace ElriFen.EnterpriseSolution.Services
         public AccountManager()
         {
             JavaScriptSerializer = new JavaScriptSerializer();
-            DeadUserManager = ((IObjectFactory) IocContext.GetInstance(Context.Server).ApplicationContext)[
+            DeadUserManager = IocContext.GetInstance(Context.Server).ApplicationContext[
                 IocParams.DeadUserManager] as IDeadUserManager;
         }
 
