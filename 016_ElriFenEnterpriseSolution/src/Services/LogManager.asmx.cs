@@ -27,10 +27,10 @@ namespace ElriFen.EnterpriseSolution.Services
         {
             JavaScriptSerializer = new JavaScriptSerializer { MaxJsonLength = int.MaxValue, RecursionLimit = 100 };
             OperationDetailLogManager =
-                ((IObjectFactory) IocContext.GetInstance(Context.Server).ApplicationContext)[
+                IocContext.GetInstance(Context.Server).ApplicationContext[
                     IocParams.OperationDetailLogManager] as IOperationDetailLogManager;
             OperationLogManager =
-                ((IObjectFactory) IocContext.GetInstance(Context.Server).ApplicationContext)[
+                IocContext.GetInstance(Context.Server).ApplicationContext[
                     IocParams.OperationLogManager] as IOperationLogManager;
         }
 
