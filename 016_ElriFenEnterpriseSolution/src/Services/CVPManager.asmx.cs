@@ -45,14 +45,14 @@ namespace ElriFen.EnterpriseSolution.Services
         {
             JavaScriptSerializer = new JavaScriptSerializer {MaxJsonLength = Int32.MaxValue, RecursionLimit = 100};
             ColumnPermissionManager =
-                ((IObjectFactory) IocContext.GetInstance(Server).ApplicationContext)[IocParams.ColumnPermissionManager
+                IocContext.GetInstance(Server).ApplicationContext[IocParams.ColumnPermissionManager
                     ] as IColumnPermissionManager;
-            CVPCommonManager = ((IObjectFactory) IocContext.GetInstance(Server).ApplicationContext)[IocParams.CVPCommonManager] as ICVPCommonManager;
+            CVPCommonManager = IocContext.GetInstance(Server).ApplicationContext[IocParams.CVPCommonManager] as ICVPCommonManager;
             ViewPermissionManager =
-                ((IObjectFactory) IocContext.GetInstance(Server).ApplicationContext)[IocParams.ViewPermissionManager]
+                IocContext.GetInstance(Server).ApplicationContext[IocParams.ViewPermissionManager]
                 as IViewPermissionManager;
             PeoplePickerManager =
-                ((IObjectFactory) IocContext.GetInstance(Context.Server).ApplicationContext)[
+                IocContext.GetInstance(Context.Server).ApplicationContext[
                     IocParams.PeoplePickerManager] as IPeoplePickerManager;
         }
 
