@@ -37,9 +37,9 @@ namespace ElriFen.EnterpriseSolution.Services
             }
 
             UserManager =
-                ((IObjectFactory) IocContext.GetInstance(Server).ApplicationContext)[IocParams.UserManager] as IUser;
+                IocContext.GetInstance(Server).ApplicationContext[IocParams.UserManager] as IUser;
             AdminManager =
-                ((IObjectFactory) IocContext.GetInstance(Server).ApplicationContext)[IocParams.AdminManager] as IAdmin;
+                IocContext.GetInstance(Server).ApplicationContext[IocParams.AdminManager] as IAdmin;
             LicenseManager =
                 ((IObjectFactory) IocContext.GetInstance(Server).ApplicationContext)[IocParams.LicenseManager] as
                 ILicenseManager;
