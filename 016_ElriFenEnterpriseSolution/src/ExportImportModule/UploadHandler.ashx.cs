@@ -15,19 +15,19 @@ namespace ElriFen.EnterpriseSolution.ExportImportModule
                 if (context.Request.Form["name"].IndexOf(".spb") != -1)
                 {
                     string serverFileName = string.Format("{0}.spb", Guid.NewGuid());
-                    string relativePath = context.Server.MapPath("./UploadPermissionSetsData");
-                    string fullPath = string.Format(@"{0}\{1}", relativePath, serverFileName);
+                    string uploadFolder = context.Server.MapPath("./UploadPermissionSetsData");
+                    string fullPath = string.Format(@"{0}\{1}", uploadFolder, serverFileName);
 
-                    if (!Directory.Exists(relativePath))
+                    if (!Directory.Exists(uploadFolder))
                     {
-                        Directory.CreateDirectory(relativePath);
+                        Directory.CreateDirectory(uploadFolder);
                     }
 
-                    using (StreamReader sr = new StreamReader(context.Request.Files[0].InputStream))
+                    using (StreamReader reader = new StreamReader(context.Request.Files[0].InputStream))
                     {
                         using (FileStream stream = File.Open(fullPath, FileMode.OpenOrCreate))
                         {
-                            string content = sr.ReadToEnd();
+                            string content = reader.ReadToEnd();
                             stream.Write(Encoding.ASCII.GetBytes(content), 0, Encoding.ASCII.GetBytes(content).Length);
                             stream.Close();
                         }
