@@ -19,12 +19,12 @@ namespace ElriFen.EnterpriseSolution.CVP.Import
                 if (userFileName.ToLower().EndsWith(".xml"))
                 {
                     string serverFileName = string.Format("{0}.xml", Guid.NewGuid());
-                    string relativePath = context.Server.MapPath("../../Temp/CVPImport");
-                    string fullPath = string.Format(@"{0}\{1}", relativePath, serverFileName);
+                    string uploadFolder = context.Server.MapPath("../../Temp/CVPImport");
+                    string fullPath = string.Format(@"{0}\{1}", uploadFolder, serverFileName);
 
-                    if (!Directory.Exists(relativePath))
+                    if (!Directory.Exists(uploadFolder))
                     {
-                        Directory.CreateDirectory(relativePath);
+                        Directory.CreateDirectory(uploadFolder);
                     }
                     XmlDocument xmlDocument = new XmlDocument();
                     xmlDocument.XmlResolver = null;
