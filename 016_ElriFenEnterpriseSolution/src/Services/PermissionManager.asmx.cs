@@ -368,9 +368,7 @@ namespace ElriFen.EnterpriseSolution.Services
             VerifyLicense();
             var permissionLevelInfos = JavaScriptSerializer.Deserialize<List<Dictionary<string, string>>>(permissionLevelJsons).Select(permissionLevel => new PermissionLevelInfo(int.Parse(permissionLevel["Id"]), permissionLevel["Text"])).ToList();
 
-            var sum = PermissionSetManager.EditPermissionSets(itemJson, loginName, permissionLevelInfos, GetCurrentUserSid(), isSPGroup);
-
-            return sum;
+            return PermissionSetManager.EditPermissionSets(itemJson, loginName, permissionLevelInfos, GetCurrentUserSid(), isSPGroup);
         }
         #endregion
         #region Delete Permission Sets
