@@ -204,7 +204,7 @@ namespace ElriFen.EnterpriseSolution.Services
             var fromProfileArray = JavaScriptSerializer.Deserialize<string>(fromProfile);
             var toProfileArray = JavaScriptSerializer.Deserialize<List<string>>(toProfile);
             CloneAccountPermissionManager.Sid = GetCurrentUserSid();
-            return CloneAccountPermissionManager.CloneAccountPermisson(items, isCloneDirectly, isCloneSPGroup, containsSubLevel, new PrincipalProfile(fromProfileArray, string.Empty), toProfileArray.Cast<string>().Select(login => new PrincipalProfile(login, string.Empty)).ToList());
+            return CloneAccountPermissionManager.CloneAccountPermisson(items, isCloneDirectly, isCloneSPGroup, containsSubLevel, new PrincipalProfile(fromProfileArray, string.Empty), toProfileArray.Select(login => new PrincipalProfile(login, string.Empty)).ToList());
         }
         #endregion
 
