@@ -201,10 +201,10 @@ namespace ElriFen.EnterpriseSolution.Services
         {
             VerifyAuthorization();
             VerifyLicense();
-            var fromProfileArray = JavaScriptSerializer.Deserialize<string>(fromProfile);
-            var toProfileArray = JavaScriptSerializer.Deserialize<List<string>>(toProfile);
+            var fromLoginName = JavaScriptSerializer.Deserialize<string>(fromProfile);
+            var toLoginNames = JavaScriptSerializer.Deserialize<List<string>>(toProfile);
             CloneAccountPermissionManager.Sid = GetCurrentUserSid();
-            return CloneAccountPermissionManager.CloneAccountPermisson(items, isCloneDirectly, isCloneSPGroup, containsSubLevel, new PrincipalProfile(fromProfileArray, string.Empty), toProfileArray.Select(login => new PrincipalProfile(login, string.Empty)).ToList());
+            return CloneAccountPermissionManager.CloneAccountPermisson(items, isCloneDirectly, isCloneSPGroup, containsSubLevel, new PrincipalProfile(fromLoginName, string.Empty), toLoginNames.Select(login => new PrincipalProfile(login, string.Empty)).ToList());
         }
         #endregion
 
