@@ -173,16 +173,16 @@ namespace ElriFen.EnterpriseSolution.Services
         {
             VerifyAuthorization();
             VerifyLicense();
-            var encodeString = Encoding.UTF8.GetBytes(normalString);
-            return Convert.ToBase64String(encodeString);
+            var bytes = Encoding.UTF8.GetBytes(normalString);
+            return Convert.ToBase64String(bytes);
         }
 
         [WebMethod]
         public string GetNormalString(string base64String)
         {
             VerifyAuthorization();
-            var decodeString = Convert.FromBase64String(base64String);
-            return Encoding.UTF8.GetString(decodeString);
+            var bytes = Convert.FromBase64String(base64String);
+            return Encoding.UTF8.GetString(bytes);
         }
 
         #region Clone  Permission
