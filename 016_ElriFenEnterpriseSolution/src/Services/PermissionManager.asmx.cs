@@ -539,17 +539,17 @@ namespace ElriFen.EnterpriseSolution.Services
             VerifyAuthorization();
             VerifyLicense();
             var targetGroupInfos = JavaScriptSerializer.Deserialize<List<Dictionary<string, string>>>(targetGroups);
-            var targetGroupIds = new List<GroupProfile>();
+            var targetGroupProfiles = new List<GroupProfile>();
             foreach (var group in targetGroupInfos)
             {
-                targetGroupIds.Add(new GroupProfile(int.Parse(group["Id"]), group["Text"]));
+                targetGroupProfiles.Add(new GroupProfile(int.Parse(group["Id"]), group["Text"]));
             }
             var memberLoginNames = JavaScriptSerializer.Deserialize<List<string>>(members);
 
             var sourceGroupInfo = JavaScriptSerializer.Deserialize<Dictionary<string, string>>(sourceGroup);
-            var sourceGroupInfos = new GroupProfile(int.Parse(sourceGroupInfo["Id"]), sourceGroupInfo["Text"]);
+            var sourceGroupProfile = new GroupProfile(int.Parse(sourceGroupInfo["Id"]), sourceGroupInfo["Text"]);
             
-            return GroupMemberManager.CopyUsers(targetSiteId, targetWebId, targetGroupIds, memberLoginNames, sourceWebId, sourceGroupInfos, this.GetCurrentUserSid());
+            return GroupMemberManager.CopyUsers(targetSiteId, targetWebId, targetGroupProfiles, memberLoginNames, sourceWebId, sourceGroupProfile, this.GetCurrentUserSid());
         }
 
 
@@ -563,17 +563,17 @@ namespace ElriFen.EnterpriseSolution.Services
             VerifyAuthorization();
             VerifyLicense();
             var targetGroupInfos = JavaScriptSerializer.Deserialize<List<Dictionary<string, string>>>(targetGroups);
-            var targetGroupIds = new List<GroupProfile>();
+            var targetGroupProfiles = new List<GroupProfile>();
             foreach (var group in targetGroupInfos)
             {
-                targetGroupIds.Add(new GroupProfile(int.Parse(group["Id"]), group["Text"]));
+                targetGroupProfiles.Add(new GroupProfile(int.Parse(group["Id"]), group["Text"]));
             }
             var memberLoginNames = JavaScriptSerializer.Deserialize<List<string>>(members);
 
             var sourceGroupInfo = JavaScriptSerializer.Deserialize<Dictionary<string, string>>(sourceGroup);
-            var sourceGroupInfos = new GroupProfile(int.Parse(sourceGroupInfo["Id"]), sourceGroupInfo["Text"]);
+            var sourceGroupProfile = new GroupProfile(int.Parse(sourceGroupInfo["Id"]), sourceGroupInfo["Text"]);
 
-            return GroupMemberManager.MoveUsers(targetSiteId, targetWebId, targetGroupIds, memberLoginNames, sourceWebId, sourceGroupInfos, this.GetCurrentUserSid());
+            return GroupMemberManager.MoveUsers(targetSiteId, targetWebId, targetGroupProfiles, memberLoginNames, sourceWebId, sourceGroupProfile, this.GetCurrentUserSid());
         }
         #endregion
 
