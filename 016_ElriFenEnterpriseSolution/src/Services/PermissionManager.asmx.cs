@@ -253,7 +253,7 @@ namespace ElriFen.EnterpriseSolution.Services
             }
 
             var grantType = isGrandDirectly ? GrantType.Directly : GrantType.SharePointGroup;
-            return GrantAccountPermissionManager.GrantAccountPermission(items, grantType, profiles.Cast<string>().Select(loginName => new PrincipalProfile(loginName, string.Empty)).ToList(), permissionLevelInfos, groupsInfo, GetCurrentUserSid());
+            return GrantAccountPermissionManager.GrantAccountPermission(items, grantType, profiles.Select(loginName => new PrincipalProfile(loginName, string.Empty)).ToList(), permissionLevelInfos, groupsInfo, GetCurrentUserSid());
         }
         #endregion
 
