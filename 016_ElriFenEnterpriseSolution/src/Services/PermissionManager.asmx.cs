@@ -68,15 +68,15 @@ namespace ElriFen.EnterpriseSolution.Services
 
         private Guid ConvertToGuid(string id)
         {
-            Guid groupGuid = Guid.Empty;
+            Guid guid = Guid.Empty;
 
             try
             {
-                groupGuid = new Guid(id);
+                guid = new Guid(id);
             }
             catch (Exception) { }
 
-            return groupGuid;
+            return guid;
         }
 
         private string MapUploadedPermissionSetsPath(string fileName)
