@@ -82,13 +82,13 @@ namespace ElriFen.EnterpriseSolution.Services
         
         private Guid ConvertToGuid(string id)
         {
-            Guid spSiteId = Guid.Empty;
+            Guid guid = Guid.Empty;
             try
             {
-                spSiteId = new Guid(id);
+                guid = new Guid(id);
             }
             catch (Exception) { }
-            return spSiteId;
+            return guid;
         }
         #endregion
     }
