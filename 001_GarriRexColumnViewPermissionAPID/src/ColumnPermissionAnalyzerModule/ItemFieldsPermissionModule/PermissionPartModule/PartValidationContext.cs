@@ -102,7 +102,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                     // Keeps only the non-lookup person columns; the lookup ones go to the sibling
                     // property, so a column lands in exactly one of the two lists.
                     currentListExcludeUserFiledInternalNames =
-                        GetExcludeCurrentListFieldInternalNames().Cast<FieldInternalName>().Where(
+                        GetExcludeCurrentListFieldInternalNames().Where(
                             fieldInternalName => !fieldInternalName.IsLookup).Select(
                                 fieldInternalName => fieldInternalName.InternalName).ToList();
                 }
@@ -119,7 +119,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                 if (currentListExcludeLookupUserFiledInternalNames == null)
                 {
                     currentListExcludeLookupUserFiledInternalNames =
-                        GetExcludeCurrentListFieldInternalNames().Cast<FieldInternalName>().Where(
+                        GetExcludeCurrentListFieldInternalNames().Where(
                             fieldInternalName => fieldInternalName.IsLookup).Select(
                                 fieldInternalName => fieldInternalName.InternalName).ToList();
                 }
@@ -139,8 +139,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                 externalListExcludeUserFiledInternalNames = null;
                 externalListExcludeListId = list.ID;
                 UserFieldsSection userFieldsSection =
-                    PermissionPart.ExcludeUserSection.ExternalListsUserFieldsSection.Cast<
-                        ExternalListUserField>().Where(
+                    PermissionPart.ExcludeUserSection.ExternalListsUserFieldsSection.Where(
                             externalListUserField => externalListUserField.ListId == list.ID).Select(
                                 externalListUserField => externalListUserField.ExternalListUserSection).
                         SingleOrDefault();
@@ -191,7 +190,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                 if (currentListIncludeUserFiledInternalNames == null)
                 {
                     currentListIncludeUserFiledInternalNames =
-                        GetIncludeCurrentListFieldInternalNames().Cast<FieldInternalName>().Where(
+                        GetIncludeCurrentListFieldInternalNames().Where(
                             fieldInternalName => !fieldInternalName.IsLookup).Select(
                                 fieldInternalName => fieldInternalName.InternalName).ToList();
                 }
@@ -208,7 +207,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                 if (currentListIncludeLookupUserFiledInternalNames == null)
                 {
                     currentListIncludeLookupUserFiledInternalNames =
-                        GetIncludeCurrentListFieldInternalNames().Cast<FieldInternalName>().Where(
+                        GetIncludeCurrentListFieldInternalNames().Where(
                             fieldInternalName => fieldInternalName.IsLookup).Select(
                                 fieldInternalName => fieldInternalName.InternalName).ToList();
                 }
@@ -230,8 +229,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                 externalListIncludeUserFiledInternalNames = null;
                 externalListIncludeListId = list.ID;
                 UserFieldsSection userFieldsSection =
-                    PermissionPart.IncludeUserSection.ExternalListsUserFieldsSection.Cast<
-                        ExternalListUserField>().Where(
+                    PermissionPart.IncludeUserSection.ExternalListsUserFieldsSection.Where(
                             externalListUserField => externalListUserField.ListId == list.ID).Select(
                                 externalListUserField => externalListUserField.ExternalListUserSection).
                         SingleOrDefault();
