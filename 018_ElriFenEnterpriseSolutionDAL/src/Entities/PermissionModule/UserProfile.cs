@@ -72,7 +72,7 @@ namespace ElriFen.EnterpriseSolution.DAL.Entities.PermissionModule
         public Task GetTaskByType(TaskType taskType)
         {
             // Zero or several tasks of one type both yield null.
-            var tasks = Tasks.Cast<Task>().Where(task => task.Type == taskType).ToList();
+            var tasks = Tasks.Where(task => task.Type == taskType).ToList();
             if (tasks.Count != 1) return null;
 
             return tasks[0];
