@@ -80,7 +80,7 @@ namespace ElriFen.EnterpriseSolution.Services
         public object GetListsAboutColumnPermissionSetting(Guid siteId, Guid webId, int pageIndex,int type)
         {
             VerifyAuthorization();
-            return ColumnPermissionManager.GetWebPermissionConfigurations(siteId, webId, pageIndex, 20,type);
+            return ColumnPermissionManager.GetWebPermissionConfigurations(siteId, webId, pageIndex, ProjectGlobal.CVPProjectGlobal.PageSize,type);
         }
 
         [WebMethod]
@@ -183,7 +183,7 @@ namespace ElriFen.EnterpriseSolution.Services
         public object GetListsAboutViewPermissionSetting(Guid siteId, Guid webId, int pageIndex,int type)
         {
             VerifyAuthorization();
-            return ViewPermissionManager.GetWebPermissionConfigurations(siteId, webId, pageIndex, 20, type);
+            return ViewPermissionManager.GetWebPermissionConfigurations(siteId, webId, pageIndex, ProjectGlobal.CVPProjectGlobal.PageSize, type);
         }
 
         [WebMethod]
