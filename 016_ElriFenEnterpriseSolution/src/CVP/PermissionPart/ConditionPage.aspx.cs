@@ -67,8 +67,8 @@ namespace ElriFen.EnterpriseSolution.CVP.PermissionPart
             base.OnPreRender(e);
             ClientScript.RegisterStartupScript(this.GetType(), "PageResources", string.Format("var SPB={{}}; SPB.CVP={{}}; SPB.CVP.resources = {0};", this.MakeResource()), true);
             ClientScript.RegisterStartupScript(this.GetType(), "conditionEditor", string.Format("SPB.CVP.conditionEditorId = '{0}';", this.AdvancdeCondition.ClientID), true);
-            string getCallbackResult = ClientScript.GetCallbackEventReference(this, "argument", "advancedValidateCallBack", "context", "advancedValidateError", true);
-            ClientScript.RegisterClientScriptBlock(this.GetType(), "validateCallBack", string.Format("function {0}() {{{1}}}", "conditionPageValidate", getCallbackResult), true);
+            string callbackReference = ClientScript.GetCallbackEventReference(this, "argument", "advancedValidateCallBack", "context", "advancedValidateError", true);
+            ClientScript.RegisterClientScriptBlock(this.GetType(), "validateCallBack", string.Format("function {0}() {{{1}}}", "conditionPageValidate", callbackReference), true);
         }
 
         private string MakeResource()
