@@ -11,18 +11,18 @@ namespace ElriFen.EnterpriseSolution.Aop.Interceptor
     /// </summary>
     public class AuthenticationInterceptor : IMethodInterceptor
     {
-        private object Session
+        private object SessionSid
         {
             get
             {
-                object session = null;
+                object sid = null;
                 // Outside a request, or with session state turned off, this yields null and the
                 // call is refused.
                 if (HttpContext.Current != null && HttpContext.Current.Session != null && HttpContext.Current.Session[SessionParams.Sid] != null)
                 {
-                    session = HttpContext.Current.Session[SessionParams.Sid];
+                    sid = HttpContext.Current.Session[SessionParams.Sid];
                 }
-                return session;
+                return sid;
             }
         }
         
@@ -30,7 +30,7 @@ namespace ElriFen.EnterpriseSolution.Aop.Interceptor
         {
 
             // Empty counts as missing, matching the page check in BasePage.
-            if (Session == null || string.IsNullOrEmpty(Session.ToString()))
+            if (SessionSid == null || string.IsNullOrEmpty(SessionSid.ToString()))
             {
                 throw new AuthenticationException();
             }
