@@ -67,11 +67,11 @@ namespace ElriFen.EnterpriseSolution.ManageAdminModule
             if (user == null)
                 return;
             ((Literal)e.Item.FindControl("NameLiteral")).Text = Server.HtmlEncode(user.Name);
-            var delete = (LinkButton)e.Item.FindControl("DeleteButton");
-            delete.CommandArgument = user.Id.ToString();
-            delete.Visible = !user.IsDefaultAdmin;
-            delete.Text = delete.ToolTip = Resources.UIResource.ManageAdmin_DeleteTooltip;
-            delete.OnClientClick = "return confirm(" + new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(Resources.UIResource.ManageAdmin_DeleteOperationDescription) + ");";
+            var deleteButton = (LinkButton)e.Item.FindControl("DeleteButton");
+            deleteButton.CommandArgument = user.Id.ToString();
+            deleteButton.Visible = !user.IsDefaultAdmin;
+            deleteButton.Text = deleteButton.ToolTip = Resources.UIResource.ManageAdmin_DeleteTooltip;
+            deleteButton.OnClientClick = "return confirm(" + new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(Resources.UIResource.ManageAdmin_DeleteOperationDescription) + ");";
         }
 
         protected void AdminRepeater_ItemCommand(object source, RepeaterCommandEventArgs e)
