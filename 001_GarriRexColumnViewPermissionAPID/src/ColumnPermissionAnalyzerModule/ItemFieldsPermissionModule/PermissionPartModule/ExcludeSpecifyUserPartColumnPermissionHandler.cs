@@ -70,36 +70,36 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                             }
                             try
                             {
-                                bool isEmpty = false;
+                                bool isGroupMember = false;
                                 // Members are enumerated elevated; any error inside falls into
                                 // the empty catch and the exclusion does not apply, so the part's
                                 // settings still hold for the user.
                                 SecurityUtility.RunWithElevatedPrivileges(delegate ()
                                 {
-                                    foreach (SPUser shadowUser in group.Users)
+                                    foreach (SPUser member in group.Users)
                                     {
-                                        if (shadowUser.IsDomainGroup)
+                                        if (member.IsDomainGroup)
                                         {
                                             bool doesUserInGroup = false;
                                             SecurityUtility.RunWithProcessIdentity(() =>
                                             {
-                                                doesUserInGroup = DoesUserInGroup(shadowUser, partValidationContext.User);
+                                                doesUserInGroup = DoesUserInGroup(member, partValidationContext.User);
                                             });
                                             if (doesUserInGroup)
                                             {
-                                                isEmpty = true;
+                                                isGroupMember = true;
                                             }
                                         }
                                         else
                                         {
-                                            if (shadowUser.ID == partValidationContext.User.ID)
+                                            if (member.ID == partValidationContext.User.ID)
                                             {
-                                                isEmpty = true;
+                                                isGroupMember = true;
                                             }
                                         }
                                     }
                                 });
-                                if (isEmpty)
+                                if (isGroupMember)
                                 {
                                     return GetEmptyItemFieldsPermission<TResult>(partValidationContext);
                                 }
