@@ -64,7 +64,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                         {
                             SPGroup group;
                             SPSecurity.CodeToRunElevated elevate = null;
-                            bool isNotEmpty = false;
+                            bool isGroupMember = false;
                             try
                             {
                                 // A name that is neither a user nor a group throws here and is
@@ -77,25 +77,25 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                                     {
                                         // The loop does not stop at the first match; it only sets
                                         // the flag.
-                                        foreach (SPUser shadowUser in group.Users)
+                                        foreach (SPUser member in group.Users)
                                         {
-                                            if (shadowUser.IsDomainGroup)
+                                            if (member.IsDomainGroup)
                                             {
                                                 bool doesUserInGroup = false;
                                                 SecurityUtility.RunWithProcessIdentity(() =>
                                                 {
-                                                    doesUserInGroup = DoesUserInGroup(shadowUser, partValidationContext.User);
+                                                    doesUserInGroup = DoesUserInGroup(member, partValidationContext.User);
                                                 });
                                                 if (doesUserInGroup)
                                                 {
-                                                    isNotEmpty = true;
+                                                    isGroupMember = true;
                                                 }
                                             }
                                             else
                                             {
-                                                if (shadowUser.ID == partValidationContext.User.ID)
+                                                if (member.ID == partValidationContext.User.ID)
                                                 {
-                                                    isNotEmpty = true;
+                                                    isGroupMember = true;
                                                 }
                                             }
                                         }
@@ -103,7 +103,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                                 // Group members are read elevated, because the current user may
                                 // lack permission to list them.
                                 SecurityUtility.RunWithElevatedPrivileges(elevate);
-                                if (isNotEmpty)
+                                if (isGroupMember)
                                 {
                                     return GetItemFieldsPermission<TResult>(partValidationContext);
                                 }
