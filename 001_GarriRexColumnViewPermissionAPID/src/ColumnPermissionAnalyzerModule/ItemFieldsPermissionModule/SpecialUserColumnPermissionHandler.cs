@@ -161,17 +161,17 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
         private int GetIndex(List<FieldPermission> fieldPermissions, Guid fieldId)
         {
             int index = 0;
-            bool isFind = false;
+            bool isFound = false;
             foreach (FieldPermission fieldPermission in fieldPermissions)
             {
                 if (fieldPermission.FieldId == fieldId)
                 {
-                    isFind = true;
+                    isFound = true;
                     break;
                 }
                 index = index + 1;
             }
-            if (!isFind)
+            if (!isFound)
             {
                 index = -1;
             }
@@ -184,17 +184,17 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
         private int GetIndex(List<FieldMayBeStatus> fieldPermissions, Guid fieldId)
         {
             int index = 0;
-            bool isFind = false;
+            bool isFound = false;
             foreach (FieldMayBeStatus fieldPermission in fieldPermissions)
             {
                 if (fieldPermission.FieldId == fieldId)
                 {
-                    isFind = true;
+                    isFound = true;
                     break;
                 }
                 index = index + 1;
             }
-            if (!isFind)
+            if (!isFound)
             {
                 index = -1;
             }
