@@ -107,11 +107,11 @@ namespace ElriFen.PermissionManagerSite
             // Same path as in RemovePass; both must change together.
             string iisConfigPath = commonPath + @"\PermissionManagement\IISConfig.xml";
 
-            using (XmlReader XmlReader = XmlReader.Create(iisConfigPath))
+            using (XmlReader reader = XmlReader.Create(iisConfigPath))
             {
-                XmlSerializer _XmlSerializer = new XmlSerializer(typeof(IISConfig));
+                XmlSerializer serializer = new XmlSerializer(typeof(IISConfig));
                 // The "as" cast yields null rather than throwing if the type does not match.
-                iisConfig = _XmlSerializer.Deserialize(XmlReader) as IISConfig;
+                iisConfig = serializer.Deserialize(reader) as IISConfig;
             }
 
             return iisConfig;
@@ -133,7 +133,7 @@ namespace ElriFen.PermissionManagerSite
             configDoc.Save(iisConfigPath);   
         }
 
-        private static void CreateAppPool(string appPoolName, string doname, string username, string pwd)
+        private static void CreateAppPool(string appPoolName, string domainName, string username, string password)
         {
             // An empty name skips pool creation without an error, and the site is then created
             // pointing at an empty pool name.
@@ -145,13 +145,13 @@ namespace ElriFen.PermissionManagerSite
 
             //AppCreate application pool
             DirectoryEntry appPool;
-            DirectoryEntry newpool = new DirectoryEntry(PoolRoot);
+            DirectoryEntry appPools = new DirectoryEntry(PoolRoot);
             //新建并配置一个应用程序池
-            appPool = newpool.Children.Add(appPoolName, "IIsApplicationPool");
+            appPool = appPools.Children.Add(appPoolName, "IIsApplicationPool");
             appPool.Properties["ManagedPipelineMode"].Value = 0; //0表示集成模式，1表示经典模式
             appPool.Properties["AppPoolIdentityType"].Value = 3; //自定义模式
-            appPool.Properties["WAMUserName"].Value = string.Format(@"{0}\{1}", doname, username); //用户名
-            appPool.Properties["WAMUserPass"].Value = pwd; //密码     
+            appPool.Properties["WAMUserName"].Value = string.Format(@"{0}\{1}", domainName, username); //用户名
+            appPool.Properties["WAMUserPass"].Value = password; //密码     
             appPool.CommitChanges();
         }
 
@@ -189,16 +189,16 @@ namespace ElriFen.PermissionManagerSite
         private static void DeleteSite()
         {
             string sitePath = SiteRoot + "/" + SiteID;
-            DirectoryEntry newDir = new DirectoryEntry(sitePath);
+            DirectoryEntry siteEntry = new DirectoryEntry(sitePath);
             // Removes the site with all its child entries, including the Root virtual directory.
-            newDir.DeleteTree();
+            siteEntry.DeleteTree();
         }
 
         private static void DeletePool(string appPoolName)
         {
-            string sitePath = PoolRoot + "/" + appPoolName;
-            DirectoryEntry newDir = new DirectoryEntry(sitePath);
-            newDir.DeleteTree();
+            string poolPath = PoolRoot + "/" + appPoolName;
+            DirectoryEntry poolEntry = new DirectoryEntry(poolPath);
+            poolEntry.DeleteTree();
         }
     }
 }

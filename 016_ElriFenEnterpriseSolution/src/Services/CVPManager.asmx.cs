@@ -45,14 +45,14 @@ namespace ElriFen.EnterpriseSolution.Services
         {
             JavaScriptSerializer = new JavaScriptSerializer {MaxJsonLength = Int32.MaxValue, RecursionLimit = 100};
             ColumnPermissionManager =
-                ((IObjectFactory) IocContext.GetInstance(Server).ApplicationContext)[IocParams.ColumnPermissionManager
+                IocContext.GetInstance(Server).ApplicationContext[IocParams.ColumnPermissionManager
                     ] as IColumnPermissionManager;
-            CVPCommonManager = ((IObjectFactory) IocContext.GetInstance(Server).ApplicationContext)[IocParams.CVPCommonManager] as ICVPCommonManager;
+            CVPCommonManager = IocContext.GetInstance(Server).ApplicationContext[IocParams.CVPCommonManager] as ICVPCommonManager;
             ViewPermissionManager =
-                ((IObjectFactory) IocContext.GetInstance(Server).ApplicationContext)[IocParams.ViewPermissionManager]
+                IocContext.GetInstance(Server).ApplicationContext[IocParams.ViewPermissionManager]
                 as IViewPermissionManager;
             PeoplePickerManager =
-                ((IObjectFactory) IocContext.GetInstance(Context.Server).ApplicationContext)[
+                IocContext.GetInstance(Context.Server).ApplicationContext[
                     IocParams.PeoplePickerManager] as IPeoplePickerManager;
         }
 
@@ -80,7 +80,7 @@ namespace ElriFen.EnterpriseSolution.Services
         public object GetListsAboutColumnPermissionSetting(Guid siteId, Guid webId, int pageIndex,int type)
         {
             VerifyAuthorization();
-            return ColumnPermissionManager.GetWebPermissionConfigurations(siteId, webId, pageIndex, 20,type);
+            return ColumnPermissionManager.GetWebPermissionConfigurations(siteId, webId, pageIndex, ProjectGlobal.CVPProjectGlobal.PageSize,type);
         }
 
         [WebMethod]
@@ -183,7 +183,7 @@ namespace ElriFen.EnterpriseSolution.Services
         public object GetListsAboutViewPermissionSetting(Guid siteId, Guid webId, int pageIndex,int type)
         {
             VerifyAuthorization();
-            return ViewPermissionManager.GetWebPermissionConfigurations(siteId, webId, pageIndex, 20, type);
+            return ViewPermissionManager.GetWebPermissionConfigurations(siteId, webId, pageIndex, ProjectGlobal.CVPProjectGlobal.PageSize, type);
         }
 
         [WebMethod]

@@ -203,18 +203,18 @@ namespace ElriFen.EnterpriseSolution.Services
 					// Folder nodes reuse isWithLibrary, which was declared in the list case. C#
 					// switch sections share one scope, so the variable is only assigned here, not
 					// redeclared.
-					var list = this.dataGridManager.GetItemsFromFolder(new Guid(node.siteId), new Guid(node.webId), new Guid(node.id), node.urlZone, null, 2000, out isWithLibrary);
+					var folderItems = this.dataGridManager.GetItemsFromFolder(new Guid(node.siteId), new Guid(node.webId), new Guid(node.id), node.urlZone, null, 2000, out isWithLibrary);
 
 					if (isWithLibrary)
 					{
-						list.Structure = this.LibraryItemStruct;
+						folderItems.Structure = this.LibraryItemStruct;
 					}
 					else
 					{
-						list.Structure = this.CustomItemStruct;
+						folderItems.Structure = this.CustomItemStruct;
 					}
 
-					return this.JavaScriptSerializer.Serialize(list);
+					return this.JavaScriptSerializer.Serialize(folderItems);
 				default:
 					// Unhandled node types yield the JSON literal "null" rather than an empty
 					// string.
@@ -271,18 +271,18 @@ namespace ElriFen.EnterpriseSolution.Services
 					return this.JavaScriptSerializer.Serialize(items);
 				case TreeNodeType.FolderTitle:
 				case TreeNodeType.TitleFilterFolderItem:
-					var list = this.dataGridManager.GetItemsFromFolder(new Guid(node.siteId), new Guid(node.webId), new Guid(node.id), node.urlZone, filter, 2000, out isWithLibrary);
+					var folderItems = this.dataGridManager.GetItemsFromFolder(new Guid(node.siteId), new Guid(node.webId), new Guid(node.id), node.urlZone, filter, 2000, out isWithLibrary);
 
 					if (isWithLibrary)
 					{
-						list.Structure = this.LibraryItemStruct;
+						folderItems.Structure = this.LibraryItemStruct;
 					}
 					else
 					{
-						list.Structure = this.CustomItemStruct;
+						folderItems.Structure = this.CustomItemStruct;
 					}
 
-					return this.JavaScriptSerializer.Serialize(list);
+					return this.JavaScriptSerializer.Serialize(folderItems);
 				default:
 					return this.JavaScriptSerializer.Serialize(null);
 			}
@@ -322,9 +322,9 @@ namespace ElriFen.EnterpriseSolution.Services
 				case TreeNodeType.DomainGroupChildNode:
 					// string.Empty is passed as the filter here, while the content grids pass null
 					// for the unfiltered case.
-					var domainUsers = this.UserAndGroupDataGridManager.GetDomainGroups(new Guid(node.siteId), new Guid(node.webId), (SPUrlZone)Enum.Parse(typeof(SPUrlZone), node.urlZone), string.Empty);
-					domainUsers.Structure = this.DomainGroupStruct;
-					return this.JavaScriptSerializer.Serialize(domainUsers);
+					var domainGroups = this.UserAndGroupDataGridManager.GetDomainGroups(new Guid(node.siteId), new Guid(node.webId), (SPUrlZone)Enum.Parse(typeof(SPUrlZone), node.urlZone), string.Empty);
+					domainGroups.Structure = this.DomainGroupStruct;
+					return this.JavaScriptSerializer.Serialize(domainGroups);
 				default:
 					// Unlike the content grid methods, unhandled node types return an empty
 					// string, not "null". The client must handle both shapes.
@@ -370,9 +370,9 @@ namespace ElriFen.EnterpriseSolution.Services
 					spUsers.Structure = this.UserItemStruct;
 					return this.JavaScriptSerializer.Serialize(spUsers);
 				case TreeNodeType.DomainGroupChildNode:
-					var domainUsers = this.UserAndGroupDataGridManager.GetDomainGroups(new Guid(node.siteId), new Guid(node.webId), (SPUrlZone)Enum.Parse(typeof(SPUrlZone), node.urlZone), filter);
-					domainUsers.Structure = this.DomainGroupStruct;
-					return this.JavaScriptSerializer.Serialize(domainUsers);
+					var domainGroups = this.UserAndGroupDataGridManager.GetDomainGroups(new Guid(node.siteId), new Guid(node.webId), (SPUrlZone)Enum.Parse(typeof(SPUrlZone), node.urlZone), filter);
+					domainGroups.Structure = this.DomainGroupStruct;
+					return this.JavaScriptSerializer.Serialize(domainGroups);
 				default:
 					return string.Empty;
 			}
@@ -388,10 +388,10 @@ namespace ElriFen.EnterpriseSolution.Services
             this.VerifyAuthorization();
             this.VerifyLicense();
 
-			var groups = this.UserAndGroupDataGridManager.GetDomainUsers(siteId, webId, SPUrlZone.Default, groupKey);
+			var domainUsers = this.UserAndGroupDataGridManager.GetDomainUsers(siteId, webId, SPUrlZone.Default, groupKey);
 			// This layout is built on every call rather than in the constructor, and it has no
 			// refresh header column.
-			groups.Structure = new List<DataGridStructure>()
+			domainUsers.Structure = new List<DataGridStructure>()
 			{
 				new DataGridStructure(){ name = Resources.UIResource.CheckDomainMembersDialog_Column_DisplayName ,  field = "DisplayName"  , width = "50%" },
 				new DataGridStructure(){ name = Resources.UIResource.CheckDomainMembersDialog_Column_LoginName ,    field = "LoginName"   , width = "50%" },
@@ -400,7 +400,7 @@ namespace ElriFen.EnterpriseSolution.Services
 			// Returns the object itself instead of a JSON string. ScriptService serialization
 			// therefore produces the response, and the MaxJsonLength set on this instance's
 			// serializer does not apply to it.
-			return groups;
+			return domainUsers;
 		}
 	}
 }

@@ -68,15 +68,15 @@ namespace ElriFen.EnterpriseSolution.Services
 
         private Guid ConvertToGuid(string id)
         {
-            Guid groupGuid = Guid.Empty;
+            Guid guid = Guid.Empty;
 
             try
             {
-                groupGuid = new Guid(id);
+                guid = new Guid(id);
             }
             catch (Exception) { }
 
-            return groupGuid;
+            return guid;
         }
 
         private string MapUploadedPermissionSetsPath(string fileName)
@@ -109,8 +109,7 @@ namespace ElriFen.EnterpriseSolution.Services
             VerifyAuthorization();
             VerifyLicense();
             var items = JavaScriptSerializer.Deserialize<List<object>>(json);
-            var i = ChangeInheritanceManager.ChangeInheritance(items, bBreakPermission, GetCurrentUserSid());
-            return i;
+            return ChangeInheritanceManager.ChangeInheritance(items, bBreakPermission, GetCurrentUserSid());
         }
         #endregion
 
@@ -174,16 +173,16 @@ namespace ElriFen.EnterpriseSolution.Services
         {
             VerifyAuthorization();
             VerifyLicense();
-            var encodeString = Encoding.UTF8.GetBytes(normalString);
-            return Convert.ToBase64String(encodeString);
+            var bytes = Encoding.UTF8.GetBytes(normalString);
+            return Convert.ToBase64String(bytes);
         }
 
         [WebMethod]
         public string GetNormalString(string base64String)
         {
             VerifyAuthorization();
-            var decodeString = Convert.FromBase64String(base64String);
-            return Encoding.UTF8.GetString(decodeString);
+            var bytes = Convert.FromBase64String(base64String);
+            return Encoding.UTF8.GetString(bytes);
         }
 
         #region Clone  Permission
@@ -202,10 +201,10 @@ namespace ElriFen.EnterpriseSolution.Services
         {
             VerifyAuthorization();
             VerifyLicense();
-            var fromProfileArray = JavaScriptSerializer.Deserialize<string>(fromProfile);
-            var toProfileArray = JavaScriptSerializer.Deserialize<List<string>>(toProfile);
+            var fromLoginName = JavaScriptSerializer.Deserialize<string>(fromProfile);
+            var toLoginNames = JavaScriptSerializer.Deserialize<List<string>>(toProfile);
             CloneAccountPermissionManager.Sid = GetCurrentUserSid();
-            return CloneAccountPermissionManager.CloneAccountPermisson(items, isCloneDirectly, isCloneSPGroup, containsSubLevel, new PrincipalProfile(fromProfileArray, string.Empty), toProfileArray.Cast<string>().Select(login => new PrincipalProfile(login, string.Empty)).ToList());
+            return CloneAccountPermissionManager.CloneAccountPermisson(items, isCloneDirectly, isCloneSPGroup, containsSubLevel, new PrincipalProfile(fromLoginName, string.Empty), toLoginNames.Select(login => new PrincipalProfile(login, string.Empty)).ToList());
         }
         #endregion
 
@@ -254,7 +253,7 @@ namespace ElriFen.EnterpriseSolution.Services
             }
 
             var grantType = isGrandDirectly ? GrantType.Directly : GrantType.SharePointGroup;
-            return GrantAccountPermissionManager.GrantAccountPermission(items, grantType, profiles.Cast<string>().Select(loginName => new PrincipalProfile(loginName, string.Empty)).ToList(), permissionLevelInfos, groupsInfo, GetCurrentUserSid());
+            return GrantAccountPermissionManager.GrantAccountPermission(items, grantType, profiles.Select(loginName => new PrincipalProfile(loginName, string.Empty)).ToList(), permissionLevelInfos, groupsInfo, GetCurrentUserSid());
         }
         #endregion
 
@@ -273,8 +272,7 @@ namespace ElriFen.EnterpriseSolution.Services
             VerifyAuthorization();
             VerifyLicense();
             var profiles = JavaScriptSerializer.Deserialize<string[]>(loginNameJson);
-            var sum = RemovePermissionManager.RemoveUserPermission(selectedItemJson, removeGroup, removeDirectly, profiles.Select(principalLoginName => new PrincipalProfile(principalLoginName, string.Empty)).ToList(), GetCurrentUserSid());
-            return sum;
+            return RemovePermissionManager.RemoveUserPermission(selectedItemJson, removeGroup, removeDirectly, profiles.Select(principalLoginName => new PrincipalProfile(principalLoginName, string.Empty)).ToList(), GetCurrentUserSid());
         }
         #endregion
 
@@ -370,9 +368,7 @@ namespace ElriFen.EnterpriseSolution.Services
             VerifyLicense();
             var permissionLevelInfos = JavaScriptSerializer.Deserialize<List<Dictionary<string, string>>>(permissionLevelJsons).Select(permissionLevel => new PermissionLevelInfo(int.Parse(permissionLevel["Id"]), permissionLevel["Text"])).ToList();
 
-            var sum = PermissionSetManager.EditPermissionSets(itemJson, loginName, permissionLevelInfos, GetCurrentUserSid(), isSPGroup);
-
-            return sum;
+            return PermissionSetManager.EditPermissionSets(itemJson, loginName, permissionLevelInfos, GetCurrentUserSid(), isSPGroup);
         }
         #endregion
         #region Delete Permission Sets
@@ -543,17 +539,17 @@ namespace ElriFen.EnterpriseSolution.Services
             VerifyAuthorization();
             VerifyLicense();
             var targetGroupInfos = JavaScriptSerializer.Deserialize<List<Dictionary<string, string>>>(targetGroups);
-            var targetGroupIds = new List<GroupProfile>();
+            var targetGroupProfiles = new List<GroupProfile>();
             foreach (var group in targetGroupInfos)
             {
-                targetGroupIds.Add(new GroupProfile(int.Parse(group["Id"]), group["Text"]));
+                targetGroupProfiles.Add(new GroupProfile(int.Parse(group["Id"]), group["Text"]));
             }
             var memberLoginNames = JavaScriptSerializer.Deserialize<List<string>>(members);
 
             var sourceGroupInfo = JavaScriptSerializer.Deserialize<Dictionary<string, string>>(sourceGroup);
-            var sourceGroupInfos = new GroupProfile(int.Parse(sourceGroupInfo["Id"]), sourceGroupInfo["Text"]);
+            var sourceGroupProfile = new GroupProfile(int.Parse(sourceGroupInfo["Id"]), sourceGroupInfo["Text"]);
             
-            return GroupMemberManager.CopyUsers(targetSiteId, targetWebId, targetGroupIds, memberLoginNames, sourceWebId, sourceGroupInfos, this.GetCurrentUserSid());
+            return GroupMemberManager.CopyUsers(targetSiteId, targetWebId, targetGroupProfiles, memberLoginNames, sourceWebId, sourceGroupProfile, this.GetCurrentUserSid());
         }
 
 
@@ -567,17 +563,17 @@ namespace ElriFen.EnterpriseSolution.Services
             VerifyAuthorization();
             VerifyLicense();
             var targetGroupInfos = JavaScriptSerializer.Deserialize<List<Dictionary<string, string>>>(targetGroups);
-            var targetGroupIds = new List<GroupProfile>();
+            var targetGroupProfiles = new List<GroupProfile>();
             foreach (var group in targetGroupInfos)
             {
-                targetGroupIds.Add(new GroupProfile(int.Parse(group["Id"]), group["Text"]));
+                targetGroupProfiles.Add(new GroupProfile(int.Parse(group["Id"]), group["Text"]));
             }
             var memberLoginNames = JavaScriptSerializer.Deserialize<List<string>>(members);
 
             var sourceGroupInfo = JavaScriptSerializer.Deserialize<Dictionary<string, string>>(sourceGroup);
-            var sourceGroupInfos = new GroupProfile(int.Parse(sourceGroupInfo["Id"]), sourceGroupInfo["Text"]);
+            var sourceGroupProfile = new GroupProfile(int.Parse(sourceGroupInfo["Id"]), sourceGroupInfo["Text"]);
 
-            return GroupMemberManager.MoveUsers(targetSiteId, targetWebId, targetGroupIds, memberLoginNames, sourceWebId, sourceGroupInfos, this.GetCurrentUserSid());
+            return GroupMemberManager.MoveUsers(targetSiteId, targetWebId, targetGroupProfiles, memberLoginNames, sourceWebId, sourceGroupProfile, this.GetCurrentUserSid());
         }
         #endregion
 

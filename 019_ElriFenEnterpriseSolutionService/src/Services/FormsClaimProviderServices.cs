@@ -65,7 +65,7 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                 {
                     using (SPWeb web = site.OpenWeb())
                     {
-                        bool flag = web.AllowUnsafeUpdates;
+                        bool allowUnsafeUpdates = web.AllowUnsafeUpdates;
                         web.AllowUnsafeUpdates = true;
                         SPUser user = null;
                         try
@@ -97,7 +97,7 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                             {
                             }
                         }
-                        web.AllowUnsafeUpdates = flag;
+                        web.AllowUnsafeUpdates = allowUnsafeUpdates;
                     }
                 }
             });
@@ -118,7 +118,7 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                 {
                     using (SPWeb web = site.OpenWeb(webId))
                     {
-                        bool flag = web.AllowUnsafeUpdates;
+                        bool allowUnsafeUpdates = web.AllowUnsafeUpdates;
                         try
                         {
                             web.AllowUnsafeUpdates = true;
@@ -130,7 +130,7 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                         }
                         finally
                         {
-                            web.AllowUnsafeUpdates = flag;
+                            web.AllowUnsafeUpdates = allowUnsafeUpdates;
                         }
                     }
                 }
@@ -221,7 +221,7 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                 {
                     using (SPWeb web = site.OpenWeb(webId))
                     {
-                        bool flag = web.AllowUnsafeUpdates;
+                        bool allowUnsafeUpdates = web.AllowUnsafeUpdates;
                         web.AllowUnsafeUpdates = true;
                         try
                         {
@@ -236,7 +236,7 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                         }
                         finally
                         {
-                            web.AllowUnsafeUpdates = flag;
+                            web.AllowUnsafeUpdates = allowUnsafeUpdates;
                         }
                     }
                 }
@@ -244,7 +244,7 @@ namespace ElriFen.EnterpriseSolution.Services.Services
             return success;
         }
 
-        private string[] GetDomainGroupsFormUser(SPUser user, IList<string> sids)
+        private string[] GetDomainGroupsFromUser(SPUser user, IList<string> sids)
         {
             string sid = string.Empty;
             string loginName = string.Empty;
@@ -280,8 +280,8 @@ namespace ElriFen.EnterpriseSolution.Services.Services
             IList<string> result = new List<string>();
             if (!string.IsNullOrEmpty(sid) && !string.IsNullOrEmpty(domainName))
             {
-                string strPath = string.Format(@"LDAP://{0}", domainName);
-                using (DirectoryEntry de = new DirectoryEntry(strPath))
+                string ldapPath = string.Format(@"LDAP://{0}", domainName);
+                using (DirectoryEntry de = new DirectoryEntry(ldapPath))
                 {
                     using (DirectorySearcher deSearch = new DirectorySearcher(de))
                     {
@@ -293,12 +293,12 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                             ResultPropertyValueCollection resultPropertyValues = searchResult.Properties["memberOf"];
                             if (resultPropertyValues != null)
                             {
-                                string grp;
-                                foreach (var val in resultPropertyValues)
+                                string groupName;
+                                foreach (var memberOf in resultPropertyValues)
                                 {
-                                    grp = FormatDomainGroups(val.ToString());
-                                    result.Add(grp);
-                                    GetDomainGroups(de, grp, result, sids);
+                                    groupName = FormatDomainGroups(memberOf.ToString());
+                                    result.Add(groupName);
+                                    GetDomainGroups(de, groupName, result, sids);
                                 }
                             }
                         }
@@ -313,9 +313,9 @@ namespace ElriFen.EnterpriseSolution.Services.Services
             string[] resultStr = new string[result.Count];
             {
                 int count = 0;
-                foreach (var str in result)
+                foreach (var groupName in result)
                 {
-                    resultStr[count++] = str.ToString();
+                    resultStr[count++] = groupName.ToString();
                 }
                 return resultStr;
             }
@@ -335,14 +335,14 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                     ResultPropertyValueCollection resultPropertyValues = searchResult.Properties["memberOf"];
                     if (resultPropertyValues != null)
                     {
-                        string grp;
-                        foreach (var val in resultPropertyValues)
+                        string groupName;
+                        foreach (var memberOf in resultPropertyValues)
                         {
-                            grp = FormatDomainGroups(val.ToString());
-                            if (!resultGroups.Contains(grp))
+                            groupName = FormatDomainGroups(memberOf.ToString());
+                            if (!resultGroups.Contains(groupName))
                             {
-                                resultGroups.Add(grp);
-                                GetDomainGroups(directoryEntry, grp, resultGroups, sids);
+                                resultGroups.Add(groupName);
+                                GetDomainGroups(directoryEntry, groupName, resultGroups, sids);
                             }
 
                         }
@@ -396,15 +396,15 @@ namespace ElriFen.EnterpriseSolution.Services.Services
         {
             string[] subMember = member.Split(',');
             string fieldCN = string.Empty, fieldDC = string.Empty;
-            foreach (string str in subMember)
+            foreach (string part in subMember)
             {
-                if (string.IsNullOrEmpty(fieldCN) && str.Trim().StartsWith("CN=", StringComparison.OrdinalIgnoreCase))
+                if (string.IsNullOrEmpty(fieldCN) && part.Trim().StartsWith("CN=", StringComparison.OrdinalIgnoreCase))
                 {
-                    fieldCN = str.Substring("CN=".Length);
+                    fieldCN = part.Substring("CN=".Length);
                 }
-                if (string.IsNullOrEmpty(fieldDC) && str.Trim().StartsWith("DC=", StringComparison.OrdinalIgnoreCase))
+                if (string.IsNullOrEmpty(fieldDC) && part.Trim().StartsWith("DC=", StringComparison.OrdinalIgnoreCase))
                 {
-                    fieldDC = str.Substring("DC=".Length);
+                    fieldDC = part.Substring("DC=".Length);
                 }
             }
             return fieldCN;
@@ -481,33 +481,33 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                         IList<SPUser> spUserList = new List<SPUser>();
                         spUserList.Add(user);
 
-                        IList<string> sidsObjs = new List<string>();
-                        GetDomainGroupsFormUser(user, sidsObjs);
+                        IList<string> groupSids = new List<string>();
+                        GetDomainGroupsFromUser(user, groupSids);
 
                         IList<SPUser> allDomainGroupsUser = new List<SPUser>();
-                        foreach (SPUser u in web.SiteUsers)
+                        foreach (SPUser siteUser in web.SiteUsers)
                         {
-                            if (u.IsDomainGroup)
+                            if (siteUser.IsDomainGroup)
                             {
-                                allDomainGroupsUser.Add(u);
+                                allDomainGroupsUser.Add(siteUser);
                             }
                         }
 
 
                         SPPrincipalInfo principalInfo;
-                        foreach (string sid in sidsObjs)
+                        foreach (string sid in groupSids)
                         {
                             principalInfo = SPUtility.ResolveWindowsPrincipal(site.WebApplication, sid, SPPrincipalType.SecurityGroup, false);
                             if (principalInfo != null)
                             {
                                 result.Add(new PrincipalInfo(principalInfo.LoginName, principalInfo.DisplayName, principalInfo.PrincipalId, SPPrincipalType.SecurityGroup));
 
-                                foreach (SPUser u in allDomainGroupsUser)
+                                foreach (SPUser domainGroup in allDomainGroupsUser)
                                 {
-                                    if (principalInfo.LoginName.Equals(u.LoginName, StringComparison.OrdinalIgnoreCase)
-                                        || principalInfo.LoginName.Equals(u.Name, StringComparison.OrdinalIgnoreCase))
+                                    if (principalInfo.LoginName.Equals(domainGroup.LoginName, StringComparison.OrdinalIgnoreCase)
+                                        || principalInfo.LoginName.Equals(domainGroup.Name, StringComparison.OrdinalIgnoreCase))
                                     {
-                                        spUserList.Add(u);
+                                        spUserList.Add(domainGroup);
                                     }
                                 }
                             }
@@ -520,25 +520,25 @@ namespace ElriFen.EnterpriseSolution.Services.Services
                         foreach (string formRole in formRoles)
                         {
                             ensuredFormsUser = FormatFormUser(providerName, formRole);
-                            foreach (SPUser u in allDomainGroupsUser)
+                            foreach (SPUser domainGroup in allDomainGroupsUser)
                             {
-                                if (ensuredFormsUser.Equals(u.LoginName, StringComparison.OrdinalIgnoreCase))
+                                if (ensuredFormsUser.Equals(domainGroup.LoginName, StringComparison.OrdinalIgnoreCase))
                                 {
-                                    spUserList.Add(u);
+                                    spUserList.Add(domainGroup);
                                 }
                             }
 
                             result.Add(new PrincipalInfo(ensuredFormsUser, formRole, -1, SPPrincipalType.SecurityGroup));
                         }
 
-                        HashSet<int> containsGrps = new HashSet<int>();
+                        HashSet<int> addedGroupIds = new HashSet<int>();
                         foreach (SPUser userObj in spUserList)
                         {
                             foreach (SPGroup spgroup in userObj.Groups)
                             {
-                                if (!containsGrps.Contains(spgroup.ID))
+                                if (!addedGroupIds.Contains(spgroup.ID))
                                 {
-                                    containsGrps.Add(spgroup.ID);
+                                    addedGroupIds.Add(spgroup.ID);
                                     result.Add(new PrincipalInfo(spgroup.LoginName, spgroup.Name, spgroup.ID, SPPrincipalType.SharePointGroup));
                                 }
                             }

@@ -20,17 +20,17 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
 {
     /// <summary>
     /// Base of a chain of handlers: each either returns a result for the part or passes the same
-    /// context on to Seccessor. The result object depends on SecurableObjectType:
+    /// context on to Successor. The result object depends on SecurableObjectType:
     /// ItemFieldsPermission for a list item, ListFieldsMayBeStatus for a list.
     /// </summary>
     internal abstract class PartColumnPermissionHandler : IPartColumnPermissionHandler
     {
         AnalizerConfiguration analizerConfiguration;
         /// <summary>
-        /// Handlers that call Seccessor.AnalyzeFields expect it to be set; a chain must end in a
+        /// Handlers that call Successor.AnalyzeFields expect it to be set; a chain must end in a
         /// handler that never forwards, such as EmptyPartColumnPermissionHandler.
         /// </summary>
-        public IPartColumnPermissionHandler Seccessor { protected get; set; }
+        public IPartColumnPermissionHandler Successor { protected get; set; }
 
         /// <summary>
         /// TResult must match the object built for the context's SecurableObjectType, because
@@ -103,7 +103,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                             {
                                 Web = partValidationContext.RelateList.ParentWeb,
                                 List = partValidationContext.RelateList,
-                                Item = (SPItem)partValidationContext.RelateListItem
+                                Item = partValidationContext.RelateListItem
                             };
 
                             SharePointSyntaxAnalizer syntaxAnalizer = new SharePointSyntaxAnalizer(columnPermissionSection.Condition, GetConditionConfiguration(), nodeParserCollection, calculatorContext);
@@ -408,20 +408,20 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
             string sid = GetSid(currentUser);
             string groupSid = GetSid(groupUser);
 
-            SPClaim claim2 = cpm.ConvertIdentifierToClaim(groupSid, SPIdentifierTypes.WindowsSecurityGroupSid);
-            string id = cpm.ConvertClaimToIdentifier(claim2.ToEncodedString());
+            SPClaim groupClaim = cpm.ConvertIdentifierToClaim(groupSid, SPIdentifierTypes.WindowsSecurityGroupSid);
+            string id = cpm.ConvertClaimToIdentifier(groupClaim.ToEncodedString());
             // The identifier is in DOMAIN\name form, so the part before the backslash is the
             // domain to query.
             string domainName = id.Split('\\')[0];
 
             IADOperator adOperator = new ADOperator(domainName);
 
-            using (UserObject u = UserObject.FindOneBySid(adOperator, sid))
+            using (UserObject userObject = UserObject.FindOneBySid(adOperator, sid))
             {
                 //User does not exist in domain but might be exist on SharePoint
-                if (u != null)
+                if (userObject != null)
                 {
-                    isExist = (from groupQuerySid in u.GroupSids
+                    isExist = (from groupQuerySid in userObject.GroupSids
                                where groupQuerySid == groupSid.ToUpper()
                                select groupQuerySid).Any();
                 }
