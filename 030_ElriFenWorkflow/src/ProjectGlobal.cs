@@ -66,8 +66,7 @@ namespace ElriFen.Workflow
 
         public static System.Web.UI.Control FindMainPlaceHolder(System.Web.UI.MasterPage master)
         {
-            System.Web.UI.Control plh = master.FindControl("PlaceHolderMain");
-            return plh;
+            return master.FindControl("PlaceHolderMain");
         }
 
         /// <summary>
@@ -78,14 +77,12 @@ namespace ElriFen.Workflow
         public static string RemoveFullHtmlTag(string richtext)
         {
             System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"<([^<>]*)(\s*[^<>])*>(?:([^<>]*))<\/\1>");
-            string str = regex.Replace(richtext, m => m.Groups[3].Value);
-            return str;
+            return regex.Replace(richtext, m => m.Groups[3].Value);
         }
 
         public static ElriFen.SharePoint.Logging.TraceUtility GetTraceUtility()
         {
-            ElriFen.SharePoint.Logging.TraceUtility trace = ElriFen.SharePoint.Logging.TraceUtility.GetInstance("ElriFen.WorkflowBoost");
-            return trace;
+            return ElriFen.SharePoint.Logging.TraceUtility.GetInstance("ElriFen.WorkflowBoost");
         }
     }
 }
