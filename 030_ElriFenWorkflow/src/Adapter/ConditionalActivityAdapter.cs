@@ -18,8 +18,7 @@ namespace ElriFen.Workflow.Adapter
             get
             {
                 // Each get returns a new instance, so callers never share one.
-                ActivityDesignerBase designer = new ConditionalActivityDesigner();
-                return designer;
+                return new ConditionalActivityDesigner();
             }
         }
 
