@@ -26,9 +26,7 @@ namespace ElriFen.Workflow.Adapter
         {
             get 
             {
-                ApprovalActivityDesigner designer = new ApprovalActivityDesigner();
-
-                return designer;
+                return new ApprovalActivityDesigner();
             }
         }
 
@@ -36,9 +34,7 @@ namespace ElriFen.Workflow.Adapter
         {
             get 
             {
-                ApprovalActivity runtimeActivity = new ApprovalActivity();
-
-                return runtimeActivity;
+                return new ApprovalActivity();
             }
         }
 
