@@ -88,8 +88,7 @@ namespace ElriFen.Workflow.Controls.Data
                 return null;
             }
 
-            // The cast relies on a PickerItemGroup enumerating its PickerItems.
-            ReferenceTagCollection tagColl = GetReferenceTags((IEnumerable<PickerItem>)group);
+            ReferenceTagCollection tagColl = GetReferenceTags(group);
             return tagColl;
         }
 
