@@ -205,7 +205,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         {
             //Bind field list
             PickerItemGroup fieldGroup = new PickerItemGroup(string.Empty);
-            fieldGroup.AddRange((IEnumerable<PickerItem>)this.CurrentHandler.GetEmailColumnList());
+            fieldGroup.AddRange(this.CurrentHandler.GetEmailColumnList());
             FieldDropDownList.DataSource.Add(fieldGroup);
             FieldDropDownList.DataBind();
         }
