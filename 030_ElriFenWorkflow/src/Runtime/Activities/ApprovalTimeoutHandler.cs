@@ -86,7 +86,7 @@ namespace ElriFen.Workflow.Runtime.Activities
         {
             // ExpectedDuration is read as ticks of 100 nanoseconds, so 600000000 gives a deadline
             // 60 seconds from now.
-            DateTime now = DateTime.Now + new TimeSpan(((ApprovalParameter)ApprovalProperty).ExpectedDuration);
+            DateTime now = DateTime.Now + new TimeSpan(ApprovalProperty.ExpectedDuration);
             
 
             // The loop ends only when ApprovalCompletion is true; if it is already true on entry,
