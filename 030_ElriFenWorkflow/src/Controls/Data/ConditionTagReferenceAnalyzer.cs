@@ -88,8 +88,7 @@ namespace ElriFen.Workflow.Controls.Data
                 return null;
             }
 
-            ReferenceTagCollection tagColl = GetReferenceTags(group);
-            return tagColl;
+            return GetReferenceTags(group);
         }
 
         /// <summary>
@@ -149,8 +148,7 @@ namespace ElriFen.Workflow.Controls.Data
             (string text, PickerItemGroupCollection groupCollection)
         {
             ReferenceTagCollection tags = GetPickerItemGroupCollTags(groupCollection);
-            ReferenceTagCollection tagColl = GetInReferencedTags(text, tags);
-            return tagColl;
+            return GetInReferencedTags(text, tags);
         }
         #endregion
     }
