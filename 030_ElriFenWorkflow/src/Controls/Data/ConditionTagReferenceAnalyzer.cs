@@ -104,12 +104,12 @@ namespace ElriFen.Workflow.Controls.Data
             }
 
             ReferenceTagCollection tagColl = new ReferenceTagCollection();
-            IEnumerable<ReferenceTag> tmpColl;
+            IEnumerable<ReferenceTag> groupTags;
             //遍歷SharePoint中位於不同分類之中的選取項
             foreach (PickerItemGroup group in groupCollection)
             {
-                tmpColl = GetPickerItemGroupTags(group);
-                if (tmpColl != null) { tagColl.AddRange(tmpColl); }
+                groupTags = GetPickerItemGroupTags(group);
+                if (groupTags != null) { tagColl.AddRange(groupTags); }
             }
             return tagColl;
         }
