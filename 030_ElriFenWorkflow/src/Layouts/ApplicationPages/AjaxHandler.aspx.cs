@@ -198,8 +198,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         public string convertToString(SPFile file)
         {
             var reader = new StreamReader(file.OpenBinaryStream());
-            string str = reader.ReadToEnd();
-            return str;
+            return reader.ReadToEnd();
         }
 
         [ReturnType(ReturnType.Json)]
@@ -849,8 +848,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         private int GetVersionNumber(string xomlVersion)
         {
             string substr = xomlVersion.Substring(1).Split('.')[0];
-            int vernum = int.Parse(substr);
-            return vernum;
+            return int.Parse(substr);
         }
 
         public void removeAssociatedWorkflow(string workflowID, string listID)
