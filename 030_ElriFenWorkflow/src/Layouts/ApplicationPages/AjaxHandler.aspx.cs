@@ -127,10 +127,10 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 variableName = SPHttpUtility.UrlKeyValueDecode(variableName);
                 var repository = new WorkflowRepository();
                 var workflow = repository.GetWorkflow(workflowID, VersionType.Draft);
-                var v = workflow.Variables.Find(p => p.Name == variableName);
-                if (v != null)
+                var variable = workflow.Variables.Find(p => p.Name == variableName);
+                if (variable != null)
                 {
-                    workflow.Variables.Remove(v);
+                    workflow.Variables.Remove(variable);
                     repository.SaveWorkflow(workflow);
                 }
                 else
@@ -236,15 +236,15 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 folder.ParentWeb.AllowUnsafeUpdates = true;
                 SPFolder subfolder = folder.SubFolders.Add(ElriFenWorkflowFolderName);
                 SPFolder taskListIdFolder = subfolder.SubFolders.Add(new Guid(workflow.ListId).ToString("N"));
-                SPFolder workflowFolder2 = taskListIdFolder.SubFolders.Add(workflow.WorkflowName);
-                workflowFolder2.Files.Add(workflow.WorkflowName + ".xoml", ConvertStringToByteArray(xomlContent), true);
+                SPFolder xomlFolder = taskListIdFolder.SubFolders.Add(workflow.WorkflowName);
+                xomlFolder.Files.Add(workflow.WorkflowName + ".xoml", ConvertStringToByteArray(xomlContent), true);
                 var config = new WorkflowConfig();
-                SPFile xomlFile = workflowFolder2.Files[workflow.WorkflowName + ".xoml"];
+                SPFile xomlFile = xomlFolder.Files[workflow.WorkflowName + ".xoml"];
                 config.Template.XomlVersion =
                     new WorkflowVersion(xomlFile.MajorVersion).ToString();
                 config.Template.BaseID = workflow.WorkflowId;
                 config.Template.DocLibID = folder.ContainingDocumentLibrary.ToString("B");
-                config.Template.XomlHref = string.Format("{0}/{1}.xoml", workflowFolder2.Url, workflow.WorkflowName);
+                config.Template.XomlHref = string.Format("{0}/{1}.xoml", xomlFolder.Url, workflow.WorkflowName);
                 config.Template.Name = workflow.WorkflowName;
                 config.Template.Description = workflow.Description;
                 config.Association.ListID = workflow.ListId;
@@ -258,14 +258,14 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 SPFile wfconfigfile = null;
                 try
                 {
-                    wfconfigfile = workflowFolder2.Files[workflow.WorkflowName + ".xoml.wfconfig.xml"];
+                    wfconfigfile = xomlFolder.Files[workflow.WorkflowName + ".xoml.wfconfig.xml"];
                 }
                 catch (Exception) { }
                 if (wfconfigfile != null && wfconfigfile.Exists && wfconfigfile.CheckOutType != SPFile.SPCheckOutType.None)
                 {
                     wfconfigfile.UndoCheckOut();
                 }
-                wfconfigfile = workflowFolder2.Files.Add(workflow.WorkflowName + ".xoml.wfconfig.xml",
+                wfconfigfile = xomlFolder.Files.Add(workflow.WorkflowName + ".xoml.wfconfig.xml",
                                                          ConvertStringToByteArray(config.XmlString), true);
 
                 if (!Web.Properties.ContainsKey("vti_defaultcharset"))
@@ -280,13 +280,13 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                     wfconfigfile.Update();
                 }
 
-                workflowFolder2.Update();
+                xomlFolder.Update();
                 folder.ParentWeb.AllowUnsafeUpdates = false;
                 Web.AllowUnsafeUpdates = true;
                 var ws = new Microsoft.SharePoint.SoapServer.WebPartPagesWebService(Web);
                 string objectValidate = ws.ValidateWorkflowMarkupAndCreateSupportObjects(xomlContent, "", config.XmlString,
                                                                                          "2");
-                var filepath = string.Format("{0}/{1}.xoml.wfconfig.xml", workflowFolder2.Url, workflow.WorkflowName);
+                var filepath = string.Format("{0}/{1}.xoml.wfconfig.xml", xomlFolder.Url, workflow.WorkflowName);
                 string ret = ws.AssociateWorkflowMarkup(filepath, config.Template.XomlVersion);
                 Web.AllowUnsafeUpdates = false;
                 if (ret.ToLower().IndexOf("<success>") >= 0 && objectValidate.ToLower().IndexOf("<success>") >= 0)
@@ -584,7 +584,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 
         private SPFolder GetSubFolder(SPFolder folder, string subFolderName)
         {
-            SPFolder f = null;
+            SPFolder subFolder = null;
             if (folder != null)
             {
                 int count = folder.SubFolders.Count;
@@ -592,12 +592,12 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 {
                     if (folder.SubFolders[i].Name == subFolderName)
                     {
-                        f = folder.SubFolders[i];
+                        subFolder = folder.SubFolders[i];
                         break;
                     }
                 }
             }
-            return f;
+            return subFolder;
         }
 
         public void RemoveSharePointWorkflow(string workflowName, string listID)
