@@ -451,14 +451,13 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             string sbRibbonXML = ribbon.OuterXml;
             //国际化Ribbon XML文档
             Regex regex = new Regex("\"\\$Resources:SPB.ElriFen.Workflow.Core,(?<key>[a-zA-Z0-9_]+)\"");
-            string tabsOnly = regex.Replace(sbRibbonXML, delegate(Match m)
+            return regex.Replace(sbRibbonXML, delegate(Match m)
             {
                 string text = m.Groups["key"].Value;
                 // The localized text goes back inside the quotes without XML escaping.
                 return "\"" + ProjectGlobal.ResourceManager.Core.GetText(text) + "\"";
             }
             );
-            return tabsOnly;
         }
     }
 }
