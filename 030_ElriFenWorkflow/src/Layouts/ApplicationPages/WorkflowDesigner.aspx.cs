@@ -248,14 +248,14 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         {
             StringBuilder strBuilder = new StringBuilder();
             Catalogs catalogs = Configuration.ClassfiedActivities;
-            bool flag = true;
+            bool isFirstCatalog = true;
             foreach (Catalog ctl in catalogs)
             {
                 strBuilder.Append("<a  class='Tab'>" + ctl.name + "</a>");
-                if (flag)
+                if (isFirstCatalog)
                 {
                     strBuilder.Append("<div>");
-                    flag = false;
+                    isFirstCatalog = false;
                 }
                 else
                 {
@@ -448,14 +448,14 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 
         private string ResourceRibbonXML(XmlDocument ribbon)
         {
-            string sbRibbonXML = ribbon.OuterXml;
+            string ribbonXml = ribbon.OuterXml;
             //国际化Ribbon XML文档
             Regex regex = new Regex("\"\\$Resources:SPB.ElriFen.Workflow.Core,(?<key>[a-zA-Z0-9_]+)\"");
-            return regex.Replace(sbRibbonXML, delegate(Match m)
+            return regex.Replace(ribbonXml, delegate(Match m)
             {
-                string text = m.Groups["key"].Value;
+                string key = m.Groups["key"].Value;
                 // The localized text goes back inside the quotes without XML escaping.
-                return "\"" + ProjectGlobal.ResourceManager.Core.GetText(text) + "\"";
+                return "\"" + ProjectGlobal.ResourceManager.Core.GetText(key) + "\"";
             }
             );
         }
