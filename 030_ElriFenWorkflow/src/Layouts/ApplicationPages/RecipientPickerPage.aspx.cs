@@ -260,8 +260,8 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 
         private string MakeDialog(string webid, string listid, string RecipientId, RecipientAction action)
         {
-            string str = @"{0}/_layouts/ElriFen.Workflow/{1}?SiteID={2}&WebID={3}&ListID={4}&CurrentList={5}&WorkflowID={6}&ExternalID={7}&Action={8}";
-            string strScript = string.Format(str, Web.Url, "ExternalRecipientPage.aspx", Site.ID.ToString(), webid, listid, ListID.ToString(), Microsoft.SharePoint.Utilities.SPHttpUtility.UrlKeyValueEncode(Request["WorkflowID"]), ExternalHiddenValue.ClientID, action.ToString(), RecipientId);
+            string urlFormat = @"{0}/_layouts/ElriFen.Workflow/{1}?SiteID={2}&WebID={3}&ListID={4}&CurrentList={5}&WorkflowID={6}&ExternalID={7}&Action={8}";
+            string strScript = string.Format(urlFormat, Web.Url, "ExternalRecipientPage.aspx", Site.ID.ToString(), webid, listid, ListID.ToString(), Microsoft.SharePoint.Utilities.SPHttpUtility.UrlKeyValueEncode(Request["WorkflowID"]), ExternalHiddenValue.ClientID, action.ToString(), RecipientId);
             if (action != RecipientAction.Add)
             {
                 strScript += string.Format("&Recipient={0}", RecipientId);
@@ -386,16 +386,16 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             }
         }
 
-        private bool GetData(out string rtn)
+        private bool GetData(out string recipientValue)
         {
             string emailError = string.Empty;
             bool valid = true;
             Recipient recipientData = new Recipient();
 
-            int index = PeopleEditor.Accounts.Count;
-            if (index > 0)
+            int accountCount = PeopleEditor.Accounts.Count;
+            if (accountCount > 0)
             {
-                for (int i = 0; i < index; i++)
+                for (int i = 0; i < accountCount; i++)
                 {
                     string val = PeopleEditor.Accounts[i].ToString();
                     string dispayMemberValue = string.Empty;
@@ -432,15 +432,15 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             }
 
 
-            List<string> workflows = new List<string>();
-            workflows = GetWorkflowVariableData();
-            recipientData.WorkflowVariables.AddRange(workflows);
+            List<string> workflowVariables = new List<string>();
+            workflowVariables = GetWorkflowVariableData();
+            recipientData.WorkflowVariables.AddRange(workflowVariables);
 
-            var itmes = this.CurrentHelp.GetVariables().FindAll(variable => variable.VariableType == VariableType.String);
-            RecipientReferenceTagsAnalyzer.InitReferencedTags(List, itmes, recipientData);
+            var stringVariables = this.CurrentHelp.GetVariables().FindAll(variable => variable.VariableType == VariableType.String);
+            RecipientReferenceTagsAnalyzer.InitReferencedTags(List, stringVariables, recipientData);
 
-            rtn = RecipientSelector.GetRecipientData(recipientData);
-            rtn += "=$=" + XmlSerializerT<Recipient>.Serialize(recipientData);
+            recipientValue = RecipientSelector.GetRecipientData(recipientData);
+            recipientValue += "=$=" + XmlSerializerT<Recipient>.Serialize(recipientData);
             return valid;
         }
 
@@ -469,8 +469,8 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         private void SetPeopleData(List<string> peoples)
         {
             StringBuilder sb = new StringBuilder();
-            int index = peoples.Count;
-            for (int i = 0; i < index; i++)
+            int peopleCount = peoples.Count;
+            for (int i = 0; i < peopleCount; i++)
             {
                 if (i > 0)
                 {
@@ -485,12 +485,12 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         private void SetEmailAddressData(List<string> emails)
         {
             StringBuilder sb = new StringBuilder();
-            int index = emails.Count;
+            int emailsLeft = emails.Count;
             foreach (string strEmail in emails)
             {
-                index--;
+                emailsLeft--;
                 sb.Append(strEmail);
-                if (index > 0)
+                if (emailsLeft > 0)
                 {
                     sb.Append("; ");
                 }
@@ -622,11 +622,11 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         {
             base.OnSave(sender, e);
 
-            string s;
-            bool isSaveSuccess = GetData(out s);
+            string recipientValue;
+            bool isSaveSuccess = GetData(out recipientValue);
             if (isSaveSuccess)
             {
-                hfRecipientValue.Value = hfRecipientID.Value + "=$=" + s;
+                hfRecipientValue.Value = hfRecipientID.Value + "=$=" + recipientValue;
                 Page.ClientScript.RegisterStartupScript(GetType(), "ClosePage", "function closepage(){SP.UI.ModalDialog.commonModalDialogClose(SP.UI.DialogResult.OK, document.getElementById('" + hfRecipientValue.ClientID + "').value); return false;}", true);
             }
         }
