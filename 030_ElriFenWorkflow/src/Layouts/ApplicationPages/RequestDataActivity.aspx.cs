@@ -269,8 +269,8 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             {
                 if (i > 0)
                     hidenValue.Append("=$=");
-                DataVariablePair temp = mapping[i];   
-                hidenValue.AppendFormat("{0},{1},{2},{3},{4}", temp.DataName, temp.DataType, temp.DataDescription, temp.VariableName, temp.DataExternal);
+                DataVariablePair pair = mapping[i];   
+                hidenValue.AppendFormat("{0},{1},{2},{3},{4}", pair.DataName, pair.DataType, pair.DataDescription, pair.VariableName, pair.DataExternal);
             }
             return hidenValue.ToString();
         }
