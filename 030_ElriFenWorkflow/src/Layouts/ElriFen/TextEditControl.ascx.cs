@@ -359,8 +359,7 @@ namespace ElriFen.Workflow.Layouts.ElriFen
 
         private string EncodeSpecialChars(string str)
         {
-            string strTemp = str;
-            return strTemp;
+            return str;
         }
 
         /// <summary>
