@@ -141,10 +141,10 @@ namespace ElriFen.Workflow.Layouts.ElriFen
                         var tags = new ReferenceTagCollection();
                         // Only the tag whose name equals the picked value is returned, so the
                         // collection holds at most one entry.
-                        var t = this.ColumnPicker1.ReferenceTags.Find(tag=>this.ColumnPicker1.SelectedValue==tag.TagName);
-                        if(t!=null)
+                        var pickedTag = this.ColumnPicker1.ReferenceTags.Find(tag=>this.ColumnPicker1.SelectedValue==tag.TagName);
+                        if(pickedTag!=null)
                         {
-                            tags.Add(t);
+                            tags.Add(pickedTag);
                             return tags;
                         }
                     }
