@@ -267,10 +267,10 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
                 if (ViewState["FieldEditValueType"] == null)
                 {
                     FieldEditValueOption ret = FieldEditValueOption.EnterValue;
-                    string str = Request.QueryString[ParamVType];
-                    if (!string.IsNullOrEmpty(str))
+                    string valueTypeName = Request.QueryString[ParamVType];
+                    if (!string.IsNullOrEmpty(valueTypeName))
                     {
-                        ret = (FieldEditValueOption)System.Enum.Parse(typeof(FieldEditValueOption), str);
+                        ret = (FieldEditValueOption)System.Enum.Parse(typeof(FieldEditValueOption), valueTypeName);
                     }
 
                     if (IsSimpleMode)
