@@ -73,7 +73,7 @@ namespace ElriFen.Workflow.Layouts
                             break;
 
                         case "/":
-                            int x = firstnumber / secondnumber;
+                            int quotient = firstnumber / secondnumber;
                             break;
                     }
                 }
