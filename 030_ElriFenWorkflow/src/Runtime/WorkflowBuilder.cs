@@ -315,11 +315,11 @@ namespace ElriFen.Workflow.Runtime
             // Looks first for a field named after the property plus "Property", e.g. "ItemId"
             // gives "ItemIdProperty".
             var relatedField = activity.GetType().GetField(propertyName + "Property");
-            var filedValue = relatedField != null ? relatedField.GetValue(activity) : null;
+            var fieldValue = relatedField != null ? relatedField.GetValue(activity) : null;
             
-            if (filedValue != null)
+            if (fieldValue != null)
             { 
-                return filedValue as DependencyProperty;
+                return fieldValue as DependencyProperty;
             }
             else
             {
@@ -330,10 +330,10 @@ namespace ElriFen.Workflow.Runtime
                 {
                     if (field.FieldType == typeof(DependencyProperty) )
                     {
-                        DependencyProperty tmpField = field.GetValue(activity) as DependencyProperty;
-                        if (tmpField != null && tmpField.Name == propertyName)
+                        DependencyProperty dependencyProperty = field.GetValue(activity) as DependencyProperty;
+                        if (dependencyProperty != null && dependencyProperty.Name == propertyName)
                         { 
-                            return tmpField;
+                            return dependencyProperty;
                         }
                     }
                 }
