@@ -26,14 +26,14 @@ namespace ElriFen.Workflow.Designer
 
         protected override void RenderChildren(HtmlTextWriter writer)
         {
-            var c = ControlTemplate as BasicActivityTemplate;
-            c.Title = this.Title;
-            c.RightText = this.RightLabel;
-            c.LeftText = this.LeftLabel;
-            c.BottomText = this.BottomLabel;
-            c.ActivityIconUrlNoWarning = "/_layouts/ElriFen.Workflow/Images/Activities/Delay.png";
-            c.ActivityIconUrlWithWarning = "/_layouts/ElriFen.Workflow/Images/Activities/Delay.png";
-            c.Valid = this.IsValid;
+            var template = ControlTemplate as BasicActivityTemplate;
+            template.Title = this.Title;
+            template.RightText = this.RightLabel;
+            template.LeftText = this.LeftLabel;
+            template.BottomText = this.BottomLabel;
+            template.ActivityIconUrlNoWarning = "/_layouts/ElriFen.Workflow/Images/Activities/Delay.png";
+            template.ActivityIconUrlWithWarning = "/_layouts/ElriFen.Workflow/Images/Activities/Delay.png";
+            template.Valid = this.IsValid;
 
             ControlTemplate.RenderControl(writer);
         }
