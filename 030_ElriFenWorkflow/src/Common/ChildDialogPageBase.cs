@@ -122,8 +122,7 @@ namespace ElriFen.Workflow.Common
         // Functions
         private Control FindControlFromMaster(string id)
         {
-            Control c = this.Master.FindControl(id);
-            return c;
+            return this.Master.FindControl(id);
         }
         
         /// <summary>
