@@ -51,8 +51,7 @@ namespace ElriFen.Workflow.Common
         /// <returns>splited string</returns>
         public static string[] SpListString(string returnValue, char operate)
         {
-            string[] list = returnValue.Split(operate);
-            return list;
+            return returnValue.Split(operate);
         }
 
         /// <summary>
