@@ -76,8 +76,7 @@ namespace ElriFen.Workflow.Common
         public virtual SPFieldType CalculateType(Node node)
         {
             var specialColumnType = (node as SpecialWorkflowNode).VariableType;
-            var sPFieldType = SpecialColumnHandler.GetSpecialColumnType(specialColumnType);
-            return sPFieldType;
+            return SpecialColumnHandler.GetSpecialColumnType(specialColumnType);
         }
 
         /// <summary>
