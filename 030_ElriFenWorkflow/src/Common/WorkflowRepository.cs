@@ -798,8 +798,7 @@ namespace ElriFen.Workflow.Common
                 }
             }
             query.Query = "<Where>" + queryCondition + "</Where>";
-            SPListItemCollection spitems = list.GetItems(query);
-            return spitems;
+            return list.GetItems(query);
         }
 
         public List<WorkflowConfigItem> GetWorkflowConfigItems(string workflowID)
