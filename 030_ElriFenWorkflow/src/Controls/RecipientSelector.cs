@@ -511,8 +511,7 @@ namespace ElriFen.Workflow.Controls
                                                size, 
                                                this.DialogTitle,
                                                "RecipientSelectoronDialogClose");
-            string script = detect + "SP.UI.ModalDialog.showModalDialog({" + detailValue + "});";
-            return script;
+            return detect + "SP.UI.ModalDialog.showModalDialog({" + detailValue + "});";
         }
 
         /// <summary>
