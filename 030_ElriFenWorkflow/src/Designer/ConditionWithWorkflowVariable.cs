@@ -55,8 +55,7 @@ namespace ElriFen.Workflow.Designer
             if (CanParse(nodeName))
             {
                 string tempNodeName = NodeFormater.GetOriginalText(nodeName);
-                Node vn = new WorkflowVariableNode(tempNodeName, this, currentWeb);
-                return vn;
+                return new WorkflowVariableNode(tempNodeName, this, currentWeb);
             }
             return null;
         }
