@@ -142,8 +142,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         {
             Guid changedWebId = new Guid(webId);
             //"SPSite.AllWebs" might throw FileNotFoundException
-            SPWeb web = SPContext.Current.Site.OpenWeb(changedWebId);
-            return web;
+            return SPContext.Current.Site.OpenWeb(changedWebId);
         }
         /// <summary>
         /// 根据ListID，获取本ListName
@@ -154,8 +153,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         private SPList GetListName(SPWeb web, string listId)
         {
             Guid listGuid = new Guid(listId);
-            SPList currentList = web.Lists[listGuid];
-            return currentList;
+            return web.Lists[listGuid];
         }
 
         private void SetListName(string webId, string listId)
