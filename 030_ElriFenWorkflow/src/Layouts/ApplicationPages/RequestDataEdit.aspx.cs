@@ -350,8 +350,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             string strMapping = externalData[RequestDataActivity.VARIABLESMAPPINGKEY].ToString();
             if (!string.IsNullOrEmpty(strMapping))
             {
-                var variableParis = SerializeUtil.Deserialize(typeof(List<DataVariablePair>), strMapping) as List<DataVariablePair>;
-                return variableParis;
+                return SerializeUtil.Deserialize(typeof(List<DataVariablePair>), strMapping) as List<DataVariablePair>;
             }
 
             return null;
@@ -410,8 +409,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         /// <returns>the external properties.</returns>
         private Hashtable GetExternalProperties()
         {
-            Hashtable externalData = SPWorkflowTask.GetExtendedPropertiesAsHashtable(this.TaskItem);
-            return externalData;
+            return SPWorkflowTask.GetExtendedPropertiesAsHashtable(this.TaskItem);
         }
 
         /// <summary>
