@@ -195,8 +195,7 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow
             {
                 // Throws when the CurrentList query parameter is missing or not a Guid.
                 string currentList = this.Page.Request.QueryString["CurrentList"];
-                Guid id = new Guid(currentList);
-                return id;
+                return new Guid(currentList);
             }
         }
 
