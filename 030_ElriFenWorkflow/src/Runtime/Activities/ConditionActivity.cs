@@ -225,8 +225,7 @@ namespace ElriFen.Workflow.Runtime.Activities
                 // ConditionString holds a serialized Condition, and only its AdvancedContent
                 // expression is tested here.
                 Condition con = (Condition)SerializeUtil.Deserialize(typeof(Condition), ConditionString);
-                bool result = handler.Test(con.AdvancedContent, nodes);
-                return result;
+                return handler.Test(con.AdvancedContent, nodes);
             }
             catch
             {
