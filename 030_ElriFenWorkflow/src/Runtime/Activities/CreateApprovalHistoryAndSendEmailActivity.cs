@@ -286,8 +286,7 @@ namespace ElriFen.Workflow.Runtime.Activities
                 ListItem = this.WorkflowProperties.Item,
                 Recipient = recipient
             };
-            List<string> logins = recipientHandler.GetPeopleRecipient();
-            return logins;
+            return recipientHandler.GetPeopleRecipient();
         }
 
         /// <summary>
