@@ -129,8 +129,7 @@ namespace ElriFen.Workflow.Runtime.Activities
 
             // The second format fills the web URL, task list ID and task ID into the link. Brace
             // characters coming from the resource text would break this step.
-            string ret = html + customerBody + string.Format(footer, WorkflowProperties.TaskList.ParentWeb.Url, WorkflowProperties.TaskList.ID.ToString(), TaskId.ToString());
-            return ret;
+            return html + customerBody + string.Format(footer, WorkflowProperties.TaskList.ParentWeb.Url, WorkflowProperties.TaskList.ID.ToString(), TaskId.ToString());
         }
 
         private void SendEmail(ActivityExecutionContext executionContext)
