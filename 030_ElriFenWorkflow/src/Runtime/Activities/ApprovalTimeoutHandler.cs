@@ -86,14 +86,14 @@ namespace ElriFen.Workflow.Runtime.Activities
         {
             // ExpectedDuration is read as ticks of 100 nanoseconds, so 600000000 gives a deadline
             // 60 seconds from now.
-            DateTime now = DateTime.Now + new TimeSpan(ApprovalProperty.ExpectedDuration);
+            DateTime deadline = DateTime.Now + new TimeSpan(ApprovalProperty.ExpectedDuration);
             
 
             // The loop ends only when ApprovalCompletion is true; if it is already true on entry,
             // nothing is written and IsApproved stays as it was.
             while (!(ApprovalCompletion))
             {
-                if (DateTime.Now >= now)
+                if (DateTime.Now >= deadline)
                 {
                     // Completion is flagged before the history write, so the loop does not run
                     // again for this activity.
