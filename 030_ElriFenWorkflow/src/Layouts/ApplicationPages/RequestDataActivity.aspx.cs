@@ -77,16 +77,16 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 
         private void SetData()
         {
-            RequestDataConfig tempConfig = this.DataConfig;
+            RequestDataConfig config = this.DataConfig;
 
-            FromSelector.Value = tempConfig.DataFrom;
-            HFUserDatas.Value = MakeDataToHiddenValue(tempConfig.ContentFieldsMapping);
-            EmailSubjectPicker.Value = tempConfig.EmailSubject;
-            if (tempConfig.EmailBody != null)
+            FromSelector.Value = config.DataFrom;
+            HFUserDatas.Value = MakeDataToHiddenValue(config.ContentFieldsMapping);
+            EmailSubjectPicker.Value = config.EmailSubject;
+            if (config.EmailBody != null)
             {
-                TxtEmailBody.Text = tempConfig.EmailBody.Text;
+                TxtEmailBody.Text = config.EmailBody.Text;
             }
-            chbEnableSendEmail.Checked = tempConfig.PropertyEnableSendEmail;
+            chbEnableSendEmail.Checked = config.PropertyEnableSendEmail;
         }
 
         private void BindFromSelector()
@@ -161,7 +161,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 return null;
             }
 
-            TraceUtility tm = TraceUtility.GetInstance("Workflow Boost");
+            TraceUtility trace = TraceUtility.GetInstance("Workflow Boost");
 
             string[] linesArray = HFUserDatas.Value.Split(new string[] { "=$=" }, StringSplitOptions.None);
             string[] fieldArray = null;
@@ -178,12 +178,12 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                         if (fieldArray.Length == 5)
                         {
                             string variableName = fieldArray[3];
-                            Variable var = workflowModel.Variables.Find(v => v.Name == variableName);
+                            Variable variable = workflowModel.Variables.Find(v => v.Name == variableName);
                             ReferenceTagCollection tagCollection = new ReferenceTagCollection();
-                            VariableReferenceTag tag = new VariableReferenceTag() { Title = variableName, RelatedVariable = var};
+                            VariableReferenceTag tag = new VariableReferenceTag() { Title = variableName, RelatedVariable = variable};
                             tagCollection.Add(tag);
 
-                            DataVariablePair tempData = new DataVariablePair
+                            DataVariablePair pair = new DataVariablePair
                             {
                                 DataName = fieldArray[0],
                                 DataType = fieldArray[1],
@@ -193,12 +193,12 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                                 ReferenceTags=tagCollection
                             };
 
-                            userDatas.Add(tempData);
+                            userDatas.Add(pair);
                         } 
                     }
                     catch (Exception ex)
                     {
-                        tm.WriteTrace(string.Format("field [{0}] throw exception [{1}]", fieldArray[1],ex.Message));
+                        trace.WriteTrace(string.Format("field [{0}] throw exception [{1}]", fieldArray[1],ex.Message));
                     }
                 }
             }
@@ -210,11 +210,11 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         {
             config.ContentFieldsMapping = new List<DataVariablePair>();
 
-            TraceUtility tm = TraceUtility.GetInstance("Workflow Boost");
+            TraceUtility trace = TraceUtility.GetInstance("Workflow Boost");
 
-            List<DataVariablePair> DVPiars = GetUserDatas();
+            List<DataVariablePair> dataPairs = GetUserDatas();
            
-            if (DVPiars == null)
+            if (dataPairs == null)
             {
                 ErrorMapping.Text = ProjectGlobal.ResourceManager.UI.GetText(ResourceKey.NoDataError);
                 return false;
@@ -223,9 +223,9 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             WorkflowRepository workflowData = new WorkflowRepository();
             Workflow.Model.Workflow workflowModel = workflowData.GetWorkflow(configHelper.WorkflowID, VersionType.Draft);
 
-            foreach (DataVariablePair dataPair in DVPiars)
+            foreach (DataVariablePair dataPair in dataPairs)
             {
-                DataVariablePair tempData = new DataVariablePair() { 
+                DataVariablePair newPair = new DataVariablePair() { 
                     DataName = dataPair.DataName,
                     DataType = dataPair.DataType,
                     DataDescription = dataPair.DataDescription,
@@ -234,10 +234,10 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                     DataExternal=dataPair.DataExternal
                 };
 
-                Variable var = workflowModel.Variables.Find(v => v.Name == tempData.VariableName);
-                if (var == null)
+                Variable variable = workflowModel.Variables.Find(v => v.Name == newPair.VariableName);
+                if (variable == null)
                 {
-                    ErrorMapping.Text = string.Format(ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.VariableNotExist), tempData.VariableName);
+                    ErrorMapping.Text = string.Format(ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.VariableNotExist), newPair.VariableName);
                     return false;
                 }
 
@@ -246,7 +246,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                     return false;
                 }
 
-                config.ContentFieldsMapping.Add(tempData);
+                config.ContentFieldsMapping.Add(newPair);
             }
 
             return true;
