@@ -76,10 +76,10 @@ namespace ElriFen.Workflow.Layouts.ElriFen
         {
             get
             {
-                object var = this.ViewState["ListId"];
-                if (var != null)
+                object storedListId = this.ViewState["ListId"];
+                if (storedListId != null)
                 {
-                    string listId = var.ToString();
+                    string listId = storedListId.ToString();
                     if (listId.IndexOf("{") < 0)
                     {
                         listId = "{" + listId + "}";
