@@ -218,14 +218,14 @@ namespace ElriFen.Workflow.Runtime.Activities
                 variablesNode.NodeFormater = new VariablesPickerItemFormater(new WorkflowKeyWords());
                 nodes.Add(variablesNode);
 
-                SPWorkflowActivationPropertiesHandler pro = new SPWorkflowActivationPropertiesHandler(this.WorkflowProperties);
-                pro.NodeFormater = new SpecialPickerItemFormater(new WorkflowKeyWords());
+                SPWorkflowActivationPropertiesHandler propertiesNode = new SPWorkflowActivationPropertiesHandler(this.WorkflowProperties);
+                propertiesNode.NodeFormater = new SpecialPickerItemFormater(new WorkflowKeyWords());
 
-                nodes.Add(pro);
+                nodes.Add(propertiesNode);
                 // ConditionString holds a serialized Condition, and only its AdvancedContent
                 // expression is tested here.
-                Condition con = (Condition)SerializeUtil.Deserialize(typeof(Condition), ConditionString);
-                return handler.Test(con.AdvancedContent, nodes);
+                Condition condition = (Condition)SerializeUtil.Deserialize(typeof(Condition), ConditionString);
+                return handler.Test(condition.AdvancedContent, nodes);
             }
             catch
             {
