@@ -144,9 +144,9 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             // The activation-properties parser is given null because there is no running workflow
             // at design time; it is needed so expressions that use special columns can still be
             // parsed.
-            SPWorkflowActivationPropertiesHandler pro = new SPWorkflowActivationPropertiesHandler(null);
-            pro.NodeFormater = new SpecialPickerItemFormater(new WorkflowKeyWords());
-            nodes.Add(pro);
+            SPWorkflowActivationPropertiesHandler propertiesNode = new SPWorkflowActivationPropertiesHandler(null);
+            propertiesNode.NodeFormater = new SpecialPickerItemFormater(new WorkflowKeyWords());
+            nodes.Add(propertiesNode);
             return handler.Test(condition, out message, nodes);
 
         }
