@@ -108,15 +108,15 @@ namespace ElriFen.Workflow.Runtime.Activities
             bool closed = true;
             for (int step = 0; step < EnabledActivities.Count; step++)
             {
-                Activity activity1 = EnabledActivities[step];
-                if (activity1.ExecutionStatus == ActivityExecutionStatus.Executing)
+                Activity child = EnabledActivities[step];
+                if (child.ExecutionStatus == ActivityExecutionStatus.Executing)
                 {
                     closed = false;
 
-                    executionContext.CancelActivity(activity1);
+                    executionContext.CancelActivity(child);
                     break;
                 }
-                else if ((activity1.ExecutionStatus == ActivityExecutionStatus.Canceling) || (activity1.ExecutionStatus == ActivityExecutionStatus.Faulting))
+                else if ((child.ExecutionStatus == ActivityExecutionStatus.Canceling) || (child.ExecutionStatus == ActivityExecutionStatus.Faulting))
                 {
                     closed = false;
                     break;
@@ -187,12 +187,12 @@ namespace ElriFen.Workflow.Runtime.Activities
             {
                 throw new ArgumentNullException("e");
             }
-            ActivityExecutionContext context1 = sender as ActivityExecutionContext;
-            if (context1 == null)
+            ActivityExecutionContext branchContext = sender as ActivityExecutionContext;
+            if (branchContext == null)
             {
                 throw new ArgumentException("Error_SenderMustBeActivityExecutionContext", "sender");
             }
-            context1.CloseActivity();
+            branchContext.CloseActivity();
         }
 
         /// <summary>
