@@ -156,11 +156,11 @@ namespace ElriFen.Workflow.Runtime.Activities
             if (this.EnabledActivities.Count == 0)
                 return ActivityExecutionStatus.Closed;
             Activity child = this.EnabledActivities[0];
-            ActivityExecutionContext executionContext1 = executionContext.ExecutionContextManager.GetExecutionContext(child);
-            if (executionContext1 == null)
+            ActivityExecutionContext childContext = executionContext.ExecutionContextManager.GetExecutionContext(child);
+            if (childContext == null)
                 return ActivityExecutionStatus.Closed;
-            if (executionContext1.Activity.ExecutionStatus == ActivityExecutionStatus.Executing)
-                executionContext1.CancelActivity(executionContext1.Activity);
+            if (childContext.Activity.ExecutionStatus == ActivityExecutionStatus.Executing)
+                childContext.CancelActivity(childContext.Activity);
             return ActivityExecutionStatus.Canceling;
         }
 
@@ -265,9 +265,9 @@ namespace ElriFen.Workflow.Runtime.Activities
             // closes.
             if (this.EnabledActivities.Count > 0)
             {
-                ActivityExecutionContext context1 = context.ExecutionContextManager.CreateExecutionContext(this.EnabledActivities[0]);
-                context1.Activity.RegisterForStatusChange(Activity.ClosedEvent, (IActivityEventListener<ActivityExecutionStatusChangedEventArgs>)this);
-                context1.ExecuteActivity(context1.Activity);
+                ActivityExecutionContext iterationContext = context.ExecutionContextManager.CreateExecutionContext(this.EnabledActivities[0]);
+                iterationContext.Activity.RegisterForStatusChange(Activity.ClosedEvent, (IActivityEventListener<ActivityExecutionStatusChangedEventArgs>)this);
+                iterationContext.ExecuteActivity(iterationContext.Activity);
                 return true;
             }
             return false;
