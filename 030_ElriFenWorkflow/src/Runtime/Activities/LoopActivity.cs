@@ -266,7 +266,7 @@ namespace ElriFen.Workflow.Runtime.Activities
             if (this.EnabledActivities.Count > 0)
             {
                 ActivityExecutionContext iterationContext = context.ExecutionContextManager.CreateExecutionContext(this.EnabledActivities[0]);
-                iterationContext.Activity.RegisterForStatusChange(Activity.ClosedEvent, (IActivityEventListener<ActivityExecutionStatusChangedEventArgs>)this);
+                iterationContext.Activity.RegisterForStatusChange(Activity.ClosedEvent, this);
                 iterationContext.ExecuteActivity(iterationContext.Activity);
                 return true;
             }
