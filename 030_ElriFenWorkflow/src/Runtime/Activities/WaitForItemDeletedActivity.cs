@@ -126,11 +126,11 @@ namespace ElriFen.Workflow.Runtime.Activities
             ActivityExecutionContext context = sender as ActivityExecutionContext;
             List<CorrelationProperty> properties = new List<CorrelationProperty>();
             // Same names and order as used in Execute; the queue name depends on them.
-            string[] file2 = new string[] { "id", "listId", "itemId" };
-            object[] file3 = new object[] { CorrelationGuid, ListGuid, ItemId };
-            for (int i = 0; i < file2.Length; i++)
+            string[] propertyNames = new string[] { "id", "listId", "itemId" };
+            object[] itemKeys = new object[] { CorrelationGuid, ListGuid, ItemId };
+            for (int i = 0; i < propertyNames.Length; i++)
             {
-                properties.Add(new CorrelationProperty(file2[i], file3[i]));
+                properties.Add(new CorrelationProperty(propertyNames[i], itemKeys[i]));
             }
             EventQueueName name = new EventQueueName(typeof(IListItemService), "OnItemDeleted", properties);
             SubscriptionHelper.DeleteExternalEventSubscription(context, this, name, ChangedSubscriptionGuid);
