@@ -188,9 +188,9 @@ namespace ElriFen.Workflow.Runtime.Activities
             // with nothing running and no event to close it.
             if (this.EnabledActivities.Count > 0)
             {
-                ActivityExecutionContext context2 = context.ExecutionContextManager.CreateExecutionContext(this.EnabledActivities[0]);
-                context2.Activity.RegisterForStatusChange(Activity.ClosedEvent, this);
-                context2.ExecuteActivity(context2.Activity);
+                ActivityExecutionContext iterationContext = context.ExecutionContextManager.CreateExecutionContext(this.EnabledActivities[0]);
+                iterationContext.Activity.RegisterForStatusChange(Activity.ClosedEvent, this);
+                iterationContext.ExecuteActivity(iterationContext.Activity);
             }
             return true;
         }
