@@ -133,9 +133,7 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow
                 }
 
                 // Item values are web IDs, so the selected text must parse as a Guid.
-                Guid webId = new Guid(this.dplistSelectSite.Text);
-
-                return webId;
+                return new Guid(this.dplistSelectSite.Text);
             }
         }
 
@@ -167,9 +165,7 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow
                     this.dplistSelectList.SelectedIndex = 0;
                 }
 
-                Guid webId = new Guid(this.dplistSelectList.Text);
-
-                return webId;
+                return new Guid(this.dplistSelectList.Text);
             }
         }
 
