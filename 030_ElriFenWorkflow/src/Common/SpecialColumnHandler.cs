@@ -246,9 +246,7 @@ namespace ElriFen.Workflow.Common
 
         public List<PickerItem> GetSpecialColumnList(ElriFen.SharePoint.WebControls.PickerItemFormater format)
         {
-            List<PickerItem> collection = GetSpecialColumnList(SPFieldType.Invalid, format);
-
-            return collection;
+            return GetSpecialColumnList(SPFieldType.Invalid, format);
         }
 
         /// <summary>
