@@ -101,9 +101,7 @@ namespace ElriFen.Workflow.Designer
         public ActivityNode GetActivityNode()
         {
             WorkflowRepository repo=new WorkflowRepository();
-            ActivityNode activity= repo.GetActivityNode(this.workflowId,this.sequenceActivityId);
-            
-            return activity;
+            return repo.GetActivityNode(this.workflowId,this.sequenceActivityId);
         }
 
         public void UpdateActivityNode(ActivityNode activity)
