@@ -248,9 +248,7 @@ namespace ElriFen.Workflow.Runtime.Activities
             string additionalButton = string.Format(ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.EmailBody), "<span><a href='{0}/_layouts/ElriFen.Workflow/ApproveReject.aspx?List={1}&ID={2}'nw='true'>", "</a></span>");
             string defaultButton = string.Format("<font size='2' face='arial'><p>{0}<br></p></font><hr size='1' color='orange' style='height: 1px; color: orange' /></body></html>", additionalButton);
             string bodyWithHtml = ReplaceRichTextWithVariables(text);
-            string body = prefixHtml + bodyWithHtml + string.Format(defaultButton, this.Context.Web.Url, this.WorkflowProperties.TaskList.ID.ToString(), taskID);
-
-            return body;
+            return prefixHtml + bodyWithHtml + string.Format(defaultButton, this.Context.Web.Url, this.WorkflowProperties.TaskList.ID.ToString(), taskID);
         }
 
         //Remove Html Tag
