@@ -246,9 +246,7 @@ namespace ElriFen.Workflow.Runtime.Activities
                 nodeParserCollection.Add(spWfProperties);
 
                 Condition confition = (Condition)SerializeUtil.Deserialize(typeof(Condition), this.ConditionString);
-                bool result = conditionHandler.Test(confition.AdvancedContent, nodeParserCollection);
-
-                return result;
+                return conditionHandler.Test(confition.AdvancedContent, nodeParserCollection);
             }
             catch
             {
