@@ -245,8 +245,8 @@ namespace ElriFen.Workflow.Runtime.Activities
                 spWfProperties.NodeFormater = new SpecialPickerItemFormater(new WorkflowKeyWords());
                 nodeParserCollection.Add(spWfProperties);
 
-                Condition confition = (Condition)SerializeUtil.Deserialize(typeof(Condition), this.ConditionString);
-                return conditionHandler.Test(confition.AdvancedContent, nodeParserCollection);
+                Condition condition = (Condition)SerializeUtil.Deserialize(typeof(Condition), this.ConditionString);
+                return conditionHandler.Test(condition.AdvancedContent, nodeParserCollection);
             }
             catch
             {
