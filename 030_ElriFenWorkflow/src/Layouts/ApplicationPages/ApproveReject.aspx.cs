@@ -38,7 +38,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 
         private string _currentUserName;
         private ApprovalHistory _approvalHistory;
-        private ApprovalParameter _approvaltem;
+        private ApprovalParameter _approvalItem;
         private bool needClose;
 
         private int _taskItemID;
@@ -48,7 +48,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         // Page page properties need it
         private SPContext itemContext;
         /// <summary>
-        /// Context for the approved item, not the task item; it is built lazily from _approvaltem,
+        /// Context for the approved item, not the task item; it is built lazily from _approvalItem,
         /// so it must not be read before InitializeComponet loads that item. Any failure is
         /// swallowed and null is returned.
         /// </summary>
@@ -60,7 +60,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 {
                     try
                     {
-                        itemContext = SPContext.GetContext(Context, _approvaltem.ItemID, new Guid(_approvaltem.ListID), Web);
+                        itemContext = SPContext.GetContext(Context, _approvalItem.ItemID, new Guid(_approvalItem.ListID), Web);
                         itemContext.FormContext.EnableInputFieldLabels = false;
                     }
                     catch { }
@@ -123,9 +123,9 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             //update UI
             _workflowApprovalHistoryListItemID = int.Parse(taskList.Items.GetItemById(ItemID)["WorkflowApprovalHistoryItemID"].ToString());
             _approvalHistory = new ApprovalHistory();
-            _approvaltem = _approvalHistory.GetApprovalItem(_workflowApprovalHistoryListItemID);
+            _approvalItem = _approvalHistory.GetApprovalItem(_workflowApprovalHistoryListItemID);
             // No approval record means nothing to show, so the page content is dropped.
-            if (_approvaltem == null)
+            if (_approvalItem == null)
             {
                 Controls.Clear();
                 return;
@@ -146,7 +146,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 
             // The form is locked once this task has an outcome or the whole approval is already
             // handled.
-            if ((approvalResult != null) || _approvaltem.IsHandled) 
+            if ((approvalResult != null) || _approvalItem.IsHandled) 
             {
                 panelExpired.Visible = true;
                 btnOk.Enabled = false;
@@ -160,8 +160,8 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         /// </summary>
         private void BindProperties()
         {
-            SPList list = Web.Lists.GetList(new Guid(_approvaltem.ListID), true);
-            SPListItem item = list.GetItemById(_approvaltem.ItemID);
+            SPList list = Web.Lists.GetList(new Guid(_approvalItem.ListID), true);
+            SPListItem item = list.GetItemById(_approvalItem.ItemID);
             TableRow row = null;
             FormField field = null;
             TableCell labelCell = null;
@@ -251,7 +251,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             }
             });
 
-            if (_approvaltem.ApprovalOption == ApprovalOptions.AllMustApprove)
+            if (_approvalItem.ApprovalOption == ApprovalOptions.AllMustApprove)
             {
                 // Under AllMustApprove a single rejection settles the record at once; an approval
                 // settles it only when no sibling task for the same record is still without an
@@ -284,7 +284,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                     _approvalHistory.SaveApprovalResult(approvalResult, _workflowApprovalHistoryListItemID, true);
                 }
             }
-            else if(_approvaltem.ApprovalOption == ApprovalOptions.FirstResponseApplies)
+            else if(_approvalItem.ApprovalOption == ApprovalOptions.FirstResponseApplies)
             {
                 // Under FirstResponseApplies the first answer settles the record. Other approval
                 // options save nothing here.
@@ -348,10 +348,10 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         /// </summary>
         private bool isMeetEvent(List<PerApprovalResult> approvalResults)
         {
-            switch (_approvaltem.ApprovalOption)
+            switch (_approvalItem.ApprovalOption)
             {
                 case ApprovalOptions.AllMustApprove:
-                    if (approvalResults.Count == _approvaltem.Approvers.Split(';').Length)
+                    if (approvalResults.Count == _approvalItem.Approvers.Split(';').Length)
                     {
                         return true;
                     }
