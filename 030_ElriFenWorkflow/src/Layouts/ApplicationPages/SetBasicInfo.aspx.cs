@@ -16,7 +16,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
     {
         private String workflowID;
         private String listID;
-        private ConfigPageHelper help;
+        private ConfigPageHelper helper;
 
         protected System.Web.UI.WebControls.Label lblName;
         protected System.Web.UI.WebControls.HiddenField txtOriginalName;
@@ -31,7 +31,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 
         protected void Page_Load(Object sender, EventArgs e)
         {
-            help = new ConfigPageHelper(this);
+            helper = new ConfigPageHelper(this);
 
             workflowID = Request.QueryString["workflowID"];
             listID = Request.QueryString["listID"];
