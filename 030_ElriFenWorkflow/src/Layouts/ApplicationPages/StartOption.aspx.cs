@@ -15,7 +15,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
     {
         private string workflowID;
         public string StartOptionRex { get; set; }
-        private ConfigPageHelper help;        
+        private ConfigPageHelper helper;        
 
         protected System.Web.UI.WebControls.Label StartOptions;
         protected System.Web.UI.WebControls.CheckBox chkStartmanullay;
@@ -31,7 +31,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         {
             // Created on every request, including postbacks, because the workflow ID is read from
             // it each time.
-            help = new ConfigPageHelper(this);
+            helper = new ConfigPageHelper(this);
 
             // Task lists are added only on first load; view state keeps them across postbacks, so
             // adding again would duplicate entries.
@@ -45,7 +45,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                     listboxTaskList.Items.Add(new System.Web.UI.WebControls.ListItem(list.Title,list.ID.ToString("B")));
                 }
             }
-            workflowID = help.WorkflowID;
+            workflowID = helper.WorkflowID;
 
             // Checkboxes and selection are reset from the stored draft on every load, postbacks
             // included, so posted changes are overwritten before any later handler reads them.
