@@ -81,7 +81,7 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
 
         #endregion
 
-        private bool _Btn_OK;
+        private bool _okClicked;
         private ConfigPageHelper _helper;
 
         #region License
@@ -502,7 +502,7 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
             base.RegisterScript();
             if (panel2.Visible)
             {
-                if (this._Btn_OK)
+                if (this._okClicked)
                 {
                     // Validation only applies to the column editor ("1"). If the page is invalid,
                     // the dialog stays open so the validators can show their messages.
@@ -636,13 +636,13 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
         }
 
         /// <summary>
-        /// Sets _Btn_OK so RegisterScript emits the close script on this response.
+        /// Sets _okClicked so RegisterScript emits the close script on this response.
         /// GetAssociationData must run before the display text is built, because it sets both
         /// _retDisplayText and FieldEditValueType.
         /// </summary>
         protected void AssociateWorkflow_Click(object sender, EventArgs e)
         {
-            this._Btn_OK = true;
+            this._okClicked = true;
 
             ctl_returnvalue.Value = SerializeUtil.Seralize(new TextWithReferenceTags(GetAssociationData()) { ReferenceTags = TextField1.Tags });
             ctl_returntext.Value = FieldEditControl.GetListFieldDisplayValue(FieldEditValueType, CurrentField, _retDisplayText);
@@ -652,11 +652,11 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
 
         #region Private Methods
         /// <summary>
-        /// Runs from OnInit, so _Btn_OK starts false on every request until the OK handler sets it.
+        /// Runs from OnInit, so _okClicked starts false on every request until the OK handler sets it.
         /// </summary>
         private void InitialUtilities()
         {
-            _Btn_OK = false;
+            _okClicked = false;
 
             PopulateFormFields();
         }
