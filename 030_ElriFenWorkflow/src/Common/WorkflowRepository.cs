@@ -277,13 +277,13 @@ namespace ElriFen.Workflow.Common
         }
 
         /// <summary>
-        /// Rows are sorted by stored version: Release into draftDT, Published into releaseDT,
+        /// Rows are sorted by stored version: Release into unpublishedDT, Published into publishedDT,
         /// Modify into modifyDT. Draft items land in none of them.
         /// </summary>
-        public void GetWorkflowDataTables(string associatedListID, out DataTable draftDT, out DataTable releaseDT, out DataTable modifyDT)
+        public void GetWorkflowDataTables(string associatedListID, out DataTable unpublishedDT, out DataTable publishedDT, out DataTable modifyDT)
         {
-            draftDT = BuildworkFlowTable();
-            releaseDT = BuildworkFlowTable();
+            unpublishedDT = BuildworkFlowTable();
+            publishedDT = BuildworkFlowTable();
             modifyDT = BuildworkFlowTable();
 
             SPList list = EnsureList();
@@ -297,7 +297,7 @@ namespace ElriFen.Workflow.Common
                 // Equals compares the enum name with the stored text, so case must match exactly.
                 if (VersionType.Release.ToString().Equals(item[FieldVersion]))
                 {
-                    draftDT.Rows.Add(
+                    unpublishedDT.Rows.Add(
                    item[FieldWorkflowName],
                    item[FieldVersion],
                    item["Modified"].ToString(),
@@ -308,7 +308,7 @@ namespace ElriFen.Workflow.Common
                 }
                 if (VersionType.Published.ToString().Equals(item[FieldVersion]))
                 {
-                    releaseDT.Rows.Add(
+                    publishedDT.Rows.Add(
                                      item[FieldWorkflowName],
                                      item[FieldVersion],
                                      item["Modified"].ToString(),
