@@ -128,11 +128,11 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             {
                 configPageHelper = new ConfigPageHelper(this);
                 DataTable releasedWorkflowItems;
-                DataTable unpublihsedWorkflowItems;
+                DataTable unpublishedWorkflowItems;
                 DataTable modifiedWorkflowItems;
-                repository.GetWorkflowDataTables(listId, out unpublihsedWorkflowItems, out releasedWorkflowItems, out modifiedWorkflowItems);
+                repository.GetWorkflowDataTables(listId, out unpublishedWorkflowItems, out releasedWorkflowItems, out modifiedWorkflowItems);
 
-                UnpublishedRepeater.DataSource = unpublihsedWorkflowItems;
+                UnpublishedRepeater.DataSource = unpublishedWorkflowItems;
                 UnpublishedRepeater.DataBind();
 
                 ReleasedRepeater.DataSource = releasedWorkflowItems;
