@@ -744,12 +744,12 @@ namespace ElriFen.Workflow.Common
                 fields.Add(FieldVersion, SPFieldType.Text, false);
                 fields.Add(FieldModifiedBy, SPFieldType.User, false);
 
-                SPFieldMultiLineText multiLineField = fields.CreateNewField(SPFieldType.Note.ToString(),
+                SPFieldMultiLineText descriptionField = fields.CreateNewField(SPFieldType.Note.ToString(),
                     FieldDescription) as SPFieldMultiLineText;
-                multiLineField.UnlimitedLengthInDocumentLibrary = true;
-                multiLineField.RichText = true;
-                multiLineField.RichTextMode = SPRichTextMode.FullHtml;
-                fields.Add(multiLineField);
+                descriptionField.UnlimitedLengthInDocumentLibrary = true;
+                descriptionField.RichText = true;
+                descriptionField.RichTextMode = SPRichTextMode.FullHtml;
+                fields.Add(descriptionField);
 
                 SPFieldMultiLineText configurationField = fields.CreateNewField(SPFieldType.Note.ToString(),
                     FieldConfiguration) as SPFieldMultiLineText;
