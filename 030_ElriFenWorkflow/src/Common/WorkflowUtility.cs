@@ -78,10 +78,10 @@ namespace ElriFen.Workflow.Common
 
         public static List<PickerItem> GetWorkflowVariableList(string workflowID, PickerItemFormater format)
         {
-            WorkflowRepository res = new WorkflowRepository();
+            WorkflowRepository repository = new WorkflowRepository();
             // Always reads the draft version, so the list shows variables that are not yet
             // published.
-            Model.Workflow workflow = res.GetWorkflow(workflowID, VersionType.Draft);
+            Model.Workflow workflow = repository.GetWorkflow(workflowID, VersionType.Draft);
 
             List<PickerItem> collection = new List<PickerItem>();
 
@@ -121,8 +121,8 @@ namespace ElriFen.Workflow.Common
         /// </summary>
         public static List<PickerItem> GetWorkflowVariableList(string workflowID, SPFieldType fieldType, PickerItemFormater format)
         {
-            WorkflowRepository res = new WorkflowRepository();
-            Model.Workflow workflow = res.GetWorkflow(workflowID, VersionType.Draft);
+            WorkflowRepository repository = new WorkflowRepository();
+            Model.Workflow workflow = repository.GetWorkflow(workflowID, VersionType.Draft);
 
             List<PickerItem> collection = new List<PickerItem>();
 
