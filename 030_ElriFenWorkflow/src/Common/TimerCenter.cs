@@ -54,11 +54,11 @@ namespace ElriFen.Workflow.Common
                                 using (SPWeb currWeb = elevatedSite.OpenWeb(web.ID))
                                 {
 
-                                    HttpWebRequest client = (HttpWebRequest)WebRequest.Create(currWeb.Url + "/_layouts/ElriFen.Workflow/AjaxHandler.aspx?_method=FireTimerEvent");
+                                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(currWeb.Url + "/_layouts/ElriFen.Workflow/AjaxHandler.aspx?_method=FireTimerEvent");
                                     // Closing the response frees the connection; a failed request
                                     // throws and stops the loop for the remaining webs of this
                                     // site.
-                                    client.GetResponse().Close();
+                                    request.GetResponse().Close();
                                 }
                             }
                             finally
@@ -161,7 +161,7 @@ namespace ElriFen.Workflow.Common
             }
 
             // create new job.
-            TimeEventGeneratorJob job2 = new TimeEventGeneratorJob(webApp);
+            TimeEventGeneratorJob newJob = new TimeEventGeneratorJob(webApp);
             // Runs every minute; the 0-59 second window lets the timer service start it at any
             // second of that minute.
             SPMinuteSchedule schedule = new SPMinuteSchedule();
@@ -169,8 +169,8 @@ namespace ElriFen.Workflow.Common
             schedule.EndSecond = 59;
             schedule.Interval = 1;
 
-            job2.Schedule = schedule;
-            job2.Update();
+            newJob.Schedule = schedule;
+            newJob.Update();
         }
 
         /// <summary>
