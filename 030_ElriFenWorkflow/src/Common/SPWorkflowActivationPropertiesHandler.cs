@@ -86,7 +86,7 @@ namespace ElriFen.Workflow.Common
         public virtual object CalculateValue(Node node)
         {
             object value = null;
-            var workflowListItem = this.Item as SPListItem;
+            var workflowListItem = this.Item;
             var dstList = workflowListItem.ParentList;
             var formula = (node as SpecialWorkflowNode).VariableType;
 
