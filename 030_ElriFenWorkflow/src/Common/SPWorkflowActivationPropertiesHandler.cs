@@ -88,9 +88,9 @@ namespace ElriFen.Workflow.Common
             object value = null;
             var workflowListItem = this.Item;
             var dstList = workflowListItem.ParentList;
-            var formula = (node as SpecialWorkflowNode).VariableType;
+            var specialFieldType = (node as SpecialWorkflowNode).VariableType;
 
-            switch (formula)
+            switch (specialFieldType)
             {
                 case SpecialFieldType.ListTitle:
                     value = dstList.Title;
@@ -120,13 +120,13 @@ namespace ElriFen.Workflow.Common
                     var displayForm = dstList.GetFormByType(PAGETYPE.PAGE_DISPLAYFORM);
                     if (dstList.ParentWeb != null && dstList.ParentWeb.Site != null && displayForm != null)
                     {
-                        var tempVirtualPath = dstList.ParentWeb.Site.ServerRelativeUrl;
-                        var tempUrl = dstList.ParentWeb.Site.Url;
-                        if (!string.Equals(tempVirtualPath, "/"))
+                        var siteVirtualPath = dstList.ParentWeb.Site.ServerRelativeUrl;
+                        var hostUrl = dstList.ParentWeb.Site.Url;
+                        if (!string.Equals(siteVirtualPath, "/"))
                         {
-                            tempUrl = tempUrl.Replace(tempVirtualPath, string.Empty);
+                            hostUrl = hostUrl.Replace(siteVirtualPath, string.Empty);
                         }
-                        value = string.Format("{0}{1}?ID={2}", tempUrl, displayForm.ServerRelativeUrl, item.ID);
+                        value = string.Format("{0}{1}?ID={2}", hostUrl, displayForm.ServerRelativeUrl, item.ID);
                     }
                     else
                     {
@@ -139,13 +139,13 @@ namespace ElriFen.Workflow.Common
                     if (dstList.ParentWeb != null && dstList.ParentWeb.Site != null && editForm != null)
                     {
                         // Same host-stripping as the display form URL.
-                        var tempVirtualPath = dstList.ParentWeb.Site.ServerRelativeUrl;
-                        var tempUrl = dstList.ParentWeb.Site.Url;
-                        if (!string.Equals(tempVirtualPath, "/"))
+                        var siteVirtualPath = dstList.ParentWeb.Site.ServerRelativeUrl;
+                        var hostUrl = dstList.ParentWeb.Site.Url;
+                        if (!string.Equals(siteVirtualPath, "/"))
                         {
-                            tempUrl = tempUrl.Replace(tempVirtualPath, string.Empty);
+                            hostUrl = hostUrl.Replace(siteVirtualPath, string.Empty);
                         }
-                        value = string.Format("{0}{1}?ID={2}", tempUrl, editForm.ServerRelativeUrl, item.ID);
+                        value = string.Format("{0}{1}?ID={2}", hostUrl, editForm.ServerRelativeUrl, item.ID);
                     }
                     else
                     {
@@ -187,13 +187,13 @@ namespace ElriFen.Workflow.Common
                     var serverNow = SPUtility.GetServerNow(web);
                     if (web != null)
                     {
-                        if (formula == SpecialFieldType.Now)
+                        if (specialFieldType == SpecialFieldType.Now)
                         {
                             // Now and Today return strings formatted for the server culture, not
                             // DateTime values.
                             value = serverNow.ToString();
                         }
-                        else if (formula == SpecialFieldType.Today)
+                        else if (specialFieldType == SpecialFieldType.Today)
                         {
                             value = serverNow.ToShortDateString();
                         }
@@ -218,13 +218,13 @@ namespace ElriFen.Workflow.Common
                     {
                         DateTime workflowCreateTime = ActivationProperties.Workflow.Created;
                         value = workflowCreateTime;
-                        if (formula == SpecialFieldType.WorkflowStartDate)
+                        if (specialFieldType == SpecialFieldType.WorkflowStartDate)
                         {
                             // The date is formatted with the DateTime format, so the time part
                             // shows as midnight.
                             value = SPUtility.FormatDate(relevantWeb, workflowCreateTime.Date, SPDateFormat.DateTime);
                         }
-                        else if (formula == SpecialFieldType.WorkflowStartTime)
+                        else if (specialFieldType == SpecialFieldType.WorkflowStartTime)
                         {
                             value = SPUtility.FormatDate(relevantWeb, workflowCreateTime, SPDateFormat.TimeOnly);
                         }
