@@ -62,19 +62,19 @@ namespace ElriFen.Workflow.Common
                 return this.approvalHistoryList;
             }
         }
-        public ApprovalParameter GetApprovalItem(int index)
+        public ApprovalParameter GetApprovalItem(int itemId)
         {
-            // Reading the property creates the list on first use, even when the index is then
+            // Reading the property creates the list on first use, even when the item ID is then
             // rejected.
             SPList list = this.ApprovalHistoryList;
-            if (index < 0)
+            if (itemId < 0)
             {
                 return null;
             }
             try
             {
                 ApprovalParameter parameter = new ApprovalParameter();
-                SPListItem item = this.ApprovalHistoryList.Items.GetItemById(index);
+                SPListItem item = this.ApprovalHistoryList.Items.GetItemById(itemId);
                 parameter.Outcome = this.ConvertToString(item[FieldOutcome]);
                 // The option is stored as the text of its integer value, e.g. "2" becomes
                 // (ApprovalOptions)2.
