@@ -19,16 +19,16 @@ namespace ElriFen.Workflow.Common
         public static DataTable GetFilesData(SPList list)
         {
             DataTable dt = BulidTable();
-            SPFieldCollection SPFC = list.Fields;
+            SPFieldCollection fields = list.Fields;
             DataRow dr;
-            foreach (SPField SPF in SPFC)
+            foreach (SPField field in fields)
             {
                 dr = dt.NewRow();
-                if (FieldUtility.IsNormalField(SPF))
+                if (FieldUtility.IsNormalField(field))
                 {
-                    dr["ID"] = SPF.Id.ToString();
-                    dr["Name"] = SPF.Title;
-                    dr["Type"] = SPF.Type.ToString();
+                    dr["ID"] = field.Id.ToString();
+                    dr["Name"] = field.Title;
+                    dr["Type"] = field.Type.ToString();
                     dt.Rows.Add(dr);
                 }
             }
