@@ -142,13 +142,13 @@ namespace ElriFen.Workflow.Common
                 // Empty string when the web, site or display form is missing.
                 if (list.ParentWeb != null && list.ParentWeb.Site != null && disForm != null)
                 {
-                    string realPath = list.ParentWeb.Site.ServerRelativeUrl;
-                    string replacePath = list.ParentWeb.Site.Url;
-                    if (!string.Equals(realPath, "/"))
+                    string siteVirtualPath = list.ParentWeb.Site.ServerRelativeUrl;
+                    string hostUrl = list.ParentWeb.Site.Url;
+                    if (!string.Equals(siteVirtualPath, "/"))
                     {
-                        replacePath = replacePath.Replace(realPath, string.Empty);
+                        hostUrl = hostUrl.Replace(siteVirtualPath, string.Empty);
                     }
-                    return string.Format("{0}{1}?ID={2}", replacePath, disForm.ServerRelativeUrl, item.ID);
+                    return string.Format("{0}{1}?ID={2}", hostUrl, disForm.ServerRelativeUrl, item.ID);
                 }
                 else
                 {
@@ -161,13 +161,13 @@ namespace ElriFen.Workflow.Common
                 SPForm editForm = ListUtility.GetFormByType(list, PAGETYPE.PAGE_EDITFORM);
                 if (list.ParentWeb != null && list.ParentWeb.Site != null && editForm != null)
                 {
-                    string realPath = list.ParentWeb.Site.ServerRelativeUrl;
-                    string replacePath = list.ParentWeb.Site.Url;
-                    if (!string.Equals(realPath, "/"))
+                    string siteVirtualPath = list.ParentWeb.Site.ServerRelativeUrl;
+                    string hostUrl = list.ParentWeb.Site.Url;
+                    if (!string.Equals(siteVirtualPath, "/"))
                     {
-                        replacePath = replacePath.Replace(realPath, string.Empty);
+                        hostUrl = hostUrl.Replace(siteVirtualPath, string.Empty);
                     }
-                    return string.Format("{0}{1}?ID={2}", replacePath, editForm.ServerRelativeUrl, item.ID);
+                    return string.Format("{0}{1}?ID={2}", hostUrl, editForm.ServerRelativeUrl, item.ID);
                 }
                 else
                 {
@@ -179,16 +179,16 @@ namespace ElriFen.Workflow.Common
             {
                 SPWeb spWeb = list.ParentWeb;
                 // Server time is read before the null check on spWeb.
-                DateTime dtTimeZone = SPUtility.GetServerNow(spWeb);
+                DateTime serverNow = SPUtility.GetServerNow(spWeb);
                 if (spWeb != null)
                 {
                     if (fieldName.Equals(SpecialFieldType.Now.ToString()))
                     {
-                        return dtTimeZone.ToString();
+                        return serverNow.ToString();
                     }
                     else if (fieldName.Equals(SpecialFieldType.Today.ToString()))
                     {
-                        return dtTimeZone.ToShortDateString();
+                        return serverNow.ToShortDateString();
                     }
                     else
                     {
