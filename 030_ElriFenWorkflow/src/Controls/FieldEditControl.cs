@@ -186,14 +186,14 @@ namespace ElriFen.Workflow.Controls
         {
             get
             {
-                object ctrl = ViewState["SourceListId"];
-                if (ctrl == null)
+                object sourceListId = ViewState["SourceListId"];
+                if (sourceListId == null)
                 {
                     return string.Empty;
                 }
                 else
                 {
-                    return ctrl.ToString();
+                    return sourceListId.ToString();
                 }
             }
             set
@@ -206,10 +206,10 @@ namespace ElriFen.Workflow.Controls
         {
             get
             {
-                object webId = this.ViewState["ContentTypeId"];
-                if (webId != null)
+                object contentTypeId = this.ViewState["ContentTypeId"];
+                if (contentTypeId != null)
                 {
-                    return webId.ToString();
+                    return contentTypeId.ToString();
                 }
                 return string.Empty;
             }
@@ -244,14 +244,14 @@ namespace ElriFen.Workflow.Controls
         {
             get
             {
-                object ctrl = this.ViewState["WorkflowID"];
-                if (ctrl == null)
+                object workflowId = this.ViewState["WorkflowID"];
+                if (workflowId == null)
                 {
                     return string.Empty;
                 }
                 else
                 {
-                    return ctrl.ToString();
+                    return workflowId.ToString();
                 }
             }
             set
@@ -376,19 +376,19 @@ namespace ElriFen.Workflow.Controls
                     hiddenFieldValueTypeTextBox.Value = FieldEditValueTypeExpress;
                     valueTypeData = hiddenFieldValueTypeTextBox.Value;
                 }
-                FieldEditValueOption fvo = FieldEditValueOption.EnterValue;
+                FieldEditValueOption valueType = FieldEditValueOption.EnterValue;
                 try
                 {
                     // A value posted from the client that is not an enum name falls back to
                     // EnterValue instead of failing the render.
-                    fvo = (FieldEditValueOption)Enum.Parse(
+                    valueType = (FieldEditValueOption)Enum.Parse(
                         typeof(FieldEditValueOption), valueTypeData);
                 }
                 catch
                 {
-                    fvo = FieldEditValueOption.EnterValue;
+                    valueType = FieldEditValueOption.EnterValue;
                 }
-                return fvo;
+                return valueType;
             }
         }
 
@@ -1038,7 +1038,7 @@ namespace ElriFen.Workflow.Controls
         internal static bool IsSingleOptionValue(SPField field)
         {
             // A null field counts as single-option.
-            bool isSpimleType = true;
+            bool isSingleOption = true;
             if (field != null)
             {
                 switch (field.Type)
@@ -1049,16 +1049,16 @@ namespace ElriFen.Workflow.Controls
                     case SPFieldType.Recurrence:
                     case SPFieldType.CrossProjectLink:
                     case SPFieldType.AllDayEvent:
-                        isSpimleType = true;
+                        isSingleOption = true;
                         break;
 
                     default:
-                        isSpimleType = false;
+                        isSingleOption = false;
                         break;
                 }
             }
 
-            return isSpimleType;
+            return isSingleOption;
         }
         #endregion
 
