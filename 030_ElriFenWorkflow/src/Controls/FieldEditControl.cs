@@ -799,16 +799,16 @@ namespace ElriFen.Workflow.Controls
         /// <summary>
         /// 獲取顯示的列表項值
         /// </summary>
-        /// <param name="fieldType">列表欄位的值的類型</param>
+        /// <param name="valueOption">列表欄位的值的類型</param>
         /// <param name="field">列表項欄位</param>
         /// <param name="fieldValue">列表項欄位值</param>
         public static string GetListFieldDisplayValue(
-            FieldEditValueOption fieldType, SPField field, string fieldValue)
+            FieldEditValueOption valueOption, SPField field, string fieldValue)
         {
             string displayVal = string.Empty;
 
             //自定義類型，直接呈現值
-            if (fieldType == FieldEditValueOption.CustomizeValue)
+            if (valueOption == FieldEditValueOption.CustomizeValue)
             {
                 if (!string.IsNullOrEmpty(fieldValue))
                 {
