@@ -317,7 +317,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             if (ListDropDownList != null)
             {
                 ListDropDownList.Items.Clear();
-                ListItem tempItem = null;
+                ListItem listOption = null;
                 foreach (SPList list in web.Lists)
                 {
                     // Only lists that are not hidden and have RequestAccessEnabled are offered,
@@ -326,11 +326,11 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                     {
                         if (list.ID != CurrentListID)
                         {
-                            tempItem = new ListItem();
-                            tempItem.Text = list.Title;
-                            tempItem.Value = list.ID.ToString();
-                            tempItem.Attributes.Add("title", tempItem.Text);
-                            ListDropDownList.Items.Add(tempItem);
+                            listOption = new ListItem();
+                            listOption.Text = list.Title;
+                            listOption.Value = list.ID.ToString();
+                            listOption.Attributes.Add("title", listOption.Text);
+                            ListDropDownList.Items.Add(listOption);
                             // On the first request the drop-down is preselected from the "ListID"
                             // query value. It is set on every loop pass, so the selection takes
                             // effect once the matching item has been added.
@@ -346,27 +346,27 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             if (ColumnCheckBoxList != null)
             {
                 this.ColumnCheckBoxList.Items.Clear();
-                List<PickerItem> tempList = new List<PickerItem>();
-                tempList = new ColumnHandler(list, null).GetRelatedPersonOrGroupColumnList();
-                ListItem tempItem;
-                foreach (PickerItem item in tempList)
+                List<PickerItem> personColumns = new List<PickerItem>();
+                personColumns = new ColumnHandler(list, null).GetRelatedPersonOrGroupColumnList();
+                ListItem columnOption;
+                foreach (PickerItem item in personColumns)
                 {
-                    tempItem = new ListItem();
-                    tempItem.Text = item.Text;
-                    tempItem.Attributes["title"] = tempItem.Text;
+                    columnOption = new ListItem();
+                    columnOption.Text = item.Text;
+                    columnOption.Attributes["title"] = columnOption.Text;
 
                     // The check box value is the column text, not an internal name. Saved columns
                     // are later matched by this text in BindColumnCheckBoxList.
-                    tempItem.Value = item.Text;
-                    ColumnCheckBoxList.Items.Add(tempItem);
+                    columnOption.Value = item.Text;
+                    ColumnCheckBoxList.Items.Add(columnOption);
                 }
             }
         }
         private void BindCondition(SPList list)
         {
-            ColumnHandler ch = new ColumnHandler();
-            SpecialColumnHandler sh = new SpecialColumnHandler(list, null, new WorkflowKeyWords());
-            ch.List = list;
+            ColumnHandler columnHandler = new ColumnHandler();
+            SpecialColumnHandler specialHandler = new SpecialColumnHandler(list, null, new WorkflowKeyWords());
+            columnHandler.List = list;
 
             AdvancedConditionControl.List = list;
 
@@ -375,8 +375,8 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             PickerItemGroup specialGroup = new PickerItemGroup(ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.SpecialTitle));
             PickerItemGroup currentGroup = new PickerItemGroup(ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.ColumnTitle));
             
-            specialGroup.AddRange(sh.GetSpecialColumnList(new SpecialPickerItemFormater(new WorkflowKeyWords())));
-            externalGroup.AddRange(ch.GetColumnList(new ColumnPickerItemFormater(DynamicList.Title, new WorkflowKeyWords())));
+            specialGroup.AddRange(specialHandler.GetSpecialColumnList(new SpecialPickerItemFormater(new WorkflowKeyWords())));
+            externalGroup.AddRange(columnHandler.GetColumnList(new ColumnPickerItemFormater(DynamicList.Title, new WorkflowKeyWords())));
             variableGroup.AddRange(WorkflowUtility.GetWorkflowVariableList(_helper.WorkflowID));
 
             // Marks the external list group as queried, unlike the variable, current-list and
