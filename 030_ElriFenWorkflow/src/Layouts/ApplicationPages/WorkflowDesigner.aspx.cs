@@ -430,9 +430,9 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         {
             SiteMapControl.EntryPointUrl = SPContext.Current.Web.ServerRelativeUrl;
             SiteMapControl.AddNode(SPHttpUtility.HtmlEncode(List.Title), List.DefaultViewUrl);
-            string td = "{0}/_layouts/ElriFen.Workflow/WorkflowSettings.aspx?ListID={1}";
+            string urlFormat = "{0}/_layouts/ElriFen.Workflow/WorkflowSettings.aspx?ListID={1}";
             string siteUrl = Web.Url.TrimEnd('\\');
-            string url = String.Format(td, siteUrl, List.ID.ToString("B"));
+            string url = String.Format(urlFormat, siteUrl, List.ID.ToString("B"));
             SiteMapControl.AddNode(ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.WorkflowSettings), url);
             SiteMapControl.AddNode(ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.PageTitle), string.Empty);
         }
