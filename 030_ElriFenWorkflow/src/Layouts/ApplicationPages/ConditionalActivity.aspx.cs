@@ -158,7 +158,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             variableNodeParser.NodeFormater = new VariablesPickerItemFormater(new WorkflowKeyWords());
             parsers.Add(variableNodeParser);
 
-            SPWorkflowActivationPropertiesHandler handler = new SPWorkflowActivationPropertiesHandler((SPWorkflowActivationProperties)null);
+            SPWorkflowActivationPropertiesHandler handler = new SPWorkflowActivationPropertiesHandler(null);
             handler.NodeFormater = new SpecialPickerItemFormater(new WorkflowKeyWords());
             parsers.Add(handler);
 
