@@ -79,9 +79,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         /// </summary>
         protected string GetVariableTypeDisplayName(VariableType variableType)
         {
-            VariableType type = variableType;
-
-            switch (type)
+            switch (variableType)
             {
                 case VariableType.SingleLineOfText:
                     return ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.SingleLineOfText);
