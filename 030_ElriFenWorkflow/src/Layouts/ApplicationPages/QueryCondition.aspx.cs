@@ -187,8 +187,8 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 // parsing; a missing field throws.
                 String json = Request.Form["_returnValue"].TrimEnd(',');
 
-                JavaScriptSerializer deserialize = new JavaScriptSerializer();
-                QueryCondition queryCondition = deserialize.Deserialize<QueryCondition>(json);
+                JavaScriptSerializer serializer = new JavaScriptSerializer();
+                QueryCondition queryCondition = serializer.Deserialize<QueryCondition>(json);
                 DDLMatchType.Text = queryCondition.MatchType;
                 // The inner condition travels as a separate serialized string and is rebuilt here,
                 // after the outer JSON.
