@@ -269,11 +269,11 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                     else if (pair.DataType == SPFieldType.DateTime.ToString())
                     {
                         control = new DateTimeControl();
-                        DateTimeControl dataCtrl = control as DateTimeControl;
-                        dataCtrl.LocaleId = Convert.ToInt32(this.Region.LocaleId);
-                        dataCtrl.HoursMode24 = this.Region.Time24;
-                        dataCtrl.Calendar = (SPCalendarType)Enum.Parse(typeof(SPCalendarType), this.Region.CalendarType.ToString());
-                        dataCtrl.IsRequiredField = true;
+                        DateTimeControl dateControl = control as DateTimeControl;
+                        dateControl.LocaleId = Convert.ToInt32(this.Region.LocaleId);
+                        dateControl.HoursMode24 = this.Region.Time24;
+                        dateControl.Calendar = (SPCalendarType)Enum.Parse(typeof(SPCalendarType), this.Region.CalendarType.ToString());
+                        dateControl.IsRequiredField = true;
                     }
                     else if (pair.DataType == SPFieldType.Boolean.ToString())
                     {
@@ -432,11 +432,11 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             }
             else if (control is DateTimeControl)
             {
-                DateTimeControl dateCtr = control as DateTimeControl;
-                dateCtr.Validate();
-                if (dateCtr.IsValid && !dateCtr.IsDateEmpty)
+                DateTimeControl dateControl = control as DateTimeControl;
+                dateControl.Validate();
+                if (dateControl.IsValid && !dateControl.IsDateEmpty)
                 {
-                    result = dateCtr.SelectedDate.ToString();
+                    result = dateControl.SelectedDate.ToString();
                 }
                 else
                 {
@@ -519,7 +519,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         /// </summary>
         private bool GetData(out string strMapping)
         {
-            List<DataVariablePair> variableParis = this.GetVariableFields();
+            List<DataVariablePair> variablePairs = this.GetVariableFields();
             TableRow row = null;
             strMapping = string.Empty;
 
@@ -534,9 +534,9 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 Label LabError = row.Cells[1].Controls[1] as Label;
 
                 string errorMessage = LabError.Text;
-                if (TestDataValue(strValue, variableParis[i], out newData, out errorMessage))
+                if (TestDataValue(strValue, variablePairs[i], out newData, out errorMessage))
                 {
-                    variableParis[i].DataValue = newData;
+                    variablePairs[i].DataValue = newData;
                     LabError.Visible = false;
                 }
                 else
@@ -547,7 +547,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 }
             }
             if (result)
-                strMapping = SerializeUtil.Seralize(variableParis);
+                strMapping = SerializeUtil.Seralize(variablePairs);
             return result;
         }
 
