@@ -53,13 +53,13 @@ namespace ElriFen.Workflow.Model.Activities
             {
                 return false;
             }
-            using (ReferenceContext rc = new Controls.Data.WorkflowReferenceContext(WorkflowId))
+            using (ReferenceContext context = new Controls.Data.WorkflowReferenceContext(WorkflowId))
             {
                 if (Condition != null)
                 {
                     try
                     {
-                        return Condition.CheckBadReference(rc).Count == 0;
+                        return Condition.CheckBadReference(context).Count == 0;
                     }
                     catch { }
                 }
