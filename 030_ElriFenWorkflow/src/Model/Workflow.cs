@@ -48,11 +48,11 @@ namespace ElriFen.Workflow.Model
         public List<ActivityNode> GetAllChildNodes()
         {
             List<ActivityNode> all_child_nodes = new List<ActivityNode>();
-            foreach (ActivityNode an in this.Activities)
+            foreach (ActivityNode node in this.Activities)
             {
-                all_child_nodes.Add(an);
-                if (an.Children != null && an.Children.Count > 0)
-                    all_child_nodes.AddRange(GetAllChildNodes(an));
+                all_child_nodes.Add(node);
+                if (node.Children != null && node.Children.Count > 0)
+                    all_child_nodes.AddRange(GetAllChildNodes(node));
             }
             return all_child_nodes;
         }
@@ -63,12 +63,12 @@ namespace ElriFen.Workflow.Model
         private List<ActivityNode> GetAllChildNodes(ActivityNode parent)
         {
             List<ActivityNode> all_child_nodes = new List<ActivityNode>();
-            foreach (ActivityNode an in parent.Children)
+            foreach (ActivityNode node in parent.Children)
             {
-                all_child_nodes.Add(an);
+                all_child_nodes.Add(node);
 
-                if (an.Children != null && an.Children.Count > 0)
-                    all_child_nodes.AddRange(GetAllChildNodes(an));
+                if (node.Children != null && node.Children.Count > 0)
+                    all_child_nodes.AddRange(GetAllChildNodes(node));
             }
             return all_child_nodes;
         }
