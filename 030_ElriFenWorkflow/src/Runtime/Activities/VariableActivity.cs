@@ -49,7 +49,7 @@ namespace ElriFen.Workflow.Runtime.Activities
             {
                 foreach (Variable item in VariablesDefination)
                 {
-                    object defauleValue = null;
+                    object defaultValue = null;
                     SPFieldType spType = WorkflowUtility.GetSPFieldTypeByVariableType(item.VariableType);
                     switch (item.VariableType)
                     {
@@ -61,39 +61,39 @@ namespace ElriFen.Workflow.Runtime.Activities
                             {
                                 if (item.DefaultValue.Contains("Todaydate"))
                                 {
-                                    defauleValue = DateTime.Today;
+                                    defaultValue = DateTime.Today;
                                 }
                                 else
                                 {
-                                    defauleValue = DateTime.Parse(item.DefaultValue);
+                                    defaultValue = DateTime.Parse(item.DefaultValue);
                                 }
                             }
                             break;
                         case VariableType.Integer:
                             // int.Parse, float.Parse and bool.Parse throw on an empty or malformed
                             // default, stopping the activity.
-                            defauleValue = int.Parse(item.DefaultValue);
+                            defaultValue = int.Parse(item.DefaultValue);
                             break;
                         case VariableType.Number:
-                            defauleValue = float.Parse(item.DefaultValue);
+                            defaultValue = float.Parse(item.DefaultValue);
                             break;
                         case VariableType.MultipleLines:
                             // Semicolons become commas, so "a;b;c" starts as "a,b,c".
-                            defauleValue = item.DefaultValue.Replace (";",",");
+                            defaultValue = item.DefaultValue.Replace (";",",");
                             break;
                         case VariableType.YesNo:
-                            defauleValue = bool.Parse(item.DefaultValue);
+                            defaultValue = bool.Parse(item.DefaultValue);
                             break;
                         case VariableType.ListItemID:                          
                             // The starting value comes from the bound Context, not the stored
                             // default, so Context must be set before Execute.
-                            defauleValue = Context.ItemId;
+                            defaultValue = Context.ItemId;
                             break;
                         case VariableType.SingleLine:
-                             defauleValue = item.DefaultValue;
+                             defaultValue = item.DefaultValue;
                             break;
                         case VariableType.Choice:
-                            defauleValue = item.DefaultValue;
+                            defaultValue = item.DefaultValue;
                             break;
                         case VariableType.User:
                             // User variables get neither a value nor a field type entry, so
@@ -102,7 +102,7 @@ namespace ElriFen.Workflow.Runtime.Activities
                     }
                     // Hashtable.Add throws on a repeated name, so variable names must be unique
                     // within the config.
-                    variablesNew.Add(item.Name, defauleValue);                   
+                    variablesNew.Add(item.Name, defaultValue);                   
                     variablesfieldtypeNew.Add(item.Name, spType);                    
                 }
             }
