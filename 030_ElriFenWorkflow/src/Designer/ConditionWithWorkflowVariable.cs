@@ -15,28 +15,28 @@ namespace ElriFen.Workflow.Designer
 
         public SPFieldType CalculateType(Node node)
         {
-            Variable vb = new Variable();
+            Variable variable = new Variable();
             foreach (Variable v in Variables)
             {
                 if (v.Name.Equals(node.NodeName))
                 {
-                    vb = v;
+                    variable = v;
                 }
             }
-            return WorkflowUtility.GetSPFieldTypeByVariableType(vb.VariableType);
+            return WorkflowUtility.GetSPFieldTypeByVariableType(variable.VariableType);
         }
 
         public object CalculateValue(Node node)
         {
-           Variable vb = new Variable();
+           Variable variable = new Variable();
             foreach (Variable v in Variables)
             {
                 if (v.Name.Equals(node.NodeName))
                 {
-                    vb = v;
+                    variable = v;
                 }
             }
-            return vb.DefaultValue;
+            return variable.DefaultValue;
         }
 
         public bool CanParse(string nodeName)
@@ -44,8 +44,8 @@ namespace ElriFen.Workflow.Designer
 
             if (NodeFormater.IsCaptived(nodeName))
             {
-                string tempNodeName = NodeFormater.GetOriginalText(nodeName);
-                return Variables != null && Variables.Exists(v => tempNodeName.Equals(v.Name));
+                string variableName = NodeFormater.GetOriginalText(nodeName);
+                return Variables != null && Variables.Exists(v => variableName.Equals(v.Name));
             }
             return false;
         }
@@ -54,8 +54,8 @@ namespace ElriFen.Workflow.Designer
         {
             if (CanParse(nodeName))
             {
-                string tempNodeName = NodeFormater.GetOriginalText(nodeName);
-                return new WorkflowVariableNode(tempNodeName, this, currentWeb);
+                string variableName = NodeFormater.GetOriginalText(nodeName);
+                return new WorkflowVariableNode(variableName, this, currentWeb);
             }
             return null;
         }
