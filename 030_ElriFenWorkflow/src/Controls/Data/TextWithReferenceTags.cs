@@ -32,15 +32,15 @@ namespace ElriFen.Workflow.Controls.Data
         /// </summary>
         public List<ReferenceTag> CheckBadReference(ReferenceContext context)
         {
-            var brefTagList = new List<ReferenceTag>();
+            var badTags = new List<ReferenceTag>();
             foreach (ReferenceTag tag in ReferenceTags)
             {
                 if (!tag.IsValid(context))
                 {
-                    brefTagList.Add(tag);
+                    badTags.Add(tag);
                 }
             }
-            return brefTagList;
+            return badTags;
         }
     }
 }
