@@ -401,9 +401,9 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow
                 {
                     this.dplistSelectList.Items.Clear();
 
-                    ListItem selectString = new ListItem();
+                    ListItem listOption = new ListItem();
                     // A blank first entry stands for no selection.
-                    this.dplistSelectList.Items.Add(selectString);
+                    this.dplistSelectList.Items.Add(listOption);
 
                     SPListCollection webLists = web.Lists;
 
@@ -412,11 +412,11 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow
                         // Hidden lists and lists with RequestAccessEnabled off are not offered.
                         if (!item.Hidden && item.RequestAccessEnabled)
                         {
-                            selectString = new ListItem();
-                            selectString.Text = item.Title;
-                            selectString.Value = item.ID.ToString();
-                            selectString.Attributes.Add("title", selectString.Text);
-                            this.dplistSelectList.Items.Add(selectString);
+                            listOption = new ListItem();
+                            listOption.Text = item.Title;
+                            listOption.Value = item.ID.ToString();
+                            listOption.Attributes.Add("title", listOption.Text);
+                            this.dplistSelectList.Items.Add(listOption);
                         }
                     }
 
