@@ -15,10 +15,8 @@ namespace ElriFen.Workflow.Controls.Data
         /// </summary>
         public static string AnalyseToken(SPListItem item, string tokenContent, NodeParserCollection parsers)
         {
-            string result = string.Empty;
             FieldRegex fr = new FieldRegex(item, parsers);
-            result = fr.ReplaceFieldsByParsers(tokenContent);
-            return result;
+            return fr.ReplaceFieldsByParsers(tokenContent);
         }
         #endregion
     }
