@@ -15,8 +15,8 @@ namespace ElriFen.Workflow.Controls.Data
         /// </summary>
         public static string AnalyseToken(SPListItem item, string tokenContent, NodeParserCollection parsers)
         {
-            FieldRegex fr = new FieldRegex(item, parsers);
-            return fr.ReplaceFieldsByParsers(tokenContent);
+            FieldRegex fieldRegex = new FieldRegex(item, parsers);
+            return fieldRegex.ReplaceFieldsByParsers(tokenContent);
         }
         #endregion
     }
