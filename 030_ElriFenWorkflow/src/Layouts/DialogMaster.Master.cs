@@ -108,11 +108,9 @@ namespace ElriFen.Workflow.Layouts
             string pattern =@"""\$Resources:PRIBENIX.ElriFen.Workflow.Core,(?<key>[a-zA-Z0-9_]+)""";
 
             Regex findKeyReg = new Regex(pattern);
-            string result = findKeyReg.Replace(ribbonStr, m => {
+            return findKeyReg.Replace(ribbonStr, m => {
                 string key = m.Groups["key"].Value; 
                 return "\""+ProjectGlobal.ResourceManager.Core.GetText(key)+"\""; });
-
-            return result;
         }
     }
 }
