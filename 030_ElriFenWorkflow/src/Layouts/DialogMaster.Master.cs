@@ -64,8 +64,8 @@ namespace ElriFen.Workflow.Layouts
            XmlDocument ribbonExtensions = new XmlDocument();
 
            ribbonExtensions.Load(GetRibbonPath("ActivityMaster_TabDefinition.xml"));
-           string resouceRibbon = ResourceRibbonXML(ribbonExtensions);
-           ribbonExtensions.LoadXml(resouceRibbon);
+           string localizedRibbon = ResourceRibbonXML(ribbonExtensions);
+           ribbonExtensions.LoadXml(localizedRibbon);
            ribbon.RegisterDataExtension(ribbonExtensions.FirstChild, "Ribbon.Tabs._children");
 
            ribbonExtensions.Load(GetRibbonPath("ActivityMaster_Template.xml"));
