@@ -314,16 +314,16 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
                     {
                         try
                         {
-                            SPWeb cweb = Web;
+                            SPWeb itemWeb = Web;
                             if (!string.IsNullOrEmpty(WebId))
                             {
                                 // Opens the web given by WebId, so the target list can be in
                                 // another web than the current one. The opened SPWeb is not
                                 // disposed here.
-                                cweb = Site.OpenWeb(new Guid(WebId)); 
+                                itemWeb = Site.OpenWeb(new Guid(WebId)); 
                             }
 
-                            currentItemContext = SPContext.GetContext(Context, 0, new Guid(ListId), cweb);
+                            currentItemContext = SPContext.GetContext(Context, 0, new Guid(ListId), itemWeb);
                         }
                         catch
                         {
@@ -384,8 +384,8 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
                 bool ret = true;
                 if (CurrentField != null)
                 {
-                    SPFieldType tp = CurrentField.Type;
-                    switch (tp)
+                    SPFieldType fieldType = CurrentField.Type;
+                    switch (fieldType)
                     {
                         case SPFieldType.Text:
                         case SPFieldType.Note:
@@ -414,8 +414,8 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
                 bool ret = true;
                 if (CurrentField != null)
                 {
-                    SPFieldType tp = CurrentField.Type;
-                    switch (tp)
+                    SPFieldType fieldType = CurrentField.Type;
+                    switch (fieldType)
                     {
                         case SPFieldType.Recurrence:
                         case SPFieldType.CrossProjectLink:
@@ -624,9 +624,9 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
             {
                 try
                 {
-                    TextWithReferenceTags twrt = (TextWithReferenceTags)SerializeUtil.Deserialize(typeof(TextWithReferenceTags), sctl.Value);
+                    TextWithReferenceTags textWithTags = (TextWithReferenceTags)SerializeUtil.Deserialize(typeof(TextWithReferenceTags), sctl.Value);
 
-                    SetAssociationData(twrt.Text);
+                    SetAssociationData(textWithTags.Text);
                 }
                 catch { }
             }
@@ -732,8 +732,8 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
                         // DateTime, Boolean-like and Integer columns need typed values. Lookup and
                         // Recurrence keep the raw string. Other types fall through to the string
                         // and taxonomy handling below.
-                        SPFieldType tp = CurrentField.Type;
-                        switch (tp)
+                        SPFieldType fieldType = CurrentField.Type;
+                        switch (fieldType)
                         {
                             case SPFieldType.DateTime:
                                 objValue = DateTime.Parse(strValue);
@@ -878,11 +878,11 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
                         }
                     }
                     else if(CurrentField.Type == SPFieldType.Lookup) {
-                        SPFieldLookup lkfld = CurrentField as SPFieldLookup;
+                        SPFieldLookup lookupField = CurrentField as SPFieldLookup;
 
                         // Multi-value lookups return the editor's string for both the value and
                         // the display text.
-                        if (lkfld.AllowMultipleValues)
+                        if (lookupField.AllowMultipleValues)
                         {
                             _retDisplayText = FormField1.Value.ToString();
 
