@@ -412,7 +412,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             // Adds a handler with null activation properties so workflow-property tokens can be
             // parsed while testing, when no workflow instance exists.
             SPWorkflowActivationPropertiesHandler handler =
-                new SPWorkflowActivationPropertiesHandler((SPWorkflowActivationProperties)null);
+                new SPWorkflowActivationPropertiesHandler(null);
             handler.NodeFormater = new SpecialPickerItemFormater(new WorkflowKeyWords());
 
             parsers.Add(handler);
