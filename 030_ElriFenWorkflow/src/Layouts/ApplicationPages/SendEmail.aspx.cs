@@ -53,17 +53,17 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             // the user typed, so a save never overwrites edits with the stored values.
             if (!IsPostBack)
             {
-                SendEmailParameter parame = Helper.GetActivityConfig<SendEmailParameter>();
-                if (parame != null)
+                SendEmailParameter parameter = Helper.GetActivityConfig<SendEmailParameter>();
+                if (parameter != null)
                 {
-                    if (parame.BodyValue != null)
-                    { txtBody.Text = parame.BodyValue.Text; }
-                    if (parame.SubjectValue != null)
-                    { fieldEditControlSubject.Value = parame.SubjectValue; }
-                    if (parame.To != null)
-                    { RecipientSelectorTo.Value = parame.To; }
-                    if (parame.CC != null)
-                    { RecipientSelectorCC.Value = parame.CC; }
+                    if (parameter.BodyValue != null)
+                    { txtBody.Text = parameter.BodyValue.Text; }
+                    if (parameter.SubjectValue != null)
+                    { fieldEditControlSubject.Value = parameter.SubjectValue; }
+                    if (parameter.To != null)
+                    { RecipientSelectorTo.Value = parameter.To; }
+                    if (parameter.CC != null)
+                    { RecipientSelectorCC.Value = parameter.CC; }
                 }
 
                 // The subject control gets its list, process and validation target only on first
@@ -138,22 +138,22 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             // otherwise the page stays open with the messages shown.
             if (isValid)
             {
-                SendEmailParameter parame = new SendEmailParameter();
-                parame.To = RecipientSelectorTo.Value;
+                SendEmailParameter parameter = new SendEmailParameter();
+                parameter.To = RecipientSelectorTo.Value;
                 // CC is copied only when set, so a missing CC leaves the parameter's own default
                 // in place.
                 if (RecipientSelectorCC.Value != null)
-                { parame.CC = RecipientSelectorCC.Value; }
-                parame.SubjectValue = fieldEditControlSubject.Value;
+                { parameter.CC = RecipientSelectorCC.Value; }
+                parameter.SubjectValue = fieldEditControlSubject.Value;
                 // Reference tags are worked out from the body text against the same picker groups
                 // bound in BoundColumnPicker, so only tags that match an offered column, special
                 // value or variable are recorded.
-                parame.BodyValue = new global::ElriFen.Workflow.Controls.Data.TextWithReferenceTags(txtBody.Text)
+                parameter.BodyValue = new global::ElriFen.Workflow.Controls.Data.TextWithReferenceTags(txtBody.Text)
                     {
                         ReferenceTags = ConditionTagReferenceAnalyzer.GetInReferencedTagsBySourceData(txtBody.Text, spbColumnPicker.DataSource)
                     };
 
-                Helper.SaveActivityConfig<SendEmailParameter>(parame);
+                Helper.SaveActivityConfig<SendEmailParameter>(parameter);
                 Helper.CloseWindow();
             }
         }
