@@ -48,19 +48,19 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             // As in the other step dialogs, the saved settings are shown on the first request only.
             if (!IsPostBack)
             {
-                ApprovalParameter parame = Helper.GetActivityConfig<ApprovalParameter>() ?? new ApprovalParameter();
-                if (!string.IsNullOrEmpty(parame.Approvers))
-                { RecipientSelectorApprovers.Value = (Recipient)SerializeUtil.Deserialize(typeof(Recipient), parame.Approvers); }
-                txtTaskName.Text = parame.TaskName;
-                rblApprovalOption.SelectedValue = parame.ApprovalOption.ToString();
-                DurationDayTextBox.Text = TimeSpan.FromTicks(parame.ExpectedDuration).Days.ToString();
-                chkEnableSendEmail.Checked = parame.EnableSendEmail;
-                if (!string.IsNullOrEmpty(parame.CC))
-                { RecipientSelectorCC.Value = (Recipient)SerializeUtil.Deserialize(typeof(Recipient), parame.CC); }
-                if (!string.IsNullOrEmpty(parame.Subject))
-                { fieldEditControlSubject.Value = (TextWithReferenceTags)SerializeUtil.Deserialize(typeof(TextWithReferenceTags), parame.Subject); }
-                if (!string.IsNullOrEmpty(parame.Body))
-                { txtBody.Text = ((TextWithReferenceTags)SerializeUtil.Deserialize(typeof(TextWithReferenceTags), parame.Body)).Text; }
+                ApprovalParameter parameter = Helper.GetActivityConfig<ApprovalParameter>() ?? new ApprovalParameter();
+                if (!string.IsNullOrEmpty(parameter.Approvers))
+                { RecipientSelectorApprovers.Value = (Recipient)SerializeUtil.Deserialize(typeof(Recipient), parameter.Approvers); }
+                txtTaskName.Text = parameter.TaskName;
+                rblApprovalOption.SelectedValue = parameter.ApprovalOption.ToString();
+                DurationDayTextBox.Text = TimeSpan.FromTicks(parameter.ExpectedDuration).Days.ToString();
+                chkEnableSendEmail.Checked = parameter.EnableSendEmail;
+                if (!string.IsNullOrEmpty(parameter.CC))
+                { RecipientSelectorCC.Value = (Recipient)SerializeUtil.Deserialize(typeof(Recipient), parameter.CC); }
+                if (!string.IsNullOrEmpty(parameter.Subject))
+                { fieldEditControlSubject.Value = (TextWithReferenceTags)SerializeUtil.Deserialize(typeof(TextWithReferenceTags), parameter.Subject); }
+                if (!string.IsNullOrEmpty(parameter.Body))
+                { txtBody.Text = ((TextWithReferenceTags)SerializeUtil.Deserialize(typeof(TextWithReferenceTags), parameter.Body)).Text; }
 
                 fieldEditControlSubject.SourceListId = Helper.ListID.ToString();
                 fieldEditControlSubject.WorkflowID = Helper.WorkflowID;
@@ -93,7 +93,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             PickerItemGroupCollection groups = new PickerItemGroupCollection();
             groups.Add(variables);
 
-            ApprovalParameter parame = new ApprovalParameter
+            ApprovalParameter parameter = new ApprovalParameter
             {
                 Approvers = SerializeUtil.Seralize(RecipientSelectorApprovers.Value),
                 TaskName = txtTaskName.Text,
@@ -107,7 +107,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                     ReferenceTags = ConditionTagReferenceAnalyzer.GetInReferencedTagsBySourceData(txtBody.Text, groups)
                 })
             };
-            Helper.SaveActivityConfig<ApprovalParameter>(parame);
+            Helper.SaveActivityConfig<ApprovalParameter>(parameter);
             Helper.CloseWindow();
         }
 
