@@ -627,20 +627,20 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             return true;
         }
 
-        private string ConvertToString(SPListItem value, SPField field)
+        private string ConvertToString(SPListItem item, SPField field)
         {
             string valueString = string.Empty;
-            if (value != null && field != null)
+            if (item != null && field != null)
             {
                 try
                 {
                     if (field.Id == SPBuiltInFieldId.Title)
                     {
-                        valueString = string.Format("<A href='{0}?ID={1}'>{2}</A>", value.ParentList.DefaultDisplayFormUrl, value.ID, SPHttpUtility.HtmlEncode(field.GetFieldValueAsText(value[field.Id])));
+                        valueString = string.Format("<A href='{0}?ID={1}'>{2}</A>", item.ParentList.DefaultDisplayFormUrl, item.ID, SPHttpUtility.HtmlEncode(field.GetFieldValueAsText(item[field.Id])));
                     }
                     else if (CreatedByAndModifiedByField.IndexOf(field.Id.ToString()) >= 0)
                     {
-                        string[] userData = value[field.Id].ToString().Split(new string[] { ";", "#" }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] userData = item[field.Id].ToString().Split(new string[] { ";", "#" }, StringSplitOptions.RemoveEmptyEntries);
                         valueString = string.Format("<A href='{0}/_layouts/15/userdisp.aspx?ID={1}'>{2}</A>", this.Web.Url.ToLower(), userData[0], userData[1]);
                     }
                     else if (field is SPFieldMultiLineText)
@@ -649,16 +649,16 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 
                         if (textField != null && textField.AppendOnly)
                         {
-                            valueString = FieldUtility.GetAppendtextAsHtml(value, field.Title);
+                            valueString = FieldUtility.GetAppendtextAsHtml(item, field.Title);
                         }
                         else
                         {
-                            valueString = field.GetFieldValueAsHtml(value[field.Id]);
+                            valueString = field.GetFieldValueAsHtml(item[field.Id]);
                         }
                     }
                     else
                     {
-                        valueString = SPHttpUtility.HtmlEncode(field.GetFieldValueAsText(value[field.Id]));
+                        valueString = SPHttpUtility.HtmlEncode(field.GetFieldValueAsText(item[field.Id]));
                     }
                 }
                 catch
