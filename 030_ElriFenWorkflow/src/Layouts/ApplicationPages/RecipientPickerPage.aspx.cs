@@ -261,13 +261,13 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         private string MakeDialog(string webid, string listid, string RecipientId, RecipientAction action)
         {
             string urlFormat = @"{0}/_layouts/ElriFen.Workflow/{1}?SiteID={2}&WebID={3}&ListID={4}&CurrentList={5}&WorkflowID={6}&ExternalID={7}&Action={8}";
-            string strScript = string.Format(urlFormat, Web.Url, "ExternalRecipientPage.aspx", Site.ID.ToString(), webid, listid, ListID.ToString(), Microsoft.SharePoint.Utilities.SPHttpUtility.UrlKeyValueEncode(Request["WorkflowID"]), ExternalHiddenValue.ClientID, action.ToString(), RecipientId);
+            string dialogUrl = string.Format(urlFormat, Web.Url, "ExternalRecipientPage.aspx", Site.ID.ToString(), webid, listid, ListID.ToString(), Microsoft.SharePoint.Utilities.SPHttpUtility.UrlKeyValueEncode(Request["WorkflowID"]), ExternalHiddenValue.ClientID, action.ToString(), RecipientId);
             if (action != RecipientAction.Add)
             {
-                strScript += string.Format("&Recipient={0}", RecipientId);
+                dialogUrl += string.Format("&Recipient={0}", RecipientId);
             }
 
-            string stringScript = "SP.UI.ModalDialog.showModalDialog({url: '" + Microsoft.SharePoint.Utilities.SPHttpUtility.EcmaScriptStringLiteralEncode(strScript) + "', autoSize: true, showClose:true, title: '" + ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.ExternalRecipientDialogTitle) + "', dialogReturnValueCallback: onDialogClose});";
+            string stringScript = "SP.UI.ModalDialog.showModalDialog({url: '" + Microsoft.SharePoint.Utilities.SPHttpUtility.EcmaScriptStringLiteralEncode(dialogUrl) + "', autoSize: true, showClose:true, title: '" + ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.ExternalRecipientDialogTitle) + "', dialogReturnValueCallback: onDialogClose});";
             stringScript = "if(!document.getElementById('" + EnableExternalColumnCheckBox.ClientID + "').checked) return;" + stringScript;
 
             return stringScript;
@@ -397,7 +397,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             {
                 for (int i = 0; i < accountCount; i++)
                 {
-                    string val = PeopleEditor.Accounts[i].ToString();
+                    string account = PeopleEditor.Accounts[i].ToString();
                     string dispayMemberValue = string.Empty;
                     try
                     {
@@ -407,7 +407,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                     {
                         dispayMemberValue = PeopleEditor.Accounts[i].ToString();
                     }
-                    recipientData.Peoples.Add(val);
+                    recipientData.Peoples.Add(account);
                     recipientData.DisplayNames.Add(dispayMemberValue);
                 }
             }
