@@ -287,18 +287,18 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 items.Add(item);
             }
 
-            using (SPBWebList Webs = web.GetSubwebs())
+            using (SPBWebList subwebs = web.GetSubwebs())
             {
                 // Subwebs are sorted by title so the last one can be detected by count and drawn
                 // with the closing branch.
-                Webs.Sort(CompareWebsite);
+                subwebs.Sort(CompareWebsite);
 
-                int count = Webs.Count;
-                int process = 0;
-                foreach (SPWeb subweb in Webs)
+                int count = subwebs.Count;
+                int visited = 0;
+                foreach (SPWeb subweb in subwebs)
                 {
-                    process++;
-                    BuildWebItem(subweb, prefix, process == count, ref items);
+                    visited++;
+                    BuildWebItem(subweb, prefix, visited == count, ref items);
                 }
             }
         }
@@ -540,10 +540,10 @@ catch(ex)
             if (Request.QueryString["Action"] != RecipientAction.Add.ToString() && CanSetAgain.Value != "false")
             {
                 List<ExternalRecipient> recipients = new List<ExternalRecipient>();
-                string IDString = ExternalColumnDialogClientIDHtmlInputHidden.Value;
-                if (!string.IsNullOrEmpty(IDString))
+                string recipientsXml = ExternalColumnDialogClientIDHtmlInputHidden.Value;
+                if (!string.IsNullOrEmpty(recipientsXml))
                 {
-                    recipients = XmlSerializerT<List<ExternalRecipient>>.Deserialize(IDString);
+                    recipients = XmlSerializerT<List<ExternalRecipient>>.Deserialize(recipientsXml);
                     // The "Recipient" query value must parse as a Guid whenever the hidden field
                     // holds data, or new Guid throws.
                     ExternalRecipient recipient = recipients.Find(ex => ex.ID == new Guid(Request.QueryString["Recipient"]));
@@ -589,9 +589,9 @@ catch(ex)
         {
             string result = string.Empty;
             List<ExternalRecipient> recipients = new List<ExternalRecipient>();
-            string IDString = ExternalColumnDialogClientIDHtmlInputHidden.Value;
-            if (!string.IsNullOrEmpty(IDString))
-                recipients = XmlSerializerT<List<ExternalRecipient>>.Deserialize(IDString);
+            string recipientsXml = ExternalColumnDialogClientIDHtmlInputHidden.Value;
+            if (!string.IsNullOrEmpty(recipientsXml))
+                recipients = XmlSerializerT<List<ExternalRecipient>>.Deserialize(recipientsXml);
 
             bool isExist = false;
             // Only the first recipient with the same destination list is examined. When editing, a
@@ -771,12 +771,12 @@ catch(ex)
         private void DeleteButton_Click(object sender, EventArgs e)
         {
             List<ExternalRecipient> recipients = new List<ExternalRecipient>();
-            string IDString = ExternalColumnDialogClientIDHtmlInputHidden.Value;
-            if (!string.IsNullOrEmpty(IDString))
+            string recipientsXml = ExternalColumnDialogClientIDHtmlInputHidden.Value;
+            if (!string.IsNullOrEmpty(recipientsXml))
             {
                 try
                 {
-                    recipients = XmlSerializerT<List<ExternalRecipient>>.Deserialize(IDString);
+                    recipients = XmlSerializerT<List<ExternalRecipient>>.Deserialize(recipientsXml);
                     // A missing ID makes Find return null, and Remove(null) leaves the list
                     // unchanged. Any parse or deserialize failure is swallowed, so the dialog
                     // stays open and no result is returned.
