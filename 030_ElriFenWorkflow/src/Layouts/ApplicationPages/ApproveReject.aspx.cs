@@ -260,21 +260,20 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 {
                     SPList taskList = Web.Lists.GetList(new Guid(_taskListID), true);
                     SPListItemCollection taskItems = taskList.Items;
-                    bool isAllAssignTasksCompleted = false;
+                    bool hasUnansweredTask = false;
                     // Every task in the list is scanned; only tasks with the same approval record
-                    // id count. The flag is set when an unanswered sibling exists, despite its
-                    // name.
+                    // id count. The flag is set when an unanswered sibling exists.
                     foreach (SPListItem taskItem in taskItems)
                     {
                         if (taskItem["WorkflowApprovalHistoryItemID"] != null)
                         {
                             if (int.Parse(taskItem["WorkflowApprovalHistoryItemID"].ToString()).Equals(_workflowApprovalHistoryListItemID) && taskItem[SPBuiltInFieldId.WorkflowOutcome] == null)
                             {
-                                isAllAssignTasksCompleted = true;
+                                hasUnansweredTask = true;
                             }
                         }
                     }
-                    if (!isAllAssignTasksCompleted)
+                    if (!hasUnansweredTask)
                     {
                         _approvalHistory.SaveApprovalResult(approvalResult, _workflowApprovalHistoryListItemID, true);
                     }
