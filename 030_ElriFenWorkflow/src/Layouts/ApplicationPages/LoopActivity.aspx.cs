@@ -172,29 +172,29 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         {
             base.OnSave(sender, e);
             ConditionEditor.Condition condition = new SharePoint.WebControls.Condition();
-            ConditionTagReferenceAnalyzer advancedAnalyzer = null;
+            ConditionTagReferenceAnalyzer analyzer = null;
             bool validated = false;
 
             if (ConditionTypeRadioButtonList.SelectedValue == "basic")
             {
                 // Reference tags are analysed against the basic editor's data source on both
                 // paths. The advanced path reads its picker tags from AdvancedControl instead.
-                advancedAnalyzer = new ConditionTagReferenceAnalyzer(this.BasicConditionEditor.AdvancedValue, BasicConditionEditor.DataSource);
+                analyzer = new ConditionTagReferenceAnalyzer(this.BasicConditionEditor.AdvancedValue, BasicConditionEditor.DataSource);
                 condition.Category = ConditionCategory.General;
                 condition.AdvancedContent = BasicConditionEditor.AdvancedValue;
                 condition.Content = BasicConditionEditor.CAMLValue;
                 condition.PickerTags = BasicConditionEditor.DataSource.GetDataSourceListTags();
-                condition.ReferenceTags = advancedAnalyzer.GetInUsedReferenceTags();
+                condition.ReferenceTags = analyzer.GetInUsedReferenceTags();
                 validated = BasicConditionEditor.Validate();
 
             }
             else
             {
-                advancedAnalyzer = new ConditionTagReferenceAnalyzer(this.AdvancedControl.Condition, BasicConditionEditor.DataSource);
+                analyzer = new ConditionTagReferenceAnalyzer(this.AdvancedControl.Condition, BasicConditionEditor.DataSource);
                 condition.Category = ConditionCategory.Advanced;
                 condition.AdvancedContent = AdvancedControl.Condition;
                 condition.PickerTags = AdvancedControl.SourceListTags;
-                condition.ReferenceTags = advancedAnalyzer.GetInUsedReferenceTags();
+                condition.ReferenceTags = analyzer.GetInUsedReferenceTags();
                 validated = AdvancedControl.Validate();
 
             }
