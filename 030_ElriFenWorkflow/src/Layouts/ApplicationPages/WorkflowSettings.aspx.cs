@@ -79,13 +79,13 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 
             // A malformed ListId is swallowed and Guid.Empty is used; the indexer is then given
             // the empty GUID.
-            Guid guid = Guid.Empty;
+            Guid listGuid = Guid.Empty;
             try
             {
-                guid = new Guid(listId);
+                listGuid = new Guid(listId);
             }
             catch { }
-            list = this.Web.Lists[guid];
+            list = this.Web.Lists[listGuid];
         }
 
         protected override bool CheckUserPermissions()
