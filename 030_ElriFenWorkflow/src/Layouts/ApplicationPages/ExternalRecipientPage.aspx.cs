@@ -287,18 +287,18 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 items.Add(item);
             }
 
-            using (SPBWebList Webs = web.GetSubwebs())
+            using (SPBWebList subwebs = web.GetSubwebs())
             {
                 // Subwebs are sorted by title so the last one can be detected by count and drawn
                 // with the closing branch.
-                Webs.Sort(CompareWebsite);
+                subwebs.Sort(CompareWebsite);
 
-                int count = Webs.Count;
-                int process = 0;
-                foreach (SPWeb subweb in Webs)
+                int count = subwebs.Count;
+                int visited = 0;
+                foreach (SPWeb subweb in subwebs)
                 {
-                    process++;
-                    BuildWebItem(subweb, prefix, process == count, ref items);
+                    visited++;
+                    BuildWebItem(subweb, prefix, visited == count, ref items);
                 }
             }
         }
@@ -317,7 +317,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             if (ListDropDownList != null)
             {
                 ListDropDownList.Items.Clear();
-                ListItem tempItem = null;
+                ListItem listOption = null;
                 foreach (SPList list in web.Lists)
                 {
                     // Only lists that are not hidden and have RequestAccessEnabled are offered,
@@ -326,11 +326,11 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                     {
                         if (list.ID != CurrentListID)
                         {
-                            tempItem = new ListItem();
-                            tempItem.Text = list.Title;
-                            tempItem.Value = list.ID.ToString();
-                            tempItem.Attributes.Add("title", tempItem.Text);
-                            ListDropDownList.Items.Add(tempItem);
+                            listOption = new ListItem();
+                            listOption.Text = list.Title;
+                            listOption.Value = list.ID.ToString();
+                            listOption.Attributes.Add("title", listOption.Text);
+                            ListDropDownList.Items.Add(listOption);
                             // On the first request the drop-down is preselected from the "ListID"
                             // query value. It is set on every loop pass, so the selection takes
                             // effect once the matching item has been added.
@@ -346,27 +346,27 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             if (ColumnCheckBoxList != null)
             {
                 this.ColumnCheckBoxList.Items.Clear();
-                List<PickerItem> tempList = new List<PickerItem>();
-                tempList = new ColumnHandler(list, null).GetRelatedPersonOrGroupColumnList();
-                ListItem tempItem;
-                foreach (PickerItem item in tempList)
+                List<PickerItem> personColumns = new List<PickerItem>();
+                personColumns = new ColumnHandler(list, null).GetRelatedPersonOrGroupColumnList();
+                ListItem columnOption;
+                foreach (PickerItem item in personColumns)
                 {
-                    tempItem = new ListItem();
-                    tempItem.Text = item.Text;
-                    tempItem.Attributes["title"] = tempItem.Text;
+                    columnOption = new ListItem();
+                    columnOption.Text = item.Text;
+                    columnOption.Attributes["title"] = columnOption.Text;
 
                     // The check box value is the column text, not an internal name. Saved columns
                     // are later matched by this text in BindColumnCheckBoxList.
-                    tempItem.Value = item.Text;
-                    ColumnCheckBoxList.Items.Add(tempItem);
+                    columnOption.Value = item.Text;
+                    ColumnCheckBoxList.Items.Add(columnOption);
                 }
             }
         }
         private void BindCondition(SPList list)
         {
-            ColumnHandler ch = new ColumnHandler();
-            SpecialColumnHandler sh = new SpecialColumnHandler(list, null, new WorkflowKeyWords());
-            ch.List = list;
+            ColumnHandler columnHandler = new ColumnHandler();
+            SpecialColumnHandler specialHandler = new SpecialColumnHandler(list, null, new WorkflowKeyWords());
+            columnHandler.List = list;
 
             AdvancedConditionControl.List = list;
 
@@ -375,8 +375,8 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             PickerItemGroup specialGroup = new PickerItemGroup(ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.SpecialTitle));
             PickerItemGroup currentGroup = new PickerItemGroup(ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.ColumnTitle));
             
-            specialGroup.AddRange(sh.GetSpecialColumnList(new SpecialPickerItemFormater(new WorkflowKeyWords())));
-            externalGroup.AddRange(ch.GetColumnList(new ColumnPickerItemFormater(DynamicList.Title, new WorkflowKeyWords())));
+            specialGroup.AddRange(specialHandler.GetSpecialColumnList(new SpecialPickerItemFormater(new WorkflowKeyWords())));
+            externalGroup.AddRange(columnHandler.GetColumnList(new ColumnPickerItemFormater(DynamicList.Title, new WorkflowKeyWords())));
             variableGroup.AddRange(WorkflowUtility.GetWorkflowVariableList(_helper.WorkflowID));
 
             // Marks the external list group as queried, unlike the variable, current-list and
@@ -412,7 +412,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             // Adds a handler with null activation properties so workflow-property tokens can be
             // parsed while testing, when no workflow instance exists.
             SPWorkflowActivationPropertiesHandler handler =
-                new SPWorkflowActivationPropertiesHandler((SPWorkflowActivationProperties)null);
+                new SPWorkflowActivationPropertiesHandler(null);
             handler.NodeFormater = new SpecialPickerItemFormater(new WorkflowKeyWords());
 
             parsers.Add(handler);
@@ -540,10 +540,10 @@ catch(ex)
             if (Request.QueryString["Action"] != RecipientAction.Add.ToString() && CanSetAgain.Value != "false")
             {
                 List<ExternalRecipient> recipients = new List<ExternalRecipient>();
-                string IDString = ExternalColumnDialogClientIDHtmlInputHidden.Value;
-                if (!string.IsNullOrEmpty(IDString))
+                string recipientsXml = ExternalColumnDialogClientIDHtmlInputHidden.Value;
+                if (!string.IsNullOrEmpty(recipientsXml))
                 {
-                    recipients = XmlSerializerT<List<ExternalRecipient>>.Deserialize(IDString);
+                    recipients = XmlSerializerT<List<ExternalRecipient>>.Deserialize(recipientsXml);
                     // The "Recipient" query value must parse as a Guid whenever the hidden field
                     // holds data, or new Guid throws.
                     ExternalRecipient recipient = recipients.Find(ex => ex.ID == new Guid(Request.QueryString["Recipient"]));
@@ -589,9 +589,9 @@ catch(ex)
         {
             string result = string.Empty;
             List<ExternalRecipient> recipients = new List<ExternalRecipient>();
-            string IDString = ExternalColumnDialogClientIDHtmlInputHidden.Value;
-            if (!string.IsNullOrEmpty(IDString))
-                recipients = XmlSerializerT<List<ExternalRecipient>>.Deserialize(IDString);
+            string recipientsXml = ExternalColumnDialogClientIDHtmlInputHidden.Value;
+            if (!string.IsNullOrEmpty(recipientsXml))
+                recipients = XmlSerializerT<List<ExternalRecipient>>.Deserialize(recipientsXml);
 
             bool isExist = false;
             // Only the first recipient with the same destination list is examined. When editing, a
@@ -771,12 +771,12 @@ catch(ex)
         private void DeleteButton_Click(object sender, EventArgs e)
         {
             List<ExternalRecipient> recipients = new List<ExternalRecipient>();
-            string IDString = ExternalColumnDialogClientIDHtmlInputHidden.Value;
-            if (!string.IsNullOrEmpty(IDString))
+            string recipientsXml = ExternalColumnDialogClientIDHtmlInputHidden.Value;
+            if (!string.IsNullOrEmpty(recipientsXml))
             {
                 try
                 {
-                    recipients = XmlSerializerT<List<ExternalRecipient>>.Deserialize(IDString);
+                    recipients = XmlSerializerT<List<ExternalRecipient>>.Deserialize(recipientsXml);
                     // A missing ID makes Find return null, and Remove(null) leaves the list
                     // unchanged. Any parse or deserialize failure is swallowed, so the dialog
                     // stays open and no result is returned.

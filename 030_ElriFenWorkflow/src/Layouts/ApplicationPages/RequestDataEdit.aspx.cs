@@ -269,11 +269,11 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                     else if (pair.DataType == SPFieldType.DateTime.ToString())
                     {
                         control = new DateTimeControl();
-                        DateTimeControl dataCtrl = control as DateTimeControl;
-                        dataCtrl.LocaleId = Convert.ToInt32(this.Region.LocaleId);
-                        dataCtrl.HoursMode24 = this.Region.Time24;
-                        dataCtrl.Calendar = (SPCalendarType)Enum.Parse(typeof(SPCalendarType), this.Region.CalendarType.ToString());
-                        dataCtrl.IsRequiredField = true;
+                        DateTimeControl dateControl = control as DateTimeControl;
+                        dateControl.LocaleId = Convert.ToInt32(this.Region.LocaleId);
+                        dateControl.HoursMode24 = this.Region.Time24;
+                        dateControl.Calendar = (SPCalendarType)Enum.Parse(typeof(SPCalendarType), this.Region.CalendarType.ToString());
+                        dateControl.IsRequiredField = true;
                     }
                     else if (pair.DataType == SPFieldType.Boolean.ToString())
                     {
@@ -350,8 +350,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             string strMapping = externalData[RequestDataActivity.VARIABLESMAPPINGKEY].ToString();
             if (!string.IsNullOrEmpty(strMapping))
             {
-                var variableParis = SerializeUtil.Deserialize(typeof(List<DataVariablePair>), strMapping) as List<DataVariablePair>;
-                return variableParis;
+                return SerializeUtil.Deserialize(typeof(List<DataVariablePair>), strMapping) as List<DataVariablePair>;
             }
 
             return null;
@@ -410,8 +409,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         /// <returns>the external properties.</returns>
         private Hashtable GetExternalProperties()
         {
-            Hashtable externalData = SPWorkflowTask.GetExtendedPropertiesAsHashtable(this.TaskItem);
-            return externalData;
+            return SPWorkflowTask.GetExtendedPropertiesAsHashtable(this.TaskItem);
         }
 
         /// <summary>
@@ -434,11 +432,11 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             }
             else if (control is DateTimeControl)
             {
-                DateTimeControl dateCtr = control as DateTimeControl;
-                dateCtr.Validate();
-                if (dateCtr.IsValid && !dateCtr.IsDateEmpty)
+                DateTimeControl dateControl = control as DateTimeControl;
+                dateControl.Validate();
+                if (dateControl.IsValid && !dateControl.IsDateEmpty)
                 {
-                    result = dateCtr.SelectedDate.ToString();
+                    result = dateControl.SelectedDate.ToString();
                 }
                 else
                 {
@@ -521,7 +519,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         /// </summary>
         private bool GetData(out string strMapping)
         {
-            List<DataVariablePair> variableParis = this.GetVariableFields();
+            List<DataVariablePair> variablePairs = this.GetVariableFields();
             TableRow row = null;
             strMapping = string.Empty;
 
@@ -536,9 +534,9 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 Label LabError = row.Cells[1].Controls[1] as Label;
 
                 string errorMessage = LabError.Text;
-                if (TestDataValue(strValue, variableParis[i], out newData, out errorMessage))
+                if (TestDataValue(strValue, variablePairs[i], out newData, out errorMessage))
                 {
-                    variableParis[i].DataValue = newData;
+                    variablePairs[i].DataValue = newData;
                     LabError.Visible = false;
                 }
                 else
@@ -549,7 +547,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 }
             }
             if (result)
-                strMapping = SerializeUtil.Seralize(variableParis);
+                strMapping = SerializeUtil.Seralize(variablePairs);
             return result;
         }
 
@@ -629,20 +627,20 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             return true;
         }
 
-        private string ConvertToString(SPListItem value, SPField field)
+        private string ConvertToString(SPListItem item, SPField field)
         {
             string valueString = string.Empty;
-            if (value != null && field != null)
+            if (item != null && field != null)
             {
                 try
                 {
                     if (field.Id == SPBuiltInFieldId.Title)
                     {
-                        valueString = string.Format("<A href='{0}?ID={1}'>{2}</A>", value.ParentList.DefaultDisplayFormUrl, value.ID, SPHttpUtility.HtmlEncode(field.GetFieldValueAsText(value[field.Id])));
+                        valueString = string.Format("<A href='{0}?ID={1}'>{2}</A>", item.ParentList.DefaultDisplayFormUrl, item.ID, SPHttpUtility.HtmlEncode(field.GetFieldValueAsText(item[field.Id])));
                     }
                     else if (CreatedByAndModifiedByField.IndexOf(field.Id.ToString()) >= 0)
                     {
-                        string[] userData = value[field.Id].ToString().Split(new string[] { ";", "#" }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] userData = item[field.Id].ToString().Split(new string[] { ";", "#" }, StringSplitOptions.RemoveEmptyEntries);
                         valueString = string.Format("<A href='{0}/_layouts/15/userdisp.aspx?ID={1}'>{2}</A>", this.Web.Url.ToLower(), userData[0], userData[1]);
                     }
                     else if (field is SPFieldMultiLineText)
@@ -651,16 +649,16 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 
                         if (textField != null && textField.AppendOnly)
                         {
-                            valueString = FieldUtility.GetAppendtextAsHtml(value, field.Title);
+                            valueString = FieldUtility.GetAppendtextAsHtml(item, field.Title);
                         }
                         else
                         {
-                            valueString = field.GetFieldValueAsHtml(value[field.Id]);
+                            valueString = field.GetFieldValueAsHtml(item[field.Id]);
                         }
                     }
                     else
                     {
-                        valueString = SPHttpUtility.HtmlEncode(field.GetFieldValueAsText(value[field.Id]));
+                        valueString = SPHttpUtility.HtmlEncode(field.GetFieldValueAsText(item[field.Id]));
                     }
                 }
                 catch

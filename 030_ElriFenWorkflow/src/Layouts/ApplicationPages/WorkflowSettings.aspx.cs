@@ -79,13 +79,13 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 
             // A malformed ListId is swallowed and Guid.Empty is used; the indexer is then given
             // the empty GUID.
-            Guid guid = Guid.Empty;
+            Guid listGuid = Guid.Empty;
             try
             {
-                guid = new Guid(listId);
+                listGuid = new Guid(listId);
             }
             catch { }
-            list = this.Web.Lists[guid];
+            list = this.Web.Lists[listGuid];
         }
 
         protected override bool CheckUserPermissions()
@@ -128,11 +128,11 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             {
                 configPageHelper = new ConfigPageHelper(this);
                 DataTable releasedWorkflowItems;
-                DataTable unpublihsedWorkflowItems;
+                DataTable unpublishedWorkflowItems;
                 DataTable modifiedWorkflowItems;
-                repository.GetWorkflowDataTables(listId, out unpublihsedWorkflowItems, out releasedWorkflowItems, out modifiedWorkflowItems);
+                repository.GetWorkflowDataTables(listId, out unpublishedWorkflowItems, out releasedWorkflowItems, out modifiedWorkflowItems);
 
-                UnpublishedRepeater.DataSource = unpublihsedWorkflowItems;
+                UnpublishedRepeater.DataSource = unpublishedWorkflowItems;
                 UnpublishedRepeater.DataBind();
 
                 ReleasedRepeater.DataSource = releasedWorkflowItems;

@@ -81,7 +81,7 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
 
         #endregion
 
-        private bool _Btn_OK;
+        private bool _okClicked;
         private ConfigPageHelper _helper;
 
         #region License
@@ -267,10 +267,10 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
                 if (ViewState["FieldEditValueType"] == null)
                 {
                     FieldEditValueOption ret = FieldEditValueOption.EnterValue;
-                    string str = Request.QueryString[ParamVType];
-                    if (!string.IsNullOrEmpty(str))
+                    string valueTypeName = Request.QueryString[ParamVType];
+                    if (!string.IsNullOrEmpty(valueTypeName))
                     {
-                        ret = (FieldEditValueOption)System.Enum.Parse(typeof(FieldEditValueOption), str);
+                        ret = (FieldEditValueOption)System.Enum.Parse(typeof(FieldEditValueOption), valueTypeName);
                     }
 
                     if (IsSimpleMode)
@@ -314,16 +314,16 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
                     {
                         try
                         {
-                            SPWeb cweb = Web;
+                            SPWeb itemWeb = Web;
                             if (!string.IsNullOrEmpty(WebId))
                             {
                                 // Opens the web given by WebId, so the target list can be in
                                 // another web than the current one. The opened SPWeb is not
                                 // disposed here.
-                                cweb = Site.OpenWeb(new Guid(WebId)); 
+                                itemWeb = Site.OpenWeb(new Guid(WebId)); 
                             }
 
-                            currentItemContext = SPContext.GetContext(Context, 0, new Guid(ListId), cweb);
+                            currentItemContext = SPContext.GetContext(Context, 0, new Guid(ListId), itemWeb);
                         }
                         catch
                         {
@@ -384,8 +384,8 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
                 bool ret = true;
                 if (CurrentField != null)
                 {
-                    SPFieldType tp = CurrentField.Type;
-                    switch (tp)
+                    SPFieldType fieldType = CurrentField.Type;
+                    switch (fieldType)
                     {
                         case SPFieldType.Text:
                         case SPFieldType.Note:
@@ -414,8 +414,8 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
                 bool ret = true;
                 if (CurrentField != null)
                 {
-                    SPFieldType tp = CurrentField.Type;
-                    switch (tp)
+                    SPFieldType fieldType = CurrentField.Type;
+                    switch (fieldType)
                     {
                         case SPFieldType.Recurrence:
                         case SPFieldType.CrossProjectLink:
@@ -502,7 +502,7 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
             base.RegisterScript();
             if (panel2.Visible)
             {
-                if (this._Btn_OK)
+                if (this._okClicked)
                 {
                     // Validation only applies to the column editor ("1"). If the page is invalid,
                     // the dialog stays open so the validators can show their messages.
@@ -624,9 +624,9 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
             {
                 try
                 {
-                    TextWithReferenceTags twrt = (TextWithReferenceTags)SerializeUtil.Deserialize(typeof(TextWithReferenceTags), sctl.Value);
+                    TextWithReferenceTags textWithTags = (TextWithReferenceTags)SerializeUtil.Deserialize(typeof(TextWithReferenceTags), sctl.Value);
 
-                    SetAssociationData(twrt.Text);
+                    SetAssociationData(textWithTags.Text);
                 }
                 catch { }
             }
@@ -636,13 +636,13 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
         }
 
         /// <summary>
-        /// Sets _Btn_OK so RegisterScript emits the close script on this response.
+        /// Sets _okClicked so RegisterScript emits the close script on this response.
         /// GetAssociationData must run before the display text is built, because it sets both
         /// _retDisplayText and FieldEditValueType.
         /// </summary>
         protected void AssociateWorkflow_Click(object sender, EventArgs e)
         {
-            this._Btn_OK = true;
+            this._okClicked = true;
 
             ctl_returnvalue.Value = SerializeUtil.Seralize(new TextWithReferenceTags(GetAssociationData()) { ReferenceTags = TextField1.Tags });
             ctl_returntext.Value = FieldEditControl.GetListFieldDisplayValue(FieldEditValueType, CurrentField, _retDisplayText);
@@ -652,11 +652,11 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
 
         #region Private Methods
         /// <summary>
-        /// Runs from OnInit, so _Btn_OK starts false on every request until the OK handler sets it.
+        /// Runs from OnInit, so _okClicked starts false on every request until the OK handler sets it.
         /// </summary>
         private void InitialUtilities()
         {
-            _Btn_OK = false;
+            _okClicked = false;
 
             PopulateFormFields();
         }
@@ -732,8 +732,8 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
                         // DateTime, Boolean-like and Integer columns need typed values. Lookup and
                         // Recurrence keep the raw string. Other types fall through to the string
                         // and taxonomy handling below.
-                        SPFieldType tp = CurrentField.Type;
-                        switch (tp)
+                        SPFieldType fieldType = CurrentField.Type;
+                        switch (fieldType)
                         {
                             case SPFieldType.DateTime:
                                 objValue = DateTime.Parse(strValue);
@@ -878,11 +878,11 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow {
                         }
                     }
                     else if(CurrentField.Type == SPFieldType.Lookup) {
-                        SPFieldLookup lkfld = CurrentField as SPFieldLookup;
+                        SPFieldLookup lookupField = CurrentField as SPFieldLookup;
 
                         // Multi-value lookups return the editor's string for both the value and
                         // the display text.
-                        if (lkfld.AllowMultipleValues)
+                        if (lookupField.AllowMultipleValues)
                         {
                             _retDisplayText = FormField1.Value.ToString();
 

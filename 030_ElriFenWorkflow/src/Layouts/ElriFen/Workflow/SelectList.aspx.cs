@@ -133,9 +133,7 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow
                 }
 
                 // Item values are web IDs, so the selected text must parse as a Guid.
-                Guid webId = new Guid(this.dplistSelectSite.Text);
-
-                return webId;
+                return new Guid(this.dplistSelectSite.Text);
             }
         }
 
@@ -167,9 +165,7 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow
                     this.dplistSelectList.SelectedIndex = 0;
                 }
 
-                Guid webId = new Guid(this.dplistSelectList.Text);
-
-                return webId;
+                return new Guid(this.dplistSelectList.Text);
             }
         }
 
@@ -195,8 +191,7 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow
             {
                 // Throws when the CurrentList query parameter is missing or not a Guid.
                 string currentList = this.Page.Request.QueryString["CurrentList"];
-                Guid id = new Guid(currentList);
-                return id;
+                return new Guid(currentList);
             }
         }
 
@@ -406,9 +401,9 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow
                 {
                     this.dplistSelectList.Items.Clear();
 
-                    ListItem selectString = new ListItem();
+                    ListItem listOption = new ListItem();
                     // A blank first entry stands for no selection.
-                    this.dplistSelectList.Items.Add(selectString);
+                    this.dplistSelectList.Items.Add(listOption);
 
                     SPListCollection webLists = web.Lists;
 
@@ -417,11 +412,11 @@ namespace ElriFen.Workflow.Layouts.ElriFen.Workflow
                         // Hidden lists and lists with RequestAccessEnabled off are not offered.
                         if (!item.Hidden && item.RequestAccessEnabled)
                         {
-                            selectString = new ListItem();
-                            selectString.Text = item.Title;
-                            selectString.Value = item.ID.ToString();
-                            selectString.Attributes.Add("title", selectString.Text);
-                            this.dplistSelectList.Items.Add(selectString);
+                            listOption = new ListItem();
+                            listOption.Text = item.Title;
+                            listOption.Value = item.ID.ToString();
+                            listOption.Attributes.Add("title", listOption.Text);
+                            this.dplistSelectList.Items.Add(listOption);
                         }
                     }
 
