@@ -68,7 +68,7 @@ namespace ElriFen.PermissionBoost
             base.OnInit(e);
             // Every stage runs inside a TryCatch wrapper, so a failure in permission handling does
             // not stop the page from rendering.
-            TryCatch2.Run(delegate()
+            TracingTryCatch.Run(delegate()
             {
                 Internal_OnInit();
             });
@@ -77,20 +77,20 @@ namespace ElriFen.PermissionBoost
         protected override void CreateChildControls()
         {
             base.CreateChildControls();
-            TryCatch3.Run(() => Internal_CreateChildControls());
+            ErrorPageTryCatch.Run(() => Internal_CreateChildControls());
             
         }
 
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            TryCatch3.Run(() => Internal_OnLoad());
+            ErrorPageTryCatch.Run(() => Internal_OnLoad());
         }
 
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
-            TryCatch3.Run(() => Internal_OnPreRender(e));
+            ErrorPageTryCatch.Run(() => Internal_OnPreRender(e));
         }
 
         private void Internal_OnInit()
@@ -503,9 +503,9 @@ namespace ElriFen.PermissionBoost
                 {
                     SPList currentList = currentView.ParentList;
                     PermissionSetting viewPermission = ProjectGlobal.GetViewPermissionSetting(currentList);
-                    bool useCanSeeView = UserCanSeeView(currentView, viewPermission, web.CurrentUser);
+                    bool userCanSeeView = UserCanSeeView(currentView, viewPermission, web.CurrentUser);
                     string source = SPHttpUtility.UrlKeyValueEncode(SPHttpUtility.UrlKeyValueEncode(SPAlternateUrl.ContextUri.ToString()) );
-                    if (!useCanSeeView)
+                    if (!userCanSeeView)
                     {
                         // Redirects to the layouts AccessDenied page, with the current URL as
                         // Source.

@@ -36,7 +36,7 @@ namespace ElriFen.Calendar
             switch (viewType)
             {
                 case CalendarViewType.Day:
-                    renderer = new DailyCalendarRenderer(dateOptions, (SPCalendarType)(int)settings.AlternateCalendarType, selectedDate)
+                    renderer = new DailyCalendarRenderer(dateOptions, (SPCalendarType)settings.AlternateCalendarType, selectedDate)
                     {
                         Time24 = settings.Time24,
                         WorkDayStartHour = settings.WorkDayStartHour / 60,
@@ -44,7 +44,7 @@ namespace ElriFen.Calendar
                     };
                     break;
                 case CalendarViewType.Week:
-                    renderer = new WeeklyCalendarRenderer(dateOptions, (SPCalendarType)(int)settings.AlternateCalendarType, selectedDate)
+                    renderer = new WeeklyCalendarRenderer(dateOptions, (SPCalendarType)settings.AlternateCalendarType, selectedDate)
                     {
                         Time24 = settings.Time24,
                         WorkDayStartHour = settings.WorkDayStartHour / 60,
@@ -52,7 +52,7 @@ namespace ElriFen.Calendar
                     };
                     break;
                 case CalendarViewType.Month:
-                    renderer = new MonthlyCalendarRenderer(dateOptions, (SPCalendarType)(int)settings.AlternateCalendarType, selectedDate);
+                    renderer = new MonthlyCalendarRenderer(dateOptions, (SPCalendarType)settings.AlternateCalendarType, selectedDate);
                     break;
             }
             // Webs whose UIVersion is below 4 use the older page UI, so the renderer is switched
@@ -74,7 +74,7 @@ namespace ElriFen.Calendar
                 || viewType == CalendarViewType.AgendaWeek
                 || viewType == CalendarViewType.AgendaDay)
             {
-                AgendaCalendarRenderer renderer = new AgendaCalendarRenderer(dateOptions, (SPCalendarType)(int)settings.AlternateCalendarType, selectedDate, eventItems, profile, calendarId);
+                AgendaCalendarRenderer renderer = new AgendaCalendarRenderer(dateOptions, (SPCalendarType)settings.AlternateCalendarType, selectedDate, eventItems, profile, calendarId);
                 if (SPContext.Current.Web.UIVersion < 4)
                 {
                     renderer.V3UI = true;
@@ -213,15 +213,15 @@ namespace ElriFen.Calendar
 
         internal static string BitsToString(short bits, int len)
         {
-            string str = string.Empty;
+            string bitString = string.Empty;
             for (int i = 0; i < len; i++)
             {
                 // Bit i becomes the i-th character from the right, so the lowest bit ends up last.
                 // For example, bits = 0b0111110 with len 7 gives "0111110". Bits above len are
                 // ignored.
-                str = (bits >> i & 1) > 0 ? "1" + str : "0" + str;
+                bitString = (bits >> i & 1) > 0 ? "1" + bitString : "0" + bitString;
             }
-            return str;
+            return bitString;
         }
 
         #endregion Generate DateOptions
@@ -276,8 +276,8 @@ namespace ElriFen.Calendar
             // 2024 gives "2024-03-05".
             if (calendarType != SPCalendarType.Gregorian)
             {
-                int num = SPIntlCal.LocalToJulianDay(calendarType, ref simpleDate);
-                SPIntlCal.JulianDayToLocal(SPCalendarType.Gregorian, num, ref simpleDate, (int)regionalSettings.AdjustHijriDays);
+                int julianDay = SPIntlCal.LocalToJulianDay(calendarType, ref simpleDate);
+                SPIntlCal.JulianDayToLocal(SPCalendarType.Gregorian, julianDay, ref simpleDate, regionalSettings.AdjustHijriDays);
             }
             StringBuilder stringBuilder = new StringBuilder();
             stringBuilder.Append(simpleDate.Year.ToString("0000", CultureInfo.InvariantCulture));
@@ -880,8 +880,8 @@ namespace ElriFen.Calendar
             {
                 try
                 {
-                    SPClaim user1 = claimProviderManager.ConvertIdentifierToClaim(user.Sid, SPIdentifierTypes.WindowsSecurityGroupSid);
-                    identifier = claimProviderManager.ConvertClaimToIdentifier(user1.ToEncodedString());
+                    SPClaim identifierClaim = claimProviderManager.ConvertIdentifierToClaim(user.Sid, SPIdentifierTypes.WindowsSecurityGroupSid);
+                    identifier = claimProviderManager.ConvertClaimToIdentifier(identifierClaim.ToEncodedString());
                 }
                 catch (Exception) { }
             }
@@ -890,8 +890,8 @@ namespace ElriFen.Calendar
             {
                 try
                 {
-                    SPClaim user1 = claimProviderManager.ConvertIdentifierToClaim(user.Name, SPIdentifierTypes.WindowsSimpleName);
-                    identifier = claimProviderManager.ConvertClaimToIdentifier(user1.ToEncodedString());
+                    SPClaim identifierClaim = claimProviderManager.ConvertIdentifierToClaim(user.Name, SPIdentifierTypes.WindowsSimpleName);
+                    identifier = claimProviderManager.ConvertClaimToIdentifier(identifierClaim.ToEncodedString());
                 }
                 catch (Exception) { }
             }
@@ -900,8 +900,8 @@ namespace ElriFen.Calendar
             {
                 try
                 {
-                    SPClaim user1 = claimProviderManager.ConvertIdentifierToClaim(user.LoginName, SPIdentifierTypes.WindowsUserPrincipalName);
-                    identifier = claimProviderManager.ConvertClaimToIdentifier(user1.ToEncodedString());
+                    SPClaim identifierClaim = claimProviderManager.ConvertIdentifierToClaim(user.LoginName, SPIdentifierTypes.WindowsUserPrincipalName);
+                    identifier = claimProviderManager.ConvertClaimToIdentifier(identifierClaim.ToEncodedString());
                 }
                 catch (Exception) { }
             }
@@ -1071,7 +1071,7 @@ namespace ElriFen.Calendar
             // Only the locale, calendar, first day of week and Hijri adjustment shape the format
             // info, so work days, time zone and date are left null.
             DateOptions dateOptions = new DateOptions(regionalSettings.LocaleId.ToString(CultureInfo.InvariantCulture)
-                                  , (SPCalendarType)(int)regionalSettings.CalendarType
+                                  , (SPCalendarType)regionalSettings.CalendarType
                                   , null
                                   , regionalSettings.FirstDayOfWeek.ToString(CultureInfo.InvariantCulture)
                                   , regionalSettings.AdjustHijriDays.ToString(CultureInfo.InvariantCulture)

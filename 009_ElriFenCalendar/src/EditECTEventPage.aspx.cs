@@ -123,12 +123,12 @@ namespace ElriFen.Calendar
         {
             DateTime startDateTime = this.StartDatePicker.SelectedDate;
             DateTime endDateTime = this.EndDatePicker.SelectedDate;
-            bool flag = this.AllDayEventCheckBox.Checked;
-            if (flag)
+            bool isAllDay = this.AllDayEventCheckBox.Checked;
+            if (isAllDay)
             {
                 endDateTime = endDateTime.AddDays(1.0).AddMinutes(-1.0);
             }
-            this.result = CalendarUtility.UpdateEvent(this.AccessorProfile, this.CalendarItem.ID, this.TitleTextBox.Value.Trim(), startDateTime, endDateTime, flag).ToString();
+            this.result = CalendarUtility.UpdateEvent(this.AccessorProfile, this.CalendarItem.ID, this.TitleTextBox.Value.Trim(), startDateTime, endDateTime, isAllDay).ToString();
         }
 
         private bool ValidateEventInfo()
@@ -202,12 +202,12 @@ namespace ElriFen.Calendar
 
         private void InitCalendarAccessorProfile()
         {
-            string text = base.Request.QueryString[ProjectGlobal.CalendarAccessorIdKey];
-            if (!string.IsNullOrEmpty(text))
+            string accessorId = base.Request.QueryString[ProjectGlobal.CalendarAccessorIdKey];
+            if (!string.IsNullOrEmpty(accessorId))
             {
                 foreach (ElriFen.Calendar.Model.CalendarAccessorProfileBase calendarAccessorProfileBase in base.CalendarProfile.AccessorProfiles)
                 {
-                    if (calendarAccessorProfileBase.ID.ToString() == text)
+                    if (calendarAccessorProfileBase.ID.ToString() == accessorId)
                     {
                         this.AccessorProfile = (calendarAccessorProfileBase as ElriFen.Calendar.Model.ECTAccessorProfile);
                         break;
@@ -218,11 +218,11 @@ namespace ElriFen.Calendar
 
         private void LoadAppointment()
         {
-            string text = base.Request.QueryString[EditECTEventPage.AppointmentIdKey];
-            if (!string.IsNullOrEmpty(text))
+            string appointmentId = base.Request.QueryString[EditECTEventPage.AppointmentIdKey];
+            if (!string.IsNullOrEmpty(appointmentId))
             {
-                text = text.Replace(" ", "+");
-                this.CalendarItem = CalendarUtility.GetEvent(this.AccessorProfile, text);
+                appointmentId = appointmentId.Replace(" ", "+");
+                this.CalendarItem = CalendarUtility.GetEvent(this.AccessorProfile, appointmentId);
             }
         }
 
@@ -273,8 +273,8 @@ namespace ElriFen.Calendar
             string callbackEventReference = clientScript.GetCallbackEventReference(this, "arg", string.Format("{0}ReceiveServerData", clientID), "context");
             string script = string.Format("function {0}CallServer(arg, context){{{1};}}", clientID, callbackEventReference);
             clientScript.RegisterClientScriptBlock(base.GetType(), string.Format("{0}CallServer", clientID), script, true);
-            string script2 = string.Format("function {0}ReceiveServerData(arg, context){{SPB_EditExchangeEvent_ReceiveServerData(arg, context);}}", clientID);
-            clientScript.RegisterClientScriptBlock(base.GetType(), string.Format("{0}ReceiveServerData", clientID), script2, true);
+            string receiveScript = string.Format("function {0}ReceiveServerData(arg, context){{SPB_EditExchangeEvent_ReceiveServerData(arg, context);}}", clientID);
+            clientScript.RegisterClientScriptBlock(base.GetType(), string.Format("{0}ReceiveServerData", clientID), receiveScript, true);
             string onClientClick = string.Format("if(!confirm('{3}')){{return false;}} else {{__theFormPostData = '';__theFormPostCollection = new Array();WebForm_InitCallback();{0}CallServer('{1}', {2}); return false;}}", new object[]
             {
                 clientID,

@@ -24,8 +24,8 @@ namespace ElriFen.CrossSiteLookup
         /// </summary>
         public static readonly string[] FilterLookupTypeCantConvert = new string[] { "TaxonomyFieldTypeMulti", "TaxonomyFieldType" };
 
-        public static readonly string CascaedLookupTypeAsString = "Rentanor.SharePoint.LookupPro.CascadedLookup";
-        public static readonly string MultipleCascaedLookupTypeAsString = "Rentanor.SharePoint.LookupPro.CascadedLookup.Multi";
+        public static readonly string CascadedLookupTypeAsString = "Rentanor.SharePoint.LookupPro.CascadedLookup";
+        public static readonly string MultipleCascadedLookupTypeAsString = "Rentanor.SharePoint.LookupPro.CascadedLookup.Multi";
         public static readonly string CrossSiteLookupTypeAsString = "Rentanor.SharePoint.LookupPro.CrossSiteLookup";
         public static readonly string MultipleCrossSiteLookupTypeAsString = "Rentanor.SharePoint.LookupPro.CrossSiteLookup.Multi";
 
@@ -92,14 +92,14 @@ namespace ElriFen.CrossSiteLookup
             // they qualify.
             if (!field.Hidden && (field.Type == SPFieldType.Invalid || IsFieldLookup(field)))
             {
-                SPFieldLookup tempLookup = field as SPFieldLookup;
+                SPFieldLookup lookupField = field as SPFieldLookup;
 
-                if (tempLookup != null
-                    && !string.IsNullOrEmpty(tempLookup.LookupList)
-                    && !string.IsNullOrEmpty(tempLookup.LookupField)
+                if (lookupField != null
+                    && !string.IsNullOrEmpty(lookupField.LookupList)
+                    && !string.IsNullOrEmpty(lookupField.LookupField)
                     && field.TypeAsString != fieldTypeString
                     && field.TypeAsString != fieldTypeString + Pages.ConvertFromForm.MULTIPLE_POSTFIX
-                    && !tempLookup.IsDependentLookup)
+                    && !lookupField.IsDependentLookup)
                 {
                     result = true;
                     foreach (string ignoreType in FilterLookupTypeCantConvert)

@@ -520,17 +520,17 @@ namespace ElriFen.Calendar.DataAccess
                     }
                     else
                     {
-                        var flag = isHitFilter;
+                        var earlierResult = isHitFilter;
                         if (condition.LogicChar == FilterLogicType.OR)
                         {
                             // OR: a hit forces true, and a miss keeps the earlier result.
-                            isHitFilter = IsHitCondition(item, condition) ? true : flag;
+                            isHitFilter = IsHitCondition(item, condition) ? true : earlierResult;
                         }
                         else
                         {
                             // Any LogicChar other than OR acts as AND: a miss forces false, and a
                             // hit keeps the earlier result.
-                            isHitFilter = IsHitCondition(item, condition) ? flag : false;
+                            isHitFilter = IsHitCondition(item, condition) ? earlierResult : false;
                         }
                     }
                 }
@@ -700,16 +700,16 @@ namespace ElriFen.Calendar.DataAccess
                 }
                 // This subtracts the seconds part of the value. For example, 10:15:30 becomes
                 // 10:15:00.
-                var d1 = value.Subtract(new TimeSpan(0, 0, value.Second));
+                var valueWithoutSeconds = value.Subtract(new TimeSpan(0, 0, value.Second));
                 if (String.Equals(condition.Operator, "Equal", StringComparison.InvariantCultureIgnoreCase))
                 {
                     if (isDateOnly)
                     {
-                        isHit = DateTime.Equals(d1.Date, conditionValue.Date);
+                        isHit = DateTime.Equals(valueWithoutSeconds.Date, conditionValue.Date);
                     }
                     else
                     {
-                        isHit = DateTime.Equals(d1, conditionValue);
+                        isHit = DateTime.Equals(valueWithoutSeconds, conditionValue);
                     }
                 }
                 else if (String.Equals(condition.Operator, "Range", StringComparison.InvariantCultureIgnoreCase))
@@ -718,11 +718,11 @@ namespace ElriFen.Calendar.DataAccess
                     var endValue = DateTime.Parse(condition.Value[1], info);
                     if (isDateOnly)
                     {
-                        isHit = d1.Date >= conditionValue.Date && d1.Date <= endValue.Date;
+                        isHit = valueWithoutSeconds.Date >= conditionValue.Date && valueWithoutSeconds.Date <= endValue.Date;
                     }
                     else
                     {
-                        isHit = d1 >= conditionValue && d1 <= endValue;
+                        isHit = valueWithoutSeconds >= conditionValue && valueWithoutSeconds <= endValue;
                     }
                 }
                 else

@@ -141,25 +141,25 @@ namespace ElriFen.CrossSiteLookup.WebControls
             get
             {
                 EnsureChildControls();
-                int intval = 0;
+                int selectedId = 0;
                 if (SelectValueControl != null)
                 {
                     if (Page.IsPostBack)
                     {
-                        string strVal = SelectValueControl.SelectValue;
+                        string selectedValue = SelectValueControl.SelectValue;
                         // int.Parse throws when the posted value is not numeric. Only the empty
                         // case is guarded here.
-                        intval = string.IsNullOrEmpty(strVal) ? 0 : int.Parse(strVal, CultureInfo.InstalledUICulture);
+                        selectedId = string.IsNullOrEmpty(selectedValue) ? 0 : int.Parse(selectedValue, CultureInfo.InstalledUICulture);
                     }
                 }
 
-                if (intval == 0)
+                if (selectedId == 0)
                 {
                     return null;
                 }
                 else
                 {
-                    return intval;
+                    return selectedId;
                 }
             }
             set
@@ -451,8 +451,8 @@ namespace ElriFen.CrossSiteLookup.WebControls
             {
                 return false;
             }
-            int tempint = Convert.ToInt32(template);
-            if (tempint == 432)
+            int templateNumber = Convert.ToInt32(template);
+            if (templateNumber == 432)
             {
                 return false;
             }
@@ -537,24 +537,24 @@ namespace ElriFen.CrossSiteLookup.WebControls
             uint thresholdValue = this.Web.Site.WebApplication.MaxItemsPerThrottledOperation;
             if (this.Field.Required)
             {
-                message = Microsoft.SharePoint.SPResource.GetString("RequiredLookupThrottleMessage", new object[] { ((uint)thresholdValue).ToString(CultureInfo.InvariantCulture) });
+                message = Microsoft.SharePoint.SPResource.GetString("RequiredLookupThrottleMessage", new object[] { thresholdValue.ToString(CultureInfo.InvariantCulture) });
             }
             else
             {
                 message = Microsoft.SharePoint.SPResource.GetString("LookupThrottleMessage", new object[] { thresholdValue.ToString(CultureInfo.InvariantCulture) });
             }
 
-            Literal message1 = new Literal();
-            message1.Text = SPHttpUtility.HtmlEncode(message);
+            Literal messageLiteral = new Literal();
+            messageLiteral.Text = SPHttpUtility.HtmlEncode(message);
 
-            Literal span1 = new Literal();
-            span1.Text = "<span style=\"vertical-align:middle\">";
-            Literal span2 = new Literal();
-            span2.Text = "</span>";
+            Literal spanStart = new Literal();
+            spanStart.Text = "<span style=\"vertical-align:middle\">";
+            Literal spanEnd = new Literal();
+            spanEnd.Text = "</span>";
 
-            this.Controls.Add(span1);
-            this.Controls.Add(message1);
-            this.Controls.Add(span2);
+            this.Controls.Add(spanStart);
+            this.Controls.Add(messageLiteral);
+            this.Controls.Add(spanEnd);
         }
 
         /// <summary>

@@ -74,8 +74,7 @@ namespace ElriFen.EnterpriseSolution.Services
         public object GetGroupsFromUser(Guid siteId, Guid webId, string name)
         {
             VerifyAuthorization();
-            var selectedUserGroups = PeoplePickerManager.GetGroupsFromUser(siteId, webId, name);
-            return selectedUserGroups;
+            return PeoplePickerManager.GetGroupsFromUser(siteId, webId, name);
         }
         #endregion
 
@@ -83,13 +82,13 @@ namespace ElriFen.EnterpriseSolution.Services
         
         private Guid ConvertToGuid(string id)
         {
-            Guid spSiteId = Guid.Empty;
+            Guid guid = Guid.Empty;
             try
             {
-                spSiteId = new Guid(id);
+                guid = new Guid(id);
             }
             catch (Exception) { }
-            return spSiteId;
+            return guid;
         }
         #endregion
     }

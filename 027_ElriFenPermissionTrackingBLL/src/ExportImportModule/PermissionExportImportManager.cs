@@ -80,29 +80,25 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule
         [LogException, SPDoesNotCatchAccessDeniedException, NotThrowException]
         public bool ImportWebPermission(Guid siteId, Guid webId, ImportType importType, ScopePermissionPersistance scopePermissionPersistance)
         {
-            bool result = false;
-            return result;
+            return false;
         }
 
         [LogException, SPDoesNotCatchAccessDeniedException, NotThrowException]
         public bool ImportListPermission(Guid siteId, Guid webId, Guid listId, ImportType importType, ScopePermissionPersistance scopePermissionPersistance)
         {
-            bool result = false;
-            return result;
+            return false;
         }
 
         [LogException, SPDoesNotCatchAccessDeniedException, NotThrowException]
         public bool ImportFolderPermission(Guid siteId, Guid webId, Guid folderId, ImportType importType, ScopePermissionPersistance scopePermissionPersistance)
         {
-            bool result = false;
-            return result;
+            return false;
         }
 
         [LogException, SPDoesNotCatchAccessDeniedException, NotThrowException]
         public bool ImportDocumentSetPermission(Guid siteId, Guid webId, Guid documentSetId, ImportType importType, ScopePermissionPersistance scopePermissionPersistance)
         {
-            bool result = false;
-            return result;
+            return false;
         }
 
         #region 私有方法
@@ -137,7 +133,7 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule
                         permLevels.Add(perm);
                     }
                     memberName = roleAssign.Member.ToString();
-                    isGroup = IsGroupOrUser(memberName, web, out groupId);
+                    isGroup = IsSiteGroup(memberName, web, out groupId);
                     if (isGroup)
                     {
                         userToken.GroupId = groupId;
@@ -161,7 +157,7 @@ namespace ElriFen.PermissionTracking.BLL.ExportImportModule
             return scopePermissionPersist;
         }
 
-        private bool IsGroupOrUser(string memberName, SPWeb web, out int groupId)
+        private bool IsSiteGroup(string memberName, SPWeb web, out int groupId)
         {
             bool result = false;
             groupId = -1;

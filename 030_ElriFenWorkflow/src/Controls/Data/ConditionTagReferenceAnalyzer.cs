@@ -88,9 +88,7 @@ namespace ElriFen.Workflow.Controls.Data
                 return null;
             }
 
-            // The cast relies on a PickerItemGroup enumerating its PickerItems.
-            ReferenceTagCollection tagColl = GetReferenceTags((IEnumerable<PickerItem>)group);
-            return tagColl;
+            return GetReferenceTags(group);
         }
 
         /// <summary>
@@ -106,12 +104,12 @@ namespace ElriFen.Workflow.Controls.Data
             }
 
             ReferenceTagCollection tagColl = new ReferenceTagCollection();
-            IEnumerable<ReferenceTag> tmpColl;
+            IEnumerable<ReferenceTag> groupTags;
             //遍歷SharePoint中位於不同分類之中的選取項
             foreach (PickerItemGroup group in groupCollection)
             {
-                tmpColl = GetPickerItemGroupTags(group);
-                if (tmpColl != null) { tagColl.AddRange(tmpColl); }
+                groupTags = GetPickerItemGroupTags(group);
+                if (groupTags != null) { tagColl.AddRange(groupTags); }
             }
             return tagColl;
         }
@@ -150,8 +148,7 @@ namespace ElriFen.Workflow.Controls.Data
             (string text, PickerItemGroupCollection groupCollection)
         {
             ReferenceTagCollection tags = GetPickerItemGroupCollTags(groupCollection);
-            ReferenceTagCollection tagColl = GetInReferencedTags(text, tags);
-            return tagColl;
+            return GetInReferencedTags(text, tags);
         }
         #endregion
     }

@@ -205,7 +205,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         {
             //Bind field list
             PickerItemGroup fieldGroup = new PickerItemGroup(string.Empty);
-            fieldGroup.AddRange((IEnumerable<PickerItem>)this.CurrentHandler.GetEmailColumnList());
+            fieldGroup.AddRange(this.CurrentHandler.GetEmailColumnList());
             FieldDropDownList.DataSource.Add(fieldGroup);
             FieldDropDownList.DataBind();
         }
@@ -260,14 +260,14 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
 
         private string MakeDialog(string webid, string listid, string RecipientId, RecipientAction action)
         {
-            string str = @"{0}/_layouts/ElriFen.Workflow/{1}?SiteID={2}&WebID={3}&ListID={4}&CurrentList={5}&WorkflowID={6}&ExternalID={7}&Action={8}";
-            string strScript = string.Format(str, Web.Url, "ExternalRecipientPage.aspx", Site.ID.ToString(), webid, listid, ListID.ToString(), Microsoft.SharePoint.Utilities.SPHttpUtility.UrlKeyValueEncode(Request["WorkflowID"]), ExternalHiddenValue.ClientID, action.ToString(), RecipientId);
+            string urlFormat = @"{0}/_layouts/ElriFen.Workflow/{1}?SiteID={2}&WebID={3}&ListID={4}&CurrentList={5}&WorkflowID={6}&ExternalID={7}&Action={8}";
+            string dialogUrl = string.Format(urlFormat, Web.Url, "ExternalRecipientPage.aspx", Site.ID.ToString(), webid, listid, ListID.ToString(), Microsoft.SharePoint.Utilities.SPHttpUtility.UrlKeyValueEncode(Request["WorkflowID"]), ExternalHiddenValue.ClientID, action.ToString(), RecipientId);
             if (action != RecipientAction.Add)
             {
-                strScript += string.Format("&Recipient={0}", RecipientId);
+                dialogUrl += string.Format("&Recipient={0}", RecipientId);
             }
 
-            string stringScript = "SP.UI.ModalDialog.showModalDialog({url: '" + Microsoft.SharePoint.Utilities.SPHttpUtility.EcmaScriptStringLiteralEncode(strScript) + "', autoSize: true, showClose:true, title: '" + ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.ExternalRecipientDialogTitle) + "', dialogReturnValueCallback: onDialogClose});";
+            string stringScript = "SP.UI.ModalDialog.showModalDialog({url: '" + Microsoft.SharePoint.Utilities.SPHttpUtility.EcmaScriptStringLiteralEncode(dialogUrl) + "', autoSize: true, showClose:true, title: '" + ProjectGlobal.ResourceManager.Core.GetText(ResourceKey.ExternalRecipientDialogTitle) + "', dialogReturnValueCallback: onDialogClose});";
             stringScript = "if(!document.getElementById('" + EnableExternalColumnCheckBox.ClientID + "').checked) return;" + stringScript;
 
             return stringScript;
@@ -386,18 +386,18 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             }
         }
 
-        private bool GetData(out string rtn)
+        private bool GetData(out string recipientValue)
         {
             string emailError = string.Empty;
             bool valid = true;
             Recipient recipientData = new Recipient();
 
-            int index = PeopleEditor.Accounts.Count;
-            if (index > 0)
+            int accountCount = PeopleEditor.Accounts.Count;
+            if (accountCount > 0)
             {
-                for (int i = 0; i < index; i++)
+                for (int i = 0; i < accountCount; i++)
                 {
-                    string val = PeopleEditor.Accounts[i].ToString();
+                    string account = PeopleEditor.Accounts[i].ToString();
                     string dispayMemberValue = string.Empty;
                     try
                     {
@@ -407,7 +407,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                     {
                         dispayMemberValue = PeopleEditor.Accounts[i].ToString();
                     }
-                    recipientData.Peoples.Add(val);
+                    recipientData.Peoples.Add(account);
                     recipientData.DisplayNames.Add(dispayMemberValue);
                 }
             }
@@ -432,15 +432,15 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             }
 
 
-            List<string> workflows = new List<string>();
-            workflows = GetWorkflowVariableData();
-            recipientData.WorkflowVariables.AddRange(workflows);
+            List<string> workflowVariables = new List<string>();
+            workflowVariables = GetWorkflowVariableData();
+            recipientData.WorkflowVariables.AddRange(workflowVariables);
 
-            var itmes = this.CurrentHelp.GetVariables().FindAll(variable => variable.VariableType == VariableType.String);
-            RecipientReferenceTagsAnalyzer.InitReferencedTags(List, itmes, recipientData);
+            var stringVariables = this.CurrentHelp.GetVariables().FindAll(variable => variable.VariableType == VariableType.String);
+            RecipientReferenceTagsAnalyzer.InitReferencedTags(List, stringVariables, recipientData);
 
-            rtn = RecipientSelector.GetRecipientData(recipientData);
-            rtn += "=$=" + XmlSerializerT<Recipient>.Serialize(recipientData);
+            recipientValue = RecipientSelector.GetRecipientData(recipientData);
+            recipientValue += "=$=" + XmlSerializerT<Recipient>.Serialize(recipientData);
             return valid;
         }
 
@@ -469,8 +469,8 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         private void SetPeopleData(List<string> peoples)
         {
             StringBuilder sb = new StringBuilder();
-            int index = peoples.Count;
-            for (int i = 0; i < index; i++)
+            int peopleCount = peoples.Count;
+            for (int i = 0; i < peopleCount; i++)
             {
                 if (i > 0)
                 {
@@ -485,12 +485,12 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         private void SetEmailAddressData(List<string> emails)
         {
             StringBuilder sb = new StringBuilder();
-            int index = emails.Count;
+            int emailsLeft = emails.Count;
             foreach (string strEmail in emails)
             {
-                index--;
+                emailsLeft--;
                 sb.Append(strEmail);
-                if (index > 0)
+                if (emailsLeft > 0)
                 {
                     sb.Append("; ");
                 }
@@ -622,11 +622,11 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
         {
             base.OnSave(sender, e);
 
-            string s;
-            bool isSaveSuccess = GetData(out s);
+            string recipientValue;
+            bool isSaveSuccess = GetData(out recipientValue);
             if (isSaveSuccess)
             {
-                hfRecipientValue.Value = hfRecipientID.Value + "=$=" + s;
+                hfRecipientValue.Value = hfRecipientID.Value + "=$=" + recipientValue;
                 Page.ClientScript.RegisterStartupScript(GetType(), "ClosePage", "function closepage(){SP.UI.ModalDialog.commonModalDialogClose(SP.UI.DialogResult.OK, document.getElementById('" + hfRecipientValue.ClientID + "').value); return false;}", true);
             }
         }

@@ -76,10 +76,10 @@ namespace ElriFen.Workflow.Layouts.ElriFen
         {
             get
             {
-                object var = this.ViewState["ListId"];
-                if (var != null)
+                object storedListId = this.ViewState["ListId"];
+                if (storedListId != null)
                 {
-                    string listId = var.ToString();
+                    string listId = storedListId.ToString();
                     if (listId.IndexOf("{") < 0)
                     {
                         listId = "{" + listId + "}";
@@ -141,10 +141,10 @@ namespace ElriFen.Workflow.Layouts.ElriFen
                         var tags = new ReferenceTagCollection();
                         // Only the tag whose name equals the picked value is returned, so the
                         // collection holds at most one entry.
-                        var t = this.ColumnPicker1.ReferenceTags.Find(tag=>this.ColumnPicker1.SelectedValue==tag.TagName);
-                        if(t!=null)
+                        var pickedTag = this.ColumnPicker1.ReferenceTags.Find(tag=>this.ColumnPicker1.SelectedValue==tag.TagName);
+                        if(pickedTag!=null)
                         {
-                            tags.Add(t);
+                            tags.Add(pickedTag);
                             return tags;
                         }
                     }
@@ -359,8 +359,7 @@ namespace ElriFen.Workflow.Layouts.ElriFen
 
         private string EncodeSpecialChars(string str)
         {
-            string strTemp = str;
-            return strTemp;
+            return str;
         }
 
         /// <summary>

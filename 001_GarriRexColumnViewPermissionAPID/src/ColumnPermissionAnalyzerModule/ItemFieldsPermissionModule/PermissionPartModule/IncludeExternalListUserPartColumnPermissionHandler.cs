@@ -24,19 +24,19 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
             {
                 // Each configured list opens its own site and web in the stored zone; the using
                 // blocks release them even when a match returns early.
-                foreach (ExternalListUserField ex in partValidationContext.PermissionPart.IncludeUserSection.ExternalListsUserFieldsSection)
+                foreach (ExternalListUserField externalListUserField in partValidationContext.PermissionPart.IncludeUserSection.ExternalListsUserFieldsSection)
                 {
                     // UrlZone must hold the exact name of an SPUrlZone member, or Enum.Parse
                     // throws and ends the whole analysis.
-                    using (SPSite exSite = new SPSite(ex.SiteId, (SPUrlZone)Enum.Parse(typeof(SPUrlZone), ex.UrlZone)))
+                    using (SPSite externalListSite = new SPSite(externalListUserField.SiteId, (SPUrlZone)Enum.Parse(typeof(SPUrlZone), externalListUserField.UrlZone)))
                     {
-                        using (SPWeb exWeb = exSite.OpenWeb(ex.WebId))
+                        using (SPWeb externalListWeb = externalListSite.OpenWeb(externalListUserField.WebId))
                         {
-                            SPList externalList = exWeb.Lists[ex.ListId];
+                            SPList externalList = externalListWeb.Lists[externalListUserField.ListId];
                             // With a condition, every matching item must be gathered first,
                             // because the condition is evaluated per item rather than in the
                             // query.
-                            if (!String.IsNullOrEmpty(ex.Condition))
+                            if (!String.IsNullOrEmpty(externalListUserField.Condition))
                             {
                                 // An item found by more than one query is added more than once;
                                 // this only costs time, since the list is used just for Contains.
@@ -52,25 +52,25 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                                         itemIds.Add(item.UniqueId);
                                     }
                                 }
-                                foreach (string q in factory.BuildIncludeExternalListColumnGroupQuerys(externalList))
+                                foreach (string queryText in factory.BuildIncludeExternalListColumnGroupQuerys(externalList))
                                 {
-                                    var qry = new SPQuery() { Query = q };
-                                    if (!String.IsNullOrEmpty(qry.Query))
+                                    var groupQuery = new SPQuery() { Query = queryText };
+                                    if (!String.IsNullOrEmpty(groupQuery.Query))
                                     {
-                                        SPListItemCollection items = externalList.GetItems(qry);
+                                        SPListItemCollection items = externalList.GetItems(groupQuery);
                                         foreach (SPListItem item in items)
                                         {
                                             itemIds.Add(item.UniqueId);
                                         }
                                     }
                                 }
-                                foreach (string q in factory.BuildIncludeExternalListColumnADGroupQuerys(externalList))
+                                foreach (string queryText in factory.BuildIncludeExternalListColumnADGroupQuerys(externalList))
                                 {
-                                    var qry = new SPQuery();
-                                    qry.Query = q;
-                                    if (!String.IsNullOrEmpty(qry.Query))
+                                    var groupQuery = new SPQuery();
+                                    groupQuery.Query = queryText;
+                                    if (!String.IsNullOrEmpty(groupQuery.Query))
                                     {
-                                        SPListItemCollection items = externalList.GetItems(qry);
+                                        SPListItemCollection items = externalList.GetItems(groupQuery);
                                         foreach (SPListItem item in items)
                                         {
                                             itemIds.Add(item.UniqueId);
@@ -87,32 +87,32 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                                         bool result = false;
                                         // Parsers are rebuilt per item because each one is bound
                                         // to the item being evaluated.
-                                        NodeParserCollection cols = new NodeParserCollection();
+                                        NodeParserCollection nodeParserCollection = new NodeParserCollection();
 
-                                        var cccParser = new SPConstantParser(string.Empty, item);
-                                        cols.Add(cccParser);
+                                        var spConstantParser = new SPConstantParser(string.Empty, item);
+                                        nodeParserCollection.Add(spConstantParser);
 
                                         // Add for field parser [This is a  Title.], with context
-                                        var lcField = new FieldParser(item, ElriFen.Core.Calculator.KeyWords.Escape(externalList.Title));
-                                        cols.Add(lcField);
+                                        var prefixedFieldParser = new FieldParser(item, ElriFen.Core.Calculator.KeyWords.Escape(externalList.Title));
+                                        nodeParserCollection.Add(prefixedFieldParser);
 
                                         // Add for field parser [.Modified] shorthand syntax to External list
-                                        var lcFieldShorthand = new FieldParser(item, string.Empty);
-                                        cols.Add(lcFieldShorthand);
+                                        var unprefixedFieldParser = new FieldParser(item, string.Empty);
+                                        nodeParserCollection.Add(unprefixedFieldParser);
 
-                                        CalculatorContext lcConext = new CalculatorContext() { Web = exWeb, List = externalList, Item = item };
+                                        CalculatorContext calculatorContext = new CalculatorContext() { Web = externalListWeb, List = externalList, Item = item };
 
                                         // The condition is parsed against this list, web and item,
                                         // so field references resolve to this item's values.
-                                        SharePointSyntaxAnalizer sa_format =
-                                            new SharePointSyntaxAnalizer(ex.Condition, GetConditionConfiguration(), cols, lcConext);
-                                        var lcExpTree = sa_format.Analysis();
-                                        var calcType = lcExpTree.CalculateType();
+                                        SharePointSyntaxAnalizer syntaxAnalizer =
+                                            new SharePointSyntaxAnalizer(externalListUserField.Condition, GetConditionConfiguration(), nodeParserCollection, calculatorContext);
+                                        var expressionTree = syntaxAnalizer.Analysis();
+                                        var valueType = expressionTree.CalculateType();
                                         // A condition that does not evaluate to a boolean counts
                                         // as false instead of failing.
-                                        if (calcType == typeof(TypeBoolean))
+                                        if (valueType == typeof(TypeBoolean))
                                         {
-                                            result = (bool)lcExpTree.Calculate().GetValue();
+                                            result = (bool)expressionTree.Calculate().GetValue();
                                         }
                                         if (result)
                                         {
@@ -137,25 +137,25 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
                                         return GetItemFieldsPermission<TResult>(partValidationContext);
                                     }
                                 }
-                                foreach (string q in factory.BuildIncludeExternalListColumnGroupQuerys(externalList))
+                                foreach (string queryText in factory.BuildIncludeExternalListColumnGroupQuerys(externalList))
                                 {
-                                    var qry = new SPQuery() { Query = q };
-                                    if (!String.IsNullOrEmpty(qry.Query))
+                                    var groupQuery = new SPQuery() { Query = queryText };
+                                    if (!String.IsNullOrEmpty(groupQuery.Query))
                                     {
-                                        SPListItemCollection items = externalList.GetItems(qry);
+                                        SPListItemCollection items = externalList.GetItems(groupQuery);
                                         if (items.Count > 0)
                                         {
                                             return GetItemFieldsPermission<TResult>(partValidationContext);
                                         }
                                     }
                                 }
-                                foreach (string q in factory.BuildIncludeExternalListColumnADGroupQuerys(externalList))
+                                foreach (string queryText in factory.BuildIncludeExternalListColumnADGroupQuerys(externalList))
                                 {
-                                    var qry = new SPQuery();
-                                    qry.Query = q;
-                                    if (!String.IsNullOrEmpty(qry.Query))
+                                    var groupQuery = new SPQuery();
+                                    groupQuery.Query = queryText;
+                                    if (!String.IsNullOrEmpty(groupQuery.Query))
                                     {
-                                        SPListItemCollection items = externalList.GetItems(qry);
+                                        SPListItemCollection items = externalList.GetItems(groupQuery);
                                         if (items.Count > 0)
                                         {
                                             return GetItemFieldsPermission<TResult>(partValidationContext);
@@ -171,7 +171,7 @@ namespace GarriRex.ColumnViewPermission.API.DomainLayer.ColumnPermissionAnalyzer
             }
 
             // Reached when there is no user, no configured list matched, or no condition held.
-            return Seccessor.AnalyzeFields<TResult>(partValidationContext);
+            return Successor.AnalyzeFields<TResult>(partValidationContext);
         }
     }
 }

@@ -64,8 +64,8 @@ namespace ElriFen.Calendar
             foreach (String cssFile in arrCssPathes)
             {
                 string filePath = SPUtility.GetGenericSetupPath("TEMPLATE") + "\\layouts\\ElriFen.Calendar\\" + cssFile;
-                string script = File.ReadAllText(filePath);
-                pageStyle += script;
+                string css = File.ReadAllText(filePath);
+                pageStyle += css;
             }
 
             // When the site uses a theme, styles whose names contain "calendarv" or "corev" come
@@ -88,26 +88,26 @@ namespace ElriFen.Calendar
                 if (File.Exists(SPUtility.GetGenericSetupPath("TEMPLATE") + "\\Layouts\\1033\\STYLES\\COREV15.CSS"))
                 {
                     string filePath = SPUtility.GetGenericSetupPath("TEMPLATE") + "\\Layouts\\1033\\STYLES\\COREV15.CSS";
-                    string script = File.ReadAllText(filePath);
-                    pageStyle += script;
+                    string css = File.ReadAllText(filePath);
+                    pageStyle += css;
                 }
                 else if (File.Exists(SPUtility.GetGenericSetupPath("TEMPLATE") + "\\Layouts\\1031\\STYLES\\COREV15.CSS"))
                 {
                     string filePath = SPUtility.GetGenericSetupPath("TEMPLATE") + "\\Layouts\\1031\\STYLES\\COREV15.CSS";
-                    string script = File.ReadAllText(filePath);
-                    pageStyle += script;
+                    string css = File.ReadAllText(filePath);
+                    pageStyle += css;
                 }
                 else if (File.Exists(SPUtility.GetGenericSetupPath("TEMPLATE") + "\\Layouts\\1041\\STYLES\\COREV15.CSS"))
                 {
                     string filePath = SPUtility.GetGenericSetupPath("TEMPLATE") + "\\Layouts\\1041\\STYLES\\COREV15.CSS";
-                    string script = File.ReadAllText(filePath);
-                    pageStyle += script;
+                    string css = File.ReadAllText(filePath);
+                    pageStyle += css;
                 }
                 else if (File.Exists(SPUtility.GetGenericSetupPath("TEMPLATE") + "\\Layouts\\2052\\STYLES\\COREV15.CSS"))
                 {
                     string filePath = SPUtility.GetGenericSetupPath("TEMPLATE") + "\\Layouts\\2052\\STYLES\\COREV15.CSS";
-                    string script = File.ReadAllText(filePath);
-                    pageStyle += script;
+                    string css = File.ReadAllText(filePath);
+                    pageStyle += css;
                 }
             }
             return pageStyle;
@@ -229,9 +229,9 @@ namespace ElriFen.Calendar
                 foreach (CalendarAccessorProfileBase ap in CalendarProfile.AccessorProfiles)
                 {
                     ap.Enabled = false;
-                    foreach (string ID in ShowingAccessors)
+                    foreach (string accessorId in ShowingAccessors)
                     {
-                        if (ap.ID.ToString().Equals(ID))
+                        if (ap.ID.ToString().Equals(accessorId))
                         {
                             ap.Enabled = true;
                             break;
@@ -315,14 +315,14 @@ namespace ElriFen.Calendar
                 foreach (CalendarAccessorProfileBase cap in CalendarProfile.AccessorProfiles)
                 {
                     // Accessors with no colour scheme get no rule and keep the default colours.
-                    ColorScheme cs = cap.MixinBasicSettingColor(Calendar.Profile.BasicSetting);
-                    if (cs != null)
+                    ColorScheme colorScheme = cap.MixinBasicSettingColor(Calendar.Profile.BasicSetting);
+                    if (colorScheme != null)
                     {
                         sbColorScheme.AppendFormat(colorSchemeTemplate,
                         cap.ID.ToString(),
-                        cs.BackgroundColor,
-                        cs.BorderColor,
-                        cs.FrontColor);
+                        colorScheme.BackgroundColor,
+                        colorScheme.BorderColor,
+                        colorScheme.FrontColor);
                     }
                 }
 
@@ -354,35 +354,35 @@ namespace ElriFen.Calendar
         private void RegisterJavaScript()
         {
 
-            Type t = base.GetType();
-            String csname = "jQueryScript";
-            String csurl = "/_layouts/15/ElriFen.Calendar/jquery-1.9.1.min.js";
-            if (!Page.ClientScript.IsClientScriptIncludeRegistered(Page.GetType(), csname))
+            Type type = base.GetType();
+            String scriptKey = "jQueryScript";
+            String scriptUrl = "/_layouts/15/ElriFen.Calendar/jquery-1.9.1.min.js";
+            if (!Page.ClientScript.IsClientScriptIncludeRegistered(Page.GetType(), scriptKey))
             {
-                Page.ClientScript.RegisterClientScriptInclude(t, csname, csurl);
+                Page.ClientScript.RegisterClientScriptInclude(type, scriptKey, scriptUrl);
             }
-            csname = "tooltip.js";
+            scriptKey = "tooltip.js";
 
-            csurl = "/_layouts/15/ElriFen.Calendar/tooltip.js";
-            if (!Page.ClientScript.IsClientScriptIncludeRegistered(t, csname))
+            scriptUrl = "/_layouts/15/ElriFen.Calendar/tooltip.js";
+            if (!Page.ClientScript.IsClientScriptIncludeRegistered(type, scriptKey))
             {
-                csurl = ProjectGlobal.AddVersionSuffix(csurl);
-                Page.ClientScript.RegisterClientScriptInclude(t, csname, csurl);
+                scriptUrl = ProjectGlobal.AddVersionSuffix(scriptUrl);
+                Page.ClientScript.RegisterClientScriptInclude(type, scriptKey, scriptUrl);
             }
-            csname = "elrifen.js";
-            csurl = "/_layouts/15/ElriFen.Calendar/elrifen.js";
-            if (!Page.ClientScript.IsClientScriptIncludeRegistered(t, csname))
+            scriptKey = "elrifen.js";
+            scriptUrl = "/_layouts/15/ElriFen.Calendar/elrifen.js";
+            if (!Page.ClientScript.IsClientScriptIncludeRegistered(type, scriptKey))
             {
-                csurl = ProjectGlobal.AddVersionSuffix(csurl);
-                Page.ClientScript.RegisterClientScriptInclude(t, csname, csurl);
+                scriptUrl = ProjectGlobal.AddVersionSuffix(scriptUrl);
+                Page.ClientScript.RegisterClientScriptInclude(type, scriptKey, scriptUrl);
             }
 
-            csname = "CalendarWebPartScript";
-            csurl = "/_layouts/15/ElriFen.Calendar/calendarwebpart.js";
-            if (!Page.ClientScript.IsClientScriptIncludeRegistered(t, csname))
+            scriptKey = "CalendarWebPartScript";
+            scriptUrl = "/_layouts/15/ElriFen.Calendar/calendarwebpart.js";
+            if (!Page.ClientScript.IsClientScriptIncludeRegistered(type, scriptKey))
             {
-                csurl = ProjectGlobal.AddVersionSuffix(csurl);
-                Page.ClientScript.RegisterClientScriptInclude(t, csname, csurl);
+                scriptUrl = ProjectGlobal.AddVersionSuffix(scriptUrl);
+                Page.ClientScript.RegisterClientScriptInclude(type, scriptKey, scriptUrl);
             }
 
         }
@@ -567,10 +567,10 @@ namespace ElriFen.Calendar
             {
                 //This small snip of code is there for making to run 
                 // ConvertHtmlToImage function work properly with asynchrous call 
-                Thread th = new Thread(new ParameterizedThreadStart(ConvertHtmlToImage));
-                th.SetApartmentState(ApartmentState.STA);
-                th.Start(html);
-                while (th.IsAlive)
+                Thread captureThread = new Thread(new ParameterizedThreadStart(ConvertHtmlToImage));
+                captureThread.SetApartmentState(ApartmentState.STA);
+                captureThread.Start(html);
+                while (captureThread.IsAlive)
                 {
                     Thread.Sleep(100);
                 }
@@ -626,14 +626,14 @@ namespace ElriFen.Calendar
         /// Streams fs to the response in 10 KB chunks; the Content-Length header is set from the
         /// full stream length before any bytes go out.
         /// </summary>
-        private void ViewPdf(Stream fs)
+        private void ViewPdf(Stream pdfStream)
         {
             Response.Clear();                                                          // Setting header information  
             Response.AddHeader("Content-Disposition", "attachment;FileName=calendarView.pdf");     // Setting file name for the PDF file  
-            Response.AddHeader("Content-Length", fs.Length.ToString());     // Setting the size of pdf   
+            Response.AddHeader("Content-Length", pdfStream.Length.ToString());     // Setting the size of pdf   
             Response.ContentType = "application/pdf";                                 // File content type will be pdf  
 
-            long size = fs.Length;  //文件长度   
+            long size = pdfStream.Length;  //文件长度   
             int bufferSize = 1024 * 10;//缓冲区长度   
             byte[] fileContent = new byte[bufferSize];
             // A stream shorter than one buffer is read in a single pass; an empty stream writes a
@@ -642,25 +642,25 @@ namespace ElriFen.Calendar
             {
                 bufferSize = System.Convert.ToInt32(size);
             }
-            long dataToRead = 0;//读取位置   
+            long readPosition = 0;//读取位置   
 
             bool finished = false;
             while (!finished)
             {
                 // The last chunk is cut down to the bytes that remain, so for a 25 KB stream the
                 // writes are 10, 10 and 5 KB.
-                if (dataToRead + bufferSize >= size)
+                if (readPosition + bufferSize >= size)
                 {
-                    bufferSize = System.Convert.ToInt32(size - dataToRead);
+                    bufferSize = System.Convert.ToInt32(size - readPosition);
                     finished = true;
 
                 }
                 fileContent = new byte[bufferSize];
-                fs.Position = dataToRead;
-                fs.Read(fileContent, 0, bufferSize);//从指定位置开始读取字节   
+                pdfStream.Position = readPosition;
+                pdfStream.Read(fileContent, 0, bufferSize);//从指定位置开始读取字节   
                 Response.BinaryWrite(fileContent);//将字节文件写入页面   
                 Response.OutputStream.Flush();
-                dataToRead += bufferSize;//设置读取位置   
+                readPosition += bufferSize;//设置读取位置   
             }
 
         }
