@@ -4,14 +4,17 @@
 // from the view selector (and sends her from its page to the next view, with none of the view in the reply), and a
 // read-only view with hidden action menu entries shows her its toolbar without New and those entries; others see all.
 // The version history hides the column's values in every version from her, and the new view page does not offer the
-// column to her. A column rule made on the column permission pages hides the column from the person it names; the
-// rule form serves the scripts it includes and sets up its column pickers, which keep the columns a browser posts.
+// column to her and leaves the stored default view as it was. A column rule made on the column permission pages hides
+// the column from the person it names; the rule form serves the scripts it includes and sets up its column pickers,
+// which keep the columns a browser posts.
 // The column permission page shows the list's title as text.
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using ElriFen.PermissionBoost;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
@@ -120,7 +123,12 @@ namespace ElriFen.Tests
         /// <summary>GET as the user (Basic header, user name only): the status, the redirect's location and the body.</summary>
         string Get(string path, string user)
         {
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(host.Url + path);
+            return Get(host, path, user);
+        }
+
+        static string Get(RunningHost on, string path, string user)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(on.Url + path);
             request.AllowAutoRedirect = false;
             request.Timeout = 120000;
             request.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":any"));
@@ -234,6 +242,23 @@ namespace ElriFen.Tests
             Assert.Contains("value=\"Title\"", ann);
             Assert.DoesNotContain("value=\"Salary\"", ann);
             Assert.Contains("value=\"Salary\"", bob);
+        }
+
+        // The page takes the column out of the stored default view while it runs and puts it back when it unloads.
+        [Fact]
+        public void TheNewViewPageLeavesTheDefaultViewsColumnsAsTheyWere()
+        {
+            using (RunningHost own = new RunningHost(url =>
+            {
+                XDocument farm = XDocument.Parse(Farm(url));
+                farm.Descendants("View").First().Element("ViewFields").Add(new XElement("FieldRef", new XAttribute("Name", "Salary")));
+                return farm.ToString();
+            }))
+            {
+                Assert.DoesNotContain("value=\"Salary\"", Get(own, "_layouts/ViewNew.aspx?List=" + ListId, @"CONTOSO\ann"));
+
+                Assert.Contains("4321", Get(own, "Lists/Staff/AllItems.aspx", @"CONTOSO\bob"));
+            }
         }
 
         [Fact]

@@ -13,8 +13,12 @@ namespace Microsoft.SharePoint
         internal SPView(SPList list, XElement xml)
         {
             ParentList = list;
-            Xml = xml;
+            stored = xml;
+            Xml = new XElement(xml);
         }
+
+        // The view object works on its own copy of the stored view, which Update() writes back, as SharePoint's do.
+        private readonly XElement stored;
 
         internal XElement Xml { get; private set; }
 
@@ -39,9 +43,6 @@ namespace Microsoft.SharePoint
             get { return SPXml.GetBool(Xml, "DefaultView"); }
             set
             {
-                if (value)
-                    foreach (XElement other in Xml.Parent.Elements("View"))
-                        other.SetAttributeValue("DefaultView", null);
                 SPXml.SetBool(Xml, "DefaultView", value);
             }
         }
@@ -124,6 +125,11 @@ namespace Microsoft.SharePoint
 
         public void Update()
         {
+            if (DefaultView)
+                foreach (XElement other in stored.Parent.Elements("View"))
+                    other.SetAttributeValue("DefaultView", null);
+            stored.ReplaceAttributes(Xml.Attributes());
+            stored.ReplaceNodes(Xml.Nodes());
             SPFarm.Local.Save();
         }
 
