@@ -893,6 +893,11 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             {
                 return;
             }
+            object[] returnTypeAttributes = info.GetCustomAttributes(typeof (ReturnTypeAttribute), true);
+            if (returnTypeAttributes == null || returnTypeAttributes.Length == 0)
+            {
+                return;
+            }
             ParameterInfo[] paraInfos = info.GetParameters();
             var parameters = new object[paraInfos.Length];
             for (int i = 0; i < paraInfos.Length; i++)
@@ -902,11 +907,6 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 parameters[i] = paraValue;
             }
             object result = info.Invoke(this, parameters);
-            object[] returnTypeAttributes = info.GetCustomAttributes(typeof (ReturnTypeAttribute), true);
-            if (returnTypeAttributes == null || returnTypeAttributes.Length == 0)
-            {
-                return;
-            }
             var returnTypeAttribute = returnTypeAttributes[0] as ReturnTypeAttribute;
             switch (returnTypeAttribute.ReturnType)
             {
