@@ -144,7 +144,9 @@ namespace ElriFen.Workflow.Common
                     }
                 }
             }
-            return timeEventCenterList;
+            // The list is taken from the caller's web, which stays open after the site and web
+            // opened here are disposed.
+            return web.Lists[timeEventCenterList.ID];
         }
 
         /// <summary>
