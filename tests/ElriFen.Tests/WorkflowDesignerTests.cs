@@ -390,6 +390,35 @@ namespace ElriFen.Tests
         }
 
         [Fact]
+        public void TheRequestDataDialogShowsAndKeepsOnOKDataWhoseDescriptionHasAComma()
+        {
+            string workflowId = Guid.NewGuid().ToString("B");
+            var manager = new Recipient();
+            manager.Peoples.Add(@"CONTOSO\manager");
+            manager.DisplayNames.Add("Manager");
+            ActivityNode request = Node("RequestData", new RequestDataConfig
+            {
+                WorkflowId = workflowId,
+                DataFrom = manager,
+                ContentFieldsMapping = new List<DataVariablePair> { new DataVariablePair { DataName = "Discount", DataType = "Number", DataDescription = "Percent, off the list price", VariableName = "Discount" } }
+            });
+            WorkflowModel workflow = NewWorkflow(workflowId, "Discounts", request);
+            workflow.Variables.Add(new Variable { Name = "Discount", VariableType = VariableType.Number, DefaultValue = "0" });
+            web.SaveDraft(SerializeUtil.Seralize(workflow));
+            string query = "workflowID=" + HttpUtility.UrlEncode(workflowId) + "&sequenceActivityID=" + request.ActivityID + "&listID=" + ordersId;
+            Func<string, string, string> hidden = (html, name) => HttpUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Match(html, "name=\"ctl00\\$PlaceHolderMain\\$" + name + "\" value=\"([^\"]*)\"").Groups[1].Value);
+
+            string dialog = web.Get("_layouts/ElriFen.Workflow/RequestDataActivity.aspx", query);
+            Assert.Contains("\"dataDescription\":\"Percent, off the list price\"", dialog);
+            string saved = web.Post("_layouts/ElriFen.Workflow/RequestDataActivity.aspx", query, dialog,
+                "ctl00%24PlaceHolderMain%24HFUserDatas=" + HttpUtility.UrlEncode(hidden(dialog, "HFUserDatas"))
+                + "&ctl00%24PlaceHolderMain%24FromSelector%24ContextValue=" + HttpUtility.UrlEncode(hidden(dialog, "FromSelector\\$ContextValue"))
+                + "&ctl00%24OkButton=OK");
+            Assert.Contains("id=\"_closeWindow\" value=\"true\"", saved);
+            Assert.Contains("\"dataDescription\":\"Percent, off the list price\"", web.Get("_layouts/ElriFen.Workflow/RequestDataActivity.aspx", query));
+        }
+
+        [Fact]
         public void TheListsWorkflowSettingsListThePublishedWorkflowAndOfferANewOneOnlyInTheTrial()
         {
             string workflowId = Guid.NewGuid().ToString("B");

@@ -172,7 +172,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
             {
                 if (!string.IsNullOrEmpty(lineString))
                 {
-                    fieldArray = lineString.Split(',');
+                    fieldArray = lineString.Split(',').Select(field => HttpUtility.UrlDecode(field)).ToArray();
                     try
                     {
                         if (fieldArray.Length == 5)
@@ -270,7 +270,7 @@ namespace ElriFen.Workflow.Layouts.ApplicationPages
                 if (i > 0)
                     hidenValue.Append("=$=");
                 DataVariablePair pair = mapping[i];   
-                hidenValue.AppendFormat("{0},{1},{2},{3},{4}", pair.DataName, pair.DataType, pair.DataDescription, pair.VariableName, pair.DataExternal);
+                hidenValue.AppendFormat("{0},{1},{2},{3},{4}", HttpUtility.UrlEncode(pair.DataName), HttpUtility.UrlEncode(pair.DataType), HttpUtility.UrlEncode(pair.DataDescription), HttpUtility.UrlEncode(pair.VariableName), HttpUtility.UrlEncode(pair.DataExternal));
             }
             return hidenValue.ToString();
         }

@@ -104,13 +104,15 @@ function DeleteVariable(workflowId, variableName) {
 }
 
 // RequestDataActivity: the data the step asks for (g_UserDatas, as the page wrote them and as AddData adds them),
-// shown in the page and kept in its HFUserDatas field (name,type,description,variable,choices; one per '=$=').
+// shown in the page and kept in its HFUserDatas field (name,type,description,variable,choices, each URL-encoded; one per '=$=').
 var Form = {
     getValue: function () {
         var lines = [];
         for (var i = 0; i < g_UserDatas.length; i++) {
             var data = g_UserDatas[i];
-            lines.push([data.dataName, data.dataTypeValue, data.dataDescription, data.variableName, data.dataExternal].join(','));
+            lines.push($.map([data.dataName, data.dataTypeValue, data.dataDescription, data.variableName, data.dataExternal], function (field) {
+                return encodeURIComponent(field || '');
+            }).join(','));
         }
         $("input[id$='HFUserDatas']").val(lines.join('=$='));
     },
