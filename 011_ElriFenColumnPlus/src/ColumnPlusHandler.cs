@@ -61,6 +61,7 @@ namespace ElriFen.ColumnPlus
         case "http://schemas.microsoft.com/sharepoint/soap/GetList":
         case "http://schemas.microsoft.com/sharepoint/soap/GetListAndView":
         case "http://schemas.microsoft.com/sharepoint/soap/GetListContentType":
+        case "http://schemas.microsoft.com/sharepoint/soap/GetListItemChangesSinceToken":
           // The current filter is wrapped so the original output chain still receives every byte.
           return new FieldTypeConverter(context.Response.Filter);
 
