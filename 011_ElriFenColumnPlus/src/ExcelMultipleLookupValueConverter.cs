@@ -38,7 +38,7 @@ namespace ElriFen.ColumnPlus
           fieldTypeNeedResolve = new List<String>();
 
           // cascaded
-          if (ProjectGlobal.IsDiscussionDataAdapterFeatureActivated)
+          if (SPContext.Current.Site.WebApplication.Features.Contains(ProjectGlobal.CascadedLookupDataAdapterFeatureID))
           {
             fieldTypeNeedResolve.Add(ProjectGlobal.MultipleCascadedLookupFieldType);
           }

@@ -8,6 +8,8 @@ namespace ElriFen.ColumnPlus
   {
     static Guid DiscussionDataAdapterFeatureID = new Guid("fb6a7b6e-44bf-4601-99f7-f2061bf256c0");
 
+    internal static Guid CascadedLookupDataAdapterFeatureID = new Guid("97175b88-6fec-4c82-9046-d58575c38f02");
+
     /// <summary>
     /// soap request for getlist
     /// </summary>
