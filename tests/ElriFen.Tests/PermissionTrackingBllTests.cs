@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Castle.ActiveRecord;
 using ElriFen.Core.Aop.DependencyInjection;
 using ElriFen.EnterpriseSolution.BLL.Log;
@@ -15,6 +17,7 @@ using ElriFen.PermissionTracking.BLL.RelationshipReportModule;
 using ElriFen.PermissionTracking.BLL.TreeModule;
 using ElriFen.PermissionTracking.SystemInterface.CloneAccountPermissionModule;
 using ElriFen.PermissionTracking.SystemInterface.CriteriaExpressionModule;
+using ElriFen.PermissionTracking.SystemInterface.DataGridModule;
 using ElriFen.PermissionTracking.SystemInterface.ExportImportModule;
 using ElriFen.PermissionTracking.SystemInterface.GroupModule;
 using ElriFen.PermissionTracking.SystemInterface.RelationshipReportModule;
@@ -307,6 +310,29 @@ namespace ElriFen.Tests
                 Assert.Equal(new[] { "PM\\bob" }, site.RootWeb.SiteGroups["Root Members"].Users.Cast<SPUser>().Select(u => u.LoginName).ToArray());
                 Assert.Equal(3, site.RootWeb.SiteGroups.Count);
             }
+        }
+
+        [Fact]
+        public void RemovingAUserFromHisGroupsReachesEachSelectedSiteCollection()
+        {
+            Guid twoSiteId = Guid.NewGuid(), twoWebId = Guid.NewGuid();
+            string path = Path.Combine(farm.Folder, "farm.xml");
+            var xml = XDocument.Load(path);
+            xml.Root.Element("WebApplication").Add(XElement.Parse("<Site Id='" + twoSiteId + "' Url='/sites/two' Owner='PM\\admin'><Web Id='" + twoWebId + "' Url='/sites/two' Title='Two' />"
+                + "<Users><User ID='1' LoginName='PM\\admin' Name='admin' IsSiteAdmin='TRUE' Sid='S-1-5-21-1' /><User ID='2' LoginName='PM\\alice' Name='alice' Sid='S-1-5-21-2' /></Users>"
+                + "<Groups><Group ID='3' Name='Two Members' Owner='1'><Member ID='2' /></Group></Groups></Site>"));
+            xml.Save(path);
+            SPFarm.Open(path);
+            IRemovePermissionManager remove = AopProxyWrapper.GetProxy<IRemovePermissionManager>(new RemovePermissionManager());
+
+            remove.RemoveUserPermission("[" + ListRowJson(farm.TeamWebId, farm.TasksId, "Tasks") + ",{\"ItemType\":\"" + DataGridItemType.SiteCollection + "\",\"Id\":\"" + twoSiteId + "\",\"SiteId\":\"" + twoSiteId
+                + "\",\"WebId\":\"" + twoWebId + "\",\"UrlZone\":\"Default\",\"Title\":\"Two\"}]", true, false,
+                new List<PrincipalProfile> { new PrincipalProfile("PM\\alice", "S-1-5-21-2") }, sid);
+
+            using (SPSite site = farm.OpenSite())
+                Assert.Equal(0, site.RootWeb.SiteUsers["PM\\alice"].Groups.Count);
+            using (SPSite site = new SPSite(twoSiteId))
+                Assert.Equal(0, site.RootWeb.SiteUsers["PM\\alice"].Groups.Count);
         }
 
         [Fact]

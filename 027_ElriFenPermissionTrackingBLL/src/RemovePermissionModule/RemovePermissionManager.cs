@@ -11,6 +11,7 @@ using ElriFen.PermissionTracking.BLL.ChangeInheritanceModule;
 using ElriFen.PermissionTracking.BLL.ItemRowAdapterModule;
 using ElriFen.PermissionTracking.BLL.Resources;
 using ElriFen.PermissionTracking.SystemInterface.ChangeInheritanceModule;
+using ElriFen.PermissionTracking.SystemInterface.DataGridModule;
 using ElriFen.PermissionTracking.SystemInterface.PrincipalModule;
 using ElriFen.PermissionTracking.SystemInterface.RemovePermissionModule;
 using ElriFen.SharePoint.Aop.WrapAttribute;
@@ -60,13 +61,12 @@ namespace ElriFen.PermissionTracking.BLL.RemovePermissionModule
 
             // The log is saved before the handlers run, so its Id exists for entries they write.
             logInfo.Save();
-            // Group removal is requested only for the first item; groups live at site level, so
-            // one removal covers every item.
-            var groupRemoved = removeGroup;
-            foreach (var removePermissionContext in selectedItems.Select(item => new RemovePermissionContext(new ItemRowAdapter(item as Dictionary<string, object>).ItemRow, groupRemoved, removeDirectly, principalProfiles, logInfo)))
+            // Group removal is requested for the first item of each site collection; groups live at
+            // site level, so one removal covers every item of that site collection.
+            var groupRemovedSiteIds = new HashSet<string>();
+            foreach (var removePermissionContext in selectedItems.Select(item => new ItemRowAdapter(item as Dictionary<string, object>).ItemRow).Select(itemRow => new RemovePermissionContext(itemRow, removeGroup && groupRemovedSiteIds.Add((itemRow as DataGridRow)?.SiteId), removeDirectly, principalProfiles, logInfo)))
             {
                 RemovePermissionHandlerGenerator.GenerateRemovePermissionHandler().HandleRequest(removePermissionContext);
-                groupRemoved = false;
             }
             // The returned log id lets the caller fetch the results of this run.
             return logInfo.Id;
