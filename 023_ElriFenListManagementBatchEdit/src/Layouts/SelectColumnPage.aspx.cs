@@ -92,7 +92,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
             if(currentField != null)
             {
                 SPField idField = SPContext.Current.List.Fields.GetField("ID");
-                if (FieldCopy.FieldCopier.IsValidMappedField(idField, currentField))
+                if (FieldCopy.FieldCopier.IsValidMappedField(idField, currentField) && CanViewField(idField))
                 {
                     item = new ListItem();
                     item.Text = idField.Title;
@@ -104,7 +104,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                 foreach (SPField field in currentContentType.Fields)
                 {
                     if (!IsValidField(field) || IsMapped(field) || 
-                        IsSpecialField(field) || IsConstField(field) || IsBuiltInField(field))
+                        IsSpecialField(field) || IsConstField(field) || IsBuiltInField(field) || !CanViewField(field))
                         continue;
 
                     item = new ListItem();
@@ -115,7 +115,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                 }
 
                 SPField createdField = SPContext.Current.List.Fields.GetField("Created");
-                if (FieldCopy.FieldCopier.IsValidMappedField(createdField, currentField))
+                if (FieldCopy.FieldCopier.IsValidMappedField(createdField, currentField) && CanViewField(createdField))
                 {
                     item = new ListItem();
                     item.Text = createdField.Title;
@@ -125,7 +125,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                 }
 
                 SPField modifiedField = SPContext.Current.List.Fields.GetField("Modified");
-                if (FieldCopy.FieldCopier.IsValidMappedField(modifiedField, currentField))
+                if (FieldCopy.FieldCopier.IsValidMappedField(modifiedField, currentField) && CanViewField(modifiedField))
                 {
                     item = new ListItem();
                     item.Text = modifiedField.Title;
@@ -135,7 +135,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                 }
 
                 SPField createdByField = SPContext.Current.List.Fields.GetField("Author");
-                if (FieldCopy.FieldCopier.IsValidMappedField(createdByField, currentField))
+                if (FieldCopy.FieldCopier.IsValidMappedField(createdByField, currentField) && CanViewField(createdByField))
                 {
                     item = new ListItem();
                     item.Text = createdByField.Title;
@@ -145,7 +145,7 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                 }
 
                 SPField modifiedByField = SPContext.Current.List.Fields.GetField("Editor");
-                if (FieldCopy.FieldCopier.IsValidMappedField(modifiedByField, currentField))
+                if (FieldCopy.FieldCopier.IsValidMappedField(modifiedByField, currentField) && CanViewField(modifiedByField))
                 {
                     item = new ListItem();
                     item.Text = modifiedByField.Title;
@@ -154,6 +154,11 @@ namespace ElriFen.ListManagement.BatchEdit.Layouts
                     FieldDropDownList.Items.Add(item);
                 }
             }
+        }
+
+        private bool CanViewField(SPField field)
+        {
+            return !needCheckPermission || columnPermission.DoesUserHavePermissionToAccessField(SPContext.Current.Web.CurrentUser, SPControlMode.Display, field);
         }
 
         private bool IsBuiltInField(SPField field)
