@@ -4,6 +4,9 @@ using System.Linq;
 using System.Web;
 using System.Web.Script.Serialization;
 using System.Xml.Linq;
+using ElriFen.Core.Collection;
+using ElriFen.Core.Xml;
+using ElriFen.ListManagement.AdvancedFilter.Model;
 using Xunit;
 
 namespace ElriFen.Tests
@@ -66,6 +69,24 @@ namespace ElriFen.Tests
             page = host.Get("_layouts/15/ElriFen.ListManagement.AdvancedFilter/ConfigurationPage.aspx?List=" + ListId);
             Assert.Contains("<option selected=\"selected\" value=\"Any\">", page);
             Assert.Contains("\"CustomName\":\"State\"", page);
+        }
+
+        [Fact]
+        public void TheSettingsPageOpensWhereOnlyFilterValuesWereSaved()
+        {
+            // A stored setting that holds filter values and no configuration (the filter panel's reset saves one where none was kept).
+            var setting = new FilterSetting();
+            setting.Values["Status"] = new Operand { Operator = Operator.Equal, Values = new List<string> { "Active" } };
+            var data = new SerializableDictionary<string, FilterSetting>();
+            data[@"CONTOSO\ann"] = setting;
+            string property = new XElement("Properties", new XElement("Property", new XAttribute("Key", "SPB_Classifier_AdvancedFilter_Setting"),
+                new XAttribute("Value", XmlSerializerT.Serialize(data)))).ToString();
+            using (var stored = new RunningHost(url => Farm(url).Replace("<Fields>", property + "<Fields>")))
+            {
+                string page = stored.Get("_layouts/15/ElriFen.ListManagement.AdvancedFilter/ConfigurationPage.aspx?List=" + ListId);
+                Assert.Contains("data-internalname=\"Status\" data-columntype=\"Choice\"", page);
+                Assert.Contains("<option value=\"Any\">Match any of the rules (or)</option>", page);
+            }
         }
     }
 }

@@ -85,7 +85,7 @@ namespace ElriFen.ListManagement.AdvancedFilter.LAYOUTS
 		{
 			// Bind column setting
 			BindColumnSettings();
-			if (setting != null)
+			if (setting != null && setting.Configuration != null)
 			{
 				RememberStatusCbx.Checked = setting.Configuration.RememberFilterPanelStatus;
 				MatchTypeDDL.SelectedValue = setting.Configuration.MatchType.ToString();
