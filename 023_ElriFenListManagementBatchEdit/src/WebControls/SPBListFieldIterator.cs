@@ -37,8 +37,9 @@ namespace ElriFen.ListManagement.BatchEdit.WebControls
             }
             else
             {
-                // Columns of this custom type are moved to New mode first; that New mode is then
-                // saved and restored below, so it outlives this check.
+                // The form's own mode is saved before columns of this custom type are moved to New
+                // mode, so the restore below puts the form's mode back and not New.
+                SPControlMode bakControlMode = this.ControlMode;
                 if(field.TypeAsString==("Rentanor.SharePoint.DiscussionColumn.DiscussionColumn"))
                 {
                     ControlMode=SPControlMode.New;
@@ -46,7 +47,6 @@ namespace ElriFen.ListManagement.BatchEdit.WebControls
 
                 // The base check runs as if in Edit mode, whatever mode the form is in, and the
                 // mode is put back right after so later rendering is unchanged.
-                SPControlMode bakControlMode = this.ControlMode;
                 this.ControlMode = SPControlMode.Edit;
                 result = base.IsFieldExcluded(field);
                 this.ControlMode = bakControlMode;
