@@ -312,6 +312,23 @@ namespace ElriFen.Tests
             Assert.True(adapter.CanUserEditField(dana, dana.Fields["Grade"], bob));
             Assert.True(adapter.CanUserAccessField(dana, dana.Fields["Salary"], bob, SPControlMode.Display));
         }
+
+        [Fact]
+        public void TheAdapterChecksAgainAfterTheDirectoryWasOutOfReach()
+        {
+            StoreSetting(true, new[] { @"CONTOSO\payroll-staff" }, new string[0]);
+            var adapter = new ElriFen.ListManagement.Core.Compatibility.Permission.CvpAPIV2.ColumnAPIV2Adapter(Staff);
+            SPListItem dana = Dana;
+            SPUser cid = User(@"CONTOSO\cid");
+            string directory = Environment.GetEnvironmentVariable("ELRIFEN_LDAP");
+
+            Environment.SetEnvironmentVariable("ELRIFEN_LDAP", "CONTOSO=127.0.0.1:1/dc=contoso,dc=test");
+            Assert.False(adapter.CanUserEditField(dana, dana.Fields["Title"], cid));
+            Environment.SetEnvironmentVariable("ELRIFEN_LDAP", directory);
+            Assert.False(adapter.CanUserAccessField(dana, dana.Fields["Salary"], cid, SPControlMode.Display));
+            Assert.False(adapter.CanUserEditField(dana, dana.Fields["Grade"], cid));
+            Assert.True(adapter.CanUserEditField(dana, dana.Fields["Title"], cid));
+        }
     
         [Fact]
         public void PeopleNamedInTheItemsPersonColumnAreIncluded()

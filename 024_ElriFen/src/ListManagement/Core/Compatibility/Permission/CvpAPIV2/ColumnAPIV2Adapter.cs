@@ -64,14 +64,14 @@ namespace ElriFen.ListManagement.Core.Compatibility.Permission.CvpAPIV2
                     permissionDict.Remove(removekey);
                 }
                 perms = new Dictionary<Guid, FieldPermission>();
-                // The map is stored before the provider call, so if that call throws an empty map
-                // stays cached for the key.
-                permissionDict.Add(key, perms);
                 var itemPerms = provider.GetAllItemFieldsPermission(item, user);
                 foreach (var p in itemPerms.FieldPermissions)
                 {
                     perms[p.FieldId] = p;
                 }
+                // The map is stored only after the provider call, so a call that throws leaves
+                // nothing cached for the key.
+                permissionDict.Add(key, perms);
             }
             return perms;
         }
