@@ -45,6 +45,13 @@ namespace ElriFen.PermissionBoost
         /// before fields were stripped, written back to the view when the page unloads.
         /// </summary>
         private Dictionary<SPView, List<string>> needToResotreFieldsViews = new Dictionary<SPView, List<string>>();
+        /// <summary>
+        /// By view id, the field list a stored view had before the requests still running stripped it, and one entry
+        /// in strippingRequestViewIds for each of those requests: a request that finds the view stripped keeps this
+        /// list, and the last of them writes it back. Both are used under a lock on strippedViewOriginalFields.
+        /// </summary>
+        private static readonly Dictionary<Guid, List<string>> strippedViewOriginalFields = new Dictionary<Guid, List<string>>();
+        private static readonly List<Guid> strippingRequestViewIds = new List<Guid>();
 
         /// <summary>
         /// Title and list id of each required field this control hid. It is kept in ViewState so
@@ -517,13 +524,17 @@ namespace ElriFen.PermissionBoost
 
         private void Page_Unload(object sender, EventArgs e)
         {
-            RestoreViewFieldsInNewViewPage();
+            lock (strippedViewOriginalFields)
+            {
+                RestoreViewFieldsInNewViewPage();
+            }
         }
 
         private void RestoreViewFieldsInNewViewPage()
         {
             // Runs only when ViewNew.aspx stripped fields from a stored view. The original field
-            // list is written back so the saved view is not left reduced for other users.
+            // list is written back, by the last running request that stripped the view, so the
+            // saved view is not left reduced for other users.
             if ((currentUser != null && currentUser.IsSiteAdmin) || needToResotreFieldsViews.Count <= 0)
             {
                 return;
@@ -534,6 +545,12 @@ namespace ElriFen.PermissionBoost
                 List<string> viewFields;
                 foreach (SPView view in needToResotreFieldsViews.Keys)
                 {
+                    strippingRequestViewIds.Remove(view.ID);
+                    if (strippingRequestViewIds.Contains(view.ID))
+                    {
+                        continue;
+                    }
+                    strippedViewOriginalFields.Remove(view.ID);
                     viewFields = needToResotreFieldsViews[view];
                     view.ViewFields.DeleteAll();
                     foreach (string viewField in viewFields)
@@ -574,7 +591,10 @@ namespace ElriFen.PermissionBoost
                         }
                         else
                         {
-                            ChangeFieldsForView(currentList, currentUser, permissionSetting, currentList.DefaultView, true);
+                            lock (strippedViewOriginalFields)
+                            {
+                                ChangeFieldsForView(currentList, currentUser, permissionSetting, currentList.DefaultView, true);
+                            }
                         }
 
                         HideInFieldCollecionInNewViewPage(currentList, permissionSetting, currentUser);
@@ -618,13 +638,19 @@ namespace ElriFen.PermissionBoost
             if (updateView && needToDeleteFieldsInView.Count > 0)
             {
                 // The full field list is copied before any deletion so
-                // RestoreViewFieldsInNewViewPage can bring it back.
+                // RestoreViewFieldsInNewViewPage can bring it back; a view that a request still
+                // running stripped already keeps the list that request copied.
                 List<string> originalvViewFields = new List<string>(view.ViewFields.Count);
                 foreach (string viewFieldInternalName in view.ViewFields)
                 {
                     originalvViewFields.Add(viewFieldInternalName);
                 }
-                needToResotreFieldsViews.Add(view, originalvViewFields);
+                if (!strippedViewOriginalFields.ContainsKey(view.ID))
+                {
+                    strippedViewOriginalFields.Add(view.ID, originalvViewFields);
+                }
+                strippingRequestViewIds.Add(view.ID);
+                needToResotreFieldsViews.Add(view, strippedViewOriginalFields[view.ID]);
             }
 
             foreach (string viewFieldInternalName in needToDeleteFieldsInView)
