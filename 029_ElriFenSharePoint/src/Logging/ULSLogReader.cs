@@ -1,6 +1,7 @@
 using ElriFen.SharePoint.Security;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Security.Principal;
@@ -82,14 +83,29 @@ namespace ElriFen.SharePoint.Logging
                 foreach (FileInfo fileInfo in parseFiles)
                 {
                     table = logParser.ReadDataTable(fileInfo.FullName);
+                    // Whole files are read, so the rows written before the start or after the end of
+                    // the range are dropped.
+                    if (table != null)
+                    {
+                        foreach (DataRow row in table.Select())
+                        {
+                            DateTime time;
+                            if (DateTime.TryParseExact(row["Timestamp"].ToString().TrimEnd('*'), "MM/dd/yyyy HH:mm:ss.ff", CultureInfo.InvariantCulture, DateTimeStyles.None, out time) &&
+                                (time < from || time > to))
+                            {
+                                table.Rows.Remove(row);
+                            }
+                        }
+                    }
 
                     // The first table becomes the result and the rest merge into it; with no
-                    // matching files the method returns null.
+                    // matching files the method returns null. A file that could not be read
+                    // gives no table and is skipped.
                     if (resultTable == null)
                     {
                         resultTable = table;
                     }
-                    else
+                    else if (table != null)
                     {
                         resultTable.Merge(table);
                     }
