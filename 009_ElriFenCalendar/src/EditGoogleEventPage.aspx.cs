@@ -203,7 +203,12 @@ namespace ElriFen.Calendar
                 DateTime recurrenceStart;
                 DateTime recurrenceEnd;
 
-                this.GetRecurrenceEventStartAndEndDate(this.GoogleEvent.RecurringEventId, out recurrenceStart, out recurrenceEnd);
+                // The series' start and end lines, then its rule, as GetRecurrenceEventStartAndEndDate reads them.
+                string recurrenceValue = this.GoogleEvent.Start.Date != null
+                    ? string.Format("DTSTART;VALUE=DATE:{0}\r\nDTEND;VALUE=DATE:{1}\r\n", this.GoogleEvent.Start.Date.Replace("-", string.Empty), this.GoogleEvent.End.Date.Replace("-", string.Empty))
+                    : string.Format("DTSTART:{0:yyyyMMddTHHmmss}\r\nDTEND:{1:yyyyMMddTHHmmss}\r\n", this.GoogleEvent.Start.DateTime, this.GoogleEvent.End.DateTime);
+
+                this.GetRecurrenceEventStartAndEndDate(recurrenceValue + string.Join("\r\n", this.GoogleEvent.Recurrence.Where(r => r.StartsWith("RRULE:"))), out recurrenceStart, out recurrenceEnd);
 
                 this.StartDatePicker.SelectedDate = new DateTime(recurrenceStart.Year, recurrenceStart.Month, recurrenceStart.Day, this.startTime.Hour, this.startTime.Minute, 0);
                 this.EndDatePicker.SelectedDate = new DateTime(recurrenceEnd.Year, recurrenceEnd.Month, recurrenceEnd.Day, this.endTime.Hour, this.endTime.Minute, 0);

@@ -369,6 +369,33 @@ namespace ElriFen.Tests
             }
         }
 
+        // A daily Google series opened by an occurrence's Edit series and saved with its recurrence unticked is one event.
+        [Fact]
+        public void AGoogleSeriesSavedWithItsRecurrenceUntickedBecomesOneEvent()
+        {
+            Guid google = SaveGoogleSource();
+            SaveEvent("EditGoogleEventPage.aspx", google, "Standup", "2027-02-01", null, new Dictionary<string, string>
+            {
+                { "RecurrenceCheckBox", "on" },
+                { "RecurrenceTypeRadioButtonList", "0" },
+                { "DailyType", "DailyType0RadioButton" },
+                { "DailyDayFrequencyTextBox", "1" },
+                { "DateRangeStartDatePicker$DateRangeStartDatePickerDate", "2027-02-01" },
+                { "DateRangeEndType", "DateRangeEndType1RadioButton" },
+                { "RepeatInstancesTextBox", "3" },
+            });
+            using (var browser = new Browser())
+            {
+                browser.Open(EventPage("DispGoogleEventPage.aspx", google, PrintedIds(google, "Standup")[1]));
+                browser.Click(Labelled("Edit series"));
+                browser.WaitFor("location.pathname.indexOf('/EditGoogleEventPage.aspx') > 0 && document.readyState === 'complete'");
+                browser.Click("document.getElementById('ctl00_PlaceHolderMain_RecurrenceCheckBox')");
+                browser.Click(Labelled("Save"));
+                browser.WaitFor("location.pathname === '/Rollup.aspx'");
+            }
+            Assert.Equal(new[] { "02/01/2027" }, PrintedStarts(google, "Standup"));
+        }
+
         const string Main = "ctl00$PlaceHolderMain$";
 
         // A settings page's Save, the callback its OK button sends with the form's fields; the reply "True=$=<next page>".

@@ -648,9 +648,10 @@ namespace ElriFen.Calendar.DataAccess
                         entry.End = new EventDateTime() { DateTime = end };
                     }
 
+                    // A series saved with its recurrence cleared loses its rules.
+                    entry.Recurrence = recurrence;
                     if (recurrence != null)
                     {
-                        entry.Recurrence = recurrence;
                         // The same time-zone rule as in AddEvent applies when recurrence rules are
                         // replaced.
                         entry.Start.TimeZone = entry.End.TimeZone = CalendarTimeZone;
