@@ -525,11 +525,14 @@ namespace ElriFen.Calendar
                 if (webBrowser.Document != null)
                 {
                     // Spins the message loop until the document is loaded and the page's own
-                    // script has set the "render" attribute of the outer panel to "finsh"; it has
-                    // no timeout, so if that attribute is never set this thread never ends, and
-                    // neither does the request waiting on it.
+                    // script has set the "render" attribute of the outer panel to "finsh"; if that
+                    // attribute is not set within a minute (a script error or a failed load), the
+                    // capture is given up and bitmap stays null.
+                    DateTime renderDeadline = DateTime.Now.AddMinutes(1);
                     while (webBrowser.ReadyState != System.Windows.Forms.WebBrowserReadyState.Complete || webBrowser.Document.GetElementById(OutterPanel.ClientID) == null || webBrowser.Document.GetElementById(OutterPanel.ClientID).GetAttribute("render") != "finsh")
                     {
+                        if (DateTime.Now > renderDeadline)
+                            return;
                         System.Windows.Forms.Application.DoEvents();
                     }
                     // Width comes from the calendar panel's scrollWidth plus a 10 px margin,
