@@ -23,6 +23,8 @@ namespace ElriFen.Calendar
         #region fields
 
         public static readonly string PageName = "ExchangeCalendarSettingPage.aspx";
+        // Shown in the password box of a saved source instead of its password, which stays on the server.
+        private static readonly string StoredPasswordMask = "********";
         private string result = string.Empty;
         private static Dictionary<string, string> ExchangeViewFields = new Dictionary<string, string>();
         private Dictionary<string, string> colorableTypes = new Dictionary<string, string>()
@@ -186,6 +188,7 @@ namespace ElriFen.Calendar
 
                 string userName = UserNameTextBox.Text.Trim();
                 string password = PasswordTextBox.Text.Trim();
+                if (!IsNewCalendar && password == StoredPasswordMask) password = this.AccessorProfile.Password;
                 foreach (CalendarAccessorProfileBase profile in CalendarProfile.AccessorProfiles)
                 {
                     if (profile.AccessorType == CalendarAccessorType.Exchange)
@@ -284,6 +287,7 @@ namespace ElriFen.Calendar
                 string serviceUrl = ServiceUrlTextBox.Text.Trim();
                 string userName = UserNameTextBox.Text.Trim();
                 string password = PasswordTextBox.Text.Trim();
+                if (!IsNewCalendar && password == StoredPasswordMask) password = this.AccessorProfile.Password;
 
                 foreach (CalendarAccessorProfileBase profile in CalendarProfile.AccessorProfiles)
                 {
@@ -697,7 +701,7 @@ namespace ElriFen.Calendar
                 ExchangeVersionDropDownList.SelectedValue = ((int)this.AccessorProfile.Version).ToString();
                 this.ServiceUrlTextBox.Text = this.AccessorProfile.ServiceUrl;
                 this.UserNameTextBox.Text = AccessorProfile.Version == ExchangeVersion.ExchangeOnline ? this.AccessorProfile.UserName + "@" + AccessorProfile.DomainName : (string.IsNullOrEmpty(AccessorProfile.DomainName) ? this.AccessorProfile.UserName : AccessorProfile.DomainName + "\\" + this.AccessorProfile.UserName);
-                this.PasswordTextBox.Attributes["value"] = this.AccessorProfile.Password;
+                this.PasswordTextBox.Attributes["value"] = StoredPasswordMask;
                 if (AccessorProfile.Version == ExchangeVersion.ExchangeOnline)
                 {
                     this.UseOauthCheckBox.Checked = this.AccessorProfile.UseOauth;

@@ -506,6 +506,21 @@ namespace ElriFen.Tests
             Assert.Equal(new[] { "02/18/2027" }, PrintedStarts(saved.ID, "Lunch of alice"));
         }
 
+        // A saved Exchange source's settings page keeps the password off the page, and its OK keeps the saved password.
+        [Fact]
+        public void AnExchangeSourcesSettingsPageShowsNotItsPasswordAndItsOKKeepsIt()
+        {
+            string path = "_layouts/15/ElriFen.Calendar/ExchangeCalendarSettingPage.aspx?crollupId=" + WebPartId + "&crollupUrl=/Rollup.aspx&accessorId=" + mailbox.ID;
+            Assert.DoesNotContain("secret", host.Get(path));
+            using (var browser = new Browser())
+            {
+                browser.Open(host.Url + path);
+                browser.Click("document.getElementById('ctl00_PlaceHolderMain_BottomOKButton')");
+                browser.WaitFor("location.pathname.indexOf('MainSettingPage.aspx') >= 0");
+            }
+            Assert.Equal("secret", ((ExchangeAccessorProfile)StoredProfile().AccessorProfiles.Single(a => a.ID == mailbox.ID)).Password);
+        }
+
         [Fact]
         public void AWeeklySeriesOnTwoWeekdaysMadeOnTheExchangeAndGoogleEventPagesIsShownOnThoseDays()
         {
