@@ -88,12 +88,12 @@ namespace ElriFen.Calendar.DataAccess
                     if (calculatedField.OutputType == SPFieldType.DateTime)
                     {
                         SPDateFormat dateFormat;
-                        // DateTime display maps to DateOnly and any other format to DateTime,
-                        // inverting the calculated field's setting.
+                        // DateTime display maps to DateTime and any other format to DateOnly,
+                        // as the calculated field's setting says.
                         if ((calculatedField).DateFormat == SPDateTimeFieldFormatType.DateTime)
-                            dateFormat = SPDateFormat.DateOnly;
-                        else
                             dateFormat = SPDateFormat.DateTime;
+                        else
+                            dateFormat = SPDateFormat.DateOnly;
                         // Needs SPContext.Current, so this branch fails outside a web request.
                         return SPUtility.FormatDate(SPContext.Current.Web, GetDateTimeFieldValue(listItem, fieldName), dateFormat);
                     }
