@@ -39,7 +39,7 @@ namespace ElriFen.Calendar.Layouts
                             SecurityUtility.RunWithSystemAccountPrivileges(SPContext.Current.Web, delegate(SPWeb delegateWeb)
                             {
                                 delegateWeb.AllowUnsafeUpdates = true;
-                                SPContext.Current.Web.RootFolder.Files.Add(item.Name, bytes);
+                                delegateWeb.RootFolder.Files.Add(item.Name, bytes);
                                 delegateWeb.AllowUnsafeUpdates = false;
                                 isSucceed = true;
                             });
@@ -71,7 +71,7 @@ namespace ElriFen.Calendar.Layouts
                             SecurityUtility.RunWithSystemAccountPrivileges(SPContext.Current.Web, delegate(SPWeb delegateWeb)
                             {
                                 delegateWeb.AllowUnsafeUpdates = true;
-                                SPContext.Current.Web.RootFolder.Files.Delete(fileName);
+                                delegateWeb.RootFolder.Files.Delete(fileName);
                                 delegateWeb.AllowUnsafeUpdates = false;
                                 json = true.ToString();
                             });
