@@ -369,6 +369,33 @@ namespace ElriFen.Tests
             }
         }
 
+        // A daily Google series opened by an occurrence's Edit series and saved with its recurrence unticked is one event.
+        [Fact]
+        public void AGoogleSeriesSavedWithItsRecurrenceUntickedBecomesOneEvent()
+        {
+            Guid google = SaveGoogleSource();
+            SaveEvent("EditGoogleEventPage.aspx", google, "Standup", "2027-02-01", null, new Dictionary<string, string>
+            {
+                { "RecurrenceCheckBox", "on" },
+                { "RecurrenceTypeRadioButtonList", "0" },
+                { "DailyType", "DailyType0RadioButton" },
+                { "DailyDayFrequencyTextBox", "1" },
+                { "DateRangeStartDatePicker$DateRangeStartDatePickerDate", "2027-02-01" },
+                { "DateRangeEndType", "DateRangeEndType1RadioButton" },
+                { "RepeatInstancesTextBox", "3" },
+            });
+            using (var browser = new Browser())
+            {
+                browser.Open(EventPage("DispGoogleEventPage.aspx", google, PrintedIds(google, "Standup")[1]));
+                browser.Click(Labelled("Edit series"));
+                browser.WaitFor("location.pathname.indexOf('/EditGoogleEventPage.aspx') > 0 && document.readyState === 'complete'");
+                browser.Click("document.getElementById('ctl00_PlaceHolderMain_RecurrenceCheckBox')");
+                browser.Click(Labelled("Save"));
+                browser.WaitFor("location.pathname === '/Rollup.aspx'");
+            }
+            Assert.Equal(new[] { "02/01/2027" }, PrintedStarts(google, "Standup"));
+        }
+
         const string Main = "ctl00$PlaceHolderMain$";
 
         // A settings page's Save, the callback its OK button sends with the form's fields; the reply "True=$=<next page>".
@@ -477,6 +504,21 @@ namespace ElriFen.Tests
             SaveEvent("EditExchangeEventPage.aspx", saved.ID, "Lunch of alice", "2027-02-18", "alice");
             Assert.Empty(PrintedStarts(saved.ID, "Lunch of bob"));
             Assert.Equal(new[] { "02/18/2027" }, PrintedStarts(saved.ID, "Lunch of alice"));
+        }
+
+        // A saved Exchange source's settings page keeps the password off the page, and its OK keeps the saved password.
+        [Fact]
+        public void AnExchangeSourcesSettingsPageShowsNotItsPasswordAndItsOKKeepsIt()
+        {
+            string path = "_layouts/15/ElriFen.Calendar/ExchangeCalendarSettingPage.aspx?crollupId=" + WebPartId + "&crollupUrl=/Rollup.aspx&accessorId=" + mailbox.ID;
+            Assert.DoesNotContain("secret", host.Get(path));
+            using (var browser = new Browser())
+            {
+                browser.Open(host.Url + path);
+                browser.Click("document.getElementById('ctl00_PlaceHolderMain_BottomOKButton')");
+                browser.WaitFor("location.pathname.indexOf('MainSettingPage.aspx') >= 0");
+            }
+            Assert.Equal("secret", ((ExchangeAccessorProfile)StoredProfile().AccessorProfiles.Single(a => a.ID == mailbox.ID)).Password);
         }
 
         [Fact]
