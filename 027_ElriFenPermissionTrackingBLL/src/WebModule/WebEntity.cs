@@ -8,10 +8,11 @@ namespace ElriFen.PermissionTracking.BLL.WebModule
 {
     /// <summary>
     /// Wraps one web and its securable-object helper; callers must dispose it to release the opened
-    /// web.
+    /// site and web.
     /// </summary>
     public class WebEntity : IWebEntity, System.IDisposable
     {
+        private SPSite CurrentSite { get; set; }
         private SPWeb CurrentWeb { get; set; }
         private SecurableObjectEntity SecurableObject { get; set; }
         public WebEntity(System.Guid siteId, System.Guid webId)
@@ -21,13 +22,11 @@ namespace ElriFen.PermissionTracking.BLL.WebModule
 
         public WebEntity(System.Guid siteId, System.Guid webId, SPUrlZone urlZone)
         {
-            // The site is disposed here while the opened web is kept and disposed later by
-            // Dispose.
-            using (SPSite spSite = new SPSite(siteId, urlZone))
-            {
-                CurrentWeb = spSite.OpenWeb(webId);
-                SecurableObject = new SecurableObjectEntity(CurrentWeb);
-            }
+            // The site is kept open with the web opened from it (disposing the site closes that
+            // web); both are disposed by Dispose.
+            CurrentSite = new SPSite(siteId, urlZone);
+            CurrentWeb = CurrentSite.OpenWeb(webId);
+            SecurableObject = new SecurableObjectEntity(CurrentWeb);
         }
 
         public List<SPWeb> GetNextLevelSubWebs()
@@ -81,6 +80,10 @@ namespace ElriFen.PermissionTracking.BLL.WebModule
             if (CurrentWeb != null)
             {
                 CurrentWeb.Dispose();
+            }
+            if (CurrentSite != null)
+            {
+                CurrentSite.Dispose();
             }
         }
 
