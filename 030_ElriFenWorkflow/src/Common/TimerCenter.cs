@@ -55,6 +55,8 @@ namespace ElriFen.Workflow.Common
                                 {
 
                                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(currWeb.Url + "/_layouts/ElriFen.Workflow/AjaxHandler.aspx?_method=FireTimerEvent");
+                                    // The timer service's account signs in to a site that uses Windows authentication.
+                                    request.Credentials = CredentialCache.DefaultCredentials;
                                     // Closing the response frees the connection; a failed request
                                     // throws and stops the loop for the remaining webs of this
                                     // site.
