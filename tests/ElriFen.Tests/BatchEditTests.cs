@@ -26,6 +26,8 @@ namespace ElriFen.Tests
     {
         private static readonly Guid ListId = Guid.NewGuid();
         private static readonly Guid LibraryId = Guid.NewGuid();
+        private static readonly Guid ClientsWebId = Guid.NewGuid();
+        private static readonly Guid ClientsId = Guid.NewGuid();
         private const string Url = "http://127.0.0.1:8080/";
         private readonly string farmFile = Path.Combine(Path.GetTempPath(), "batchedit-farm-" + Guid.NewGuid().ToString("N") + ".xml");
 
@@ -37,7 +39,7 @@ namespace ElriFen.Tests
             for (int id = 1; id <= 4; id++)
             {
                 items.Append("<Item ID='" + id + "' UniqueId='" + Guid.NewGuid() + "'><Value Name='Title'>" + names[id - 1] + "</Value>" +
-                    "<Value Name='Status'>Open</Value><Value Name='Code'>C" + id + "</Value>" +
+                    "<Value Name='Status'>Open</Value><Value Name='Code'>C" + id + "</Value><Value Name='Client'>1;#Acme</Value>" +
                     "<Value Name='Modified'>" + Old + "</Value><Value Name='Editor'>" + admin + "</Value><Value Name='Author'>" + admin + "</Value></Item>");
             }
             var files = new StringBuilder();
@@ -59,7 +61,7 @@ namespace ElriFen.Tests
       <Users><User ID='1' LoginName='ELRIFEN\administrator' Name='administrator' IsSiteAdmin='TRUE'/><User ID='2' LoginName='ELRIFEN\carol' Name='carol' IsSiteAdmin='TRUE'/></Users>
       <Web Id='" + Guid.NewGuid() + @"' Url='/' Title='Home'>
         <List Id='" + ListId + @"' Title='Requests' Url='Lists/Requests' BaseTemplate='100' BaseType='0' EnableVersioning='TRUE' NextId='5'>
-          " + fields + @"
+          " + fields.Replace("</Fields>", "<Field ID='" + Guid.NewGuid() + "' Name='Client' StaticName='Client' DisplayName='Client' Type='Lookup' WebId='" + ClientsWebId + "' List='" + ClientsId.ToString("B") + "' ShowField='Title'/></Fields>") + @"
           <ContentTypes><ContentType ID='0x0100A1' Name='Request'>" + fieldRefs + @"</ContentType></ContentTypes>
           <Items>" + items + @"</Items>
         </List>
@@ -68,6 +70,12 @@ namespace ElriFen.Tests
           <ContentTypes><ContentType ID='0x0101A1' Name='Paper'>" + fieldRefs + @"</ContentType></ContentTypes>
           <Items>" + files + @"</Items>
         </List>
+        <Web Id='" + ClientsWebId + @"' Url='/clients' Title='Clients'>
+          <List Id='" + ClientsId + @"' Title='Clients' Url='Lists/Clients' BaseTemplate='100' BaseType='0' NextId='2'>
+            <Fields><Field ID='" + Guid.NewGuid() + @"' Name='Title' StaticName='Title' DisplayName='Title' Type='Text'/></Fields>
+            <Items><Item ID='1' UniqueId='" + Guid.NewGuid() + @"'><Value Name='Title'>Acme</Value></Item></Items>
+          </List>
+        </Web>
       </Web>
     </Site>
   </WebApplication>
@@ -261,6 +269,21 @@ namespace ElriFen.Tests
 
             Assert.Equal("C2", Item(ListId, 2)["Status"]);
             Assert.Equal("C2", Item(ListId, 2)["Title"]);
+        }
+
+        [Fact]
+        public void ALookupColumnOfAListInAnotherWebIsCopiedAsTheLookedUpValue()
+        {
+            HttpRequest request = Request(ListId, "items=3", "ELRIFEN\\administrator");
+            var properties = new ContentTypeProperties(Item(ListId, 3).ContentType.Id.ToString());
+            properties.FieldValues = new Dictionary<string, object>();
+            properties.MappingColumns = new Dictionary<string, string> { { "Status", "Client" } };
+            var status = new OperationStatus();
+            new EditSelectedItemAction(request, properties, SPContext.Current.List, null).Execute(status);
+            WaitUntilFinished(status);
+
+            Assert.Equal("", string.Join("|", status.messages.Select(m => m.Content)));
+            Assert.Equal("Acme", Item(ListId, 3)["Status"]);
         }
 
         private static void EnableAutoComplete(params string[] fields)

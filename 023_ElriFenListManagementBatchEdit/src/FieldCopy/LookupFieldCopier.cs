@@ -93,9 +93,9 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
         /// </summary>
         private void CopySingleLookupFieldValue(SPFieldLookup sourceLookupField)
         {
-            // Opens the lookup list from the source item's own web. A lookup list in another web
-            // is not resolved here, and the attempt fails before the try block.
-            SPList lookupList = SourceListItem.Web.Lists[new Guid(sourceLookupField.LookupList)];
+            // Opens the lookup list from the lookup's web, which may be another web of the site; a
+            // web opened from the site is closed with it.
+            SPList lookupList = SourceListItem.Web.Site.OpenWeb(sourceLookupField.LookupWebId).Lists[new Guid(sourceLookupField.LookupList)];
             object fieldValue = SourceListItem[sourceLookupField.InternalName];
             if (fieldValue != null && !(fieldValue is DBNull))
             {
@@ -103,8 +103,8 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                 {
 
                     int lookupId = 0;
-                    // The item indexer may return an SPFieldLookupValue or a bare id. Both are
-                    // reduced to an integer id.
+                    // The item indexer may return an SPFieldLookupValue, the stored "id;#value"
+                    // text or a bare id. Each is reduced to an integer id.
                     if (fieldValue is SPFieldLookupValue)
                     {
                         SPFieldLookupValue fv = fieldValue as SPFieldLookupValue;
@@ -117,9 +117,9 @@ namespace ElriFen.ListManagement.BatchEdit.FieldCopy
                     {
                         try
                         {
-                            // A value that cannot be read as an integer leaves lookupId at 0, and
-                            // nothing is copied.
-                            lookupId = Convert.ToInt32(fieldValue);
+                            // A value whose id cannot be read as an integer leaves lookupId at 0,
+                            // and nothing is copied.
+                            lookupId = Convert.ToInt32(Convert.ToString(fieldValue).Split(new[] { ";#" }, StringSplitOptions.None)[0]);
                         }
                         catch (Exception){}                        
                     }
