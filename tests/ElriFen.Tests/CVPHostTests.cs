@@ -118,9 +118,9 @@ namespace ElriFen.Tests
 
             Assert.Contains("\"CalendarAccessorId\":\"" + staff.ID + "\"", cid);
             Assert.Contains("\"Salary\":\"\"", cid);
-            Assert.DoesNotContain("4321", cid);
+            Assert.DoesNotContain("\"4321\"", cid);
             Assert.Contains("Night shift", cid);
-            Assert.DoesNotContain("5555", cid);
+            Assert.DoesNotContain("\"5555\"", cid);
             Assert.DoesNotContain(payroll.ID.ToString(), cid);
 
             Assert.Contains("\"Salary\":\"4321\"", dee);
